@@ -1,0 +1,10 @@
+namespace BRARIMEX {
+  public static class FactUtils {
+    /// <summary>
+    /// Null arguments keep the original error or user data, so they cannot clear a field.
+    /// </summary>
+    public static Fact Copy(this Fact fact, object error = null, object userData = null) {
+      return new Fact(fact.errorCode, error ?? fact.error, userData ?? fact.userData);
+    }
+  }
+}

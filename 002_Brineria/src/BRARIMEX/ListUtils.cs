@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using Runtime = System.Runtime;
+
+
+namespace BRARIMEX
+{
+	public static class ListUtils
+	{
+		/// <summary>
+		/// Linear search by index; returns defaultValue (default(T) when omitted) for a null list
+		/// or no match.
+		/// </summary>
+		public static T Find<T>(this IList<T> source, Func<T, bool> match, [Runtime.InteropServices.Optional] T defaultValue)
+		{
+			if (source != null)
+			{
+				int i = 0;
+				for (int n = source.Count; i < n; i++)
+				{
+					if (match(source[i]))
+						return source[i];
+				}
+			}
+
+			return defaultValue;
+		}
+
+		/// <summary>
+		/// A null list counts as having no match.
+		/// </summary>
+		public static bool Any<T>(this IList<T> source, Func<T, bool> match)
+		{
+			if (source == null)
+				return false;
+			int i = 0;
+			for (int n = source.Count; i < n; i++)
+			{
+				if (match(source[i]))
+					return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,127 @@
+using System;
+using BRARIMEX.Collections;
+using UnityEngine;
+
+namespace BRARIMEX.Utility
+{
+	public static class RichText
+	{
+		/// <summary>
+		/// These tag lengths are used only to presize the builder. Size assumes three digits;
+		/// longer values just let the builder grow.
+		/// </summary>
+		private static readonly int BoldOffset = "<b></b>".Length;
+		private static readonly int SizeOffset = "<size=###></size>".Length;
+		private static readonly int ColorOffset = "<color=#00000000></color>".Length;
+		private static readonly int ItalicOffset = "<i></i>".Length;
+
+		/// <summary>
+		/// Tags nest with size outermost, then color, then bold, then italic, and close in reverse
+		/// so the markup stays well-formed. For example, Bold with size 20 gives
+		/// "&lt;size=20&gt;&lt;color=#...&gt;&lt;b&gt;text&lt;/b&gt;&lt;/color&gt;&lt;/size&gt;".
+		/// </summary>
+		public static string Style(string text, FontStyle style, Color? color = null, int? size = null)
+		{
+			// Null or empty text is returned unchanged, unlike the single-style helpers below,
+			// which throw on null.
+			if (string.IsNullOrEmpty(text)) return text;
+			var text2 = StringBuilderPool.Lazy.Get();
+			var xtra = 0;
+			switch (style)
+			{
+				case FontStyle.Bold:		xtra += BoldOffset; break;
+				case FontStyle.Italic:		xtra += ItalicOffset; break;
+				case FontStyle.BoldAndItalic:	xtra += BoldOffset + ItalicOffset; break;
+			}
+			if (size.HasValue) xtra += SizeOffset;
+			if (color.HasValue) xtra += ColorOffset;
+			// Clears anything the pooled builder may still hold before writing.
+			text2.Length = 0;
+			text2.EnsureCapacity(text.Length + xtra);
+			if (size.HasValue)
+			{
+				text2.Append("<size=");
+				text2.Append(size);
+				text2.Append(">");
+			}
+			if (color.HasValue)
+			{
+				text2.Append("<color=");
+				UnityTools.ToHex(color.Value, text2);
+				text2.Append(">");
+			}
+			switch (style)
+			{
+				case FontStyle.Bold:		text2.Append("<b>");	break;
+				case FontStyle.Italic:		text2.Append("<i>");	break;
+				case FontStyle.BoldAndItalic:	text2.Append("<b><i>");	break;
+			}
+			text2.Append(text);
+			switch (style)
+			{
+				case FontStyle.Bold:		text2.Append("</b>");		break;
+				case FontStyle.Italic:		text2.Append("</i>");		break;
+				// Italic closes before bold to mirror the opening order.
+				case FontStyle.BoldAndItalic:	text2.Append("</i></b>");	break;
+			}
+			if (color.HasValue) text2.Append("</color>");
+			if (size.HasValue) text2.Append("</size>");
+			return text2.LazyTextReturn();
+		}
+
+		public static string Bold(string text)
+		{
+			if (text == null) throw new ArgumentNullException("text");
+			var text2 = StringBuilderPool.Lazy.Get();
+			text2.EnsureCapacity(text.Length + BoldOffset);
+			text2.Append("<b>");
+			text2.Append(text);
+			text2.Append("</b>");
+			return text2.LazyTextReturn();
+		}
+
+		public static string Italic(string text)
+		{
+			if (text == null) throw new ArgumentNullException("text");
+			var text2 = StringBuilderPool.Lazy.Get();
+			text2.EnsureCapacity(text.Length + ItalicOffset);
+			text2.Append("<i>");
+			text2.Append(text);
+			text2.Append("</i>");
+			return text2.LazyTextReturn();
+		}
+
+		public static string Size(string text, int size)
+		{
+			if (text == null) throw new ArgumentNullException("text");
+			var text2 = StringBuilderPool.Lazy.Get();
+			text2.EnsureCapacity(text.Length + SizeOffset);
+			text2.Append("<size=");
+			text2.Append(size);
+			text2.Append(">");
+			text2.Append(text);
+			text2.Append("</size>");
+			return text2.LazyTextReturn();
+		}
+
+		public static string Color(string text, Color color)
+		{
+			if (text == null) throw new ArgumentNullException("text");
+			var text2 = StringBuilderPool.Lazy.Get();
+			text2.Length = 0;
+			text2.EnsureCapacity(text.Length + ColorOffset);
+			text2.Append("<color=");
+			UnityTools.ToHex(color, text2);
+			text2.Append(">");
+			text2.Append(text);
+			text2.Append("</color>");
+			return text2.LazyTextReturn();
+		}
+
+		public static string MaybeColor(string text, Color color, bool maybe)
+		{
+			// When maybe is false, the same string is returned without any markup.
+			return maybe ? Color(text, color) : text;
+		}
+	}
+}

@@ -1,0 +1,84 @@
+using CityBuilder.Buildings;
+
+namespace Brineria.Game
+{
+    public class GameV3Migration : GameMigration
+    {
+        public override int FromVersion => 3;
+        public override int ToVersion => 4;
+
+        /// <summary>
+        /// Returns 0 when the save was replaced by a new game, and 1 after a normal migration. Both
+        /// count as success.
+        /// </summary>
+        public override int Migrate()
+        {
+            // A player still in the primary tutorial gets a fresh new-game save instead of a
+            // migration. The remaining steps are skipped.
+            bool tutNotInProgress = MigrateTutorialNotCompleted();
+            if (tutNotInProgress)
+            {
+                return 0;
+            }
+            MauiSpasibo();
+            MigrateTuiIntroduced();
+
+            return 1;
+        }
+
+        /// <summary>
+        /// If building 1126 exists, quests 189 to 191 are marked done and prof 423 is introduced.
+        /// Otherwise prof 423 is hidden and its spawn is blocked.
+        /// </summary>
+        private void MauiSpasibo()
+        {
+            PlayerCity playerCity = this.Player.country.GetDefaultCity();
+            PlayerBuilding mauiChampion = playerCity.Entity.GetBuilding(x => x.BuildingID == 1126);
+            // This assumes prof 423 exists. If it doesn't, the assignments below throw.
+            PlayerProf mauiProf = this.Player.Staff.GetProf(423);
+            if (mauiChampion == null)
+            {
+                mauiProf.Introduced = false;
+                mauiProf.BlockSpawn = true;
+                return;
+            }
+            var arr = new[] {189, 190, 191};
+            for (int i = 0; i < arr.Length; i++)
+            {
+                int questID = arr[i];
+                this.Player.Quests.DoneQuestIds.Add(questID);
+            }
+            
+            mauiProf.Introduced = true;
+            mauiProf.BlockSpawn = false;
+            
+        }
+
+        private bool MigrateTutorialNotCompleted()
+        {
+            if (this.Player.Tutorial.IsPrimaryTutorial() == false)
+            {
+                return false;
+            }
+
+            PlayerSave newGameSave = GameService.Active.SaveService.CreateNewGameSave();
+            this.Player = newGameSave.CreatePlayer();
+            // The save itself is overwritten, so the player's earlier progress is not kept.
+            this.Save.Update(this.Player);
+            return true;
+        }
+
+        private void MigrateTuiIntroduced()
+        {
+            PlayerProf tuiProf = this.Player.Staff.GetProf(422);
+            PlayerCity playerCity = this.Player.country.GetDefaultCity();
+            // Matches on the building instance ID 175, not on the building type.
+            PlayerBuilding playerBuilding = playerCity.Entity.GetBuilding(x => x.ID == 175);
+            if (tuiProf != null)
+            {
+                // Marked introduced only when no building with that ID exists.
+                tuiProf.Introduced = playerBuilding == null;
+            }
+        }
+    }
+}

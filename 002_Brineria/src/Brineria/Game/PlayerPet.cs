@@ -1,0 +1,51 @@
+using Brineria.Game.AI.Outfit.Runtime;
+
+namespace Brineria.Game
+{
+    /// <summary>
+    /// A player's pet; it keeps petEntityID so PetEntity can be looked up again when the
+    /// constructor was given no entity.
+    /// </summary>
+    public class PlayerPet : IHaveID, IHaveName
+    {
+        public int petEntityID;
+
+        public int buildingID;
+
+        public int spawnPointID;
+
+        protected PetEntity petEntity;
+        protected CreatureEntity creatureEntity;
+
+        public PlayerPet(PetEntity petEntity, PlayerStaff playerStaff)
+        {
+            this.petEntity = petEntity;
+            PlayerStaff = playerStaff;
+        }
+        public PlayerPet()
+        {
+        }
+
+        public PlayerStaff PlayerStaff { get; set; }
+
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+
+        public CreatureEntity CreatureEntity
+        {
+            // Cached on first read; it resolves PetEntity first.
+            get { return creatureEntity ?? (creatureEntity = NpcEntityTools.Mono.Get(PetEntity)); }
+        }
+
+        public PetEntity PetEntity
+        {
+            get { return petEntity ?? (petEntity = GameData.Pets.Find(petEntityID)); }
+        }
+        
+        public BuffLevelEntity GetBuff()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using BRARIMEX.ECS;
+
+namespace Brineria.Game
+{
+	/// <summary>
+	/// Known tutorial IDs.
+	/// </summary>
+	public static class PlayerTutorialID
+	{
+		public static readonly int Primary = 1;
+	}
+}

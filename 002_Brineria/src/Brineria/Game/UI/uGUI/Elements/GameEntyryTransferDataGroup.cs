@@ -1,0 +1,20 @@
+using Brineria.Game;
+using Brineria.MVCS;
+using Moana.Unity;
+using Brineria.ResourceSystem;
+using Brineria.UI.uGUI;
+using Brineria.UI;
+using Brineria.Game.UI.Symbols;
+using Brineria.Game.UI.uGUI.UIComponents;
+using UnityEngine;
+using Brineria.UI.Components;
+
+namespace Brineria.Game.UI.uGUI.Elements
+{
+	/// <summary>
+	/// List of item views for GameEntityTransfer data.
+	/// </summary>
+	public class GameEntyryTransferDataGroup : DataGroup<GameEntityTransferItemView, GameEntityTransfer>
+	{
+	}
+}

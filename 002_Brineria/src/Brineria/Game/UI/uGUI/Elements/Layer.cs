@@ -1,0 +1,15 @@
+using Brineria.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Brineria.Game.UI.uGUI.Elements
+{
+    /// <summary>
+    /// A uGUI object that carries the canvas layer it belongs to.
+    /// </summary>
+    public class Layer : uGUIObject
+    {
+        public CanvasLayer canvasLayer;
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Brineria.Collections;
+using BRARIMEX;
+using BRARIMEX.Logging;
+using Brineria.UI;
+using Brineria.UI.uGUI;
+using Moana.Utility;
+using Brineria.Game;
+using Brineria.Game.GUI;
+using BRARIMEX.Utility;
+
+namespace Brineria.Game.UI.uGUI.Elements
+{
+    /// <summary>
+    /// Button with a serialized text label.
+    /// </summary>
+    [Obsolete()]
+    public class uGUITextButton : uGUIButton
+    {
+        [SerializeField]
+        protected Text 		label;
+
+        public uGUITextButton()
+        { }
+
+        public virtual Text Label
+        {
+            get { return label; }
+            set { label = value; }
+        }
+    }
+}

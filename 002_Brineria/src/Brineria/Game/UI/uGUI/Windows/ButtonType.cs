@@ -1,0 +1,11 @@
+using BRARIMEX;
+
+namespace Brineria.Game.UI.uGUI.Windows
+{
+    public enum ButtonType
+    {
+        Orange,
+        Blue,
+        Close
+    }
+}

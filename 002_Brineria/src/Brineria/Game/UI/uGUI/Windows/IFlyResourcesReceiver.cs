@@ -1,0 +1,7 @@
+namespace Brineria.Game.UI.uGUI.Windows
+{
+	public interface IFlyResourcesReceiver
+    {
+		IFlyResourceDestenation GetDestenationPoint(GameEntity item);
+    }
+}

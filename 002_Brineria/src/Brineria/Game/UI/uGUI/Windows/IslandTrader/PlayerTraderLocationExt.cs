@@ -1,0 +1,20 @@
+namespace Brineria.Game.UI.uGUI.Windows.IslandTrader;
+
+using Domain.GameSummary.Gameplay.Commerce;
+
+
+/// <summary>
+/// Shortcuts into the trader's profession: its item entity and its proficiency level data.
+/// </summary>
+public static class PlayerTraderLocationExt
+{
+    public static ItemEntity GetProf(this PlayerTraderPresence traderPresence)
+    {
+        return traderPresence.Trader.Prof.Entity;
+    }
+
+    public static Proficiency GetProficiency(this PlayerTraderPresence traderPresence)
+    {
+        return traderPresence.Trader.Prof.Proficiency;
+    }
+}

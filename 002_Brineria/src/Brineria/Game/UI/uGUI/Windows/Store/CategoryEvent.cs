@@ -1,0 +1,9 @@
+using BRARIMEX;
+
+namespace Brineria.Game.UI.uGUI.Windows.Store
+{
+	public struct CategoryEvent
+    {
+		public ConstructionsWindowTools.Category selected;
+    }
+}

@@ -1,0 +1,9 @@
+using BRARIMEX;
+
+namespace Brineria.Game.UI.uGUI.Windows.Trading.Canoe.Elements
+{
+	public struct ItemSelected
+    {
+		public GameEntity item;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brineria.MVCS
+{
+    public interface IApplicationContextAware
+	{
+        IApplicationContext ApplicationContext{set;}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.MVCS
+{
+        public interface IEventInjection
+        {
+                void InjectEvents(IEventDispatcher dispatcher);
+        }
+}

@@ -1,0 +1,7 @@
+namespace Brineria.MVCS
+{
+    public interface IInitializingService
+    {
+        void AfterPropertiesSet(IContext context);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brineria.MVCS
+{
+	public interface IInjectable
+	{
+		void Inject(IContext context);
+	}
+}

@@ -1,0 +1,8 @@
+namespace Brineria.MVCS.Routing 
+{
+    public interface IEventTokenizationContext : 
+        ITokenizationContext
+    {
+        void TokenizeEvent(IEvent e, IRouteValues tokens);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brineria.MVCS.Routing
+{
+	public interface IInlineConstraintResolver
+    {
+        IRouteConstraint ResolveConstraint(string constraint);
+    }
+}

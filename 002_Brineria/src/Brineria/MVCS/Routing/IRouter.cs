@@ -1,0 +1,7 @@
+using Brineria.MVCS;
+
+namespace Brineria.MVCS.Routing {
+	public interface IRouter{
+		void Route(IRouteContext context);
+	}
+}

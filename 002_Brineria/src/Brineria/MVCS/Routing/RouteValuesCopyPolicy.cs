@@ -1,0 +1,17 @@
+using BRARIMEX;
+
+using Feat = BRARIMEX.Features;
+using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
+
+namespace Brineria.MVCS.Routing
+{
+	/// <summary>
+	/// Byte-backed and starting at 1; 0 is not a member.
+	/// </summary>
+	public enum RouteValuesCopyPolicy : byte
+	{
+		Add = 1,
+		Union = 2,
+		Overwrite = 3
+	}
+}

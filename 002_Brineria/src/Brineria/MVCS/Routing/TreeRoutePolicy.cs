@@ -1,0 +1,28 @@
+using System;
+
+using Brineria;
+
+using BRARIMEX;
+using BRARIMEX.InstanceCache;
+
+using Feat = BRARIMEX.Features;
+using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
+
+using Cytera.Manimal.Common.Util.Path;
+
+using NameKey32 = BRARIMEX.NameKey32;
+
+using Char = System.Char;
+
+namespace Brineria.MVCS.Routing
+{
+	/// <summary>
+	/// Starts at 1, so the zero default is not a valid policy.
+	/// </summary>
+	public enum TreeRoutePolicy
+	{
+		FirstMatch = 1,
+
+		EveryMatch = 2,
+	};
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Motion
+{   
+    public interface IEasing 
+    {            
+        float Ease(float normalizedTime);
+    }
+}

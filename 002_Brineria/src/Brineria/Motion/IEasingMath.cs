@@ -1,0 +1,7 @@
+namespace Brineria.Motion
+{       
+    public interface IEasingMath
+    {
+        float EaseIn(float normalizedTime);
+    }
+}

@@ -1,0 +1,4 @@
+namespace Brineria.ResourceSystem
+{
+    public delegate void FileCacheEvent<TKey>(TKey key, string path);
+}

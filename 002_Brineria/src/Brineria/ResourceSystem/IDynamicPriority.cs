@@ -1,0 +1,7 @@
+namespace Brineria.ResourceSystem
+{
+    public interface IDynamicPriority : IResourcePriority
+    {
+        void RecalculatePriority ();
+    }
+}

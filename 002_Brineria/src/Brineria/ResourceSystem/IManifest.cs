@@ -1,0 +1,24 @@
+using System.Collections;
+using System.Collections.Generic;
+
+
+using BRARIMEX;
+
+using Feat = BRARIMEX.Features;
+using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
+
+using Debug = UnityEngine.Debug;
+
+namespace Brineria.ResourceSystem
+{
+    public interface IManifest
+    {
+        IManifestTypes<NameKey32> Types{get;}
+
+        bool GetDirectReferences(AssetUri uri,
+            ICollection<ManifestResourceInfo> buffer);
+
+        bool GetRecursiveReferences(AssetUri uri,
+            ICollection<ManifestResourceInfo> buffer);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brineria.ResourceSystem
+{
+    public interface IProxyResource : 
+        IResource,
+        IResourceInfo,
+        IReferable<IReference<IResourceInfo>>
+    {
+        IResourceHandle GetHandle();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brineria.ResourceSystem
+{
+    public interface IRequireResources
+    {
+        void WriteResourceTree(ResourceNode node);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Brineria.ResourceSystem
+{
+    public interface IResource : IDisposable
+    {
+        object AsObject();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brineria.ResourceSystem
+{
+    public interface IResourceLocationInfo
+    {
+        AssetUrl Url { get; }
+    }
+}

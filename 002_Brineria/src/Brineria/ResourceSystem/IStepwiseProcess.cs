@@ -1,0 +1,9 @@
+namespace Brineria.ResourceSystem
+{
+    public interface IStepwiseProcess
+    {
+        void Warmup();
+        bool Step();
+        void Exit();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brineria.ResourceSystem
+{
+    public enum ResourceAsyncState : byte
+    {
+        None,
+        Active,
+        Done
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brineria.ResourceSystem
+{
+    public enum ResourceExistence : byte
+    {
+        No,
+        Yes,
+        Uncertain,
+    }
+}

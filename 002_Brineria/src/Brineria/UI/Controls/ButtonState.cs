@@ -1,0 +1,7 @@
+namespace Brineria.UI.Controls
+{
+    public enum ButtonState
+    {
+        Normal, Enabled, Disabled
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brineria.UI 
+{
+	public enum EventRouting 
+	{
+		Bubble,
+
+		Direct,
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Brineria.UI 
+{
+    public interface IUIElement : 
+        IDisposable
+    {
+        bool Visible { get; set; }
+        void Repaint(bool force = false);
+    }
+}

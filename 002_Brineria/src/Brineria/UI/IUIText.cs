@@ -1,0 +1,8 @@
+namespace Brineria.UI
+{
+    public interface IUIText
+    {
+        string Text{get; set;}
+        bool RichText{get; set;}
+    }
+}

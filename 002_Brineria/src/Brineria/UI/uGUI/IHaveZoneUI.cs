@@ -1,0 +1,7 @@
+namespace Brineria.UI.uGUI
+{
+    public interface IHaveZoneUI
+    {
+        IRectZone ZoneUI{get;}
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using UnityEngine;
+
+namespace CityBuilder.Buildings.Wrappers
+{
+    public static class GameObjectExtensions
+    {
+        /// <summary>
+        /// Hides every renderer under gameObject, including inactive ones, and returns a handle
+        /// whose disposal restores them.
+        /// </summary>
+        public static IDisposable DisableRenderers(this GameObject gameObject)
+        {
+            var meshRenderers = gameObject.GetComponentsInChildren<Renderer>(true);
+            // SkinnedMeshRenderers are also Renderers, so they appear in both arrays; states is
+            // sized for both and indexed in the same order.
+            var smks = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+
+            var states = new bool[meshRenderers.Length + smks.Length];
+            var index = 0;
+
+            for (int index1 = 0; index1 < meshRenderers.Length; index1++) {
+                states[index] = meshRenderers[index1].enabled;
+                meshRenderers[index1].enabled = false;
+                index++;
+            }
+
+            for (int index1 = 0; index1 < smks.Length; index1++) {
+                // The second pass records true, not the earlier state.
+                states[index] = true;
+                smks[index1].enabled = false;
+                index++;
+            }
+
+            var disposable = new BRARIMEX.DisposableObject();
+            disposable.Disposing += 
+                (source, disposing) => {
+                    // Restores only on an explicit dispose; renderers destroyed in the meantime
+                    // are skipped, but their index still advances.
+                    if (!disposing)
+                        return;
+                    var localIndex = 0;
+                    for (var i = 0; i < meshRenderers.Length; i++) {
+                        if (meshRenderers[i] != null)
+                            meshRenderers[i].enabled = states[localIndex];
+
+                        localIndex++;
+                    }
+
+                    for (var i = 0; i < smks.Length; i++) {
+                        if (smks[i] != null)
+                            smks[i].enabled = states[localIndex];
+
+                        localIndex++;
+                    }
+                };
+
+            return disposable;
+        }
+    }
+}

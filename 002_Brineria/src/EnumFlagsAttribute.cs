@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute with no data; behaviour comes from whatever drawer targets it.
+/// </summary>
+public class EnumFlagsAttribute : PropertyAttribute
+{
+    public EnumFlagsAttribute()
+    {
+    }
+}

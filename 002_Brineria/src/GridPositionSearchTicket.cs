@@ -1,0 +1,10 @@
+using CityBuilder.Managers;
+using CityBuilder.Managers.Collections;
+
+/// <summary>
+/// Async search ticket that carries the spot found.
+/// </summary>
+public class GridPositionSearchTicket : AsyncTicket
+{
+    public BuildingSpot spot;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.iOS;
+ 
+public class IOSLocalNotificationsExt
+{
+    /// <summary>
+    /// Does nothing and always returns false.
+    /// </summary>
+    public static bool CancelAllLocalNotifications()
+    {
+        return false;
+    }
+}

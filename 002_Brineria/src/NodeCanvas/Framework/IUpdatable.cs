@@ -1,0 +1,8 @@
+namespace NodeCanvas.Framework{
+    /// <summary>
+    /// Anything that requires Updates
+    /// </summary>
+    public interface IUpdatable{
+        void Update();
+    }
+}

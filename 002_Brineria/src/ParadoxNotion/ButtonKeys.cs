@@ -1,0 +1,10 @@
+namespace ParadoxNotion
+{
+    ///<summary> Buttons keys to use with GlobalInput</summary>
+    public enum ButtonKeys
+    {
+        Left,
+        Right,
+        Middle
+    }
+}

@@ -1,0 +1,12 @@
+namespace ParadoxNotion
+{
+    /// <summary> Compare options</summary>
+    public enum CompareMethod
+    {
+        EqualTo,
+        GreaterThan,
+        LessThan,
+        GreaterOrEqualTo,
+        LessOrEqualTo
+    }
+}

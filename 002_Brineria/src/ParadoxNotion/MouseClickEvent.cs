@@ -1,0 +1,9 @@
+namespace ParadoxNotion
+{
+    /// <summary> OnMouseDown or OnMouseUp</summary>
+    public enum MouseClickEvent
+    {
+        MouseDown,
+        MouseUp
+    }
+}

@@ -1,0 +1,10 @@
+namespace ParadoxNotion
+{
+    /// <summary> Up, Down or Pressed</summary>
+    public enum PressTypes
+    {
+        Down,
+        Up,
+        Pressed //While being pressed
+    }
+}

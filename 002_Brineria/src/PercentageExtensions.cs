@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public static class PercentageExtensions
+{
+    /// <summary>
+    /// 10 with 20 percent gives 12; percentages are whole numbers.
+    /// </summary>
+    public static float IncreasedByPercentage(this float pValue, int pPercentage)
+    {
+        float mResult = (pValue * (1 + (pPercentage / 100.0f)));
+        return mResult;
+    }
+
+    public static float DecreasedByPercentage(this float pValue, int pPercentage)
+    {
+        // 10 with 20 percent gives 8; above 100 percent the result changes sign.
+        float mResult = (pValue * (1 - (pPercentage / 100.0f)));
+        return mResult;
+    }
+}

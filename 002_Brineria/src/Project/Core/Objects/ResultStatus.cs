@@ -1,0 +1,8 @@
+namespace Project.Core.Objects
+{
+    public enum ResultStatus
+    {
+        Success,
+        Fail
+    }
+}

@@ -1,0 +1,26 @@
+using Project.Game.Commands;
+
+using BRARIMEX;
+using BRARIMEX.ServiceLocation.Activation;
+
+using Brineria.MVCS;
+using Brineria.MVCS.Routing;
+
+using Brineria.Game;
+using Brineria.Game.Models;
+using Brineria.Game;
+
+using Moana.WebService.UserSession.Variables;
+using Brineria.ResourceSystem;
+
+using UnityEngine;
+
+using Brineria.Game.UI.uGUI.Windows;
+
+namespace Project.Game.Commands
+{   
+    public struct ShowTerritoryExpansionEvent
+    {
+        public BuildingEntity building;
+    }
+}

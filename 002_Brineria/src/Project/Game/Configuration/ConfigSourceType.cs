@@ -1,0 +1,9 @@
+namespace Project.Game.Configuration
+{
+    public enum ConfigSourceType
+    {
+        Default,
+        Local,
+        Remote,
+    }
+}

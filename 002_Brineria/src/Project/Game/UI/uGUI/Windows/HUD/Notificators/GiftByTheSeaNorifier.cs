@@ -1,0 +1,88 @@
+using Binding;
+using Brineria;
+using Brineria.MVCS;
+using Brineria.ResourceSystem;
+using Brineria.Game;
+using Brineria.Game.Jobs;
+using Brineria.Game.UI.uGUI.Windows.OceanFest;
+using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
+using Brineria.Game.UI.uGUI.Windows.WorldMap;
+using Brineria.Game.UI.Symbols;
+using Brineria.UI;
+using Project.Game.UI.uGUI.Windows.OceanFest;
+using System;
+using Brineria.UI.uGUI.Elements.Symbols.Tooltips;
+using Brineria.UI.uGUI;
+using Project.Behaviors;
+using Project.Game.UI.uGUI.Windows;
+using Project.Game.UI.uGUI.Windows.HUD;
+using BRARIMEX.Utility;
+
+namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
+{
+	/// <summary>
+	/// HUD notice for OceanFest trade progress; tapping it focuses the OceanFest window.
+	/// </summary>
+	public class GiftByTheSeaNorifier : BaseNotifier
+	{
+		protected PlayerChallenge challenge;
+
+		protected override void OnInitialize()
+		{
+			base.OnInitialize();
+			Context.Game.Tie<PlayerChallengeEvent>(PlayerChallengeEvent.TASK_TRADE_ADVANCE_THIRD, ResolveState);
+		}
+
+		private void ResolveState(PlayerChallengeEvent evt)
+		{
+			bool flag = GameService.IsPrimaryTutorial();
+			if (!flag)
+			{
+				// Only challenges of OceanFest type raise this notice.
+				bool flag2 = evt.challenge.Type != ChallengeType.OceanFest;
+				if (!flag2)
+				{
+					challenge = evt.challenge;
+					UpdateData();
+					NotifierEvents.REQUIRE.Emit<INotifier>(this, Dispatcher, null);
+				}
+			}
+		}
+
+		private void UpdateData()
+		{
+			JobEntity currentTrade = challenge.GetCurrentTrade();
+			// Only the first price entry of the current trade is shown and tracked.
+			GameEntityCount gameEntityCount = currentTrade.price[0];
+			string text = TextService.GetText(currentTrade.caption);
+			string text2 = string.Format(text, gameEntityCount.entity.Localize());
+			@_.ObjectiveText.SetText(text2);
+			ItemEntity assignedProfEntity = challenge.Behaviour.GetAssignedProfEntity();
+			@_.Icon.NextOverrideSprite(assignedProfEntity.GetProfCircleIcon());
+			int num = gameEntityCount.entity.HaveCount();
+			// Ready once the owned count reaches the price: 4 owned of 4 required shows the ready
+			// marker and hides the bar.
+			bool flag = num >= gameEntityCount.count;
+			@_.Progress.SetProgress(num, gameEntityCount.count);
+			@_.Progress.SetVisible(!flag);
+			UnityTools.Activate(@_.Ready, flag);
+		}
+
+		protected override void CompleteHandler()
+		{
+			base.CompleteHandler();
+			challenge = null;
+		}
+
+		protected override void OpenRelatedWindow()
+		{
+			WindowService.OceanFestWindow.Focus(true);
+		}
+
+		public override void RenderStatic()
+		{
+			base.RenderStatic();
+			@_.TitleText.SetText(TextService.OceanFest.WidgetTitle);
+		}
+	}
+}
