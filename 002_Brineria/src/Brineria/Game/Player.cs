@@ -211,7 +211,7 @@ namespace Brineria.Game
     {
       get
       {
-        return this.Profile.Years < GameData.DynamicConfig.player.kidAge ? PlayerAge.KID : PlayerAge.ADULT;
+        return this.Profile.Years < GameData.DynamicConfig.player.kidAge ? PlayerAge.Kid : PlayerAge.Adult;
       }
     }
     public GameSettingsEntity GameSettigs

@@ -1,0 +1,12 @@
+namespace Brineria.Game
+{
+	public enum GameViewMode
+	{
+		Default,
+		Main,
+		Visit,
+		CityVisit,
+		City,
+		World
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public interface IAdvanceData
+	{
+		GameEntity Entity { get; }
+	}
+}

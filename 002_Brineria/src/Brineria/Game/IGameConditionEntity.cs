@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public interface IGameConditionEntity : IHaveTags
+	{
+		bool Satisfy(Player player);
+	}
+}

@@ -1,0 +1,9 @@
+using Brineria.ResourceSystem;
+
+namespace Brineria.Game
+{
+	public interface IHaveIcon
+	{
+		AssetUri GetIconPath();
+	}
+}

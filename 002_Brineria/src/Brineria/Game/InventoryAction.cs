@@ -1,0 +1,20 @@
+namespace Brineria.Game
+{
+	public enum InventoryAction
+	{
+		DepositItem,
+		WithdrawItem,
+		DepositRecipe,
+		SaleEntity,
+		LaunchChest,
+		OpenChest,
+		CollectChestReward,
+		OpenMauiChest,
+		ExchangeCollection,
+		CollectWorldTradeItem,
+		ProduceCrop,
+		ProduceItem,
+		UpgradeStorage,
+		HaveItem
+	}
+}

@@ -1,0 +1,11 @@
+namespace Brineria.Game
+{
+	public enum ModulePointType
+	{
+		Waypoint,
+		Decor,
+		ExtraDecor,
+		ContractDecor,
+		Pet
+	}
+}

@@ -1,0 +1,14 @@
+namespace Brineria.Game
+{
+	public enum NpcBehaviorState
+	{
+		None,
+		Autonomous,
+		Flow,
+		FakeFlow,
+		Driving,
+		Dragged,
+		CustomAction,
+		Construction
+	}
+}

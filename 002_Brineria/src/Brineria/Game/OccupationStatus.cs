@@ -1,0 +1,9 @@
+namespace Brineria.Game
+{
+	public enum OccupationStatus
+	{
+		None,
+		Free,
+		Busy
+	}
+}

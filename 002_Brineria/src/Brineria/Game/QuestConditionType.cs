@@ -1,0 +1,8 @@
+namespace Brineria.Game
+{
+	public enum QuestConditionType
+	{
+		Active,
+		Complete
+	}
+}

@@ -1,0 +1,10 @@
+namespace Brineria.Game
+{
+	public enum TimeOfDay
+	{
+		None,
+		Day,
+		Night,
+		Any
+	}
+}

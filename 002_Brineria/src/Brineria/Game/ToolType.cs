@@ -1,0 +1,11 @@
+namespace Brineria.Game
+{
+	public enum ToolType
+	{
+		Create,
+		Build,
+		Plant,
+		Harvest,
+		Destroy
+	}
+}

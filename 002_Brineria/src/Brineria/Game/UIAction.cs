@@ -1,0 +1,11 @@
+namespace Brineria.Game
+{
+	public enum UIAction
+	{
+		OpenWindow,
+		ClickOnBuilding,
+		OpenVisitTraderWindow,
+		OpenTraderBoardWindow,
+		OpenCharTradeWindow
+	}
+}

@@ -1,0 +1,13 @@
+namespace Brineria.Game
+{
+	public enum UIType
+	{
+		None,
+		TradeCanoe,
+		MauiChestAltar,
+		MauiChallenge,
+		Achievements,
+		WorldTrade,
+		Bazaar
+	}
+}
