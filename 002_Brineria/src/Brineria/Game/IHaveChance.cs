@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public interface IHaveChance
+	{
+		float Chance { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public interface IStorageItem
+	{
+		int StorageID { get; }
+	}
+}

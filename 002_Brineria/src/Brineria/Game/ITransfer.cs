@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public interface ITransfer<T>
+	{
+		void GetStream(out ITransferStream<T> stream);
+	}
+}

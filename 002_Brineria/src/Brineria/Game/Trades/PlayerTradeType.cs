@@ -1,0 +1,12 @@
+namespace Brineria.Game.Trades
+{
+	public enum PlayerTradeType
+	{
+		Regular = 0,
+		None = 0,
+		Normal,
+		Fast,
+		Hard,
+		Motivated
+	}
+}

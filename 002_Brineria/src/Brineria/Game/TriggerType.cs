@@ -1,0 +1,8 @@
+namespace Brineria.Game
+{
+	public enum TriggerType
+	{
+		OnStart,
+		OnComplete
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game.Xml
+{
+	public enum LinkerSupportBaseType
+	{
+		Class
+	}
+}
