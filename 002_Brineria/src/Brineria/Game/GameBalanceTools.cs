@@ -96,7 +96,7 @@ namespace Brineria.Game
 			return index;
 		}
 
-		public static T GetRandomValue<T>(DynamicArray<T> chanceItems) where T:IHaveChance
+		public static T GetRandomValue<T>(this DynamicArray<T> chanceItems) where T:IHaveChance
 		{
 			int index = GetRandomIndex(chanceItems);
 			return chanceItems.Get(index);
@@ -126,7 +126,7 @@ namespace Brineria.Game
 			return default(T);
 		}
 
-		public static T GetExactValue<T>(DynamicArray<T> values, float border) where T : IHaveBorder
+		public static T GetExactValue<T>(this DynamicArray<T> values, float border) where T : IHaveBorder
 		{
 			if(values.size > 0)
 			{

@@ -131,9 +131,9 @@ namespace Brineria.Game.Xml {
 
         public override WorldTradeItemCountConfig ToObject(XElement xml) {
             var result = new WorldTradeItemCountConfig();
-            // The XML holds the enum as an integer; a value with no matching WorldTradeEntityType
+            // The XML holds the enum as an integer; a value with no matching WorldTradeItemType
             // member is kept as is.
-            result.type = (WorldTradeEntityType)(xml.Attribute(xType).AsInt() ?? 0);
+            result.type = (WorldTradeItemType)(xml.Attribute(xType).AsInt() ?? 0);
             result.tier = xml.Attribute(xTier).AsInt() ?? 0;
             result.maxCount = xml.Attribute(xMaxCount).AsInt() ?? 0;
             return result;
@@ -260,7 +260,7 @@ namespace Brineria.Game.Xml {
 
         public override WorldTradePriceConfig ToObject(XElement xml) {
             var result = new WorldTradePriceConfig();
-            result.type = (WorldTradeEntityType)(xml.Attribute(xType).AsInt() ?? 0);
+            result.type = (WorldTradeItemType)(xml.Attribute(xType).AsInt() ?? 0);
             result.tier = xml.Attribute(xTier).AsInt() ?? 0;
             result.percent = (xml.Attribute(xPricePercent).AsFloat() ?? 0);
             return result;

@@ -1,0 +1,10 @@
+namespace Brineria.Game.Trades
+{
+	public enum WorldTradeItemType
+	{
+		Default,
+		Tools,
+		Special,
+		Night
+	}
+}
