@@ -44,7 +44,7 @@ namespace Brineria.Xml
 
         public abstract T ToObject(XElement xml);
 
-        public abstract XElement ToXml(T value);
+        public virtual XElement ToXml(T value) { throw new System.NotSupportedException(); }
         
     }
 
