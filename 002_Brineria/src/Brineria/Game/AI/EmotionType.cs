@@ -1,0 +1,11 @@
+namespace Brineria.Game.AI
+{
+	public enum EmotionType
+	{
+		Neutral,
+		Smile,
+		Happy,
+		Sad,
+		Angry
+	}
+}

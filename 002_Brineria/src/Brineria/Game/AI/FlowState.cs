@@ -1,0 +1,13 @@
+namespace Brineria.Game.AI
+{
+	public enum FlowState
+	{
+		None,
+		Default,
+		Initializing,
+		Initialized,
+		Running,
+		WaitingForUserInput,
+		Finished
+	}
+}

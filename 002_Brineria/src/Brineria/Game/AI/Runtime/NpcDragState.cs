@@ -1,0 +1,9 @@
+namespace Brineria.Game.AI.Runtime
+{
+	public enum NpcDragState
+	{
+		None,
+		Drag,
+		Drop
+	}
+}

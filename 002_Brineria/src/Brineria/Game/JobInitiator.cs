@@ -1,0 +1,8 @@
+namespace Brineria.Game
+{
+	public enum JobInitiator
+	{
+		Player,
+		Wandering
+	}
+}

@@ -1,0 +1,9 @@
+namespace Brineria.Game
+{
+	public enum PaymentErorr
+	{
+		Undefined,
+		NoInternet,
+		ServiceNotInitialized
+	}
+}
