@@ -1,10 +1,13 @@
+using System;
+
 namespace Brineria.Game
 {
+	[Flags]
 	public enum TimeOfDay
 	{
-		None,
-		Day,
-		Night,
-		Any
+		None = 0,
+		Day = 1,
+		Night = 2,
+		Any = Day | Night
 	}
 }

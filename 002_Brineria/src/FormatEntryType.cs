@@ -1,0 +1,6 @@
+public enum FormatEntryType
+{
+	Empty,
+	Text,
+	Parameter
+}
