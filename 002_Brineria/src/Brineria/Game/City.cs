@@ -182,6 +182,8 @@ namespace Brineria.Game
         /// 角色升级
         /// </summary>
         ProfLevelUp = 3,
+
+        Hunt = 4,
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace Brineria.Game.Trades
 				}
 				// Any unfinished Hunt task blocks every trade from this quest until the hunt is
 				// complete.
-				if (taskEntity.Objective is CreatureObjective creature && creature.Action == CreatureAttackType.Hunt)
+				if (taskEntity.Objective is CreatureObjective creature && creature.Action == CreatureAction.Hunt)
 				{
 					TaskData data = playerQuest.GetTask(taskEntity, true);
 					if (data == null || !data.IsComplete)

@@ -1,0 +1,11 @@
+using System;
+
+namespace Brineria.Game.Config
+{
+	[Flags]
+	public enum DecorSwitchTrigger
+	{
+		None,
+		OnFinish
+	}
+}

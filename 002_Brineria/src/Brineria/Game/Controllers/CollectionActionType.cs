@@ -1,0 +1,12 @@
+namespace Brineria.Game.Controllers
+{
+	public enum CollectionActionType
+	{
+		None,
+		IncludeByTag,
+		IncludeOnlyByTag,
+		ExcludeByTag,
+		IncludeById,
+		ExcludeById
+	}
+}

@@ -1,0 +1,8 @@
+namespace Brineria.Game.DLC
+{
+	public enum DlcDownloadType
+	{
+		Mandatory,
+		Silent
+	}
+}

@@ -1,0 +1,8 @@
+namespace Brineria.Game.Jobs
+{
+	public enum JobEntityDifficulty
+	{
+		None,
+		Normal
+	}
+}

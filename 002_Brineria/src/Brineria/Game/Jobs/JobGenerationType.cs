@@ -1,0 +1,9 @@
+namespace Brineria.Game.Jobs
+{
+	public enum JobGenerationType
+	{
+		Always,
+		Time,
+		OnContractFinish
+	}
+}

@@ -1,0 +1,9 @@
+namespace Brineria.Game.Jobs
+{
+	public enum WorldBasedSpawnPlace
+	{
+		None,
+		City,
+		Water
+	}
+}
