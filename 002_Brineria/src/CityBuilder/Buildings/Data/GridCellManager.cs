@@ -203,9 +203,7 @@ namespace CityBuilder.Buildings.Data
 		/// </summary>
 		protected static IBuildingMovementResult Snapshot(IPlacingBuilding building)
 		{
-			var result = EntityMovementResult.ObjectPool.Get();
-			result.SetBuilding(building);
-			return result;
+			return MovementResultCopy.OnlyOccupied(building.BuildingMovementResult);
 		}
 
 		protected void Occupy(IPlacingBuilding building, IBuildingMovementResult placement)
