@@ -791,7 +791,7 @@ namespace Brineria.Game
             if(!IsTradingCanoe)
                 return;
             foreach (var itemEntity in GameData.Items) {
-                if(itemEntity.Type == ItemTypes.Product)
+                if(itemEntity.Type == ItemType.Product)
                     buffer.Add(itemEntity);
             }
         }

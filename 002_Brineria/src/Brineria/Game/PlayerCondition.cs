@@ -148,7 +148,7 @@ namespace Brineria.Game
                     // the level reaches Value.
                     triggers.Add(new PlayerTriggerEntity()
                     {
-                        entity = new GameEntity(GameType.Player, 0),
+                        entity = new GameEntity(GameEntityType.Player, 0),
                         type = PlayerTriggerEntity.PlayerTriggerType.LevelEqual,
                         value = Value
                     });

@@ -82,7 +82,7 @@ namespace Brineria.Game
         case QuestConditionType.Active:
           triggers.Add(new PlayerTriggerEntity()
           {
-            entity = new GameEntity(GameType.Player, 0),
+            entity = new GameEntity(GameEntityType.Player, 0),
             type = PlayerTriggerEntity.PlayerTriggerType.StartQuest,
             value = QuestEntityId
           });
@@ -91,7 +91,7 @@ namespace Brineria.Game
 
           triggers.Add(new PlayerTriggerEntity()
           {
-            entity = new GameEntity(GameType.Player, 0),
+            entity = new GameEntity(GameEntityType.Player, 0),
             type = PlayerTriggerEntity.PlayerTriggerType.CompleteQuest,
             value = QuestEntityId
           });
