@@ -5,7 +5,7 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Brineria;
-using Moana.Assertions;
+using Brineria.Assertions;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;

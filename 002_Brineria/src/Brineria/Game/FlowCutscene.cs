@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Assets.Project.Game.Entity;
 using Moana.Configuration;
-using Moana.Datapack.Definition;
+using Brineria.Datapack.Definition;
 using Moana.Datapack.Runtime;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;

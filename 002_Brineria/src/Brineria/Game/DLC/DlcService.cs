@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using Brineria.MVCS;
-using Moana.Serialization.Json;
+using Brineria.Serialization.Json;
 using UnityEngine;
 using Brineria;
 using Brineria.ResourceSystem;

@@ -5,7 +5,7 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using System.Reactive.Disposables;
 	using Brineria;
 	using Brineria.Collections;
-	using Moana.Editor.PrefabGenerator;
+	using Brineria.Editor.PrefabGenerator;
 	using Moana.Figure;
 	using Brineria.Game;
 	using Brineria.Game.Controllers;

@@ -1,7 +1,7 @@
 namespace Project.Game.UI.uGUI.Windows.OceanFest
 {
 	using Brineria;
-	using Moana.Editor.PrefabGenerator;
+	using Brineria.Editor.PrefabGenerator;
 	using Moana.Figure;
 	using Moana.Figure.Extra;
 	using Brineria.Game;
