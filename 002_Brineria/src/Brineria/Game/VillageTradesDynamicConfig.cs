@@ -24,6 +24,10 @@ namespace Brineria.Game
 		public float villageSuperFastItemsScale = 1f;
 		public float villageSuperFastProbability;
 		public RangeFloat balanceScale;
+		public float xpRewardTime;
+		public float moneyRewardTime;
+		public RangeFloat rewardScale = new RangeFloat(1f, 1f);
+		public Dictionary<PlayerTradeType, float> rewardBonus = new Dictionary<PlayerTradeType, float>();
 		public DynamicArray<float> tierWeight = new DynamicArray<float>();
 		public DynamicArray<int> VillageItemInTrades = new DynamicArray<int>();
 		public Dictionary<PlayerTradeType, float> visitRewardBonus = new Dictionary<PlayerTradeType, float>();
@@ -44,6 +48,10 @@ namespace Brineria.Game
 			info.Ref("villageSuperFastProbability", ref villageSuperFastProbability);
 			info.Ref("balanceScaleMin", ref balanceScale.min);
 			info.Ref("balanceScaleMax", ref balanceScale.max);
+			info.Ref("xpRewardTime", ref xpRewardTime);
+			info.Ref("moneyRewardTime", ref moneyRewardTime);
+			info.Ref("rewardScaleMin", ref rewardScale.min);
+			info.Ref("rewardScaleMax", ref rewardScale.max);
 
 			PackValue value;
 			if (info.Get("tierWeight", out value))
@@ -57,16 +65,24 @@ namespace Brineria.Game
 				context.UnpackList(value, VillageItemInTrades);
 			}
 			if (info.Get("visitRewardBonus", out value))
+				ReadBonus(value, context, visitRewardBonus);
+			if (info.Get("rewardBonus", out value))
+				ReadBonus(value, context, rewardBonus);
+		}
+
+		/// <summary>
+		/// Reads a bonus per trade type, keyed by the type's name.
+		/// </summary>
+		static void ReadBonus(PackValue value, ISerializationContext context, Dictionary<PlayerTradeType, float> result)
+		{
+			var bonus = new Dictionary<string, float>();
+			context.UnpackDictionary(value, bonus);
+			result.Clear();
+			foreach (var pair in bonus)
 			{
-				var bonus = new Dictionary<string, float>();
-				context.UnpackDictionary(value, bonus);
-				visitRewardBonus.Clear();
-				foreach (var pair in bonus)
-				{
-					PlayerTradeType type;
-					if (System.Enum.TryParse(pair.Key, true, out type))
-						visitRewardBonus[type] = pair.Value;
-				}
+				PlayerTradeType type;
+				if (System.Enum.TryParse(pair.Key, true, out type))
+					result[type] = pair.Value;
 			}
 		}
 	}
