@@ -1,0 +1,10 @@
+namespace Brineria.Game.AI
+{
+	public enum LoadingStatus
+	{
+		None,
+		Loading,
+		Loaded,
+		Error
+	}
+}
