@@ -1,0 +1,10 @@
+namespace Brineria.Game.LocalNotifications
+{
+	/// <summary>
+	/// How often a local notification repeats.
+	/// </summary>
+	public enum LocalNotificationInterval
+	{
+		None
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game.Mechanics
+{
+	public enum GameActionType
+	{
+		Unknown
+	}
+}

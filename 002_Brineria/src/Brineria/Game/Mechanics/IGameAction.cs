@@ -1,0 +1,6 @@
+namespace Brineria.Game.Mechanics
+{
+	public interface IGameAction
+	{
+	}
+}
