@@ -1,0 +1,397 @@
+// Stand-in for the Unity engine (UnityEngine).
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal bool m_Active = true;
+		internal bool m_DontDestroyOnLoad;
+		string m_Tag = "Untagged";
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name) : this(name, null)
+		{
+		}
+
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			var transform = new Transform();
+			transform.m_GameObject = this;
+			transform.m_Awoken = true;
+			m_Components.Add(transform);
+			EngineLoop.AddGameObject(this);
+			if (components != null)
+			{
+				foreach (Type type in components) AddComponent(type);
+			}
+		}
+
+		public Transform transform { get { return (Transform)m_Components[0]; } }
+		public GameObject gameObject { get { return this; } }
+
+		public int layer { get; set; }
+		public bool isStatic { get; set; }
+		public Scene scene { get { return SceneManager.GetActiveScene(); } }
+
+		public string tag
+		{
+			get { return m_Tag; }
+			set { m_Tag = value ?? "Untagged"; }
+		}
+
+		public bool CompareTag(string tag) { return m_Tag == tag; }
+
+		public bool activeSelf { get { return m_Active; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed || !m_Active) return false;
+				Transform parent = transform.m_Parent;
+				return parent == null || parent.gameObject.activeInHierarchy;
+			}
+		}
+
+		public void SetActive(bool value)
+		{
+			if (m_Active == value) return;
+			bool was = activeInHierarchy;
+			m_Active = value;
+			if (was != activeInHierarchy) EngineLoop.ChangeActive(this, !was);
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			return new GameObject(type.ToString());
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			if (typeof(Transform).IsAssignableFrom(componentType))
+			{
+				if (componentType.IsInstanceOfType(transform)) return null;
+				return transform.ReplaceWith((Transform)Activator.CreateInstance(componentType, true));
+			}
+			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+				{
+					if (required != null && GetComponent(required) == null) AddComponent(required);
+				}
+			}
+			var component = (Component)Activator.CreateInstance(componentType, true);
+			component.m_GameObject = this;
+			component.name = name;
+			m_Components.Add(component);
+			if (activeInHierarchy && !EngineLoop.Suspended) EngineLoop.Awaken(component, true);
+			return component;
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components)
+			{
+				if (type.IsInstanceOfType(c)) return c;
+			}
+			return null;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (Component c in m_Components)
+			{
+				if (c is T t) return t;
+			}
+			return default(T);
+		}
+
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components)
+			{
+				if (c.GetType().Name == type || c.GetType().FullName == type) return c;
+			}
+			return null;
+		}
+
+		public bool TryGetComponent<T>(out T component)
+		{
+			component = GetComponent<T>();
+			return component != null;
+		}
+
+		public bool TryGetComponent(Type type, out Component component)
+		{
+			component = GetComponent(type);
+			return component != null;
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			var result = new List<Component>();
+			foreach (Component c in m_Components)
+			{
+				if (type.IsInstanceOfType(c)) result.Add(c);
+			}
+			return result.ToArray();
+		}
+
+		public T[] GetComponents<T>()
+		{
+			var result = new List<T>();
+			GetComponents(result);
+			return result.ToArray();
+		}
+
+		public void GetComponents<T>(List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in m_Components)
+			{
+				if (c is T t) results.Add(t);
+			}
+		}
+
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			Component[] all = GetComponentsInChildren(type, includeInactive);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			T[] all = GetComponentsInChildren<T>(includeInactive);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			var result = new List<Component>();
+			CollectInChildren(this, includeInactive, c => type.IsInstanceOfType(c), result);
+			return result.ToArray();
+		}
+
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var result = new List<T>();
+			GetComponentsInChildren(includeInactive, result);
+			return result.ToArray();
+		}
+
+		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			var found = new List<Component>();
+			CollectInChildren(this, includeInactive, c => c is T, found);
+			foreach (Component c in found) results.Add((T)(object)c);
+		}
+
+		static void CollectInChildren(GameObject go, bool includeInactive, Func<Component, bool> match, List<Component> result)
+		{
+			if (!includeInactive && !go.activeInHierarchy) return;
+			foreach (Component c in go.m_Components)
+			{
+				if (match(c)) result.Add(c);
+			}
+			foreach (Transform child in go.transform.m_Children)
+			{
+				CollectInChildren(child.gameObject, includeInactive, match, result);
+			}
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			Component[] all = GetComponentsInParent(type, false);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			T[] all = GetComponentsInParent<T>(false);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+
+		public Component[] GetComponentsInParent(Type type) { return GetComponentsInParent(type, false); }
+
+		public Component[] GetComponentsInParent(Type type, bool includeInactive)
+		{
+			var result = new List<Component>();
+			for (Transform t = transform; t != null; t = t.m_Parent)
+			{
+				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+				foreach (Component c in t.gameObject.m_Components)
+				{
+					if (type.IsInstanceOfType(c)) result.Add(c);
+				}
+			}
+			return result.ToArray();
+		}
+
+		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			var result = new List<T>();
+			GetComponentsInParent(includeInactive, result);
+			return result.ToArray();
+		}
+
+		public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in GetComponentsInParent(typeof(Component), includeInactive))
+			{
+				if (c is T t) results.Add(t);
+			}
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			if (!EngineLoop.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+			{
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			}
+		}
+
+		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			for (Transform t = transform; t != null; t = t.m_Parent)
+			{
+				received |= EngineLoop.SendMessage(t.gameObject, methodName, value);
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+			{
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			}
+		}
+
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool received = Broadcast(this, methodName, parameter);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+			{
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+			}
+		}
+
+		static bool Broadcast(GameObject go, string methodName, object parameter)
+		{
+			if (!go.activeInHierarchy) return false;
+			bool received = EngineLoop.SendMessage(go, methodName, parameter);
+			foreach (Transform child in go.transform.m_Children.ToArray())
+			{
+				received |= Broadcast(child.gameObject, methodName, parameter);
+			}
+			return received;
+		}
+
+		public static GameObject Find(string name)
+		{
+			if (name.Contains("/"))
+			{
+				bool rooted = name.StartsWith("/");
+				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+				foreach (GameObject go in EngineLoop.AllGameObjects())
+				{
+					if (go.name != parts[0] || (rooted && go.transform.m_Parent != null)) continue;
+					Transform found = go.transform.Find(parts[1]);
+					if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+				}
+				return null;
+			}
+			foreach (GameObject go in EngineLoop.AllGameObjects())
+			{
+				if (go.name == name && go.activeInHierarchy) return go;
+			}
+			return null;
+		}
+
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in EngineLoop.AllGameObjects())
+			{
+				if (go.m_Tag == tag && go.activeInHierarchy) return go;
+			}
+			return null;
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			var result = new List<GameObject>();
+			foreach (GameObject go in EngineLoop.AllGameObjects())
+			{
+				if (go.m_Tag == tag && go.activeInHierarchy) result.Add(go);
+			}
+			return result.ToArray();
+		}
+
+		internal override void DestroyNow()
+		{
+			if (m_Destroyed) return;
+			bool active = activeInHierarchy;
+			Transform parent = transform.m_Parent;
+			DestroyTree(active);
+			if (parent != null) parent.m_Children.Remove(transform);
+			transform.m_Parent = null;
+		}
+
+		void DestroyTree(bool active)
+		{
+			if (active)
+			{
+				foreach (Component c in m_Components.ToArray()) c.OnActiveChanged(false);
+			}
+			foreach (Transform child in transform.m_Children.ToArray())
+			{
+				child.gameObject.DestroyTree(active && child.gameObject.m_Active);
+			}
+			foreach (Component c in m_Components.ToArray())
+			{
+				if (c.m_Awoken && !(c is Transform)) EngineLoop.SendLifecycle(c, "OnDestroy");
+				EngineLoop.Unregister(c);
+				c.m_Destroyed = true;
+			}
+			m_Destroyed = true;
+			EngineLoop.RemoveGameObject(this);
+		}
+	}
+}
