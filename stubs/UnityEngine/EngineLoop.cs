@@ -65,6 +65,7 @@ namespace UnityEngine
 			}
 			ResumeCoroutines(true);
 			RunDestroys();
+			Input.EndFrame();
 		}
 
 		public static void Reset()

@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_Active = true;
 		internal bool m_DontDestroyOnLoad;
+		internal bool m_IsAsset;
 		string m_Tag = "Untagged";
 
 		public GameObject() : this("New Game Object")
@@ -55,7 +56,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Destroyed || !m_Active) return false;
+				if (m_Destroyed || !m_Active || m_IsAsset) return false;
 				Transform parent = transform.m_Parent;
 				return parent == null || parent.gameObject.activeInHierarchy;
 			}
@@ -67,6 +68,12 @@ namespace UnityEngine
 			bool was = activeInHierarchy;
 			m_Active = value;
 			if (was != activeInHierarchy) EngineLoop.ChangeActive(this, !was);
+		}
+
+		internal void MakeAsset()
+		{
+			m_IsAsset = true;
+			EngineLoop.RemoveGameObject(this);
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
