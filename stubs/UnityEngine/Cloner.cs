@@ -92,7 +92,6 @@ namespace UnityEngine
 				if (c is Transform) continue;
 				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.m_GameObject = go;
-				copy.name = go.name;
 				if (c is Behaviour b) ((Behaviour)copy).SetEnabledSilently(b.enabled);
 				go.m_Components.Add(copy);
 				map[c] = copy;
@@ -116,7 +115,7 @@ namespace UnityEngine
 				if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 					f.SetValue(target, CopyValue(f.GetValue(source), map));
 				}
 			}
@@ -149,7 +148,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (f.IsNotSerialized) continue;
+						if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 						f.SetValue(copy, CopyValue(f.GetValue(value), map));
 					}
 				}

@@ -10,6 +10,14 @@ namespace UnityEngine
 		internal bool m_Awoken;
 
 		public GameObject gameObject { get { return m_GameObject; } }
+
+		internal override string GetName() { return m_GameObject != null ? m_GameObject.name : base.GetName(); }
+
+		internal override void SetName(string value)
+		{
+			if (m_GameObject != null) m_GameObject.name = value;
+			else base.SetName(value);
+		}
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.transform : null; } }
 
 		public string tag

@@ -97,7 +97,6 @@ namespace UnityEngine
 			}
 			var component = (Component)Activator.CreateInstance(componentType, true);
 			component.m_GameObject = this;
-			component.name = name;
 			m_Components.Add(component);
 			if (activeInHierarchy && !EngineLoop.Suspended) EngineLoop.Awaken(component, true);
 			return component;

@@ -15,9 +15,12 @@ namespace UnityEngine
 
 		public string name
 		{
-			get { return m_Name; }
-			set { m_Name = value; }
+			get { return GetName(); }
+			set { SetName(value); }
 		}
+
+		internal virtual string GetName() { return m_Name; }
+		internal virtual void SetName(string value) { m_Name = value; }
 
 		public HideFlags hideFlags { get; set; }
 
@@ -31,7 +34,7 @@ namespace UnityEngine
 			return this == (Object)other;
 		}
 
-		public override string ToString() { return m_Name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
 

@@ -285,7 +285,6 @@ namespace UnityEngine
 		{
 			replacement.m_GameObject = m_GameObject;
 			replacement.m_Awoken = true;
-			replacement.name = name;
 			replacement.m_Parent = m_Parent;
 			replacement.m_Children = m_Children;
 			replacement.m_LocalRotation = m_LocalRotation;
