@@ -95,6 +95,7 @@ namespace UnityEngine
 	public sealed class GUIStyleState
 	{
 		public Color textColor { get; set; }
+		public Texture2D background { get; set; }
 	}
 
 	[Serializable]
@@ -127,6 +128,8 @@ namespace UnityEngine
 			wordWrap = other.wordWrap;
 			richText = other.richText;
 			clipping = other.clipping;
+			alignment = other.alignment;
+			fontStyle = other.fontStyle;
 			normal.textColor = other.normal.textColor;
 		}
 
@@ -147,6 +150,8 @@ namespace UnityEngine
 		public bool wordWrap { get; set; }
 		public bool richText { get; set; }
 		public TextClipping clipping { get; set; }
+		public TextAnchor alignment { get; set; }
+		public FontStyle fontStyle { get; set; }
 
 		public Vector2 CalcSize(GUIContent content)
 		{

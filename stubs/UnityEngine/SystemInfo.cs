@@ -24,6 +24,7 @@ namespace UnityEngine
 		public static string graphicsDeviceName { get { return "Null Device"; } }
 		public static string graphicsDeviceVersion { get { return "NULL 1.0"; } }
 		public static int graphicsMemorySize { get { return 0; } }
+		public static UnityEngine.Rendering.GraphicsDeviceType graphicsDeviceType { get { return UnityEngine.Rendering.GraphicsDeviceType.Null; } }
 	}
 
 	public static class QualitySettings
