@@ -72,7 +72,7 @@ using Project.Game.Events.Monetization;
 using Moana.Store;
 using Cytera.Store.Unity.Data;
 using Project.Game.Required;
-using Project.Game.Cmd.Game;
+using Brineria.Game.Commands;
 using Project.Game.Data.Player.Wallets;
 using Project.Game.Cmd.Game.Rewards;
 using Project.Game.Cmd.Game.Auth;

@@ -1,4 +1,3 @@
-using Runtime;
 using Brineria.Game.Native;
 using System;
 using Brineria.MVCS;

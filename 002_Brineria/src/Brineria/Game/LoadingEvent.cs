@@ -19,6 +19,19 @@ namespace Brineria.Game {
 		#region PROGRESS | STAGE | UPDATE
 		
 		public static readonly EventTemplate<LoadingProgressEvent> PROGRESS = events.Require("PROGRESS");
+		public static readonly EventTemplate<LoadingEvent> VIEW_PROGRESS = events.Require("VIEW_PROGRESS");
 		#endregion
+
+		public int phase;
+		public string name;
+		public float progress;
+
+		/// <summary>
+		/// Sends this event to the loading window (VIEW_PROGRESS).
+		/// </summary>
+		public void Emit()
+		{
+			VIEW_PROGRESS.Emit(this);
+		}
 	}
 } // namespace Brineria.Game

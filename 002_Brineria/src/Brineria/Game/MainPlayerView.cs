@@ -33,7 +33,6 @@ using Brineria.Collections;
 using Brineria.Game.UI;
 using Brineria.ResourceSystem;
 using Brineria.Game.UI.uGUI.Windows;
-using Runtime;
 using BRARIMEX.Utility;
 using BehaviorTree;
 

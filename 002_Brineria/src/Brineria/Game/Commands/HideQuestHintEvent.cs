@@ -1,0 +1,9 @@
+namespace Brineria.Game.Commands
+{
+	/// <summary>
+	/// Asks to hide the quest hint.
+	/// </summary>
+	public struct HideQuestHintEvent
+	{
+	}
+}

@@ -1,0 +1,55 @@
+namespace Project.Game.Configuration
+{
+	/// <summary>
+	/// Content configs by the numbers of ConfigID; loaders walk Decors up to ContentConfigCount
+	/// (45), so the values stay contiguous.
+	/// </summary>
+	public enum ContentConfigID
+	{
+		None = 0,
+		Decors = ConfigID.DECORS,
+		Buildings = ConfigID.BUILDINGS,
+		BuildingModules = ConfigID.BUILDING_MODULES,
+		Collections = ConfigID.COLLECTIONS,
+		DynamicConfig = ConfigID.DYNAMIC_CONFIG,
+		Contracts = ConfigID.CONTRACTS,
+		InteractionWaypoints = ConfigID.INTERACTION_WAYPOINTS,
+		Effects = ConfigID.EFFECTS,
+		CameraSettings = ConfigID.CAMERA_SETTINGS,
+		Language = ConfigID.LANGUAGE,
+		Quests = ConfigID.QUESTS,
+		Achievements = ConfigID.ACHIEVEMENTS,
+		PeopleItems = ConfigID.PEOPLE_ITEMS,
+		PeopleIcons = ConfigID.PEOPLE_ICONS,
+		Vehicles = ConfigID.VEHICLES,
+		VehicleCategories = ConfigID.VEHICLE_CATEGORIES,
+		OutfitTextures = ConfigID.OUTFIT_TEXTURES,
+		OutfitEntities = ConfigID.OUTFIT_ENTITIES,
+		NpcEntities = ConfigID.NPC_ENTITIES,
+		Cities = ConfigID.CITIES,
+		Interactions = ConfigID.INTERACTIONS,
+		Jobs = ConfigID.JOBS,
+		Eras = ConfigID.ERAS,
+		ConstructionSites = ConfigID.CONSTRUCTION_SITES,
+		Tools = ConfigID.TOOLS,
+		Pets = ConfigID.PETS,
+		Items = ConfigID.ITEMS,
+		LevelUp = ConfigID.LEVEL_UP,
+		Storages = ConfigID.STORAGES,
+		Chests = ConfigID.CHESTS,
+		Traders = ConfigID.TRADERS,
+		Dialogs = ConfigID.DIALOGS,
+		VillageTrades = ConfigID.VILLAGE_TRADES,
+		DynamicConfig2 = ConfigID.DYNAMIC_CONFIG_2,
+		Offers = ConfigID.OFFERS,
+		WorldTrades = ConfigID.WORLD_TRADES,
+		Routes = ConfigID.ROUTES,
+		Challenges = ConfigID.CHALLENGES,
+		VisitTraders = ConfigID.VISIT_TRADERS,
+		ChestsConfig = ConfigID.CHESTS_CONFIG,
+		WildLife = ConfigID.WILD_LIFE,
+		Bank = ConfigID.BANK,
+		Flow = ConfigID.FLOW,
+		Discounts = ConfigID.DISCOUNTS,
+	}
+}
