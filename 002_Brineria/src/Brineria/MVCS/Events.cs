@@ -2,23 +2,6 @@ using System;
 
 namespace Brineria.MVCS
 {
-	public interface IEventContainer
-	{
-		IEvent Event { get; }
-
-		void Dispatch(EventID eventID, object eventData, DispatchPolicy policy = DispatchPolicy.Hierarchy);
-
-		void Submit(EventSubscribeInfo info, Action action);
-		void Submit(EventSubscribeInfo info, Action<IEvent> action);
-		void Submit(EventSubscribeInfo info, ICommand action);
-		void Submit(EventSubscribeInfo info, IEventCommand action);
-		
-		bool Remove(EventID eventID, object callback);
-		
-		void Clear(EventID eventID);
-		void Clear();
-	}
-
 	/// <summary>
 	/// Handle to one subscription; disposing it unsubscribes and resets every field.
 	/// </summary>

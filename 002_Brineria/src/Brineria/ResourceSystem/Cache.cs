@@ -23,6 +23,8 @@ namespace Brineria.ResourceSystem
 
 		/// <summary>Clean the cache (remove null entries, etc).</summary>
 		void Clean();
+
+		void DeleteAll();
 	}
 
 	/// <summary>Defines common behaviour of a cache handling a particular
@@ -461,7 +463,7 @@ namespace Brineria.ResourceSystem
 	}
 
 	/// <summary>MemoryCache that implements ICacheRead and ICacheWrite.</summary>
-	public class MemoryCache<TKey, TValue> : MemoryCache<TKey>, ICache<TKey, TValue>
+	public class MemoryCache<TKey, TValue> : MemoryCache<TKey>, ICacheRead<TKey, TValue>, ICacheWrite<TKey, TValue>
 		where TValue : class
 	{
 		public MemoryCache(IEqualityComparer<TKey> keyEquality) : base(keyEquality) { }

@@ -10,13 +10,6 @@ using UnityEngine.UI;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {
-    public enum CurrencyType
-    {
-        Money,
-        Coins,
-        MAX
-    }
-
     [Flags]
     public enum HudElements
     {
@@ -31,6 +24,7 @@ namespace Brineria.Game.UI.uGUI.Windows
         //no money from xp
         NoMFXBoost = 1 << 7,
         All = Coins | Money | ResourceBar | Exp,
+        PlayerValues = All,
         AllMinusCoins = All & ~Coins,
     }
 
