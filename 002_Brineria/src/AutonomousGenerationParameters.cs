@@ -1,4 +1,3 @@
-using BRARIMEX.Variables;
 using System;
 using System.Collections.Generic;
 using CityBuilder.Grid;

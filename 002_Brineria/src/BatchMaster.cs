@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CityBuilder.Buildings.Interfaces;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;

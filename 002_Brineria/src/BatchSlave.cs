@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Managers.Collections;
 using Brineria.Game;
 using UnityEngine;
 using UnityEngine.UI;

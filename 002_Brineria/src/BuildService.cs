@@ -19,19 +19,15 @@ using Brineria.Game.Finders;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Store;
-using Brineria.Game.UI.uGUI.Windows.Window.Store;
 using Brineria.MVCS;
 using Brineria.UI;
-using Moana.Utility;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Data;
-using BRARIMEX.FileDataHandling;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
 using UIntent = Brineria.Game.UI.uGUI.Windows.HUDWindow.Intent;
 using UnityEngine;
-using BRARIMEX.Math;
 
 /// <summary>
 /// Static facade over building purchase and placement; all state lives in statics and the shared

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using UnityEngine;
 using Brineria;
 using Brineria.Game;
-using Brineria.Game.DataImport;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;

@@ -6,21 +6,14 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
-using Fabric.Gui.Logic;
 using JetBrains.Annotations;
-using Moana.Controllers;
 using Brineria.Data;
 using Brineria.Game;
-using Brineria.Game.Storage;
-using Moana.Interfaces;
-using Moana.Storage;
-using Newtonsoft.Json.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using Brineria;
-using Moana.Purchase;
 
 /// <summary>
 /// Factory class for adding and removing buildings

@@ -1,11 +1,9 @@
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Common.Extensions;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
 
 using Brineria.Game;
-using Brineria.Game.Zones;
 
 using UnityEngine;
 using System;

@@ -9,7 +9,6 @@ using Brineria.Game.UI;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Extensions;
-using BRARIMEX.Tasks;
 using UnityEngine;
 
 /// <summary>

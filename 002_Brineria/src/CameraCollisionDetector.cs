@@ -1,7 +1,6 @@
 using System;
 using Brineria;
 using BRARIMEX;
-using BRARIMEX.ECS;
 using BRARIMEX.Utility;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BRARIMEX.Utility;
-using Brineria.Game.GameTickets;
 
 public class CameraViewportTracker : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Tickets;
 using UnityEngine;
 
 /// <summary>

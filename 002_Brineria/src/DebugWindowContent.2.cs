@@ -7,16 +7,12 @@ using UnityEngine;
 using BRARIMEX.Collections;
 
 using Brineria;
-using Moana.Utility;
 using Brineria.Game;
-using Brineria.Game.PlayerInputPipe;
 using Brineria.Game.BehaveAutomation;
 using Brineria.Game.UI.Windows;
 using Brineria.MVCS;
 using Brineria.Game.UI;
 using Brineria.Game.Analytics;
-using Brineria.Game.PlayerInputPipe.Gestures;
-using Brineria.Game.Features;
 
 /// <summary>
 /// Holds all the button actions for the debug window, each function here adds a bunch of buttons together with its related functions

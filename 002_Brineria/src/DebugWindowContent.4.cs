@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using AmplifyImpostors;
 using CityBuilder.Managers;
-using Cytera.LaunchPadFramework;
 using Fabric;
 using Brineria;
 using Brineria.Game;
 using Brineria.Game.Config;
 using Brineria.Game.UI;
-using Brineria.Game.UI.Widgets;
 using Brineria.Game.UI.Windows;
 using Brineria.MVCS;
 using Brineria.UI;

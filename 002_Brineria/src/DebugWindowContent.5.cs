@@ -4,27 +4,18 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
-using Cytera.Manimal.Common.Util;
-using Cytera.Zenith.Unity.LocalizedTimeline;
-using CyteraPlay.SGS;
 using JetBrains.Annotations;
 using Brineria;
-using Moana.Debug.Cheats;
 using Brineria.Game;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Automation;
 using Brineria.Game.DLC;
 using Brineria.Game.Jobs;
-using Brineria.Game.Tasks;
 using Brineria.Game.UI.Windows;
-using Moana.Modules.SmartContent;
-using Moana.Modules.SmartContent.SmartContent.AnimalCensus;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Promises;
-using Rd.Tuples;
 using TMPro;
 using BRARIMEX;
 using BRARIMEX.Collections;
@@ -34,7 +25,6 @@ using BRARIMEX.ServiceLocation;
 using BRARIMEX.Unity.Compatibility;
 using BRARIMEX.Unity.Extensions;
 using UnityEngine;
-using UTJ;
 
 #pragma warning disable 649, 108, 114
 

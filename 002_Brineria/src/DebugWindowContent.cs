@@ -1,22 +1,10 @@
 using UnityEngine;
-using Moana.Contracts;
-using Moana.Event;
 using Brineria.Game;
-using Brineria.Game.Challenges;
 using Brineria.Game.Data;
-using Brineria.Game.Landmarks;
 using Brineria.Game.UI;
-using Brineria.Game.UI.Messages;
 using Brineria.Game.UI.Windows;
-using Moana.Server.Simzu;
 using Brineria.UI;
 using Brineria.Game.Automation;
-using Brineria.Game.D2D;
-using Brineria.Game.Testing;
-using Moana.Network;
-using Moana.Platform;
-using Brineria.Game.UI.Dialogs;
-using Moana.Loc;
 
 #if ombre_main
 using iSandbox = Moana.Server.Simzu.MtoSandbox;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using CityBuilder.Vfx;
 using Brineria;
 using Brineria.Game;
 using Brineria.Game.Config;

@@ -10,7 +10,6 @@ using Brineria.Game;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Waypoints;
-using Brineria.UI.WindowSystem.Mono;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;

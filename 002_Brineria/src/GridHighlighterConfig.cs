@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Brineria.IO;
 using UnityEngine;
-using Moana.Environment.Highlighting;
 
 [ConfigPath("Resources/Settings/GridHighlighterConfig")]
 public class GridHighlighterConfig : ConfigFile<GridHighlighterConfig>

@@ -1,4 +1,3 @@
-using Moana.Environment;
 using BRARIMEX.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -11,7 +11,6 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
-using Moana.Buildings;
 
 public class GridOperations : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using CityBuilder.Managers;
-using CityBuilder.Managers.Collections;
 
 /// <summary>
 /// Async search ticket that carries the spot found.

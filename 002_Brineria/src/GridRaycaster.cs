@@ -1,13 +1,10 @@
 using System.Collections;
 using CityBuilder.Grid;
 using BRARIMEX.Collections;
-using BRARIMEX.ExtensionMethods;
 using BRARIMEX.Utility;
-using BRARIMEX.Variables.Concrete;
 using UnityEngine;
 using BRARIMEX.ServiceLocation;
 using Brineria.UI.uGUI;
-using BRARIMEX.Utility.uGUI;
 using Brineria.Game.UI.uGUI;
 using System;
 using Brineria.Game;

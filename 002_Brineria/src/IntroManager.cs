@@ -13,7 +13,6 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Tickets;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using Promises;

@@ -9,16 +9,12 @@ using UnityEngine;
 using Brineria.Game.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX.Utility;
-using BRARIMEX.Variables;
-using Moana.Variables;
 using BRARIMEX.Extensions;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using CityBuilder.Buildings.Data;
 using BRARIMEX.IO;
-using Moana.Test;
-using BRARIMEX.Variables.Concrete;
 using Promises;
 using Brineria.Game.Network;
 

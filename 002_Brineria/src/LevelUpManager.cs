@@ -15,7 +15,6 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Levelup;
 using Brineria.LiveValues;
-using Moana.Tickets;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX;

@@ -1,15 +1,11 @@
 using System;
-using CityBuilder.Buildings.Controllers;
-using CityBuilder.Buildings.Management;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Managers;
 using Brineria.Game.AI;
-using Moana.Utility;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using Brineria;
 using BRARIMEX;
-using BRARIMEX.Geometry;
 using BRARIMEX.Utility;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CityBuilder.Editor;
 using CityBuilder.Grid;
 using Brineria.Game;
 using BRARIMEX.Collections;

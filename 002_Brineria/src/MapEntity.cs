@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CityBuilder.Editor;
 using CityBuilder.Grid;         
 using UnityEngine;
 using BRARIMEX.Collections;

@@ -1,11 +1,5 @@
-using Cytera.Manimal.Common.Util;
-using FGSpline;
 using Brineria.Game.UI;
 using Brineria.UI.uGUI;
-using BRARIMEX.Core.Util;
-using BRARIMEX.Game.UI;
-using BRARIMEX.MVC;
-using BRARIMEX.Widgets;
 using UnityEngine;
 
 [DisallowMultipleComponent]

@@ -1,6 +1,3 @@
-using BRARIMEX.Core.Util;
-using BRARIMEX.Core.Reactive;
-using BRARIMEX.Schedulers;
 using UnityEngine;
 using WinTouches;
 

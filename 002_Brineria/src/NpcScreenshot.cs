@@ -1,12 +1,9 @@
 using Brineria.Game.AI;
-using Brineria.Game.AI.Components;
 using Brineria.Game.Components;
 using Brineria.Game.UI;
 using Brineria.UI;
-using Brineria.UI.Tutorials;
 using System.Collections;
 using CityBuilder.Buildings.Wrappers;
-using BRARIMEX.Game;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using Brineria.Game.AI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Helpers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -9,8 +9,6 @@ using Behave.Runtime;
 using Brineria.Game.Pathfinding;
 
 using CityBuilder.Grid;
-using CityBuilder.UI.Grid;
-using CityBuilder.Roads.Base.Graph;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
 

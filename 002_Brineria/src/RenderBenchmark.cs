@@ -1,7 +1,4 @@
-using Brineria.Game.AI.Components;
-using Brineria.Game.Animation;
 using Brineria.Game.UI;
-using BRARIMEX.Game;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;

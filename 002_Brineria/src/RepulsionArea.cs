@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Moana.Extensions;
 using Brineria.Game.AI;
 using Brineria.Game.Data;
 using Brineria.Game.UI;
@@ -10,19 +9,8 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings;
 using CityBuilder.Managers;
 using BRARIMEX;
-using Moana.Collisions;
-using Moana.Tutorial;
-using Moana.Manitools;
-using Brineria.Game.UI.Display;
-using Moana.Behaviors;
-using Brineria.Game.Data.Support;
-using Moana.Collisions.Occupants;
 using Brineria.Game;
-using Brineria.Game.Unlocks;
 using CityBuilder.Buildings.Wrappers;
-using CityBuilder.Buildings.Resources;
-using Moana.Behaviors.ControlFlow;
-using CityBuilder.Buildings.Behaviors;
 using UnityEngine;
 
 public class RepulsionArea : MonoBehaviour, IDisposable {

@@ -5,7 +5,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Brineria;
-using Moana.Assertions;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;

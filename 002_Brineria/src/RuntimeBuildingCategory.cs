@@ -6,8 +6,6 @@ using Brineria.Game.Network;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.IO;
-using BRARIMEX.Variables;
-using BRARIMEX.Variables.Concrete;
 
 /// <summary>
 /// A named group of buildings, with a flag for whether it is used in generation.

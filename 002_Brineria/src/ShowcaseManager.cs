@@ -4,7 +4,6 @@ using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.ResourceSystem;
-using Moana.Tickets;
 using Promises;
 using System.Collections;
 using System.Collections.Generic;

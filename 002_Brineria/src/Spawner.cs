@@ -11,7 +11,6 @@ using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Waypoints;
-using Brineria.Gui;
 using Brineria.ResourceSystem;
 using BRARIMEX;
 using BRARIMEX.Collections;

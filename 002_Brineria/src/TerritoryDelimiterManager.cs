@@ -4,8 +4,6 @@ using CityBuilder.Managers;
 using DG.Tweening;
 using Brineria;
 using Brineria.Game;
-using Moana.Graphics;
-using Moana.Localization;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Tools;

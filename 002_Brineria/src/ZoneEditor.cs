@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Grid;
-using Moana.App;
 using UnityEngine;
 using GridCell = CityBuilder.Grid.GridCell;
 using Operation = ZoneEditor.Operation;

@@ -1,4 +1,3 @@
-using BRARIMEX.Numerics;
 using BRARIMEX.Reflection;
 
 namespace BRARIMEX

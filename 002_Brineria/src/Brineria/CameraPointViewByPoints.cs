@@ -5,7 +5,6 @@ namespace Brineria
 	using BRARIMEX;
 	using BRARIMEX.Collections;
 	using BRARIMEX.Extensions;
-	using Moana.Cameras;
 	using Brineria.Game;
 	using Brineria.Game.UI;
 	using BRARIMEX.Utility;

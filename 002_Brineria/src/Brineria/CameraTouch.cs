@@ -2,7 +2,6 @@ namespace Brineria
 {
 	using UnityEngine;
 	using BRARIMEX;
-	using Moana.Cameras;
 	using BRARIMEX.Collections;
 	using Brineria.Game;
 

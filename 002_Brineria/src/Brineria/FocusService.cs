@@ -1,8 +1,6 @@
 using System;
-using TinyServiceLocator;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.MVCS;
 using BRARIMEX.TinyTween;
 using TweenAttributes = Concept.TweenAttributes;
 using Object = UnityEngine.Object;

@@ -1,10 +1,8 @@
 using Brineria.MVCS;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using System;
 using System.ComponentModel;
 using Newtonsoft.Json.Converters;
-using Newtonsoft.Json.Linq;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 

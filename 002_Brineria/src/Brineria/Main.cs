@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,14 +14,12 @@ using Brineria.Game.Config;
 using Brineria.Game.DLC;
 using Brineria.Game.Loading;
 using Brineria.Game.Network;
-using Brineria.Game.Tutorial;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.IO;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Project.Game.Configuration;
-using Project.Game.Server;
 using Project.Game.Services;
 
 using XmlLoading = Brineria.Game.Loading.XmlLoading;

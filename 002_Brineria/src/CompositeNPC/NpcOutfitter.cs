@@ -5,8 +5,6 @@ using CityBuilder.Buildings.Wrappers;
 using Brineria.Game;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.EntitySystem.Game;
-using Moana.Utility;
 using BRARIMEX;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BRARIMEX.Log;
 using BRARIMEX.Reactive;
 
 namespace BRARIMEX.Collections

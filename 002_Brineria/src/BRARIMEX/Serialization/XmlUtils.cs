@@ -3,9 +3,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using Brineria.Game.Interfaces;
-using Brineria.Game.Interfaces.Persistence;
-using Brineria.Game.Interfaces.Resources;
 using Brineria.Game.Xml;
 using BRARIMEX.Runtime.Serialization;
 

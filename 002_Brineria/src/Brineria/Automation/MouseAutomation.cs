@@ -1,6 +1,5 @@
 using System;
 using Fabric;
-using Brineria.Input;
 using Promises;
 using UnityEngine;
 using UnityEngine.EventSystems;

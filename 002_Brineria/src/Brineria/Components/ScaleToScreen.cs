@@ -1,5 +1,4 @@
 using BRARIMEX;
-using BRARIMEX.Geometry;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;
 using UnityEngine;

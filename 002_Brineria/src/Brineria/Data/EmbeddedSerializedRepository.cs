@@ -1,6 +1,5 @@
 using Common.Logging;
 using Brineria.MVCS;
-using Moana.Runtime;
 using BRARIMEX;
 using BRARIMEX.Serialization;
 using BRARIMEX.Runtime.Serialization;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using BRARIMEX.P31;
 using BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game

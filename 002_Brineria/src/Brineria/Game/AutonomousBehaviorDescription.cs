@@ -1,4 +1,3 @@
-using Brineria.Game.AI.Behaviour;
 using Brineria.Game.AI.Params;
 using Brineria.Game.AI.Runtime;
 
@@ -8,11 +7,9 @@ namespace Brineria.Game
     using Jobs;
     using Config;
     using BRARIMEX;
-    using BRARIMEX.Values;
     using Brineria.Game.AI;
     using AI.Managers;
     using UnityEngine;
-    using Services;
     using Promises;
     using BRARIMEX.Utility;
 

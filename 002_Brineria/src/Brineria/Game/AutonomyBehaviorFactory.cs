@@ -4,11 +4,9 @@ namespace Brineria.Game
 {
 	using Jobs;
 	using BRARIMEX;
-	using Utility;
 
     using Brineria.Game.AI;
     using AI.Runtime;
-    using AI.Professionals;
     using AI.Params;
 
     public static class AutonomyBehaviorFactory

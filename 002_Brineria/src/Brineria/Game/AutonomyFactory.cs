@@ -5,13 +5,7 @@ using UnityEngine;
 namespace Brineria.Game
 {
 	using AI;
-	using AI.Professionals;
 	using AI.Runtime;
-    using Behaviour;
-    using Modules.Player;
-	using Brineria.Game.Missions;
-	using Social;
-	using Utility;
 	using Waypoints;
 
 	/// <summary>

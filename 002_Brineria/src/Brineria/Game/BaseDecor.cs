@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using Moana.Application;
 using Brineria.ResourceSystem;
 using Brineria.UI;
-using Brineria.UI.Events;
 using Brineria.UI.uGUI;
-using Moana.UX;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;

@@ -5,7 +5,7 @@ using BRARIMEX.Serialization;
 using BRARIMEX.Runtime.Serialization;
 using System;
 using System.Collections.Generic;
-using BRARIMEX.TextKey;
+using static BRARIMEX.TextKey;
 
 namespace Brineria.Game
 {

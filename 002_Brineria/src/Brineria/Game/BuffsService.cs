@@ -2,19 +2,16 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Moana.Config.Entities;
 using Brineria.MVCS;
 using Brineria.Game.Config;
 using Brineria.Game.Events;
 using Brineria.Game.Jobs;
 using Brineria.Game.Trades;
-using Brineria.Game.Traders;
 using BRARIMEX;
 using BRARIMEX.Collections;
 
 namespace Brineria.Game
 {
-    using ServiceLocation;
 
     public class BuffsService : PlayerAwareService
     {

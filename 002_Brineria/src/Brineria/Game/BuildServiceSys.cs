@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brineria;
-using Brineria.Game.LevelData;
 
 namespace Brineria.Game
 {

@@ -6,7 +6,6 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Controllers.InGame.FullScreen;
 using UnityEngine;
 using Mathf = UnityEngine.Mathf;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BRARIMEX.Collections;
 using Brineria.Data;
-using Moana.Unity;
 
 namespace Brineria.Game
 {

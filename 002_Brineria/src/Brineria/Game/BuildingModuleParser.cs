@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Brineria.ResourceSystem;
 using Brineria.UI;
-using Moana.Utilities;
 using BRARIMEX;
 using BRARIMEX.Data;
-using BRARIMEX.File;
 using BRARIMEX.Utility;
 using UnityEngine;
 

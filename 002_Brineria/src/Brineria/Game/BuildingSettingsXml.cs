@@ -1,8 +1,6 @@
 using Brineria.Collections;
 using Brineria.Xml;
-using Project.Game.Property;
 using BRARIMEX;
-using BRARIMEX.Logging;
 
 namespace Brineria.Game
 {

@@ -2,7 +2,6 @@ namespace Brineria.Game
 {
 	using UnityEngine;
 	using BRARIMEX;
-	using Moana.EditorHelpers;
 	using System.Runtime.CompilerServices;
 	using BRARIMEX.Extensions;
 	using BRARIMEX.Utility;

@@ -7,7 +7,6 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using Brineria;
 using Brineria.MVCS;
-using Moana.Services;
 using Brineria.UI;
 using CityBuilder.Buildings.Data;
 using System.Linq;

@@ -1,6 +1,5 @@
 using BRARIMEX.Collections;
 using Brineria.Data;
-using Moana.Resource;
 
 namespace Brineria.Game
 {

@@ -1,10 +1,8 @@
 // ReSharper disable LocalizableElement
 using Brineria.Game.Jobs;
-using Moana.Promises;
 using Brineria.ResourceSystem;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Promises;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

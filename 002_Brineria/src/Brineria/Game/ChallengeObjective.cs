@@ -1,11 +1,8 @@
 using System;
-using Fabric.Analytics;
 using Brineria.Collections;
 using Brineria.Data;
-using Moana.Debug;
 using Brineria.Game.Analytics;
 using Brineria.Game.Jobs;
-using Moana.Unity;
 
 namespace Brineria.Game
 {

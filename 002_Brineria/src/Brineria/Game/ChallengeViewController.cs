@@ -1,11 +1,9 @@
 using System;
 using Brineria.Game.Routing;
 using Brineria.Game.UI;
-using Moana.Juice.Systems;
 using Brineria.MVCS;
 using Brineria.UI;
 using BRARIMEX;
-using BRARIMEX.ModuleLink;
 using Debug = UnityEngine.Debug;
 
 namespace Brineria.Game {

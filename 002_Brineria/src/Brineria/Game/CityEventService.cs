@@ -1,5 +1,4 @@
 using UnityEngine;
-using Brineria.Game.Time;
 using Brineria.MVCS;
 
 namespace Brineria.Game

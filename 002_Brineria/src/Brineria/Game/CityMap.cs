@@ -4,7 +4,6 @@ using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using JetBrains.Annotations;
-using JsonFx.Json;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Brineria.Game.Finders;
-using Moana.Services;
 using Brineria.UI;
 
 namespace Brineria.Game

@@ -1,6 +1,5 @@
 using System;
 using Brineria.Data;
-using Moana.Unity;
 using UnityEngine;
 
 namespace Brineria.Game

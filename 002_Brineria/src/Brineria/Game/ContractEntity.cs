@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
-using CityBuilder.Characters;
 using Brineria.Motion;
 using Brineria.MVCS;
 using BRARIMEX;

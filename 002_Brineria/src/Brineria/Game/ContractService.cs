@@ -1,5 +1,4 @@
 #define TRACE
-using Fabric.Core;
 using UnityEngine;
 using System;
 using System.Collections;
@@ -14,29 +13,23 @@ using JetBrains.Annotations;
 using Brineria.Collections;
 using Brineria.Game;
 using Brineria.Game.AI;
-using Brineria.Game.AI.Executors;
 using Brineria.Game.AI.Flow;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Effects;
 using Brineria.Game.Finders;
 using Brineria.Game.Jobs;
-using Brineria.Game.States;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
-using Brineria.Game.UI.uGUI.Windows.CombinedWindow;
 using Brineria.Game.Waypoints;
 using Brineria.MVCS;
 using Promises;
 using BRARIMEX.Data;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX;
-using BRARIMEX.Extensions.ListExtensions;
 using UE = UnityEngine;
 using Brineria.UI;
-using Brineria.UI.WindowSystem;
 namespace Brineria.Game
 {
 	public class ContractService : IEventInjection, IService

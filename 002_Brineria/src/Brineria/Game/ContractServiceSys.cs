@@ -1,10 +1,7 @@
 using System;
-using Brineria.Core;
 using Brineria.Game.Config;
-using Brineria.Game.Constructions;
 using Brineria.Game.Waypoints;
 using UnityEngine;
-using CityBuilder.Buildings.Entities;
 using CityBuilder.Buildings.Data;
 
 namespace Brineria.Game

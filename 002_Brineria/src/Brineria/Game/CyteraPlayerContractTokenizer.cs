@@ -1,8 +1,6 @@
 using UnityEngine;
 using Brineria.MVCS.Routing;
 using Brineria.Game.Routing;
-using Moana.Tap;
-using Brineria.Game.TapDecision;
 
 namespace Brineria.Game
 {

@@ -3,8 +3,6 @@ using Brineria.Game.Analytics;
 using Brineria.Game.Routing;
 using Brineria.Game.Trades;
 using Brineria.MVCS.Routing;
-using Moana.Tap;
-using Moana.Tap.Trades;
 using BRARIMEX;
 using UnityEngine;
 

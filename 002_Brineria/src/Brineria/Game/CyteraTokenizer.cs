@@ -3,7 +3,6 @@ using Brineria.Game.Analytics;
 using Brineria.Game.Routing;
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
-using Moana.Social;
 using BRARIMEX;
 using BRARIMEX.Runtime.Serialization;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Brineria.ResourceSystem;
-using Brineria.World;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine;

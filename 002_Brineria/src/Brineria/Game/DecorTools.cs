@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brineria.Core;
 using Brineria.Game.Config;
 using Brineria.Game.UI;
 using Brineria.Game.Waypoints;

@@ -5,7 +5,6 @@ using Behave.Runtime;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Grid;
-using FullSerializer;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Jobs;

@@ -1,7 +1,6 @@
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.PackModel;
 using Brineria.ResourceSystem;
 using Brineria.Game.Jobs;
 

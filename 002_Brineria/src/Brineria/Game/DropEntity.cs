@@ -1,6 +1,5 @@
 using BRARIMEX;
 using BRARIMEX.Extensions;
-using BRARIMEX.PackModel;
 using BRARIMEX.Serialization;
 using UnityEngine;
 

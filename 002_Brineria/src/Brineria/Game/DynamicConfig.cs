@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
-using BRARIMEX.Serialization.Unpackers;
-using BRARIMEX.Unpackers;
 using BRARIMEX.Models;
 using BRARIMEX.Extensions;
-using BRARIMEX.ObjectPooling;
 using Brineria.ResourceSystem;
 using Object = UnityEngine.Object;
 

@@ -1,7 +1,4 @@
 using BRARIMEX;
-using Moana.Core;
-using BRARIMEX.Event;
-using Moana.ExtensionMethods;
 using Brineria.Game.UI;
 using Brineria.ResourceSystem;
 using Promises;
@@ -11,7 +8,6 @@ using System.Collections.Generic;
 using BRARIMEX.Extensions;
 using Brineria.Game.Jobs;
 using CityBuilder.Buildings.Data;
-using Brineria.Game.BuildingManagement;
 using Brineria.Collections;
 using Brineria;
 using BRARIMEX.Utility;

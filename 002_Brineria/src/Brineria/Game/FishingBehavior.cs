@@ -5,7 +5,6 @@ using Brineria.Game.AI;
 using Brineria.Game.AI.AreaWorkSystem;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.AI.TrainingAreaSystem;
 using Brineria.Game.Jobs;
 using Promises;
 using BRARIMEX;

@@ -3,7 +3,6 @@ using UnityEngine;
 namespace Brineria.Game
 {
     using AI.Runtime;
-    using Utility;
 
     /// <summary>
     /// Fishing description; behavior may be null, so both Tick and Deinitialize check for it.

@@ -2,7 +2,6 @@ using System;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Utility;
-using Moana.ExtensionMethods;
 using Brineria.Game.UI;
 using UnityEngine;
 

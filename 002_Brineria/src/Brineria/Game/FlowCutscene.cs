@@ -1,14 +1,10 @@
 using System;
 using System.Collections;
 using Assets.Project.Game.Entity;
-using Moana.Configuration;
-using Moana.Datapack.Definition;
-using Moana.Datapack.Runtime;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.Windows;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Runtime.Serialization;

@@ -12,7 +12,6 @@ using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;
 using BRARIMEX;
-using BRARIMEX.Attributes;
 using BRARIMEX.Collections;
 using BRARIMEX.Core;
 

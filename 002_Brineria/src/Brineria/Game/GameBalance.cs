@@ -1,4 +1,3 @@
-using Moana.Configs;
 using Brineria.Game.Jobs;
 using UnityEngine;
 using BRARIMEX;

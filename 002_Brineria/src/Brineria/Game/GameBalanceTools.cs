@@ -1,5 +1,4 @@
 using System;
-using Brineria.Game.EntityData;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;

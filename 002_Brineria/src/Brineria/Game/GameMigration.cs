@@ -7,7 +7,6 @@ using CityBuilder.Managers;
 using Brineria.Game;
 using Brineria.Game.Config;
 using Brineria.Game.Jobs;
-using Brineria.Game.VO;
 using Brineria.IO;
 using BRARIMEX.Collections;
 using BRARIMEX.Data;

@@ -13,7 +13,6 @@ using Promises;
 using UnityEngine;
 using UnityEngine.Events;
 
-using BRARIMEX.Promises;
 using BRARIMEX.Collections;
 using BRARIMEX.Unity.Compatibility;
 

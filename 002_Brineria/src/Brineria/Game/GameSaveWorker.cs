@@ -2,14 +2,10 @@ using UnityEngine;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using Brineria.MVCS;
-using Brineria.Worlds;
-using Brineria.Services;
 using System;
 using System.Threading;
-using JsonFx.Json;
 using System.IO;
 using Brineria.Game.Events;
-using Cytera.Manimal.Common.Util;
 namespace Brineria.Game
 {
     public class GameSaveWorker : RuntimeComponent, IDisposable, IEventInjection, IInitializingService, IInjectable, IComponent, IRuntimeComponent, IEndOfFrameComponent, IInitializeComponent, BRARIMEX.ServiceLocation.IService

@@ -1,5 +1,3 @@
-using Runtime;
-using Brineria.Game.Native;
 using System;
 using Brineria.MVCS;
 using BRARIMEX;

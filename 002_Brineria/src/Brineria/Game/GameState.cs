@@ -13,11 +13,9 @@ using Brineria.Motion;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.AI.Managers;
-using Brineria.Game.Core;
 using Brineria.UI;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
-using Moana.Adapters.External.Confeature;
 
 using CityBuilder.Building.Editing;
 using CityBuilder.Buildings;
@@ -30,18 +28,12 @@ using UnityEngine.Events;
 using UnityEngine.Assertions;
 
 using BRARIMEX;
-using BRARIMEX.Future;
-using BRARIMEX.Hermite;
-using BRARIMEX.Promises;
+using static BRARIMEX.Future;
 using BRARIMEX.Reactive;
 using BRARIMEX.Collections;
-using BRARIMEX.Debugging;
-using BRARIMEX.Diagnostics;
-using BRARIMEX.Motion.Movement;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Unity;
 using BRARIMEX.Unity.Compatibility;
-using BRARIMEX.Unity.ServiceLocation;
 using BRARIMEX.Utility;
 
 using Debug = UnityEngine.Debug;

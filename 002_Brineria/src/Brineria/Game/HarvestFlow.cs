@@ -3,7 +3,6 @@ using Brineria.Game.UI;
 using Brineria.Game.Waypoints;
 using UnityEngine;
 using Brineria.Game.Jobs;
-using Brineria.Game.BuildingManagement;
 using CityBuilder.Buildings.Data;
 using Brineria.Game.Config;
 using Brineria.Game.Plants;

@@ -4,32 +4,19 @@ using System.Collections.Generic;
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
-using CityBuilder.Inputs;
 using CityBuilder.Managers;
-using CityBuilder.Structures;
-using CityBuilder.Utility;
 using HighlightingSystem;
 using Brineria.Game.UI;
 using Brineria.LiveValues;
 using Brineria.Motion;
-using Moana.Utility;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Anim;
-using BRARIMEX.Assets;
 using BRARIMEX.Collections;
-using BRARIMEX.DevCam;
-using BRARIMEX.Effects;
-using BRARIMEX.GameLogic;
-using BRARIMEX.GUI;
 using BRARIMEX.ServiceLocation;
-using BRARIMEX.UI.DeviceDisplay;
-using BRARIMEX.UI.ScreenSpace;
-using BRARIMEX.UI.WorldSpace;
+using static BRARIMEX.UI.DeviceDisplay;
 using BRARIMEX.Utility;
-using Reactive.BindingCollections;
 using UnityEngine;
-using UnityToolbag;
 #pragma warning disable 618
 
 namespace Brineria.Game

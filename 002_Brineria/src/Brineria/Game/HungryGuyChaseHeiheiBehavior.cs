@@ -1,15 +1,12 @@
 using System.Collections;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Managers;
-using Moana.AI;
-using Moana.Datapack.Runtime;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Entity;
 using Brineria.Game.Waypoints;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
-using NaughtyAttributes;
 using Promises;
 using BRARIMEX.Utility;
 using UnityEngine;

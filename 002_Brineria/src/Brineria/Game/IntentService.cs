@@ -2,7 +2,6 @@ using System;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using Brineria.Game.Finders;
-using BRARIMEX.QuestSystem;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Brineria.Game.EntityData;
-using Moana.Shops.Model;
-using BRARIMEX.CommerceSystem;
 using BRARIMEX.Extensions;
 using UnityEngine;
 

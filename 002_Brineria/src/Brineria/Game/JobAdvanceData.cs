@@ -1,12 +1,10 @@
 using System;
 using Fabric;
-using Fabric.Util;
 using Brineria.Analytics;
 using Brineria.Collections;
 using Brineria.Data;
 using Brineria.Game.Analytics;
 using Brineria.Game.Jobs;
-using Moana.Unity;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

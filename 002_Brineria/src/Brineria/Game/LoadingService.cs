@@ -3,12 +3,7 @@ using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.Game.Events;
 using Brineria.Game.Routing;
-using PureMVC;
-using PureMVC.Interfaces;
-using PureMVC.Patterns;
-using Strings;
 using BRARIMEX;
-using BRARIMEX.Debug;
 using UnityEngine;
 
 namespace Brineria.Game

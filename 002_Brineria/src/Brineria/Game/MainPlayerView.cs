@@ -7,35 +7,29 @@ using System.Linq;
 using CityBuilder;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
-using CityBuilder.Misc;
 using Brineria.Game.AI.Runtime;
 using Brineria.UI;
 using Promises;
 using UnityEngine;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
-using Tickets;
 using Brineria.Game.Trades;
 using Brineria.Game.BehaveAutomation;
 using Brineria.Game.Automation;
 using Brineria.Game.Jobs;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI;
-using Brineria.Misc;
 using Brineria.UI.uGUI;
 using Brineria.MVCS;
 using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD;
-using Project.Game.UI.uGUI.Windows.AccountManagement;
 using Project.Game.Services;
 using Brineria.Game.UI.uGUI;
 using Brineria.Collections;
 using Brineria.Game.UI;
 using Brineria.ResourceSystem;
 using Brineria.Game.UI.uGUI.Windows;
-using Runtime;
 using BRARIMEX.Utility;
-using BehaviorTree;
 
 namespace Brineria.Game
 {

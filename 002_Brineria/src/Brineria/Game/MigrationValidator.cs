@@ -5,8 +5,6 @@ using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Brineria.IO;
 using BRARIMEX.Collections;
-using BRARIMEX.Shared.IO;
-using BRARIMEX.Shared.IO.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -8,8 +8,6 @@ using Brineria.Game.AI.Internal;
 using Brineria.Game.AI.Outfit;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Jobs;
-using Brineria.Game.Map;
-using Brineria.Game.Offline;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;

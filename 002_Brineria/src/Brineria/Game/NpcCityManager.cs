@@ -7,7 +7,6 @@ using BRARIMEX;
 using BRARIMEX.Extensions;
 using UnityEngine;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Data.Components;
 using CityBuilder.Grid;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;

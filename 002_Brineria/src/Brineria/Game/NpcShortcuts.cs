@@ -1,7 +1,6 @@
 using CityBuilder.Buildings.Data;
 using JetBrains.Annotations;
 using Brineria.Data;
-using Brineria.Game.AI.Brains;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using BRARIMEX.Collections;

@@ -4,7 +4,6 @@ using Brineria.Game.AI.Runtime;
 using Brineria.MVCS;
 using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Promises;
-using Promises.BehaviorTree;
 using BRARIMEX;
 using BRARIMEX.Serialization;
 using BRARIMEX.ServiceLocation;

@@ -1,7 +1,5 @@
 using Assets.Project.Game.Entity;
-using Assets.Project.Game.Utility;
 using Brineria.Game.AI;
-using Brineria.Game.AI.Professionals;
 using Brineria.Game.AI.Runtime;
 using Promises;
 using BRARIMEX.Extensions;

@@ -4,7 +4,6 @@ using Brineria.Game.AI.Runtime;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Collections.Generic;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
 using UnityEngine;

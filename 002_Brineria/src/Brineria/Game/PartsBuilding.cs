@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
-using Moana.Serialization;
 using Promises;
 using BRARIMEX;
 using UnityEngine;

@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using Brineria.Data;
-using Brineria.Game.Buildings.Data;
 using MonobehaviorExtensions;
 using Promises;
-using Raccoon.Singleton;
 using BRARIMEX;
 using BRARIMEX.Extensions;
-using BRARIMEX.Interfaces;
 using BRARIMEX.Utility;
 using UnityEngine;
 

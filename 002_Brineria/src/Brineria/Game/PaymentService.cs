@@ -2,7 +2,6 @@ using Brineria.Game;
 using Brineria.Game.IAP;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
-using Brineria.Service;
 using Brineria.UI;
 using Project.Game.Commands;
 using BRARIMEX;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Persistence.Data;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Waypoints;

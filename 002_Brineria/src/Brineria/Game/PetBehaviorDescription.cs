@@ -3,10 +3,7 @@ using UnityEngine;
 namespace Brineria.Game {
     using AI;
     using AI.Runtime;
-    using Modules.Player;
-    using Utility;
     using BRARIMEX.Data;
-    using BRARIMEX.Constants;
 
     /// <summary>
     /// A pet that stays in place: no agent, no colliders, and an occasional look-around animation.

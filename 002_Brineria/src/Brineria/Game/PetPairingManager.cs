@@ -7,7 +7,6 @@ using Brineria.Game.AI.Runtime;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
-using BRARIMEX.Task;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -1,27 +1,19 @@
 using System;
 using System.Collections.Generic;
 using BRARIMEX;
-using BRARIMEX.Attributes;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using Brineria.Game;
 using Brineria.Game.Commands;
-using Brineria.Game.UI.uGUI.Components;
 using Brineria.MVCS;
-using Brineria.MVCS.Systems;
 using BRARIMEX.Utility;
-using BRARIMEX.Logging;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Linq.Expressions;
 using BRARIMEX.Unity.Engine;
-using BRARIMEX.ServiceLocation.Realizations;
-using Reporter.Generator;
 using BRARIMEX.UI;
 using Brineria.Game.UI;
-using Brineria.Game.Views.uGUI.Elements.Views;
 using Object = UnityEngine.Object;
-using BRARIMEX.Unity.uGUI.Events;
 
 
 namespace Brineria.Game

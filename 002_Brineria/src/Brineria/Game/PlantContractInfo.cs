@@ -2,14 +2,12 @@ using Brineria.Game.UI;
 using Brineria.Game.Waypoints;
 using UnityEngine;
 using Brineria.Game.Jobs;
-using Brineria.Game.BuildingManagement;
 using CityBuilder.Buildings.Data;
 using Brineria.Game.Config;
 using Brineria.Game.Plants;
 using BRARIMEX.Extensions;
 using BRARIMEX;
 using Brineria.Collections;
-using Moana.Extensions;
 
 namespace Brineria.Game {
     /// <summary>

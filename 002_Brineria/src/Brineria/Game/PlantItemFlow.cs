@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BRARIMEX.Collections;
-using Moana.Elements;
-using Abilities.Cities;
 using CityBuilder.Buildings.Data;
 using Brineria.Game.Jobs;
 using Brineria.Game.Commands;

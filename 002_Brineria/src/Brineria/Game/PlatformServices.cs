@@ -1,6 +1,4 @@
 using System;
-using CoreSDK;
-using JsonFx.Json;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;

@@ -13,13 +13,7 @@ namespace Brineria.Game
   using Brineria.Game;
   using Brineria.Game.Analytics;
   using Brineria.Game.Actions;
-  using Brineria.Game.Rewards;
-  using Brineria.Game.Collections;
-  using Brineria.Game.Deposits;
   using Brineria.Game.Discounts;
-  using Brineria.Game.Offers;
-  using Brineria.Game.Transfers;
-  using Brineria.Game.Tutorial;
   using Brineria.Game.Quests;
 
   using Brineria.MVCS;

@@ -15,7 +15,6 @@ using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Brineria.Game.UI;
-using Bible.Game.Npc;
 using Brineria.Game.AI.Managers;
 
 namespace Brineria.Game

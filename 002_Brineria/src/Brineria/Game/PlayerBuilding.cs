@@ -4,7 +4,6 @@ using BRARIMEX.Reactive;
 using Scripts.Buildings.Editing;
 using UnityEngine;
 using Brineria.MVCS;
-using Moana.Json;
 using Brineria.Xml;
 using BRARIMEX.Data;
 

@@ -6,7 +6,6 @@ using BRARIMEX.Extensions;
 using BRARIMEX.Helpers;
 using BRARIMEX.Reactive;
 using BRARIMEX.Serialization;
-using BRARIMEX.Serialization.Msgpack;
 
 using UnityEngine;
 

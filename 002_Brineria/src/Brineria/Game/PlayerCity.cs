@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BRARIMEX.Collections;
 using CityBuilder.Buildings.Data;
 using Brineria;
-using Moana.Loader;
 using Brineria.MVCS;
 using UnityEngine;
 using BRARIMEX;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brineria.MVCS.Event;
-using Brineria.Game.Command;
-using BRARIMEX.EntityDB;
 using BRARIMEX.Serialization;
-using Moana.Core;
 using Brineria.Game;
 
 using CityBuilder.Grid;

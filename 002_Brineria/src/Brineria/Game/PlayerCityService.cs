@@ -1,15 +1,11 @@
-using CodeStage.AdvancedFPSCounter.CountersData;
 using CityBuilder;
 using CityBuilder.Buildings.Data;
 using Brineria.Game.Events;
 using Brineria.MVCS;
-using Moana.Plot;
 using BRARIMEX.Reactive;
 using UnityEngine;
 using BRARIMEX;
-using BRARIMEX.ECS;
 using BRARIMEX.Runtime;
-using BRARIMEX.Runtime.Messaging;
 using BRARIMEX.ServiceLocation;
 using Time = UnityEngine.Time;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using Brineria;
-using Brineria.Game.DataImport;
 using Brineria.MVCS;
 
 namespace Brineria.Game

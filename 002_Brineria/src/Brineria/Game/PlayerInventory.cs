@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using Brineria;
-using Moana.Assets;
-using Moana.DI;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Data;
-using BRARIMEX.Event;
 
 namespace Brineria.Game
 {

@@ -1,7 +1,6 @@
 using System;
 using Brineria.MVCS;
 using Brineria.Game.AI.Outfit.Runtime;
-using BRARIMEX.CoreLib.Attribute;
 
 namespace Brineria.Game
 {

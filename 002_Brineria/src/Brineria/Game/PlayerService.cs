@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Data;
-using BRARIMEX.Exceptions;
 using BRARIMEX.Extensions;
-using BRARIMEX.MVCS;
 using BRARIMEX.Reactive;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
@@ -15,21 +13,15 @@ using Brineria.Collections;
 using Brineria.Game.AI;
 using Brineria.Game.Analytics;
 using Brineria.Game.Commands;
-using Brineria.Game.Collectibles;
-using Brineria.Game.ConstructionsTree;
 using Brineria.Game.Data;
 using Brineria.Game.Jobs;
-using Brineria.Game.QuestSystem;
 using Brineria.Game.Routing;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows.Levelup;
 using Brineria.MVCS;
 using Brineria.UI;
-using Brineria.UI.CodeObject;
-using Brineria.UI.WindowSystem;
 using UnityEngine;
-using BRARIMEX.Reactive.Components;
 
 namespace Brineria.Game
 {

@@ -6,7 +6,7 @@ using BRARIMEX.Data;
 using BRARIMEX.IO;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
-using BRARIMEX.TextKey;
+using static BRARIMEX.TextKey;
 
 namespace Brineria.Game
 {

@@ -1,7 +1,6 @@
 using BRARIMEX;
 using BRARIMEX.Collections;
 using Brineria.MVCS;
-using BRARIMEX.MVCS;
 
 namespace Brineria.Game
 {

@@ -1,5 +1,4 @@
 using System;
-using JsonFx.Json;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;

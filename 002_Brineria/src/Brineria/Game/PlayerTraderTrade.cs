@@ -1,5 +1,4 @@
 using System;
-using JsonFx.Json;
 using Brineria.Game.Jobs;
 using Brineria.Game.Trades;
 using Brineria.MVCS;

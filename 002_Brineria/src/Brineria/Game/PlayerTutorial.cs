@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brineria.Game.Book;
 using Brineria.Game.Events;
 using Brineria.Game.Quests;
 using Brineria.MVCS;
-using Moana.Plot;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.ECS;
 using UnityEngine;
 using Component = BRARIMEX.ECS.Component;
 

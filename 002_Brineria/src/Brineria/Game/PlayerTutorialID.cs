@@ -1,4 +1,3 @@
-using BRARIMEX.ECS;
 
 namespace Brineria.Game
 {

@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using Brineria.Game;
 using Brineria.Game.Events;
 using Brineria.MVCS;

@@ -5,7 +5,6 @@ using Brineria.Game.UI.uGUI.Windows.Dialogs;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Scrolling;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;

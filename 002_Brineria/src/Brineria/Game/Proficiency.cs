@@ -2,7 +2,6 @@ using Brineria.Game.Entity;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Contexts;
 
 namespace Brineria.Game
 {

@@ -5,7 +5,6 @@ using System.Text;
 using Brineria.Data;
 using Brineria.Game.Jobs;
 using Brineria.ResourceSystem;
-using P31.RestKit;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,7 +1,6 @@
 using Brineria.Xml;
 using System.Xml.Linq;
 using Brineria.Game.Quests;
-using Brineria.Game.Quests.Outputs;
 using Brineria.Game.Xml;
 using Brineria.Game.Xml.Elements;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brineria.Game.Config;
-using Moana.ObjectPool;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Cytera.Manimal.Common.Util;
 using JetBrains.Annotations;
-using Moana.Constants;
-using Moana.Framework.Logging;
 using Brineria.Game.Events;
 using Brineria.MVCS;
 using BRARIMEX.Serialization;

@@ -1,29 +1,19 @@
 using System;
 using System.Collections.Generic;
-using Cytera.Kelowna.Common.Data;
-using Cytera.Kelowna.Common.DTO;
-using Cytera.Kelowna.Common.SDK.Analytics;
-using Cytera.Kelowna.Common.SDK.Messaging;
 using Fabric;
-using Moana.Application;
-using Moana.Application.Services.Currency;
-using Moana.Constants;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Controllers;
-using Brineria.Game.Profiles;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
-using Moana.Utility;
 using BRARIMEX.Collections;
 using Behave.Runtime;
 using Brineria.Game;
 using Brineria.MVCS;
-using ZergUtils;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Core;
 using BRARIMEX.Extensions;
-using BRARIMEX.EventList;
+using static BRARIMEX.EventList;
 
 namespace Brineria.Game {
 	public class SettingsService : PlayerAwareService {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
-using PureMVC;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Moana.Rendering;
 
 namespace Brineria.Game {
     public static class Shaders {

@@ -1,7 +1,6 @@
 using System;
 using BRARIMEX.Collections;
 using Brineria.Data;
-using Moana.Unity;
 
 namespace Brineria.Game
 {

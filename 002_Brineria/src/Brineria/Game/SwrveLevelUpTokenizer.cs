@@ -1,7 +1,6 @@
 using Brineria.Game.Routing;
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
-using Moana.Social;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.IO;

@@ -7,7 +7,6 @@ using BRARIMEX.ServiceLocation;
 using BRARIMEX.Tokenization;
 
 using Swrve;
-using Swrve.Messaging;
 using Swrve.ResourceManager;
 
 using System.Collections;

@@ -2,7 +2,6 @@ namespace Brineria.Game {
     using System;
     using System.Collections;
     using System.Linq;
-    using CityTools;
     using CityBuilder.Buildings.Data;
     using CityBuilder.Managers;
     using DG.Tweening;
@@ -12,7 +11,6 @@ namespace Brineria.Game {
     using Brineria.Game.AI.Runtime;
     using Brineria.Game.Config;
     using Brineria.Game.Jobs;
-    using Brineria.Game.ModelView;
     using Brineria.Game.Trades;
     using Brineria.Game.UI;
     using Brineria.Game.UI.uGUI.Windows;
@@ -25,7 +23,6 @@ namespace Brineria.Game {
     using Brineria.Game.UI.uGUI.Windows.Trading.World;
     using Brineria.Game.Waypoints;
     using Brineria.MVCS;
-    using Moana.Tools;
     using Brineria.UI;
     using Brineria.UI.uGUI;
     using Project.Game.UI.uGUI.Windows.HUD.CharWidgets;

@@ -1,16 +1,7 @@
 using System;
-using JsonFx.Json;
-using Brineria.Game.UI.uGUI.Windows.Context;
 using Brineria.Game.UI.uGUI.Windows.Store;
-using BRARIMEX.Core.Model;
 using BRARIMEX.Data;
-using BRARIMEX.Game.UI.uGUI.Windows.Context;
-using BRARIMEX.Game.UI.uGUI.Windows.Context.Specialization;
-using BRARIMEX.Game.UI.uGUI.Windows.Store.Lookup;
-using BRARIMEX.Game.UI.uGUI.Windows.Store.Offer;
 using BRARIMEX.IO;
-using BRARIMEX.IO.Json;
-using BRARIMEX.Model;
 using BRARIMEX.Utility;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using BRARIMEX.Collections;
-using BRARIMEX.Debuging;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -1,10 +1,7 @@
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Civics;
 using Brineria.Game.UI.uGUI;
-using Brineria.Game.UI.uGUI.Proxy;
 using Brineria.UI;
 using BRARIMEX;
-using BRARIMEX.Values;
 using UnityEngine;
 
 namespace Brineria.Game

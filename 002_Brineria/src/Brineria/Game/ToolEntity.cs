@@ -3,7 +3,6 @@ namespace Brineria.Game
     using System;
     using System.Collections.Generic;
 
-    using Cytera.Moana.Game;
 
     using global::Newtonsoft.Json;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
-using Brineria.Config;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;

@@ -5,7 +5,6 @@ using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Waypoints;
-using Brineria.Config;
 using Brineria.IO;
 using Brineria.Motion;
 using Promises;

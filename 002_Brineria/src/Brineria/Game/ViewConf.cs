@@ -1,5 +1,3 @@
-using Moana.Injection.Collections;
-using Moana.Unity.Editor;
 using Brineria.Xml;
 using BRARIMEX;
 using Brineria.Game;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Moana.Injection.Collections;
 using Brineria.Xml;
 using BRARIMEX;
 using Brineria.Game;
-using BRARIMEX.Debug;
-using BRARIMEX.Security;
 
 namespace Brineria.Game
 {

@@ -1,7 +1,6 @@
 using Brineria.Game.UI;
 using Brineria.UI;
 using BRARIMEX.Utility;
-using BRARIMEX.Utility.UI;
 using UnityEngine;
 
 namespace Brineria.Game

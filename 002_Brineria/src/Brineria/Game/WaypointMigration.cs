@@ -1,4 +1,3 @@
-using Brineria.Game.CityBuilder.Core;
 using Brineria.Game.Xml;
 using System;
 using System.Collections.Generic;
@@ -6,8 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using BRARIMEX;
 using BRARIMEX.Utility;
-using Brineria.Game.Xml.Types;
-using UnityEditor;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -4,7 +4,6 @@ using Brineria.UI;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI;
-using Moana.Utils;
 using Brineria.Game.Commands;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Elements;

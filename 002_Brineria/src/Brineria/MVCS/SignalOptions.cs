@@ -1,7 +1,5 @@
 using System;
 
-using Ext;
-using Ext.Caching;
 
 namespace Brineria.MVCS
 {

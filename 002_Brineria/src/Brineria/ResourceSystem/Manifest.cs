@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.IO;
-using BRARIMEX.Json;
 using BRARIMEX.Collections;
 using UnityEngine;
 

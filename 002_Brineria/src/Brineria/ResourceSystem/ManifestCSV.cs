@@ -1,6 +1,5 @@
 using System;
 using BRARIMEX;
-using BRARIMEX.CSV;
 using BRARIMEX.IO;
 using System.IO;
 using UnityEngine;

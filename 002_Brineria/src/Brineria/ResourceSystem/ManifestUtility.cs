@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.IO;
 using BRARIMEX.Collections;
-using BRARIMEX.Json;
 using UnityEngine;
 
 namespace Brineria.ResourceSystem

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using BRARIMEX;
-using BRARIMEX.Xml;
 using BRARIMEX.IO;
 using BRARIMEX.Collections;
 using NameKey = BRARIMEX.NameKey32;

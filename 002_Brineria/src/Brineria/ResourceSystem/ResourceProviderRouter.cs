@@ -1,4 +1,3 @@
-using Cytera.Manimal.Common.Util;
 using System.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;

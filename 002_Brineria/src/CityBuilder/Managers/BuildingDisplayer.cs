@@ -7,8 +7,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
-using SolraVo.DataSelector;
-using CityBuilder.Buildings.Styles;
 using Brineria.Game;
 using Brineria.Game.AI;
 

@@ -1,4 +1,3 @@
-using CityBuilder.Buildings.Root;
 using UnityEngine;
 
 namespace CityBuilder.Managers

@@ -1,14 +1,11 @@
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Root;
 using CityBuilder.Grid;
-using CityBuilder.RequireSetInterfaces;
 using System.Linq;
 using BRARIMEX;
 using BRARIMEX.Reactive;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using UnityEngine.Rendering;
-using Cytera.Manimal.TerrainTools;
 using System.ComponentModel;
 using CityBuilder.Roads;
 using System.Reactive.Disposables;

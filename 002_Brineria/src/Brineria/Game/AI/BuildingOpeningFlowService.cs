@@ -1,8 +1,6 @@
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Placing;
 using CityBuilder.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.AI.Utility;
 using Brineria.Game.UI;
 using Promises;
 using System;
@@ -11,7 +9,6 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.Promises;
 using UnityEngine;
 namespace Brineria.Game.AI
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Focusing;
-using CityBuilder.Buildings.Placing;
 using CityBuilder.Managers;
 using Brineria.Collections;
 using Brineria.UI;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Focusing;
-using CityBuilder.Buildings.Placing;
 using CityBuilder.Managers;
 using Brineria.Collections;
 using Brineria.UI;
@@ -15,7 +13,6 @@ using Brineria.Game.UI;
 using Promises;
 using UnityEngine;
 using BuildingEntity = BRARIMEX.Models.Entities.BuildingEntity;
-using BRARIMEX.Models.Entities;
 using BRARIMEX;
 
 namespace Brineria.Game.AI

@@ -4,15 +4,12 @@ namespace Brineria.Game.AI
 	using System.Collections;
     using System.Collections.Generic;
 	using UnityEngine;
-	using Cytera.Manimal.Common.Util;
 	using CityBuilder.Buildings.Data;
 	using Brineria.Game.UI;
-	using Brineria.Game.Managers;
 	using Brineria.Game.Waypoints;
 	using CityBuilder.Buildings.Wrappers;
 	using Promises;
 	using Brineria.Game.AI.Managers;
-    using Brineria.Game.Tools;
 	using BRARIMEX;
 	using BRARIMEX.ServiceLocation;
 

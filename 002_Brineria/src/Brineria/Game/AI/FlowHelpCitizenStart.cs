@@ -1,16 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Cytera.Mix.SDK;
 using Brineria.Collections;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Buildings.Job;
 using Brineria.Game.Components;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.Waypoints;
-using Moana.Tools.EC;
 using Brineria.UI;
 using Brineria.Automation;
 using Promises;

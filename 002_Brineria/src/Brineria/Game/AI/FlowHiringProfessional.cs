@@ -15,16 +15,13 @@ using Brineria.Game.Waypoints;
 using Brineria.Game.UI.uGUI.Windows.Elements;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.UI.uGUI;
-using Moana.Animations;
 using Brineria.Game.UI;
 
-using Ninject;
 
 using BRARIMEX.Utility;
 
 using CityBuilder.Buildings;
 
-using CityWorld;
 
 
 using UnityEngine;

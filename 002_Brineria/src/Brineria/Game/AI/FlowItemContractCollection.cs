@@ -1,37 +1,22 @@
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
-using CityBuilder.City;
-using JsonFx.Json;
 using Brineria.Collections;
 using Brineria.Data;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Audio;
-using Brineria.Game.Configuration.Json;
-using Brineria.Game.FX;
-using Brineria.Game.QuestSystem;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.Game.UI.WindowSystem;
 using Brineria.Game.Waypoints;
-using Moana.Unity;
-using Moana.Unity.Cameras;
-using Moana.Visual;
 using Promises;
-using Moana.Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Audio;
-using BRARIMEX.Audio.Html5;
-using BRARIMEX.Audio.Legacy;
-using BRARIMEX.Transitions;
 using BRARIMEX.Unity;
 using BRARIMEX.Utility;
 using UnityEngine;
-using Vectrosity;
 using Animation = Moana.Visual.Animation;
 using Debug = UnityEngine.Debug;
 using EN = Brineria.Game.Debug.EN;
@@ -41,10 +26,6 @@ using S = Brineria.Game.GameService;
 using UI = UnityEngine.UI;
 using View = Brineria.Game.UI.View;
 using Brineria.Game;
-using Moana.Unity.Extensions;
-using Moana.UnityEngineUI;
-using Moana.Unity.Input;
-using Brineria.UI.WindowSystem.Mono;
 
 namespace Brineria.Game.AI
 {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
-using Moana.Boosts;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Servicies.BuildingsMachine;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;
 using UnityEngine;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
-using Moana.Core;
 using Brineria.UI.uGUI;
 using Brineria.UI;
 using Promises;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using CityBuilder.Buildings.Data;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Servicies.BuildingsMachine;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;

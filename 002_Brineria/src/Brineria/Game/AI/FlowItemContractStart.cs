@@ -7,7 +7,6 @@ using Brineria.UI.uGUI;
 using Brineria.Game.Waypoints;
 using Promises;
 using BRARIMEX;
-using Moana.CityBuilder.Server.Definitions;
 using UnityEngine;
 using UnityEngine.Assertions;
 

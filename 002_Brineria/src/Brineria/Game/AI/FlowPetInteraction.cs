@@ -1,6 +1,5 @@
 using Brineria.Game.AI.Runtime;
 using System.Collections;
-using BRARIMEX.Utils;
 using Promises;
 using BRARIMEX;
 using UnityEngine;

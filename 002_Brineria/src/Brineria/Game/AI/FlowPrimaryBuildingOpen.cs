@@ -5,12 +5,9 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Managers;
 using Brineria.Collections;
-using Brineria.UI.WindowSystem.Mono;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Extensions;
-using BRARIMEX.Geometry;
-using BRARIMEX.IAP;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 

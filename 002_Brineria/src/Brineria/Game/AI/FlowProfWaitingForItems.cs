@@ -1,5 +1,4 @@
 using System.Collections;
-using Brineria.Game.AI.Logic.BehaveAI;
 using CityBuilder.Buildings.Wrappers;
 using BRARIMEX;
 using BRARIMEX.Utility;

@@ -1,10 +1,7 @@
-using CityBuilder.Buildings.AI.Flow;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Data.Helpers;
 using CityBuilder.Buildings.Wrappers;
 using Brineria.Game.UI;
 using System.Collections;
-using Brineria.Game.AI.Model;
 using Brineria.Game.AI.Runtime;
 using System.Collections.Generic;
 using BRARIMEX;
@@ -14,17 +11,11 @@ using System;
 using static AnimationSettingsBasedReader;
 using static Brineria.Game.AI.Flow.IFlowFocusObject;
 using Brineria.Game.Waypoints;
-using Brineria.Game.LiveEnvironment.Services;
 using static Brineria.Game.LiveEnvironment.View.LiveEnvironmentView;
-using Brineria.Game.UI.WindowElements;
-using Brineria.Game.UI.Window;
-using Fabric.Core.Singletons;
 using BRARIMEX.Extensions;
 using static Bus.Common;
 using static NotificationsDispatcher;
 using Brineria.Game.AudioData;
-using Bus;
-using Brineria.Game.Notifications.Service;
 
 namespace Brineria.Game.AI
 {

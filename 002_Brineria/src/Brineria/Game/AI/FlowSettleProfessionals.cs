@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Entities;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Grid;
 using Brineria.Collections;
@@ -15,7 +14,6 @@ using Promises;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
-using UniRx;
 
 namespace Brineria.Game.AI
 {

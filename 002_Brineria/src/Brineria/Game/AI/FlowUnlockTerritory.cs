@@ -15,7 +15,6 @@ using Brineria.MVCS;
 using Brineria.UI;
 
 using Brineria.Motion;
-using Brineria.Motion.Runtime.ValueUpdaters;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
@@ -24,7 +23,6 @@ using BRARIMEX.Utility;
 
 using UnityEngine;
 using Promises;
-using UniRx;
 
 
 namespace Brineria.Game.AI

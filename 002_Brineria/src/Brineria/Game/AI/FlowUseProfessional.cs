@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Cytera.Manimal;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;

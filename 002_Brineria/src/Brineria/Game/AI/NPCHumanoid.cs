@@ -2,21 +2,14 @@ namespace Brineria.Game.AI
 {
 	using System;
 
-	using JsonFx.Json;
 	
 	using UnityEngine;
 	using UnityEngine.EventSystems;
 	using HighlightingSystem;
-	using BXS.QuestRuntime;
 
-	using Moana.Network;
 	using Brineria.Game;
-	using Moana.Diagnostics;
-	using Moana.Json;
 	using Brineria.Game.AI.Runtime;
 	using Brineria.UI.uGUI;
-	using Moana.BehaviorSystem;
-	using Moana.BehaviorSystem.ControllerCommands;
 	using BRARIMEX;
 	using BRARIMEX.UI;
 	using BRARIMEX.Utility;

@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CityBuilder.Building.Data;
 using CityBuilder.Building.Editing;
-using CityBuilder.BuildingBuilder.Placing.Data;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Persistence.Data;
-using CityBuilder.Directors;
-using Brineria.Game.Audio;
 using Brineria.Game.Config;
 using Brineria.Game.Jobs;
-using Brineria.Game.NotificationsToPlayer;
-using Brineria.Game.Pedestrian.Batching;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;
@@ -20,7 +13,6 @@ using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.Game.Building.Decor;
 using BRARIMEX.Utility;
 using UnityEngine;
 

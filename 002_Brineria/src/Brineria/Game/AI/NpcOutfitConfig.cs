@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using CityBuilder.Buildings.Wrappers;
-using JsonFx.Json;
 using Brineria.IO;
 using Brineria.ResourceSystem;
 using BRARIMEX.Utility;

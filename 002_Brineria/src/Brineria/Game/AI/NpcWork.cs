@@ -1,15 +1,11 @@
-using Json;
-using Moana.Chores;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;
-using RestKit;
 using BRARIMEX.Core;
 using UnityEngine;
-using Tweening;
 using Brineria.ResourceSystem;
 using RuntimeProfessional=Brineria.Game.AI.Runtime.RuntimeProfessional;
 using UIPercentGauge=Brineria.Game.UI.uGUI.UIPercentGauge;

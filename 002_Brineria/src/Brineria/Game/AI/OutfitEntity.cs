@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.UI.DataBinding;
 
 using UnityEngine;
 
@@ -9,7 +8,6 @@ using Brineria.ResourceSystem;
 using BRARIMEX.Core;
 using UnityEngine.UI;
 
-using Json;
 
 using GameTag = Moana.GameTag;
 using UIPercentGauge = Brineria.Game.UI.uGUI.UIPercentGauge;

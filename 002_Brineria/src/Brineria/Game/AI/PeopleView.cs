@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using Behave.Runtime;
 using CompositeNPC;
-using JsonFx.Json;
 using Brineria.Automation;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Runtime;

@@ -2,14 +2,10 @@ using System;
 using System.Collections;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Buildings.Data;
-using Moana.Collisions;
 using Brineria.Game.Waypoints;
-using Moana.Mathematics;
-using Brineria.Game.Spawning;
 
 using UnityEngine;
 using System.Collections.Generic;
-using Brineria.Game.Waypoints.Routing;
 
 namespace Brineria.Game.AI {
 	public class PetEngine : MonoBehaviour, IEngine {

@@ -1,34 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings;
-using CityBuilder.Buildings.Behaviors;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Resources;
-using Moana.Behaviors.ControlFlow;
-using Moana.Configuration;
-using Brineria.Game.Support.ConsumerSurvey;
-using Moana.Extensions;
-using Brineria.Game.Adventure.Flows;
-using Brineria.Game.AI.Flows;
 using Brineria.Game.Data;
-using Brineria.Game.Data.Flow;
-using Brineria.Game.Data.Metrics;
-using Brineria.Game.Managers;
-using Brineria.Game.Unlocks;
-using Brineria.Game.Visitor;
 
 using Brineria.MVCS;
 using Promises;
 using BRARIMEX;
 using UnityEngine;
-using CityBuilder.Buildings.Editing;
-using Brineria.Game.Adventure.Flows.HelpCitizen;
-using Brineria.Game.Adventure.Flows.HelpCitizen.Elements;
-using Brineria.Game.Adventure.Flows.VillageHall;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.Game.UI.uGUI.Windows.Tutorial;
-using Moana.Behaviors;
-using Brineria.Game.Tracking;
 using Brineria.Game;
 
 namespace Brineria.Game.AI {

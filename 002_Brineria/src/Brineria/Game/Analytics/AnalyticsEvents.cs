@@ -1,6 +1,5 @@
 using Brineria.Analytics;
 using Brineria.MVCS;
-using Moana.Social;
 using UnityEngine;
 
 namespace Brineria.Game.Analytics

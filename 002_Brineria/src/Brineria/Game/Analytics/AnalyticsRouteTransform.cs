@@ -2,7 +2,6 @@ using Brineria.Analytics;
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
 using Brineria.MVCS.Routing.Template;
-using Moana.Social;
 using System;
 using System.Collections.Generic;
 using BRARIMEX;

@@ -1,7 +1,6 @@
 using Brineria;
 using Brineria.Analytics;
 using Brineria.MVCS;
-using Moana.Social;
 using BRARIMEX;
 using UnityEngine;
 

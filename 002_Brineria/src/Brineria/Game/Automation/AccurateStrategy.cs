@@ -1,8 +1,6 @@
 using CityBuilder.Buildings.Data;
-using CityBuilder.Stats;
 using Brineria.Automation;
 using Brineria.Game.AI;
-using Brineria.Game.Areas;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.UI;
 using Brineria.UI.uGUI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Brineria.Analytics;
 using Brineria.MVCS.Routing;
-using Moana.Runtime.Serialization.Json;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using BRARIMEX.Runtime.Serialization;

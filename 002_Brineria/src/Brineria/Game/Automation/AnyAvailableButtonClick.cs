@@ -4,7 +4,6 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Moana.Round;
 using Brineria.Game;
 using Brineria.Automation;
 

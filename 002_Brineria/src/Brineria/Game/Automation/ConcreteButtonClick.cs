@@ -1,6 +1,5 @@
 using Brineria.Automation;
 using BRARIMEX;
-using BRARIMEX.Promises;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;

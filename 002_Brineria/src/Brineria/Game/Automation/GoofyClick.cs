@@ -1,5 +1,4 @@
 using Brineria.Automation;
-using Moana.Promises;
 using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Extensions;

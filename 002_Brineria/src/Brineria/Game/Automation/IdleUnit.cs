@@ -1,11 +1,9 @@
 using CityBuilder;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
-using CityBuilder.Stats;
 using Brineria;
 using Brineria.Automation;
 using Brineria.Collections;
-using Brineria.Environment;
 using Brineria.Game.AI;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
@@ -15,7 +13,6 @@ using Promises;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
-using UI;
 using UnityEngine;
 
 namespace Brineria.Game.Automation

@@ -1,7 +1,5 @@
 using System;
 using Brineria.Collections;
-using Moana.Constants;
-using Shims;
 using UnityEngine;
 
 namespace Brineria.Game.Automation {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BehaveRts;
 using Brineria.Game.Jobs;
 using Brineria.Game.Messages;
 using Brineria.Game.UI.uGUI.Windows.Store;

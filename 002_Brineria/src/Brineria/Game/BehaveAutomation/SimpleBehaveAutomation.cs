@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Moana.Extensions;
 using Brineria.Game.Jobs;
-using Brineria.Game.Market;
 using Brineria.Game.UI;
 using UnityEngine;
 

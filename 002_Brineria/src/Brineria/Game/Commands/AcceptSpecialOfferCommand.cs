@@ -1,4 +1,3 @@
-using Moana.Datastore;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.UI;

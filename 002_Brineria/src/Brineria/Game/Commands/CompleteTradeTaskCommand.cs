@@ -1,13 +1,10 @@
 using Brineria.UI.uGUI;
 using Brineria.UI;
-using Moana.Datastore;
 using Brineria.MVCS;
-using Moana.Remote.Movement;
 using Brineria.Game.Trades;
 using BRARIMEX;
 using Brineria.Game.Analytics;
 using Brineria.Collections;
-using BRARIMEX.Analytics;
 using Brineria.Game.UI.uGUI.Windows;
 
 namespace Brineria.Game.Commands

@@ -1,15 +1,12 @@
 using System;
 
 using Brineria.Game.Actions;
-using Brineria.Game.Collections;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Common.View.Popup;
 using BRARIMEX.Collections;
-using BRARIMEX.Popup;
 
 namespace Brineria.Game.Commands
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using Brineria.Collections;
-using Brineria.Game.Offers;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;

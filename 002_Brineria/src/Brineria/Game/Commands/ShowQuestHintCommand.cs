@@ -1,10 +1,7 @@
-using Brineria.Game.Equipment;
-using Brineria.Game.UI.uGUI.Windows.HUD.Task;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI;
-using Project.Scripts.Project.UI.uGUI.Windows.ContextWidget;
 using BRARIMEX;
 using BRARIMEX.Collections;
 

@@ -1,7 +1,5 @@
 using System;
 using Brineria.MVCS;
-using Brineria.TaskManager;
-using Brineria.Game.UI.Currency;
 using Brineria.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;

@@ -3,57 +3,34 @@ using System;
 using UnityEngine;
 
 using Brineria;
-using Brineria.Collectable;
-using Brineria.DataRequests;
 using Brineria.Game.Commands;
 using Brineria.Game.Components;
 using Brineria.Game.Config;
-using Brineria.Game.ConstructionSite;
 using Brineria.Game.Data;
-using Brineria.Game.EventHandlers;
-using Brineria.Game.Tutorials;
 using Brineria.Game.UI;
-using Brineria.Game.UI.Components;
 using Brineria.Game.UI.Data;
-using Brineria.Game.UI.Helpers;
 using Brineria.Game.UI.uGUI;
-using Brineria.Game.UI.uGUI.Fridges;
-using Brineria.Game.UI.uGUI.Frontend;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.Game.UI.uGUI.Windows.BuildingEditor;
 using Brineria.Game.UI.uGUI.Windows.Store;
-using Brineria.Game.UI.uGUI.Windows.TerritoryMap;
-using Brineria.Game.UI.uGUI.Windows.Store.Slider;
 using Brineria.IO;
-using Brineria.IO.Source;
-using Brineria.Logging;
 using Brineria.MVCS;
-using Brineria.Social;
-using Brineria.SpecialOffers;
 using Brineria.UI;
 
 using Promises;
 
 using CityBuilder;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Editing;
-using CityBuilder.Building.Views;
 using CityBuilder.Building.Editing;
 using CityBuilder.Managers;
 
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Delegates;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
 
 using Percentage = System.UInt32;
 
-using Project.Game.Audio;
 using Project.Game.Commands;
-using Project.Game.Network.Responses;
-using Project.Game.UI.Windows.BuildingEditor;
-using Project.Game.UI.Windows.Store;
 
 namespace Brineria.Game.Commands
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Brineria.Game.Config;
-using Brineria.UI.Data;
 
 using BRARIMEX;
 using BRARIMEX.Collections;

@@ -4,7 +4,6 @@ using Brineria.MVCS;
 using Brineria.MVCS.Routing;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.ModuleLink;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 

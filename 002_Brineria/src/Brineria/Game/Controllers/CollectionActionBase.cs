@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Moana.Delphi;
-using Moana.Modules;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using Object = UnityEngine.Object;

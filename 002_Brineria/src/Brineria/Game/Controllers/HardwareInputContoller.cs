@@ -2,7 +2,6 @@ using System;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Utils;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Moana.Modules.Bounties;
 using BRARIMEX.Collections;
 
 namespace Brineria.Game.Controllers

@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using Brineria.Game.Events;
 using Brineria.Game.LocalNotifications;
 using Brineria.MVCS;
-using Re.Chomp3.TimeUtilities;
 using Swrve;
 using UnityEngine;
 

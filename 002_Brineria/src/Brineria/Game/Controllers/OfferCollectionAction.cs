@@ -1,6 +1,5 @@
 using System.Collections;
 using Brineria.Game.Trades;
-using Moana.Modules;
 
 namespace Brineria.Game.Controllers
 {

@@ -5,14 +5,11 @@ using ICSharpCode.SharpZipLib.GZip;
 using Brineria.Game.Events;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
-using Moana.Services;
 using BRARIMEX;
-using BRARIMEX.Factories;
 using BRARIMEX.IO;
-using BRARIMEX.Process;
+using static BRARIMEX.Process;
 using BRARIMEX.Runtime.Serialization;
 using Project.Game.Configuration;
-using BRARIMEX.Services;
 
 namespace Brineria.Game.Controllers
 {

@@ -1,8 +1,7 @@
 using Brineria.Game.Events;
 using Brineria.MVCS;
-using Moana.Services;
 using BRARIMEX;
-using BRARIMEX.Process;
+using static BRARIMEX.Process;
 using BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game.Controllers

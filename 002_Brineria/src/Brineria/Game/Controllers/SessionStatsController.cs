@@ -1,5 +1,4 @@
 using Brineria.Game.Commands;
-using Moana.Services;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using Brineria.MVCS;

@@ -7,7 +7,6 @@ using Brineria.Data;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Collections;
-using Brineria.UI.WindowSystem.Mono;
 using Brineria.Game.UI.Dlc;
 using Brineria.Game.UI.uGUI.Windows;
 using Project.Game.DLC;

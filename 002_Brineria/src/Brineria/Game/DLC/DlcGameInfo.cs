@@ -2,7 +2,6 @@ using System;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
-using Moana.Services;
 
 namespace Brineria.Game.DLC
 {

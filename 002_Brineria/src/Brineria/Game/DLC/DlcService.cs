@@ -1,17 +1,14 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using Brineria.MVCS;
-using Moana.Serialization.Json;
 using UnityEngine;
 using Brineria;
 using Brineria.ResourceSystem;
 using Project.Game.DLC;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Logging;
 using BRARIMEX.Serialization;
 using BRARIMEX.ServiceLocation;
-using Moana.Serialization;
 using System.Collections;
 using BRARIMEX.IO;
 

@@ -1,6 +1,5 @@
 using BRARIMEX;
 using BRARIMEX.IO;
-using BRARIMEX.Security;
 using BRARIMEX.Serialization;
 using BRARIMEX.Runtime.Serialization;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Exceptions;
 using BRARIMEX.IO;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Brineria.Game.Managers.Commerce;
 using BRARIMEX.Collections;
 
 namespace Brineria.Game.Data

@@ -1,6 +1,3 @@
-using Cytera.DI.Models;
-using Cytera.VisRec.Interfaces;
-using JsonFx.Serialization;
 using BRARIMEX;
 using BRARIMEX.Serialization;
 using UnityEngine;

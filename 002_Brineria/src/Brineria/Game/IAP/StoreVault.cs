@@ -1,5 +1,4 @@
 using System;
-using JsonFx.Json;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Serialization;

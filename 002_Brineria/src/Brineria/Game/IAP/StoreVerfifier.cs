@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cytera.DI;
 using Cytera.DI.IAPFramework;
 using BRARIMEX;
-using BRARIMEX.Debug;
 using Brineria.Game.IAP;
 using Promises;
 using BRARIMEX.ServiceLocation;

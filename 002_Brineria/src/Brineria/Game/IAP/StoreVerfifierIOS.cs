@@ -3,7 +3,6 @@ using Cytera.DI;
 using Cytera.DI.IAPFramework;
 using Promises;
 using BRARIMEX;
-using BRARIMEX.Debug;
 using Brineria.Game.IAP;
 using Brineria.MVCS;
 using UnityEngine;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cytera.DI;
-using Cytera.Manimal.Common.Model.Commerce;
-using Cytera.Manimal.Common.Util;
-using JsonFx.Json;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;

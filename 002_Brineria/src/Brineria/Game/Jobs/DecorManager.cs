@@ -5,24 +5,20 @@ using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
-using DBAdapter;
 using Brineria.Collections;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Config;
-using Brineria.Game.Drops;
 using Brineria.Game.UI;
 using Brineria.Game.Waypoints;
 using Brineria.MVCS;
 using Brineria.Motion;
-using Moana.Tools;
 using MonobehaviorExtensions;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.Math;  
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
 
@@ -32,8 +28,6 @@ using TerrainManager = BRARIMEX.BehaviorSystem.TerrainManager;
 using UnityEngine;  
 
 using Random = UnityEngine.Random;
-using Sirenix.OdinInspector;
-using Brineria.Game.Config.Visitors;
 
 
 

@@ -2,7 +2,6 @@ namespace Brineria.Game.Jobs {
     using System;
     using System.Collections.Generic;
     using CityBuilder.Buildings.Data;
-    using Game.Collection.Mono;
     using Game.Config;
     using ResourceSystem;
     using BRARIMEX;
@@ -10,7 +9,6 @@ namespace Brineria.Game.Jobs {
     using BRARIMEX.Extensions;
     using BRARIMEX.Utility;
     using Brineria.Architecture.Behaviour;
-    using Brineria.Game.World;
     using UnityEngine;
 
     /// <summary>

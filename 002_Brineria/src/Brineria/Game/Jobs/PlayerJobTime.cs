@@ -1,7 +1,6 @@
 namespace Brineria.Game.Jobs {
     using System;
     using Game.Config;
-    using Game.Inventory;
     using UnityEngine;
     using Random = UnityEngine.Random;
 

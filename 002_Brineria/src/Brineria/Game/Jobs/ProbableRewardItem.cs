@@ -1,6 +1,5 @@
 namespace Brineria.Game.Jobs {
     using System;
-    using Game.Inventory;
     using UnityEngine;
     using Random = UnityEngine.Random;
 

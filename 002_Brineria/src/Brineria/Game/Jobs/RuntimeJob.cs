@@ -1,7 +1,5 @@
 namespace Brineria.Game.Jobs {
-    using Decors;
     using Game.Config;
-    using Game.Inventory;
     using Game.Waypoints;
 
     /// <summary>

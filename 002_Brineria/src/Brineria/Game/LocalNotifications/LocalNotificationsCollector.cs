@@ -6,8 +6,6 @@ using Brineria.Game.Trades;
 using UnityEngine;
 using BRARIMEX.Data;
 using BRARIMEX.Collections;
-using UnityEngine.Serialization;
-using Moana.Scene;
 
 namespace Brineria.Game.LocalNotifications
 {

@@ -1,6 +1,4 @@
 using Brineria.Game.Data;
-using Moana.Logging;
-using BRARIMEX.Extensions.ListExtensions;
 
 namespace Brineria.Game.Network
 {

@@ -1,4 +1,3 @@
-using Moana.Logging;
 
 namespace Brineria.Game.Network
 {

@@ -3,7 +3,6 @@ namespace Brineria.Game.ResourceSystem
     using Brineria.ResourceSystem;
     using BRARIMEX;
     using UnityEngine;
-    using UnityEngine.Serialization;
 
     public class BuildPlatformConfig : ScriptableConfig
     {

@@ -4,7 +4,6 @@ namespace Brineria.Game.ResourceSystem
     using Brineria.ResourceSystem;
     using BRARIMEX;    
     using UnityEngine;    
-    using UnityEngine.Serialization;    
 
     public class ManifestProcessConfig : ScriptableConfig
     {

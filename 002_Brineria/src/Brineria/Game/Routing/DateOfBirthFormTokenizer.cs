@@ -1,4 +1,3 @@
-using Cytera.MobileNetwork;
 using Brineria.MVCS.Routing;
 
 namespace Brineria.Game.Routing

@@ -2,7 +2,6 @@ using Brineria.Game;
 using Brineria.Game.Trades;
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
-using Moana.RestKit;
 using BRARIMEX;
 
 namespace Brineria.Game.Routing

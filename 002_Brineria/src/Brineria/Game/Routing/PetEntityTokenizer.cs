@@ -1,5 +1,4 @@
 using Brineria.MVCS.Routing;
-using Game.Service;
 
 namespace Brineria.Game.Routing
 {

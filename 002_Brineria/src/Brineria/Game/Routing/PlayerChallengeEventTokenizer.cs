@@ -1,10 +1,8 @@
 using System;
 
 using Brineria.MVCS.Routing;
-using Moana.Routing;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Collections;
-using Brineria.Game.Utility;
 
 using Brineria.Game.Jobs;
 

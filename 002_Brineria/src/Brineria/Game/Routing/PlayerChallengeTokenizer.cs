@@ -5,7 +5,6 @@ using BRARIMEX;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.IO;
 using BRARIMEX.Collections;
-using Brineria.Game.Utility;
 
 using Brineria.Game.Jobs;
 using Brineria.Game.Trades;

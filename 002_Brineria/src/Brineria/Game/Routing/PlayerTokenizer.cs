@@ -1,6 +1,5 @@
 using Brineria.MVCS.Routing;
 using BRARIMEX.Runtime.Serialization;
-using Brineria.Game.Utility;
 
 namespace Brineria.Game.Routing
 {

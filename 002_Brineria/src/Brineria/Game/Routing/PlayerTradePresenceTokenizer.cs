@@ -1,5 +1,4 @@
 using Brineria.MVCS.Routing;
-using Brineria.Game.Utility;
 
 namespace Brineria.Game.Routing
 {

@@ -3,7 +3,6 @@ using Brineria.MVCS.Routing;
 using System;
 using System.Collections.Generic;
 using BRARIMEX;
-using BRARIMEX.Diagnostics;
 using BRARIMEX.IO;
 using BRARIMEX.Runtime.Serialization;
 using UnityEngine;

@@ -5,7 +5,6 @@ using Brineria.Game.AI.Runtime;
 using Brineria.MVCS;
 using Brineria.UI;
 using Newtonsoft.Json;
-using P31.Deprecated.Schema.DataBridge;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Brineria.Game.Jobs;
-using Brineria.Game.Permissions;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;

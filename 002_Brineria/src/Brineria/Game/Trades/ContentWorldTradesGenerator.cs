@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using Brineria.Game.Jobs;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.GameData.IO;
 using UnityEngine;
 using BRARIMEX;
-using Moana.GameData.Json;
 
 namespace Brineria.Game.Trades
 {

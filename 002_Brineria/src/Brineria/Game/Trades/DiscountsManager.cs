@@ -11,7 +11,6 @@ namespace Brineria.Game.Trades
 	using System.ComponentModel;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using ServiceLocation;
 	using System.Linq;
 
 	/// <summary>

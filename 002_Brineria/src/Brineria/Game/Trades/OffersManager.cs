@@ -6,7 +6,6 @@ using UnityEngine;
 
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.MVVM;
 
 using Brineria;
 

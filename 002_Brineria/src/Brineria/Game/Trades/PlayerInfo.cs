@@ -1,5 +1,4 @@
 using System;
-using Moana.Saves.Xml;
 
 namespace Brineria.Game.Trades
 {

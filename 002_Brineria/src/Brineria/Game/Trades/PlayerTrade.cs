@@ -7,7 +7,6 @@ using UnityEngine;
 using BRARIMEX.Collections;
 using BRARIMEX.Serialization;
 
-using Brineria.Game.Behaviours;
 using Brineria.Game.Routing;
 using Brineria.MVCS;
 

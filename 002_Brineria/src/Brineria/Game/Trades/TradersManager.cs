@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using BRARIMEX.Collections;
-using BRARIMEX.Debug.DebugInSceneManager;
 using BRARIMEX.Serialization;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Jobs;

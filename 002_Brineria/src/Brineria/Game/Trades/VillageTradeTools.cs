@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using Brineria.Game.Operations;
 using UnityEngine;
 
 namespace Brineria.Game.Trades

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.GameData.IO;
 using UnityEngine;
 
 namespace Brineria.Game.Trades

@@ -9,7 +9,6 @@ using Brineria.MVCS;
 using Brineria.Motion;
 using Brineria.UI.uGUI;
 using BRARIMEX;
-using BRARIMEX.Components;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
 using Brineria.Game.Config;

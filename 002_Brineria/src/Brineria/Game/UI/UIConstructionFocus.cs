@@ -8,7 +8,6 @@ using CityBuilder.Buildings.Wrappers;
 using Brineria.Game.AI;
 using Brineria.Game.Components;
 using Brineria.UI;
-using Brineria.Components.Movement.MoveMode.lib;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows.IslandTrader;

@@ -5,27 +5,13 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
 using BRARIMEX;
-using BRARIMEX.UI.WorldUI;
-using FarmMap;
-using WaterfallEngine.Media;
-using Moana.Characters;
 using Brineria.Collections;
-using Moana.Cutscenes;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Motion;
-using Moana.Streaming;
 using Brineria.UI;
-using Moana.Utility;
-using Gameplay;
-using Gameplay.Pets;
 using Brineria.Game;
-using Brineria.Game.UI.uGUI.Windows.Modals;
-using TerrainToMesh;
 using UnityEngine;
-using uMotion;
-using VacuumShaders.TerrainToMesh;
-using Components;
 
 namespace Brineria.Game.UI
 {

@@ -8,7 +8,6 @@ using Brineria.UI.uGUI;
 using Brineria.MVCS;
 using Brineria.Game.Data;
 using Brineria.Game.Config;
-using Brineria.Game.Presenters;
 using Brineria.Game.UI.Views;
 using Brineria.Motion;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Moana.Loading;
 using System.IO;
 using System;
 using BRARIMEX;

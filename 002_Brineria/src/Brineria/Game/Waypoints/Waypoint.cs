@@ -4,7 +4,6 @@ using Brineria.Game.Config;
 using Brineria.Game.Jobs;
 using System;
 using System.Collections.Generic;
-using BRARIMEX.Core.Interfaces;
 using BRARIMEX.Extensions;
 
 namespace Brineria.Game.Waypoints

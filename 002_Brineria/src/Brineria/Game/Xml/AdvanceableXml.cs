@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using Brineria.Xml;
-using BRARIMEX.Dialog; 
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

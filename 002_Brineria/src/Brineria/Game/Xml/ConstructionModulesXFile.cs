@@ -1,7 +1,6 @@
 namespace Brineria.Game.Xml {
     using Brineria.Game.Xml;
     using BRARIMEX;
-    using Moana.Framework;
     using Brineria.Xml;
     using System.Xml.Linq;
     using System.Collections.Generic;

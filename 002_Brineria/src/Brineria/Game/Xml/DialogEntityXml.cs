@@ -2,7 +2,6 @@ using System.Xml.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
 
-using Cytera.Manimal.Common.Rest;
 using Brineria.Xml;
 
 namespace Brineria.Game.Xml

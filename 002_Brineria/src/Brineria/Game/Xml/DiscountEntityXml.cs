@@ -1,13 +1,10 @@
 using System.Xml.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using Cytera.Manimal.Common.Rest;
 using System;
 using Brineria.ResourceSystem;
 using Literal = Moana.Localization.Literal;
-using SimpleJson;
 using Brineria.Xml;
-using Moana.Serialization;
 using Brineria.Game.Xml;
 using Brineria.Game.Jobs;
 

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Assets.Project.Game.Code;
 using Brineria.Xml;
 
 namespace Brineria.Game.Xml

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Cytera.Manimal.Common.Result;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Constructions;
 using Cytera.Manimal.Json;
 using System.Xml.Linq;
 using Brineria.Game.Jobs;

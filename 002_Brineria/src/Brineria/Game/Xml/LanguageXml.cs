@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Moana.Web;
 using Brineria.Xml;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Cytera.Manimal.Common.Rest;
 using Brineria.Xml;
 using Brineria.Game.Xml;
 

@@ -1,7 +1,6 @@
 using Brineria.Game;
 using Brineria.MVCS.Routing.Template;
 using BRARIMEX;
-using BRARIMEX.Tuples;
 
 namespace Brineria.MVCS.Routing
 {

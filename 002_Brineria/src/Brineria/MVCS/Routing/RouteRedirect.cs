@@ -1,5 +1,4 @@
 using Brineria.MVCS.Routing.Template;
-using BRARIMEX.Tuples;
 using Brineria.Game;
 using System.Diagnostics;
 

@@ -2,7 +2,6 @@ using Brineria.MVCS.Routing.Template;
 using System;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Tuples;
 using Brineria.Game;
 
 namespace Brineria.MVCS.Routing

@@ -3,12 +3,10 @@ using System;
 using Brineria;
 
 using BRARIMEX;
-using BRARIMEX.InstanceCache;
 
 using Feat = BRARIMEX.Features;
 using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
-using Cytera.Manimal.Common.Util.Path;
 
 using NameKey32 = BRARIMEX.NameKey32;
 

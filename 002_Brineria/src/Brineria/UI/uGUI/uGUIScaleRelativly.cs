@@ -5,7 +5,6 @@ using BRARIMEX.Utility;
 using BRARIMEX.UI;
 
 #if UNITY_EDITOR
-using UnityEditor;
 #endif
 
 namespace Brineria.UI.uGUI

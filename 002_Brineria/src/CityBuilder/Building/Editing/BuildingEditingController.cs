@@ -1,19 +1,13 @@
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.MoveNRotate;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Managers;
 using Brineria;
 using Brineria.Game;
-using Brineria.Game.UI.Builds;
-using Moana.Infrastructure.Notification;
-using Moana.Logic.BuildingConstraints;
-using MoanaBehaviorCollection.Extensions;
 using System;
 using System.ComponentModel;
 using System.Reactive.Disposables;
 using BRARIMEX;
-using BRARIMEX.Graphics.Effects;
 using UnityEngine;
 
 namespace CityBuilder.Building.Editing

@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
-using BRARIMEX.ExtensionMethods;
 using BRARIMEX.Reactive;
 using UnityEngine;
-using CityBuilder.ExtensionMethods;
 using CityBuilder.Managers;
 using BRARIMEX.ServiceLocation;
-using BRARIMEX.Variables.Concrete;
-using BRARIMEX.Variables;
 using BRARIMEX.Utility;
 
 namespace CityBuilder.Building.Editing

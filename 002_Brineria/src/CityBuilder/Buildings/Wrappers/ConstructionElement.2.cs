@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brineria.Game;
-using Moana.Resource;
 
 namespace CityBuilder.Buildings.Wrappers
 {

@@ -1,7 +1,6 @@
 using Brineria;
 using Brineria.Game;
 using Brineria.ResourceSystem;
-using Brineria.ResourceSystem.Reference;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

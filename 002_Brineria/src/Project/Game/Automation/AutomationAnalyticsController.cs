@@ -1,4 +1,3 @@
-using ICSharpCode.SharpZipLib.Zip;
 using Brineria.Game;
 using Brineria.Game.Automation;
 using Brineria.MVCS;

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UltimateCloudKit;
-using Brineria.Game.Debuging;
 using Brineria.Game.ResourceSystem;
 
 namespace Project.Game.Automation

@@ -2,7 +2,6 @@ using Brineria.Analytics;
 using Brineria.Game;
 using Brineria.Game.Automation;
 using Brineria.MVCS.Routing;
-using Moana.Runtime.Serialization.Json;
 using System.IO;
 using BRARIMEX;
 using BRARIMEX.IO;

@@ -8,14 +8,9 @@ using Brineria.Game.UI;
 using Brineria.Game.Commands;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
-using Brineria.Game.Bounty;
 using Brineria.UI.uGUI;
-using Project.Game.UI.uGUI.Windows.InGameLoading;
-using Project.Game.UI.uGUI.AccountLink;
-using Brineria.Game.UI.uGUI.Windows.ConfirmationWindow;
 using Brineria.Game.Analytics;
 using Brineria.Collections;
-using NGUI.Meshing;
 using Project.Game.UI.uGUI.Windows.RewardSplash;
 using UnityEngine;
 

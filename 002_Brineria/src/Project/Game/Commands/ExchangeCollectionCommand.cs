@@ -2,7 +2,6 @@ using Brineria;
 using Brineria.Collections;
 using Brineria.Game;
 using Brineria.MVCS;
-using NGUI.Meshing;
 using System;
 using BRARIMEX;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using Brineria.Game;
 using Brineria.MVCS;
 using Brineria.UI;
-using Brineria.UI.uGUI.Common.View.Window;
-using Moana.UIToolkit;
 
 namespace Project.Game.Commands
 {

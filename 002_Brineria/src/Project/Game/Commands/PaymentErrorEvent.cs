@@ -1,6 +1,4 @@
-using Brineria.Game.UI.Flyers;
 using Brineria.ResourceSystem;
-using Brineria.UI.uGUI.Flyers;
 using UnityEngine;
 
 namespace Project.Game.Commands

@@ -1,7 +1,6 @@
 using Brineria.Game;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
-using Brineria.Game.UI.uGUI.Windows.ConfirmationWindow;
 using Brineria.MVCS;
 using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.PetInfo;

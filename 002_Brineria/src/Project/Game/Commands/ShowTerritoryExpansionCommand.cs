@@ -8,10 +8,8 @@ using Brineria.UI;
 using Project.Game.Services;
 using Promises;
 using BRARIMEX.Collections;
-using BRARIMEX.Delegates;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
-using UnityEngine.Scripting;
 
 namespace Project.Game.Commands
 {

@@ -7,10 +7,8 @@ using Brineria.MVCS;
 using Brineria.MVCS.Routing;
 
 using Brineria.Game;
-using Brineria.Game.Models;
 using Brineria.Game;
 
-using Moana.WebService.UserSession.Variables;
 using Brineria.ResourceSystem;
 
 using UnityEngine;

@@ -6,17 +6,13 @@ using BRARIMEX.ServiceLocation;
 using BRARIMEX;
 using Brineria;
 using Brineria.Game.Config;
-using Moana.LWF;
 using Brineria.Game.DLC;
 using Brineria.IO;
 using Brineria.MVCS;
-using Moana.Promises;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.Game;
-using Brineria.Game.Progress;
 using Brineria.Game.UI;
-using Brineria.Game.People;
 using Brineria.Game.Jobs;
 using Project.Game.DLC;
 

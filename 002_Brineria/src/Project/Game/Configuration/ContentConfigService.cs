@@ -6,8 +6,6 @@ using UnityEngine.Assertions;
 using Brineria.IO;
 using Brineria.MVCS;
 using Brineria.Data;
-using Moana.Apps;
-using Moana.Apps.Flows;
 using Brineria.ResourceSystem;
 using Brineria.Game.ResourceSystem;
 using Brineria.Game.DLC;

@@ -4,14 +4,11 @@ using BRARIMEX;
 using UnityEngine;
 using Brineria.MVCS;
 using Brineria.Collections;
-using Brineria.Game.Observer;
 using Promises;
-using PromisesExceptions;
 using Brineria.UI;
 using Brineria.ResourceSystem;
 using Brineria.Game;
 using Common.Logging;
-using Brineria.Game.UI.uGUI.Windows.PushNotification;
 using Assets.Project.Game.UI.uGUI.Windows.NotificationsWindow;
 
 namespace Project.Game.Controllers {

@@ -2,7 +2,6 @@ using Brineria.MVCS;
 using Brineria.Game.DLC;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
-using Moana.Services;
 
 namespace Project.Game.DLC
 {

@@ -1,7 +1,6 @@
 using Brineria.ResourceSystem;
 using Brineria.Game.DLC;
 using Project.Game.Configuration;
-using Moana.Services;
 
 namespace Project.Game.DLC
 {

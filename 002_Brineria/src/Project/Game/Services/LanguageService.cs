@@ -9,7 +9,6 @@ using Brineria;
 using Brineria.MVCS;
 using Brineria.Data;
 using Brineria.IO;
-using Moana.Web;
 using Brineria.Game.Config;
 using Project.Game.Configuration;
 using Project.Game.L10n;

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
-using BRARIMEX.Xml.Linq;
 
 using Promises;
 
@@ -13,11 +12,8 @@ using UnityEngine;
 
 using Brineria;
 using Brineria.ResourceSystem;
-using Brineria.Game.Qos;
 using Brineria.Game.DLC;
 using Brineria.MVCS;
-using Moana.SettingSystem;
-using Moana.Web;
 using Brineria.Xml;
 
 namespace Project.Game.Services

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Brineria;
 using Brineria.Data;
 using Brineria.Xml;
-using Brineria.Web;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;

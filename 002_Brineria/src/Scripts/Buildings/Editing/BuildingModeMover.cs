@@ -1,11 +1,7 @@
 using Brineria;
-using Moana.Displaying;
-using Moana.Factions;
 using Brineria.Game;
 using Brineria.Game.UI;
-using Brineria.Game.Visuals;
 using Brineria.MVCS;
-using Moana.Tickets;
 using Promises;
 using System;
 using System.Collections.Generic;
@@ -13,7 +9,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.EventSystems;
-using Moana.Input.Interface;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Reactive;
@@ -22,9 +17,7 @@ using CityBuilder;
 using CityBuilder.Building.Editing;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Contracts.Level;
 using CityBuilder.Grid;
-using CityBuilder.AssetManagement;
 using CityBuilder.Buildings.Wrappers;
 
 namespace Scripts.Buildings.Editing

@@ -5,14 +5,11 @@ using Brineria.Game.Commands;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
-using Brineria.Game.UI.uGUI.Windows.ConfirmationWindow;
 using Brineria.MVCS;
-using Project.Game.UI.uGUI.Windows.BuyPetFood;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using System;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Tweening;
 using UnityEngine;
 
 

@@ -4,20 +4,14 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
-using Fabric.Core.Decorator;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.AI.Unified;
-using Brineria.Game.AI.Views.Unified;
-using Brineria.Game.Providers.Contracts;
 using Brineria.Game.Waypoints;
 using Brineria.UI.uGUI;
 using Promises;
-using Tickets;
 using BRARIMEX;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;
-using Unified;
 using UnityEngine;
 
 namespace Brineria.Game.AI.Flow

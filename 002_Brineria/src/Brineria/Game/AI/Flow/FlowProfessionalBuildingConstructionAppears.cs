@@ -1,14 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Bus;
 using CityBuilder.Buildings.Data;
-using Fabric.Core.Singletons;
-using Brineria.Game.AI.Model;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.AI.Services;
-using Brineria.Game.Audio;
-using Brineria.Game.Model;
-using Brineria.Game.Notifications.Service;
 using Brineria.Game.UI;
 using Brineria.IO;
 using Brineria.UI.uGUI;

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Brineria.Game.AI.Outfit.Runtime;
 using Brineria.Game.AI.Runtime;
 using BRARIMEX.ServiceLocation;
-using BRARIMEX.Task;
 using BRARIMEX.Utility;
 using UnityEngine;
 using CompositeNPC;
 using Brineria.UI.uGUI;
 using Brineria.Game.Components;
-using UberLogger;
 
 // perform the role of binding outfit and npc view
 // singleton, MonoController, Manager Type

@@ -3,7 +3,6 @@ using CompositeNPC;
 using MonobehaviorExtensions;
 using Brineria.Game.AI.Managers;
 using Brineria.MVCS;
-using Moana.Remote.Instruction;
 using Brineria.ResourceSystem;
 using Brineria.UI.uGUI;
 using BRARIMEX;

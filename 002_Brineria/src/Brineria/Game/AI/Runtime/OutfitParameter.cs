@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BRARIMEX.Runtime.Logging;
 
 namespace Brineria.Game.AI.Runtime
 {

@@ -5,7 +5,6 @@ using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
-using Promises.BehaviorTree;
 using BRARIMEX;
 using BRARIMEX.Extensions;
 using UnityEngine;

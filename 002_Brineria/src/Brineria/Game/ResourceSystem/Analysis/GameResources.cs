@@ -1,6 +1,5 @@
 namespace Brineria.Game.ResourceSystem.Analysis
 {
-    using CityBuilder.Buildings.ConstructionSys;
     using CityBuilder.Buildings.Data;
     using CityBuilder.Buildings.Wrappers;
     using Brineria.Game.AI;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Moana.Features;
 
 namespace Brineria.Game.UI.Data
 {

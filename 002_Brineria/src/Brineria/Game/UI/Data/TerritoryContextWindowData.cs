@@ -1,4 +1,3 @@
-using Moana.Features;
 
 namespace Brineria.Game.UI.Data
 {

@@ -1,5 +1,4 @@
 using Brineria.Game.UI.Symbols;
-using Moana.Property;
 using Brineria.UI;
 using BRARIMEX.Utility;
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using BRARIMEX;
 using BRARIMEX.Utility;
 using Brineria.ResourceSystem;
-using Brineria.Game.UI.Styles;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.Views;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31;
 using UnityEngine.UI;
 using BRARIMEX;
 using Brineria.Game.UI.Views;

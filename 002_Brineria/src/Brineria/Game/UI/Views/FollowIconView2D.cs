@@ -1,13 +1,10 @@
 using Brineria.Game;
 using Brineria.MVCS;
-using Moana.Unity;
 using Brineria.ResourceSystem;
 using Brineria.UI.uGUI;
 using Brineria.UI;
 using Brineria.Game.UI.Symbols;
-using Brineria.UI.Relayout;
 using BRARIMEX;
-using BRARIMEX.Debug;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,7 +1,5 @@
-using Brineria.Game.UI.uGUI.Components;
 using Brineria.Game;
 using Brineria.MVCS;
-using Moana.Unity;
 using Brineria.ResourceSystem;
 using Brineria.UI.uGUI;
 using Brineria.UI;
@@ -10,7 +8,6 @@ using BRARIMEX.Utility;
 namespace Brineria.Game.UI.Views
 {
 	using BRARIMEX;
-	using BRARIMEX.Debug;
 	using UnityEngine;
 	using UnityEngine.UI;
 

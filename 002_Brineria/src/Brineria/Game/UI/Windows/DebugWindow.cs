@@ -1,4 +1,3 @@
-using Snaggle;
 using System;
 using System.Collections.Generic;
 using BRARIMEX.Utility;

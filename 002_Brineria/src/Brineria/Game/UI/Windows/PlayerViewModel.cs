@@ -1,9 +1,7 @@
 using UnityEngine;
-using P31;
 using BRARIMEX;
 using Brineria.Game.UI.Views;
 using Brineria.Components;
-using Moana.Shell;
 
 namespace Brineria.Game.UI.Windows
 {

@@ -7,12 +7,8 @@ using UnityEngine.UI;
 using Brineria.UI;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
-using Brineria.Game.Animation;
 using Brineria.Game.Persistence;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.Game.UI.Vfx;
-using Brineria.Game.UI.Animation;
-using Brineria.Game.UI.Animation.Winodws;
 using BRARIMEX.Collections;
 using BRARIMEX;
 

@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using System;
 using Brineria.Game.Entity;
 using Brineria.Game;
-using Brineria.Game.Quests.Outputs;
 
 namespace Brineria.Game.Xml.Elements
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Brineria;
 using Brineria.Game;
-using Brineria.Game.Tutorials;
 using Project.Game.BehaveAutomation.Controllers;
 using BRARIMEX;
 using BRARIMEX.Collections;

@@ -6,7 +6,6 @@ using DG.Tweening;
 using Brineria;
 using Brineria.Game;
 using Brineria.MVCS;
-using Brineria.MVCS.Item;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine;

@@ -4,8 +4,6 @@ using Brineria.Game.Automation;
 using BRARIMEX.Collections;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using Moana.Visualization.Helper;
-using Project.Game.BehaveAutomation.Actions;
 
 namespace Project.Game.BehaveAutomation.Configs
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Brineria;
 using Brineria.Game.Automation;
 using Brineria.Game.BehaveAutomation;
-using Brineria.Game.Managers;
 using BRARIMEX.Collections;
 using Project.Game.BehaveAutomation.Configs;
 using BRARIMEX;

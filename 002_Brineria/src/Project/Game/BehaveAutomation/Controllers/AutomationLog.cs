@@ -1,5 +1,4 @@
 using Brineria;
-using Moana.Common;
 using BRARIMEX.Collections;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;

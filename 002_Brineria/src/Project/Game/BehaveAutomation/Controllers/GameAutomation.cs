@@ -1,6 +1,5 @@
 using System.Linq;
 using Brineria;
-using Moana.Common;
 using Project.Game.BehaveAutomation.Configs;
 using BRARIMEX.Collections;
 using BRARIMEX.Runtime.Serialization;

@@ -1,5 +1,3 @@
-using Cytera.MobileNetwork;
-using Brineria.Game.Atlases;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;

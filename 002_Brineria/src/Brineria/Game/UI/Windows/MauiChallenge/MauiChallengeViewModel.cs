@@ -1,7 +1,4 @@
 using System;
-using Intents;
-using IO.Swagger.Model;
-using Brineria.Game.Atlases;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Elements;
@@ -10,7 +7,6 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using UnityEngine;
-using Brineria.Game.Deposits;
 
 namespace Brineria.Game.UI.Windows.MauiChallenge
 {

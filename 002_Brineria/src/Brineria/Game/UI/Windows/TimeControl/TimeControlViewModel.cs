@@ -1,4 +1,3 @@
-using Cytera.MobileNetwork;
 using UnityEngine;
 
 namespace Brineria.Game.UI.Windows.TimeControl

@@ -6,7 +6,6 @@ using BRARIMEX.Utility;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.Game.UI.uGUI.Windows.Craft;
 using Brineria.MVCS;
-using Brineria.Game.UI.uGUI.Controllers.Animators;
 using Brineria.UI;
 using Promises;
 using System.Collections;

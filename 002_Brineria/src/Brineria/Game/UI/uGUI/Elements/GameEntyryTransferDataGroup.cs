@@ -1,13 +1,11 @@
 using Brineria.Game;
 using Brineria.MVCS;
-using Moana.Unity;
 using Brineria.ResourceSystem;
 using Brineria.UI.uGUI;
 using Brineria.UI;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.UIComponents;
 using UnityEngine;
-using Brineria.UI.Components;
 
 namespace Brineria.Game.UI.uGUI.Elements
 {

@@ -1,6 +1,5 @@
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.UI.uGUI;
-using BRARIMEX.Unity.uGUI.Components;
 using BRARIMEX.Utility;
 using UnityEngine;
 

@@ -3,12 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brineria.Collections;
 using BRARIMEX;
-using BRARIMEX.Logging;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Utility;
 using Brineria.Game;
-using Brineria.Game.GUI;
 using BRARIMEX.Utility;
 
 namespace Brineria.Game.UI.uGUI.Elements

@@ -1,7 +1,6 @@
 using System;
 using Brineria.Game.UI.Symbols;
 using Project.Game.UI.uGUI.Windows.HUD;
-using Brineria.Game.UI.uGUI.Windows.Inventory;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Utility;

@@ -14,7 +14,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
 	using CityBuilder.Buildings.Data;
 
 	using Brineria.Game.Commands;
-	using Project.Game.UI.uGUI.Windows.ExtendedHUD;
 
 	using Object = UnityEngine.Object;
 

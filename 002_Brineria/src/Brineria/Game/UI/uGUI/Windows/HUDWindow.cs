@@ -1,17 +1,12 @@
-using CityBuilder.Buildings.Quests;
 using CityBuilder.Roads;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Managers;
 using Brineria;
 using Brineria.Data;
-using Moana.Extensions;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows.WorldMap;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
-using Brineria.Game.UI.uGUI.Windows.uConstructionPreview;
 using Brineria.UI;
-using Moana.WebService.Toast;
-using BRARIMEX.Debugging;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {

@@ -1,7 +1,6 @@
 using System;
 using BRARIMEX;
 
-using Brineria.UI.uGUI.Flyers;
 
 using Brineria.Game.UI.uGUI.Elements;
 

@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Moana.Cor;
 using UnityEngine;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using UnityEngine.UI;
-using Brineria.UI.uGUI.Tween;
 using UnityEngine.EventSystems;
-using Brineria.Game.Audio;
-using Brineria.Game.Cor;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.Symbols;
 using Brineria.MVCS;
-using Moana.Tickets;
 
 namespace Brineria.Game.UI.uGUI.Windows {
     /// <summary>

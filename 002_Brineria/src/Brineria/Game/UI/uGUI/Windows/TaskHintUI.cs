@@ -8,7 +8,6 @@ namespace Brineria.Game.UI.uGUI.Windows
     using Brineria.UI.uGUI;
     using Brineria.Game.Commands;
     using Brineria.Game.UI.uGUI.Windows.HUD;
-    using BRARIMEX.Vector;
     using Brineria.ResourceSystem;
     using Brineria.Game.Controllers;
     using Brineria.Game.UI.Symbols;

@@ -1,4 +1,3 @@
-using BaseData;
 using Brineria.Game.UI.uGUI.Controllers;
 
 namespace Brineria.Game.UI.uGUI.Windows

@@ -17,7 +17,6 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnitScript.Missions;
 using Brineria.Automation;
 
 namespace Brineria.Game.UI.uGUI.Windows

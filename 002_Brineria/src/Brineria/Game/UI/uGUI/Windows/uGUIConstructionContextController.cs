@@ -3,10 +3,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
     using Brineria.Data;
     using Brineria.Game;
     using Brineria.Game.Commands;
-    using Brineria.Game.Gardening;
     using Brineria.Game.Jobs;
-    using Brineria.Game.Jobs.Commands;
-    using Brineria.Game.Navigation;
     using Brineria.Game.UI.Data;
     using Brineria.Game.UI.uGUI.Windows.Expand.Territory;
     using Brineria.Game.UI.uGUI.Windows.TradingTasks;
@@ -15,7 +12,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
     using Brineria.UI;
     using Brineria.UI.uGUI;
 
-    using BRARIMEX.Unity.Engine.Localization;
     using UnityEngine;
 
     /// <summary>

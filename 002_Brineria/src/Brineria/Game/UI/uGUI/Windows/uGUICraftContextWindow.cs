@@ -5,7 +5,6 @@ using System.Linq;
 
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Promises;
 using BRARIMEX.Utility;
 
 using UnityEngine;
@@ -14,15 +13,12 @@ using UnityEngine.EventSystems;
 using Brineria.Automation;
 using Brineria.Game.Commands;
 using Brineria.Game.Jobs;
-using Brineria.Game.Servers;
 using Brineria.Game.UI.Data;
-using Brineria.Game.UI.uGUI.Windows.Behaviors;
 using Brineria.Game.UI.uGUI.Windows.Elements;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Runtime.UI;
 using CityBuilder.Grid;
 
 namespace Brineria.Game.UI.uGUI.Windows

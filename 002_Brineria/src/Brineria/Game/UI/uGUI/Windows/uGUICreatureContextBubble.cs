@@ -11,14 +11,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using UUID = java.util.UUID;
 using UUIDConsts = java.util.UUID.Consts;
-using Moana.Audio;
 using Brineria.Game.AI;
 using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.ServiceApplication;
-using Moana.Services;
 
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.uGUI.Windows.Elements;

@@ -8,12 +8,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using UUID = java.util.UUID;
 using UUIDConsts = java.util.UUID.Consts;
-using Moana.Audio;
 using Brineria.Motion;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.ServiceApplication;
-using Moana.Services;
 
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.Symbols;

@@ -1,4 +1,3 @@
-using Moana.Authentication;
 using Brineria.Automation;
 using Brineria.Game.Automation;
 using Brineria.Game.UI.uGUI.Windows.Elements;
@@ -14,7 +13,6 @@ using System;
 using BRARIMEX.Extensions;
 using UnityEngine.EventSystems;
 using Brineria.Motion;
-using Tickets;
 using GameTickets = Brineria.Game.UI.Tickets.Tickets;
 using BRARIMEX;
 

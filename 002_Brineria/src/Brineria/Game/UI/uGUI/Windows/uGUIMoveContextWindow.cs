@@ -8,32 +8,21 @@ using UnityEngine.Profiling;
 // BRARIMEX
 using BRARIMEX;
 using BRARIMEX.Utility;
-using BRARIMEX.Messaging;
-using BRARIMEX.Communication;
 using BRARIMEX.Collections;
-using BRARIMEX.LinqDeclarative;
 
 // Tickets
-using Tickets;
 
 // Moana
 using Brineria.UI;
 using Brineria.UI.uGUI;
 
-using Moana.Animators;
-using Moana.Managers;
-using Moana.Behaviors;
 using Brineria.Motion;
-using Moana.Visuals.BITCombiner;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.Symbols;
 
-using CityBuilder.Time;
 using CityBuilder.Managers;
-using CityBuilder.Resources;
 using CityBuilder.Buildings.Wrappers;
-using CityBuilder.Buildings.Behaviours;
 using CityBuilder.Buildings.Data;
 
 using Brineria.Automation;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using BRARIMEX.LinqDeclarative;
 using BRARIMEX.Utility;
 using BRARIMEX.Collections;
 using Brineria.UI;
@@ -11,7 +10,6 @@ using Brineria.UI.uGUI;
 using Brineria.Motion;
 using Pool = Moana.Managers.Pooling.Pool;
 using Brineria.Game.UI.Data;
-using Brineria.Game.UI.uGUI.BottomNotify;
 using Brineria.Game.UI.Symbols;
 
 namespace Brineria.Game.UI.uGUI.Windows

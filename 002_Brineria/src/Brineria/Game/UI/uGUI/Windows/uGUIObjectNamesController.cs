@@ -5,32 +5,21 @@ using System.Collections.Generic;
 
 using BRARIMEX;
 using BRARIMEX.Utility;
-using BRARIMEX.Messaging;
-using BRARIMEX.LinqDeclarative;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 
 using UnityEngine;
 using UnityEngine.UI;
 
-using Moana.Resources;
 using Brineria.Game.UI;
-using Moana.Animators;
-using Moana.Managers;
-using Moana.Managers.Pooling;
-using Moana.Behaviors;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Wrappers;
-using CityBuilder.Buildings.Behaviours;
-using CityBuilder.Resources;
-using CityBuilder.Staff;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 
-using Evaluable;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {

@@ -1,14 +1,12 @@
 using System.Linq;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Fabric.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Brineria.ResourceSystem;
 using Brineria.Game.Data;
 using Brineria.Game.AI;
-using Brineria.UI.Input;
 using BRARIMEX;
 using BRARIMEX.Utility;
 using BRARIMEX.Collections;

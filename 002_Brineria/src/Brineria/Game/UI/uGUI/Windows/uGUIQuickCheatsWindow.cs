@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Brineria.Game.AI;
-using Brineria.Game.GameMechanic.Content.Config;
-using Brineria.Game.Managment;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.Game.UI.Windows;
-using Brineria.Game.UI.Windows.DebugWindow;
+using static Brineria.Game.UI.Windows.DebugWindow;
 using Brineria.Motion;
 using Brineria.UI;
 using Brineria.UI.uGUI;

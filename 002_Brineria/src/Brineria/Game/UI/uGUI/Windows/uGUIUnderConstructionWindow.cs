@@ -12,7 +12,6 @@ using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Workers.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

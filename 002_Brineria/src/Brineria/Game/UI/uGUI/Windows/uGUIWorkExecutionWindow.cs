@@ -1,17 +1,12 @@
 using System;
 using CityBuilder.Buildings.Data;
-using Data.DynamicEnums;
 using Fabric;
-using Moana.Audio;
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.Symbols;
 using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Unity.Patch;
-using Moana.Workers.Data;
-using Moana.Workers.Views;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Unity;

@@ -2,7 +2,6 @@ using Brineria.Game.UI;
 using Brineria.UI.uGUI;
 using Brineria.ResourceSystem;
 using BRARIMEX;
-using BRARIMEX.Geometry;
 using BRARIMEX.Serialization;
 using BRARIMEX.Utility;
 using UnityEngine;

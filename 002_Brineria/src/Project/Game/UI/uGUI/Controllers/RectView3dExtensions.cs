@@ -14,7 +14,6 @@ using Brineria.ResourceSystem;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Outfit.Runtime;
 using Brineria.Game.AI;
-using Brineria.Extensions;
 
 namespace Project.Game.UI.uGUI.Controllers
 {

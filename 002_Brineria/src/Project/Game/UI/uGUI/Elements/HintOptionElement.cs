@@ -1,7 +1,6 @@
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.UI;
-using Brineria.UI.IceMilkTea.View;
 using Brineria.UI.uGUI;
 using BRARIMEX;
 using BRARIMEX.Collections;

@@ -1,4 +1,3 @@
-using Moana.Script;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -2,10 +2,7 @@ namespace Project.Game.UI.uGUI.Windows
 {
 	using Brineria.UI.uGUI;
 	using Brineria.Game.Data;
-	using Brineria.Game.Data.Const;
 	using Brineria.Game.UI.Symbols;
-	using Brineria.Game.TweakingSystem;
-	using Data;
 	using Assets.Project.Game.UI.uGUI.Elements;
 
 	public class AboutUI : uGUIWindow

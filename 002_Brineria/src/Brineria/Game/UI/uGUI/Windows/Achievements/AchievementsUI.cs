@@ -7,7 +7,6 @@ using BRARIMEX.ServiceLocation;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows.Achievements.Elements;
 using Brineria.UI;
-using Brineria.Game.UI.Symbols.UIExtensions;
 using BRARIMEX.Utility;
 using UnityEngine;
 using Brineria.Game.UI.uGUI.UIComponents;

@@ -1,4 +1,3 @@
-using Moana.WebService.UserSession.Assets;
 using BRARIMEX.Collections;
 using UnityEngine;
 
@@ -9,7 +8,6 @@ using Brineria.UI;
 using Brineria.UI.uGUI;
 using TMPro;
 
-using Project.UI.uGUI.Cursor;
 using ParadoxNotion.Design;
 using Brineria.Motion;
 using Brineria.UI.Controls;

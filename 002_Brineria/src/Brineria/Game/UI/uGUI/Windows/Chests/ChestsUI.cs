@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Brineria.Collections;
 using Brineria.Game;
 using Brineria.Game.Controllers;
-using Brineria.Game.Timers;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.Chests.Elements;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.WindowSystem.Mono;
 using Project.Game.UI.uGUI.Windows.RewardSplash;
 using UnityEngine;
 

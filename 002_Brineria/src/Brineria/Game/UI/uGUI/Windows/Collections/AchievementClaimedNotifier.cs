@@ -1,6 +1,5 @@
 using Brineria.Game;
 using Brineria.MVCS;
-using Moana.Unity;
 using Brineria.ResourceSystem;
 using Brineria.UI.uGUI;
 using Brineria.UI;

@@ -1,7 +1,6 @@
 using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.MVCS;
-using Moana.Unity;
 using Brineria.ResourceSystem;
 using Brineria.UI.uGUI;
 using Brineria.UI;

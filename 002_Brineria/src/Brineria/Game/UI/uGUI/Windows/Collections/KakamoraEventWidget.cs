@@ -1,7 +1,6 @@
 namespace Brineria.Game.UI.uGUI.Windows.Collections
 {
     using Brineria.Game.UI.Symbols;
-    using Brineria.Game.UI.Symbols.Extensions;
     using Brineria.Game.UI.uGUI.Windows.WorldMap;
     using global::Brineria.MVCS;
     using global::Brineria.ResourceSystem;

@@ -12,7 +12,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Craft {
     using System;
     using BRARIMEX.Collections;
     using BRARIMEX.Unity.Engine;
-    using BRARIMEX.Unity.Engine.Localization;
     using UnityEngine;
 
     /// <summary>

@@ -8,7 +8,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	using Brineria.MVCS;
 	using Brineria.Motion;
 
-	using Brineria.Motion.Tween;
+	using static Brineria.Motion.Tween;
 
 	using Brineria.Game.UI.Windows;
 	using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
@@ -19,27 +19,18 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	using UnityEngine.Events;
 	using UnityEngine.EventSystems;
 
-	using Brineria.Utility.Generic;
 	using CityBuilder.Buildings;
 	using CityBuilder.Buildings.Data;
-	using Brineria.Game.UI.Windows.HUD;
 	using Project.Game.UI.uGUI.Windows.HUD;
-	using Project.Game.UI.uGUI.Windows.ExtendedHUD;
-	using Project.Game.UI.uGUI.Widgets;
 
 	using Brineria.UI.uGUI;
 	using BRARIMEX;
 	
 	using IVisual = Void.IBehavioral<Void.IObject>;
 	using Brineria.Game.Controllers.Focuses_Controllers;
-	using Brineria.Game.UI.Minimap;
-	using Void.Describe.Templates;
 	using Brineria.Automation;
 
-	using Brineria.UI.uGUI.Widgets;
-	using BRARIMEX.Tickets;
 	using Brineria.Game.Commands;
-	using Brineria.Motion.Minty;
 
 
 	/// <summary>
@@ -292,11 +283,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs.Elements {
 	
 	using UnityEngine;
 
-	using Brineria.Utility.Generic;
 	using Project.Game.UI.uGUI.Controllers;
 	using Brineria.Game.AI.Runtime;
 	using Brineria.Game.UI.Symbols;
-	using Void.Describe.Templates;
 	using BRARIMEX;
 
 	public class DialogViewState : State<SpeechEntity> {
@@ -433,7 +422,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	using Brineria.MVCS;
 	using Brineria.Motion;
 
-	using Brineria.Motion.Tween;
+	using static Brineria.Motion.Tween;
 
 	using Brineria.Game.UI.Windows;
 	using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
@@ -444,21 +433,15 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	using UnityEngine.Events;
 	using UnityEngine.EventSystems;
 
-	using Brineria.Utility.Generic;
 	using CityBuilder.Buildings;
 	using CityBuilder.Buildings.Data;
-	using Brineria.Game.UI.Windows.HUD;
 	using Project.Game.UI.uGUI.Windows.HUD;
-	using Project.Game.UI.uGUI.Windows.ExtendedHUD;
-	using Project.Game.UI.uGUI.Windows.UpgradeContext;
 
 	using Brineria.UI.uGUI;
 	using BRARIMEX;
 	
 	using IVisual = Void.IBehavioral<Void.IObject>;
 	using Brineria.Game.Controllers.Focuses_Controllers;
-	using Brineria.Game.UI.Minimap;
-	using Void.Describe.Templates;
 	using Brineria.Game.Commands;
 
 	public struct ProfBubbleData {

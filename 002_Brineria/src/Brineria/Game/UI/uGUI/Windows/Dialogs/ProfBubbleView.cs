@@ -3,12 +3,9 @@ using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.Game.UI.Symbols;
 using Project;
-using Project.Game.Routing;
-using Project.Game.UI.uGUI.Components;
 using BRARIMEX;
 using BRARIMEX.BulletBuster.Extension;
 using BRARIMEX.Utility;
-using BRARIMEX.Utility.Database;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,12 +2,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	using UnityEngine;
 	using UnityEngine.UI;
 	using BRARIMEX.Utility;
-	using Brineria.Biz.Catalog;
-	using Brineria.Biz.Height;
-	using Brineria.Biz.Potential;
 	using Brineria.UI;
-	using Brineria.Assertions;
-	using Brineria.Biz.Symbols.Classification;
 	using Brineria.Game;
 	using Brineria.Game.UI;
 	using Brineria.Game.UI.Symbols;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Cytera.Valrevex.Common;
 using Brineria.Game.Jobs;
-using Brineria.Game.Quests.Rules.References.Filters;
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.UI.uGUI;
 using Project.Game.UI.uGUI.Elements;

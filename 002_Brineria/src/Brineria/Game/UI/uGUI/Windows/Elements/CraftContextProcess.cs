@@ -13,7 +13,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
     using Brineria.Motion;
     using Brineria.ResourceSystem;
     using Brineria.Game;
-    using Brineria.Game.UI.Controls;
     using Brineria.Game.UI.Windows.TimeControl;
     using Brineria.Game.UI.Symbols;
     

@@ -13,7 +13,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	using Brineria.UI.uGUI;
 	using Brineria.Motion;
 	using Brineria.Game.UI.Symbols;
-	using Brineria.Game.UI.Controls;
 	using Brineria.Game.UI.Windows.TimeControl;
 
 	/// <summary>

@@ -8,17 +8,10 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	using UnityEngine.UI;
 	using BRARIMEX;
 	using BRARIMEX.Utility;
-	using BRARIMEX.Timing;
 	using Brineria.UI;
-	using Brineria.Assertions;
-	using Brineria.Biz.Symbols.Visuals;
 	using Brineria.Game;
-	using Brineria.Game.Adjustments;
-	using Brineria.Game.UI.Controls;
 	using Brineria.ResourceSystem;
-	using Brineria.Services.Localization;
 	using Brineria.UI.uGUI;
-	using Brineria.UI.uGUI.Controls;
 	using Brineria.Game.UI.Symbols;
 	using System;
 

@@ -12,13 +12,10 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Moana.Audio;
 using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.ServiceApplication;
-using Moana.Services;
 
 using Brineria.Game.UI.Data;
 

@@ -4,7 +4,6 @@ using Brineria.Motion;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX;
-using BRARIMEX.Bitwise;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using BRARIMEX.Reactive;

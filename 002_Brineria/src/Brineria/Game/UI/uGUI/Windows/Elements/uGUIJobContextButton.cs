@@ -2,9 +2,7 @@ using System;
 using Brineria.ResourceSystem;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI.Data;
-using Brineria.Game.UI.uGUI.Windows.News;
 using Brineria.Motion;
-using Brineria.Motion.uGUI;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX;
@@ -12,9 +10,7 @@ using BRARIMEX.Collections;
 using BRARIMEX.Reactive;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Brineria.UI.Selection;
 using Brineria.Game.UI.Symbols;
-using Project.Game.Quests;
 
 
 

@@ -1,11 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BRARIMEX;
-using BRARIMEX.Logging;
 using Brineria;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Monetization;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements
 {

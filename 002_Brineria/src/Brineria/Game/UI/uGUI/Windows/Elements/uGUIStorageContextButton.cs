@@ -1,13 +1,11 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using BRARIMEX.Utility;
-using BRARIMEX.Event;
 using BRARIMEX;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Brineria.ResourceSystem;
 using CityBuilder.Buildings.Data;
-using BRASANO.CityBuilder.UI.uGUI.Windows;
 using Brineria.Game.UI.Symbols;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements

@@ -4,15 +4,12 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using BRARIMEX.Core;
-using BRARIMEX.Logging;
 using BRARIMEX;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Moana.Utility;
 using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.Game.UI.Symbols;
-using Moana.Assets.UI;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements
 {

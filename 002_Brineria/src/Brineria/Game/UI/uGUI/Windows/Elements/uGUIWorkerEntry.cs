@@ -4,7 +4,6 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using P31;
 using Brineria.Game.UI.Symbols;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements

@@ -5,7 +5,6 @@ namespace Brineria.Game.UI.uGUI.Windows.ForeignTraders
   using Brineria.Game.UI.uGUI.Windows.WorldMap;
   using Brineria.ResourceSystem;
   using Brineria.UI;
-  using Brineria.Game.Flyers;
 
   /// <summary>
   /// Visiting trader's offer: required goods, reward, countdown and trade button.

@@ -10,7 +10,6 @@ using Brineria.UI.uGUI;
 using Project.Game.UI.uGUI.Windows.HUD.CharWidgets;
 using BRARIMEX;
 using BRARIMEX.Utility;
-using BRARIMEX.Utility.Actions;
 using UnityEngine;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Windows.WorldMap;

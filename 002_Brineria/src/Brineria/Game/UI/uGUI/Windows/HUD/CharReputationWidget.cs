@@ -10,7 +10,6 @@ using Brineria.Game.UI.uGUI.Windows.WorldMap;
 using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.UI;
-using Moana.Utility;
 using Project.Game.UI.uGUI.Windows.HUD.CharWidgets;
 using BRARIMEX;
 using BRARIMEX.Utility;

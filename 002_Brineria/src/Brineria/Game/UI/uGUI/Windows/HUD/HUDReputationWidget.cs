@@ -5,8 +5,6 @@ using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.UIComponents;
-using Brineria.Variables;
 using Promises;
 using BRARIMEX.Collections;
 using BRARIMEX.Utility;

@@ -13,7 +13,6 @@ using actions = Brineria.Game.UIAction;
 
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.Game.UI.uGUI.Windows.Offers;
-using Project.Game.Tutorial;
 using Brineria.Game.UI.uGUI.Windows.HUD;
 using Project.Game.UI.uGUI.Windows.HUD;
 using Brineria.Game.UI.Symbols;

@@ -4,7 +4,6 @@ using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.Variables;
 using UnityEngine;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Offers;

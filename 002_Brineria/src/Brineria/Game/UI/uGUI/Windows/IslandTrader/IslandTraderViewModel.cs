@@ -1,8 +1,6 @@
 namespace Brineria.Game.UI.uGUI.Windows.IslandTrader;
 
 using System;
-using BRARIMEX.Commands;
-using Domain.GameSummary.Gameplay.Commerce;
 using Game.Commands;
 using Game.Trades;
 

@@ -1,6 +1,5 @@
 namespace Brineria.Game.UI.uGUI.Windows.IslandTrader;
 
-using Domain.GameSummary.Gameplay.Commerce;
 
 
 /// <summary>

@@ -1,7 +1,6 @@
 namespace Brineria.Game.UI.uGUI.Windows.IslandTrader
 {
     using System;
-    using Domain.GameSummary.Gameplay.Commerce;
     using BRARIMEX.Collections;
 
     public static class PlayerTraderTradeExt

@@ -5,7 +5,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Levelup
 	using System.Collections.Generic;
 	using BRARIMEX.Collections;
 	using Brineria.Game.UI.uGUI.Windows.Store;
-	using Brineria.Game.UI.uGUI.Windows.NewDailyBonus;
     /// <summary>
     /// Builds the level-up data. It also acts as the comparer that sorts rewards and unlocked items
     /// by descending weight.

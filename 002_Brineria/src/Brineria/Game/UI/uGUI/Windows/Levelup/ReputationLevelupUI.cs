@@ -1,13 +1,10 @@
 using Brineria.Automation;
 using Brineria.Game.Controllers;
-using Brineria.Game.Services;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Project.Game.Storied;
 using Project.Game.UI.uGUI.Controllers;
 using Project.Game.UI.uGUI.Windows.HUD;
-using Tickets;
 using BRARIMEX;
 
 namespace Brineria.Game.UI.uGUI.Windows.Levelup

@@ -3,7 +3,6 @@ using Brineria.Game.UI.uGUI.Elements;
 using Brineria.MVCS;
 using Brineria.UI;
 using Project.Game.UI.uGUI.Controllers;
-using Project.Game.UI.uGUI.Elements.LinksStores;
 using BRARIMEX;
 using BRARIMEX.Utility;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 namespace Brineria.Game.UI.uGUI.Windows.OceanFest
 {
     using Brineria.Game.Jobs;
-    using Brineria.Game.UI.Symbols.Extensions;
     using Brineria.Game.UI.Symbols;
     using Brineria.Game.UI.Windows.MauiChallenge;
     using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;

@@ -2,15 +2,12 @@ using Brineria.Automation;
 using Brineria.Game.Commands;
 using Brineria.Game.Controllers;
 using Brineria.Game.IAP;
-using Brineria.Game.Services;
-using Brineria.Game.Storied;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
-using Tickets;
 using BRARIMEX;
 using BRARIMEX.Utility;
 

@@ -3,7 +3,6 @@ using Brineria.Game.Routing;
 using Brineria.Game.UI.uGUI.Windows.Expand.Storage;
 using Brineria.UI.uGUI;
 using Project.Game.Commands;
-using Project.Game.Routing;
 using System;
 using BRARIMEX;
 using BRARIMEX.Collections;

@@ -12,7 +12,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
     using BRARIMEX.Collections;
     using BRARIMEX.Data;
     using BRARIMEX.Extensions;
-    using BRARIMEX.Json;
     using BRARIMEX.Utility;
     using Brineria.ResourceSystem;
     using Brineria.Game.Commands;
@@ -20,8 +19,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
     using Brineria.UI.uGUI;
     using Brineria.Game.UI.Data;
     using Brineria.Game.UI.uGUI.Windows.HUD;
-    using Upsight;
-    using BRARIMEX.Osiris;
     using Brineria.Game.Automation;
     using Brineria.Automation;
     using uGUIEventListener = Brineria.UI.uGUI.uGUIEventListener;

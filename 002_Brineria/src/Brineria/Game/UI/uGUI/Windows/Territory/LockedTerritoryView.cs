@@ -6,7 +6,6 @@ using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Automation;
 using BRARIMEX.Utility;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using Brineria.Game.UI.Symbols;
-using Brineria.Game.UI.uGUI.UIComponents.States;
-using Brineria.Game.UI.uGUI.UIComponents.States.Collections;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.UIComponents;
-using Brineria.Game.UI.uGUI.Windows.View.Items;
 using Brineria.UI;
 using BRARIMEX;
 using BRARIMEX.Utility;

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.System.Automation;
 using BRARIMEX.Utility;
 using UnityEngine;
 using System.Collections;

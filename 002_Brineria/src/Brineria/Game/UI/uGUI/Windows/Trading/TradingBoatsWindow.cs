@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.UIComponents;
-using Brineria.Game.UI.Configs.S_;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.Game.UI.Symbols;
 using Brineria.UI;

@@ -3,8 +3,6 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     using Brineria.Collections;
     using Brineria.MVCS;
     using Brineria.UI;
-    using Brineria.UI.uGUI.Controllers;
-    using Brineria.UI.WindowSystem;
     using System;
     using System.Reactive.Disposables;
     using BRARIMEX.Collections;
@@ -15,15 +13,12 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     using Brineria.UI.uGUI;
     using BRARIMEX;
     using Brineria.Automation;
-    using Brineria.Automation.UnitAction;
+    using static Brineria.Automation.UnitAction;
     using Brineria.Motion;
-    using Brineria.UI.uGUI.Windows.Levelup;
-    using Brineria.UI.Sound;
     using BRARIMEX.Serialization;
     using Brineria.Game.Commands;
     using Brineria.Game.UI.uGUI.Windows.WorldMap;
     using Brineria.Game.UI.Windows;
-    using Brineria.UI.uGUI.Windows.Modal;
 
     /// <summary>
     /// Reputation bar that receives flying resources; it counts the incoming amounts locally so the

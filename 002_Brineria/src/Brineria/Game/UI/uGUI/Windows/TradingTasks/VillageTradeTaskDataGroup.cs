@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Brineria.Game.Services;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.MVCS;

@@ -1,4 +1,3 @@
-using Brineria.Game.Services;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Elements;

@@ -8,12 +8,9 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     using Brineria.ResourceSystem;
     using Brineria.UI;
     using Brineria.UI.uGUI;
-    using Brineria.UI.uGUI.Controllers;
-    using Brineria.UI.uGUI.Windows.Modal;
-    using Brineria.UI.WindowSystem;
     using Brineria.Game.Trades;
     using Brineria.Automation;
-    using Brineria.Automation.UnitAction;
+    using static Brineria.Automation.UnitAction;
     using System;
     using System.Reactive.Disposables;
     using BRARIMEX;
@@ -21,7 +18,6 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     using BRARIMEX.Extensions;
     using UnityEngine;
     using System.Collections.Generic;
-    using Brineria.UI.uGUI.Windows.Trading;
 
     /// <summary>
     /// Village trade task window; it tracks the selection and a queue lock held while the sale

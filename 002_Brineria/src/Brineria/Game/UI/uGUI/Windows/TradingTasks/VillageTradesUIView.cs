@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Elements;
-using Brineria.Game.UI.uGUI.Windows.MessageBoxes;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;

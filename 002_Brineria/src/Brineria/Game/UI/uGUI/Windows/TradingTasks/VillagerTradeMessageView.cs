@@ -4,7 +4,6 @@ using Brineria.UI;
 using BRARIMEX.Utility;
 using UnityEngine;
 using Project.Game.UI.uGUI.Controllers;
-using Brineria.Game.Services;
 
 namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
 {

@@ -1,20 +1,12 @@
 namespace Brineria.Game.UI.uGUI.Windows.WorldMap
 {
     using System;
-    using Brineria.Game.Bonuses;
-    using Brineria.Game.BussinessLogic;
-    using Brineria.Game.BussinessLogic.Trading;
-    using Brineria.Game.Traders;
     using Brineria.Game.UI.Symbols;
-    using Brineria.Game.UI.uGUI.Windows.Contracts;
-    using Brineria.Game.UI.uGUI.Windows.Contracts.Elements;
     using Brineria.Game.UI.uGUI.Windows.WorldMap.Elements;
-    using Brineria.Settings.Traders;
     using ResourceSystem;
     using BRARIMEX.Utility;
     using UI;
     using UnityEngine;
-    using TutorialTasks;
 
     /// <summary>
     /// Popup for a map part: the available state when mapPartData.isAvailable is true, the locked

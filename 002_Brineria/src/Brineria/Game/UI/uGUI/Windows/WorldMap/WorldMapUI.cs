@@ -3,18 +3,13 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap
     using System;
     using Brineria.Automation;
     using Brineria.Game.Automation;
-    using Brineria.Game.BussinessLogic;
     using Brineria.Game.Controllers;
-    using Brineria.Game.Traders;
     using Brineria.Game.UI.uGUI.Controllers;
     using Brineria.Game.UI.uGUI.Windows.WorldMap.Elements;
-    using Settings;
     using BRARIMEX.Utility;
     using UI;
     using UnityEngine;
     using UnityEngine.UI;
-    using Wallet;
-    using Brineria.Game.Traders.UI;
 
     /// <summary>
     /// Mediator for the world map window: it routes map and popup clicks to the model and drives

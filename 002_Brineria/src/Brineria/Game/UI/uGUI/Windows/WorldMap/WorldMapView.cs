@@ -2,12 +2,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap
 {
     using System;
     using System.Collections.Generic;
-    using Brineria.Game.BussinessLogic;
-    using Brineria.Game.BussinessLogic.Trading;
-    using Brineria.Game.Services;
-    using Brineria.Game.Traders;
     using Brineria.Game.UI.Symbols;
-    using Brineria.Game.UI.uGUI.Windows.Contracts;
     using Brineria.Game.UI.uGUI.Windows.WorldMap.Elements;
     using ResourceSystem;
     using UI;

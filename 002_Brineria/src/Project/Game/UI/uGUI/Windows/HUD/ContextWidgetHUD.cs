@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brineria;
-using Moana.Common;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
@@ -12,12 +11,9 @@ using Brineria.Game.UI.uGUI.Windows.Collections;
 using Brineria.Game.UI.uGUI.Windows.HUD;
 using Brineria.Game.UI.Symbols;
 using Brineria.UI;
-using Moana.Utility;
 using BRARIMEX;
-using BRARIMEX.Account;
 using BRARIMEX.Utility;
 using Brineria.MVCS;
-using Brineria.Game.Localization;
 
 
 namespace Project.Game.UI.uGUI.Windows.HUD

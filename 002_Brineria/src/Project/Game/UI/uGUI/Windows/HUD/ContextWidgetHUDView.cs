@@ -8,7 +8,6 @@ using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Brineria.Game.UI.Symbols;
 using CollectionReadyEventWidget = Project.Game.UI.uGUI.Windows.HUD.Events.CollectionReadyEventWidget;
 using AchievementsNotifier = Brineria.Game.UI.uGUI.Windows.Collections.AchievementsNotifier;
-using Brineria.Game.GameCore;
 
 namespace Project.Game.UI.uGUI.Windows.HUD
 {

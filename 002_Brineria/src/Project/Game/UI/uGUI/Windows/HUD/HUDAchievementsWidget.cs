@@ -3,7 +3,6 @@ using Brineria.Automation;
 using Brineria.Game;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Windows.Achievements;
-using Brineria.Game.UI.uGUI.Windows.Quest;
 using Brineria.MVCS;
 
 using Brineria.UI;

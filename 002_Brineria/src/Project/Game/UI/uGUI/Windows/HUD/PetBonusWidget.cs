@@ -3,7 +3,6 @@ using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
-using BRARIMEX.EventList.Unity;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;

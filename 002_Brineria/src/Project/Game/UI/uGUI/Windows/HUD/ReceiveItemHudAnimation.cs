@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Brineria.UI.uGUI;
-using Brineria.Game.UI.uGUI.Windows.Inventory;
 using Promises;
 using BRARIMEX;
 

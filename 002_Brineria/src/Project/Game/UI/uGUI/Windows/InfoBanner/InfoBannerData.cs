@@ -1,15 +1,9 @@
 using System;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Tween;
 using UnityEngine;
 using Brineria.UI;
-using Moana.Resources;
-using Moana.CommandsSystem;
 using Brineria.Game.Commands;
-using Brineria.Game.Audio;
-using Brineria.Game.Cor;
-using Moana.Tickets;
 
 namespace Project.Game.UI.uGUI.Windows.InfoBanner {
     /// <summary>

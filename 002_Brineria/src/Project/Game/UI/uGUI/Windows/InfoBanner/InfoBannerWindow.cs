@@ -1,10 +1,6 @@
-using Assets.Project.Game.Ticker;
-using Brineria.Game.Audio;
 using Brineria.Game.UI.Symbols;
 using Brineria.MVCS;
-using Moana.Resources;
 using Brineria.UI;
-using Project.UI.Symbols.Animations;
 using UnityEngine;
 
 namespace Project.Game.UI.uGUI.Windows.InfoBanner {

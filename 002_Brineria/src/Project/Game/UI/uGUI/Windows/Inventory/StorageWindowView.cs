@@ -2,13 +2,8 @@ using Brineria.UI.uGUI;
 using UI = Brineria.UI.uGUI.Elements;
 using UnityEngine.UI;
 using Brineria.UI;
-using Brineria.UI.uGUI.Tween;
-using Brineria.Game.Cor;
-using Brineria.Game.Cor.Types;
 using Brineria.Game.UI.uGUI.Elements;
-using Moana.Serialization.Data;
 using TMPro;
-using Project.UI.Symbols.Animations;
 using Project.Game.UI.uGUI.Elements;
 
 namespace Project.Game.UI.uGUI.Windows.Inventory {

@@ -13,7 +13,6 @@ using Project.Game.UI.uGUI.Elements;
 
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Extension;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Project.Game.UI.uGUI.Elements;
 using Brineria.Game;
-using Brineria.Game.Shells;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Controllers;
@@ -9,8 +8,6 @@ using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using BRARIMEX.Collections;
-using BRARIMEX.Extension;
-using BRARIMEX.Pino;
 using UnityEngine.UI;
 using Brineria.Game.UI.uGUI.Windows;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 
-using Moana.Tickets;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.Game;

@@ -1,14 +1,9 @@
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.Game.UI.uGUI.Windows.Collection;
-using Brineria.Game.UI.uGUI.Windows.Collection.Collectibles;
 using Brineria.Game.UI.uGUI.Windows.WorldMap;
-using Brineria.Game.UI.uGUI.Windows.WorldMap.PartyMember;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using BRARIMEX.Extension;
-using BRARIMEX.Signals;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.Events;

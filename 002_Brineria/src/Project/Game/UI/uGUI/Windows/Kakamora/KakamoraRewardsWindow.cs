@@ -4,7 +4,6 @@ using DG.Tweening;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 
-using Moana.Tickets;
 using Brineria.MVCS;
 using Brineria.Game;
 using Brineria.Game.Commands;

@@ -18,7 +18,6 @@ using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.UIComponents;
 
-using Brineria.Game.Windows.Events.UI.TimeControl;
 
 using Brineria.Game.UI.Windows.MauiChallenge;
 

@@ -1,4 +1,3 @@
-using Brineria.Game.Windows.Events.UI.TimeControl;
 using Brineria.MVCS;
 using Brineria.Game;
 using Brineria.Game.UI;

@@ -10,19 +10,14 @@ using Brineria.MVCS;
 using Brineria.UI.uGUI;
 using Brineria.ResourceSystem;
 using Brineria.Game.Controllers;
-using Brineria.Game.Controllers.uGUI;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.Game.UI.Windows.MauiChallenge;
 using Brineria.Game.Commands;
-using Brineria.Game.Games;
-using Brineria.Game.Games.CoCo;
-using P31;
 using BRARIMEX.Utility;
 using Project.Game.UI.uGUI.Elements;
-using Project.Game.UI.uGUI.Windows.GoalProgress;
 using Project.Game.UI.uGUI.Windows.MauiChallenge;
 
 namespace Project.Game.UI.uGUI.Windows.MauiChallenge

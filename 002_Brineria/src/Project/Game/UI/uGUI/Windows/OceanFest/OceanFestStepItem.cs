@@ -1,5 +1,4 @@
 using Brineria.Game;
-using Brineria.Game.Ocean;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.UI;
 using BRARIMEX.Utility;

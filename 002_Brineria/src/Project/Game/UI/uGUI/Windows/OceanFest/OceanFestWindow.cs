@@ -5,8 +5,6 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using System.Reactive.Disposables;
 	using Brineria;
 	using Brineria.Collections;
-	using Moana.Editor.PrefabGenerator;
-	using Moana.Figure;
 	using Brineria.Game;
 	using Brineria.Game.Controllers;
 	using Brineria.Game.Jobs;
@@ -14,16 +12,12 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using Brineria.Game.UI.uGUI.Controllers;
 	using Brineria.MVCS;
 	using Brineria.ResourceSystem;
-	using Moana.Tickets;
 	using Brineria.UI;
-	using Brineria.UI.WindowSystem;
 	using Brineria.UI.uGUI;
 	using Project.Game.UI.uGUI.Elements;
 	using Project.Game.UI.uGUI.Windows;
 	using Project.Game.UI.uGUI.Windows.HUD;
 	using Project.Game.UI.uGUI.Windows.RewardSplash;
-	using Project.Game.UI.uGUI.Windows.WorldMap;
-	using Project.UI.uGUI.Elements.InfoWidget;
 	using BRARIMEX;
 	using BRARIMEX.Collections;
 	using UnityEngine;

@@ -1,9 +1,6 @@
 namespace Project.Game.UI.uGUI.Windows.OceanFest
 {
 	using Brineria;
-	using Moana.Editor.PrefabGenerator;
-	using Moana.Figure;
-	using Moana.Figure.Extra;
 	using Brineria.Game;
 	using Brineria.Game.Jobs;
 	using Brineria.Game.UI;
@@ -14,7 +11,6 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using Brineria.UI;
 	using Brineria.UI.uGUI;
 	using Brineria.UI.uGUI.Elements;
-	using Project.Game.UI.uGUI.Windows.WorldMap;
 	using BRARIMEX;
 	using BRARIMEX.Collections;
 	using UnityEngine;

@@ -4,7 +4,6 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.UIComponents;
-using Brineria.Game.UI.uGUI.Windows.ContextMenu;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;

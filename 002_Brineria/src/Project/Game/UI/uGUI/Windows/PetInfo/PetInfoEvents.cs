@@ -1,5 +1,4 @@
 using Brineria.Game;
-using Moana.GC;
 using Brineria.MVCS;
 using BRARIMEX.Collections;
 

@@ -8,7 +8,6 @@ using Brineria.UI;
 using Brineria.UI.uGUI;
 using Project.Game.UI.uGUI.Elements;
 using BRARIMEX;
-using BRARIMEX.MiniJSON;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Brineria.Game;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows.Shared;
-using Brineria.Game.UI.uGUI.Windows.StarChartViewer;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
 

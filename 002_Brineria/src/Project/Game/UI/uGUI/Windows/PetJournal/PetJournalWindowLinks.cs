@@ -1,8 +1,5 @@
 using System;
 using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Abstract;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Product;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Engangement;
 
 namespace Project.Game.UI.uGUI.Windows.PetJournal
 {

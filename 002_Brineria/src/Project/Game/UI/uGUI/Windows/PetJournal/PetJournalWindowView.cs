@@ -2,24 +2,18 @@ using Brineria;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.Game.UI.uGUI.UIComponents;
-using Brineria.Game.UI.uGUI.Windows.Picnic;
 using System;
 using System.Linq;
 using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Abstract;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Product;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Engangement;
 using Brineria.Game.UI.uGUI;
 using UnityEngine;
 using Brineria.MVCS;
-using Moana.Events;
 using Brineria.UI;
 using BRARIMEX.Utility;
 using BRARIMEX;
 using Brineria.Game;
 using Brineria.Game.UI;
 using UnityEngine.EventSystems;
-using Project.Game.UI.uGUI.Windows.Store;
 
 namespace Project.Game.UI.uGUI.Windows.PetJournal
 {

@@ -9,7 +9,7 @@ using Project.Game.UI.uGUI.Windows.RewardSplash;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using BRARIMEX.EventList;
+using static BRARIMEX.EventList;
 
 namespace Assets.Project.Game.UI.uGUI.Windows.NotificationsWindow
 {

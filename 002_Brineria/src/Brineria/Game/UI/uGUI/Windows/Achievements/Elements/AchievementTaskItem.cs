@@ -6,7 +6,6 @@ using BRARIMEX.Collections;
 using Brineria.UI;
 using Brineria.Game.Controllers;
 using Brineria.Game.Data;
-using Brineria.Game.Data.Const;
 using Brineria.ResourceSystem;
 using UnityEngine;
 

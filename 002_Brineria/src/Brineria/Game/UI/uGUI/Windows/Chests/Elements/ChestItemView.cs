@@ -1,7 +1,6 @@
 using System;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.UIComponents;
-using Brineria.Game.UI.uGUI.Windows.TimeControl;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using Brineria.UI;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace Brineria.Game.UI.uGUI.Windows.Chests.Elements
 {

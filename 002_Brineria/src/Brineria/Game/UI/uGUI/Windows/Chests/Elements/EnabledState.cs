@@ -1,6 +1,5 @@
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI;
-using Brineria.Game.UI.uGUI.Windows.TimeControl;
 using Brineria.Game.UI.Windows.TimeControl;
 using Brineria.ResourceSystem;
 using Brineria.UI;

@@ -1,5 +1,4 @@
 using Brineria.MVCS;
-using Brineria.UI.uGUI.Cursor;
 
 using TMPro;
 

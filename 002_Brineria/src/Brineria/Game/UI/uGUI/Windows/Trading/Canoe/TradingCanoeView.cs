@@ -1,9 +1,7 @@
 using System;
-using Brineria.Game.UI.uGUI.Windows.Checkout;
 using Brineria.Game.UI.uGUI.Windows.Trading.Canoe.Elements;
 using Brineria.MVCS;
 using Brineria.UI;
-using Brineria.UI.uGUI.uGUIElement;
 using BRARIMEX.Collections;
 using UnityEngine;
 

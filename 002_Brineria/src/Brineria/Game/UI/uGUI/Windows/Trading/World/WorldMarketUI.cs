@@ -3,11 +3,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World
     using System;
     using System.Reactive.Disposables;
     using Brineria.Game.Commands;
-    using Brineria.Game.Commands.Transactions;
     using Brineria.Game.Trades;
     using Brineria.Game.UI.uGUI.Windows.Trading.World.Elements;
     using Brineria.MVCS;
-    using Brineria.UI.uGUI.Controllers;
     using BRARIMEX;
     using Brineria.UI;
     using BRARIMEX.Serialization;

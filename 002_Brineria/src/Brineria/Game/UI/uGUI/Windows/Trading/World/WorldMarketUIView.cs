@@ -3,13 +3,11 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World
     using System;
     using Brineria.Collections;
     using Brineria.Game.UI.Symbols;
-    using Brineria.Game.UI.uGUI.Windows.Symbols.Experiments;
     using Brineria.Game.UI.uGUI.Windows.Trading.World.Elements;
     using Brineria.MVCS;
     using Brineria.UI;
     using Brineria.UI.uGUI;
     using BRARIMEX.Collections;
-    using Brineria.UI.IK;
 
     /// <summary>
     /// The market view; the refresh countdown text is redrawn every frame from the stored contract.

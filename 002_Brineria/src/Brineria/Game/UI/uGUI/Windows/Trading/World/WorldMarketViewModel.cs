@@ -1,10 +1,8 @@
 namespace Brineria.Game.UI.uGUI.Windows.Trading.World
 {
     using BRARIMEX.Collections;
-    using BRARIMEX.TimeProviding;
     using System.Collections.Generic;
     using System;
-    using UI.Text;
     using UnityEngine;
     using Brineria.Game.Trades;
 

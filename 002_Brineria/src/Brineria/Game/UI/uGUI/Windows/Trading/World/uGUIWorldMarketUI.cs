@@ -1,11 +1,9 @@
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.Trading.World.Elements;
-using Brineria.Game.UI.uGUI.Windows.WorldMap.Details;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Windows;
 using BRARIMEX.Serialization;
 using System.Reactive.Disposables;
 using UnityEngine;

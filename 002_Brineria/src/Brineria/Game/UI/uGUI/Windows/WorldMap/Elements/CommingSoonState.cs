@@ -2,7 +2,6 @@ using System;
 using Brineria.Game.UI.Symbols;
 using Brineria.MVCS;
 using Brineria.UI;
-using Project.Game.UI.uGUI.Common;
 using BRARIMEX.Utility;
 
 namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements {

@@ -1,8 +1,6 @@
 namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements
 {
-    using Contracts.Elements;
     using Brineria.Game.UI.Symbols;
-    using Brineria.Presenters.WindowsPresenters.ClanWindow;
     using ResourceSystem;
     using BRARIMEX.Utility;
     using UI;

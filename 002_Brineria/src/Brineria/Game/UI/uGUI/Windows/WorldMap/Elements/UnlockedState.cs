@@ -1,15 +1,11 @@
 namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements
 {
-    using Contracts.Elements;
-    using Brineria.Game.BussinessLogic.Trading;
-    using Brineria.Game.Traders;
     using Brineria.Game.UI.Symbols;
     using ResourceSystem;
     using BRARIMEX.Utility;
     using UI;
     using UnityEngine.UI;
     using Brineria.Game.UI.uGUI.Elements;
-    using TutorialTasks;
 
     /// <summary>
     /// Popup content for an available island: buy or unlock when not owned, visit when bought, with

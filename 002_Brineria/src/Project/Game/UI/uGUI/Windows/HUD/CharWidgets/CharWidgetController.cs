@@ -5,9 +5,7 @@ using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
 using Brineria.Game.UI.uGUI.Windows.HUD;
 using Brineria.MVCS;
-using Moana.Tools;
 using Brineria.UI;
-using Moana.Utility;
 using BRARIMEX.Collections;
 
 

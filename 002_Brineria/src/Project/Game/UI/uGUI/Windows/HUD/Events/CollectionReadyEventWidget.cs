@@ -5,11 +5,9 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Events
     using Brineria;
     using Brineria.Game;
     using Brineria.Game.Commands;
-    using Brineria.Game.Symbols;
     using Brineria.Game.Trades;
     using Brineria.Game.UI;
     using Brineria.Game.UI.Symbols;
-    using Brineria.Game.UI.Tools;
     using Brineria.MVCS;
     using Brineria.ResourceSystem;
     using Brineria.UI;

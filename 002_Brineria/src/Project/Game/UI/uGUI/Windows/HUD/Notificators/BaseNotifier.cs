@@ -1,10 +1,8 @@
-using Binding;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Game;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Symbols;
-using Moana.Macro;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Project.Game.UI.uGUI.Elements;

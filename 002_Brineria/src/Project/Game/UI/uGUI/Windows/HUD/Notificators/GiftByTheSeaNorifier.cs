@@ -1,4 +1,3 @@
-using Binding;
 using Brineria;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
@@ -11,9 +10,7 @@ using Brineria.Game.UI.Symbols;
 using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.OceanFest;
 using System;
-using Brineria.UI.uGUI.Elements.Symbols.Tooltips;
 using Brineria.UI.uGUI;
-using Project.Behaviors;
 using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD;
 using BRARIMEX.Utility;

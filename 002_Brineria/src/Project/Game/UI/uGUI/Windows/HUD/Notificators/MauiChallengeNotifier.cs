@@ -1,25 +1,18 @@
-using Binding;
 using Brineria;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Game;
 using Brineria.Game.UI;
-using Brineria.Game.UI.uGUI.Windows.CapitalView.TileButtonWindow;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
-using Brineria.Game.UI.uGUI.Windows.Tutorial;
 using Brineria.Game.UI.uGUI.Windows.WorldMap;
 using Brineria.Game.UI.Symbols;
 using Brineria.UI;
-using Brineria.Game.UI.uGUI.Windows.Base;
 using Brineria.Game.UI.Windows.MauiChallenge;
-using Brineria.UI.uGUI.Elements.Symbols.Tooltips;
 using Brineria.UI.uGUI;
-using Project.Behaviors;
 using Project.Game.Commands;
 using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD;
 using BRARIMEX;
-using BRARIMEX.Cartography;
 using BRARIMEX.Utility;
 using TextService = Brineria.Game.TextService;
 

@@ -1,10 +1,8 @@
-using Binding;
 using Brineria.MVCS;
 using Brineria.Game;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Symbols;
 using Brineria.UI;
-using Brineria.UI.uGUI.Elements.Symbols.Tooltips;
 using Brineria.UI.uGUI;
 using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD;

@@ -1,15 +1,10 @@
-using Brineria.Game.Cor;
 using Brineria.UI;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Controllers;
-using Brineria.UI.uGUI.Tween;
-using Brineria.Game.Services;
 using System;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.Windows;
-using Moana.Resource.Locale;
 using Project.Game.UI.uGUI.Windows.Inventory.View;
 
 namespace Project.Game.UI.uGUI.Windows.Inventory.View {

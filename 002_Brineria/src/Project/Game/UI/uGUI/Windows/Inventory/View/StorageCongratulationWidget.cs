@@ -1,7 +1,4 @@
-using Brineria.Game.Cor;
 using Brineria.Game.UI.Data;
-using Moana.Services;
-using Moana.Serialization.Data;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI.Symbols;

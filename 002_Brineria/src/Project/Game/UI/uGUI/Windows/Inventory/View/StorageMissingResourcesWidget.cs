@@ -1,13 +1,8 @@
-using Moana.Cor;
-using Brineria.Game.Cor;
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Tween;
-using Brineria.Game.Cor.Types;
-using Moana.Services;
 using Brineria.Game.UI.Symbols;
 
 

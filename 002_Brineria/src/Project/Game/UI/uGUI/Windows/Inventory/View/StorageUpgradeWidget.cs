@@ -1,14 +1,8 @@
-using Brineria.Game.Cor;
-using Brineria.Game.Cor.Types;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.MVCS;
-using Moana.Serialization.Data;
-using Moana.Services;
-using Moana.Tickets.Data.Extensions;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Tween;
 using Brineria.Game.UI.Symbols;
 
 namespace Project.Game.UI.uGUI.Windows.Inventory.View {

@@ -1,5 +1,4 @@
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
-using Brineria.UI.Components;
 using Brineria.Game.UI.uGUI.UIComponents;
 
 namespace Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements

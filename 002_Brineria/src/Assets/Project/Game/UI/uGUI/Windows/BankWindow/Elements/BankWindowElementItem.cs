@@ -4,7 +4,6 @@ using Brineria.Game.UI.Data;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.ResourceSystem;
-using Moana.Unity;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX.Utility;

@@ -3,7 +3,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
     using MVCS;
     using Brineria.Game.UI.Symbols;
     using Brineria.Game.UI.uGUI.Elements;
-    using Brineria.Game.UI.uGUI.Extension;
     using Brineria.Game.UI.uGUI.UIComponents;
     using ResourceSystem;
     using BRARIMEX.Utility;

@@ -4,7 +4,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
     using MVCS;
     using UnityEngine;
     using Brineria.Game.UI.uGUI.UIComponents;
-    using SignalSystem;
 
     /// <summary>
     /// Lists the offers and makes every item view a tab, so only one offer shows as selected at a
