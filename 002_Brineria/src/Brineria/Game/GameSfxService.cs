@@ -1,4 +1,3 @@
-using Brineria.Game.Native;
 using System;
 using Brineria.MVCS;
 using BRARIMEX;
