@@ -20,7 +20,7 @@ namespace Brineria.MVCS
 
 		public static void Emit(this EventTemplate template)
 		{
-			Domain domain = Domain.App;
+			var domain = Domain.App;
 			if (domain == null) return;
 			((IEventDispatcher)domain).Dispatch(template.key, null, DispatchPolicy.Hierarchy);
 		}
@@ -28,14 +28,14 @@ namespace Brineria.MVCS
 		// Single arg
 		public static void Emit<T>(this EventTemplate<T> template)
 		{
-			Domain domain = Domain.App;
+			var domain = Domain.App;
 			if (domain == null) return;
 			((IEventDispatcher)domain).Dispatch(template.key, null, DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit<T>(this EventTemplate<T> template, T x)
 		{
-			Domain domain = Domain.App;
+			var domain = Domain.App;
 			if (domain == null) return;
             ((IEventDispatcher)domain).Dispatch(template.key, Box<T>.Get(x), DispatchPolicy.Hierarchy);
 		}
@@ -55,14 +55,14 @@ namespace Brineria.MVCS
 		// Two arg
 		public static void Emit<T1, T2>(this EventTemplate<T1, T2> template)
 		{
-			Domain domain = Domain.App;
+			var domain = Domain.App;
 			if (domain == null) return;
 			((IEventDispatcher)domain).Dispatch(template.key, null, DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit<T1, T2>(this EventTemplate<T1, T2> template, T1 v1)
 		{
-			Domain domain = Domain.App;
+			var domain = Domain.App;
 			if (domain == null) return;
 			// Two-argument payloads travel as a pack object under EventVariant.V1 and V2, so
 			// handlers read them by those keys rather than as Box<T>.
@@ -76,7 +76,7 @@ namespace Brineria.MVCS
 
 		public static void Emit<T1, T2>(this EventTemplate<T1, T2> template, T1 v1, T2 v2)
 		{
-			Domain domain = Domain.App;
+			var domain = Domain.App;
 			if (domain == null) return;
 			// The pack is disposed when the using block ends, right after Dispatch returns;
 			// handlers must not keep a reference to it.
