@@ -1,5 +1,4 @@
 using Behave.Runtime;
-using Behave.Debugging;
 /// <summary>
 /// Default agent for the behaviour trees. Every action gets an Init, a Tick and a Reset hook, and
 /// all of them succeed or do nothing until a subclass overrides them. The class is abstract, so a

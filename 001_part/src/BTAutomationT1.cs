@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BLAutomation;
+using static BLAutomation;
 using Behave.Runtime;
 
 public class BTAutomationT1 : Behave.Runtime.Tree
@@ -192,16 +192,16 @@ public class BTAutomationT1 : Behave.Runtime.Tree
                 {
                     if (this.AIFSelectRandomCollectContract != null)
                         ret = (Behave.Runtime.BehaveResult)this.AIFSelectRandomCollectContract(sender);
-                    else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                        ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).InitSelectRandomCollectContractAction(sender);
+                    else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                        ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).InitSelectRandomCollectContractAction(sender);
 
                     if (ret == Behave.Runtime.BehaveResult.Failure)
                         break;
                 }
                 if (this.ATFSelectRandomCollectContract != null)
                     ret = (Behave.Runtime.BehaveResult)this.ATFSelectRandomCollectContract(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).TickSelectRandomCollectContractAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).TickSelectRandomCollectContractAction(sender);
                 else
                     ret = (Behave.Runtime.BehaveResult)sender.ActiveAgent.Tick(sender);
                 break;
@@ -210,16 +210,16 @@ public class BTAutomationT1 : Behave.Runtime.Tree
                 {
                     if (this.AIFSelectVTCollectContract != null)
                         ret = (Behave.Runtime.BehaveResult)this.AIFSelectVTCollectContract(sender);
-                    else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                        ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).InitSelectVTCollectContractAction(sender);
+                    else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                        ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).InitSelectVTCollectContractAction(sender);
 
                     if (ret == Behave.Runtime.BehaveResult.Failure)
                         break;
                 }
                 if (this.ATFSelectVTCollectContract != null)
                     ret = (Behave.Runtime.BehaveResult)this.ATFSelectVTCollectContract(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).TickSelectVTCollectContractAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).TickSelectVTCollectContractAction(sender);
                 else
                     ret = (Behave.Runtime.BehaveResult)sender.ActiveAgent.Tick(sender);
                 break;
@@ -228,16 +228,16 @@ public class BTAutomationT1 : Behave.Runtime.Tree
                 {
                     if (this.AIFCanStoreItem != null)
                         ret = (Behave.Runtime.BehaveResult)this.AIFCanStoreItem(sender);
-                    else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                        ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).InitCanStoreItemAction(sender);
+                    else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                        ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).InitCanStoreItemAction(sender);
 
                     if (ret == Behave.Runtime.BehaveResult.Failure)
                         break;
                 }
                 if (this.ATFCanStoreItem != null)
                     ret = (Behave.Runtime.BehaveResult)this.ATFCanStoreItem(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).TickCanStoreItemAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).TickCanStoreItemAction(sender);
                 else
                     ret = (Behave.Runtime.BehaveResult)sender.ActiveAgent.Tick(sender);
                 break;
@@ -246,16 +246,16 @@ public class BTAutomationT1 : Behave.Runtime.Tree
                 {
                     if (this.AIFHarvest != null)
                         ret = (Behave.Runtime.BehaveResult)this.AIFHarvest(sender);
-                    else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                        ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).InitHarvestAction(sender);
+                    else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                        ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).InitHarvestAction(sender);
 
                     if (ret == Behave.Runtime.BehaveResult.Failure)
                         break;
                 }
                 if (this.ATFHarvest != null)
                     ret = (Behave.Runtime.BehaveResult)this.ATFHarvest(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ret = (Behave.Runtime.BehaveResult)((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).TickHarvestAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ret = (Behave.Runtime.BehaveResult)((BAAutomation_BLAutomation)sender.ActiveAgent).TickHarvestAction(sender);
                 else
                     ret = (Behave.Runtime.BehaveResult)sender.ActiveAgent.Tick(sender);
                 break;
@@ -286,32 +286,32 @@ public class BTAutomationT1 : Behave.Runtime.Tree
             case 70:
                 if (this.ARFSelectRandomCollectContract != null)
                     this.ARFSelectRandomCollectContract(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).ResetSelectRandomCollectContractAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ((BAAutomation_BLAutomation)sender.ActiveAgent).ResetSelectRandomCollectContractAction(sender);
                 else
                     sender.ActiveAgent.Reset(sender);
                 break;
             case 72:
                 if (this.ARFSelectVTCollectContract != null)
                     this.ARFSelectVTCollectContract(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).ResetSelectVTCollectContractAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ((BAAutomation_BLAutomation)sender.ActiveAgent).ResetSelectVTCollectContractAction(sender);
                 else
                     sender.ActiveAgent.Reset(sender);
                 break;
             case 34:
                 if (this.ARFCanStoreItem != null)
                     this.ARFCanStoreItem(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).ResetCanStoreItemAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ((BAAutomation_BLAutomation)sender.ActiveAgent).ResetCanStoreItemAction(sender);
                 else
                     sender.ActiveAgent.Reset(sender);
                 break;
             case 43:
                 if (this.ARFHarvest != null)
                     this.ARFHarvest(sender);
-                else if (sender.ActiveAgent is BLAutomation.BAAutomation_BLAutomation)
-                    ((BLAutomation.BAAutomation_BLAutomation)sender.ActiveAgent).ResetHarvestAction(sender);
+                else if (sender.ActiveAgent is BAAutomation_BLAutomation)
+                    ((BAAutomation_BLAutomation)sender.ActiveAgent).ResetHarvestAction(sender);
                 else
                     sender.ActiveAgent.Reset(sender);
                 break;

@@ -1,6 +1,6 @@
 using System;
 using Behave.Runtime;
-using BLAutomation;
+using static BLAutomation;
 
 
 public class BTAutomationT11 : Tree {

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Behave.Runtime;
-using Behave.Engine;
-using Behave.Engine.Actions;
-using Behave.Engine.Components;
 
 /// <summary>
 /// Behaviour tree "ShouldStartContract". It is a sequence that runs action 79 and, if that

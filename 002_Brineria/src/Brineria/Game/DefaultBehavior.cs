@@ -22,7 +22,7 @@ namespace Brineria.Game
     /// place, or walks to a job waypoint that suits its trade and hands over to a job behaviour
     /// there.
     /// </summary>
-    public class DefaultBehavior : BAMoanaBehaviorCollection_BP, IBehaviorAgent
+    public class DefaultBehavior : BABrineriaBehaviorCollection_BP, IBehaviorAgent
     {
         [HideInInspector]
         public AutonomousBehaviorDescription description;

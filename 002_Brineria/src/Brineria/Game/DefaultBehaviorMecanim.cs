@@ -22,7 +22,7 @@ namespace Brineria.Game
     /// look-around animation when idle, and uses a movement sampler to decide whether to keep
     /// animating.
     /// </summary>
-    public class DefaultBehaviorMecanim : BAMoanaBehaviorCollection_BP, IBehaviorAgent
+    public class DefaultBehaviorMecanim : BABrineriaBehaviorCollection_BP, IBehaviorAgent
     {
         /// <summary>
         /// Although named per iteration, this value also caps both the pathfinding tries and the

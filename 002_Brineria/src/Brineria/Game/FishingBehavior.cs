@@ -20,7 +20,7 @@ namespace Brineria.Game
     /// Boat behaviour: it picks open water well away from shore, sails there, and fishes for 10
     /// seconds with an effect placed beside the boat.
     /// </summary>
-    public class FishingBehavior : BAMoanaBehaviorCollection_Fishing, IBehaviorAgent
+    public class FishingBehavior : BABrineriaBehaviorCollection_Fishing, IBehaviorAgent
     {
 		 private RuntimeNpc npc;
 

@@ -90,7 +90,7 @@ namespace Brineria.Game.AI
 			var retVal = new Behavior();
 			var fishingBehavior = new FishingBehavior();
 			retVal.agent = fishingBehavior;
-			retVal.behaviorTree = BLMoanaBehaviorCollection.InstantiateTree(BLMoanaBehaviorCollection.TreeType.FishingBehavior, fishingBehavior);
+			retVal.behaviorTree = BLBrineriaBehaviorCollection.InstantiateTree(BLBrineriaBehaviorCollection.TreeType.FishingBehavior, fishingBehavior);
 			fishingBehaviorDescription.behavior = retVal;
 
 			// The agent is initialized before the behavior is queued and applied, so it is ready

@@ -81,8 +81,8 @@ namespace Brineria.Game.BehaveAutomation
 
                 if (behaviorTree == null)
                 {
-                    behaviorTree = BLAutomation.InstantiateTree(BLAutomation.TreeType.MainLogic, this);
-                    behaviorTree.ActiveCollection = BLAutomation.InstantiateCollection(BLAutomation.CollectionType.VillageTrading);
+                    behaviorTree = BLAutomation.InstantiateTree(BLAutomation.TreeType.Simple, this);
+                    behaviorTree.ActiveCollection = BLAutomation.InstantiateCollection(BLAutomation.CollectionType.NewCollection1);
                 }
 
                 behaviorTree.Reset();
