@@ -7,7 +7,6 @@ namespace Brineria.Game
 
     using Brineria.Game.AI;
     using AI.Runtime;
-    using AI.Params;
 
     public static class AutonomyBehaviorFactory
 	{

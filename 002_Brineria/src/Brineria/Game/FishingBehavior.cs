@@ -2,7 +2,6 @@ using System;
 using Behave.Runtime;
 using CityBuilder.Buildings.Wrappers;
 using Brineria.Game.AI;
-using Brineria.Game.AI.AreaWorkSystem;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Jobs;
