@@ -2,10 +2,8 @@ using System;
 using Behave.Runtime;
 using CityBuilder.Buildings.Wrappers;
 using Brineria.Game.AI;
-using Brineria.Game.AI.AreaWorkSystem;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.AI.TrainingAreaSystem;
 using Brineria.Game.Jobs;
 using Promises;
 using BRARIMEX;
@@ -20,7 +18,7 @@ namespace Brineria.Game
     /// Boat behaviour: it picks open water well away from shore, sails there, and fishes for 10
     /// seconds with an effect placed beside the boat.
     /// </summary>
-    public class FishingBehavior : BAMoanaBehaviorCollection_Fishing, IBehaviorAgent
+    public class FishingBehavior : BABrineriaBehaviorCollection_Fishing, IBehaviorAgent
     {
 		 private RuntimeNpc npc;
 

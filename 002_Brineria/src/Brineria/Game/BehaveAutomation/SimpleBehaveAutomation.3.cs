@@ -4,32 +4,21 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Disposables;
 using Behave.Runtime;
-using CityBuilder.ActionManager;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Commerce;
 using CityBuilder.Managers;
-using CityBuilder.Placing;
-using JsonFx.Serialization;
 using Brineria.Automation;
-using Moana.Extensions;
 using Brineria.Game.AI;
 using Brineria.Game.Automation;
 using Brineria.Game.Commands;
 using Brineria.Game.CommerceAgentsUI;
-using Brineria.Game.Gameplay.Trades;
 using Brineria.Game.Jobs;
-using Brineria.Game.Market;
-using Brineria.Game.Services;
-using Brineria.Game.Settings;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Elements;
-using Brineria.Game.UI.uGUI.Windows.RewardSplash;
 using Brineria.Game.UI.uGUI.Windows.Store;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.Game.UI.uGUI.Windows.TradingTasks;
 using Promises;
-using Project.Game.UI.Map;
 using Project.Game.UI.uGUI.Windows.HUD;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
@@ -81,8 +70,8 @@ namespace Brineria.Game.BehaveAutomation
 
                 if (behaviorTree == null)
                 {
-                    behaviorTree = BLAutomation.InstantiateTree(BLAutomation.TreeType.MainLogic, this);
-                    behaviorTree.ActiveCollection = BLAutomation.InstantiateCollection(BLAutomation.CollectionType.VillageTrading);
+                    behaviorTree = BLAutomation.InstantiateTree(BLAutomation.TreeType.Simple, this);
+                    behaviorTree.ActiveCollection = BLAutomation.InstantiateCollection(BLAutomation.CollectionType.NewCollection1);
                 }
 
                 behaviorTree.Reset();

@@ -1,7 +1,6 @@
 using System;
 using Brineria.Game.UI.Symbols;
 using Project.Game.UI.uGUI.Windows.HUD;
-using Brineria.Game.UI.uGUI.Windows.Inventory;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Utility;
@@ -10,13 +9,6 @@ using UnityEngine.UI;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {
-    public enum CurrencyType
-    {
-        Money,
-        Coins,
-        MAX
-    }
-
     [Flags]
     public enum HudElements
     {
@@ -31,6 +23,7 @@ namespace Brineria.Game.UI.uGUI.Windows
         //no money from xp
         NoMFXBoost = 1 << 7,
         All = Coins | Money | ResourceBar | Exp,
+        PlayerValues = All,
         AllMinusCoins = All & ~Coins,
     }
 
