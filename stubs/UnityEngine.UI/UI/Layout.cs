@@ -1,4 +1,5 @@
 // Stand-in for Unity's UI package (UnityEngine.UI).
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -93,6 +94,10 @@ namespace UnityEngine.UI
 		[SerializeField]
 		protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
+		private Vector2 m_TotalMinSize = Vector2.zero;
+		private Vector2 m_TotalPreferredSize = Vector2.zero;
+		private Vector2 m_TotalFlexibleSize = Vector2.zero;
+
 		public RectOffset padding
 		{
 			get { return m_Padding; }
@@ -105,29 +110,92 @@ namespace UnityEngine.UI
 			set { m_ChildAlignment = value; }
 		}
 
+		protected RectTransform rectTransform
+		{
+			get { return transform as RectTransform; }
+		}
+
+		protected List<RectTransform> rectChildren
+		{
+			get
+			{
+				var children = new List<RectTransform>();
+				var t = transform;
+				for (var i = 0; i < t.childCount; i++)
+				{
+					var child = t.GetChild(i) as RectTransform;
+					if (child == null || !child.gameObject.activeInHierarchy)
+						continue;
+					var ignorer = child.GetComponent<LayoutElement>();
+					if (ignorer != null && ignorer.isActiveAndEnabled && ignorer.ignoreLayout)
+						continue;
+					children.Add(child);
+				}
+				return children;
+			}
+		}
+
 		public virtual void CalculateLayoutInputHorizontal()
 		{
 		}
 
 		public abstract void CalculateLayoutInputVertical();
 
-		public virtual float minWidth { get { return 0; } }
+		public virtual float minWidth { get { return GetTotalMinSize(0); } }
 
-		public virtual float preferredWidth { get { return 0; } }
+		public virtual float preferredWidth { get { return GetTotalPreferredSize(0); } }
 
-		public virtual float flexibleWidth { get { return 0; } }
+		public virtual float flexibleWidth { get { return GetTotalFlexibleSize(0); } }
 
-		public virtual float minHeight { get { return 0; } }
+		public virtual float minHeight { get { return GetTotalMinSize(1); } }
 
-		public virtual float preferredHeight { get { return 0; } }
+		public virtual float preferredHeight { get { return GetTotalPreferredSize(1); } }
 
-		public virtual float flexibleHeight { get { return 0; } }
+		public virtual float flexibleHeight { get { return GetTotalFlexibleSize(1); } }
 
 		public virtual int layoutPriority { get { return 0; } }
 
 		public abstract void SetLayoutHorizontal();
 
 		public abstract void SetLayoutVertical();
+
+		protected float GetTotalMinSize(int axis)
+		{
+			return m_TotalMinSize[axis];
+		}
+
+		protected float GetTotalPreferredSize(int axis)
+		{
+			return m_TotalPreferredSize[axis];
+		}
+
+		protected float GetTotalFlexibleSize(int axis)
+		{
+			return m_TotalFlexibleSize[axis];
+		}
+
+		protected float GetStartOffset(int axis, float requiredSpaceWithoutPadding)
+		{
+			var requiredSpace = requiredSpaceWithoutPadding + (axis == 0 ? padding.horizontal : padding.vertical);
+			var availableSpace = rectTransform.rect.size[axis];
+			var surplusSpace = availableSpace - requiredSpace;
+			var alignmentOnAxis = axis == 0 ? ((int)childAlignment % 3) * 0.5f : ((int)childAlignment / 3) * 0.5f;
+			return (axis == 0 ? padding.left : padding.top) + surplusSpace * alignmentOnAxis;
+		}
+
+		protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis)
+		{
+			m_TotalMinSize[axis] = totalMin;
+			m_TotalPreferredSize[axis] = totalPreferred;
+			m_TotalFlexibleSize[axis] = totalFlexible;
+		}
+
+		protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size)
+		{
+			if (rect == null)
+				return;
+			rect.SetInsetAndSizeFromParentEdge(axis == 0 ? RectTransform.Edge.Left : RectTransform.Edge.Top, pos, size);
+		}
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -135,10 +203,28 @@ namespace UnityEngine.UI
 		[SerializeField]
 		protected float m_Spacing;
 
+		[SerializeField]
+		protected bool m_ChildForceExpandWidth = true;
+
+		[SerializeField]
+		protected bool m_ChildForceExpandHeight = true;
+
 		public float spacing
 		{
 			get { return m_Spacing; }
 			set { m_Spacing = value; }
+		}
+
+		public bool childForceExpandWidth
+		{
+			get { return m_ChildForceExpandWidth; }
+			set { m_ChildForceExpandWidth = value; }
+		}
+
+		public bool childForceExpandHeight
+		{
+			get { return m_ChildForceExpandHeight; }
+			set { m_ChildForceExpandHeight = value; }
 		}
 	}
 
