@@ -26,26 +26,8 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData : AbstractEventData
 	{
-		private readonly EventSystem m_EventSystem;
-
 		public BaseEventData(EventSystem eventSystem)
 		{
-			m_EventSystem = eventSystem;
-		}
-
-		public BaseInputModule currentInputModule
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentInputModule : null; }
-		}
-
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set
-			{
-				if (m_EventSystem != null)
-					m_EventSystem.SetSelectedGameObject(value, this);
-			}
 		}
 	}
 
@@ -90,8 +72,6 @@ namespace UnityEngine.EventSystems
 
 		public GameObject pointerEnter { get; set; }
 
-		public GameObject lastPress { get; private set; }
-
 		public GameObject rawPointerPress { get; set; }
 
 		public GameObject pointerDrag { get; set; }
@@ -122,19 +102,7 @@ namespace UnityEngine.EventSystems
 
 		public InputButton button { get; set; }
 
-		private GameObject m_PointerPress;
-
-		public GameObject pointerPress
-		{
-			get { return m_PointerPress; }
-			set
-			{
-				if (m_PointerPress == value)
-					return;
-				lastPress = m_PointerPress;
-				m_PointerPress = value;
-			}
-		}
+		public GameObject pointerPress { get; set; }
 
 		public override string ToString()
 		{
@@ -144,7 +112,6 @@ namespace UnityEngine.EventSystems
 			sb.AppendLine("<b>eligibleForClick</b>: " + eligibleForClick);
 			sb.AppendLine("<b>pointerEnter</b>: " + pointerEnter);
 			sb.AppendLine("<b>pointerPress</b>: " + pointerPress);
-			sb.AppendLine("<b>lastPointerPress</b>: " + lastPress);
 			sb.AppendLine("<b>pointerDrag</b>: " + pointerDrag);
 			sb.AppendLine("<b>Use Drag Threshold</b>: " + useDragThreshold);
 			sb.AppendLine("<b>Current Rayast:</b>");
