@@ -159,6 +159,79 @@ namespace Brineria
 			uGUIHooks.Intialize();
 		}
 
+		protected IEnumerator InitializeRoutine()
+		{
+			var startup = GameStartup.Config;
+			Application.targetFrameRate = startup.Game.FrameRate;
+			Debug.Log("Main::Initialize => " + startup + "\nversion " + GameInfo.Version);
+			DumpDefines();
+			DebugAutomation();
+
+			if (!startup.Game.NoIntro)
+			{
+				Debug.Log("Main::Initialize => splash");
+				yield return PlayMovieCoroutine();
+				var splash = WindowService.Splash;
+				if (splash != null)
+				{
+					var shown = splash.ShowCyteraSplash();
+					while (Promise.IsPending(shown)) yield return null;
+				}
+			}
+
+			var sequence = new LoadingSequence(0, "LOADING_USER", "LOADING_CONTENT", "LOADING_LANGUAGE", "LOADING_CITY");
+			loadingController.StartSequence(sequence);
+			Debug.Log("Main::Initialize => loading screen");
+
+			abService.InitializeUserGroup();
+			if (abService.IsUserGroupModified)
+			{
+				abService.ApplyUserGroupModifications();
+			}
+			Debug.Log("Main::Initialize => user group " + abService.GetUserGroup());
+
+			InitFileServer();
+			sequence.Report(0, 1f);
+
+			var packs = dlcService.FetchRemote();
+			while (Promise.IsPending(packs)) yield return null;
+			Debug.Log("Main::Initialize => DLC index " + (dlcService.LatestPacks != null ? "received" : "unavailable"));
+
+			var content = LoadXmlAsync2(ConfigSourceType.Default, true);
+			while (Promise.IsPending(content)) yield return null;
+			configService.FlushEvents();
+			sequence.Report(1, 1f);
+			Debug.Log("Main::Initialize => content configs loaded");
+
+			languageService = Context.app.GetObject<LanguageService>();
+			var language = languageService.RefreshLanguage();
+			while (Promise.IsPending(language)) yield return null;
+			configService.FlushEvents();
+			sequence.Report(2, 1f);
+			Debug.Log("Main::Initialize => language " + languageService.Locale);
+
+			gameRoutesService.FetchRouter();
+			Debug.Log("Main::Initialize => routes");
+
+			sfxService.UpdateExternalMusicStatus();
+			Debug.Log("Main::Initialize => sound");
+
+			var gameService = GameService.Active;
+			var loaded = false;
+			Action onLoaded = () => loaded = true;
+			gameService.OnLoadGameComplete += onLoaded;
+
+			LoadGame();
+			Debug.Log("Main::Initialize => player " + gameService.Player.OfflineID + ", level " + gameService.Player.Level);
+
+			while (!loaded) yield return null;
+			gameService.OnLoadGameComplete -= onLoaded;
+			sequence.Report(3, 1f);
+			loadingController.StartSequence(null);
+
+			Debug.Log("Main::Initialize => load complete in " + timeOfLoading.Milliseconds + " ms");
+		}
+
 		//##########################################################################
 		// Debugging
 
