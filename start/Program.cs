@@ -1,12 +1,29 @@
 using System;
-using System.Linq;
+using System.IO;
+using UnityEngine;
 
 namespace Brineria.Start
 {
 	public static class Program
 	{
+		const int DefaultFrames = 600;
+
 		public static int Main(string[] args)
 		{
+			int frames = DefaultFrames;
+			if (args.Length > 0 && !int.TryParse(args[0], out frames))
+			{
+				Console.Error.WriteLine("usage: start [frames]");
+				return 2;
+			}
+
+			string data = FindDataFolder();
+			string persistent = Path.Combine(AppContext.BaseDirectory, "persistent");
+			Directory.CreateDirectory(persistent);
+			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(Path.GetTempPath(), "Brineria", "cache"));
+			Resources.Folder = Path.Combine(data, "Resources");
+			Console.WriteLine("Brineria: data {0}, persistent {1}", data, persistent);
+
 			var game = typeof(Brineria.MVCS.Routing.PathTokenizer).Assembly;
 			var entryPoint = game.GetType("Brineria.Components.EntryPoint");
 			Console.WriteLine("Brineria: {0} types built", game.GetTypes().Length);
@@ -15,7 +32,28 @@ namespace Brineria.Start
 				Console.WriteLine("Brineria: EntryPoint is not in the build yet (see README.md, left-out files); stopping.");
 				return 0;
 			}
+
+			var root = new GameObject("EntryPoint");
+			root.AddComponent(entryPoint);
+
+			int frame = 0;
+			while (frame < frames && !EngineLoop.QuitRequested)
+			{
+				EngineLoop.RunFrame();
+				frame++;
+			}
+			Console.WriteLine("Brineria: {0} after {1} frames", EngineLoop.QuitRequested ? "quit" : "stopped", frame);
 			return 0;
+		}
+
+		static string FindDataFolder()
+		{
+			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				string candidate = Path.Combine(dir.FullName, "002_Brineria");
+				if (Directory.Exists(Path.Combine(candidate, "StreamingAssets"))) return candidate;
+			}
+			return Path.Combine(Directory.GetCurrentDirectory(), "002_Brineria");
 		}
 	}
 }
