@@ -4,6 +4,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		bool m_Enabled = true;
+		bool m_Live;
 
 		public bool enabled
 		{
@@ -11,9 +12,8 @@ namespace UnityEngine
 			set
 			{
 				if (m_Enabled == value) return;
-				bool active = m_GameObject != null && m_GameObject.activeInHierarchy && m_Awoken;
 				m_Enabled = value;
-				if (active) EngineLoop.SendLifecycle(this, value ? "OnEnable" : "OnDisable");
+				if (m_Awoken && m_GameObject != null && m_GameObject.activeInHierarchy) SetLive(value);
 			}
 		}
 
@@ -29,7 +29,14 @@ namespace UnityEngine
 
 		internal override void OnActiveChanged(bool active)
 		{
-			if (m_Enabled) EngineLoop.SendLifecycle(this, active ? "OnEnable" : "OnDisable");
+			SetLive(active && m_Enabled);
+		}
+
+		void SetLive(bool live)
+		{
+			if (m_Live == live) return;
+			m_Live = live;
+			EngineLoop.SendLifecycle(this, live ? "OnEnable" : "OnDisable");
 		}
 	}
 }

@@ -29,6 +29,7 @@ namespace UnityEngine
 		static readonly List<DestroyEntry> s_Destroys = new List<DestroyEntry>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static int s_Suspended;
+		static bool s_QuitSent;
 
 		public static float FrameStep { get; set; } = 1f / 30f;
 
@@ -66,6 +67,11 @@ namespace UnityEngine
 			ResumeCoroutines(true);
 			RunDestroys();
 			Input.EndFrame();
+			if (QuitRequested && !s_QuitSent)
+			{
+				s_QuitSent = true;
+				SendToAll("OnApplicationQuit", null);
+			}
 		}
 
 		public static void Reset()
@@ -81,6 +87,8 @@ namespace UnityEngine
 			s_Destroys.Clear();
 			s_Suspended = 0;
 			QuitRequested = false;
+			s_QuitSent = false;
+			Input.ResetInput();
 			FrameStarted = null;
 			Time.ResetClock();
 		}

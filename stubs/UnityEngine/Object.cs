@@ -147,7 +147,7 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(go)) result.Add(go);
 				foreach (Component c in go.m_Components)
 				{
-					if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) result.Add(c);
+					if (type.IsInstanceOfType(c)) result.Add(c);
 				}
 			}
 			return result.ToArray();
