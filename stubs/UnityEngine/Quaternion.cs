@@ -201,7 +201,7 @@ namespace UnityEngine
 		{
 			angle %= 360f;
 			if (angle < 0f) angle += 360f;
-			return angle;
+			return angle + 0f;
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
