@@ -71,6 +71,7 @@ namespace UnityEngine
 			{
 				s_QuitSent = true;
 				SendToAll("OnApplicationQuit", null);
+				PlayerPrefs.SaveIfLoaded();
 			}
 		}
 

@@ -79,10 +79,9 @@ namespace UnityEngine
 			File.WriteAllLines(path, lines);
 		}
 
-		internal static void Forget()
+		internal static void SaveIfLoaded()
 		{
-			s_Values.Clear();
-			s_LoadedFrom = null;
+			if (s_LoadedFrom != null) Save();
 		}
 	}
 }
