@@ -94,6 +94,26 @@ namespace UnityEngine
 			Time.ResetClock();
 		}
 
+		public static void RunInitializeOnLoadMethods(RuntimeInitializeLoadType loadType)
+		{
+			foreach (Type type in typeof(EngineLoop).Assembly.GetTypes())
+			{
+				foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+					if (attribute == null || attribute.loadType != loadType || method.GetParameters().Length != 0) continue;
+					try
+					{
+						method.Invoke(null, null);
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e);
+					}
+				}
+			}
+		}
+
 		internal static bool Suspended { get { return s_Suspended > 0; } }
 		internal static void Suspend() { s_Suspended++; }
 		internal static void Resume() { s_Suspended--; }
