@@ -1,0 +1,7 @@
+// Stand-in for the Amazon In-App Purchasing Unity plug-in (com.amazon.device.iap.cpt), plain.
+namespace com.amazon.device.iap.cpt
+{
+	public sealed class GetProductDataResponse
+	{
+	}
+}

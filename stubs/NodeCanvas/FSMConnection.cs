@@ -1,0 +1,7 @@
+// Stand-in for NodeCanvas / ParadoxNotion (graph and task framework), plain.
+namespace NodeCanvas.StateMachines
+{
+	public class FSMConnection
+	{
+	}
+}
