@@ -6,8 +6,9 @@ using BRARIMEX.IO;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Tokenization;
 
-using Swrve;
-using Swrve.ResourceManager;
+using SwrveUnity;
+using SwrveUnity.Messaging;
+using SwrveUnity.ResourceManager;
 
 using System.Collections;
 using System.Collections.Generic;

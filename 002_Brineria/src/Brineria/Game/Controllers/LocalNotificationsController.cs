@@ -5,7 +5,7 @@ using JetBrains.Annotations;
 using Brineria.Game.Events;
 using Brineria.Game.LocalNotifications;
 using Brineria.MVCS;
-using Swrve;
+using SwrveUnity;
 using UnityEngine;
 
 namespace Brineria.Game.Controllers

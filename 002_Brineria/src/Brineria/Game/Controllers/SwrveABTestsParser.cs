@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
-using Swrve.ResourceManager;
+using SwrveUnity.ResourceManager;
 using BRARIMEX;
 using BRARIMEX.Collections;
 
