@@ -69,7 +69,7 @@ public class FingerGestures : MonoBehaviour
 				continue;
 
 			Finger finger;
-			if (fingersById.TryGetValue(touch.fingerId, out finger))
+			if (touch.phase != TouchPhase.Began && fingersById.TryGetValue(touch.fingerId, out finger))
 			{
 				finger.PreviousPosition = finger.Position;
 			}
