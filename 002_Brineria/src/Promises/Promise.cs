@@ -8,7 +8,7 @@ using BRARIMEX;
 
 namespace Promises
 {
-	public class Deferred<TResult> : Future<TResult>, IEnumerator { 
+	public class Deferred<TResult> : Future<TResult>, IEnumerator, IPromise<TResult> { 
 
 		/// <summary>
 		/// A shared, already-rejected instance of this type; the static constructor rejects it

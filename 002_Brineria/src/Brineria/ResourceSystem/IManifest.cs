@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using BRARIMEX;
 
-using Feat = BRARIMEX.Features;
-using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
 using Debug = UnityEngine.Debug;
 

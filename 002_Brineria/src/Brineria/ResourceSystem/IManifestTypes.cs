@@ -5,8 +5,6 @@ using System;
 
 using BRARIMEX;
 
-using Feat = BRARIMEX.Features;
-using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
 using Debug = UnityEngine.Debug;
 

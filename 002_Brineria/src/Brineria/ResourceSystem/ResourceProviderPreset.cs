@@ -7,8 +7,6 @@ using Brineria.MVCS;
 
 using BRARIMEX;
 
-using Feat = BRARIMEX.Features;
-using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
 namespace Brineria.ResourceSystem
 {

@@ -6,8 +6,6 @@ using BRARIMEX.Collections;
 
 using Brineria;
 
-using Feat = BRARIMEX.Features;
-using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
 namespace Brineria.MVCS.Routing{
     public interface IRouteValues : 

@@ -1,7 +1,5 @@
 using BRARIMEX;
 
-using Feat = BRARIMEX.Features;
-using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
 namespace Brineria.MVCS.Routing
 {

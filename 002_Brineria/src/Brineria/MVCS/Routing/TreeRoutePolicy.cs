@@ -4,8 +4,6 @@ using Brineria;
 
 using BRARIMEX;
 
-using Feat = BRARIMEX.Features;
-using FeatAttribute = BRARIMEX.Features.FeatureAttribute;
 
 
 using NameKey32 = BRARIMEX.NameKey32;

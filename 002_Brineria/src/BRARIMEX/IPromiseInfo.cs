@@ -1,0 +1,11 @@
+namespace BRARIMEX
+{
+	public interface IPromiseInfo
+	{
+		int ID { get; }
+
+		PromiseState State { get; }
+
+		object Reason { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IRejectable
+	{
+		void Reject(object reason = null);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IResolvable<T> : IRejectable
+	{
+		void Resolve(T value);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IResolvable : IRejectable
+	{
+		void Resolve();
+	}
+}

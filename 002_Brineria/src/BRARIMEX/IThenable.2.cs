@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IThenable<T>
+	{
+		IFuture<T> Then();
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace BRARIMEX
+{
+	public delegate void PromiseExecuter<T>(Action<T> resolve, Action<object> reject);
+}

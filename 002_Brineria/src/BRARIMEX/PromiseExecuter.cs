@@ -1,0 +1,6 @@
+using System;
+
+namespace BRARIMEX
+{
+	public delegate void PromiseExecuter(Action resolve, Action<object> reject);
+}

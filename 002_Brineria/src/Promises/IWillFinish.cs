@@ -1,0 +1,9 @@
+using Brineria.MVCS;
+
+namespace Promises
+{
+	public interface IWillFinish
+	{
+		Signal OnFinish { get; set; }
+	}
+}
