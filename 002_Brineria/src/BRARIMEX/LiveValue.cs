@@ -755,7 +755,7 @@ namespace BRARIMEX
         }
 
         //  Check closed ling and set reference
-        public static bool SetLive<T>(ILiveValueProxy instnace, ref T field, T value) where T : class
+        public static bool SetLive<T>(this ILiveValueProxy instnace, ref T field, T value) where T : class
         {
             // Stops a proxy from linking to itself. Longer loops through other proxies are not
             // checked.

@@ -1,0 +1,7 @@
+namespace BRARIMEX.Collections
+{
+	public interface IHavePool
+	{
+		Pool Pool { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace BRARIMEX.Collections
+{
+	public interface INativePoolObject
+	{
+		void OnAcquire();
+
+		void OnReturn();
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX.Collections
+{
+	public interface IObjectPool<T> : IObjectPool
+	{
+		T Get();
+	}
+}

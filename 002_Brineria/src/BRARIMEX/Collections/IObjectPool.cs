@@ -1,0 +1,9 @@
+namespace BRARIMEX.Collections
+{
+	public interface IObjectPool
+	{
+		object GetObject();
+
+		int ReturnObject(object value);
+	}
+}

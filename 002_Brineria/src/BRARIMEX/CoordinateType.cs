@@ -1,0 +1,8 @@
+namespace BRARIMEX
+{
+	public enum CoordinateType
+	{
+		Relative = 0,
+		Absolute = 1
+	}
+}

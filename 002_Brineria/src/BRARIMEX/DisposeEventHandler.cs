@@ -1,0 +1,4 @@
+namespace BRARIMEX
+{
+	public delegate void DisposeEventHandler<T>(T source, bool disposing);
+}

@@ -1,0 +1,4 @@
+namespace BRARIMEX
+{
+	public delegate void EventHandler<T1, T2>(T1 sender, T2 args);
+}

@@ -1,0 +1,4 @@
+namespace BRARIMEX
+{
+	public delegate void EventHandler<T>(T sender);
+}

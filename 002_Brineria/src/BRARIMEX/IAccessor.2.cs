@@ -1,0 +1,9 @@
+namespace BRARIMEX
+{
+	public interface IAccessor<T>
+	{
+		T Get();
+
+		void Set(T value);
+	}
+}

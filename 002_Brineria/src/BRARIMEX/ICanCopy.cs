@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface ICanCopy<T>
+	{
+		void Copy(T other);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface ILiveValue<T> : ILiveValue
+	{
+		new T Value { get; }
+	}
+}

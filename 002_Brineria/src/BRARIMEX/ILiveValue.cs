@@ -1,0 +1,11 @@
+namespace BRARIMEX
+{
+	public interface ILiveValue
+	{
+		object Value { get; }
+
+		bool HasValue { get; }
+
+		bool IsDynamic { get; }
+	}
+}

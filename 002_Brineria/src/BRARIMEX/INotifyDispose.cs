@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface INotifyDispose
+	{
+		event DisposeEventHandler<INotifyDispose> Disposing;
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface INullable
+	{
+		bool HasValue { get; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace BRARIMEX
+{
+	public interface IPoolObject
+	{
+		void OnAcquire();
+
+		void OnReturn();
+
+		void OnDestroy();
+	}
+}

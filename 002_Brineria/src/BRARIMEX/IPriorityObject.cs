@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IPriorityObject
+	{
+		int Priority { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IProcess
+	{
+		void Tick();
+	}
+}

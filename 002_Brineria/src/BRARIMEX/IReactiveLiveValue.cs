@@ -1,0 +1,11 @@
+using System;
+
+namespace BRARIMEX
+{
+	public interface IReactiveLiveValue
+	{
+		EventList<Action<IReactiveLiveValue>> ValueChanged { get; set; }
+
+		int Silence { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IResult<T> : IResult
+	{
+		T Value { get; }
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace BRARIMEX
+{
+	public interface IResult : INullable
+	{
+		Exception Error { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IValue<T>
+	{
+		T Value { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IValue
+	{
+		object Value { get; }
+	}
+}

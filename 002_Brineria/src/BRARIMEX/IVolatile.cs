@@ -1,0 +1,7 @@
+namespace BRARIMEX
+{
+	public interface IVolatile<T>
+	{
+		T Value { get; }
+	}
+}
