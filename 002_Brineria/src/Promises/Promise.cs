@@ -436,7 +436,7 @@ namespace Promises
 		/// Runs a WaitForSeconds step and then a resolve step. Because WaitForSeconds is used, the
 		/// wait follows scaled game time.
 		/// </summary>
-		public static IPromise Delay (float time) {
+		public static IPromise Delay (this float time) {
 
 			Deferred def = new Deferred();
 
@@ -548,7 +548,7 @@ namespace Promises
 		/// Resolves once no promise is pending, whether each one resolved or rejected. An empty or
 		/// null list resolves at once with that same value.
 		/// </summary>
-		public static IPromise<IList<IPromise>> WhenAll(IList<IPromise> promises) {
+		public static IPromise<IList<IPromise>> WhenAll(this IList<IPromise> promises) {
 			var def = new Deferred<IList<IPromise>>();
 			
 			if(promises == null || promises.Count == 0) {

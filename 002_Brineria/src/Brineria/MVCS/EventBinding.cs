@@ -8,7 +8,7 @@ using BRARIMEX.ServiceLocation.Activation.Providers;
 
 namespace Brineria.MVCS
 {
-    public class EventBinding : TinyDisposableObject, IEventCommand, IEventBindingToSyntax, IEventBindingByNameSyntax, IEventBindingOfTypeSyntax
+    public class EventBinding : TinyDisposableObject, IEventCommand, IEventBindingToSyntax, IEventBindingByNameSyntax, IEventBindingOfTypeSyntax, IBindingScopeSyntax
     {
         /// <summary>
         /// Set by ByEvent, OfType and ByName, which all throw once a subscriber exists, because

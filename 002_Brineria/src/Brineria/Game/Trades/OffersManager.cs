@@ -10,7 +10,6 @@ using BRARIMEX.Collections;
 using Brineria;
 
 using ServiceLocator = BRARIMEX.ServiceLocation.Services;
-using ShortcutProperty = BRARIMEX.Data.ShortcutPropertyAttribute;
 
 using Brineria.MVCS;
 using Brineria.Game.Commands;

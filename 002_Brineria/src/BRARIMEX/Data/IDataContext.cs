@@ -1,0 +1,6 @@
+namespace BRARIMEX.Data
+{
+	public interface IDataContext
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX.Data
+{
+	public interface IKeyData<TKey, TEntity>
+	{
+		TEntity this[TKey key] { get; }
+	}
+}

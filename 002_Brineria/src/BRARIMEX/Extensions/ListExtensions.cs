@@ -1,0 +1,191 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace BRARIMEX.Extensions
+{
+	/// <summary>
+	/// Null-safe list helpers: a null list reads as empty.
+	/// </summary>
+	public static class ListExtensions
+	{
+		public static bool IsNullOrEmpty<T>(this IList<T> list)
+		{
+			return list == null || list.Count < 1;
+		}
+
+		public static bool HasElements<T>(this ICollection<T> collection)
+		{
+			return collection != null && collection.Count > 0;
+		}
+
+		/// <summary>
+		/// The item at index, or default when the list is null or the index is out of range.
+		/// </summary>
+		public static T GetByIndex<T>(this IList<T> list, int index)
+		{
+			if (list == null || index < 0 || index >= list.Count)
+				return default(T);
+
+			return list[index];
+		}
+
+		public static T TryFind<T>(this IList<T> list, Predicate<T> match)
+		{
+			if (list == null)
+				return default(T);
+
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (match(list[i]))
+					return list[i];
+			}
+
+			return default(T);
+		}
+
+		public static bool TryExists<T>(this IList<T> list, Predicate<T> match)
+		{
+			if (list == null)
+				return false;
+
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (match(list[i]))
+					return true;
+			}
+
+			return false;
+		}
+
+		public static bool TryContains<T>(this ICollection<T> collection, T item)
+		{
+			return collection != null && collection.Contains(item);
+		}
+
+		public static int TryCount<T>(this ICollection<T> collection)
+		{
+			return collection != null ? collection.Count : 0;
+		}
+
+		public static int TryCount<T>(this IList<T> list, Predicate<T> match)
+		{
+			if (list == null)
+				return 0;
+
+			int count = 0;
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (match(list[i]))
+					count++;
+			}
+
+			return count;
+		}
+
+		public static void TryForEach<T>(this IList<T> list, Action<T> action)
+		{
+			if (list == null)
+				return;
+
+			for (int i = 0; i < list.Count; i++)
+			{
+				action(list[i]);
+			}
+		}
+
+		/// <summary>
+		/// Adds default items until the list holds count items.
+		/// </summary>
+		public static void Expand<T>(this IList<T> list, int count)
+		{
+			while (list.Count < count)
+			{
+				list.Add(default(T));
+			}
+		}
+
+		public static void EnsureCapacity<T>(List<T> list, int capacity)
+		{
+			if (list.Capacity < capacity)
+				list.Capacity = Math.Max(capacity, list.Capacity * 2);
+		}
+
+		/// <summary>
+		/// A random item, or default when the list is null or empty.
+		/// </summary>
+		public static T GetRandom<T>(this IList<T> list)
+		{
+			if (list == null || list.Count < 1)
+				return default(T);
+
+			return list[BRARIMEXMath.Random.Next(list.Count)];
+		}
+
+		/// <summary>
+		/// A random item among those that match, or default when none does.
+		/// </summary>
+		public static T GetRandom<T>(this IList<T> list, Predicate<T> match)
+		{
+			if (list == null)
+				return default(T);
+
+			int matches = 0;
+			T result = default(T);
+
+			// Each match replaces the pick with chance 1/n, so every match is equally likely.
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (!match(list[i]))
+					continue;
+
+				matches++;
+				if (BRARIMEXMath.Random.Next(matches) == 0)
+					result = list[i];
+			}
+
+			return result;
+		}
+
+		public static List<object> GetPage(this IList source, int index, int pageSize)
+		{
+			var page = new List<object>(pageSize);
+			GetPage(source, index, pageSize, page);
+			return page;
+		}
+
+		/// <summary>
+		/// Appends the items of page index (pages of pageSize items) to retVal.
+		/// </summary>
+		public static void GetPage(this IList source, int index, int pageSize, IList retVal)
+		{
+			if (source == null)
+				return;
+
+			int end = Math.Min(source.Count, (index + 1) * pageSize);
+			for (int i = Math.Max(0, index * pageSize); i < end; i++)
+			{
+				retVal.Add(source[i]);
+			}
+		}
+
+		public static List<T> GetPage<T>(this IList<T> source, int index, int pageSize)
+		{
+			var page = new List<T>(pageSize);
+			GetPage(source, index, pageSize, page);
+			return page;
+		}
+
+		public static void GetPage<T>(this IList<T> source, int index, int pageSize, IList<T> retVal)
+		{
+			if (source == null)
+				return;
+
+			int end = Math.Min(source.Count, (index + 1) * pageSize);
+			for (int i = Math.Max(0, index * pageSize); i < end; i++)
+			{
+				retVal.Add(source[i]);
+			}
+		}
+	}
+}

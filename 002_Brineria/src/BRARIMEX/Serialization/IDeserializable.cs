@@ -1,0 +1,7 @@
+namespace BRARIMEX.Serialization
+{
+	public interface IDeserializable
+	{
+		void Deserialize(IPackReadOnly info, ISerializationContext context);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX.Serialization
+{
+	public interface IDeserializeAware
+	{
+		void OnDeserialized(IPackReadOnly info, ISerializationContext context);
+	}
+}

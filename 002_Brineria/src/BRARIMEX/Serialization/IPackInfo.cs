@@ -1,0 +1,7 @@
+namespace BRARIMEX.Serialization
+{
+	public interface IPackInfo
+	{
+		int Count { get; }
+	}
+}

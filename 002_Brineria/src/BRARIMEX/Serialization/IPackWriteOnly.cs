@@ -1,0 +1,11 @@
+using BRARIMEX.Runtime.Serialization;
+
+namespace BRARIMEX.Serialization
+{
+	public interface IPackWriteOnly
+	{
+		PackValue this[PackKey key] { set; }
+
+		void Write(PackKey key, PackValue value, bool overwrite);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX.Serialization
+{
+	public interface IResetable
+	{
+		void Reset();
+	}
+}

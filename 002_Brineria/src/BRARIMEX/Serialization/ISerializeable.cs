@@ -1,0 +1,7 @@
+namespace BRARIMEX.Serialization
+{
+	public interface ISerializeable
+	{
+		void Serialize(IPackWriteOnly info, ISerializationContext context);
+	}
+}

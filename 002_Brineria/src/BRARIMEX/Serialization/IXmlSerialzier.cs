@@ -1,0 +1,6 @@
+namespace BRARIMEX.Serialization
+{
+	public interface IXmlSerialzier
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace BRARIMEX.ServiceLocation.Activation
+{
+	public interface IActivationContext
+	{
+		void ApplyInjections(object instance);
+	}
+}

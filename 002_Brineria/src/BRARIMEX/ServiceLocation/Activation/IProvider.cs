@@ -1,0 +1,11 @@
+using System;
+
+namespace BRARIMEX.ServiceLocation.Activation
+{
+	public interface IProvider
+	{
+		Type Type { get; }
+
+		object Resolve(IActivationContext context);
+	}
+}

@@ -1,0 +1,6 @@
+namespace BRARIMEX.ServiceLocation
+{
+	public interface IService
+	{
+	}
+}

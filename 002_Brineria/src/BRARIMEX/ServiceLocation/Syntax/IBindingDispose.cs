@@ -1,0 +1,8 @@
+using System;
+
+namespace BRARIMEX.ServiceLocation.Syntax
+{
+	public interface IBindingDispose : IDisposable
+	{
+	}
+}

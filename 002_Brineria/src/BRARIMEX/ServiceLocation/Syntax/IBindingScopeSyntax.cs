@@ -1,0 +1,7 @@
+namespace BRARIMEX.ServiceLocation.Syntax
+{
+	public interface IBindingScopeSyntax : IBindingWithSyntax
+	{
+		IBindingWithSyntax AsSingleton();
+	}
+}

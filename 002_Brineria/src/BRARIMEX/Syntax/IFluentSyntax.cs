@@ -1,0 +1,6 @@
+namespace BRARIMEX.Syntax
+{
+	public interface IFluentSyntax
+	{
+	}
+}
