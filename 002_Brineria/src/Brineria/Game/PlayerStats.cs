@@ -64,7 +64,7 @@ namespace Brineria.Game
             GameEntity entity = transferLink.subject;
             GameTransfer transfer = transferLink.transfer;
             // Only transfers whose subject is the player (None or Character) are counted.
-            switch ((GameEntityType)entity.type)
+            switch (entity.type)
             {
                 case GameEntityType.None:
                 case GameEntityType.Character:
@@ -167,7 +167,7 @@ namespace Brineria.Game
             }
 
             var entity = transfer.entity;
-            switch ((GameEntityType)entity.type)
+            switch (entity.type)
             {
                 case GameEntityType.Equipment:
                     return true;
