@@ -11,7 +11,6 @@ using iSandbox = Moana.Server.Simzu.MtoSandbox;
 #endif
 using BRARIMEX.Collections;
 using BRARIMEX.Serialization;
-using ExtDebug = alf_tests_TestTools.Debug;
 using Debug = UnityEngine.Debug;
 
 public partial class DebugWindowContent : MonoBehaviour
