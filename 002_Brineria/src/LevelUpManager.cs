@@ -528,5 +528,5 @@ public class LevelUpManager : MonoBehaviour {
     bool savedBoundTerrain;
     bool savedBoundActive;
     public bool useViewTo;
-    protected Ticket flowTicket=null;
+    protected Tickets.Ticket flowTicket=null;
 }

@@ -26,7 +26,7 @@ public class ShowcaseManager : Reference
 
 	public List<RuntimeNpc> activeNpcs;
 
-	private Ticket.Lazy hudVisibility;
+	private Brineria.Tickets.Ticket.Lazy hudVisibility;
 
 	/// <summary>
 	/// Yields one frame after every 10 items so the work is spread over several frames; i=0 also

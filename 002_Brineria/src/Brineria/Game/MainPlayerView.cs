@@ -37,8 +37,8 @@ namespace Brineria.Game
     {
         protected RoutineProxy routineProxy = new RoutineProxy();
 
-        protected static Ticket.Lazy notVisibleLeftWidgets = ContextWidgetHUD.NotVisibleLeftWidgets.GetLazy();
-        protected static Ticket.Lazy notVisibleCharOrder = ContextWidgetHUD.NotVisibleOrder.GetLazy();
+        protected static Tickets.Ticket.Lazy notVisibleLeftWidgets = ContextWidgetHUD.NotVisibleLeftWidgets.GetLazy();
+        protected static Tickets.Ticket.Lazy notVisibleCharOrder = ContextWidgetHUD.NotVisibleOrder.GetLazy();
 
         public MainPlayerView(PlayerService service) : base(service)
         {

@@ -301,13 +301,13 @@ namespace Brineria.Game {
 						// The queue item only finishes when the window closes; until then
 						// LockQuests keeps quest processing blocked.
 						if ((queueObject.Context as IQuestCompleteWindow) is IQuestCompleteWindow target) {
-							Ticket hasFlow = null;
+							Tickets.Ticket hasFlow = null;
 							target.Data.Quest = quest;
 							target.Focus(true);
 
 							BRARIMEX.ServiceLocation.Services.Get<SoundManager>().PlaySound("venturecomplete");
-							Ticket halfVisibleHUD = GameTickets.HalfVisibleHUD.Create();
-							Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
+							Tickets.Ticket halfVisibleHUD = GameTickets.HalfVisibleHUD.Create();
+							Tickets.Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
 							(target as uGUIObject).Events.AddEvent(
 								uGUIObject.EVENT_CLOSE,
 								x => {

@@ -16,7 +16,7 @@ using Brineria.MVCS;
 using System.Linq;
 using Promises;
 using BRARIMEX;
-using Tickets = BRARIMEX.Tickets;
+using Tickets = Brineria.Tickets;
 using BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game.UI {

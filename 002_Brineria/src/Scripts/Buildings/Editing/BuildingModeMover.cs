@@ -46,7 +46,7 @@ namespace Scripts.Buildings.Editing
 
         private GridCell prevPos;
 
-        protected Ticket.Lazy notVisibleHUD;
+        protected Tickets.Ticket.Lazy notVisibleHUD;
         public GridHighlightTicket surroundingWarningCells;
 
         public HashSet<GridCell> AvailableCells;

@@ -13,7 +13,6 @@ using System;
 using BRARIMEX.Extensions;
 using UnityEngine.EventSystems;
 using Brineria.Motion;
-using GameTickets = Brineria.Game.UI.Tickets.Tickets;
 using BRARIMEX;
 
 namespace Brineria.Game.UI.uGUI.Windows
@@ -28,7 +27,7 @@ namespace Brineria.Game.UI.uGUI.Windows
         // Contents
         protected List<uGUILackWindowBox> boxes;
 
-        protected Ticket.Lazy halfVisibleHUD = GameTickets.HalfVisibleHUD.GetLazy();
+        protected Tickets.Ticket.Lazy halfVisibleHUD = GameTickets.HalfVisibleHUD.GetLazy();
 
         public readonly Linker _ = new Linker();
 

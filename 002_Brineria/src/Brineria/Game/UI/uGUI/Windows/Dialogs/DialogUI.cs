@@ -46,9 +46,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 		[ChildContainerState(typeof(DialogAlign))]
 		protected DataViewCollection<SpeechEntity> states = new DataViewCollection<SpeechEntity>();
 
-		protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
-		protected Ticket.Lazy notVisibleLeftWidgets = ContextWidgetHUD.NotVisibleLeftWidgets.GetLazy();
-		protected Ticket.Lazy notVisibleCharWidgets = ContextWidgetHUD.NotVisibleCharWidgets.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleLeftWidgets = ContextWidgetHUD.NotVisibleLeftWidgets.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleCharWidgets = ContextWidgetHUD.NotVisibleCharWidgets.GetLazy();
 
 		protected override void OnInitialize() {
 			// Data is reset before base initialization so handlers never see a stale dialog.

@@ -17,7 +17,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Levelup
     {
         protected readonly ReputationLevelupViewModel model = new ReputationLevelupViewModel();
 
-        protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
 
         protected AnimationEventReceiver animationEvent;
         protected bool needTotutorialAssist;

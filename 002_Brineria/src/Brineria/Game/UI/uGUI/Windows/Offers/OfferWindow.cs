@@ -21,8 +21,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Offers
     {
         protected PlayerOffer playerOffer;
         protected IStoreService store;
-        protected Ticket.Lazy notVisibleWidgets = Project.Game.UI.uGUI.Windows.HUD.ContextWidgetHUD.NotVisibleAll.GetLazy();
-        protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleWidgets = Project.Game.UI.uGUI.Windows.HUD.ContextWidgetHUD.NotVisibleAll.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
         
         public object GetData()
         {

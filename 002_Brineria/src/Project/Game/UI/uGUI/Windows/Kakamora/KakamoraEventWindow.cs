@@ -41,7 +41,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 		/// <summary>
 		/// Hides the HUD while active; set on open and reset on close, so both must stay paired.
 		/// </summary>
-		protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
 
 		protected override void OnInitialize()
 		{

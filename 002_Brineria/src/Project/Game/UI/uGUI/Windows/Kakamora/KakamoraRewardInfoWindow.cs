@@ -18,7 +18,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
     public class KakamoraRewardInfoWindow : UIMediator<KakamoraRewardInfoWindowView>, IBackTouchReceiver
     {
         protected KakamoraViewModel model;
-        protected Ticket.Lazy notVisisbleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
+        protected Brineria.Tickets.Ticket.Lazy notVisisbleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
 
         protected override void OnInitialize()
         {

@@ -27,7 +27,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
     public GameEntityTransfer reward;
     public bool canGetMore;
     protected KakamoraViewModel model;
-    protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
+    protected Brineria.Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
 
     protected override void OnInitialize()
     {

@@ -35,8 +35,8 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 		/// Lazy tickets: setting IsActive acquires or releases the hide request, and OnClosed
 		/// undoes what OnOpened sets.
 		/// </summary>
-		protected Ticket.Lazy notVisibleWidgets = ContextWidgetHUD.NotVisibleAll.GetLazy();
-		protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleWidgets = ContextWidgetHUD.NotVisibleAll.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
 		protected CompositeDisposable dispose = new CompositeDisposable();
 
 		protected override void OnInitialize()

@@ -42,7 +42,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
         protected int index;
 
         // Hide all huds.
-        public Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
+        public Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
 
         #region Overrides
 

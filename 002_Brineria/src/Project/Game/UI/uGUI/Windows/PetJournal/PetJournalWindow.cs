@@ -41,7 +41,7 @@ namespace Project.Game.UI.uGUI.Windows.PetJournal
         /// While this ticket is active, all HUDs are hidden; OnOpened turns it on and OnClosed
         /// turns it off, so the two must stay paired.
         /// </summary>
-        protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
 
         /// <summary>
         /// Tab the tutorial finger should point at; cleared once the player selects that tab or the
