@@ -7,7 +7,6 @@ using BRARIMEX.ServiceLocation;
 
 using UnityEngine;
 
-using Logger = BRARIMEX.Core.Logger;
 
 [Obsolete("", true)]
 public class BuildingReceiver : MonoBehaviour

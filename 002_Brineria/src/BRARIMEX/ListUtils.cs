@@ -11,7 +11,7 @@ namespace BRARIMEX
 		/// Linear search by index; returns defaultValue (default(T) when omitted) for a null list
 		/// or no match.
 		/// </summary>
-		public static T Find<T>(this IList<T> source, Func<T, bool> match, [Runtime.InteropServices.Optional] T defaultValue)
+		public static T Find<T>(this IList<T> source, Func<T, bool> match, [System.Runtime.InteropServices.Optional] T defaultValue)
 		{
 			if (source != null)
 			{

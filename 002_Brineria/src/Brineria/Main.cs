@@ -727,7 +727,7 @@ namespace Brineria
 			GameData.OutfitTextureEntities.SaveMany(xml.outfitTextureEntities);
 		}
 
-		public static IEnumerator LoadLevelAsync(string name, BRARIMEX.IProgress<float> progress, bool isAdditive = false, string path = "")
+		public static IEnumerator LoadLevelAsync(string name, System.IProgress<float> progress, bool isAdditive = false, string path = "")
 		{
 			// Progress is reported as 0 at the start and 1 at the end, with no steps in between.
 			if (progress != null) progress.Report(0);

@@ -12,7 +12,5 @@ namespace BRARIMEX.Serialization
 		bool ContainsKey(PackKey key);
 
 		bool TryGetValue(PackKey key, out PackValue value);
-
-		void CopyKeysTo(IList<PackKey> keys);
 	}
 }

@@ -8,7 +8,7 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Reactive;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 
 namespace Brineria.Game
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Brineria.Game.Events;
 using Brineria.MVCS;
 using BRARIMEX;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 
 namespace Brineria.Game
 {

@@ -4,7 +4,7 @@ using Brineria.Game.Trades;
 using Brineria.MVCS;
 using BRARIMEX;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 
 namespace Brineria.Game
 {

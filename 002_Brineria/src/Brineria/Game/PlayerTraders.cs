@@ -7,7 +7,7 @@ using Brineria.Game.UI;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 
 namespace Brineria.Game
 {

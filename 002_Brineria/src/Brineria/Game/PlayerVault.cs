@@ -4,7 +4,7 @@ using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Serialization;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 using ISerializationContext = BRARIMEX.Serialization.ISerializationContext;
 
 namespace Brineria.Game

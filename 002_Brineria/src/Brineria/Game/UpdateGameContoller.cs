@@ -4,6 +4,7 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
+using BRARIMEX.ServiceLocation;
 using Brineria.UI;
 using System;
 using BRARIMEX;

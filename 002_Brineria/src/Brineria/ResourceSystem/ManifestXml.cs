@@ -4,7 +4,6 @@ using BRARIMEX;
 using BRARIMEX.IO;
 using BRARIMEX.Collections;
 using NameKey = BRARIMEX.NameKey32;
-using Encoder = BRARIMEX.Base16Encoder;
 
 namespace Brineria.ResourceSystem
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
-using Debug = BRARIMEX.Debug;
 
 namespace Brineria.ResourceSystem
 {

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using BRARIMEX;
 using BRARIMEX.IO;
 using UnityEngine;
-using Debug = BRARIMEX.Debug;
 
 namespace Brineria.ResourceSystem
 {

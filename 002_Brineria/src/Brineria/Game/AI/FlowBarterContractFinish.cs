@@ -12,7 +12,7 @@ using BRARIMEX.Extensions;
 using Brineria.Game.UI;
 using Promises;
 using UnityEngine;
-using BuildingEntity = BRARIMEX.Models.Entities.BuildingEntity;
+using BuildingEntity = Brineria.Game.BuildingEntity;
 using BRARIMEX;
 
 namespace Brineria.Game.AI

@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using Brineria.Game.Events;
 using Brineria.Game.LocalNotifications;
 using Brineria.MVCS;
+using BRARIMEX.ServiceLocation;
 using Swrve;
 using UnityEngine;
 

@@ -23,7 +23,6 @@ using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
 
 using Brineria.UI;
-using TerrainManager = BRARIMEX.BehaviorSystem.TerrainManager; 
 
 using UnityEngine;  
 

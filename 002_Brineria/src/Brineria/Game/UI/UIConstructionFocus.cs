@@ -16,7 +16,6 @@ using Brineria.MVCS;
 using System.Linq;
 using Promises;
 using BRARIMEX;
-using Tickets = BRARIMEX.Tickets;
 using BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game.UI {

@@ -12,7 +12,6 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using UnityEngine;
-using DictionaryExtensions = BRARIMEX.Extensions.DictionaryExtensions;
 using ListExtensions = BRARIMEX.Extensions.ListExtensions;
 
 namespace Brineria.Game.Waypoints {

@@ -37,7 +37,7 @@ namespace Brineria.Game.Waypoints
         /// Unlike Interaction, this reads Entity without a null check, so it needs Entity to be
         /// set, which every constructor does.
         /// </summary>
-        public BRARIMEX.Core.Interfaces.ObjectWithTags tags { get { return Entity.tags; } }
+        public Brineria.ObjectWithTags tags { get { return Entity.tags; } }
         public InteractionEntity Interaction { get { return Entity != null ? Entity.Interaction : null; } }
         public bool HasInteraction { get { return Interaction != null; } }
         public bool HasGreetingInteraction { get { return Interaction != null && Interaction.animation == InteractionEntity.Animations.Greeting; } }

@@ -6,7 +6,7 @@ namespace Brineria.UI.Controls {
 	public class RadioControl : Control {
 		protected bool active;
 		
-		public event EventHandler<RadioControl, bool> ActiveChanged;
+		public event BRARIMEX.EventHandler<RadioControl, bool> ActiveChanged;
 		
 		public RadioControl() : base() {
 		}

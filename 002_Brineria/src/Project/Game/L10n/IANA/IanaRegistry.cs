@@ -17,7 +17,7 @@ namespace Project.Game.L10n.IANA
 		/// The first "%%" only ends the file header, so the record before it is not added; each
 		/// later "%%" closes one record.
 		/// </summary>
-		public static void Parse(string data, [NotNull] ICollection<IanaSubtag> results, BRARIMEX.IProgress<double> progress = null)
+		public static void Parse(string data, [NotNull] ICollection<IanaSubtag> results, System.IProgress<double> progress = null)
 		{
 			using(var reader = new StringReader(data))
 			{

@@ -11,7 +11,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
     using global::BRARIMEX.ServiceLocation;
     using global::BRARIMEX.Utility;
     using UnityEngine;
-    using IEventSubscription = BRARIMEX.Events.IEventSubscription;
 
     /// <summary>
     /// HUD button for the Kakamora challenge, with a timer, a count of completed tasks and an

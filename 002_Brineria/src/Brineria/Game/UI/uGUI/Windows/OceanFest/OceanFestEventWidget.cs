@@ -12,7 +12,6 @@ namespace Brineria.Game.UI.uGUI.Windows.OceanFest
     using BRARIMEX.Utility;
     using UnityEngine;
     using EventWidgetEvents = global::Project.Game.UI.uGUI.Windows.HUD.Events.EventWidgetEvents;
-    using IEventSubscription = BRARIMEX.Events.IEventSubscription;
 
     /// <summary>
     /// HUD button for the OceanFest challenge, with a timer, a ready indicator and an optional

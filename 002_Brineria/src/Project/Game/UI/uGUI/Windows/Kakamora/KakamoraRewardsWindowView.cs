@@ -13,7 +13,6 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 	using Brineria.ResourceSystem;
 	using BRARIMEX.Utility;
 	using BRARIMEX.Collections;
-	using BRARIMEX.BRARIMEXMath;
 	using Brineria.Game.UI.uGUI.Windows.Chests.Open;
 	using Brineria.MVCS;
 	using Project.Game.UI.uGUI.Controllers;

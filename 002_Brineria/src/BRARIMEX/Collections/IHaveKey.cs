@@ -1,0 +1,7 @@
+namespace BRARIMEX.Collections
+{
+	public interface IHaveKey<TKey>
+	{
+		TKey Key { get; }
+	}
+}

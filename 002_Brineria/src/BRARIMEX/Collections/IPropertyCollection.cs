@@ -1,0 +1,7 @@
+namespace BRARIMEX.Collections
+{
+	public interface IPropertyCollection
+	{
+		object this[string name] { get; set; }
+	}
+}

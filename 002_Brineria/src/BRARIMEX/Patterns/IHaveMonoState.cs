@@ -1,0 +1,7 @@
+namespace BRARIMEX.Patterns
+{
+	public interface IHaveMonoState<T>
+	{
+		T Mono { get; }
+	}
+}

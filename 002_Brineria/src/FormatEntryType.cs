@@ -1,0 +1,6 @@
+public enum FormatEntryType : byte
+{
+	Empty = 0,
+	Text = 1,
+	Parameter = 2
+}

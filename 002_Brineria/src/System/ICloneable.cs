@@ -1,0 +1,7 @@
+namespace System
+{
+	public interface ICloneable<T>
+	{
+		T Clone();
+	}
+}
