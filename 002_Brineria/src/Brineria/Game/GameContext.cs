@@ -24,6 +24,7 @@ using Project.Game.UI.uGUI.Windows.HUD;
 using Brineria.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD.CharWidgets;
 using Project.Game.Commands;
+using Brineria.Game.Commands;
 using Brineria.Game.UI.uGUI.Windows.Collections;
 using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Brineria.Game.Controllers;
