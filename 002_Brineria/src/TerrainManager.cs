@@ -2,6 +2,7 @@ using System;
 using Brineria;
 using Brineria.Game;
 using BRARIMEX;
+using BRARIMEX.Utility;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 

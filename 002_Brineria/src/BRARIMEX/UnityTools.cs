@@ -3,10 +3,11 @@ namespace BRARIMEX
 	using UnityEngine;
 	using Object = UnityEngine.Object;
 
+	namespace Utility {
 	//=====================================================================================================================
 	// UnityTools
 	//=====================================================================================================================
-	public static class UnityTools
+	public static partial class UnityTools
 	{
 		/// <summary>
 		/// Gets the height at the specified point.
@@ -88,6 +89,7 @@ namespace BRARIMEX
 		
 		private static TerrainCollider _terrainPhysics;
 		private static Transform _terrainPhysicsTransform;
+	}
 	}
 	
 	#region struct UnityLayer value type
