@@ -37,8 +37,8 @@ namespace Brineria.Game {
         /// </summary>
         protected readonly Dictionary<string, string>               jsonText        = new Dictionary<string, string>(TextKey.TextNonSensitiveASCIIEquality.Default);
         protected readonly Dictionary<string, object>               jsonObjects     = new Dictionary<string, object>(TextKey.TextNonSensitiveASCIIEquality.Default);
-        protected readonly DynamicArray<Analytics.AnalyticsItem>    items           = new DynamicArray<Analytics.AnalyticsItem>();
-        protected readonly DynamicArray<Analytics.AnalyticsItem>    currencies      = new DynamicArray<Analytics.AnalyticsItem>();
+        protected readonly DynamicArray<Brineria.Analytics.AnalyticsItem>    items           = new DynamicArray<Brineria.Analytics.AnalyticsItem>();
+        protected readonly DynamicArray<Brineria.Analytics.AnalyticsItem>    currencies      = new DynamicArray<Brineria.Analytics.AnalyticsItem>();
 
         #endregion
         #region Methods
@@ -65,7 +65,7 @@ namespace Brineria.Game {
         }
 
         [System.Diagnostics.Conditional("DEBUG_ANALYTICS")]
-        static void LogAnalyticEvent(string name, Analytics.AnalyticsPurchase value)
+        static void LogAnalyticEvent(string name, Brineria.Analytics.AnalyticsPurchase value)
         {
             using (IndentedWriter writer = IndentedWriter.Get())
             {
@@ -222,7 +222,7 @@ namespace Brineria.Game {
             if( swrve != null ) swrve.CurrencyGiven( currency, amount );
         }
 
-        public void Purchase(Analytics.AnalyticsItem item, Analytics.AnalyticsItem price)
+        public void Purchase(Brineria.Analytics.AnalyticsItem item, Brineria.Analytics.AnalyticsItem price)
         {
             if( swrve != null ) swrve.Purchase( item, price );
         }
@@ -252,13 +252,13 @@ namespace Brineria.Game {
 					case 255:
 						switch (entity.ID)
 						{
-							case 1001:	currencies.Add(new Analytics.AnalyticsItem(GameTokens.SC, value)); break;
-							case 1002:	currencies.Add(new Analytics.AnalyticsItem(GameTokens.HC, value)); break;
+							case 1001:	currencies.Add(new Brineria.Analytics.AnalyticsItem(GameTokens.SC, value)); break;
+							case 1002:	currencies.Add(new Brineria.Analytics.AnalyticsItem(GameTokens.HC, value)); break;
 						}
 						break;
 						
 					case 5:
-						items.Add(new Analytics.AnalyticsItem(entity.ID.ToString(), value));
+						items.Add(new Brineria.Analytics.AnalyticsItem(entity.ID.ToString(), value));
 						break;
 				}
 			}

@@ -24,7 +24,7 @@ using Debug = UnityEngine.Debug;
 using EN = Brineria.Game.Debug.EN;
 using Random = UnityEngine.Random;
 using RC = ResourceConstants;
-using S = Brineria.Game.GameService;
+using S = Brineria.GameService;
 using UI = UnityEngine.UI;
 using View = Brineria.Game.UI.View;
 

@@ -19,7 +19,7 @@ namespace Brineria.Game.AI
 {
     public class FlowProfTaxiLeave : FlowFocusObject
     {
-        private readonly ResourceSystem.Reference sequenceRef = ResourceSystem.Reference.CreateEmpty();
+        private readonly Brineria.ResourceSystem.Reference sequenceRef = Brineria.ResourceSystem.Reference.CreateEmpty();
 
         public Transform secondZoomTransform;
 

@@ -9,7 +9,6 @@ using UnityEngine;
 using Brineria.ResourceSystem;
 using RuntimeProfessional=Brineria.Game.AI.Runtime.RuntimeProfessional;
 using UIPercentGauge=Brineria.Game.UI.uGUI.UIPercentGauge;
-using Promise=Promises.Promise;
 
 namespace Brineria.Game.AI
 {

@@ -13,7 +13,6 @@ using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using UnityEngine.UI;
 
-using Queries = CollectionItemTools.Mono;
 
 #pragma warning disable 0618
 
@@ -197,7 +196,7 @@ namespace Brineria.Game.Trades
 
       // Генерация предметов для продажи.
       var items = DynamicArray<ItemEntity>.Lazy.Get();
-      Queries.GetAvailableItems(availableItemsRequest, items);
+      CollectionItemTools.Mono.GetAvailableItems(availableItemsRequest, items);
 
       // Формируем список потенциально доступных товаров
       var availableItems = DynamicArray<VillageTradeTools.VillageTradeItem>.Lazy.Get();
@@ -412,7 +411,7 @@ namespace Brineria.Game.Trades
                 continue;
               }
 
-              var building = Queries.GetBuildingWithContractJob(item.produceJobID);
+              var building = CollectionItemTools.Mono.GetBuildingWithContractJob(item.produceJobID);
               // At most one item per producing building in a trade.
               if (building != null && productionBuffer.Contains(building.ID))
               {
@@ -801,7 +800,7 @@ namespace Brineria.Game.Trades
 
       // Генерация предметов для продажи.
       var items = DynamicArray<ItemEntity>.Lazy.Get();
-      Queries.GetAvailableItems(availableItemsRequest, items);
+      CollectionItemTools.Mono.GetAvailableItems(availableItemsRequest, items);
 
       // Формируем список потенциально доступных товаров
       var availableItems = DynamicArray<VillageTradeTools.VillageTradeItem>.Lazy.Get();

@@ -44,7 +44,7 @@ namespace Brineria.Game.UI
       public UIWorldObject  valueIcon;
       public UIWorldObject  itemIcon3D;
       public DropContent  content;
-      public Pool pool;
+      public BRARIMEX.Collections.Pool pool;
 
       public bool ProcessUIEvents
       {

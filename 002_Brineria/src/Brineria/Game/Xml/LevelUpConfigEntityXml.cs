@@ -31,7 +31,7 @@ namespace Brineria.Game.Xml
 		public XName xLevel = "level";
 
 		
-		public XConverter<ProbableRewardItem> probableRewardItemXml;
+		public XConverter<Jobs.ProbableRewardItem> probableRewardItemXml;
 		
 
 		#region -- func --
@@ -49,7 +49,7 @@ namespace Brineria.Game.Xml
 			{
 				for (int i = 0; i < cfg.reward.size; i++)
 				{
-					ProbableRewardItem reward = cfg.reward.array[i];
+					Jobs.ProbableRewardItem reward = cfg.reward.array[i];
 					// Every level up reward is marked strict after loading, whatever the XML says.
 					reward.strict = true;
 				}

@@ -1,6 +1,6 @@
 using Brineria.MVCS.Routing.Template;
 using BRARIMEX;
-using TreeArray = BRARIMEX.PairArray<Brineria.MVCS.Routing.RouteKey, Brineria.MVCS.Routing.UrlMatchNode>;
+using TreeArray = BRARIMEX.PairArray<Brineria.MVCS.RouteKey, Brineria.MVCS.Routing.UrlMatchNode>;
 
 namespace Brineria.MVCS.Routing
 {

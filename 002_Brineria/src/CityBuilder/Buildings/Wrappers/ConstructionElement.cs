@@ -26,12 +26,12 @@ namespace CityBuilder.Buildings.Wrappers
         public bool occupiedByWorkers;
 
         private GameObject viewBlocker;
-        public readonly Persistent elementReference;
+        public readonly Reference.Persistent elementReference;
 
         public ConstructionElement(ConstructionElementSetup setup, IResourceInfo resourceInfo)
         {
             constructionElementSetup = setup;
-            elementReference = new Persistent();
+            elementReference = new Reference.Persistent();
             elementReference.success = OnResourceLoaded;
             elementReference.Active = resourceInfo;
         }

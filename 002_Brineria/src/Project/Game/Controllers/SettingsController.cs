@@ -16,7 +16,7 @@ namespace Project.Game.Controllers {
 	public class SettingsController : PlayerAwareService, IApplicationContextAware {
 		
 		private static readonly ILog log = LogManager.GetLogger(typeof(SettingsController));
-		protected AnalyticsController analytics;
+		protected Brineria.Game.Controllers.AnalyticsController analytics;
 		protected SettingsService settings;
 
 		#region Lazy Services:

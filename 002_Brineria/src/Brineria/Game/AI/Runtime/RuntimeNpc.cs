@@ -37,7 +37,7 @@ namespace Brineria.Game.AI.Runtime
         /// <summary>
         /// To manage NPC outfit.
         /// </summary>
-        [NonSerialized] public NpcOutfitter        outfitter;
+        [NonSerialized] public CompositeNPC.NpcOutfitter        outfitter;
 
         [NonSerialized] public MecanimAnimationPlayer animationPlayer;
 

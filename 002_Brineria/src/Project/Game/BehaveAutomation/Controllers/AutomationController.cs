@@ -202,7 +202,7 @@ namespace Project.Game.BehaveAutomation.Controllers
 			}
 		}
 
-		protected void ApplyConfig(Player player, AutomationConfig automationConfig)
+		protected void ApplyConfig(Brineria.Game.Player player, AutomationConfig automationConfig)
 		{
 			if (automationConfig.OverrideHardCurrency != null)
 			{

@@ -1,7 +1,6 @@
 using Brineria.ResourceSystem;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Pool;
 
 namespace Brineria.Game.UI.Windows.MauiChallenge
 {

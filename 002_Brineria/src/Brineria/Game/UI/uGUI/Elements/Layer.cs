@@ -8,7 +8,7 @@ namespace Brineria.Game.UI.uGUI.Elements
     /// <summary>
     /// A uGUI object that carries the canvas layer it belongs to.
     /// </summary>
-    public class Layer : uGUIObject
+    public class Layer : Brineria.UI.uGUI.uGUIObject
     {
         public CanvasLayer canvasLayer;
     }

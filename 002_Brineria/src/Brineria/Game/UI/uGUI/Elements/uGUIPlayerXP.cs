@@ -14,7 +14,7 @@ namespace Brineria.Game.UI.uGUI.Elements
     /// <summary>
     /// HUD level and experience bar, also used as the landing point for flying reward icons.
     /// </summary>
-    public class uGUIPlayerXP : uGUIElement, IFlyResourceDestenation
+    public class uGUIPlayerXP : uGUIElement, Windows.IFlyResourceDestenation
     {
         public class Links : ButtonLinks
         {

@@ -15,7 +15,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
 	using UnityEntityCity = Void.Entity<UnityEntity, UnityCity>;
 
 	using GameEntityCount = Entities.EntityCount<GameEntity>;
-	using Component = Brineria.MVCS.Component;
 
 	/// <summary>
 	/// Boosts the active contract to completion, then focuses a nearby building of the same kind

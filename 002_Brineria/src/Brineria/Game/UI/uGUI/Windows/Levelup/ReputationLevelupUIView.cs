@@ -108,7 +108,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Levelup
             public IUIText LevelText { get { return RequireCacheByObject<IUIText>("level-text", UIFactory.GetTextFunc); } }
             public IUIText RewardTitleText { get { return RequireCacheByObject<IUIText>("reward-title-text", UIFactory.GetTextFunc); } }
             public GameEntityTransferDataGroup RewardsDataGroup { get { return RequireComponentByObject<GameEntityTransferDataGroup>("rewards-data-group"); } }
-            public AnimatedButton ClaimRewardButton { get { return RequireLinks<AnimatedButton>("claim-reward-button"); } }
+            public Symbols.AnimatedButton ClaimRewardButton { get { return RequireLinks<Symbols.AnimatedButton>("claim-reward-button"); } }
             public RectView3D HeroIcon { get { return this.GetComponentByObject<RectView3D>("hero-icon"); } }
             public ReputationLevelupProgress Progress { get { return RequireLinks<ReputationLevelupProgress>("progress"); } }
             public Assets.Project.Game.UI.uGUI.Elements.AutoscrollElement AutoscrollElement { get { return RequireComponentByObject<Assets.Project.Game.UI.uGUI.Elements.AutoscrollElement>("items-scroll"); } }

@@ -24,7 +24,7 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     /// Reputation bar that receives flying resources; it counts the incoming amounts locally so the
     /// bar can advance before the player data refreshes.
     /// </summary>
-    public class VillageTradeReputationProgress : ReputationProgress, IFlyResourceDestenation
+    public class VillageTradeReputationProgress : Levelup.ReputationProgress, IFlyResourceDestenation
     {
         protected float currentCount;
         protected float maxCount;

@@ -6,6 +6,7 @@ using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.HUD.CharWidgets;
 using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Brineria.Game.UI.Symbols;
+using Brineria.Game.UI.uGUI.Windows.OceanFest;
 using CollectionReadyEventWidget = Project.Game.UI.uGUI.Windows.HUD.Events.CollectionReadyEventWidget;
 using AchievementsNotifier = Brineria.Game.UI.uGUI.Windows.Collections.AchievementsNotifier;
 

@@ -163,7 +163,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Chests.Open
         /// Runs when the chest asset finishes loading; a missing asset clears the view and leaves
         /// chestLinks unset.
         /// </summary>
-        private void ChestLoaded(Object target, ResourceSystem.IResourceInfo resource)
+        private void ChestLoaded(Object target, Brineria.ResourceSystem.IResourceInfo resource)
         {
             RectView3D view = target as RectView3D;
 
