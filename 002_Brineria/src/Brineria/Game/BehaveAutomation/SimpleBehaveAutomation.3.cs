@@ -10,7 +10,6 @@ using Brineria.Automation;
 using Brineria.Game.AI;
 using Brineria.Game.Automation;
 using Brineria.Game.Commands;
-using Brineria.Game.CommerceAgentsUI;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
