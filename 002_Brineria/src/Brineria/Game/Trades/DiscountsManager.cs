@@ -4,6 +4,7 @@ using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
+using BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game.Trades
 {

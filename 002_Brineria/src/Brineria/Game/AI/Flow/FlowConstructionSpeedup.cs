@@ -57,7 +57,7 @@ namespace Brineria.Game.AI.Flow
 
         public FlowConstructionSpeedup(PlayerBuilding playerBuilding) : base(playerBuilding)
         {
-            npcViewManager = Services.Get<NpcViewManager>();
+            npcViewManager = BRARIMEX.ServiceLocation.Services.Get<NpcViewManager>();
         }
 
         public override string GetName()
