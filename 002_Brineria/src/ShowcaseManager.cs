@@ -4,7 +4,6 @@ using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.ResourceSystem;
-using Moana.Tickets;
 using Promises;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +26,7 @@ public class ShowcaseManager : Reference
 
 	public List<RuntimeNpc> activeNpcs;
 
-	private Ticket.Lazy hudVisibility;
+	private Brineria.Tickets.Ticket.Lazy hudVisibility;
 
 	/// <summary>
 	/// Yields one frame after every 10 items so the work is spread over several frames; i=0 also

@@ -2,11 +2,17 @@ using Brineria.MVCS;
 
 namespace Brineria.Game
 {
-	public static class DateOfBirthEvent
+	/// <summary>
+	/// Age gate: INITIALIZE starts the check, SUBMIT carries the form, VERIFY_SUCCESS follows an
+	/// accepted age.
+	/// </summary>
+	public struct DateOfBirthEvent
 	{
-		public static readonly EventID INITIALIZE = "date-of-birth-initialize";
-		public static readonly EventID SUBMIT = "date-of-birth-submit";
-		public static readonly EventID SUBMITTED = "date-of-birth-submitted";
-		public static readonly EventID VERIFY_SUCCESS = "date-of-birth-verify-success";
+		private static readonly IEventScope events = EventScopeFactory.OfType(typeof(DateOfBirthEvent), null);
+
+		public static readonly EventTemplate INITIALIZE = events.Require("INITIALIZE");
+		public static readonly EventTemplate<DateOfBirthForm> SUBMIT = (EventTemplate<DateOfBirthForm>)events.Require("SUBMIT");
+		public static readonly EventTemplate SUBMITTED = events.Require("SUBMITTED");
+		public static readonly EventTemplate VERIFY_SUCCESS = events.Require("VERIFY_SUCCESS");
 	}
 }

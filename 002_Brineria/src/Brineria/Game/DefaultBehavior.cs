@@ -5,7 +5,6 @@ using Behave.Runtime;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Grid;
-using FullSerializer;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Jobs;
@@ -22,7 +21,7 @@ namespace Brineria.Game
     /// place, or walks to a job waypoint that suits its trade and hands over to a job behaviour
     /// there.
     /// </summary>
-    public class DefaultBehavior : BAMoanaBehaviorCollection_BP, IBehaviorAgent
+    public class DefaultBehavior : BABrineriaBehaviorCollection_BP, IBehaviorAgent
     {
         [HideInInspector]
         public AutonomousBehaviorDescription description;

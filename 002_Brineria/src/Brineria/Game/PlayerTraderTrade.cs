@@ -1,11 +1,10 @@
 using System;
-using JsonFx.Json;
 using Brineria.Game.Jobs;
 using Brineria.Game.Trades;
 using Brineria.MVCS;
 using BRARIMEX;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 
 namespace Brineria.Game
 {

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using CityBuilder;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Map;
-using JsonFx.Json;
 using Brineria.Game.Events;
 using Brineria.Game.UI;
-using Moana.Plot;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 
 namespace Brineria.Game
 {

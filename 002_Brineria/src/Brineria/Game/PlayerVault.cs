@@ -1,11 +1,10 @@
-using JsonFx.Json;
 using Brineria.Game;
 using Brineria.Game.Events;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Serialization;
 using UnityEngine;
-using Component = BRARIMEX.ECS.Component;
+using Component = Brineria.Game.Player.Component;
 using ISerializationContext = BRARIMEX.Serialization.ISerializationContext;
 
 namespace Brineria.Game

@@ -4,47 +4,27 @@ using System.Collections.Generic;
 using System.Linq;
 using Behave.Runtime;
 using JetBrains.Annotations;
-using Moana.Application.Services.Affinity;
 using Brineria.Collections;
-using Moana.Constants;
-using Moana.Constants;
 using Brineria.Game;
 using Brineria.Game.AI;
-using Brineria.Game.AI.Data;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Audio;
 using Brineria.Game.Commands;
-using Brineria.Game.Connection;
 using Brineria.Game.Controllers;
-using Brineria.Game.Controllers.Email;
-using Brineria.Game.Data.Drops;
 using Brineria.Game.Events;
 using Brineria.Game.UI;
-using Brineria.Game.UI.Hints;
-using Moana.Infrastructure;
 using Brineria.MVCS;
-using Moana.Runtime;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Effects;
-using Brineria.UI.uGUI.Effects.Data;
-using Brineria.UI.uGUI.Pagination;
-using Moana.Utility;
 using Promises;
-using Promises.Expediters;
-using Spine.Unity;
-using Tickets;
 using BRARIMEX;
 using BRARIMEX.Core;
 using BRARIMEX.Data;
 using UnityEngine;
-using ZergUtils;
 using Object = System.Object;
-using BRARIMEX.EventList;
+using static BRARIMEX.EventList;
 using BRARIMEX.Extensions;
 using BRARIMEX.Collections;
-using BRARIMEX.Collections.Extensions;
 using Brineria.Game.Data;
 using Brineria.Game.Trades;
 
@@ -321,13 +301,13 @@ namespace Brineria.Game {
 						// The queue item only finishes when the window closes; until then
 						// LockQuests keeps quest processing blocked.
 						if ((queueObject.Context as IQuestCompleteWindow) is IQuestCompleteWindow target) {
-							Ticket hasFlow = null;
+							Tickets.Ticket hasFlow = null;
 							target.Data.Quest = quest;
 							target.Focus(true);
 
 							BRARIMEX.ServiceLocation.Services.Get<SoundManager>().PlaySound("venturecomplete");
-							Ticket halfVisibleHUD = GameTickets.HalfVisibleHUD.Create();
-							Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
+							Tickets.Ticket halfVisibleHUD = GameTickets.HalfVisibleHUD.Create();
+							Tickets.Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
 							(target as uGUIObject).Events.AddEvent(
 								uGUIObject.EVENT_CLOSE,
 								x => {

@@ -1,11 +1,9 @@
 using System;
 using System.Xml;
 using BRARIMEX;
-using BRARIMEX.Xml;
 using BRARIMEX.IO;
 using BRARIMEX.Collections;
 using NameKey = BRARIMEX.NameKey32;
-using Encoder = BRARIMEX.Base16Encoder;
 
 namespace Brineria.ResourceSystem
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Buildings.Focusing;
-using CityBuilder.Buildings.Placing;
 using CityBuilder.Managers;
 using Brineria.Collections;
 using Brineria.UI;
@@ -13,7 +11,7 @@ using BRARIMEX.Extensions;
 using Brineria.Game.UI;
 using Promises;
 using UnityEngine;
-using BuildingEntity = BRARIMEX.Models.Entities.BuildingEntity;
+using BuildingEntity = Brineria.Game.BuildingEntity;
 
 namespace Brineria.Game.AI
 {

@@ -1,9 +1,9 @@
 namespace Brineria.Game.Commands
 {
 	/// <summary>
-	/// Asks for the game's language to change to this locale.
+	/// Asks to switch the game to the locale named by languageId.
 	/// </summary>
-	public class SwitchLanguageEvent
+	public struct SwitchLanguageEvent
 	{
 		public string languageId;
 	}

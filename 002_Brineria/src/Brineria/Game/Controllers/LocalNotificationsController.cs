@@ -5,8 +5,8 @@ using JetBrains.Annotations;
 using Brineria.Game.Events;
 using Brineria.Game.LocalNotifications;
 using Brineria.MVCS;
-using Re.Chomp3.TimeUtilities;
-using Swrve;
+using BRARIMEX.ServiceLocation;
+using SwrveUnity;
 using UnityEngine;
 
 namespace Brineria.Game.Controllers

@@ -8,10 +8,8 @@ using Brineria.ResourceSystem;
 using Project.Game.DLC;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Logging;
 using BRARIMEX.Serialization;
 using BRARIMEX.ServiceLocation;
-using Moana.Serialization;
 using System.Collections;
 using BRARIMEX.IO;
 

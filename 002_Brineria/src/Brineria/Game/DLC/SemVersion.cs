@@ -1,15 +1,21 @@
 using System;
 using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
 using BRARIMEX.IO;
 
 namespace Brineria.Game.DLC
 {
 	/// <summary>
-	/// A semantic version, major.minor.patch[-prerelease][+build]. The default value is the empty
-	/// version 0.0.0.
+	/// Semantic version: major.minor.patch, a pre-release after '-' and build metadata after '+'.
+	/// The default value (0.0.0) is empty. Build metadata takes no part in ordering.
 	/// </summary>
-	public struct SemVersion
+	public struct SemVersion : IEquatable<SemVersion>, IComparable<SemVersion>
 	{
+		private static readonly Regex Pattern = new Regex(
+			@"^v?(?<major>\d+)(\.(?<minor>\d+))?(\.(?<patch>\d+))?(-(?<pre>[0-9A-Za-z\-\.]+))?(\+(?<build>[0-9A-Za-z\-\.]+))?$",
+			RegexOptions.CultureInvariant);
+
 		public readonly int major;
 		public readonly int minor;
 		public readonly int patch;
@@ -21,68 +27,53 @@ namespace Brineria.Game.DLC
 			this.major = major;
 			this.minor = minor;
 			this.patch = patch;
-			this.prerelease = prerelease;
-			this.build = build;
-		}
-
-		public bool IsEmpty
-		{
-			get { return major == 0 && minor == 0 && patch == 0 && !HasRelease && string.IsNullOrEmpty(build); }
+			this.prerelease = string.IsNullOrEmpty(prerelease) ? null : prerelease;
+			this.build = string.IsNullOrEmpty(build) ? null : build;
 		}
 
 		public bool HasRelease
 		{
-			get { return !string.IsNullOrEmpty(prerelease); }
+			get { return prerelease != null; }
+		}
+
+		public bool IsEmpty
+		{
+			get { return major == 0 && minor == 0 && patch == 0 && prerelease == null; }
 		}
 
 		/// <summary>
-		/// A four-part program version: major.minor.build.revision, the revision kept as build
+		/// A four-part system version: build becomes the patch and a positive revision the build
 		/// metadata.
 		/// </summary>
 		public static SemVersion SystemVersion(int major, int minor, int build, int revision)
 		{
-			return new SemVersion(major, minor, build, null, revision != 0 ? revision.ToString(CultureInfo.InvariantCulture) : null);
+			return new SemVersion(major, minor, build, null, revision > 0 ? revision.ToString(CultureInfo.InvariantCulture) : null);
 		}
 
 		/// <summary>
-		/// Reads "1.2.3-beta.1+42". Unless strict, minor and patch may be left out ("1.2" is
-		/// 1.2.0). Throws ArgumentException on anything else.
+		/// Strict parsing needs all three numbers; otherwise missing minor and patch read as 0.
+		/// Throws ArgumentException on text that is not a version.
 		/// </summary>
 		public static SemVersion Parse(string version, bool strict)
 		{
-			if (version == null) throw new ArgumentNullException("version");
-			string text = version.Trim();
-			if (text.StartsWith("v", StringComparison.OrdinalIgnoreCase)) text = text.Substring(1);
+			if (version == null)
+				throw new ArgumentNullException("version");
 
-			string buildPart = null;
-			int plus = text.IndexOf('+');
-			if (plus >= 0)
-			{
-				buildPart = text.Substring(plus + 1);
-				text = text.Substring(0, plus);
-				if (buildPart.Length == 0) throw new ArgumentException("Empty build metadata: " + version, "version");
-			}
-
-			string releasePart = null;
-			int dash = text.IndexOf('-');
-			if (dash >= 0)
-			{
-				releasePart = text.Substring(dash + 1);
-				text = text.Substring(0, dash);
-				if (releasePart.Length == 0) throw new ArgumentException("Empty pre-release: " + version, "version");
-			}
-
-			string[] parts = text.Split('.');
-			if (parts.Length > 3 || (strict && parts.Length != 3))
+			Match match = Pattern.Match(version.Trim());
+			if (!match.Success)
 				throw new ArgumentException("Invalid version: " + version, "version");
 
-			var numbers = new int[3];
-			for (int i = 0; i < parts.Length; i++)
-			{
-				if (!int.TryParse(parts[i], NumberStyles.None, CultureInfo.InvariantCulture, out numbers[i]))
-					throw new ArgumentException("Invalid version: " + version, "version");
-			}
-			return new SemVersion(numbers[0], numbers[1], numbers[2], releasePart, buildPart);
+			Group minorGroup = match.Groups["minor"];
+			Group patchGroup = match.Groups["patch"];
+			if (strict && (!minorGroup.Success || !patchGroup.Success))
+				throw new ArgumentException("Incomplete version: " + version, "version");
+
+			return new SemVersion(
+				ParseNumber(match.Groups["major"]),
+				minorGroup.Success ? ParseNumber(minorGroup) : 0,
+				patchGroup.Success ? ParseNumber(patchGroup) : 0,
+				match.Groups["pre"].Value,
+				match.Groups["build"].Value);
 		}
 
 		public static bool TryParse(string version, out SemVersion value)
@@ -97,11 +88,21 @@ namespace Brineria.Game.DLC
 				value = default(SemVersion);
 				return false;
 			}
+			catch (OverflowException)
+			{
+				value = default(SemVersion);
+				return false;
+			}
+		}
+
+		private static int ParseNumber(Group group)
+		{
+			return int.Parse(group.Value, NumberStyles.None, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
-		/// Compares precedence: major, minor and patch, then (when withRelease) the pre-release,
-		/// where a version without one ranks above any with one. Build metadata never counts.
+		/// Compares the numbers, then, when withRelease is set, the pre-release: a version without
+		/// one follows every version with one.
 		/// </summary>
 		public int CompareTo(SemVersion other, bool withRelease)
 		{
@@ -111,45 +112,88 @@ namespace Brineria.Game.DLC
 			if (result != 0) return result;
 			result = patch.CompareTo(other.patch);
 			if (result != 0 || !withRelease) return result;
-			return CompareRelease(prerelease, other.prerelease);
+			return ComparePrerelease(prerelease, other.prerelease);
 		}
 
-		static int CompareRelease(string a, string b)
+		public int CompareTo(SemVersion other)
 		{
-			bool hasA = !string.IsNullOrEmpty(a), hasB = !string.IsNullOrEmpty(b);
-			if (!hasA || !hasB) return hasA == hasB ? 0 : (hasA ? -1 : 1);
+			return CompareTo(other, true);
+		}
 
-			string[] partsA = a.Split('.'), partsB = b.Split('.');
-			for (int i = 0; i < partsA.Length && i < partsB.Length; i++)
+		private static int ComparePrerelease(string a, string b)
+		{
+			if (a == b) return 0;
+			if (a == null) return 1;
+			if (b == null) return -1;
+
+			string[] left = a.Split('.');
+			string[] right = b.Split('.');
+			for (int i = 0; i < left.Length && i < right.Length; i++)
 			{
-				int numA, numB;
-				bool isNumA = int.TryParse(partsA[i], NumberStyles.None, CultureInfo.InvariantCulture, out numA);
-				bool isNumB = int.TryParse(partsB[i], NumberStyles.None, CultureInfo.InvariantCulture, out numB);
+				int leftNumber, rightNumber;
+				bool leftIsNumber = int.TryParse(left[i], NumberStyles.None, CultureInfo.InvariantCulture, out leftNumber);
+				bool rightIsNumber = int.TryParse(right[i], NumberStyles.None, CultureInfo.InvariantCulture, out rightNumber);
+
 				int result;
-				if (isNumA && isNumB) result = numA.CompareTo(numB);
-				else if (isNumA != isNumB) result = isNumA ? -1 : 1;
-				else result = string.CompareOrdinal(partsA[i], partsB[i]);
+				if (leftIsNumber && rightIsNumber) result = leftNumber.CompareTo(rightNumber);
+				else if (leftIsNumber) result = -1;
+				else if (rightIsNumber) result = 1;
+				else result = string.CompareOrdinal(left[i], right[i]);
+
 				if (result != 0) return result;
 			}
-			return partsA.Length.CompareTo(partsB.Length);
+			return left.Length.CompareTo(right.Length);
 		}
 
-		public static bool operator <(SemVersion a, SemVersion b) { return a.CompareTo(b, true) < 0; }
-		public static bool operator >(SemVersion a, SemVersion b) { return a.CompareTo(b, true) > 0; }
-		public static bool operator <=(SemVersion a, SemVersion b) { return a.CompareTo(b, true) <= 0; }
-		public static bool operator >=(SemVersion a, SemVersion b) { return a.CompareTo(b, true) >= 0; }
+		public bool Equals(SemVersion other)
+		{
+			return major == other.major && minor == other.minor && patch == other.patch
+				&& prerelease == other.prerelease && build == other.build;
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is SemVersion && Equals((SemVersion)obj);
+		}
+
+		public override int GetHashCode()
+		{
+			return HashCode.Combine(major, minor, patch, prerelease, build);
+		}
+
+		public static bool operator ==(SemVersion a, SemVersion b) { return a.Equals(b); }
+		public static bool operator !=(SemVersion a, SemVersion b) { return !a.Equals(b); }
+		public static bool operator <(SemVersion a, SemVersion b) { return a.CompareTo(b) < 0; }
+		public static bool operator >(SemVersion a, SemVersion b) { return a.CompareTo(b) > 0; }
+		public static bool operator <=(SemVersion a, SemVersion b) { return a.CompareTo(b) <= 0; }
+		public static bool operator >=(SemVersion a, SemVersion b) { return a.CompareTo(b) >= 0; }
 
 		public void Format(ITextWriter writer)
 		{
-			writer.Write(Format());
+			writer.Write(major);
+			writer.Write('.');
+			writer.Write(minor);
+			writer.Write('.');
+			writer.Write(patch);
+			if (prerelease != null)
+			{
+				writer.Write('-');
+				writer.Write(prerelease);
+			}
+			if (build != null)
+			{
+				writer.Write('+');
+				writer.Write(build);
+			}
 		}
 
 		public string Format()
 		{
-			string text = major.ToString(CultureInfo.InvariantCulture) + "." + minor.ToString(CultureInfo.InvariantCulture) + "." + patch.ToString(CultureInfo.InvariantCulture);
-			if (HasRelease) text += "-" + prerelease;
-			if (!string.IsNullOrEmpty(build)) text += "+" + build;
-			return text;
+			var builder = new StringBuilder();
+			builder.Append(major).Append('.').Append(minor).Append('.').Append(patch);
+			if (prerelease != null) builder.Append('-').Append(prerelease);
+			if (build != null) builder.Append('+').Append(build);
+			return builder.ToString();
 		}
 
 		public override string ToString()

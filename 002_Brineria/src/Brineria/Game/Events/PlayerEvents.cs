@@ -3,14 +3,14 @@ using Brineria.MVCS;
 namespace Brineria.Game.Events
 {
 	/// <summary>
-	/// The active player changes: SWITCHING carries the player going away, SWITCH the new one
-	/// (null when none).
+	/// Active player changes: SWITCHING carries the outgoing player, SWITCH the new one (null when
+	/// there is none).
 	/// </summary>
-	public static class PlayerEvents
+	public struct PlayerEvents
 	{
-		static readonly IEventScope routes = EventScopeFactory.OfType(typeof(PlayerEvents), "game/player");
+		private static readonly IEventScope events = EventScopeFactory.OfType(typeof(PlayerEvents), null);
 
-		public static readonly EventTemplate<Player> SWITCHING = (EventTemplate<Player>)routes.Require("/switching");
-		public static readonly EventTemplate<Player> SWITCH = (EventTemplate<Player>)routes.Require("/switch");
+		public static readonly EventTemplate<Player> SWITCHING = (EventTemplate<Player>)events.Require("SWITCHING");
+		public static readonly EventTemplate<Player> SWITCH = (EventTemplate<Player>)events.Require("SWITCH");
 	}
 }

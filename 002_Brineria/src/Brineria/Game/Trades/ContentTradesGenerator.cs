@@ -2,28 +2,17 @@ using System.Collections.Generic;
 using DG.Tweening;
 using JetBrains.Annotations;
 using Brineria.Game;
-using Brineria.Game.UI.uGUI.StaticText;
 using UnityEngine;
 using System;
 using System.Linq;
-using I2.Loc;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI.uGUI.Windows.WorldMap;
-using Moana.Online.Messages.dTOs;
-using Moana.Player.Blocks;
-using Moana.Players;
-using Moana.Players.Data;
-using Moana.System;
-using Moana.System.Calendar;
-using Moana.Utils;
 using Brineria.Game.DialogActions;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using UI;
 using UnityEngine.UI;
 
-using Queries = CollectionItemTools.Mono;
 
 #pragma warning disable 0618
 
@@ -207,7 +196,7 @@ namespace Brineria.Game.Trades
 
       // Генерация предметов для продажи.
       var items = DynamicArray<ItemEntity>.Lazy.Get();
-      Queries.GetAvailableItems(availableItemsRequest, items);
+      CollectionItemTools.Mono.GetAvailableItems(availableItemsRequest, items);
 
       // Формируем список потенциально доступных товаров
       var availableItems = DynamicArray<VillageTradeTools.VillageTradeItem>.Lazy.Get();
@@ -422,7 +411,7 @@ namespace Brineria.Game.Trades
                 continue;
               }
 
-              var building = Queries.GetBuildingWithContractJob(item.produceJobID);
+              var building = CollectionItemTools.Mono.GetBuildingWithContractJob(item.produceJobID);
               // At most one item per producing building in a trade.
               if (building != null && productionBuffer.Contains(building.ID))
               {
@@ -811,7 +800,7 @@ namespace Brineria.Game.Trades
 
       // Генерация предметов для продажи.
       var items = DynamicArray<ItemEntity>.Lazy.Get();
-      Queries.GetAvailableItems(availableItemsRequest, items);
+      CollectionItemTools.Mono.GetAvailableItems(availableItemsRequest, items);
 
       // Формируем список потенциально доступных товаров
       var availableItems = DynamicArray<VillageTradeTools.VillageTradeItem>.Lazy.Get();

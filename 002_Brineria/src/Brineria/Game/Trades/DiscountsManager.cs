@@ -4,6 +4,7 @@ using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
+using BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game.Trades
 {
@@ -11,7 +12,6 @@ namespace Brineria.Game.Trades
 	using System.ComponentModel;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using ServiceLocation;
 	using System.Linq;
 
 	/// <summary>

@@ -6,12 +6,10 @@ using UnityEngine;
 
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.MVVM;
 
 using Brineria;
 
 using ServiceLocator = BRARIMEX.ServiceLocation.Services;
-using ShortcutProperty = BRARIMEX.Data.ShortcutPropertyAttribute;
 
 using Brineria.MVCS;
 using Brineria.Game.Commands;

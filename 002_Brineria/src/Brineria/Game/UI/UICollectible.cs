@@ -9,7 +9,6 @@ using Brineria.MVCS;
 using Brineria.Motion;
 using Brineria.UI.uGUI;
 using BRARIMEX;
-using BRARIMEX.Components;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
 using Brineria.Game.Config;
@@ -45,7 +44,7 @@ namespace Brineria.Game.UI
       public UIWorldObject  valueIcon;
       public UIWorldObject  itemIcon3D;
       public DropContent  content;
-      public Pool pool;
+      public BRARIMEX.Collections.Pool pool;
 
       public bool ProcessUIEvents
       {

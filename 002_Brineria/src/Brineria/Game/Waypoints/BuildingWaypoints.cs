@@ -6,15 +6,12 @@ using CityBuilder.Building.Editing;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Roads;
-using JsonFx.Json;
 using Brineria.Game.Config;
 using Brineria.Game.Data;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.RestKit;
 using UnityEngine;
-using DictionaryExtensions = BRARIMEX.Extensions.DictionaryExtensions;
 using ListExtensions = BRARIMEX.Extensions.ListExtensions;
 
 namespace Brineria.Game.Waypoints {

@@ -1,7 +1,6 @@
 using Brineria;
 using Brineria.Game;
 using Brineria.ResourceSystem;
-using Brineria.ResourceSystem.Reference;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,12 +26,12 @@ namespace CityBuilder.Buildings.Wrappers
         public bool occupiedByWorkers;
 
         private GameObject viewBlocker;
-        public readonly Persistent elementReference;
+        public readonly Reference.Persistent elementReference;
 
         public ConstructionElement(ConstructionElementSetup setup, IResourceInfo resourceInfo)
         {
             constructionElementSetup = setup;
-            elementReference = new Persistent();
+            elementReference = new Reference.Persistent();
             elementReference.success = OnResourceLoaded;
             elementReference.Active = resourceInfo;
         }

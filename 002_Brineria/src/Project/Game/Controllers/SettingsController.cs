@@ -4,14 +4,11 @@ using BRARIMEX;
 using UnityEngine;
 using Brineria.MVCS;
 using Brineria.Collections;
-using Brineria.Game.Observer;
 using Promises;
-using PromisesExceptions;
 using Brineria.UI;
 using Brineria.ResourceSystem;
 using Brineria.Game;
 using Common.Logging;
-using Brineria.Game.UI.uGUI.Windows.PushNotification;
 using Assets.Project.Game.UI.uGUI.Windows.NotificationsWindow;
 
 namespace Project.Game.Controllers {
@@ -19,7 +16,7 @@ namespace Project.Game.Controllers {
 	public class SettingsController : PlayerAwareService, IApplicationContextAware {
 		
 		private static readonly ILog log = LogManager.GetLogger(typeof(SettingsController));
-		protected AnalyticsController analytics;
+		protected Brineria.Game.Controllers.AnalyticsController analytics;
 		protected SettingsService settings;
 
 		#region Lazy Services:

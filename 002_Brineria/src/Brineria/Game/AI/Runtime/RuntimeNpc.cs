@@ -5,7 +5,6 @@ using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
-using Promises.BehaviorTree;
 using BRARIMEX;
 using BRARIMEX.Extensions;
 using UnityEngine;
@@ -38,7 +37,7 @@ namespace Brineria.Game.AI.Runtime
         /// <summary>
         /// To manage NPC outfit.
         /// </summary>
-        [NonSerialized] public NpcOutfitter        outfitter;
+        [NonSerialized] public CompositeNPC.NpcOutfitter        outfitter;
 
         [NonSerialized] public MecanimAnimationPlayer animationPlayer;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Brineria;
 using Brineria.Game.Automation;
 using Brineria.Game.BehaveAutomation;
-using Brineria.Game.Managers;
 using BRARIMEX.Collections;
 using Project.Game.BehaveAutomation.Configs;
 using BRARIMEX;
@@ -203,7 +202,7 @@ namespace Project.Game.BehaveAutomation.Controllers
 			}
 		}
 
-		protected void ApplyConfig(Player player, AutomationConfig automationConfig)
+		protected void ApplyConfig(Brineria.Game.Player player, AutomationConfig automationConfig)
 		{
 			if (automationConfig.OverrideHardCurrency != null)
 			{

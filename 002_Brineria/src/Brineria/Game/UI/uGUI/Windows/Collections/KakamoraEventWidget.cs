@@ -1,7 +1,6 @@
 namespace Brineria.Game.UI.uGUI.Windows.Collections
 {
     using Brineria.Game.UI.Symbols;
-    using Brineria.Game.UI.Symbols.Extensions;
     using Brineria.Game.UI.uGUI.Windows.WorldMap;
     using global::Brineria.MVCS;
     using global::Brineria.ResourceSystem;
@@ -12,7 +11,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
     using global::BRARIMEX.ServiceLocation;
     using global::BRARIMEX.Utility;
     using UnityEngine;
-    using IEventSubscription = BRARIMEX.Events.IEventSubscription;
 
     /// <summary>
     /// HUD button for the Kakamora challenge, with a timer, a count of completed tasks and an

@@ -1,13 +1,10 @@
 using Brineria.Automation;
 using Brineria.Game.Controllers;
-using Brineria.Game.Services;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Project.Game.Storied;
 using Project.Game.UI.uGUI.Controllers;
 using Project.Game.UI.uGUI.Windows.HUD;
-using Tickets;
 using BRARIMEX;
 
 namespace Brineria.Game.UI.uGUI.Windows.Levelup
@@ -20,7 +17,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Levelup
     {
         protected readonly ReputationLevelupViewModel model = new ReputationLevelupViewModel();
 
-        protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
 
         protected AnimationEventReceiver animationEvent;
         protected bool needTotutorialAssist;

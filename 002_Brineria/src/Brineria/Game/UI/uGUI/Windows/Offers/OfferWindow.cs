@@ -2,15 +2,12 @@ using Brineria.Automation;
 using Brineria.Game.Commands;
 using Brineria.Game.Controllers;
 using Brineria.Game.IAP;
-using Brineria.Game.Services;
-using Brineria.Game.Storied;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
-using Tickets;
 using BRARIMEX;
 using BRARIMEX.Utility;
 
@@ -24,8 +21,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Offers
     {
         protected PlayerOffer playerOffer;
         protected IStoreService store;
-        protected Ticket.Lazy notVisibleWidgets = Project.Game.UI.uGUI.Windows.HUD.ContextWidgetHUD.NotVisibleAll.GetLazy();
-        protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleWidgets = Project.Game.UI.uGUI.Windows.HUD.ContextWidgetHUD.NotVisibleAll.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
         
         public object GetData()
         {

@@ -6,22 +6,16 @@ using Brineria.Collections;
 using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.Game.Controllers;
-using Brineria.Game.Resolvers;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
-using Brineria.Game.UI.Windows.AnswerBox;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
-using Moana.Tickets;
 using Brineria.UI;
 using Brineria.UI.uGUI;
-using Brineria.UI.uGUI.Controllers;
-using Project.Game.UI.Audio;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Extension;
 using BRARIMEX.Reactive;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
@@ -47,7 +41,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 		/// <summary>
 		/// Hides the HUD while active; set on open and reset on close, so both must stay paired.
 		/// </summary>
-		protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
 
 		protected override void OnInitialize()
 		{

@@ -6,7 +6,6 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using Brineria;
 	using Brineria.Collections;
 	using Brineria.Editor.PrefabGenerator;
-	using Moana.Figure;
 	using Brineria.Game;
 	using Brineria.Game.Controllers;
 	using Brineria.Game.Jobs;
@@ -14,16 +13,12 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using Brineria.Game.UI.uGUI.Controllers;
 	using Brineria.MVCS;
 	using Brineria.ResourceSystem;
-	using Moana.Tickets;
 	using Brineria.UI;
-	using Brineria.UI.WindowSystem;
 	using Brineria.UI.uGUI;
 	using Project.Game.UI.uGUI.Elements;
 	using Project.Game.UI.uGUI.Windows;
 	using Project.Game.UI.uGUI.Windows.HUD;
 	using Project.Game.UI.uGUI.Windows.RewardSplash;
-	using Project.Game.UI.uGUI.Windows.WorldMap;
-	using Project.UI.uGUI.Elements.InfoWidget;
 	using BRARIMEX;
 	using BRARIMEX.Collections;
 	using UnityEngine;
@@ -41,8 +36,8 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 		/// Lazy tickets: setting IsActive acquires or releases the hide request, and OnClosed
 		/// undoes what OnOpened sets.
 		/// </summary>
-		protected Ticket.Lazy notVisibleWidgets = ContextWidgetHUD.NotVisibleAll.GetLazy();
-		protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleWidgets = ContextWidgetHUD.NotVisibleAll.GetLazy();
+		protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleHUD.GetLazy();
 		protected CompositeDisposable dispose = new CompositeDisposable();
 
 		protected override void OnInitialize()

@@ -1,29 +1,19 @@
 using System.Collections.Generic;
-using Behave.Unsafe;
 using Brineria;
 using Brineria.Collections;
-using Moana.Controllers;
-using Moana.Future;
 using Brineria.Game;
 using Brineria.Game.Commands;
-using Brineria.Game.Common;
-using Brineria.Game.Commands.Buy;
-using Brineria.Game.Common.Views;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.Levelup;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.Game.UI.uGUI.Windows.Store;
-using Brineria.Game.UI.uGUI.Windows.TapBoost;
-using Brineria.Game.UI.uGUI.Windows.Tooltips;
 using Brineria.MVCS;
-using Moana.Tickets;
 using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.PetJournal;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.TimeController;
 using BRARIMEX.Utility;
 using UnityEngine;
 
@@ -52,7 +42,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
         protected int index;
 
         // Hide all huds.
-        public Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
+        public Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
 
         #region Overrides
 

@@ -4,46 +4,29 @@ using Brineria.Game.Controllers;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.uGUI.Controllers;
-using Brineria.Game.UI.uGUI.Windows.PetMemories.PetMemoryInfo;
 using Brineria.Game.UI.uGUI;
-using Moana.Tickets;
-using Project.Game.UI.uGUI.Windows.Calendar.Rewards;
 using Project.Game.UI.uGUI.Windows.InfoBanner;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using System;
 using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Abstract;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Product;
-using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements.Engangement;
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.ResourceSystem;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.Game.UI.uGUI.Windows.Store;
 using Project.Game.UI.uGUI.Windows.BankWindow;
-using Project.Game.UI.uGUI.Windows.ProcessFlow;
-using Project.Game.UI.uGUI.Windows.DialogWindow;
-using Project.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.Game.UI.Symbols;
 using Brineria.UI;
-using Brineria.Game.TutorialService;
 using UnityEngine;
 using Brineria.MVCS;
-using Moana.Events;
 using Brineria.UI.uGUI;
 using BRARIMEX.Utility;
 using Brineria.Game.UI.uGUI.Elements;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine.EventSystems;
-using Moana.Command;
-using BRARIMEX.Html;
 using Project.Game.UI.uGUI.Elements;
-using Project.Game.UI.Data;
-using UniRx;
-using Brineria.Game.GameOffers;
 using Brineria.Game.Commands;
 using Project.Game.Commands;
-using Project.Game.Services.Payment;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 
 namespace Project.Game.UI.uGUI.Windows.PetJournal
@@ -58,7 +41,7 @@ namespace Project.Game.UI.uGUI.Windows.PetJournal
         /// While this ticket is active, all HUDs are hidden; OnOpened turns it on and OnClosed
         /// turns it off, so the two must stay paired.
         /// </summary>
-        protected Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
+        protected Tickets.Ticket.Lazy notVisibleHud = GameTickets.NotVisibleAllHUDs.GetLazy();
 
         /// <summary>
         /// Tab the tutorial finger should point at; cleared once the player selects that tab or the

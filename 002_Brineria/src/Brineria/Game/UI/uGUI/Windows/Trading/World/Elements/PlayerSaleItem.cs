@@ -3,11 +3,10 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
     using MVCS;
     using Brineria.Game.UI.Symbols;
     using Brineria.Game.UI.uGUI.Elements;
-    using Brineria.Game.UI.uGUI.Extension;
     using Brineria.Game.UI.uGUI.UIComponents;
     using ResourceSystem;
     using BRARIMEX.Utility;
-    using UI;
+    using Brineria.UI;
     using UI.uGUI;
     using UnityEngine;
     using UnityEngine.EventSystems;
