@@ -1,3 +1,4 @@
+using Brineria.Game.AI.Runtime;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -1,5 +1,6 @@
 using BRARIMEX;
 using BRARIMEX.Collections;
+using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
 
 namespace Brineria.Game

@@ -18,7 +18,6 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using App = Moana.App;
 using Random = UnityEngine.Random;
 using EditorData = Brineria.Game.Config.EditorData;
 

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using TextPiece = BRARIMEX.TextPiece;
 using Debug = UnityEngine.Debug;
-using App = Moana.App;
 using Random = UnityEngine.Random;
 
 namespace Brineria.Game

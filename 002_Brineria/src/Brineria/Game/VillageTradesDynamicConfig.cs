@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Brineria.Game.Trades;
 using BRARIMEX;
 using BRARIMEX.Collections;
+using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
 
 namespace Brineria.Game

@@ -9,7 +9,6 @@ using BRARIMEX.Core;
 using UnityEngine.UI;
 
 
-using GameTag = Moana.GameTag;
 using UIPercentGauge = Brineria.Game.UI.uGUI.UIPercentGauge;
 
 namespace Brineria.Game.AI

@@ -6,7 +6,6 @@ using Cytera.DI;
 using Cytera.DI.IAPFramework;
 using Brineria.MVCS;
 using BRARIMEX.IO;
-using Log = Moana.Log;
 
 namespace Brineria.Game.IAP
 {

@@ -3,7 +3,6 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using System;
 using Brineria.ResourceSystem;
-using Literal = Moana.Localization.Literal;
 using Brineria.Xml;
 using Brineria.Game.Xml;
 using Brineria.Game.Jobs;

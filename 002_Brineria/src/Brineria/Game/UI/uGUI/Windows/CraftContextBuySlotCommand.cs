@@ -4,7 +4,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
 
 	using Brineria.Game.Commands;
 
-	using GameEntityCount = Entities.EntityCount<GameEntity>;
 
 	/// <summary>
 	/// Buys one more contract slot for a crafting queue through a price-only exchange.

@@ -14,7 +14,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
 	using CityBuilder.Camera;
 	using UnityEntityCity = Void.Entity<UnityEntity, UnityCity>;
 
-	using GameEntityCount = Entities.EntityCount<GameEntity>;
 
 	/// <summary>
 	/// Boosts the active contract to completion, then focuses a nearby building of the same kind
