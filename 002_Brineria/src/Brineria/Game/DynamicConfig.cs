@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
-using BRARIMEX.Models;
 using BRARIMEX.Extensions;
 using Brineria.ResourceSystem;
 using Object = UnityEngine.Object;

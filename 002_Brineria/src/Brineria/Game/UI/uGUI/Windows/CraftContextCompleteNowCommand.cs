@@ -12,7 +12,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
 	using Brineria.Game.Commands;
 	using CityBuilder.Buildings.Data;
 	using CityBuilder.Camera;
-	using UnityEntityCity = Void.Entity<UnityEntity, UnityCity>;
 
 
 	/// <summary>

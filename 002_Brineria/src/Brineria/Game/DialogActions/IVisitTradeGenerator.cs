@@ -1,0 +1,9 @@
+namespace Brineria.Game.DialogActions
+{
+	/// <summary>
+	/// Makes the trades of visiting traders.
+	/// </summary>
+	public interface IVisitTradeGenerator
+	{
+	}
+}

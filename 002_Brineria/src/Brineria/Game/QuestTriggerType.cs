@@ -1,0 +1,6 @@
+namespace Brineria.Game
+{
+	public enum QuestTriggerType
+	{
+	}
+}
