@@ -5,7 +5,6 @@ using Brineria.Collections;
 using Brineria.Game;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
-using Brineria.Game.Extensions;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;

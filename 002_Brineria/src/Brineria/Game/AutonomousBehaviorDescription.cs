@@ -1,4 +1,3 @@
-using Brineria.Game.AI.Params;
 using Brineria.Game.AI.Runtime;
 
 namespace Brineria.Game

@@ -166,6 +166,10 @@ namespace Brineria.Game
     public enum CreatureAction
     {
         /// <summary>
+        /// No action: such creature events are not reported.
+        /// </summary>
+        Undefined = -1,
+        /// <summary>
         /// 对话
         /// </summary>
         Talk = 0,

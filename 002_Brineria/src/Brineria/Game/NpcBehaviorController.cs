@@ -4,7 +4,6 @@ using System.Linq;
 using CityBuilder.Buildings.Wrappers;
 using Brineria.Data;
 using Brineria.Game.AI;
-using Brineria.Game.AI.Internal;
 using Brineria.Game.AI.Outfit;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Jobs;

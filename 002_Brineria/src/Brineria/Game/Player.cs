@@ -13,7 +13,6 @@ namespace Brineria.Game
   using Brineria.Game;
   using Brineria.Game.Analytics;
   using Brineria.Game.Actions;
-  using Brineria.Game.Discounts;
   using Brineria.Game.Quests;
 
   using Brineria.MVCS;

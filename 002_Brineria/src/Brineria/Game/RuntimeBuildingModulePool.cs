@@ -19,7 +19,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
-using EditorData = Brineria.Game.Config.EditorData;
 
 namespace Brineria.Game
 {

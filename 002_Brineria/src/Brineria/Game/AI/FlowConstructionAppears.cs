@@ -7,7 +7,6 @@ using CityBuilder.Buildings.Data;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX;
-using Brineria.Game.Runtime;
 using Cytera;
 using Promises;
 using Promise = BRARIMEX.Promise;

@@ -4,7 +4,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using CityBuilder.Building.Editing;
 using Brineria.Game.AI.Runtime;
-using Brineria.Game.Assets;
 using Brineria.Game.Data;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
@@ -184,7 +183,7 @@ namespace Brineria.Game.AI {
 						var nextTaskManim = nextTask == null || nextTask.TaskEntity == null ? null : nextTask.TaskEntity.Objective as CreatureObjective;
 						// The trader speech is shown unless the next task is a retrieve action,
 						// and the method then returns false so no quest assist is added.
-						if (nextTaskManim == null || (nextTaskManim.Action != CreatureInteraction.RetrieveTarget && npc != null)) {
+						if (nextTaskManim == null || (nextTaskManim.Action != CreatureAction.Hunt && npc != null)) {
 							var window = WindowService.ProfBubble;
 							var speech = npc.model.Entity == null ? null : npc.model.Entity.GetVillageTraderSpeech();
 							window.SetData(new ProfBubbleData {

@@ -3,12 +3,11 @@ namespace Brineria.Game.Jobs {
     using System.Collections.Generic;
     using CityBuilder.Buildings.Data;
     using Game.Config;
-    using ResourceSystem;
+    using Brineria.ResourceSystem;
     using BRARIMEX;
     using BRARIMEX.Collections;
     using BRARIMEX.Extensions;
     using BRARIMEX.Utility;
-    using Brineria.Architecture.Behaviour;
     using UnityEngine;
 
     /// <summary>

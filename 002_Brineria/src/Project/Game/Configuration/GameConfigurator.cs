@@ -8,7 +8,6 @@ using BRARIMEX.Collections;
 using BRARIMEX.Data;
 using System.Collections;
 using CityBuilder.Buildings.Wrappers;
-using CityBuilder.Collections;
 
 namespace Project.Game.Configuration
 {
