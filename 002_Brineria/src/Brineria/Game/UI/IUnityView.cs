@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Brineria.Game.UI
+{
+	public interface IUnityView
+	{
+		GameObject GameObject { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game.UI
+{
+	public interface IVisibilitySwitch
+	{
+		void SetVisible(bool value);
+	}
+}

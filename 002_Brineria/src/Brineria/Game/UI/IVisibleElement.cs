@@ -1,0 +1,7 @@
+namespace Brineria.Game.UI
+{
+	public interface IVisibleElement
+	{
+		void SetVisible(bool value);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.UI
+{
+	public interface IRenderer
+	{
+		void Render();
+	}
+}
