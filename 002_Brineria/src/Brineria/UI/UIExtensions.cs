@@ -34,6 +34,17 @@ namespace Brineria.UI
 			element.Visible = visible;
 		}
 
+		public static bool GetVisible(this IUIElement element)
+		{
+			return element != null && element.Visible;
+		}
+
+		public static bool Focus(this IUIElement element)
+		{
+			var focusable = element as uGUIElement;
+			return focusable != null && focusable.FocusObject.Focus();
+		}
+
 		public static void SetText(this IUIText text, string value)
 		{
 			if (text != null)

@@ -1,7 +1,6 @@
 namespace Project.Game.UI.uGUI.Windows.News
 {
 	using Brineria;
-	using Moana.Editor.PrefabGenerator;
 	using Brineria.Game;
 	using Brineria.Game.UI;
 	using Brineria.Game.UI.Symbols;

@@ -2,7 +2,6 @@ namespace Project.Game.UI.uGUI.Windows.News
 {
 	using System;
 	using Brineria;
-	using Moana.Editor.PrefabGenerator;
 	using Brineria.Game.UI.Symbols;
 	using Brineria.Game.UI.uGUI.UIComponents;
 	using Brineria.MVCS;

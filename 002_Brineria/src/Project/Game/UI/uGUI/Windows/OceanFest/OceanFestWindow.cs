@@ -5,7 +5,6 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using System.Reactive.Disposables;
 	using Brineria;
 	using Brineria.Collections;
-	using Moana.Editor.PrefabGenerator;
 	using Moana.Figure;
 	using Brineria.Game;
 	using Brineria.Game.Controllers;

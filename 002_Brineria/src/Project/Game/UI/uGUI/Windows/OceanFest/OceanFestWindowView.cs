@@ -1,7 +1,6 @@
 namespace Project.Game.UI.uGUI.Windows.OceanFest
 {
 	using Brineria;
-	using Moana.Editor.PrefabGenerator;
 	using Moana.Figure;
 	using Moana.Figure.Extra;
 	using Brineria.Game;

@@ -1,0 +1,8 @@
+using Brineria.UI;
+
+namespace Brineria.Game.UI.uGUI.Windows
+{
+	public interface INextTierWindow : IUIWindow
+	{
+	}
+}
