@@ -12,6 +12,7 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.Motion;
 using Brineria.MVCS;
+using Brineria.Game.UI;
 using Brineria.UI;
 using Promises;
 using BRARIMEX;

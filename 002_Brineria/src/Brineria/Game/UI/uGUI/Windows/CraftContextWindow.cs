@@ -5,6 +5,7 @@ using Brineria.Automation;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.uGUI.Windows.Elements;
+using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX;
 using BRARIMEX.Collections;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI.uGUI.UIComponents;
+using Brineria.UI;
 using Brineria.UI.uGUI;
 using Project.Game.UI.uGUI.Elements;
 using BRARIMEX;

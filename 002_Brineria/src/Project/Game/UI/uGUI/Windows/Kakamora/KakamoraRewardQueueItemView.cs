@@ -1,6 +1,7 @@
 using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.ResourceSystem;
+using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX.Utility;
 using UnityEngine.UI;

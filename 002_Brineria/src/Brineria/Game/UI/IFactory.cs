@@ -1,0 +1,7 @@
+namespace Brineria.Game.UI
+{
+	public interface IFactory<T>
+	{
+		T Create();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game.UI
+{
+	public interface IState
+	{
+		bool Dirty { get; }
+	}
+}
