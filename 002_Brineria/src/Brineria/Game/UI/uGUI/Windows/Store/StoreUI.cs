@@ -7,6 +7,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
     using System.Collections.Generic;
     using Brineria.UI;
     using Brineria.MVCS;
+    using Brineria.Game.UI.uGUI.Controllers;
     using Promises;
     using BRARIMEX;
     using BRARIMEX.Collections;

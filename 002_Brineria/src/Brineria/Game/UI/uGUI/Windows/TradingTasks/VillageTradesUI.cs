@@ -5,6 +5,7 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     using Brineria.Game.UI.uGUI.Windows.WorldMap;
     using Brineria.Game.UI.Windows;
     using Brineria.MVCS;
+    using Brineria.Game.UI.uGUI.Controllers;
     using Brineria.ResourceSystem;
     using Brineria.UI;
     using Brineria.UI.uGUI;

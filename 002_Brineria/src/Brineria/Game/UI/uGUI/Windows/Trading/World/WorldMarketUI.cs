@@ -6,6 +6,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World
     using Brineria.Game.Trades;
     using Brineria.Game.UI.uGUI.Windows.Trading.World.Elements;
     using Brineria.MVCS;
+    using Brineria.Game.UI.uGUI.Controllers;
     using BRARIMEX;
     using Brineria.UI;
     using BRARIMEX.Serialization;
