@@ -38,6 +38,11 @@ namespace Brineria.Game.UI.uGUI.Windows
 			active.UpdateState();
 		}
 
+		public void ActivateState(object key, T data)
+		{
+			SetState(key, data);
+		}
+
 		private static void SetVisible(IView<T> view, bool visible)
 		{
 			var switchable = view as IView;

@@ -1,7 +1,7 @@
 using Brineria.Game;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
-using Brineria.Game.UI.uGUI.Windows.Shared;
+using UIComponents = Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;

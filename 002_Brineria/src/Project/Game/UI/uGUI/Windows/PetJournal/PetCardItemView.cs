@@ -4,7 +4,7 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
-using Brineria.Game.UI.uGUI.Windows.Shared;
+using UIComponents = Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;

@@ -1,6 +1,6 @@
 using Brineria.Game;
 using Brineria.Game.UI.uGUI;
-using Brineria.Game.UI.uGUI.Windows.Shared;
+using UIComponents = Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
 
