@@ -4,14 +4,30 @@ namespace Brineria.UI
 {
 	public static class UIExtensions
 	{
-		public static void Open(this IUIElement element, bool animate = true)
+		public static T Open<T>(this T element, bool animate = true) where T : IUIElement
 		{
 			SetVisible(element, true, animate);
+			return element;
 		}
 
-		public static void Close(this IUIElement element, bool animate = true)
+		public static T Close<T>(this T element, bool animate = true) where T : IUIElement
 		{
 			SetVisible(element, false, animate);
+			return element;
+		}
+
+		/// <summary>
+		/// Draws the element over its siblings.
+		/// </summary>
+		public static T ToFront<T>(this T element) where T : IUIElement
+		{
+			var component = element as UnityEngine.Component;
+			if (component)
+			{
+				component.transform.SetAsLastSibling();
+			}
+
+			return element;
 		}
 
 		/// <summary>
