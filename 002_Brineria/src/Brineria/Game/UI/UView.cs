@@ -27,6 +27,14 @@ namespace Brineria.Game.UI
 			Initialize();
 		}
 
+		protected virtual void OnDisable()
+		{
+		}
+
+		protected virtual void OnDestroy()
+		{
+		}
+
 		public void Initialize()
 		{
 			if (initialized)

@@ -1,0 +1,9 @@
+using Brineria.ResourceSystem;
+
+namespace Brineria.Game.UI.Views
+{
+	public struct CraftHoverState
+	{
+		public AssetUri icon;
+	}
+}
