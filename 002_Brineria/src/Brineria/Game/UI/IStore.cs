@@ -1,0 +1,10 @@
+namespace Brineria.Game.UI
+{
+	/// <summary>
+	/// A view that holds a piece of game data.
+	/// </summary>
+	public interface IStore : IView
+	{
+		object GetData();
+	}
+}
