@@ -12,7 +12,7 @@ namespace Brineria.Game.UI
 	/// Base of the views: initialised once, before its first Start or when a links store or
 	/// mediator requires it, with its own dispatcher for the events it raises.
 	/// </summary>
-	public class View : MonoBehaviour, IView, IVisibilitySwitch, IHintable, IDisposable
+	public class View : MonoBehaviour, IView, IVisibilitySwitch, IHintable, IDisposable, ICloneable
 	{
 		public static readonly EventID CLOSE = (EventID)"CLOSE";
 
@@ -139,6 +139,15 @@ namespace Brineria.Game.UI
 
 		protected virtual void OnDispose()
 		{
+		}
+
+		/// <summary>
+		/// A copy of this view's object beside it, under the same parent.
+		/// </summary>
+		public object Clone()
+		{
+			var clone = Instantiate(gameObject, transform.parent, false);
+			return clone.GetComponent(GetType());
 		}
 
 		public void Dispose()

@@ -4,6 +4,7 @@ using Brineria.Game.Jobs;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI;
+using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.ResourceSystem;
 using Brineria.UI;
