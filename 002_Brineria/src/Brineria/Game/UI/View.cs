@@ -2,6 +2,7 @@ using System;
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Windows.Craft;
 using Brineria.MVCS;
+using Brineria.UI;
 using Brineria.UI.uGUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,6 +15,13 @@ namespace Brineria.Game.UI
 	/// </summary>
 	public class View : MonoBehaviour, IView, IVisibilitySwitch, IHintable, IDisposable, ICloneable
 	{
+		/// <summary>
+		/// Links of a view.
+		/// </summary>
+		public class ElementLinker : UILinksStore
+		{
+		}
+
 		public static readonly EventID CLOSE = (EventID)"CLOSE";
 
 		protected bool initialized;

@@ -29,7 +29,7 @@ namespace Brineria.Game.UI.uGUI.Windows.AgeVerify
 		{
 			// Checks the current Data, not the value passed in, so SetData must store the value
 			// first.
-			if(Data >= AgeVerifyKey.key0 && Data <= AgeVerifyKey.key9)
+			if(Data >= AgeVerifyKey.N0 && Data <= AgeVerifyKey.N9)
 				return new string((char)value, 1);
 
 			return value.ToString();

@@ -1,0 +1,7 @@
+namespace Brineria.Game.UI
+{
+	public interface IHavePlayerService
+	{
+		PlayerService PlayerService { get; }
+	}
+}
