@@ -29,6 +29,7 @@ namespace UnityEngine
 		static readonly List<DestroyEntry> s_Destroys = new List<DestroyEntry>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static int s_Suspended;
+		static bool s_QuitSent;
 
 		public static float FrameStep { get; set; } = 1f / 30f;
 
@@ -66,6 +67,12 @@ namespace UnityEngine
 			ResumeCoroutines(true);
 			RunDestroys();
 			Input.EndFrame();
+			if (QuitRequested && !s_QuitSent)
+			{
+				s_QuitSent = true;
+				SendToAll("OnApplicationQuit", null);
+				PlayerPrefs.SaveIfLoaded();
+			}
 		}
 
 		public static void Reset()
@@ -81,8 +88,30 @@ namespace UnityEngine
 			s_Destroys.Clear();
 			s_Suspended = 0;
 			QuitRequested = false;
+			s_QuitSent = false;
+			Input.ResetInput();
 			FrameStarted = null;
 			Time.ResetClock();
+		}
+
+		public static void RunInitializeOnLoadMethods(RuntimeInitializeLoadType loadType)
+		{
+			foreach (Type type in typeof(EngineLoop).Assembly.GetTypes())
+			{
+				foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+					if (attribute == null || attribute.loadType != loadType || method.GetParameters().Length != 0) continue;
+					try
+					{
+						method.Invoke(null, null);
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e);
+					}
+				}
+			}
 		}
 
 		internal static bool Suspended { get { return s_Suspended > 0; } }

@@ -6,7 +6,7 @@ using Brineria.Game.Events;
 using Brineria.Game.LocalNotifications;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
-using Swrve;
+using SwrveUnity;
 using UnityEngine;
 
 namespace Brineria.Game.Controllers
