@@ -3,7 +3,7 @@ using System.Threading;
 
 namespace BRARIMEX
 {
-	public interface IFuture : IThenable
+	public interface IFuture : IThenable, IResolvable
 	{
 		object Reason { get; }
 

@@ -39,6 +39,10 @@ namespace BRARIMEX.Collections
             this.comparer = comparer ?? Comparer<T>.Default;
         }
         
+        public BinaryHeap(T[] array) : this(array, null)
+        {
+        }
+
         /// <summary>
         /// The passed array is used as storage, not copied. All its slots count as items, and it is
         /// reordered in place.

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
+
 namespace BRARIMEX.Collections
 {
-	public interface IPoolRepository<T>
+	public interface IPoolRepository<T> : IEnumerable<T>
 	{
 		int Count { get; }
 

@@ -10,6 +10,8 @@ namespace BRARIMEX.Serialization
 
 		void CopyKeysTo(IList<PackKey> keys);
 
+		void CopyKeysTo(PackKey[] keys, int offset);
+
 		bool Remove(PackKey key);
 
 		void Clear();

@@ -6,6 +6,6 @@ namespace BRARIMEX.Serialization
 	{
 		PackValue this[PackKey key] { set; }
 
-		void Write(PackKey key, PackValue value, bool overwrite);
+		void Write(PackKey key, PackValue value, bool overwriteIfExist);
 	}
 }

@@ -350,7 +350,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The full scene path of the object, for logs.
 		/// </summary>
-		public static string GetHierarchy(Component component)
+		public static string GetHierarchy(this Component component)
 		{
 			if (!component)
 				return "null";

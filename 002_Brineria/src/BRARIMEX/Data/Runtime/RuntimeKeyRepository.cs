@@ -45,6 +45,11 @@ namespace BRARIMEX.Data.Runtime
 		{
 			private readonly RuntimeKeyRepository<TKey, TEntity> _source;
 
+			public EntityCollection(RuntimeKeyRepository<TKey, TEntity> source)
+			{
+				_source = source;
+			}
+
 			protected override TKey GetKeyForItem(TEntity item)
 			{
 				return _source.GetKey(item);

@@ -1131,6 +1131,36 @@ namespace BRARIMEX.Runtime.Serialization
 			}
 		}
 
+		//! Read the value as a pack value of a designated type.
+		public bool As (Type objectType, out PackValue value)
+		{
+			value = Empty;
+			if (IsEmpty || objectType == null) {
+				return false;
+			}
+			PackValueType nativeType;
+			if (ToNativeType (objectType, out nativeType)) {
+				switch (nativeType) {
+					case PackValueType.Bool: { bool v; if (!AsBool (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.UInt8: { byte v; if (!AsByte (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.Char: { char v; if (!AsChar (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.Int32: { int v; if (!AsInt32 (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.UInt32: { uint v; if (!AsUInt32 (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.Int64: { long v; if (!AsInt64 (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.UInt64: { ulong v; if (!AsUInt64 (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.Single: { float v; if (!AsFloat (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.Double: { double v; if (!AsDouble (out v)) return false; value = new PackValue (v); return true; }
+					case PackValueType.DateTime: { DateTime v; if (!AsDateTime (out v)) return false; value = new PackValue (v); return true; }
+				}
+			}
+			// Text and other references pass only when they already are of the designated type.
+			if (reference != null && objectType.IsInstanceOfType (reference)) {
+				value = this;
+				return true;
+			}
+			return false;
+		}
+
 		//! Read the value into a designated object type.
 		public bool As (Type objectType, out object value)
 		{

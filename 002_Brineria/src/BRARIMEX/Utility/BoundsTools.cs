@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BRARIMEX.Utility
+{
+	public static class BoundsTools
+	{
+		/// <summary>
+		/// Writes the eight corners into the first eight slots of points.
+		/// </summary>
+		public static void GetCornerPoints(this Bounds bounds, Vector3[] points)
+		{
+			var min = bounds.min;
+			var max = bounds.max;
+			points[0] = new Vector3(min.x, min.y, min.z);
+			points[1] = new Vector3(max.x, min.y, min.z);
+			points[2] = new Vector3(min.x, max.y, min.z);
+			points[3] = new Vector3(max.x, max.y, min.z);
+			points[4] = new Vector3(min.x, min.y, max.z);
+			points[5] = new Vector3(max.x, min.y, max.z);
+			points[6] = new Vector3(min.x, max.y, max.z);
+			points[7] = new Vector3(max.x, max.y, max.z);
+		}
+
+		/// <summary>
+		/// Appends the eight corners to points.
+		/// </summary>
+		public static void GetCornerPoints(this Bounds bounds, ICollection<Vector3> points)
+		{
+			var corners = new Vector3[8];
+			GetCornerPoints(bounds, corners);
+			for (int i = 0; i < corners.Length; i++)
+			{
+				points.Add(corners[i]);
+			}
+		}
+
+		/// <summary>
+		/// The smallest box holding every point; an empty box at the origin when there is none.
+		/// </summary>
+		public static Bounds CreateBounds(IList<Vector3> points)
+		{
+			if (points == null || points.Count < 1)
+				return new Bounds(Vector3.zero, Vector3.zero);
+
+			var bounds = new Bounds(points[0], Vector3.zero);
+			for (int i = 1; i < points.Count; i++)
+			{
+				bounds.Encapsulate(points[i]);
+			}
+			return bounds;
+		}
+
+		/// <summary>
+		/// The box holding the renderers under root, root's own included.
+		/// </summary>
+		public static Bounds GetRenderBounds(Transform root)
+		{
+			if (!root)
+				return new Bounds(Vector3.zero, Vector3.zero);
+
+			var components = root.GetComponentsInChildren(typeof(Renderer), true);
+			var renderers = new Renderer[components.Length];
+			for (int i = 0; i < components.Length; i++)
+			{
+				renderers[i] = components[i] as Renderer;
+			}
+			return GetRenderBounds(renderers, null);
+		}
+
+		/// <summary>
+		/// The box holding the renderers that match (all when match is null); an empty box at the
+		/// origin when none does.
+		/// </summary>
+		public static Bounds GetRenderBounds(IList<Renderer> renderers, Predicate<Renderer> match)
+		{
+			bool found = false;
+			var bounds = new Bounds(Vector3.zero, Vector3.zero);
+
+			for (int i = 0; i < renderers.Count; i++)
+			{
+				var renderer = renderers[i];
+				if (!renderer || (match != null && !match(renderer)))
+					continue;
+
+				if (found)
+				{
+					bounds.Encapsulate(renderer.bounds);
+				}
+				else
+				{
+					bounds = renderer.bounds;
+					found = true;
+				}
+			}
+
+			return bounds;
+		}
+	}
+}
