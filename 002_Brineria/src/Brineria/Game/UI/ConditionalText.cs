@@ -8,7 +8,7 @@ namespace Brineria.Game.UI
 {
 	public class ConditionalText : UG.MonoBehaviour, IUIText
 	{
-		public UI.Text unityText;
+		public UG.UI.Text unityText;
 		public TMP.TextMeshProUGUI textMeshPro;
 		
 		public string Text

@@ -7,7 +7,6 @@ using BRARIMEX.Collections;
 using BRARIMEX.Unity.Engine;
 using BRARIMEX.Utility;
 using Brineria.ResourceSystem;
-using Brineria.Game.UI.Windows.FinderWindow;
 
 namespace Brineria.Game.UI.uGUI.Elements
 {
@@ -29,7 +28,7 @@ namespace Brineria.Game.UI.uGUI.Elements
             view.Initialize();
         }
 
-        public void UpdateHint(object data)
+        public virtual void UpdateHint(object data)
         {
             ILiveValue<GameEntity> model = data as ILiveValue<GameEntity>;
             GameEntity m = model.Value;
@@ -186,7 +185,7 @@ namespace Brineria.Game.UI.uGUI.Elements
 
                     if (it.IsChest)
                     {
-                        ITaskableBuilding chest = it.chest;
+                        ChestEntity chest = it.chest;
                         ItemEntity item = chest.Item;
                         return TextService.Lookup.ChestHintDescription(
                             chest.ID,

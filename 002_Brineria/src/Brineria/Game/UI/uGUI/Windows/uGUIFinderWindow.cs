@@ -12,7 +12,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 	/// Lists the items a collection still needs, and offers Hire when hiring is possible and Find
 	/// otherwise. Buy-for-coins is always hidden, because canBuyForCoins is fixed to false.
 	/// </summary>
-	public class uGUIFinderWindow : uGUIWindow, global::System.IDisposable, Brineria.UI.IUIElement, Brineria.UI.IUIWindow, Brineria.Game.UI.uGUI.Windows.IFinderWindow
+	public class uGUIFinderWindow : uGUIWindow, global::System.IDisposable, Brineria.UI.IUIElement, Brineria.UI.IUIWindow, Brineria.Game.UI.IFinderWindow
 	{
 		public class Linker : ElementLinker
 		{

@@ -8,7 +8,6 @@ using BRARIMEX.Collections;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Brineria.Motion;
-using Pool = Moana.Managers.Pooling.Pool;
 using Brineria.Game.UI.Data;
 using Brineria.Game.UI.Symbols;
 

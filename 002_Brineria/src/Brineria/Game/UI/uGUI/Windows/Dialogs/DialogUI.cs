@@ -26,7 +26,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	using Brineria.UI.uGUI;
 	using BRARIMEX;
 	
-	using IVisual = Void.IBehavioral<Void.IObject>;
 	using Brineria.Game.Controllers.Focuses_Controllers;
 	using Brineria.Automation;
 
@@ -440,7 +439,6 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	using Brineria.UI.uGUI;
 	using BRARIMEX;
 	
-	using IVisual = Void.IBehavioral<Void.IObject>;
 	using Brineria.Game.Controllers.Focuses_Controllers;
 	using Brineria.Game.Commands;
 

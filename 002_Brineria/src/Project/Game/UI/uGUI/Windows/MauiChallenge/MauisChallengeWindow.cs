@@ -9,7 +9,6 @@ using Brineria.UI.uGUI;
 using Brineria.Game;
 using Brineria.Game.Data;
 using BRARIMEX;
-using mq = Brineria.Game.UI.uGUI.Controllers.UIMediatorQueries;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI;
 using Brineria.Game.UI.Symbols;

@@ -4,10 +4,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Events
 
     using global::Brineria;
     using global::Brineria.Game;
-    using global::Brineria.Game.Symbols;
     using global::Brineria.Game.UI;
     using global::Brineria.Game.UI.Symbols;
-    using global::Brineria.Game.UI.Tools;
     using global::Brineria.MVCS;
     using global::Project.Game.UI.uGUI.Windows.InfoBanner;
     using global::Brineria.ResourceSystem;
