@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Assets.Project.Game.Entity;
+using Brineria.Datapack.Definition;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;

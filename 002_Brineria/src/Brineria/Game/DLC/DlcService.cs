@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using Brineria.MVCS;
+using Brineria.Serialization.Json;
 using UnityEngine;
 using Brineria;
 using Brineria.ResourceSystem;

@@ -1,9 +1,9 @@
+using Brineria.Game;
+
 namespace Project.Game.UI.uGUI.Windows.OceanFest
 {
-	using Brineria.Game;
-
 	/// <summary>
-	/// One step of the festival track: its main reward and where the player stands on it.
+	/// One step of the ocean festival as shown: its main reward and whether it is done or current.
 	/// </summary>
 	public class OceanFestStep
 	{

@@ -5,6 +5,7 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using System.Reactive.Disposables;
 	using Brineria;
 	using Brineria.Collections;
+	using Brineria.Editor.PrefabGenerator;
 	using Brineria.Game;
 	using Brineria.Game.Controllers;
 	using Brineria.Game.Jobs;

@@ -1,6 +1,7 @@
 namespace Project.Game.UI.uGUI.Windows.OceanFest
 {
 	using Brineria;
+	using Brineria.Editor.PrefabGenerator;
 	using Brineria.Game;
 	using Brineria.Game.Jobs;
 	using Brineria.Game.UI;

@@ -1,18 +1,18 @@
 using System;
 
-namespace Brineria
+namespace Brineria.Editor.PrefabGenerator
 {
 	/// <summary>
-	/// Resource path of the prefab that holds a component.
+	/// Names the prefab (resources path) a view component belongs to.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class)]
 	public class ComponentPathAttribute : Attribute
 	{
-		public readonly string path;
-
 		public ComponentPathAttribute(string path)
 		{
-			this.path = path;
+			Path = path;
 		}
+
+		public string Path { get; private set; }
 	}
 }
