@@ -26,7 +26,6 @@ using BRARIMEX;
 using BRARIMEX.Data;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Utility;
-using UIntent = Brineria.Game.UI.uGUI.Windows.HUDWindow.Intent;
 using UnityEngine;
 
 /// <summary>

@@ -8,7 +8,6 @@ using BRARIMEX.Core;
 using UnityEngine;
 using Brineria.ResourceSystem;
 using RuntimeProfessional=Brineria.Game.AI.Runtime.RuntimeProfessional;
-using UIPercentGauge=Brineria.Game.UI.uGUI.UIPercentGauge;
 
 namespace Brineria.Game.AI
 {

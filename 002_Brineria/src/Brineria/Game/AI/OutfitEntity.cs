@@ -10,7 +10,6 @@ using UnityEngine.UI;
 
 
 using GameTag = Moana.GameTag;
-using UIPercentGauge = Brineria.Game.UI.uGUI.UIPercentGauge;
 
 namespace Brineria.Game.AI
 {

@@ -6,7 +6,6 @@ using Project.Game.Commands;
 using System;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Runtime.Database;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
 using BRARIMEX.Utility;
