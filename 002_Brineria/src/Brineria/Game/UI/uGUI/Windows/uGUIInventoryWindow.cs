@@ -4,7 +4,6 @@ using Brineria.Automation;
 using Brineria.Game.Data;
 using Brineria.Game.Routing;
 using Brineria.Game.UI.uGUI.Controllers;
-using Brineria.Game.View;
 using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
