@@ -21,9 +21,6 @@ using Brineria.Game.UI.Data;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements
 {
-	using uLayouts = UILayoutData;
-	using uCB = UICollectionBaseData;
-	using uVS = UICollectionViewData;
 
 	/// <summary>
 	/// One entry of a collection: a pooled 3D model for an item, or a 2D icon for an item in 2D
