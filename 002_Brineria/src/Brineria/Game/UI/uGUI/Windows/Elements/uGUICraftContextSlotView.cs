@@ -1,0 +1,90 @@
+namespace Brineria.Game.UI.uGUI.Windows.Elements
+{
+	using System;
+	using UnityEngine;
+	using UnityEngine.EventSystems;
+	using BRARIMEX;
+	using BRARIMEX.Utility;
+	using Brineria.Game.UI.Symbols;
+	using Brineria.ResourceSystem;
+	using Brineria.UI;
+	using Brineria.UI.uGUI;
+
+	/// <summary>
+	/// One slot of the craft window's queue: the outcome icon of the contract at its index, the
+	/// time left while that contract runs, and a tap that collects it once ready.
+	/// </summary>
+	public class uGUICraftContextSlotView : uGUIElement
+	{
+		public class Linker : ButtonLinks
+		{
+			public IUIText Time { get { return RequireCacheByObject<IUIText>("TIME-TXT", UIFactory.GetTextFunc); } }
+			public Animator Animator { get { return GetComponentByObject<Animator>("animator"); } }
+		}
+
+		public readonly Linker @_ = new Linker();
+
+		public int index;
+		public PlayerContractQueue queue;
+		public uGUICraftContextWindow window;
+
+		protected override void OnInitialize()
+		{
+			base.OnInitialize();
+
+			UILinks.InitLinks(@_, gameObject);
+			EventListener.AddEvent(EventTriggerType.PointerClick, ClickHandler);
+		}
+
+		private void ClickHandler(uGUIEventListener source)
+		{
+			var contract = queue != null ? queue[index] : null;
+			if (contract != null && contract.DataState == ContractState.Ready && window)
+			{
+				window.CollectContract(contract);
+			}
+		}
+
+		protected override void OnRepaint()
+		{
+			base.OnRepaint();
+
+			var contract = queue != null ? queue[index] : null;
+			var outcome = contract != null ? contract.GetOutcomeView() : GameEntity.Void;
+			var valid = !outcome.IsVoid;
+
+			@_.Icon.Activate(valid);
+			GameResources.NextOverrideSprite(@_.Icon, valid ? outcome.AsObject() as IHaveIcon : null);
+		}
+
+		protected override void LateUpdate()
+		{
+			base.LateUpdate();
+
+			var contract = queue != null ? queue[index] : null;
+			var running = contract != null && queue.GetActiveContract() == contract && contract.view.Data.IsRunning;
+
+			@_.Time.Activate(running);
+			if (running)
+			{
+				@_.Time.SetText(TextService.Formatters.GetTimeLeft((int)contract.view.ViewTimeLeft().TotalSeconds));
+			}
+		}
+
+		protected override void OnDisable()
+		{
+			base.OnDisable();
+			queue = null;
+		}
+
+		public void ReleaseResources()
+		{
+			if (!initialized)
+			{
+				return;
+			}
+
+			GameResources.NextOverrideSprite(@_.Icon, (IHaveIcon)null);
+		}
+	}
+}
