@@ -9,7 +9,6 @@ using BRARIMEX.Core;
 using UnityEngine.UI;
 
 
-using UIPercentGauge = Brineria.Game.UI.uGUI.UIPercentGauge;
 
 namespace Brineria.Game.AI
 {

@@ -1,16 +1,13 @@
-using Brineria.MVCS;
-using UnityEngine;
-
 namespace Project.Game.UI.uGUI.Windows.HUD.Events
 {
+	using global::Brineria.Game.UI;
+
 	/// <summary>
-	/// A HUD widget of a running event. It emits EventWidgetEvents.SHOW or HIDE on its dispatcher
-	/// when ResolveState finds whether it should show.
+	/// A HUD event widget that works out by itself whether it is shown and asks the list through its
+	/// dispatcher.
 	/// </summary>
-	public interface IEventWidget
+	public interface IEventWidget : IView
 	{
-		IEventDispatcher Dispatcher { get; }
 		void ResolveState();
-		GameObject GetGameObject();
 	}
 }
