@@ -47,7 +47,7 @@ namespace Brineria.Game {
 
     void OnChallengeInitialized(PlayerChallenge challenge) {
       if(challenge == null) { return; }
-      if(challenge.Status == StatusType.LOCKED) { return; }
+      if(challenge.Status == ChallengeStatus.Disabled) { return; }
 
       TraderArrive(challenge, true);
     }
