@@ -8,7 +8,7 @@ using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Config;
 using Brineria.Game.Jobs;
-using Brineria.Game.Jobs.DecorManager;
+using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI;
 using Brineria.Game.Waypoints;
 using Brineria.Motion;
@@ -618,7 +618,7 @@ namespace Brineria.Game
             IHUDWindow hud = WindowService.HUDWindow;
             // In a non-default HUD layout, or while the decor is partly transparent, the click
             // goes to generic handling instead of this decor.
-            if (hud != null && hud.Layout != GameHUDLayout.Default)
+            if (hud != null && hud.Layout != HUDWindow.Layout.Main)
             {
                 UIGenericEvents.ProcessEvent(source);
                 return;

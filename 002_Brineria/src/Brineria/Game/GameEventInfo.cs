@@ -11,7 +11,7 @@ namespace Brineria.Game
         public GameEventReceiver receiverType;
         public uGUIEventListener source;
 
-        public GameEventInfo(object receiver, GameEventReceiver receiverType = GameEventReceiver.None, uGUIEventListener source = null)
+        public GameEventInfo(object receiver, GameEventReceiver receiverType = GameEventReceiver.Unknown, uGUIEventListener source = null)
         {
             this.receiver = receiver;
             this.receiverType = receiverType;

@@ -13,7 +13,7 @@ namespace Brineria.Game
     }
     public interface IAvailableCommerceAgent
     {
-        bool Available { get; set; }
+        bool Available { get; }
     }
     public class DefaultAvailableCommerceAgent : ICommerceAgent, IAvailableCommerceAgent
     {
