@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Brineria.IO;
 using UnityEngine;
-using static AnimationSettingsBasedReader;
 
 /// <summary>
 /// Setting rows are loaded from Resources/Settings/FlowSettingsConfig.

@@ -5,17 +5,10 @@ using System.Collections;
 using Brineria.Game.AI.Runtime;
 using System.Collections.Generic;
 using BRARIMEX;
-using CameraId = Brineria.Game.View.PlayerCameraController.CameraDefinition.Id;
 using Promises;
 using System;
-using static AnimationSettingsBasedReader;
-using static Brineria.Game.AI.Flow.IFlowFocusObject;
 using Brineria.Game.Waypoints;
-using static Brineria.Game.LiveEnvironment.View.LiveEnvironmentView;
 using BRARIMEX.Extensions;
-using static Bus.Common;
-using static NotificationsDispatcher;
-using Brineria.Game.AudioData;
 
 namespace Brineria.Game.AI
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BRARIMEX.Extensions.IDictionaryExtensions;
 
 namespace Brineria.Game.Mechanics
 {
