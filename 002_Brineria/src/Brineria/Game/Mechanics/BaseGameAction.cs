@@ -23,6 +23,39 @@ namespace Brineria.Game.Mechanics
 
 		public static readonly string ACTION_TYPE = "ActionType";
 
+		/// <summary>
+		/// Reads a stored value as an enum: the enum itself, its name or its number; anything else,
+		/// or nothing, reads as defaultValue.
+		/// </summary>
+		protected static T AsEnum<T>(object value, T defaultValue) where T : struct
+		{
+			if (value is T) return (T)value;
+			var text = value as string;
+			if (text != null)
+			{
+				T parsed;
+				return System.Enum.TryParse(text, true, out parsed) ? parsed : defaultValue;
+			}
+			if (value is System.IConvertible && !(value is bool))
+			{
+				try { return (T)System.Enum.ToObject(typeof(T), System.Convert.ToInt64(value)); }
+				catch (System.Exception) { return defaultValue; }
+			}
+			return defaultValue;
+		}
+
+		/// <summary>
+		/// Reads a stored value as T, converting numbers and text; what does not convert, or
+		/// nothing, reads as defaultValue.
+		/// </summary>
+		protected static T AsValue<T>(object value, T defaultValue)
+		{
+			if (value is T) return (T)value;
+			if (value == null) return defaultValue;
+			try { return (T)System.Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture); }
+			catch (System.Exception) { return defaultValue; }
+		}
+
 		public override string ToString()
 		{
 			var s = new StringBuilder();
