@@ -1059,25 +1059,22 @@ namespace BRARIMEX.Runtime.Serialization
 		}
 
 		/// <summary>
-		/// Overlays two generic fields at one address, so a T known to be a given primitive can be
+		/// Reinterprets one generic value as the other, so a T known to be a given primitive can be
 		/// read as that primitive without boxing. It is only correct when IN and OUT are the same
 		/// type, as in the callers after a nativeTypes lookup.
 		/// </summary>
-		[StructLayout(LayoutKind.Explicit)]
 		struct Identity<IN, OUT>
 		{
-			[FieldOffset(0)]
 			public IN vIN;
-			[FieldOffset(0)]
 			public OUT vOUT;
 			public Identity (IN vIN)
 			{
-				vOUT = default(OUT);
+				vOUT = System.Runtime.CompilerServices.Unsafe.As<IN, OUT> (ref vIN);
 				this.vIN = vIN;
 			}
 			public Identity (OUT vOUT)
 			{
-				vIN = default(IN);
+				vIN = System.Runtime.CompilerServices.Unsafe.As<OUT, IN> (ref vOUT);
 				this.vOUT = vOUT;
 			}
 		}

@@ -1,0 +1,56 @@
+using BRARIMEX;
+using BRARIMEX.Collections;
+using Xunit;
+
+namespace Brineria.Tests.Foundation
+{
+	public class PoolTests
+	{
+		private sealed class Item : IPoolObject, IHavePool
+		{
+			public int acquired, returned, destroyed;
+
+			public Pool Pool { get; set; }
+
+			public void OnAcquire() { acquired++; }
+			public void OnReturn() { returned++; }
+			public void OnDestroy() { destroyed++; }
+		}
+
+		[Fact]
+		public void ReturnedObjectIsHandedOutAgain()
+		{
+			int created = 0;
+			var pool = Pool.Create<Item>(new StackRepository<Item>(), p => { created++; return new Item(); });
+
+			var item = pool.Get();
+			Assert.Same(pool, item.Pool);
+			Assert.Equal(1, item.acquired);
+
+			Assert.True(item.TryRelease());
+			Assert.Equal(1, item.returned);
+			Assert.Equal(1, pool.FreeCount);
+
+			Assert.Same(item, pool.Get());
+			Assert.Equal(1, created);
+			Assert.Equal(2, item.acquired);
+			Assert.Equal(0, pool.FreeCount);
+		}
+
+		[Fact]
+		public void PoolRefusesStrangersAndDestroysOverTheFreeLimit()
+		{
+			var pool = Pool.Create<Item>(new StackRepository<Item>(), p => new Item());
+			pool.MaxFreeCount = 1;
+
+			Assert.False(pool.Return(new Item()));
+
+			var first = pool.Get();
+			var second = pool.Get();
+			Assert.True(pool.Return(first));
+			Assert.False(pool.Return(second));
+			Assert.Equal(1, second.destroyed);
+			Assert.Equal(1, pool.Count);
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using BRARIMEX.Serialization;
+using Brineria.Game;
+using Xunit;
+
+namespace Brineria.Tests.Foundation
+{
+	public class SerializationTests
+	{
+		[Fact]
+		public void PaymentHistorySurvivesAPackRoundTrip()
+		{
+			var history = new PlayerVaultHistory();
+			history.Add(new PlayerPaymentEntry { productID = "coins_small", currency = "EUR", price = 1.99, unixTime = 1700000000L });
+			history.Add(new PlayerPaymentEntry { productID = "coins_big", currency = "USD", price = 9.99, unixTime = 1700000500L });
+
+			var context = new SerializationContext();
+			var pack = context.Pack(history);
+
+			var loaded = new PlayerVaultHistory();
+			context.Unpack(pack, loaded);
+
+			Assert.Equal(2, loaded.payments.Count);
+			Assert.Equal("coins_small", loaded.payments[0].productID);
+			Assert.Equal("USD", loaded.payments[1].currency);
+			Assert.Equal(9.99, loaded.payments[1].price);
+			Assert.Equal(1700000500L, loaded.payments[1].unixTime);
+		}
+
+		[Fact]
+		public void NothingWrittenGivesNoPack()
+		{
+			var context = new SerializationContext();
+			Assert.Null(context.Pack(new PlayerVaultHistory()));
+		}
+	}
+}
