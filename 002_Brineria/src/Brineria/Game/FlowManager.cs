@@ -13,7 +13,6 @@ using Brineria.UI;
 using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Core;
 
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;

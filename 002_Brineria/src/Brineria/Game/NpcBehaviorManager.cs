@@ -6,7 +6,6 @@ using CityBuilder.Buildings.Wrappers;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Promises;
-using BRARIMEX.Core;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using UnityEngine.SceneManagement;

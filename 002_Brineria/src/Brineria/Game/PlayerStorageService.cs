@@ -1,5 +1,6 @@
 using BRARIMEX;
 using BRARIMEX.Collections;
+using BRARIMEX.Serialization;
 using Brineria.MVCS;
 
 namespace Brineria.Game

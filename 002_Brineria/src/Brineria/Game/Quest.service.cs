@@ -18,7 +18,6 @@ using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
 using BRARIMEX;
-using BRARIMEX.Core;
 using BRARIMEX.Data;
 using UnityEngine;
 using Object = System.Object;

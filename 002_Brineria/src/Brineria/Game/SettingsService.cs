@@ -11,7 +11,6 @@ using Brineria.Game;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Core;
 using BRARIMEX.Extensions;
 using static BRARIMEX.EventList;
 

@@ -4,12 +4,10 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;
-using BRARIMEX.Core;
 using UnityEngine;
 using Brineria.ResourceSystem;
 using RuntimeProfessional=Brineria.Game.AI.Runtime.RuntimeProfessional;
 using UIPercentGauge=Brineria.Game.UI.uGUI.UIPercentGauge;
-using Promise=Promises.Promise;
 
 namespace Brineria.Game.AI
 {

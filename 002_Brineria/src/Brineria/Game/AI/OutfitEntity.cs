@@ -5,7 +5,6 @@ using Brineria.Game.UI.uGUI.Windows;
 using UnityEngine;
 
 using Brineria.ResourceSystem;
-using BRARIMEX.Core;
 using UnityEngine.UI;
 
 

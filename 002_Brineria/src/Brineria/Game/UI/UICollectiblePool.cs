@@ -2,7 +2,6 @@ namespace Brineria.Game.UI {
 	using UnityEngine;
 	using BRARIMEX;
 	using BRARIMEX.Collections;
-	using BRARIMEX.Core;
 
 	public class UICollectiblePool : Pool<UICollectible> {
 		#region Static Properties

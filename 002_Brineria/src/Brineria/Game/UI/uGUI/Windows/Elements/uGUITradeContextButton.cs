@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using BRARIMEX.Core;
 using BRARIMEX;
 using Brineria.UI;
 using Brineria.UI.uGUI;

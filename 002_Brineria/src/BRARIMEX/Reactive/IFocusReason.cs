@@ -1,0 +1,6 @@
+namespace BRARIMEX.Reactive
+{
+	public interface IFocusReason
+	{
+	}
+}
