@@ -28,6 +28,16 @@ namespace UnityEngine
 
 		static Object Create(string path, Type type)
 		{
+			string asset = Path.Combine(Folder, path) + ".asset";
+			if (File.Exists(asset))
+			{
+				ScriptableObject settings = SettingsAsset.Read(asset, type);
+				if (settings != null)
+				{
+					settings.name = Path.GetFileName(path);
+					return settings;
+				}
+			}
 			if (type.IsAssignableFrom(typeof(TextAsset)))
 			{
 				string file = FindFile(path);
