@@ -1,6 +1,6 @@
-public enum FormatEntryType : byte
+public enum FormatEntryType
 {
-	Empty = 0,
-	Text = 1,
-	Parameter = 2
+	Empty,
+	Text,
+	Parameter
 }

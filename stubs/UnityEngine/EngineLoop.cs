@@ -71,6 +71,7 @@ namespace UnityEngine
 			{
 				s_QuitSent = true;
 				SendToAll("OnApplicationQuit", null);
+				PlayerPrefs.SaveIfLoaded();
 			}
 		}
 
@@ -91,6 +92,26 @@ namespace UnityEngine
 			Input.ResetInput();
 			FrameStarted = null;
 			Time.ResetClock();
+		}
+
+		public static void RunInitializeOnLoadMethods(RuntimeInitializeLoadType loadType)
+		{
+			foreach (Type type in typeof(EngineLoop).Assembly.GetTypes())
+			{
+				foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+					if (attribute == null || attribute.loadType != loadType || method.GetParameters().Length != 0) continue;
+					try
+					{
+						method.Invoke(null, null);
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e);
+					}
+				}
+			}
 		}
 
 		internal static bool Suspended { get { return s_Suspended > 0; } }
