@@ -1,4 +1,4 @@
-using BRARIMEX;
+using IPoolObject = BRARIMEX.IPoolObject;
 using BRARIMEX.Collections;
 using Xunit;
 
