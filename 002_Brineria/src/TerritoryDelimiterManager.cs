@@ -6,7 +6,6 @@ using Brineria;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.Tools;
 using UnityEngine;
 
 public class TerritoryDelimiterManager : MonoBehaviour

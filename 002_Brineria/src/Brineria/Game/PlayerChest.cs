@@ -3,7 +3,6 @@ using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
-using BRARIMEX.Helpers;
 using BRARIMEX.Reactive;
 using BRARIMEX.Serialization;
 

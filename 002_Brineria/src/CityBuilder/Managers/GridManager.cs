@@ -10,7 +10,6 @@ using System.ComponentModel;
 using CityBuilder.Roads;
 using System.Reactive.Disposables;
 using CityBuilder.Building.Editing;
-using BRARIMEX.Terrain;
 
 namespace CityBuilder.Managers
 {
