@@ -3,7 +3,6 @@ using Brineria.MVCS;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using BRARIMEX.Serialization;
-using BRARIMEX.Helpers;
 using BRARIMEX.Runtime.Serialization;
 
 namespace Brineria.Game

@@ -6,7 +6,6 @@ using UnityEngine;
 using Brineria.Game;
 using Brineria.IO;
 using BRARIMEX.Extensions;
-using BRARIMEX.JsonView;
 
 namespace CityBuilder.Buildings.Data
 {
