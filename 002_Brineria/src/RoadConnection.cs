@@ -5,6 +5,7 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Brineria;
+using Brineria.Assertions;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;

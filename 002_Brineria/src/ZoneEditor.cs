@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Grid;
+using Brineria.App;
 using UnityEngine;
 using GridCell = CityBuilder.Grid.GridCell;
 using Operation = ZoneEditor.Operation;

@@ -166,6 +166,10 @@ namespace Brineria.Game
     public enum CreatureAction
     {
         /// <summary>
+        /// No action: such creature events are not reported.
+        /// </summary>
+        Undefined = -1,
+        /// <summary>
         /// 对话
         /// </summary>
         Talk = 0,
@@ -182,6 +186,8 @@ namespace Brineria.Game
         /// 角色升级
         /// </summary>
         ProfLevelUp = 3,
+
+        Hunt = 4,
     }
 
     /// <summary>

@@ -7,7 +7,6 @@ using Promises;
 using UnityEngine;
 using Brineria.ResourceSystem;
 using RuntimeProfessional=Brineria.Game.AI.Runtime.RuntimeProfessional;
-using UIPercentGauge=Brineria.Game.UI.uGUI.UIPercentGauge;
 
 namespace Brineria.Game.AI
 {

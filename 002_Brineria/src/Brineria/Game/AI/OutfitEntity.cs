@@ -8,8 +8,6 @@ using Brineria.ResourceSystem;
 using UnityEngine.UI;
 
 
-using GameTag = Moana.GameTag;
-using UIPercentGauge = Brineria.Game.UI.uGUI.UIPercentGauge;
 
 namespace Brineria.Game.AI
 {
