@@ -31,6 +31,8 @@ using Project.Game.UI.uGUI.Windows.InfoBanner;
 using Project.Game.UI.uGUI.Windows.Kakamora;
 using Project.Game.UI.uGUI.Windows.News;
 using Project.Game.UI.uGUI.Windows.OceanFest;
+using Project.Game.UI.uGUI.Windows.PetInfo;
+using Project.Game.UI.uGUI.Windows.PetJournal;
 using Project.Game.UI.uGUI.Windows.RewardSplash;
 using Brineria.Game.UI.uGUI.Windows.Bazaar;
 using Brineria.Game.UI.uGUI.Windows.Dialogs;
@@ -117,10 +119,28 @@ namespace Brineria.Game
         protected static SplashUI                            splashUI;
         protected static InfoBannerWindow                    infoBannerWindow;
         protected static RewardsSplash                       rewardsSplash;
+        protected static PetInfoWindow                       petInfoWindow;
+        protected static PetJournalWindow                    petJournalWindow;
+        protected static BuyPetFoodWindow                    buyPetFoodWindow;
 
         protected static Layer hintLayer;
         static Action hdc;
 
+        public static PetInfoWindow PetInfoWindow{
+	        get{
+		        return petInfoWindow ?? GetWindow(ref petInfoWindow);
+	        }
+        }
+        public static PetJournalWindow PetJournalWindow{
+	        get{
+		        return petJournalWindow ?? GetWindow(ref petJournalWindow);
+	        }
+        }
+        public static BuyPetFoodWindow BuyPetFoodWindow{
+	        get{
+		        return buyPetFoodWindow ?? GetWindow(ref buyPetFoodWindow);
+	        }
+        }
         public static RewardsSplash RewardsSplash{
 	        get{
 		        return rewardsSplash ?? (rewardsSplash = WindowRegistry.Mono.GetWindow<RewardsSplash>());

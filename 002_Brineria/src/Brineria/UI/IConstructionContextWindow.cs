@@ -9,5 +9,7 @@ namespace Brineria.UI
 		void SetDirty();
 
 		void SetVisible(bool visible, bool animate = false);
+
+		void Close(bool animate = true);
 	}
 }

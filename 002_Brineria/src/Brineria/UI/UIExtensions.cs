@@ -1,4 +1,7 @@
+using System;
+using Brineria.Game.UI.Symbols;
 using Brineria.UI.uGUI;
+using UnityEngine.EventSystems;
 
 namespace Brineria.UI
 {
@@ -55,10 +58,45 @@ namespace Brineria.UI
 			return element != null && element.Visible;
 		}
 
-		public static bool Focus(this IUIElement element)
+		public static bool Focus(this IUIElement element, bool force = false)
 		{
 			var focusable = element as uGUIElement;
-			return focusable != null && focusable.FocusObject.Focus();
+			return focusable != null && focusable.FocusObject.Focus(force);
+		}
+
+		public static void SubscribeClick(this uGUIEventListener listener, Action<uGUIEventListener> action)
+		{
+			listener.TrySubscribe(EventTriggerType.PointerClick, action);
+		}
+
+		/// <summary>
+		/// A button keeps the action as its click command; any other store runs it on a click of
+		/// its object.
+		/// </summary>
+		public static void SubscribeClick(this UILinksStore links, Action action)
+		{
+			var button = links as ButtonLinks;
+			if (button != null)
+			{
+				ButtonLinksExtension.SubscribeClick(button, action);
+				return;
+			}
+
+			uGUIEventListener.Get(links.GameObject).TrySubscribe(EventTriggerType.PointerClick, x => action());
+		}
+
+		public static void InitLinks(this UnityEngine.Component owner, IUILinks links)
+		{
+			UILinks.InitLinks(links, owner.gameObject);
+		}
+
+		/// <summary>
+		/// Runs the action and hands back the element, for chained setup calls.
+		/// </summary>
+		public static T Chain<T>(this T element, Action action) where T : IUIElement
+		{
+			action();
+			return element;
 		}
 
 		public static void SetText(this IUIText text, string value)

@@ -210,6 +210,26 @@ namespace Brineria.UI
 			return created;
 		}
 
+		/// <summary>
+		/// Caches the value under the key; true when it differs from the value cached before.
+		/// </summary>
+		public bool SetCacheObject(string key, object value)
+		{
+			if (cache == null)
+			{
+				cache = new Dictionary<string, object>();
+			}
+
+			object previous;
+			if (cache.TryGetValue(key, out previous) && Equals(previous, value))
+			{
+				return false;
+			}
+
+			cache[key] = value;
+			return true;
+		}
+
 		public T RequireCacheByObject<T>(string name, Func<GameObject, T> create = null) where T : class
 		{
 			return RequireCacheObject(name, store =>

@@ -44,6 +44,19 @@ namespace Brineria.Game.UI
             views.AddUniqueObject( view );
         }
 
+        /// <summary>
+        /// Keys of other types (bools, enums) are taken by their integer value.
+        /// </summary>
+        public void SubmitViewState( object state, object view )
+        {
+            this.SubmitViewState( Convert.ToInt32( state ), view );
+        }
+
+        public bool ActivateState( object key )
+        {
+            return this.ActivateState( Convert.ToInt32( key ) );
+        }
+
         public bool RemoveViewState( int state, object view )
         {
             DynamicArray<object> views;

@@ -9,6 +9,11 @@ namespace Brineria.Game.UI
 	{
 		public readonly T @_ = new T();
 
+		public T links
+		{
+			get { return @_; }
+		}
+
 		public override void Initialize()
 		{
 			if (!initialized && @_.GameObject == null)

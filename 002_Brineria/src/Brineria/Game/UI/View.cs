@@ -18,7 +18,7 @@ namespace Brineria.Game.UI
 		/// <summary>
 		/// Links of a view.
 		/// </summary>
-		public class ElementLinker : UILinksStore
+		public class ElementLinker : uGUIElement.ElementLinker
 		{
 		}
 
@@ -27,7 +27,7 @@ namespace Brineria.Game.UI
 		protected bool initialized;
 		private bool hintEnabled;
 		private bool disposed;
-		private IEventDispatcher dispatcher;
+		protected IEventDispatcher dispatcher;
 		private uGUIEventListener eventListener;
 
 		public bool IsInitialized

@@ -1,20 +1,13 @@
-using System;
-
 namespace Brineria.Game.UI
 {
 	/// <summary>
-	/// States keyed by any value that converts to an integer (enums, bools), switching views.
+	/// States of views, switched through the views themselves.
 	/// </summary>
 	public class ViewCollection : StateCollection
 	{
 		public void MapState(object key, object view)
 		{
-			SubmitViewState(Convert.ToInt32(key), view);
-		}
-
-		public bool ActivateState(object key)
-		{
-			return ActivateState(Convert.ToInt32(key));
+			SubmitViewState(key, view);
 		}
 
 		protected override bool SwitchViewVisibility(object view, bool visible)

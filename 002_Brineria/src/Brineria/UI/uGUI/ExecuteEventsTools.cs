@@ -50,6 +50,27 @@ namespace Brineria.UI.uGUI
 			return handler;
 		}
 
+		/// <summary>
+		/// The path of names from the scene root down to the object, for logs.
+		/// </summary>
+		public static string GetHierarchy(UnityEngine.Object target)
+		{
+			var gameObject = target as GameObject;
+			var transform = gameObject ? gameObject.transform : (target as Component) ? ((Component)target).transform : null;
+			if (!transform)
+			{
+				return "null";
+			}
+
+			var path = transform.name;
+			for (var parent = transform.parent; parent; parent = parent.parent)
+			{
+				path = parent.name + "/" + path;
+			}
+
+			return path;
+		}
+
 		public static GameObject GetEventHandler(GameObject root, EventTriggerType eventID)
 		{
 			switch (eventID)

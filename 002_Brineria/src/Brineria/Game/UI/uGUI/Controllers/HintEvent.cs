@@ -2,7 +2,7 @@ using Brineria.Game.UI.uGUI.Windows.Craft;
 
 namespace Brineria.Game.UI.uGUI.Controllers
 {
-	public class HintEvent
+	public struct HintEvent
 	{
 		public IHintable target;
 	}

@@ -15,6 +15,11 @@ namespace Brineria.Game.UI.uGUI.Windows
 			states[key] = view;
 		}
 
+		public void SubmitViewState(object key, IView<T> view)
+		{
+			MapState(key, view);
+		}
+
 		public void SetState(object key, T data)
 		{
 			IView<T> active;

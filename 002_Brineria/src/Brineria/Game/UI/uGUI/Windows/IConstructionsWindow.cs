@@ -9,6 +9,8 @@ namespace Brineria.Game.UI.uGUI.Windows
 
 		bool CanRunBuildAssist { get; set; }
 
+		ConstructionsWindowTools.Layout ActiveLayout { get; }
+
 		bool FocusConstruction(int constructionID);
 	}
 }

@@ -1,8 +1,10 @@
+using Brineria.Game.UI.Data;
 using Brineria.UI;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {
 	public interface INextTierWindow : IUIWindow
 	{
+		NextTierWindowData Data { get; }
 	}
 }

@@ -1,4 +1,5 @@
 using Brineria.Game.UI.Symbols;
+using Brineria.MVCS;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using UnityEngine;

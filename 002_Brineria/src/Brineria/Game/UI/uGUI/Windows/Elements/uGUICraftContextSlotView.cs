@@ -6,6 +6,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 	using BRARIMEX;
 	using BRARIMEX.Utility;
 	using Brineria.Game.UI.Symbols;
+	using Brineria.Game.UI.Windows.TimeControl;
 	using Brineria.ResourceSystem;
 	using Brineria.UI;
 	using Brineria.UI.uGUI;
@@ -20,6 +21,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 		{
 			public IUIText Time { get { return RequireCacheByObject<IUIText>("TIME-TXT", UIFactory.GetTextFunc); } }
 			public Animator Animator { get { return GetComponentByObject<Animator>("animator"); } }
+			public GameObject DropZone { get { return this["drop-zone"]; } }
+			public TimeControlView.RushButton CompleteNow { get { return this["COMPLETE-NOW-BTN"] != null ? RequireLinks<TimeControlView.RushButton>("COMPLETE-NOW-BTN") : null; } }
 		}
 
 		public readonly Linker @_ = new Linker();
@@ -27,6 +30,19 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 		public int index;
 		public PlayerContractQueue queue;
 		public uGUICraftContextWindow window;
+
+		/// <summary>
+		/// Set on repaint: an empty slot takes a dropped job.
+		/// </summary>
+		public bool isAvailableToDrop;
+
+		/// <summary>
+		/// An owned slot with no contract, free to take a job.
+		/// </summary>
+		public bool IsAvailable
+		{
+			get { return queue != null && index < queue.Capacity && queue[index] == null; }
+		}
 
 		protected override void OnInitialize()
 		{
@@ -52,6 +68,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 			var contract = queue != null ? queue[index] : null;
 			var outcome = contract != null ? contract.GetOutcomeView() : GameEntity.Void;
 			var valid = !outcome.IsVoid;
+			isAvailableToDrop = !valid;
 
 			@_.Icon.Activate(valid);
 			GameResources.NextOverrideSprite(@_.Icon, valid ? outcome.AsObject() as IHaveIcon : null);
@@ -64,11 +81,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 			var contract = queue != null ? queue[index] : null;
 			var running = contract != null && queue.GetActiveContract() == contract && contract.view.Data.IsRunning;
 
-			@_.Time.Activate(running);
-			if (running)
-			{
-				@_.Time.SetText(TextService.Formatters.GetTimeLeft((int)contract.view.ViewTimeLeft().TotalSeconds));
-			}
+			@_.Time.SetText(running ? TextService.Formatters.GetTimeLeft((int)contract.view.ViewTimeLeft().TotalSeconds) : string.Empty);
 		}
 
 		protected override void OnDisable()

@@ -64,7 +64,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
             this._.Label.SetText(TextService.InventoryWindow.GetStorageName(playerStorage.type));
             GameEntity entity = GameEntity.Void;
             // Only product and resource storages get an icon; any other type stays Void.
-            switch((StorageType)playerStorage.type)
+            switch(playerStorage.type)
             {
                 case StorageType.product: entity = GameEntity.Product; break;
                 case StorageType.resources: entity = GameEntity.Resource; break;

@@ -3,7 +3,6 @@ using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Elements;
 using Brineria.MVCS;
 using Brineria.UI;
-using BRARIMEX.Utility;
 
 namespace Brineria.Game.UI.uGUI.Windows.ResourcesWindow
 {
@@ -40,7 +39,11 @@ namespace Brineria.Game.UI.uGUI.Windows.ResourcesWindow
 
 		public void SetState(State state)
 		{
-			@_.ResourcesState.Activate(state == State.Resources);
+			var resources = @_.ResourcesState;
+			if (resources != null)
+			{
+				resources.SetActive(state == State.Resources);
+			}
 		}
 
 		public void SetupTitle(string text)
@@ -66,7 +69,7 @@ namespace Brineria.Game.UI.uGUI.Windows.ResourcesWindow
 			var button = @_.ConfirmButton;
 			button.Label.SetText(text);
 			button.Value.SetText(TextService.Formatters.Numeric(cost.count));
-			ResourceSystem.GameResources.NextOverrideSprite(button.Icon, cost.entity.AsObject() as IHaveIcon);
+			Brineria.ResourceSystem.GameResources.NextOverrideSprite(button.Icon, cost.entity.AsObject() as IHaveIcon);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements;
 using Brineria.Game;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Elements;
+using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
@@ -50,8 +51,8 @@ namespace Project.Game.UI.uGUI.Windows.BankWindow
 
 			var coinable = payment.coinsCost > 0;
 			var fetched = coinable || BankWindowData.fetched;
-			__.BuyButton.GameObject.Activate(fetched);
-			__.LoadingButton.GameObject.Activate(!fetched);
+			__.BuyButton.GameObject.SetActive(fetched);
+			__.LoadingButton.GameObject.SetActive(!fetched);
 			__.BuyButton.Icon.Activate(coinable);
 
 			var product = data.product;

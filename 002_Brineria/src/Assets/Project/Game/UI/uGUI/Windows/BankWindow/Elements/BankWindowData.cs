@@ -2,6 +2,7 @@ namespace Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements
 {
 	using System;
 	using System.Collections.Generic;
+	using Brineria;
 	using Brineria.Game;
 	using Brineria.Game.IAP;
 	using Brineria.Game.UI;
