@@ -99,6 +99,15 @@ namespace Brineria.UI
 			return element;
 		}
 
+		public static void Activate(this IUIText text, bool active)
+		{
+			var component = text as UnityEngine.Component;
+			if (component)
+			{
+				component.gameObject.SetActive(active);
+			}
+		}
+
 		public static void SetText(this IUIText text, string value)
 		{
 			if (text != null)

@@ -135,6 +135,26 @@ namespace Brineria.UI
 			return null;
 		}
 
+		/// <summary>
+		/// Links the component's object under the name, or drops the link for null.
+		/// </summary>
+		public void SetComponentByObject(string name, Component component)
+		{
+			if (links == null)
+			{
+				links = new Dictionary<string, GameObject>();
+			}
+
+			if (component)
+			{
+				links[name] = component.gameObject;
+			}
+			else
+			{
+				links.Remove(name);
+			}
+		}
+
 		public T RequireComponentByObject<T>(string name, Action<T> initialize = null) where T : Component
 		{
 			var target = RequireContainer(name);
