@@ -50,6 +50,37 @@ namespace Brineria.UI.uGUI
 			return handler;
 		}
 
+		public static T RequireComponent<T>(GameObject gameObject) where T : Component
+		{
+			if (!gameObject)
+			{
+				return null;
+			}
+
+			var result = gameObject.GetComponent<T>();
+			return result ? result : gameObject.AddComponent<T>();
+		}
+
+		public static T RequireComponent<T>(Component component) where T : Component
+		{
+			return component ? RequireComponent<T>(component.gameObject) : null;
+		}
+
+		public static T TryComponent<T>(GameObject gameObject) where T : Component
+		{
+			return gameObject ? gameObject.GetComponent<T>() : null;
+		}
+
+		public static bool IsLeftMouse(PointerEventData eventData)
+		{
+			return BRARIMEX.Utility.uGUITools.IsLeftMouse(eventData);
+		}
+
+		public static Vector2 GetTotalDelta(PointerEventData eventData)
+		{
+			return BRARIMEX.Utility.uGUITools.GetTotalDelta(eventData);
+		}
+
 		/// <summary>
 		/// The path of names from the scene root down to the object, for logs.
 		/// </summary>

@@ -8,6 +8,7 @@ using BRARIMEX.Reactive;
 using BRARIMEX.Unity.Engine;
 using BRARIMEX.Utility;
 using UnityEngine;
+using Component = UnityEngine.Component;
 
 namespace Brineria.UI.uGUI
 {
