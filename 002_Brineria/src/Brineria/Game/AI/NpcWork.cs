@@ -4,7 +4,6 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;
-using BRARIMEX.Core;
 using UnityEngine;
 using Brineria.ResourceSystem;
 using RuntimeProfessional=Brineria.Game.AI.Runtime.RuntimeProfessional;

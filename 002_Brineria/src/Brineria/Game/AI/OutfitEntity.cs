@@ -5,11 +5,9 @@ using Brineria.Game.UI.uGUI.Windows;
 using UnityEngine;
 
 using Brineria.ResourceSystem;
-using BRARIMEX.Core;
 using UnityEngine.UI;
 
 
-using GameTag = Moana.GameTag;
 
 namespace Brineria.Game.AI
 {
