@@ -21,10 +21,8 @@ using Button = Brineria.Game.UI.Windows.DebugWindow.Button;
 using Toggle = Brineria.Game.UI.Windows.DebugWindow.Toggle;
 using Toggle1 = UnityEngine.UI.Toggle;
 using Category = Brineria.Game.UI.ConstructionsWindowTools.Category;
-using FabricService = Brineria.Game.FabricService;
 using GameEntity = Brineria.Game.GameEntity;
 using Main = Brineria.Main;
-using NpcShortcuts = Brineria.Game.NpcCityManager.NpcShortcuts;
 using ConfigSourceType = Project.Game.Configuration.ConfigSourceType;
 using UnityObject = UnityEngine.Object;
 
@@ -41,10 +39,10 @@ public partial class DebugWindowContent : MonoBehaviour
        buffer.Add(new Toggle
         {
             Name = "Maui's morph",
-            Active = NpcShortcuts.AnimateMauiChest,
+            Active = NpcCityManager.NpcShortcuts.AnimateMauiChest,
             onClick = x =>
             {
-                NpcShortcuts.AnimateMauiChest = !NpcShortcuts.AnimateMauiChest;                        
+                NpcCityManager.NpcShortcuts.AnimateMauiChest = !NpcCityManager.NpcShortcuts.AnimateMauiChest;                        
             }
         });  
 

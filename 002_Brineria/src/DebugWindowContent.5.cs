@@ -23,7 +23,6 @@ using BRARIMEX.Data;
 using BRARIMEX.Extensions;
 using BRARIMEX.ServiceLocation;
 using BRARIMEX.Unity.Compatibility;
-using BRARIMEX.Unity.Extensions;
 using UnityEngine;
 
 #pragma warning disable 649, 108, 114

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Brineria.MVCS;
 using BRARIMEX;
-using MVTask = BRARIMEX.AsyncOperations.Task;
 using Project.Game.Services;
 using System.Collections.Generic;
 using BRARIMEX.Collections;
@@ -28,7 +27,6 @@ using Brineria.Game.Commands;
 using Brineria.Game.UI.uGUI.Windows.Collections;
 using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Brineria.Game.Controllers;
-using BRARIMEX.Core.Unity.LayoutGeneration;
 using Project.Game.Automation;
 namespace Brineria.Game
 {

@@ -8,7 +8,7 @@ namespace Brineria.Game
 	/// <summary>
 	/// Base for services that track the current player through the switch event.
 	/// </summary>
-	public class PlayerAwareService : IEventInjection, IInitializingService {
+	public class PlayerAwareService : IEventInjection, IExtension, IInitializingService {
 
 		protected Player player;
 		
@@ -23,6 +23,9 @@ namespace Brineria.Game
 		}
 
 		public virtual void Inject(IContext context) {
+		}
+
+		public virtual void Extend(IContext context) {
 		}
 
 		/// <summary>

@@ -4,7 +4,6 @@ using Brineria.Game.IAP;
 
 using BRARIMEX.IO;
 using BRARIMEX.ServiceLocation;
-using BRARIMEX.Tokenization;
 
 using SwrveUnity;
 using SwrveUnity.Messaging;

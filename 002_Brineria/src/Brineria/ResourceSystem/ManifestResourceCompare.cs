@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BRARIMEX;
-using UnityEngine.Networking;
 
 namespace Brineria.ResourceSystem
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using BRARIMEX.Collections;
-using UnityEngine.Profiling;
 
 namespace Brineria.ResourceSystem
 {

@@ -15,7 +15,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BRARIMEX;
-using BRARIMEX.Audio;
 using BRARIMEX.Unity;
 using BRARIMEX.Utility;
 using UnityEngine;

@@ -13,7 +13,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using BRARIMEX;
-using BRARIMEX.Audio;
 using BRARIMEX.Unity;
 using BRARIMEX.Utility;
 using UnityEngine;

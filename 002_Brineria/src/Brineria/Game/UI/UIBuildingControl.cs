@@ -34,7 +34,6 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Data;
-using BRARIMEX.Events;
 using BRARIMEX.Extensions;
 using BRARIMEX.Reactive;
 using BRARIMEX.ServiceLocation;

@@ -11,7 +11,7 @@ namespace Brineria.Game.UI.Windows
     using Brineria.UI;
 
     public class DebugWindow : RuntimeComponent,
-        IDisposable, IAutomationUnit
+        IDisposable, IAutomationUnit, IAutomationBehavior
     {
         public static bool EnableCheats => false;
 

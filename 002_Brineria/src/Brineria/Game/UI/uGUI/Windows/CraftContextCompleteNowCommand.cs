@@ -11,7 +11,6 @@ namespace Brineria.Game.UI.uGUI.Windows {
 	using CityBuilder.Buildings;
 	using Brineria.Game.Commands;
 	using CityBuilder.Buildings.Data;
-	using CityBuilder.Camera;
 
 
 	/// <summary>

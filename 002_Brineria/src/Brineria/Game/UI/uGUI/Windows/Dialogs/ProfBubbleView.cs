@@ -4,7 +4,6 @@ using Brineria.UI;
 using Brineria.Game.UI.Symbols;
 using Project;
 using BRARIMEX;
-using BRARIMEX.BulletBuster.Extension;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +14,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs
 	/// Speech bubble for a character: shows speech text, name, reputation level and progress, and
 	/// an optional trade button.
 	/// </summary>
-	public class ProfBubbleView : RState<ProfBubbleData>, IStaticRenderer
+	public class ProfBubbleView : UState<ProfBubbleData>, IStaticRenderer
 	{
 		public readonly Links @_ = new Links();
 

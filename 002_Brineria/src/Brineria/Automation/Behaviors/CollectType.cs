@@ -1,0 +1,9 @@
+namespace Brineria.Automation.Behaviors
+{
+    public enum CollectType
+    {
+        RiseUp,
+        FlyToStorage,
+        FlyToHUD
+    }
+}
