@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	[AttributeUsage(AttributeTargets.Field)]
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class)]
 	public sealed class SerializeField : Attribute
 	{
 	}

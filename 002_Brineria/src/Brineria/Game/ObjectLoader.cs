@@ -18,7 +18,7 @@ namespace Brineria.Game
         /// </summary>
         public static readonly Dictionary<string, ComplexObject> requests = new Dictionary<string, ComplexObject>();
 
-        public static ComplexObject LoadComplexObject(string path, Type assetType, JobRetryType retryType = JobRetryType.Permanent)
+        public static ComplexObject LoadComplexObject(string path, Type assetType, JobRetryType retryType = default(JobRetryType))
         {
             ComplexObject req;
             if (requests.TryGetValue(path, out req))
@@ -26,7 +26,7 @@ namespace Brineria.Game
             return CreateRequest(path, assetType, retryType);
         }
 
-        public static ComplexObject LoadComplexObject(string path, Type assetType, Action<Object> action, JobRetryType retryType = JobRetryType.Permanent)
+        public static ComplexObject LoadComplexObject(string path, Type assetType, Action<Object> action, JobRetryType retryType = default(JobRetryType))
         {
             var req = LoadComplexObject(path, assetType, retryType);
             // If the load has already finished, the action runs at once. Otherwise it runs when
@@ -36,7 +36,7 @@ namespace Brineria.Game
         }
 
 
-        static ComplexObject CreateRequest(string path, Type assetType, JobRetryType retryType = JobRetryType.Permanent)
+        static ComplexObject CreateRequest(string path, Type assetType, JobRetryType retryType = default(JobRetryType))
         {
             // The extension is stored on the request. The directory and file name form the asset
             // uri.

@@ -15,4 +15,8 @@ namespace Brineria.ResourceSystem
     {       
         void Notify (T source);
     }
+
+    public interface IReference : IReference<IResourceInfo>
+    {
+    }
 }

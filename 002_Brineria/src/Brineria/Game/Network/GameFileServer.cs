@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using Brineria.ResourceSystem;
 using Brineria.Xml;
 using BRARIMEX;
+using BRARIMEX.Collections;
 using BRARIMEX.Unity.Compatibility;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.IO;
+using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Project.Game.L10n.IANA
