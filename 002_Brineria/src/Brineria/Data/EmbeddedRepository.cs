@@ -11,7 +11,7 @@ namespace Brineria.Data
 	/// each registered secondary index, so index lists never drift from the dictionary.
 	/// </summary>
 	public abstract class EmbeddedRepository<TEntity, TKey>
-        : ITable, ITable<TEntity, TKey>, ITable<TEntity>, IIndex<TEntity, TKey>, IIndex<TKey>, IRefIndex<TEntity, TKey>
+        : ITable, IIndex<TEntity, TKey>, IIndex<TKey>, IRefIndex<TEntity, TKey>
 	{
 		protected ILog log;
 		

@@ -8,7 +8,7 @@ namespace Brineria.Data
 	/// Repository that builds entities from packed data; Fetch also stores the result, Create does
 	/// not.
 	/// </summary>
-	public interface ISerializeableRepository<TEntity> : ITable<TEntity>
+	public interface ISerializeableRepository<TEntity> : ITable
 	{
 		/// <summary>Creates a new instance from packed data and adds it to the repository.</summary>
 		/// <param name="attributes">Packed data about the object.</param>
@@ -18,7 +18,7 @@ namespace Brineria.Data
 		TEntity Create(IPackReadOnly attributes);
 	}
 
-	public interface ISerializeableRepository<TEntity, TKey> : ISerializeableRepository<TEntity>, ITable<TEntity, TKey>, IIndex<TEntity, TKey>
+	public interface ISerializeableRepository<TEntity, TKey> : ISerializeableRepository<TEntity>, IIndex<TEntity, TKey>
 	{
 		/// <summary>
 		/// Restores the entity with the given key; attributes are optional.

@@ -3,7 +3,7 @@ using BRARIMEX.Utility;
 
 namespace Brineria.Data
 {
-	public abstract class MemoryFactoryTable32<TEntity>:MemoryTable32<TEntity>,IFactoryTable<int, TEntity> where TEntity:class, ITableEntity
+	public abstract class MemoryFactoryTable32<TEntity>:MemoryTable32<TEntity>,IFactoryTable<int, TEntity> where TEntity:class, ITableEntity<int>
 	{
 		protected MemoryFactoryTable32()
 		{
