@@ -59,8 +59,9 @@ namespace Brineria.Game.IAP
             GoogleIAB.queryInventory(GetLocalProductIDs());
         }
 
-        protected override void StartPurchase(string productID, int quantity)
+        protected override void RequestPurchase(string productID)
         {
+            const int quantity = 1;
             LogInfo("StartPurchase: ProductID: " + productID + " Quantity: " + quantity);
 
             // Products must be loaded before purchasing. Otherwise the list is refreshed first,
@@ -81,8 +82,9 @@ namespace Brineria.Game.IAP
             }
         }
 
-        protected override void StartConsume(string productID)
+        protected override void RequestConsume(IStoreTransaction transaction)
         {
+            var productID = transaction.ProductID;
             LogInfo("StartConsume >> ProductID: " + productID);
             GoogleIAB.consumeProduct(productID);
         }

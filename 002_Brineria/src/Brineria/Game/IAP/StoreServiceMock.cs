@@ -30,12 +30,14 @@ namespace Brineria.Game.IAP
         {
             Delay().Done(OnProductListDelay);
         }
-        protected override void StartPurchase(string productID, int quantity)
+        protected override void RequestPurchase(string productID)
         {
+            const int quantity = 1;
             Delay().Done(() => OnPurchaseDelay(productID, quantity));
         }
-        protected override void StartConsume(string productID)
+        protected override void RequestConsume(IStoreTransaction transaction)
         {
+            var productID = transaction.ProductID;
             // Consumes always succeed at once, with no delay or policy check.
             ConfirmTransaction(new StoreTransaction
             {

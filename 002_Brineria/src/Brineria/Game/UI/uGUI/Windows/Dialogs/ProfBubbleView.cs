@@ -14,7 +14,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs
 	/// Speech bubble for a character: shows speech text, name, reputation level and progress, and
 	/// an optional trade button.
 	/// </summary>
-	public class ProfBubbleView : UState<ProfBubbleData>, IStaticRenderer
+	public class ProfBubbleView : RState<ProfBubbleData>, IStaticRenderer
 	{
 		public readonly Links @_ = new Links();
 
