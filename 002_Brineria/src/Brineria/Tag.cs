@@ -59,7 +59,7 @@ namespace Brineria
 			return result;
 		}
 		
-		public static explicit operator Tag(string name)
+		public static implicit operator Tag(string name)
 		{
 			return new Tag(name);
 		}
