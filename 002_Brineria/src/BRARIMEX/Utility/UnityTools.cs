@@ -13,13 +13,13 @@ namespace BRARIMEX.Utility
 	/// </summary>
 	public static partial class UnityTools
 	{
-		public static void Activate(GameObject gameObject, bool active)
+		public static void Activate(this GameObject gameObject, bool active)
 		{
 			if (gameObject && gameObject.activeSelf != active)
 				gameObject.SetActive(active);
 		}
 
-		public static void Activate(Component component, bool active)
+		public static void Activate(this Component component, bool active)
 		{
 			if (component)
 				Activate(component.gameObject, active);
@@ -28,7 +28,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// False when there is no object to change.
 		/// </summary>
-		public static bool TrySetActive(GameObject gameObject, bool active)
+		public static bool TrySetActive(this GameObject gameObject, bool active)
 		{
 			if (!gameObject)
 				return false;
@@ -38,7 +38,7 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool TrySetActive(Component component, bool active)
+		public static bool TrySetActive(this Component component, bool active)
 		{
 			return component && TrySetActive(component.gameObject, active);
 		}
