@@ -1,8 +1,6 @@
 using System;
 using BRARIMEX;
 using BRARIMEX.Collections;
-using BRARIMEX.TinyTween;
-using TweenAttributes = Concept.TweenAttributes;
 using Object = UnityEngine.Object;
 using Application = UnityEngine.Application;
 using BRARIMEX.ServiceLocation;
