@@ -29,6 +29,18 @@ namespace Brineria.Game.UI.uGUI.Controllers
             get { return gameEntityHint = gameEntityHint ?? uGUIRegistry.Get<Brineria.Game.UI.uGUI.Elements.GameEntityHint>(); }
         }
 
+        static protected Brineria.Game.UI.uGUI.Elements.StringHint stringHint;
+        static public Brineria.Game.UI.uGUI.Elements.StringHint StringHint
+        {
+            get { return stringHint = stringHint ?? uGUIRegistry.Get<Brineria.Game.UI.uGUI.Elements.StringHint>(); }
+        }
+
+        static protected Project.Game.UI.uGUI.Elements.PetContextHint petContextHint;
+        static public Project.Game.UI.uGUI.Elements.PetContextHint PetContextHint
+        {
+            get { return petContextHint = petContextHint ?? uGUIRegistry.Get<Project.Game.UI.uGUI.Elements.PetContextHint>(); }
+        }
+
         static protected Brineria.Game.UI.uGUI.Windows.Craft.CraftContextHint craftContextHint;
         static public Brineria.Game.UI.uGUI.Windows.Craft.CraftContextHint CraftContextHint
         {

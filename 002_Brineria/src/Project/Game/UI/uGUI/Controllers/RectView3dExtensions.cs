@@ -50,7 +50,7 @@ namespace Project.Game.UI.uGUI.Controllers
         /// <summary>
         /// Установить анимацию для профессионала из ItemEntity
         /// </summary>
-        public static string SetupProfAnimation(this RectView3D container, int profId, string[] reactions = null)
+        public static string SetupProfAnimation(this RectView3D container, int profId, params string[] reactions)
         {
             ItemEntity prof = GameData.GetProfessionalById(profId);
             var currentOutfit = GetCurrentOutfit(prof);        

@@ -122,7 +122,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
             // OnClosed, so every open adds them exactly once.
             disposer.Add(view.Dispatcher.Tie<CategoryEvent>(CategorySelectedHandler));
             disposer.Add(view.Dispatcher.Tie<ConstructionSelectedEvent>(ItemSelectedHandler));
-            disposer.Add(view.Dispatcher.Subscribe(View.CLOSE).ToAction(CloseHandler));
+            disposer.Add(view.Dispatcher.Subscribe(UI.View.CLOSE).ToAction(CloseHandler));
 
             EventListener.AddEvent(UnityEngine.EventSystems.EventTriggerType.PointerClick, OnClickOut);
 
@@ -189,7 +189,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
             Tools.HidePreviewNpcs();
 
             var hud = WindowService.HUDWindow;
-            hud.Layout = Project.Game.UI.uGUI.Windows.HUD.HUDWindow.Layout.Main;
+            hud.Layout = HUDWindow.Layout.Main;
             (hud as uGUIElement).SetDirty();
 
             // This removes the tutorial finger and the click block, so a closed store does not

@@ -2,6 +2,7 @@ namespace Project.Game.UI.uGUI.Windows.News
 {
 	using System;
 	using Brineria;
+	using Brineria.Game;
 	using Brineria.Editor.PrefabGenerator;
 	using Brineria.Game.UI.Symbols;
 	using Brineria.Game.UI.uGUI.UIComponents;
