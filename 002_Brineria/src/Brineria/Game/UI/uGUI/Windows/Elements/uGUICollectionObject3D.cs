@@ -4,7 +4,6 @@ using TMPro;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Engine;
-using BRARIMEX.Tools;
 using BRARIMEX.uGUI;
 using BRARIMEX.UI;
 using BRARIMEX.Unity;
