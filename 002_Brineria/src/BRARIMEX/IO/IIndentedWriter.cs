@@ -1,6 +1,6 @@
 namespace BRARIMEX.IO
 {
-	public interface IIndentedWriter : ITextWriter
+	public interface IIndentedWriter : ITextWriter, System.IDisposable
 	{
 		int Indent { get; set; }
 

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Brineria.Game.Events;
 using Brineria.MVCS;
 using Project.Game.Configuration;
 using BRARIMEX.Runtime.Serialization;

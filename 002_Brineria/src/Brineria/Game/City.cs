@@ -367,6 +367,7 @@ namespace Brineria.Game
     /// </summary>
     public enum GameSavePriority
     {
+        None   = 0,
         /// <summary>
         /// 低等级
         /// </summary>

@@ -32,7 +32,7 @@ namespace Brineria.Game
 			name.Split(ResolveSeparator(name.text), pieces);
 
 			TextPiece piece = pieces.GetByIndex(2);
-			if (piece.IsEmpty || !int.TryParse(piece, out info.index))
+			if (piece.IsEmpty || !int.TryParse(piece.ToString(), out info.index))
 			{
 				info.index = 1;
 			}
@@ -50,7 +50,7 @@ namespace Brineria.Game
 
 		public static BuildingModuleType ResolveType(TextPiece type, ComplexConstructionType constructionType, int index)
 		{
-			if (constructionType == ComplexConstructionType.Common)
+			if (constructionType == ComplexConstructionType.None)
 			{
 				return ResolveType(type);
 			}

@@ -15,6 +15,7 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using GameTokens=Brineria.Game.Routing.GameTokens;
 using Object=UnityEngine.Object;
+using Debug = UnityEngine.Debug;
 
 namespace Brineria.Game
 {

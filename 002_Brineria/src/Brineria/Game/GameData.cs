@@ -673,13 +673,13 @@ public static class GameData
         {
             if (each.type != type)
                 continue;
-            var startDate = each.ChallengeStartDate();
+            var startDate = Brineria.Game.Trades.ChallengeTools.Mono.ChallengeStartDate(each);
             // A null start date returns at once, before any later challenge is examined.
             if (startDate == null)
                 return each;
             if (startDate != null && 
                 startDate.Value < now &&
-                each.ChallengeDuration() > 0)
+                Brineria.Game.Trades.ChallengeTools.Mono.ChallengeDuration(each) > 0)
                 return each;
             // closestDate starts at zero but is ignored until actual is set, so the first dated
             // challenge always becomes the candidate.

@@ -1,5 +1,6 @@
 using Brineria.MVCS;
 using System.Runtime;
+using BRARIMEX;
 
 namespace Brineria.Game
 {
@@ -24,5 +25,10 @@ namespace Brineria.Game
         /// Takes a single string.
         /// </summary>
         public static readonly EventTemplate<string> SAVE_BROKEN = (EventTemplate<string>)events.Require("SAVE_BROKEN");
+
+        /// <summary>
+        /// Save system errors; the payload is the Fact describing the error.
+        /// </summary>
+        public static readonly EventTemplate<Fact> ERROR = (EventTemplate<Fact>)events.Require("ERROR");
     }
 }

@@ -67,7 +67,7 @@ namespace Brineria.Game
         //─────────────────────────────────────────────────────────────────────────
         // Constructor:
         //─────────────────────────────────────────────────────────────────────────
-        public GameSaveWorker() : base( autoTick: true )
+        public GameSaveWorker() : base( runtime: true )
         {
             this.syncRoot = new object();
             this.awakeEvent = new AutoResetEvent( initialState: false );

@@ -142,7 +142,7 @@ namespace Brineria.Game
         /// </summary>
         static public readonly Tag MAIN_ITEM = "MAIN";
         static public readonly Tag PROF_ITEM = "PROF";
-        static public readonly Tag INNOWATE_TEAM_ITEM = "INNOWATE_TEAM";
+        static public readonly Tag WELRATRA_TEAM_ITEM = "INNOWATE_TEAM";
         static public readonly Tag RAW_ITEM = "RAW";
         static public readonly Tag PRODUCT_ITEM = "PRODUCT";
         static public readonly Tag TOOL_ITEM = "TOOL";

@@ -13,6 +13,8 @@ namespace Brineria.Game
         static readonly double MIN_SECONDS = TimeSpan.MinValue.TotalSeconds;
         static readonly double MAX_SECONDS = TimeSpan.MaxValue.TotalSeconds;
 
+        public const long TICKS_IN_SECOND = TimeSpan.TicksPerSecond;
+
         public static readonly DateTime UnixMinValue = new DateTime(1970, 1, 1, 0, 0, 0);
         /// <summary>
         /// One second below TimeSpan.MaxValue (10,000,000 ticks), so adding the current time cannot

@@ -28,7 +28,7 @@ namespace Brineria.Game
 		/// Each quest with no completion condition starts a chain, followed through nextID; each
 		/// non-empty chain becomes one achievement in buffer.
 		/// </summary>
-		public static void ToAchievements(IList<IQuestEntity> quests, System.Collections.IList buffer)
+		public static void ToAchievements(this IList<IQuestEntity> quests, System.Collections.IList buffer)
 		{
 			roots.Clear();
 			relations.Clear();

@@ -58,7 +58,15 @@ namespace CityBuilder.Buildings.Data
         /// <summary>
         /// Material
         /// </summary>
-        Material = 9
+        Material = 9,
+        /// <summary>
+        /// No class
+        /// </summary>
+        None = 10,
+        /// <summary>
+        /// Drop
+        /// </summary>
+        Drop = 11
     }
 
     /// <summary>
