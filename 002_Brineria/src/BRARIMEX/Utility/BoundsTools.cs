@@ -73,7 +73,7 @@ namespace BRARIMEX.Utility
 		/// The box holding the renderers that match (all when match is null); an empty box at the
 		/// origin when none does.
 		/// </summary>
-		public static Bounds GetRenderBounds(IList<Renderer> renderers, Predicate<Renderer> match)
+		public static Bounds GetRenderBounds(this IList<Renderer> renderers, Predicate<Renderer> match)
 		{
 			bool found = false;
 			var bounds = new Bounds(Vector3.zero, Vector3.zero);

@@ -48,7 +48,7 @@ namespace BRARIMEX.Utility
 			return gameObject && gameObject.activeSelf;
 		}
 
-		public static bool TryEnable(Behaviour behaviour, bool enabled)
+		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
 				return false;
@@ -128,12 +128,12 @@ namespace BRARIMEX.Utility
 			return TryComponent<T>(component);
 		}
 
-		public static Component GetComponentQuick(Component component, Type type)
+		public static Component GetComponentQuick(this Component component, Type type)
 		{
 			return component ? component.GetComponent(type) : null;
 		}
 
-		public static T GetComponentQuick<T>(Component component) where T : class
+		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
 		}
@@ -270,7 +270,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The first transform below root, level by level, that matches.
 		/// </summary>
-		public static Transform FindByMatch(Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);

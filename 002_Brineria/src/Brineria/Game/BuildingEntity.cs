@@ -347,7 +347,7 @@ namespace Brineria.Game
             drop.CopyList(other.drop);
             requireItems.CopyList(other.requireItems);
 
-            prefabs.CopyTextList(other.prefabs);
+            other.prefabs.CopyListRefsTo(prefabs);
 
             willOpenBuildings = other.willOpenBuildings.ToList();
 
@@ -801,6 +801,71 @@ namespace Brineria.Game
                     return point;
             }
             return null;
+        }
+
+
+        public string GetNameWithID()
+        {
+            return string.Format("{0} ({1})", name, id);
+        }
+
+        /// <summary>
+        /// The prefab's file name (module names are matched against it), or its whole path.
+        /// </summary>
+        public string GetResourceName(bool withPath = false)
+        {
+            return withPath ? prefabPath.AsText() : prefabPath.filename;
+        }
+
+        public PetEntity GetPet()
+        {
+            foreach (var pet in GameData.Pets)
+            {
+                if (pet != null && pet.buildingID == id)
+                    return pet;
+            }
+            return null;
+        }
+
+        public bool IsAutocontractBuilding()
+        {
+            return tags.HasTag(GameTags.CONTRACT_AUTOLAUNCH);
+        }
+
+        public bool IsTreeBuilding()
+        {
+            return tags.HasTag(GameTags.TREE);
+        }
+
+        public bool CanHaveContract()
+        {
+            return contractID >= 0;
+        }
+
+        public bool CanHaveUpgrade()
+        {
+            return settings != null && settings.MaxFloors > 1;
+        }
+
+        /// <summary>
+        /// Applies the values that this building's own module of the same name overrides.
+        /// </summary>
+        public BuildingModule GetOverride(BuildingModule module)
+        {
+            for (int i = 0; buildingModules != null && i < buildingModules.Count; i++)
+            {
+                var own = buildingModules[i];
+                if (own == null || !string.Equals(own.name, module.name, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                if (own.HasOverride(BuidingModuleValue.Offset))
+                    module.SetOverride(BuidingModuleValue.Offset, own.offset);
+                if (own.HasOverride(BuidingModuleValue.Rotation))
+                    module.SetOverride(BuidingModuleValue.Rotation, own.eulerRotation);
+                if (own.HasOverride(BuidingModuleValue.Height))
+                    module.SetOverride(BuidingModuleValue.Height, own.height);
+                break;
+            }
+            return module;
         }
 
         #endregion

@@ -69,14 +69,14 @@ namespace Brineria.Game {
 				var category = WindowTools.constructions.GetCategory(buildingEntity);
 				if (category == ConstructionsWindowTools.Category.Art)
 					return null;
-				if (!city.CanPlaceMore(buildingEntity))
+				if (!city.CanPlaceMore(buildingEntity, 1))
 					return null;
 				break;
 			}
 			case ConstractionAction.Open:
 				// When no more can be placed, an open quest still makes sense only if an unopened
 				// copy of the building already stands in the city.
-				if (!city.CanPlaceMore(buildingEntity)) {
+				if (!city.CanPlaceMore(buildingEntity, 1)) {
 					var building = buildingEntity.ID;
 					var targetBuilding = city.Entity.GetBuilding(it => it != null && !it.IsOpen && it.BuildingID == building);
 					if (targetBuilding == null)
@@ -149,7 +149,7 @@ namespace Brineria.Game {
 				// Factories show the icon of their first required item when there is one.
 				var c = buildingEntity.RequireItems.GetByIndex(0);
 				if (c != null)
-					return c.GetItem().GetIconPath();
+					return c.Item.GetIconPath();
 				return new AssetUri("factory", "worker");
 
 			case BuildingClass.Recreation: return new AssetUri("living", "gardner");

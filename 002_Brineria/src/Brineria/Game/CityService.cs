@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Brineria.Game.Finders;
 using Brineria.UI;
+using Promises;
 
 namespace Brineria.Game
 {

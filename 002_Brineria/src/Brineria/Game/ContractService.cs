@@ -490,7 +490,7 @@ namespace Brineria.Game
 					}
 
 					// FREE DRIVER WHEN CHANGING INPUT ITEM
-					if (!playerBuilding.GetBuilding().HasFlowRequiredItem())
+					if (!BuildingOpeningFlowService.HasFlowRequiredItem(playerBuilding.GetBuilding()))
 					{
 						var npc = Services.Get<NpcManager>();
 						var placing = bm.GetByEntity(playerBuilding);
@@ -707,7 +707,7 @@ namespace Brineria.Game
 			var uiControl = UIBuildingControl.ByEntity(playerBuilding);
 			var placingBuilding = uiControl.BuildingObject;
 			var wrapper = placingBuilding.PlacingWrapper;
-			var isRequiredProfBuilding = wrapper.placingBuilding.PlayerBuildingEntity.IsFlowBuilding();
+			var isRequiredProfBuilding = BuildingOpeningFlowService.IsFlowBuilding(wrapper.placingBuilding.PlayerBuildingEntity);
 			bool buildBaseConstruction = true;
 			buildBaseConstruction &= !isRequiredProfBuilding;
 			var lastContract = playerBuilding.Contract;
@@ -736,7 +736,7 @@ namespace Brineria.Game
 			
 			if (openConstruction)
 			{
-				if (!playerBuilding.IsFlowBuilding()) // Flow buildings need it for a while
+				if (!BuildingOpeningFlowService.IsFlowBuilding(playerBuilding)) // Flow buildings need it for a while
 					yield return wrapper.constructionProcessor.RemoveConstruction().AsPromise();
 				
 				AITools.ConstructionFinished(playerBuilding);
@@ -799,7 +799,7 @@ namespace Brineria.Game
 			}
 			else
 			{
-				if(wrapper.placingBuilding.PlayerBuildingEntity.IsFlowBuilding())
+				if(BuildingOpeningFlowService.IsFlowBuilding(wrapper.placingBuilding.PlayerBuildingEntity))
 				{
 					BuildingOpeningFlowService.BuildingFinished(wrapper.placingBuilding);
 					AITools.ProfessionalGoesOut(wrapper.placingBuilding.PlayerBuildingEntity);
@@ -841,7 +841,7 @@ namespace Brineria.Game
 			// the executor changes the building.
 			playerBuilding.RecalculateFloors();
 
-			if (playerBuilding.IsFlowBuilding() == false)
+			if (BuildingOpeningFlowService.IsFlowBuilding(playerBuilding) == false)
 			{
 				var request = new BuildingOperationRequest(playerBuilding)
 				{

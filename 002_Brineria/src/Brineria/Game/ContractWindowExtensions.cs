@@ -32,7 +32,7 @@ namespace Brineria.Game
         {
             // Resolves the scene object for the building; a null construction throws here before
             // any window work.
-            return window.MoveToConstruction(construction.FindObject());
+            return window.MoveToConstruction(BuildService.FindObject(construction));
         }
 
         public static IConstructionContextWindow MoveToConstruction(this IConstructionContextWindow window, CityBuilder.Buildings.Data.IPlacingBuilding construction)

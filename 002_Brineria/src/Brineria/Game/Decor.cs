@@ -17,6 +17,7 @@ using Brineria.UI;
 using Brineria.UI.uGUI;
 using Promises;
 using BRARIMEX;
+using BRARIMEX.Extensions;
 using BRARIMEX.Reactive;
 using BRARIMEX.Utility;
 using UnityEngine;
@@ -481,7 +482,7 @@ namespace Brineria.Game
                 {
                     // Matched by suffix, so a short name may match the first of several views that
                     // end with it.
-                    int viewIndex = views.IndexOf((it) => it.EndsWith(view));
+                    int viewIndex = views.FindIndex((it) => it.EndsWith(view));
                     if (viewIndex != -1)
                     {
                         viewName = view;
@@ -723,7 +724,7 @@ namespace Brineria.Game
             var dataWorldBased = GetWorldBasedJob();
             if (dataWorldBased != null)
             {
-                DecorManager.Mono.JobContractFinished(dataWorldBased.RuntimeJob);
+                DecorManager.Mono.JobContractFinished(dataWorldBased.RuntimeJob, null);
                 return true;
             }
             return false;

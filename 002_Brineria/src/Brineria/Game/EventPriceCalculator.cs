@@ -143,7 +143,7 @@ namespace Brineria.Game
 
 							if (neededCount > 0)
 							{
-								int coinsPrice = requireItemEntity.GetItem().CoinsPrice * neededCount;
+								int coinsPrice = requireItemEntity.Item.CoinsPrice * neededCount;
 								price += GameBalance.Mono.ExchangeCoinsToMoney(coinsPrice);
 							}
 						}

@@ -83,6 +83,7 @@ namespace Brineria.Game
         static public readonly Tag CHEST_ALTAR = "CHEST_ALTAR";
         static public readonly Tag PET = "PET";
         static public readonly Tag PETS = "PETS";
+        static public readonly Tag TREE = "TREE";
         static public readonly Tag OWN_NAVMESH = "OWN_NAVMESH";
         static public readonly Tag VILLAGE_TRADE = "VILLAGE_TRADE";
         static public readonly Tag WORLD_TRADE = "WORLD_TRADE";

@@ -1948,7 +1948,7 @@ namespace Brineria.Game.AI
 			return buildingEntity.HasTag(GameTags.OUTDOOR_NPC);
 		}
 
-		public static bool HasWorkingProfessional(BuildingEntity playerBuildingEntity)
+		public static bool HasWorkingProfessional(this BuildingEntity playerBuildingEntity)
 		{
 			if (playerBuildingEntity == null)
 			{
