@@ -510,7 +510,7 @@ namespace Brineria.Game
 								return item.model.AssignedPlayerBuilding == placing.PlayerBuildingEntity;
 							});
 
-						if (prof != null && prof.HasView && prof.BehaviorController.CurrentBehavior is global::DriverBehaviorDescription)
+						if (prof != null && prof.HasView && prof.BehaviorController.CurrentBehavior is DriverBehaviorDescription)
 						{
 							prof.model.OccupationStatus = OccupationStatus.Free;
 							prof.SetDefaultWandering();

@@ -11,7 +11,7 @@ namespace Brineria.Game
     {
         public override void Tokenize(ITokenizationContext context, GameEntityCount value, IRouteValues tokens)
         {
-            using (var box = Box<GameEntity>.Get(value.entity))
+            using (var box = (Box)Box<GameEntity>.Get(value.entity))
             {
                 context.Tokenize(box, tokens);
                 tokens[GameTokens.ITEM_COUNT] = value.count;

@@ -11,7 +11,7 @@ namespace Brineria.Game
         public override void Tokenize(ITokenizationContext context, GameEntityTransfer value, IRouteValues tokens)
         {
             // The pooled box is released when the using block ends, after tokenizing finishes.
-            using (var box = Box<GameEntityCount>.Get(value.item))
+            using (var box = (Box)Box<GameEntityCount>.Get(value.item))
                 context.Tokenize(box, tokens);
         }
     }

@@ -22,7 +22,7 @@ namespace Brineria.Game
 
         public void AfterPropertiesSet(IContext context)
         {
-            Main.OnPause += OnPauseApplication;
+            Runtime.Main.OnPause += OnPauseApplication;
         }
 
         public void UpdateExternalMusicStatus()
@@ -49,7 +49,7 @@ namespace Brineria.Game
                 return;
             }
             // Unsubscribes only on an explicit Dispose; finalizer cleanup skips this.
-            Main.OnPause -= OnPauseApplication;
+            Runtime.Main.OnPause -= OnPauseApplication;
         }
         
         private void OnPauseApplication(bool pause)
