@@ -1252,6 +1252,24 @@ public class CameraControl : MonoBehaviour {
         return 0;
     }
 
+    /// <summary>
+    /// The collider bounds of the construction's model: -1 without a construction, -2 without a
+    /// model, 0 when set.
+    /// </summary>
+    public static int GetConstructionBounds(IPlacingBuilding construction, out Bounds bounds) {
+        bounds = new Bounds();
+        if (construction == null)
+            return -1;
+
+        var wrapper = construction.PlacingWrapper;
+        Transform root = wrapper != null ? wrapper.RootGameObject.TryTransform() : null;
+        if (root == null)
+            return -2;
+
+        bounds = root.GetColliderBounds(false, true);
+        return 0;
+    }
+
     public int FocusToConstructionByZone(IPlacingBuilding construction, float minSize = 0.5f, float maxSize = 1) {
         return FocusToConstructionByZone(construction, GetDirection(), minSize, maxSize);
     }

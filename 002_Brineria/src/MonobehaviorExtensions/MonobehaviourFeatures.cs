@@ -149,7 +149,7 @@ namespace MonobehaviorExtensions
             return mediaPlayerMountPoint;
         }
 
-        public static bool ChildTo(this Transform transform, Transform parent, Vector3 localPos, Vector3 localEuler)
+        public static bool ChildTo(this Transform transform, Transform parent, Vector3 localPosition = default(Vector3), Vector3 localEulerAngles = default(Vector3))
 	    {
 	        if (parent == null)
 	        {
@@ -163,30 +163,30 @@ namespace MonobehaviorExtensions
 	        }
 		    // Parent is set before local values so they are read in the new parent's space.
 		    transform.parent = parent;
-		    transform.localEulerAngles = localEuler;
-            transform.localPosition = localPos;
+		    transform.localEulerAngles = localEulerAngles;
+            transform.localPosition = localPosition;
 	        return true;
 	    }
 
-	    public static bool ChildTo(this Transform transform, GameObject parent, Vector3 localPos, Vector3 localEuler)
+	    public static bool ChildTo(this Transform transform, GameObject parent, Vector3 localPosition = default(Vector3), Vector3 localEulerAngles = default(Vector3))
         {
             return	(transform != null) &&
                     (parent != null) &&
-                    ChildTo(transform, parent.transform, localPos, localEuler);
+                    ChildTo(transform, parent.transform, localPosition, localEulerAngles);
         }
 
-        public static bool ChildTo(this GameObject gameObject, GameObject parent, Vector3 localPos, Vector3 localEuler)
+        public static bool ChildTo(this GameObject gameObject, GameObject parent, Vector3 localPosition = default(Vector3), Vector3 localEulerAngles = default(Vector3))
         {
             return	(gameObject != null) &&
                     (parent != null) &&
-                    ChildTo(gameObject.transform, parent.transform, localPos, localEuler);
+                    ChildTo(gameObject.transform, parent.transform, localPosition, localEulerAngles);
         }
 
-        public static bool ChildTo(this GameObject gameObject, Transform parent, Vector3 localPos, Vector3 localEuler)
+        public static bool ChildTo(this GameObject gameObject, Transform parent, Vector3 localPosition = default(Vector3), Vector3 localEulerAngles = default(Vector3))
         {
             return	(gameObject != null) &&
                     (parent != null) &&
-                    ChildTo(gameObject.transform, parent, localPos, localEuler);
+                    ChildTo(gameObject.transform, parent, localPosition, localEulerAngles);
         }
 
         public static bool ChildTo(this Transform transform, Transform parent, Vector3 localPos)

@@ -97,5 +97,52 @@ namespace BRARIMEX.Utility
 
 			return bounds;
 		}
+
+		/// <summary>
+		/// The box holding the colliders under transform, its own included.
+		/// </summary>
+		public static Bounds GetColliderBounds(this Transform transform, bool includeInactive = false, bool excludeTrigger = false)
+		{
+			if (!transform)
+				return new Bounds(Vector3.zero, Vector3.zero);
+
+			var colliders = transform.GetComponentsInChildren<Collider>(includeInactive);
+			return GetColliderBounds(colliders, x => x != null && (!excludeTrigger || !x.isTrigger));
+		}
+
+		/// <summary>
+		/// The box holding the colliders that match (all when match is null); an empty box at the
+		/// origin when none does.
+		/// </summary>
+		public static Bounds GetColliderBounds(this IList<Collider> colliders, Predicate<Collider> match)
+		{
+			bool found = false;
+			var bounds = new Bounds(Vector3.zero, Vector3.zero);
+
+			for (int i = 0; i < colliders.Count; i++)
+			{
+				var collider = colliders[i];
+				if (!collider || (match != null && !match(collider)))
+					continue;
+
+				if (found)
+				{
+					bounds.Encapsulate(collider.bounds);
+				}
+				else
+				{
+					bounds = collider.bounds;
+					found = true;
+				}
+			}
+
+			return bounds;
+		}
+
+		public static Vector3 TopCenter(this Bounds bounds)
+		{
+			var center = bounds.center;
+			return new Vector3(center.x, bounds.max.y, center.z);
+		}
 	}
 }

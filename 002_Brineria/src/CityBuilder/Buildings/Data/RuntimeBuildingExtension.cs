@@ -172,6 +172,28 @@ namespace CityBuilder.Buildings.Data
             return rBuilding.BuildingEntity.StaticToCenterPoint(rBuilding.PlacementStaticPoint, rBuilding.PlacableRotation);
         }
 
+        public static Vector3 StaticToPivotPoint(this BuildingEntity buildingEntity, Vector3 staticPivotPoint, PlacableRotation orientation)
+        {
+            return StaticToPivotPoint(buildingEntity.SizeX, buildingEntity.SizeY, staticPivotPoint, orientation);
+        }
+
+        public static Vector3 PivotToStaticPoint(this BuildingEntity buildingEntity, Vector3 pivotPoint, PlacableRotation orientation)
+        {
+            return PivotToStaticPoint(buildingEntity.SizeX, buildingEntity.SizeY, pivotPoint, orientation);
+        }
+
+        /// <summary>
+        /// The middle of the footprint whose lowest corner is the static point; NorthEast and
+        /// SouthWest swap the footprint's width and depth.
+        /// </summary>
+        public static Vector3 StaticToCenterPoint(this BuildingEntity buildingEntity, Vector3 staticPivotPoint, PlacableRotation rotation)
+        {
+            bool swap = rotation == PlacableRotation.NorthEast || rotation == PlacableRotation.SouthWest;
+            float width = (swap ? buildingEntity.SizeY : buildingEntity.SizeX) * GridManager.cellSize;
+            float depth = (swap ? buildingEntity.SizeX : buildingEntity.SizeY) * GridManager.cellSize;
+            return new Vector3(staticPivotPoint.x + width / 2f, 0, staticPivotPoint.z + depth / 2f);
+        }
+
         /// <summary>
         /// Returns -1 with a null setting if the connection pattern or its road config cannot be
         /// found. Otherwise it returns the configured upgrade level.

@@ -7,6 +7,7 @@ using UnityEngine;
 using Brineria.Motion;
 using BRARIMEX.Collections;
 using BRARIMEX.Utility;
+using MonobehaviorExtensions;
 
 namespace CityBuilder.Buildings.Wrappers
 {

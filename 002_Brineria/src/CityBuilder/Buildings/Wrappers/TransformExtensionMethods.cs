@@ -336,7 +336,7 @@ namespace CityBuilder.Buildings.Wrappers
 
         /// Usage
         /// StartCoroutine(TweenHeight(transform, additionalHeightRequired * _verticalMovementCurve.Evaluate(normalized)));
-        public static IEnumerator TweenHeight(Transform transform, float endValue)
+        public static IEnumerator TweenHeight(this Transform transform, float endValue)
         {
             var start = transform.position.y;
 

@@ -381,7 +381,7 @@ namespace Scripts.Buildings.Editing
                 return true;
             }
             var editMode = Services.Get<ISceneBuildingEditor>();
-            if (editMode != null && editMode.EditMode == EditMode.Building && building.IsFollowConstruction())
+            if (editMode != null && editMode.EditMode == EditMode.Building && ConstructionsWindowTools.IsFollowConstruction(building))
             {
                 return true;
             }
