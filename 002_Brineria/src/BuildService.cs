@@ -707,7 +707,7 @@ public class BuildService
             PlayerStorage storage = GameService.ActivePlayer.Inventory.RequireStorage(petEnt != null ? petEnt.StorageID : entity.StorageID);
             GameEntity bTemplate = petEnt != null ? GameEntity.Pet(petEnt.ID) : GameEntity.Construction(entity.ID);
 
-            if (!storage.Withdraw(bTemplate))
+            if (!storage.Withdraw(bTemplate, 1))
             {
                 throw new Exception("Buy: PANIC");
             }

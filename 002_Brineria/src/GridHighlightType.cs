@@ -37,4 +37,14 @@ public enum GridHighlightType
     /// To highline allowed cells when editing industrial or eco venture in zone.
     /// </summary>
     AllowedCellsInZone = 6,
+
+    /// <summary>
+    /// a marked cell that can be set
+    /// </summary>
+    CanSet = 7,
+
+    /// <summary>
+    /// a marked cell that cannot be set
+    /// </summary>
+    CantSet = 8,
 }

@@ -63,6 +63,16 @@ namespace BRARIMEX.Extensions
 			return collection != null && collection.Contains(item);
 		}
 
+		/// <summary>
+		/// Empties the list when there is one; gives the list back.
+		/// </summary>
+		public static IList<T> TryClear<T>(this IList<T> list)
+		{
+			if (list != null)
+				list.Clear();
+			return list;
+		}
+
 		public static int TryCount<T>(this ICollection<T> collection)
 		{
 			return collection != null ? collection.Count : 0;

@@ -273,9 +273,10 @@ namespace BRARIMEX.Utility
 		}
 
 		/// <summary>
-		/// The first transform below root, level by level, that matches.
+		/// The first transform below root, level by level, that matches; inactive children and
+		/// what lies under them are skipped unless includeInactive.
 		/// </summary>
-		public static Transform FindByMatch(this Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match, bool includeInactive = false)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);
@@ -286,6 +287,9 @@ namespace BRARIMEX.Utility
 				for (int i = 0; i < node.childCount; i++)
 				{
 					var child = node.GetChild(i);
+					if (!includeInactive && !child.gameObject.activeSelf)
+						continue;
+
 					if (match(child))
 						return child;
 

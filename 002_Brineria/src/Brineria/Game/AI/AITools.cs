@@ -1938,7 +1938,7 @@ namespace Brineria.Game.AI
             GameService.ActivePlayerService.Withdraw(new GameEntityCount(GameEntity.Coins, price));
         }
 
-		public static bool RequiresStaticProfessional(PlayerBuilding playerBuildingEntity)
+		public static bool RequiresStaticProfessional(this PlayerBuilding playerBuildingEntity)
 		{
 			if (playerBuildingEntity == null)
 			{
@@ -1948,7 +1948,7 @@ namespace Brineria.Game.AI
 			return buildingEntity.HasTag(GameTags.OUTDOOR_NPC);
 		}
 
-		public static bool HasWorkingProfessional(BuildingEntity playerBuildingEntity)
+		public static bool HasWorkingProfessional(this BuildingEntity playerBuildingEntity)
 		{
 			if (playerBuildingEntity == null)
 			{

@@ -304,9 +304,9 @@ namespace CityBuilder.Buildings.Wrappers
             if (element == null)
                 yield break;
 
-            // Waits for the resource load to finish; an element whose status never leaves None
+            // Waits for the resource load to finish; an element whose status never leaves Void
             // blocks this routine for good.
-            while (element.elementReference.Status == ResourceStatus.None)
+            while (element.elementReference.Status == ResourceStatus.Void)
             {
                 yield return null;
             }

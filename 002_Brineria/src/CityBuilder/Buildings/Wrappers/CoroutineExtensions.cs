@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Promises;
+using BRARIMEX;
 
 namespace CityBuilder.Buildings.Wrappers
 {

@@ -284,6 +284,18 @@ namespace CityBuilder.Buildings.Wrappers
 		}
 
 		/// <summary>
+		/// A building bought without build time opens at once: there is no construction site to
+		/// take down, only the opened event and the opening flow.
+		/// </summary>
+		public IEnumerator OnBuildingConstructionOpen(CurrencyType currency)
+		{
+			UpdateColliders();
+			DispatchBuildingOpened();
+			LaunchOpenConstructionFlow();
+			yield break;
+		}
+
+		/// <summary>
 		/// Starts the opening flow of buildings that have one.
 		/// </summary>
 		public void LaunchOpenConstructionFlow()
