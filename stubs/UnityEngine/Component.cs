@@ -34,6 +34,7 @@ namespace UnityEngine
 		public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
 		public bool TryGetComponent(Type type, out Component component) { return m_GameObject.TryGetComponent(type, out component); }
 		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+		public void GetComponents(Type type, List<Component> results) { m_GameObject.GetComponents(type, results); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
 		public Component GetComponentInChildren(Type t) { return m_GameObject.GetComponentInChildren(t); }

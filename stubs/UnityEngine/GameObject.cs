@@ -156,6 +156,12 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
+		public void GetComponents(Type type, List<Component> results)
+		{
+			results.Clear();
+			results.AddRange(GetComponents(type));
+		}
+
 		public T[] GetComponents<T>()
 		{
 			var result = new List<T>();

@@ -41,5 +41,12 @@ namespace BRARIMEX
 			}
 			return false;
 		}
+
+		public static T GetClamped<T>(this IList<T> source, int index)
+		{
+			if (source == null || source.Count == 0)
+				return default(T);
+			return source[index < 0 ? 0 : index >= source.Count ? source.Count - 1 : index];
+		}
 	}
 }

@@ -364,7 +364,7 @@ namespace Brineria.Game
         {
             switch (type)
             {
-                case ItemType.Item: return new AssetUri(name: name);
+                case ItemType.Item: return new AssetUri(null, name);
             }
             return AssetUri.Empty;
         }

@@ -274,9 +274,9 @@ namespace Brineria.Game
 			{
 				var outcome = buffer.array[i];
 				if (!outcome.IsPlayerActor) continue;
-				// With includeGenerics false, Unbound entities are skipped. Stars are always
+				// With includeGenerics false, generic entities are skipped. Stars are always
 				// skipped.
-				if (!includeGenerics && outcome.item.entity.type == EntityType.Unbound) continue;
+				if (!includeGenerics && outcome.item.entity.type == GameEntity.GENERIC) continue;
 
 				if (outcome.item.entity.AsItem(out var item) && item.ResourceTypeID == ResourceType.Stars) continue;
 

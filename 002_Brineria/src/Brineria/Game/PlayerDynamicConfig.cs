@@ -13,6 +13,8 @@ namespace Brineria.Game
 	{
 		public int minAge;
 		public int kidAge = 13;
+		public int startMoney;
+		public int startCoins;
 		public DynamicArray<int> levelXP = new DynamicArray<int>();
 
 		/// <summary>
@@ -32,6 +34,8 @@ namespace Brineria.Game
 		{
 			info.Ref("minAge", ref minAge);
 			info.Ref("kidAge", ref kidAge);
+			info.Ref("startMoney", ref startMoney);
+			info.Ref("startCoins", ref startCoins);
 			PackValue value;
 			if (info.Get("levelXP", out value))
 			{

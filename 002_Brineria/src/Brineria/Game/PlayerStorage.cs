@@ -127,7 +127,7 @@ namespace Brineria.Game
         [Obsolete("Better to use transfer function defined below!")]
         public bool Transfer(GameEntity item, int quantity, TransferOptions options, out object error, bool dryRun)
         {
-            return Transfer(GameTransfer.Game(item, quantity), quantity.AsTransferType(), options, out error, dryRun);
+            return Transfer(GameTransfer.Game(item, quantity), Stock.AsTransferType(quantity), options, out error, dryRun);
         }
 
         public bool Transfer(GameTransfer transfer, TransferType transferType, TransferOptions options, out object error, bool dryRun)

@@ -76,7 +76,7 @@ namespace Brineria.Game
                 if( buildings == null )
                 {
                     buildings = new HashSet<int>();
-                    entity.data.Text( "BUILDING_ID" ).ParseCSV<int>( ';', TextPiece.TryInt32, buildings );
+                    ((TextPiece)entity.data.Text( "BUILDING_ID" )).ParseCSV<int>( ';', TextPiece.TryInt32, buildings );
                 }
                 return buildings;
             }
@@ -92,7 +92,7 @@ namespace Brineria.Game
                 if( jobs == null )
                 {
                     jobs = new HashSet<int>();
-                    entity.data.Text( "JOB_ID" ).ParseCSV<int>( ';', TextPiece.TryInt32, jobs );
+                    ((TextPiece)entity.data.Text( "JOB_ID" )).ParseCSV<int>( ';', TextPiece.TryInt32, jobs );
                 }
                 return jobs;
             }
