@@ -57,7 +57,7 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool GetEnabled(Behaviour behaviour)
+		public static bool GetEnabled(this Behaviour behaviour)
 		{
 			return behaviour && behaviour.enabled;
 		}
@@ -98,7 +98,7 @@ namespace BRARIMEX.Utility
 			return gameObject.transform as RectTransform;
 		}
 
-		public static RectTransform RectTransform(Component component)
+		public static RectTransform RectTransform(this Component component)
 		{
 			return component.transform as RectTransform;
 		}
@@ -123,12 +123,12 @@ namespace BRARIMEX.Utility
 			return component ? component.GetComponent(typeof(T)) as T : null;
 		}
 
-		public static T TryGetComponent<T>(GameObject gameObject) where T : class
+		public static T TryGetComponent<T>(this GameObject gameObject) where T : class
 		{
 			return TryComponent<T>(gameObject);
 		}
 
-		public static T TryGetComponent<T>(Component component) where T : class
+		public static T TryGetComponent<T>(this Component component) where T : class
 		{
 			return TryComponent<T>(component);
 		}
@@ -141,6 +141,11 @@ namespace BRARIMEX.Utility
 		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
+		}
+
+		public static T GetComponentQuick<T>(this GameObject gameObject) where T : class
+		{
+			return gameObject ? gameObject.GetComponent(typeof(T)) as T : null;
 		}
 
 		/// <summary>
@@ -169,7 +174,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Appends the components of the type found on root and below it to results.
 		/// </summary>
-		public static void GetComponentsInChildren(Component root, Type type, bool includeInactive, IList results)
+		public static void GetComponentsInChildren(this Component root, Type type, bool includeInactive, IList results)
 		{
 			if (!root)
 				return;
@@ -222,7 +227,7 @@ namespace BRARIMEX.Utility
 			return RequireComponent(owner.gameObject, initialize);
 		}
 
-		public static T Clone<T>(T original) where T : Object
+		public static T Clone<T>(this T original) where T : Object
 		{
 			return original ? Object.Instantiate(original) : null;
 		}
@@ -260,7 +265,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Runs action on each child, and with recursive on every transform below.
 		/// </summary>
-		public static void ForEach(Transform transform, Action<Transform> action, bool recursive = false)
+		public static void ForEach(this Transform transform, Action<Transform> action, bool recursive = false)
 		{
 			for (int i = 0; i < transform.childCount; i++)
 			{
@@ -298,6 +303,21 @@ namespace BRARIMEX.Utility
 			}
 
 			return null;
+		}
+
+		public static Transform GetByName(this Transform root, string name, bool recursive = true)
+		{
+			if (!recursive)
+			{
+				for (int i = 0; i < root.childCount; i++)
+				{
+					var child = root.GetChild(i);
+					if (child.name == name)
+						return child;
+				}
+				return null;
+			}
+			return FindByMatch(root, t => t.name == name, true);
 		}
 
 		public static List<Transform> FindMany(this Transform root, Predicate<Transform> match)
