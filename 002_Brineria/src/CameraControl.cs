@@ -184,6 +184,13 @@ public class CameraControl : MonoBehaviour {
     public float MaxZoom { get { return zoomSettings.max; } }
     public List<TerrainPhysicsLayer> TerrainPhysicsLayers { get { return terrainPhysicsLayers; } }
 
+    public static int GetConstructionBounds(IPlacingBuilding construction, out Bounds bounds) {
+        bounds = new Bounds();
+        if (construction == null || construction.BuildingIconManager == null)
+            return -1;
+        return construction.BuildingIconManager.GetBoundsForCamera(out bounds);
+    }
+
     protected void Awake() {
         if (camera == null)
             camera = UnityTools.GetComponentQuick<Camera>(this);

@@ -93,6 +93,7 @@ namespace UnityEngine
 		LogType filterLogType { get; set; }
 		void Log(LogType logType, object message);
 		void Log(LogType logType, string tag, object message);
+		void Log(LogType logType, string tag, object message, Object context);
 		void Log(object message);
 		void LogError(string tag, object message);
 		void LogWarning(string tag, object message);
@@ -118,6 +119,11 @@ namespace UnityEngine
 		public void Log(LogType logType, string tag, object message)
 		{
 			if (Allowed(logType)) Debug.Write(logType, tag + ": " + message);
+		}
+
+		public void Log(LogType logType, string tag, object message, Object context)
+		{
+			Log(logType, tag, message);
 		}
 
 		public void Log(object message) { Log(LogType.Log, message); }

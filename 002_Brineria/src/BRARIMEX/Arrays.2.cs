@@ -104,7 +104,7 @@ namespace BRARIMEX
         /// Clears two parallel arrays that share one used length, then resets that shared length to
         /// 0.
         /// </summary>
-        public static void Clear(Array array1, Array array2, ref int size)
+        public static void Clear(this Array array1, Array array2, ref int size)
         {
             if (size > 0)
             {

@@ -152,7 +152,7 @@ namespace BRARIMEX
 			return IsZero(value, Epsilon);
 		}
 
-		public static bool IsZero(float value, float epsilon)
+		public static bool IsZero(this float value, float epsilon)
 		{
 			return Abs(value) <= epsilon;
 		}

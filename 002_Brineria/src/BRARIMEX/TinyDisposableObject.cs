@@ -12,6 +12,7 @@ namespace BRARIMEX
     {
         protected const int DISPOSE_BIT = 0;
         protected const int DISPOSING_BIT = 1;
+        protected const int IS_DESTROYED_STATE_BIT = DISPOSE_BIT;
 
         /// <summary>
         /// Bit DISPOSE_BIT marks a finished dispose, and bit DISPOSING_BIT marks one in progress.

@@ -317,7 +317,7 @@ namespace Brineria
 				if (HasZone)
 				{
 					auxCamera.LookAt(viewPoint, direction, viewDistance);
-					viewPoint = auxCamera.Unproject(pivot, viewDistance);
+					viewPoint = auxCamera.Unproject(pivot, viewDistance, CoordinateType.Relative);
 					viewDistance = RecalculateDistance(auxCamera, viewPoint, direction, SaveY);
 				}
 

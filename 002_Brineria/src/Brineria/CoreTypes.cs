@@ -64,6 +64,7 @@ namespace Brineria
     [Flags]
     public enum MessageStrategy
     {
+        None = 0,
         Target = 1,
         Children = 2,
         Ancestor = 4,

@@ -22,6 +22,7 @@ using Brineria.ResourceSystem;
 using Project.Game.Configuration;
 using Project.Game.Services;
 
+using Resources = UnityEngine.Resources;
 using XmlLoading = Brineria.Game.Loading.XmlLoading;
 
 namespace Brineria

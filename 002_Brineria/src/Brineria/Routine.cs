@@ -44,9 +44,11 @@ namespace Brineria
 
         public abstract void Reset();
 
-        public void Play()
+        public void Play(bool replay = false)
         {
             SetState(RoutineState.Play);
+            if (replay)
+                this.Revive();
         }
 
         public void Complete()

@@ -63,6 +63,15 @@ namespace BRARIMEX.Extensions
 			return collection != null && collection.Contains(item);
 		}
 
+		public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+		{
+			if (items == null)
+				return;
+
+			foreach (var item in items)
+				collection.Add(item);
+		}
+
 		public static int TryCount<T>(this ICollection<T> collection)
 		{
 			return collection != null ? collection.Count : 0;

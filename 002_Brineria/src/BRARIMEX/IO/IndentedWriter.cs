@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 
 namespace BRARIMEX.IO {
-    public class IndentedWriter : IIndentedWriter {
+    public class IndentedWriter : IIndentedWriter, IDisposable {
         protected int indent;
         protected bool isNewline;
         protected string tabString;

@@ -39,7 +39,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The smallest box holding every point; an empty box at the origin when there is none.
 		/// </summary>
-		public static Bounds CreateBounds(IList<Vector3> points)
+		public static Bounds CreateBounds(this IList<Vector3> points)
 		{
 			if (points == null || points.Count < 1)
 				return new Bounds(Vector3.zero, Vector3.zero);

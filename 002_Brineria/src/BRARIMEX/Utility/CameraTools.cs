@@ -12,6 +12,14 @@ namespace BRARIMEX.Utility
 		/// </summary>
 		public static UnityCameraMatrix GetAuxMatrix(this Camera camera)
 		{
+			return GetAuxMatrix(camera, camera.transform);
+		}
+
+		/// <summary>
+		/// The hidden copy takes its position and rotation from pose instead of the camera.
+		/// </summary>
+		public static UnityCameraMatrix GetAuxMatrix(this Camera camera, Transform pose)
+		{
 			if (!auxCamera)
 			{
 				var gameObject = new GameObject("#aux-camera");
@@ -26,8 +34,8 @@ namespace BRARIMEX.Utility
 			auxCamera.nearClipPlane = camera.nearClipPlane;
 			auxCamera.farClipPlane = camera.farClipPlane;
 			auxCamera.rect = camera.rect;
-			auxCamera.transform.position = camera.transform.position;
-			auxCamera.transform.rotation = camera.transform.rotation;
+			auxCamera.transform.position = pose.position;
+			auxCamera.transform.rotation = pose.rotation;
 
 			var matrix = new UnityCameraMatrix();
 			matrix.Initialize(auxCamera);

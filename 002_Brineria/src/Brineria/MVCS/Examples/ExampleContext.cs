@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using BRARIMEX.ServiceLocation.Syntax;
 
 namespace Brineria.MVCS.Examples
 {
@@ -20,7 +21,7 @@ namespace Brineria.MVCS.Examples
 			base.OnInitialize ();
 
 			// Two listeners on one name event; this one ignores the event argument.
-			this.Subscribe (EventByName).To (delegate {
+			this.Subscribe (EventByName).To (delegate () {
 				Debug.Log ("Anonymous Action to Event by Name: " + (string)EventByName);
 			});
 

@@ -68,7 +68,7 @@ namespace Brineria.MVCS.Routing
 				return;
 			}
 			
-			using (DynamicArray<FormatEntry> entries = DynamicArray<FormatEntry>.Get())
+			using (DynamicArray<BRARIMEX.FormatEntry> entries = DynamicArray<BRARIMEX.FormatEntry>.Get())
 			{
 				PackFormat.Parse(value, entries);
 				if (entries.size > 0)
@@ -82,7 +82,7 @@ namespace Brineria.MVCS.Routing
 					}
 					else
 					{
-						FormatEntry entry = entries.array[0];
+						BRARIMEX.FormatEntry entry = entries.array[0];
 						expression = entry.value;
 						if (entry.type == FormatEntryType.Parameter)
 						{
@@ -120,7 +120,7 @@ namespace Brineria.MVCS.Routing
 		{
 			using (MemoryWriter memory = MemoryWriter.Get())
 			{
-				RouteUtility.Format(expression as FormatEntry[], tokens, memory);
+				RouteUtility.Format(expression as BRARIMEX.FormatEntry[], tokens, memory);
 				// Formatted results are lowercased, so templates never produce upper-case text.
 				memory.ToLowerCase();
 				return memory.AsText();

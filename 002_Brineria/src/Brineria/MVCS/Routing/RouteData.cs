@@ -192,8 +192,8 @@ namespace Brineria.MVCS.Routing
 			{
 				// Restore may run many times for one save, as RouteCollection does after each
 				// entry.
-				_saveOfValues.Restore(restoreEmpty: true);
-				_saveOfDataTokens.Restore(restoreEmpty: true);
+				_saveOfValues.Restore(safely: true);
+				_saveOfDataTokens.Restore(safely: true);
 			}
 
 			public void Dispose()

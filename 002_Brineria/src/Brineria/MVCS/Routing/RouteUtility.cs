@@ -62,7 +62,7 @@ namespace Brineria.MVCS.Routing
 			return text;
 		}
 
-		public static string Format(this FormatEntry[] format, IRouteValues tokens)
+		public static string Format(this BRARIMEX.FormatEntry[] format, IRouteValues tokens)
 		{
 			using (MemoryWriter writer = MemoryWriter.Get())
 			{
@@ -71,7 +71,7 @@ namespace Brineria.MVCS.Routing
 			}
 		}
 		
-		public static void Format(FormatEntry[] format, IRouteValues tokens, ITextWriter writer)
+		public static void Format(BRARIMEX.FormatEntry[] format, IRouteValues tokens, ITextWriter writer)
 		{
 			RouteValueAsPackObject.Default.proxy = tokens;
 			PackFormat.Format(format, RouteValueAsPackObject.Default, writer);

@@ -19,7 +19,7 @@ namespace Brineria.MVCS.Routing.Constraints
 
         public bool Match(IRouter route, RouteKey key, IRouteValuesReadOnly values)
         {
-            if (key.IsEmpty) throw new ArgumentNullException(nameof(key.name));
+            if (key.IsEmpty) throw new ArgumentNullException(nameof(key.value));
             if (route == null) throw new ArgumentNullException(nameof(route));
             if (values == null) throw new ArgumentNullException(nameof(values));
 
