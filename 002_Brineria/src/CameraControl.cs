@@ -184,6 +184,13 @@ public class CameraControl : MonoBehaviour {
     public float MaxZoom { get { return zoomSettings.max; } }
     public List<TerrainPhysicsLayer> TerrainPhysicsLayers { get { return terrainPhysicsLayers; } }
 
+    public static int GetConstructionBounds(IPlacingBuilding construction, out Bounds bounds) {
+        bounds = new Bounds();
+        if (construction == null || construction.BuildingIconManager == null)
+            return -1;
+        return construction.BuildingIconManager.GetBoundsForCamera(out bounds);
+    }
+
     protected void Awake() {
         if (camera == null)
             camera = UnityTools.GetComponentQuick<Camera>(this);
@@ -1249,24 +1256,6 @@ public class CameraControl : MonoBehaviour {
         if (result < 0)
             return result;
 
-        return 0;
-    }
-
-    /// <summary>
-    /// The collider bounds of the construction's model: -1 without a construction, -2 without a
-    /// model, 0 when set.
-    /// </summary>
-    public static int GetConstructionBounds(IPlacingBuilding construction, out Bounds bounds) {
-        bounds = new Bounds();
-        if (construction == null)
-            return -1;
-
-        var wrapper = construction.PlacingWrapper;
-        Transform root = wrapper != null ? wrapper.RootGameObject.TryTransform() : null;
-        if (root == null)
-            return -2;
-
-        bounds = root.GetColliderBounds(false, true);
         return 0;
     }
 

@@ -73,6 +73,15 @@ namespace BRARIMEX.Extensions
 			return list;
 		}
 
+		public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+		{
+			if (items == null)
+				return;
+
+			foreach (var item in items)
+				collection.Add(item);
+		}
+
 		public static int TryCount<T>(this ICollection<T> collection)
 		{
 			return collection != null ? collection.Count : 0;
