@@ -249,9 +249,13 @@ namespace BRARIMEX.Utility
 				child.SetParent(parent, worldPositionStays);
 		}
 
-		public static void Translation(Transform transform, Vector3 delta, Space space)
+		/// <summary>
+		/// The world-space move that Translate would make with delta in the given space; the
+		/// transform itself is not moved.
+		/// </summary>
+		public static Vector3 Translation(Transform transform, Vector3 delta, Space space)
 		{
-			transform.Translate(delta, space);
+			return space == Space.Self ? transform.TransformDirection(delta) : delta;
 		}
 
 		/// <summary>
