@@ -1938,7 +1938,7 @@ namespace Brineria.Game.AI
             GameService.ActivePlayerService.Withdraw(new GameEntityCount(GameEntity.Coins, price));
         }
 
-		public static bool RequiresStaticProfessional(PlayerBuilding playerBuildingEntity)
+		public static bool RequiresStaticProfessional(this PlayerBuilding playerBuildingEntity)
 		{
 			if (playerBuildingEntity == null)
 			{
