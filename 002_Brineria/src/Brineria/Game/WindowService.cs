@@ -122,6 +122,7 @@ namespace Brineria.Game
         protected static PetInfoWindow                       petInfoWindow;
         protected static PetJournalWindow                    petJournalWindow;
         protected static BuyPetFoodWindow                    buyPetFoodWindow;
+        protected static CraftContextWindow                  craftWindow;
 
         protected static Layer hintLayer;
         static Action hdc;
@@ -134,6 +135,11 @@ namespace Brineria.Game
         public static PetJournalWindow PetJournalWindow{
 	        get{
 		        return petJournalWindow ?? GetWindow(ref petJournalWindow);
+	        }
+        }
+        public static CraftContextWindow CraftWindow{
+	        get{
+		        return craftWindow ?? GetWindow(ref craftWindow);
 	        }
         }
         public static BuyPetFoodWindow BuyPetFoodWindow{

@@ -108,6 +108,12 @@ namespace Brineria.UI
 			}
 		}
 
+		public static UnityEngine.GameObject GameObject(this IUIText text)
+		{
+			var component = text as UnityEngine.Component;
+			return component ? component.gameObject : null;
+		}
+
 		public static void SetText(this IUIText text, string value)
 		{
 			if (text != null)

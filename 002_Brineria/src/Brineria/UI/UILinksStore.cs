@@ -121,6 +121,11 @@ namespace Brineria.UI
 			return target ? target.GetComponent(typeof(T)) as T : null;
 		}
 
+		public T GetComponent<T>(params string[] names) where T : class
+		{
+			return GetComponentByObject<T>(names);
+		}
+
 		public T GetComponentByObject<T>(string[] names) where T : class
 		{
 			for (int i = 0; i < names.Length; i++)

@@ -1,8 +1,10 @@
+using Brineria.Game.UI.Data;
 using Brineria.UI;
 
 namespace Brineria.Game.UI
 {
 	public interface IQuestCompleteWindow : IUIWindow
 	{
+		QuestCompleteWindowData Data { get; }
 	}
 }

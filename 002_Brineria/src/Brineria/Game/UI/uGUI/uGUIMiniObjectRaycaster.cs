@@ -7,6 +7,7 @@ using BRARIMEX.ServiceLocation;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX.Utility;
 

@@ -261,6 +261,7 @@ namespace Brineria.Game.UI.uGUI.Elements
         {
             public IUIText TitleText { get { return RequireCacheByObject<IUIText>("title-text", UIFactory.GetTextFunc); } }
             public IUIText DescriptionText { get { return RequireCacheByObject<IUIText>("description-text", UIFactory.GetTextFunc); } }
+            public IUIText LockText { get { return RequireCacheByObject<IUIText>("lock-text", UIFactory.GetTextFunc); } }
         }
 
         #endregion

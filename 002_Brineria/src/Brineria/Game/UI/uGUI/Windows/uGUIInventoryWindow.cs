@@ -139,7 +139,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
         /// </summary>
         protected override void OnGotFocus(FocusScope scope) {
             base.OnGotFocus(scope);
-            Open();
+            this.Open();
         }
 
         protected override void OnLostFocus(FocusScope scope) {

@@ -1,5 +1,6 @@
 namespace Project.Game.UI.uGUI.Windows
 {
+	using Brineria.UI;
 	using Brineria.UI.uGUI;
 	using Brineria.Game.Data;
 	using Brineria.Game.UI.Symbols;
