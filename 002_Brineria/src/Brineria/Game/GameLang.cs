@@ -80,5 +80,40 @@ namespace Brineria.Game
 
         #endregion
 
+        #region Windows
+        public static string ACHIEVEMENTS_UI_WIDGET_CLAIM_BUTTON => Lang.GetText("ACHIEVEMENTS_UI_WIDGET_CLAIM_BUTTON");
+        public static string BUTTON_LATER => Lang.GetText("BUTTON_LATER");
+        public static string BUTTON_OK => Lang.GetText("BUTTON_OK");
+        public static string DLC_UPDATING_GAME_TITLE => Lang.GetText("DLC_UPDATING_GAME_TITLE");
+        public static string GET_NOTIFIED => Lang.GetText("GET_NOTIFIED");
+        public static string HINT_STRING_TASK102 => Lang.GetText("HINT_STRING_TASK102");
+        public static string KAKAMORA_GACHA_NAME_01 => Lang.GetText("KAKAMORA_GACHA_NAME_01");
+        public static string NOTIFICATION_SOFT_PROMPT => Lang.GetText("NOTIFICATION_SOFT_PROMPT");
+        public static string OCEANFEST => Lang.GetText("OCEANFEST");
+        public static string PET_FAQ_DESCRIPTION => Lang.GetText("PET_FAQ_DESCRIPTION");
+        public static string PET_FAQ_TITLE => Lang.GetText("PET_FAQ_TITLE");
+        public static string PET_FEEDING_RESTING_PET => Lang.GetText("PET_FEEDING_RESTING_PET");
+        public static string PET_FOOD_WINDOW_TITLE => Lang.GetText("PET_FOOD_WINDOW_TITLE");
+        public static string PET_INFO_DECOR_LABEL => Lang.GetText("PET_INFO_DECOR_LABEL");
+        public static string PET_INFO_FEEDING_BUTTON_LABEL => Lang.GetText("PET_INFO_FEEDING_BUTTON_LABEL");
+        public static string PET_INFO_FEEDING_BUTTON_RUSH => Lang.GetText("PET_INFO_FEEDING_BUTTON_RUSH");
+        public static string PET_INFO_FEED_BUTTON => Lang.GetText("PET_INFO_FEED_BUTTON");
+        public static string PET_INFO_FIND_CHALLENGE => Lang.GetText("PET_INFO_FIND_CHALLENGE");
+        public static string PET_INFO_GET_PET_CARVINGS => Lang.GetText("PET_INFO_GET_PET_CARVINGS");
+        public static string PET_INFO_LAST_LEVEL_VALUES => Lang.GetText("PET_INFO_LAST_LEVEL_VALUES");
+        public static string PET_INFO_LEVEL_VALUES => Lang.GetText("PET_INFO_LEVEL_VALUES");
+        public static string PET_JOURNAL_BUY_BUTTON => Lang.GetText("PET_JOURNAL_BUY_BUTTON");
+        public static string PET_JOURNAL_EXCHANGE_BUTTON => Lang.GetText("PET_JOURNAL_EXCHANGE_BUTTON");
+        public static string PET_JOURNAL_FIND_BUTTON => Lang.GetText("PET_JOURNAL_FIND_BUTTON");
+        public static string PET_JOURNAL_GET_CARVINGS_BUTTON => Lang.GetText("PET_JOURNAL_GET_CARVINGS_BUTTON");
+        public static string PET_JOURNAL_LIMITED_TIME_OFFER => Lang.GetText("PET_JOURNAL_LIMITED_TIME_OFFER");
+        public static string PET_JOURNAL_PLACE_BUTTON => Lang.GetText("PET_JOURNAL_PLACE_BUTTON");
+        public static string PET_WALL_BUFFS_TAB => Lang.GetText("PET_WALL_BUFFS_TAB");
+        public static string PET_WALL_OFFERS_TAB => Lang.GetText("PET_WALL_OFFERS_TAB");
+        public static string PET_WALL_PETS_TAB => Lang.GetText("PET_WALL_PETS_TAB");
+        public static string PET_WALL_TITLE => Lang.GetText("PET_WALL_TITLE");
+        public static string YES => Lang.GetText("YES");
+        #endregion
+
     }
 }
