@@ -4,7 +4,6 @@ using Brineria.UI;
 using Brineria.Game.UI.Symbols;
 using Project;
 using BRARIMEX;
-using BRARIMEX.BulletBuster.Extension;
 using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.UI;
