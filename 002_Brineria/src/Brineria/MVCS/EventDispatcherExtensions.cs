@@ -258,7 +258,7 @@ namespace Brineria.MVCS
 			eventActionRef.dispatcher = dispatcher;
 			eventActionRef.info.eventID = new EventID(typeof(TEvent));
 
-			IEventVariant<TEvent> variant = EventVariant.Get<TEvent>(action);
+			var variant = EventVariant.Get<TEvent>(action);
 			eventActionRef.receiver = new EventSubscriber(variant);
 
 			eventActionRef.Subscribe();
@@ -272,7 +272,7 @@ namespace Brineria.MVCS
 			eventActionRef.dispatcher = dispatcher;
 			eventActionRef.info.eventID = new EventID(typeof(TEvent));
 
-			IEventVariant<TEvent> variant = EventVariant.Get<TEvent>(action);
+			var variant = EventVariant.Get<TEvent>(action);
 			eventActionRef.receiver = new EventSubscriber(variant);
 
 			eventActionRef.Subscribe();
@@ -302,7 +302,7 @@ namespace Brineria.MVCS
             eventActionRef.dispatcher = dispatcher;
             eventActionRef.info.eventID = new EventID(typeof(TEvent), eventName);
 
-            IEventVariant<TEvent> variant = EventVariant.Get<TEvent>(action);
+            var variant = EventVariant.Get<TEvent>(action);
             eventActionRef.receiver = new EventSubscriber(variant);
 
             eventActionRef.Subscribe();
@@ -316,7 +316,7 @@ namespace Brineria.MVCS
 			eventActionRef.dispatcher = dispatcher;
 			eventActionRef.info.eventID = new EventID(typeof(TEvent),eventName);
 
-			IEventVariant<TEvent> variant = EventVariant.Get<TEvent>(action);
+			var variant = EventVariant.Get<TEvent>(action);
 			eventActionRef.receiver = new EventSubscriber(variant);
 
 			eventActionRef.Subscribe();
@@ -329,7 +329,7 @@ namespace Brineria.MVCS
 			EventActionRef eventActionRef = default;
 			eventActionRef.dispatcher = dispatcher;
 
-			IEventVariant<TEvent> variant = EventVariant.Get<TEvent>(command);
+			var variant = EventVariant.Get<TEvent>(command);
 			eventActionRef.receiver = new EventSubscriber(variant);
 
 			eventActionRef.info.eventID = new EventID(typeof(TEvent), eventName);
@@ -419,7 +419,7 @@ namespace Brineria.MVCS
 			eventActionRef.dispatcher = dispatcher;
 			eventActionRef.info.eventID = new EventID(typeof(TEvent), identity.name);
 
-			IEventVariant<TEvent> variant = EventVariant.Get<TEvent>(action);
+			var variant = EventVariant.Get<TEvent>(action);
 			eventActionRef.receiver = new EventSubscriber(variant);
 
 			eventActionRef.Subscribe();
