@@ -141,7 +141,7 @@ namespace Brineria
             return true;
         }
 
-        public bool Focus(object other, bool force)
+        public bool Focus(object other, bool force = false)
         {
             return DoFocus(other, force);
         }

@@ -206,5 +206,27 @@ namespace MonobehaviorExtensions
 	        return true;
 	    }
 
+
+        public static bool ChildTo(this Transform transform, GameObject parent, Vector3 localPos)
+        {
+            return	(transform != null) &&
+                    (parent != null) &&
+                    ChildTo(transform, parent.transform, localPos);
+        }
+
+        public static bool ChildTo(this Transform transform, Transform parent)
+        {
+            return ChildTo(transform, parent, Vector3.zero, Vector3.zero);
+        }
+
+        public static bool ChildTo(this Transform transform, GameObject parent)
+        {
+            return ChildTo(transform, parent, Vector3.zero, Vector3.zero);
+        }
+
+        public static bool ChildTo(this GameObject gameObject, GameObject parent)
+        {
+            return ChildTo(gameObject, parent, Vector3.zero, Vector3.zero);
+        }
     }
 }

@@ -14,6 +14,7 @@ using Brineria.Game.AI.Runtime;
 using Brineria.Game.UI;
 using Brineria.Game.Waypoints;
 using Brineria.MVCS;
+using ServiceLocation = BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game
 {

@@ -5,6 +5,7 @@ using CityBuilder.Buildings.Wrappers;
 using Promises;
 using BRARIMEX;
 using UnityEngine;
+using MonobehaviorExtensions;
 
 namespace Brineria.Game
 {

@@ -230,7 +230,7 @@ namespace Brineria.Game
 		/// A negative max count means no limit and zero means none allowed. For example, with max 3
 		/// and 2 active, count 1 passes and count 2 fails.
 		/// </summary>
-		public bool CanPlaceMore( BuildingEntity baseConstruction, int count )
+		public bool CanPlaceMore( BuildingEntity baseConstruction, int count = 1 )
 		{
 			if( baseConstruction == null )
 				return false;

@@ -10,6 +10,7 @@ using UnityEngine;
 using BRARIMEX.Data;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
+using ServiceLocation = BRARIMEX.ServiceLocation;
 
 namespace Brineria.Game
 {

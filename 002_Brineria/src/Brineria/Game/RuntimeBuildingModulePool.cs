@@ -19,6 +19,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
+using MonobehaviorExtensions;
 
 namespace Brineria.Game
 {

@@ -33,6 +33,7 @@ namespace Brineria.Game {
     using BRARIMEX.Data.Runtime;
     using BRARIMEX.Extensions;
     using BRARIMEX.ServiceLocation;
+    using ServiceLocation = BRARIMEX.ServiceLocation;
     using UnityEngine;
 
     public class TaskService {
@@ -171,7 +172,7 @@ namespace Brineria.Game {
                 return;
             }
 
-            foreach (var questTask in questEntity.Tasks) {
+            foreach (IQuestTaskEntity questTask in questEntity.Tasks) {
                 var task = quest.GetTask(questTask, true);
                 if (task == null || task.IsComplete) {
                     continue;
@@ -758,7 +759,7 @@ namespace Brineria.Game {
             if (buildingPlacing.PlayerBuildingEntity.HasContract()) {
                 var contract = buildingPlacing.PlayerBuildingEntity.Contract;
                 if (contract.IsComplete()) {
-                    buildingPlacing.BuildingIconManager.CollectMoney();
+                    buildingPlacing.BuildingIconManager.CollectMoney(false);
                 }
                 else {
                     return 2;
@@ -816,7 +817,7 @@ namespace Brineria.Game {
                     // Jobs from sibling tasks with the same action are added, so any building that
                     // serves one of the quest's jobs can be suggested. The task's own job stays
                     // first and drives later checks that use jobs.Get(0).
-                    foreach (var questTask in questEntity.Tasks) {
+                    foreach (IQuestTaskEntity questTask in questEntity.Tasks) {
                         if (questTask == taskEntity) {
                             continue;
                         }
@@ -1108,7 +1109,7 @@ namespace Brineria.Game {
         private static int CollectItemEntityAssist(GameEntity gameEntity, int count, TaskData task) {
             var request = new ItemRequest {
                 mode = ItemMode.Collect,
-                delivery = GameEntityTransfer.Player(gameEntity),
+                delivery = GameEntityTransfer.Player(gameEntity, count),
                 findInJobs = true,
                 findInWorldDecors = true
             };
@@ -1794,7 +1795,7 @@ namespace Brineria.Game {
                 if (!focuser.IsFocused) {
                     var flow = new FlowFocusToBuildingAssist(
                         placing,
-                        collectMoney);
+                        collectMoney, false);
                     flow.AssignToBuilding();
                 
                     return 0;
@@ -1919,7 +1920,7 @@ namespace Brineria.Game {
             var request = new ItemRequest {
                 mode = ItemMode.Collect,
                 delivery = GameEntityTransfer.Player(
-                    require.entity
+                    require.entity, require.count
                 ),
                 findInJobs = true,
                 findInWorldDecors = true,

@@ -922,7 +922,7 @@ namespace Brineria.Game.AI
 			noFlowGoesOut.AssignToBuilding(false);
 		}
 
-		public static void StartBuildingOpeningFlow(BuildingEntity buildingEntity)
+		public static void StartBuildingOpeningFlow(this BuildingEntity buildingEntity)
 		{
 			// Stop upper flow, jsut in case
 			BuildingOpeningFlowService.Terminate();
@@ -1990,7 +1990,7 @@ namespace Brineria.Game.AI
 		/// <param name="territory">The territory to search its veil</param>
 		/// <param name="safe">If true, even in case of an error, it will return the last overrided building. In other words, the last inside the territory. </param>
 		/// <returns>The Expand Territory veil of the given territory, or the last building in case of an error.</returns>
-		public static IPlacingBuilding GetTerritoryExpand(MapTerritory territory, bool safe = false)
+		public static IPlacingBuilding GetTerritoryExpand(this MapTerritory territory, bool safe = false)
         {
             var gridManager = ServiceLocation.Services.Get<GridCellManager>();
             if (gridManager == null)

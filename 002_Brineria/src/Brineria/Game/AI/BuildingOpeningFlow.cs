@@ -1,4 +1,5 @@
 using Brineria.Game.AI.Runtime;
+using CityBuilder.Buildings.Data;
 
 namespace Brineria.Game.AI
 {
@@ -22,6 +23,11 @@ namespace Brineria.Game.AI
 		public BuildingOpeningFlow(BuildingEntity buildingEntity)
 		{
 			this.buildingEntity = buildingEntity;
+		}
+
+		public IPlacingBuilding PlacingBuilding
+		{
+			get { return BuildService.FindObject(playerBuildingEntity); }
 		}
 
 		/// <summary>
