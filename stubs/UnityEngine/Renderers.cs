@@ -193,6 +193,13 @@ namespace UnityEngine
 		{
 			m_LODs = lods != null ? (LOD[])lods.Clone() : new LOD[0];
 		}
+
+		public void ForceLOD(int index)
+		{
+			forcedLOD = index;
+		}
+
+		public int forcedLOD { get; private set; } = -1;
 	}
 
 	public sealed class RenderSettings : Object

@@ -228,5 +228,10 @@ namespace MonobehaviorExtensions
         {
             return ChildTo(gameObject, parent, Vector3.zero, Vector3.zero);
         }
+
+        public static bool ChildTo(this GameObject gameObject, Transform parent)
+        {
+            return ChildTo(gameObject, parent, Vector3.zero, Vector3.zero);
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace Brineria.Game {
                 GameEntity entity = rewardElement.entity;
 
                 // Non-pet rewards are skipped.
-                var petEntity = entity.ToPet();
+                var petEntity = entity.AsPet();
                 if (petEntity == null) {
                     continue;
                 }

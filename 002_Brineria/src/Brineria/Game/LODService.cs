@@ -403,7 +403,7 @@ namespace Brineria.Game
 		
 		public static void PrintLOD(GameObject root, IList<LOD> collection)
 		{
-			string msg = string.Format("LOD of {0} [{1}]:", UnityTools.GetHierarchy(root), collection.Count);
+			string msg = string.Format("LOD of {0} [{1}]:", UnityTools.GetHierarchy(root.transform), collection.Count);
 
 			for(int i = 0, countOfCollection = collection.Count; i < countOfCollection; i++)
 			{

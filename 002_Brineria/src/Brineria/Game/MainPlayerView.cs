@@ -133,7 +133,7 @@ namespace Brineria.Game
                 // The loading window is left as it is so it can stay on screen while everything
                 // else is hidden.
                 if (window is uGUILoadingWindow) continue;
-                window.SetVisible(false);
+                window.Close(false);
             }
         }
 

@@ -182,7 +182,7 @@ namespace Brineria.Game
 				return true;
 
 			var constructionGUI = this.toolManager.ConstructionTools;
-			if( ! constructionGUI )
+			if( constructionGUI == null )
 				return true;
 
 			var contract = constructionGUI.CreateContract( pb, pb.ContractMaxLevel, contractJob );

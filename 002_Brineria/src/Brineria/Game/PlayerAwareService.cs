@@ -32,7 +32,7 @@ namespace Brineria.Game
 		/// Picks up the game's player if no switch event arrived before initialization.
 		/// </summary>
 		public virtual void AfterPropertiesSet(IContext context) {
-			if (player != null) {
+			if (this.player != null) {
 				return;
 			}
 

@@ -81,7 +81,7 @@ namespace Brineria.Game
 
 			List<BuildingAddingParam> entries = new List<BuildingAddingParam>();
 
-			// Null entries and anything whose slot type is not Building are skipped and never
+			// Null entries and anything whose slot type is not Default are skipped and never
 			// reach the building manager.
 			foreach( PlayerBuilding building in Player.City.Entity.GetBuildings() )
 			{
@@ -90,7 +90,7 @@ namespace Brineria.Game
 					continue;
 				}
 
-				if( building.SlotType != BuildingSlotType.Building )
+				if( building.SlotType != BuildingSlotType.Default )
 				{
 					continue;
 				}

@@ -203,9 +203,9 @@ namespace Brineria.Game
 		/// </summary>
 		public bool IsOpen
 		{
-			get { return ((state & BuildingState.Opened) == BuildingState.Opened); }
-			// Only the Opened flag is changed; other state flags are kept.
-			set { SetProperty(ref state, (value) ? (state | BuildingState.Opened) : (state & ~BuildingState.Opened), IsOpenProperty); }
+			get { return ((state & BuildingState.Open) == BuildingState.Open); }
+			// Only the Open flag is changed; other state flags are kept.
+			set { SetProperty(ref state, (value) ? (state | BuildingState.Open) : (state & ~BuildingState.Open), IsOpenProperty); }
 		}
 
 		/// <summary>

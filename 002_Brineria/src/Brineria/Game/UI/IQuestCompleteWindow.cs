@@ -1,8 +1,10 @@
 using Brineria.UI;
+using Brineria.Game.UI.Data;
 
 namespace Brineria.Game.UI
 {
 	public interface IQuestCompleteWindow : IUIWindow
 	{
+		QuestCompleteWindowData Data { get; }
 	}
 }
