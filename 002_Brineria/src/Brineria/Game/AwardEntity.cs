@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BRARIMEX.Collections;
 
 namespace Brineria.Game
@@ -25,14 +26,13 @@ namespace Brineria.Game
 			get { return Item.ID; }
 		}
 
-		public void GetOutcome(DynamicArray<GameEntityTransfer> buffer)
+		public void GetOutcome(IList<GameEntityTransfer> buffer)
 		{
-			if (Xp > 0)
-				buffer.Add(GameEntityTransfer.Player(GameEntity.XP, Xp));
-			if (Money > 0)
-				buffer.Add(GameEntityTransfer.Player(GameEntity.Money, Money));
-			if (RewardItems != null)
-				buffer.AddRange(RewardItems);
+			if (Xp > 0) buffer.Add(GameEntityTransfer.Player(GameEntity.XP, Xp));
+			if (Money > 0) buffer.Add(GameEntityTransfer.Player(GameEntity.Money, Money));
+			if (RewardItems == null) return;
+			for (int i = 0; i < RewardItems.size; i++)
+				buffer.Add(RewardItems.array[i]);
 		}
 
 		public void GetAdditionalReward(DynamicArray<GameEntityTransfer> buffer)
