@@ -6,6 +6,7 @@ using Brineria.Xml;
 using Brineria.Game;
 using BRARIMEX;
 using BRARIMEX.Collections;
+using System.Web;
 using System.Xml.Linq;
 using BRARIMEX.Extensions;
 using UnityEngine;
