@@ -1,4 +1,5 @@
 using BRARIMEX;
+using Promises;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -1,3 +1,4 @@
+using Promises;
 using UnityEngine;
 
 namespace Brineria.Game {

@@ -2,6 +2,7 @@ using System.Collections;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using Brineria.Game.AI.Runtime;
+using Promises;
 using UnityEngine;
 using Brineria.Collections;
 using Brineria.Motion;

@@ -9,6 +9,7 @@ using Brineria.Game.AI.Runtime;
 using Brineria.Game.Components;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
+using Promises;
 using UnityEngine;
 
 namespace Brineria.Game.AI

@@ -19,6 +19,7 @@ using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Utility;
+using Promises;
 using UnityEngine;
 using System.Collections.Generic;
 
