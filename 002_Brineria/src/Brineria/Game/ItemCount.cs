@@ -54,6 +54,11 @@ namespace Brineria.Game
 			set { value.LinkByID(ref item, itemID); }
 		}
 
+		public ItemEntity GetItem()
+		{
+			return item ?? (item = GameData.Items.GetByID(itemID));
+		}
+
 		object ICloneable.Clone()
 		{
 			return this.Clone();
