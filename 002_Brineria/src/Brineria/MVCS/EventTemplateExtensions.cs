@@ -52,6 +52,12 @@ namespace Brineria.MVCS
 			dispatcher.Dispatch(template.key, Box<T>.Get(x), DispatchPolicy.Hierarchy);
 		}
 
+		public static void Emit<T>(this EventTemplate<T> template, T x, IEventDispatcher dispatcher, DispatchPolicy? policy)
+		{
+			if (dispatcher == null) return;
+			dispatcher.Dispatch(template.key, Box<T>.Get(x), policy ?? DispatchPolicy.Hierarchy);
+		}
+
 		// Two arg
 		public static void Emit<T1, T2>(this EventTemplate<T1, T2> template)
 		{
@@ -85,6 +91,17 @@ namespace Brineria.MVCS
 				dict[EventVariant.V1] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T1>(v1);
 				dict[EventVariant.V2] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T2>(v2);
 				((IEventDispatcher)domain).Dispatch(template.key, dict, DispatchPolicy.Hierarchy);
+			}
+		}
+
+		public static void Emit<T1, T2>(this EventTemplate<T1, T2> template, T1 v1, T2 v2, IEventDispatcher dispatcher)
+		{
+			if (dispatcher == null) return;
+			using (BRARIMEX.Serialization.IPackObject dict = BRARIMEX.Runtime.Serialization.PackFactory.Get(2))
+			{
+				dict[EventVariant.V1] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T1>(v1);
+				dict[EventVariant.V2] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T2>(v2);
+				dispatcher.Dispatch(template.key, dict, DispatchPolicy.Hierarchy);
 			}
 		}
 
