@@ -6,6 +6,12 @@ namespace BRARIMEX.Utility
 {
 	public static class BoundsTools
 	{
+		public static Vector3 BottomCenter(this Bounds bounds)
+		{
+			var center = bounds.center;
+			return new Vector3(center.x, bounds.min.y, center.z);
+		}
+
 		/// <summary>
 		/// Writes the eight corners into the first eight slots of points.
 		/// </summary>
