@@ -14,5 +14,10 @@ namespace Brineria.Game
 		public DynamicArray<TraderTradeEntity> trades;
 
 		public int ID { get; set; }
+
+		public ItemEntity ProfEntity
+		{
+			get { return GameData.Items.GetByID(profID); }
+		}
 	}
 }
