@@ -21,6 +21,8 @@ namespace Brineria
         None = 0,
         Move = 1,
         Rotate = 2,
+        All = Move | Rotate,
+        Any = All,
     }
 
     /// <summary>
