@@ -43,6 +43,17 @@ namespace Brineria.Game
             get { return petEntity ?? (petEntity = GameData.Pets.Find(petEntityID)); }
         }
         
+        /// <summary>
+        /// The pet's building in the player's city; null when the city has no building with that ID.
+        /// </summary>
+        public PlayerBuilding GetBuilding(Player player)
+        {
+            if (player == null || player.City == null)
+                return null;
+
+            return player.City.Entity.GetConstructionByID(buildingID);
+        }
+
         public BuffLevelEntity GetBuff()
         {
             return null;
