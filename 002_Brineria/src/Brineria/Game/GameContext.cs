@@ -12,6 +12,7 @@ using Brineria.Game.UI.uGUI;
 using UnityEngine;
 using Project.Game.UI.uGUI.Windows.Kakamora;
 using BRARIMEX.ServiceLocation;
+using BRARIMEX.ServiceLocation.Syntax;
 using Brineria.Game.UI.uGUI.Windows.Achievements;
 using Brineria.Game.UI.Windows.MauiChallenge;
 using Project.Game.L10n;

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using BRARIMEX.ServiceLocation.Syntax;
 
 namespace Brineria.MVCS.Examples
 {
