@@ -215,7 +215,7 @@ namespace Brineria.Motion
 			Simulate(Evaluate(timeline.Duration * normalized));
 		}
 
-		public void PlayMotion(bool forward)
+		public void PlayMotion(bool forward = true)
 		{
 			// A new pending promise is made only once the previous one has settled, so earlier
 			// waiters stay attached to a running motion.
