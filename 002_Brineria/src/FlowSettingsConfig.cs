@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Brineria.IO;
+using BRARIMEX.Extensions;
 using UnityEngine;
 
 /// <summary>

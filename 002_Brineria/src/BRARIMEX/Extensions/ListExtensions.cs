@@ -30,10 +30,10 @@ namespace BRARIMEX.Extensions
 			return list[index];
 		}
 
-		public static T TryFind<T>(this IList<T> list, Predicate<T> match)
+		public static T TryFind<T>(this IList<T> list, Predicate<T> match, T defaultValue = default(T))
 		{
 			if (list == null)
-				return default(T);
+				return defaultValue;
 
 			for (int i = 0; i < list.Count; i++)
 			{
@@ -41,7 +41,7 @@ namespace BRARIMEX.Extensions
 					return list[i];
 			}
 
-			return default(T);
+			return defaultValue;
 		}
 
 		public static bool TryExists<T>(this IList<T> list, Predicate<T> match)
