@@ -71,6 +71,11 @@ namespace Brineria.Game.AI
 
 		public FlowState FlowState { get; set; }
 
+		protected Brineria.Collections.GameQueue Queue
+		{
+			get { return Brineria.UI.WindowSystem.Mono.Queue; }
+		}
+
 		[ViewField]
 		public bool LogicStopped { get; protected set; }
 
