@@ -39,6 +39,8 @@ namespace Brineria.Game.UI.uGUI.Windows {
             buttons = new Dictionary<ButtonType, ButtonData>()
         };
 
+        protected object owner;
+
         protected override void OnInitialize() {
             base.OnInitialize();
             UILinks.InitLinks(_, gameObject);
@@ -52,6 +54,30 @@ namespace Brineria.Game.UI.uGUI.Windows {
             _.xButton.SubscribeClick(() => { TryExecuteHandler(ButtonType.Close); });
 
             Events.AddEvent(uGUIObject.EVENT_CLOSE, CloseHandler);
+        }
+
+        public bool HasOwner() {
+            return owner != null;
+        }
+
+        public bool HasOwner(object value) {
+            return owner != null && ReferenceEquals(owner, value);
+        }
+
+        public InfoDialogWindow SetOwner(object value) {
+            owner = value;
+            return this;
+        }
+
+        /// <summary>
+        /// Drops the texts, buttons and owner left by the previous user.
+        /// </summary>
+        public InfoDialogWindow Clear() {
+            data.title = null;
+            data.description = null;
+            data.buttons.Clear();
+            owner = null;
+            return this;
         }
 
         public InfoDialogWindow SetTexts(string title, string description) {
@@ -140,6 +166,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
             data.title = null;
             data.description = null;
             data.buttons.Clear();
+            owner = null;
         }
 
         /// <summary>
