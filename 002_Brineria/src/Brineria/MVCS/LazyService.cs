@@ -3,6 +3,15 @@ namespace Brineria.MVCS
     public struct LazyService<T> where T : class
     {
         T _service;
+        IApplicationContext _context;
+
+        /// <summary>
+        /// The context the service is resolved from; the current app context when none is set.
+        /// </summary>
+        public IApplicationContext Context
+        {
+            set { _context = value; }
+        }
 
 
         public T Service
@@ -12,8 +21,8 @@ namespace Brineria.MVCS
                 // A struct copy made before first use keeps its own null field and resolves again.
                 if (_service != null) return _service;
                 
-                /// lazy injection into `_service` from current app context
-                Context.app.AutoWire(ref _service);
+                /// lazy injection into `_service` from the given or current app context
+                (_context ?? Brineria.MVCS.Context.app).AutoWire(ref _service);
                 return _service;
             }
         }
