@@ -43,12 +43,12 @@ namespace BRARIMEX.Utility
 			return component && TrySetActive(component.gameObject, active);
 		}
 
-		public static bool GetActive(GameObject gameObject)
+		public static bool GetActive(this GameObject gameObject)
 		{
 			return gameObject && gameObject.activeSelf;
 		}
 
-		public static bool TryEnable(Behaviour behaviour, bool enabled)
+		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
 				return false;
@@ -57,7 +57,7 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool GetEnabled(Behaviour behaviour)
+		public static bool GetEnabled(this Behaviour behaviour)
 		{
 			return behaviour && behaviour.enabled;
 		}
@@ -78,6 +78,11 @@ namespace BRARIMEX.Utility
 			return component ? component.transform : null;
 		}
 
+		public static Transform TryRootTransform(this Component component)
+		{
+			return component ? component.transform.root : null;
+		}
+
 		public static RectTransform TryRectTransform(this GameObject gameObject)
 		{
 			return TryTransform(gameObject) as RectTransform;
@@ -88,12 +93,12 @@ namespace BRARIMEX.Utility
 			return TryTransform(component) as RectTransform;
 		}
 
-		public static RectTransform RectTransform(GameObject gameObject)
+		public static RectTransform RectTransform(this GameObject gameObject)
 		{
 			return gameObject.transform as RectTransform;
 		}
 
-		public static RectTransform RectTransform(Component component)
+		public static RectTransform RectTransform(this Component component)
 		{
 			return component.transform as RectTransform;
 		}
@@ -118,24 +123,29 @@ namespace BRARIMEX.Utility
 			return component ? component.GetComponent(typeof(T)) as T : null;
 		}
 
-		public static T TryGetComponent<T>(GameObject gameObject) where T : class
+		public static T TryGetComponent<T>(this GameObject gameObject) where T : class
 		{
 			return TryComponent<T>(gameObject);
 		}
 
-		public static T TryGetComponent<T>(Component component) where T : class
+		public static T TryGetComponent<T>(this Component component) where T : class
 		{
 			return TryComponent<T>(component);
 		}
 
-		public static Component GetComponentQuick(Component component, Type type)
+		public static Component GetComponentQuick(this Component component, Type type)
 		{
 			return component ? component.GetComponent(type) : null;
 		}
 
-		public static T GetComponentQuick<T>(Component component) where T : class
+		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
+		}
+
+		public static T GetComponentQuick<T>(this GameObject gameObject) where T : class
+		{
+			return gameObject ? gameObject.GetComponent(typeof(T)) as T : null;
 		}
 
 		/// <summary>
@@ -164,7 +174,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Appends the components of the type found on root and below it to results.
 		/// </summary>
-		public static void GetComponentsInChildren(Component root, Type type, bool includeInactive, IList results)
+		public static void GetComponentsInChildren(this Component root, Type type, bool includeInactive, IList results)
 		{
 			if (!root)
 				return;
@@ -175,7 +185,7 @@ namespace BRARIMEX.Utility
 			}
 		}
 
-		public static void GetComponentsInChildrenOfType<T>(Transform root, bool includeInactive, IList<T> results) where T : class
+		public static void GetComponentsInChildrenOfType<T>(this Transform root, bool includeInactive, IList<T> results) where T : class
 		{
 			if (!root)
 				return;
@@ -217,7 +227,7 @@ namespace BRARIMEX.Utility
 			return RequireComponent(owner.gameObject, initialize);
 		}
 
-		public static T Clone<T>(T original) where T : Object
+		public static T Clone<T>(this T original) where T : Object
 		{
 			return original ? Object.Instantiate(original) : null;
 		}
@@ -225,7 +235,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// A copy of source placed under parent.
 		/// </summary>
-		public static GameObject CloneTo(GameObject source, GameObject parent)
+		public static GameObject CloneTo(this GameObject source, GameObject parent)
 		{
 			if (!source)
 				return null;
@@ -239,15 +249,19 @@ namespace BRARIMEX.Utility
 				child.SetParent(parent, worldPositionStays);
 		}
 
-		public static void Translation(Transform transform, Vector3 delta, Space space)
+		/// <summary>
+		/// The world-space move that Translate would make with delta in the given space; the
+		/// transform itself is not moved.
+		/// </summary>
+		public static Vector3 Translation(Transform transform, Vector3 delta, Space space)
 		{
-			transform.Translate(delta, space);
+			return space == Space.Self ? transform.TransformDirection(delta) : delta;
 		}
 
 		/// <summary>
 		/// The world position of the rectangle's centre.
 		/// </summary>
-		public static Vector3 CenterPoint(RectTransform rectTransform)
+		public static Vector3 CenterPoint(this RectTransform rectTransform)
 		{
 			return rectTransform.TransformPoint(rectTransform.rect.center);
 		}
@@ -255,7 +269,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Runs action on each child, and with recursive on every transform below.
 		/// </summary>
-		public static void ForEach(Transform transform, Action<Transform> action, bool recursive = false)
+		public static void ForEach(this Transform transform, Action<Transform> action, bool recursive = false)
 		{
 			for (int i = 0; i < transform.childCount; i++)
 			{
@@ -268,9 +282,10 @@ namespace BRARIMEX.Utility
 		}
 
 		/// <summary>
-		/// The first transform below root, level by level, that matches.
+		/// The first transform below root, level by level, that matches; inactive children and
+		/// what lies under them are skipped unless includeInactive.
 		/// </summary>
-		public static Transform FindByMatch(Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match, bool includeInactive = false)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);
@@ -281,6 +296,9 @@ namespace BRARIMEX.Utility
 				for (int i = 0; i < node.childCount; i++)
 				{
 					var child = node.GetChild(i);
+					if (!includeInactive && !child.gameObject.activeSelf)
+						continue;
+
 					if (match(child))
 						return child;
 
@@ -291,7 +309,22 @@ namespace BRARIMEX.Utility
 			return null;
 		}
 
-		public static List<Transform> FindMany(Transform root, Predicate<Transform> match)
+		public static Transform GetByName(this Transform root, string name, bool recursive = true)
+		{
+			if (!recursive)
+			{
+				for (int i = 0; i < root.childCount; i++)
+				{
+					var child = root.GetChild(i);
+					if (child.name == name)
+						return child;
+				}
+				return null;
+			}
+			return FindByMatch(root, t => t.name == name, true);
+		}
+
+		public static List<Transform> FindMany(this Transform root, Predicate<Transform> match)
 		{
 			var results = new List<Transform>();
 			ForEach(root, x =>

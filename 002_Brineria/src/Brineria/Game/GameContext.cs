@@ -18,6 +18,8 @@ using Brineria.Game.UI.Windows.MauiChallenge;
 using Project.Game.L10n;
 using Brineria.Game.DLC;
 using Project.Game.UI;
+using Brineria.Game.UI;
+using Project.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using Brineria.Game.UI.uGUI.Windows.Store;
 using Project.Game.UI.uGUI.Windows.HUD;

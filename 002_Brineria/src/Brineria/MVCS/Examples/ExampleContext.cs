@@ -21,7 +21,7 @@ namespace Brineria.MVCS.Examples
 			base.OnInitialize ();
 
 			// Two listeners on one name event; this one ignores the event argument.
-			this.Subscribe (EventByName).To (delegate {
+			this.Subscribe (EventByName).To (delegate () {
 				Debug.Log ("Anonymous Action to Event by Name: " + (string)EventByName);
 			});
 
