@@ -22,6 +22,7 @@ namespace Brineria
         Move = 1,
         Rotate = 2,
         All = Move | Rotate,
+        Any = All,
     }
 
     /// <summary>
