@@ -361,6 +361,18 @@ namespace BRARIMEX
             size += count;
         }
         
+        public static void AddRange<T>(ref T[] array, ref int size, ICollection<T> items)
+        {
+            if (items == null) return;
+
+            int count = items.Count;
+            if (count < 1) return;
+
+            GrowPow2(ref array, size, size + count);
+            items.CopyTo(array, size);
+            size += count;
+        }
+
         /// <summary>
         /// items must hold at least count elements. Only that prefix is appended.
         /// </summary>

@@ -457,6 +457,16 @@ namespace BRARIMEX
         }
 
         /// <summary>
+        /// The resource is disposed once the promise settles either way.
+        /// </summary>
+        public static IFuture<T> Using<T>(IFuture<T> promise, IDisposable resource)
+        {
+            if (resource != null)
+                promise.Always(resource.Dispose);
+            return promise;
+        }
+
+        /// <summary>
         /// Attaches both handlers and returns the same promise, not a new chained one.
         /// </summary>
         public static IFuture<T> Then<T>(this IFuture<T> promise, Action<T> onResolved, Action<object> onRejected)

@@ -19,13 +19,13 @@ namespace Brineria
 			componentID = RuntimeHelpers.GetHashCode(this);
 		}
 		
-		protected RuntimeComponent (bool runtime)
+		protected RuntimeComponent (bool autoTick)
 		{
 			componentID = RuntimeHelpers.GetHashCode(this);
 
 			// Only the runtime overload registers the component with Runtime; the parameterless
 			// constructor does not.
-			if (runtime)
+			if (autoTick)
 				Runtime.Submit(this);
 		}
 

@@ -48,7 +48,7 @@ namespace Brineria.ResourceSystem
 				if (!overwrite && resource.GetHandle() != null)
 					return false;
 
-				resource.SetHandle(value);
+				resource.SetHandle(value, false);
 				return true;
 			}
 
@@ -56,7 +56,7 @@ namespace Brineria.ResourceSystem
 			resource = CreateNew(key, value.ResourceType);
 			Save(key, resource);
 
-			resource.SetHandle(value);
+			resource.SetHandle(value, false);
 			return true;
 		}
 

@@ -268,10 +268,10 @@ namespace Brineria.ResourceSystem
 				else
 				{
 					// Check is possible to Retry on this thread.
-					if (!active.CanRetry()) { return false; }
+					if (!active.CanRetry(false)) { return false; }
 
 					// Execute the iterator to move to the next resource refresh step.
-					active.Retry();
+					active.Retry(false);
 
 					// Check if the operation has been completed successfully
 					return active.AsyncState == ResourceAsyncState.Done;

@@ -51,7 +51,7 @@ namespace Brineria.ResourceSystem
 		public static T Load<T>(string path) where T : UnityEngine.Object
 		{
 			AssetUri uri = AssetUri.Parse(path);
-			GameAsset gameAsset = RequireByUri(uri, typeof(T), JobRetryType.Success);
+			GameAsset gameAsset = RequireByUri(uri, typeof(T), JobRetryType.Instantly);
 			T val = gameAsset.AsObject() as T;
 			if (val == null)
 			{
@@ -70,7 +70,7 @@ namespace Brineria.ResourceSystem
 		public static UnityEngine.Object Load(string path, Type type = null)
 		{
 			AssetUri uri = AssetUri.Parse(path);
-			GameAsset gameAsset = RequireByUri(uri, type, JobRetryType.Success);
+			GameAsset gameAsset = RequireByUri(uri, type, JobRetryType.Instantly);
 			UnityEngine.Object unityObject = gameAsset.AsUnityObject();
 			if (unityObject == null)
 			{

@@ -23,7 +23,7 @@ namespace Brineria.ResourceSystem
 			processes = new DynamicArray<Process>();
 		}
 
-		public void SubmitProcess(IStepwiseProcess instance, int priority)
+		public void SubmitProcess(IStepwiseProcess instance, int priority = 0)
 		{
 			if (instance == null) { return; }
 

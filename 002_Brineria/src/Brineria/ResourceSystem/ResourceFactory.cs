@@ -241,7 +241,7 @@ namespace Brineria.ResourceSystem
         public void Notify(T source)
         {
             // Notifications after the future is settled are ignored.
-            if (state != FutureState.Pending)
+            if (state != BRARIMEX.PromiseState.Pending)
                 return;
             var status = source.Status;
             switch (status)

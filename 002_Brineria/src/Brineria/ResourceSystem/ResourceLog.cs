@@ -60,6 +60,15 @@ namespace Brineria.ResourceSystem
             UnityEngine.Debug.logger.Log(info is Exception ? LogType.Exception : LogType.Error, DEFAULT_TAG, info);
         }
 
+        [Conditional(ResourceLog.DEBUG)]
+        [Conditional(ResourceLog.UNITY_EDITOR)]
+        [Conditional(ResourceLog.DEBUG_RESOURCE)]
+        public static void Assert(bool condition, string text)
+        {
+            if (condition) return;
+            UnityEngine.Debug.logger.Log(LogType.Assert, DEFAULT_TAG, text ?? "null");
+        }
+
         /// <summary>
         /// Not conditional, so exceptions are logged in every build.
         /// </summary>

@@ -648,7 +648,7 @@ namespace Brineria.ResourceSystem
 
 			public WebRequest Create(Uri uri)
 			{
-				return new HttpWebRequest(uri);
+				return WebRequest.CreateHttp(uri);
 			}
 		}
 

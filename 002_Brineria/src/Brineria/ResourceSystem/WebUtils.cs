@@ -25,7 +25,7 @@ namespace Brineria.ResourceSystem
 			instance.Timeout	= timeout;
 			instance.DownloadString(uri, async);
 			
-			return Promise.Using<string>(instance.Then().Transform<string>(TEXT_TRANSFORM), instance);
+			return Promise.Using<string>(((IThenable<IWebRequest>)instance).Then().Transform<string>(TEXT_TRANSFORM), instance);
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Brineria.ResourceSystem
 
 			instance.DownloadFile(uri, filename, async);
 			
-			return Promise.Using<string>(instance.Then().Transform<string>(FILE_TRANSFORM), instance);
+			return Promise.Using<string>(((IThenable<IWebRequest>)instance).Then().Transform<string>(FILE_TRANSFORM), instance);
 
 		}
 		
