@@ -36,6 +36,7 @@ namespace UnityEngine
 		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
+		public void GetComponents(Type type, List<Component> results) { m_GameObject.GetComponents(type, results); }
 		public Component GetComponentInChildren(Type t) { return m_GameObject.GetComponentInChildren(t); }
 		public Component GetComponentInChildren(Type t, bool includeInactive) { return m_GameObject.GetComponentInChildren(t, includeInactive); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
@@ -46,13 +47,17 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void GetComponentsInChildren<T>(List<T> results) { m_GameObject.GetComponentsInChildren(results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
+		public void GetComponentsInChildren<T>(Type t, bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(t, includeInactive, results); }
 		public Component GetComponentInParent(Type t) { return m_GameObject.GetComponentInParent(t); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+		public Component GetComponentInParent(Type t, bool includeInactive) { return m_GameObject.GetComponentInParent(t, includeInactive); }
+		public T GetComponentInParent<T>(bool includeInactive) { return m_GameObject.GetComponentInParent<T>(includeInactive); }
 		public Component[] GetComponentsInParent(Type t) { return m_GameObject.GetComponentsInParent(t); }
 		public Component[] GetComponentsInParent(Type t, bool includeInactive) { return m_GameObject.GetComponentsInParent(t, includeInactive); }
 		public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 		public void GetComponentsInParent<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInParent(includeInactive, results); }
+		public void GetComponentsInParent<T>(Type t, bool includeInactive, List<T> results) { m_GameObject.GetComponentsInParent(t, includeInactive, results); }
 
 		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }

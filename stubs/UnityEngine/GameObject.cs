@@ -172,6 +172,12 @@ namespace UnityEngine
 			}
 		}
 
+		public void GetComponents(Type type, List<Component> results)
+		{
+			results.Clear();
+			results.AddRange(GetComponents(type));
+		}
+
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -216,6 +222,12 @@ namespace UnityEngine
 			foreach (Component c in found) results.Add((T)(object)c);
 		}
 
+		public void GetComponentsInChildren<T>(Type type, bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in GetComponentsInChildren(type, includeInactive)) results.Add((T)(object)c);
+		}
+
 		static void CollectInChildren(GameObject go, bool includeInactive, Func<Component, bool> match, List<Component> result)
 		{
 			if (!includeInactive && !go.activeInHierarchy) return;
@@ -238,6 +250,18 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			T[] all = GetComponentsInParent<T>(false);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+
+		public Component GetComponentInParent(Type type, bool includeInactive)
+		{
+			Component[] all = GetComponentsInParent(type, includeInactive);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public T GetComponentInParent<T>(bool includeInactive)
+		{
+			T[] all = GetComponentsInParent<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
@@ -273,6 +297,12 @@ namespace UnityEngine
 			{
 				if (c is T t) results.Add(t);
 			}
+		}
+
+		public void GetComponentsInParent<T>(Type type, bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in GetComponentsInParent(type, includeInactive)) results.Add((T)(object)c);
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }

@@ -128,14 +128,24 @@ namespace BRARIMEX.Utility
 			return TryComponent<T>(component);
 		}
 
-		public static Component GetComponentQuick(Component component, Type type)
+		public static Component GetComponentQuick(this Component component, Type type)
 		{
 			return component ? component.GetComponent(type) : null;
 		}
 
-		public static T GetComponentQuick<T>(Component component) where T : class
+		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
+		}
+
+		public static Component GetComponentQuick(this GameObject gameObject, Type type)
+		{
+			return gameObject ? gameObject.GetComponent(type) : null;
+		}
+
+		public static T GetComponentQuick<T>(this GameObject gameObject) where T : class
+		{
+			return GetComponentQuick(gameObject, typeof(T)) as T;
 		}
 
 		/// <summary>
