@@ -53,9 +53,34 @@ namespace BRARIMEX.Utility
 		}
 
 		/// <summary>
+		/// The box holding the colliders under root, root's own included; a box at root's position
+		/// with no size when there is none.
+		/// </summary>
+		public static Bounds GetColliderBounds(this Transform root, bool includeInactive = false, bool excludeTrigger = true)
+		{
+			if (!root)
+				return new Bounds();
+
+			var bounds = new Bounds(root.position, Vector3.zero);
+			bool any = false;
+			foreach (var collider in root.GetComponentsInChildren<Collider>(includeInactive))
+			{
+				if (excludeTrigger && collider.isTrigger)
+					continue;
+
+				if (any)
+					bounds.Encapsulate(collider.bounds);
+				else
+					bounds = collider.bounds;
+				any = true;
+			}
+			return bounds;
+		}
+
+		/// <summary>
 		/// The box holding the renderers under root, root's own included.
 		/// </summary>
-		public static Bounds GetRenderBounds(Transform root)
+		public static Bounds GetRenderBounds(this Transform root)
 		{
 			if (!root)
 				return new Bounds(Vector3.zero, Vector3.zero);

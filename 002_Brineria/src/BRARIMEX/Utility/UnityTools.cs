@@ -13,13 +13,13 @@ namespace BRARIMEX.Utility
 	/// </summary>
 	public static partial class UnityTools
 	{
-		public static void Activate(GameObject gameObject, bool active)
+		public static void Activate(this GameObject gameObject, bool active)
 		{
 			if (gameObject && gameObject.activeSelf != active)
 				gameObject.SetActive(active);
 		}
 
-		public static void Activate(Component component, bool active)
+		public static void Activate(this Component component, bool active)
 		{
 			if (component)
 				Activate(component.gameObject, active);
@@ -28,7 +28,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// False when there is no object to change.
 		/// </summary>
-		public static bool TrySetActive(GameObject gameObject, bool active)
+		public static bool TrySetActive(this GameObject gameObject, bool active)
 		{
 			if (!gameObject)
 				return false;
@@ -38,17 +38,17 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool TrySetActive(Component component, bool active)
+		public static bool TrySetActive(this Component component, bool active)
 		{
 			return component && TrySetActive(component.gameObject, active);
 		}
 
-		public static bool GetActive(GameObject gameObject)
+		public static bool GetActive(this GameObject gameObject)
 		{
 			return gameObject && gameObject.activeSelf;
 		}
 
-		public static bool TryEnable(Behaviour behaviour, bool enabled)
+		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
 				return false;
@@ -57,7 +57,7 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool GetEnabled(Behaviour behaviour)
+		public static bool GetEnabled(this Behaviour behaviour)
 		{
 			return behaviour && behaviour.enabled;
 		}
@@ -88,12 +88,27 @@ namespace BRARIMEX.Utility
 			return TryTransform(component) as RectTransform;
 		}
 
-		public static RectTransform RectTransform(GameObject gameObject)
+		public static Transform TryRootTransform(this Component component)
+		{
+			return component ? component.transform.root : null;
+		}
+
+		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
+		{
+			gameObject.layer = layer;
+			if (!recursive)
+				return;
+
+			foreach (Transform child in gameObject.transform)
+				SetLayer(child.gameObject, layer, true);
+		}
+
+		public static RectTransform RectTransform(this GameObject gameObject)
 		{
 			return gameObject.transform as RectTransform;
 		}
 
-		public static RectTransform RectTransform(Component component)
+		public static RectTransform RectTransform(this Component component)
 		{
 			return component.transform as RectTransform;
 		}
@@ -185,7 +200,7 @@ namespace BRARIMEX.Utility
 			}
 		}
 
-		public static void GetComponentsInChildrenOfType<T>(Transform root, bool includeInactive, IList<T> results) where T : class
+		public static void GetComponentsInChildrenOfType<T>(this Transform root, bool includeInactive, IList<T> results) where T : class
 		{
 			if (!root)
 				return;
@@ -227,7 +242,7 @@ namespace BRARIMEX.Utility
 			return RequireComponent(owner.gameObject, initialize);
 		}
 
-		public static T Clone<T>(T original) where T : Object
+		public static T Clone<T>(this T original) where T : Object
 		{
 			return original ? Object.Instantiate(original) : null;
 		}
@@ -235,7 +250,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// A copy of source placed under parent.
 		/// </summary>
-		public static GameObject CloneTo(GameObject source, GameObject parent)
+		public static GameObject CloneTo(this GameObject source, GameObject parent)
 		{
 			if (!source)
 				return null;
@@ -257,7 +272,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The world position of the rectangle's centre.
 		/// </summary>
-		public static Vector3 CenterPoint(RectTransform rectTransform)
+		public static Vector3 CenterPoint(this RectTransform rectTransform)
 		{
 			return rectTransform.TransformPoint(rectTransform.rect.center);
 		}
@@ -280,7 +295,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The first transform below root, level by level, that matches.
 		/// </summary>
-		public static Transform FindByMatch(Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);
@@ -301,7 +316,7 @@ namespace BRARIMEX.Utility
 			return null;
 		}
 
-		public static List<Transform> FindMany(Transform root, Predicate<Transform> match)
+		public static List<Transform> FindMany(this Transform root, Predicate<Transform> match)
 		{
 			var results = new List<Transform>();
 			ForEach(root, x =>
