@@ -63,6 +63,16 @@ namespace BRARIMEX.Extensions
 			return collection != null && collection.Contains(item);
 		}
 
+		/// <summary>
+		/// Empties the list when there is one; gives the list back.
+		/// </summary>
+		public static IList<T> TryClear<T>(this IList<T> list)
+		{
+			if (list != null)
+				list.Clear();
+			return list;
+		}
+
 		public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
 		{
 			if (items == null)

@@ -78,6 +78,11 @@ namespace BRARIMEX.Utility
 			return component ? component.transform : null;
 		}
 
+		public static Transform TryRootTransform(this Component component)
+		{
+			return component ? component.transform.root : null;
+		}
+
 		public static RectTransform TryRectTransform(this GameObject gameObject)
 		{
 			return TryTransform(gameObject) as RectTransform;
@@ -86,11 +91,6 @@ namespace BRARIMEX.Utility
 		public static RectTransform TryRectTransform(this Component component)
 		{
 			return TryTransform(component) as RectTransform;
-		}
-
-		public static Transform TryRootTransform(this Component component)
-		{
-			return component ? component.transform.root : null;
 		}
 
 		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
@@ -133,12 +133,12 @@ namespace BRARIMEX.Utility
 			return component ? component.GetComponent(typeof(T)) as T : null;
 		}
 
-		public static T TryGetComponent<T>(GameObject gameObject) where T : class
+		public static T TryGetComponent<T>(this GameObject gameObject) where T : class
 		{
 			return TryComponent<T>(gameObject);
 		}
 
-		public static T TryGetComponent<T>(Component component) where T : class
+		public static T TryGetComponent<T>(this Component component) where T : class
 		{
 			return TryComponent<T>(component);
 		}
@@ -160,7 +160,7 @@ namespace BRARIMEX.Utility
 
 		public static T GetComponentQuick<T>(this GameObject gameObject) where T : class
 		{
-			return GetComponentQuick(gameObject, typeof(T)) as T;
+			return gameObject ? gameObject.GetComponent(typeof(T)) as T : null;
 		}
 
 		/// <summary>
@@ -189,7 +189,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Appends the components of the type found on root and below it to results.
 		/// </summary>
-		public static void GetComponentsInChildren(Component root, Type type, bool includeInactive, IList results)
+		public static void GetComponentsInChildren(this Component root, Type type, bool includeInactive, IList results)
 		{
 			if (!root)
 				return;
@@ -264,9 +264,13 @@ namespace BRARIMEX.Utility
 				child.SetParent(parent, worldPositionStays);
 		}
 
-		public static void Translation(Transform transform, Vector3 delta, Space space)
+		/// <summary>
+		/// The world-space move that Translate would make with delta in the given space; the
+		/// transform itself is not moved.
+		/// </summary>
+		public static Vector3 Translation(Transform transform, Vector3 delta, Space space)
 		{
-			transform.Translate(delta, space);
+			return space == Space.Self ? transform.TransformDirection(delta) : delta;
 		}
 
 		/// <summary>
@@ -280,7 +284,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Runs action on each child, and with recursive on every transform below.
 		/// </summary>
-		public static void ForEach(Transform transform, Action<Transform> action, bool recursive = false)
+		public static void ForEach(this Transform transform, Action<Transform> action, bool recursive = false)
 		{
 			for (int i = 0; i < transform.childCount; i++)
 			{
@@ -293,9 +297,10 @@ namespace BRARIMEX.Utility
 		}
 
 		/// <summary>
-		/// The first transform below root, level by level, that matches.
+		/// The first transform below root, level by level, that matches; inactive children and
+		/// what lies under them are skipped unless includeInactive.
 		/// </summary>
-		public static Transform FindByMatch(this Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match, bool includeInactive = false)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);
@@ -306,6 +311,9 @@ namespace BRARIMEX.Utility
 				for (int i = 0; i < node.childCount; i++)
 				{
 					var child = node.GetChild(i);
+					if (!includeInactive && !child.gameObject.activeSelf)
+						continue;
+
 					if (match(child))
 						return child;
 
@@ -314,6 +322,21 @@ namespace BRARIMEX.Utility
 			}
 
 			return null;
+		}
+
+		public static Transform GetByName(this Transform root, string name, bool recursive = true)
+		{
+			if (!recursive)
+			{
+				for (int i = 0; i < root.childCount; i++)
+				{
+					var child = root.GetChild(i);
+					if (child.name == name)
+						return child;
+				}
+				return null;
+			}
+			return FindByMatch(root, t => t.name == name, true);
 		}
 
 		public static List<Transform> FindMany(this Transform root, Predicate<Transform> match)

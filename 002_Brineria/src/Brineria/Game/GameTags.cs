@@ -83,6 +83,7 @@ namespace Brineria.Game
         static public readonly Tag CHEST_ALTAR = "CHEST_ALTAR";
         static public readonly Tag PET = "PET";
         static public readonly Tag PETS = "PETS";
+        static public readonly Tag TREE = "TREE";
         static public readonly Tag OWN_NAVMESH = "OWN_NAVMESH";
         static public readonly Tag VILLAGE_TRADE = "VILLAGE_TRADE";
         static public readonly Tag WORLD_TRADE = "WORLD_TRADE";
@@ -142,7 +143,7 @@ namespace Brineria.Game
         /// </summary>
         static public readonly Tag MAIN_ITEM = "MAIN";
         static public readonly Tag PROF_ITEM = "PROF";
-        static public readonly Tag INNOWATE_TEAM_ITEM = "INNOWATE_TEAM";
+        static public readonly Tag WELRATRA_TEAM_ITEM = "INNOWATE_TEAM";
         static public readonly Tag RAW_ITEM = "RAW";
         static public readonly Tag PRODUCT_ITEM = "PRODUCT";
         static public readonly Tag TOOL_ITEM = "TOOL";
