@@ -61,7 +61,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The box holding the renderers under root, root's own included.
 		/// </summary>
-		public static Bounds GetRenderBounds(Transform root)
+		public static Bounds GetRenderBounds(this Transform root)
 		{
 			if (!root)
 				return new Bounds(Vector3.zero, Vector3.zero);

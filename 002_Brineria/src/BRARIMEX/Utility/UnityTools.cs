@@ -93,6 +93,16 @@ namespace BRARIMEX.Utility
 			return TryTransform(component) as RectTransform;
 		}
 
+		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
+		{
+			gameObject.layer = layer;
+			if (!recursive)
+				return;
+
+			foreach (Transform child in gameObject.transform)
+				SetLayer(child.gameObject, layer, true);
+		}
+
 		public static RectTransform RectTransform(this GameObject gameObject)
 		{
 			return gameObject.transform as RectTransform;
@@ -141,6 +151,11 @@ namespace BRARIMEX.Utility
 		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
+		}
+
+		public static Component GetComponentQuick(this GameObject gameObject, Type type)
+		{
+			return gameObject ? gameObject.GetComponent(type) : null;
 		}
 
 		public static T GetComponentQuick<T>(this GameObject gameObject) where T : class
