@@ -4,6 +4,11 @@ namespace BRARIMEX
 {
     public static class StringUtils
     {
+        public static string Formatted(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
         /// <summary>
         /// Returns the same instance when no character is upper case, avoiding an allocation. A
         /// null value throws on Length.

@@ -72,9 +72,9 @@ namespace Brineria
 		}
 
 		/// <summary>
-		/// overwrite is ignored; all three limits are always replaced.
+		/// replace is ignored; all three limits are always replaced.
 		/// </summary>
-		public void SetMaxTime(float? value, bool overwrite = true)
+		public void SetMaxTime(float? value, bool replace = true)
 		{
 			SetMaxLimit(ref timeMaxLimits, value);
 		}

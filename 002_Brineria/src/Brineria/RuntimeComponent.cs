@@ -19,13 +19,13 @@ namespace Brineria
 			componentID = RuntimeHelpers.GetHashCode(this);
 		}
 		
-		protected RuntimeComponent (bool autoTick)
+		protected RuntimeComponent (bool runtime)
 		{
 			componentID = RuntimeHelpers.GetHashCode(this);
 
 			// Only the runtime overload registers the component with Runtime; the parameterless
 			// constructor does not.
-			if (autoTick)
+			if (runtime)
 				Runtime.Submit(this);
 		}
 

@@ -76,6 +76,35 @@ namespace BRARIMEX.Utility
 		}
 
 		/// <summary>
+		/// The box holding root's own renderers and/or those of its children.
+		/// </summary>
+		public static Bounds GetRenderBounds(this Transform root, bool includeSelf, bool includeChildren)
+		{
+			if (!root)
+				return new Bounds(Vector3.zero, Vector3.zero);
+
+			var components = root.GetComponentsInChildren(typeof(Renderer), true);
+			var renderers = new Renderer[components.Length];
+			for (int i = 0; i < components.Length; i++)
+			{
+				renderers[i] = components[i] as Renderer;
+			}
+			return GetRenderBounds(renderers, x => x.transform == root ? includeSelf : includeChildren);
+		}
+
+		/// <summary>
+		/// The local box of the shared mesh on transform; an empty box when it has none.
+		/// </summary>
+		public static Bounds GetSharedMeshBounds(this Transform transform)
+		{
+			var filter = transform ? transform.GetComponent<MeshFilter>() : null;
+			if (!filter || !filter.sharedMesh)
+				return new Bounds(Vector3.zero, Vector3.zero);
+
+			return filter.sharedMesh.bounds;
+		}
+
+		/// <summary>
 		/// The box holding the renderers that match (all when match is null); an empty box at the
 		/// origin when none does.
 		/// </summary>

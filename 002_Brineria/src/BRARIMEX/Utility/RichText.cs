@@ -104,7 +104,7 @@ namespace BRARIMEX.Utility
 			return text2.LazyTextReturn();
 		}
 
-		public static string Color(string text, Color color)
+		public static string Color(this string text, Color color)
 		{
 			if (text == null) throw new ArgumentNullException("text");
 			var text2 = StringBuilderPool.Lazy.Get();

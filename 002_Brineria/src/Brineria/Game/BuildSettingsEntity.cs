@@ -51,6 +51,14 @@ namespace Brineria.Game
 
 		public int RequiredQuestID { get { return Int32("RequiredQuestID"); } }
 
+		public int Ecology { get { return Int32("Ecology"); } }
+
+		public int Electricity { get { return Int32("Electricity"); } }
+
+		public int Residents { get { return Int32("Residents"); } }
+
+		public int People { get { return Int32("People"); } }
+
 		/// <summary>
 		/// Takes over every value of the other settings.
 		/// </summary>

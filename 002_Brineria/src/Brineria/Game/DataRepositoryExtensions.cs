@@ -9,7 +9,6 @@ namespace Brineria.Game
         /// default(T), which is null for reference types.
         /// </summary>
         public static T GetByID<T>(this IKeyRepository<int, T> repository, int identity)
-        where T : IHaveID
         {
             try { return repository[identity]; } catch { return default(T); }
         }
@@ -18,7 +17,6 @@ namespace Brineria.Game
         /// Same as above, but the caller chooses the value returned when the lookup throws.
         /// </summary>
         public static T GetByID<T>(this IKeyRepository<int, T> repository, int identity, T defaultValue)
-        where T : IHaveID
         {
             try { return repository[identity]; } catch { return defaultValue; }
         }

@@ -4,6 +4,7 @@ using CityBuilder.Building.Editing;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Buildings.Wrappers;
 using Brineria.Automation;
+using MonobehaviorExtensions;
 using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Config;

@@ -447,7 +447,7 @@ namespace Brineria.Game
 			var entity = contract.Construction.GetBuilding();
 			if (entity == null) throw new NullReferenceException();
 
-			if (!entity.CanHaveContract(contract.Level))
+			if (!entity.CanHaveContract())
 				return (int)Error.CantHaveContract;
 
 			if (contractQueue.IsFull)

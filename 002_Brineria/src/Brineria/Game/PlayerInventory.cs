@@ -22,8 +22,8 @@ namespace Brineria.Game
         /// </summary>
         private static readonly IEventScope events = EventScopeFactory.OfType(typeof(PlayerInventory));
         private static readonly IEventScope routes = events.Prefix("game/player/inventory");
-        public static readonly EventTemplate<PlayerInventory, GameEntityCount> BUY_PRICE_ITEM = routes.Require<PlayerInventory, GameEntityCount>("/buy/price/item");
-        public static readonly EventTemplate<PlayerInventory, GameEntityCount> BUY_COLLECT_ITEM = routes.Require<PlayerInventory, GameEntityCount>("/buy/collect/item");
+        public static readonly EventTemplate<PlayerInventory, GameEntityCount> BUY_PRICE_ITEM = (EventTemplate<PlayerInventory, GameEntityCount>)routes.Require("/buy/price/item");
+        public static readonly EventTemplate<PlayerInventory, GameEntityCount> BUY_COLLECT_ITEM = (EventTemplate<PlayerInventory, GameEntityCount>)routes.Require("/buy/collect/item");
 
         /// <summary>
         ///     Inventory Constructor

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Brineria.Game.AI;
 using Brineria.MVCS;
+using BRARIMEX;
 using BRARIMEX.Extensions;
 
 namespace Brineria.Game

@@ -1,5 +1,6 @@
 using System;
 using Brineria.Game.UI.uGUI.Windows.Store;
+using BRARIMEX;
 using BRARIMEX.Data;
 using BRARIMEX.IO;
 using BRARIMEX.Utility;
