@@ -443,7 +443,7 @@ public class BuildingManager : MonoBehaviour, IBuildingManager
 
     public static IPlacingBuilding GetTradePort()
     {
-        return GetUnlockedPlacing(Brineria.Game.UI.ConstructionInfoLayout.LayoutType.BaseTrade);
+        return GetUnlockedPlacing(Brineria.Game.UI.ConstructionInfoLayout.LayoutType.TradePort);
     }
 
     public static IPlacingBuilding GetWorldMap()
@@ -453,7 +453,7 @@ public class BuildingManager : MonoBehaviour, IBuildingManager
 
     public static IPlacingBuilding GetChestAltar()
     {
-        return GetUnlockedPlacing(Brineria.Game.UI.ConstructionInfoLayout.LayoutType.ChestAltar);
+        return GetUnlockedPlacing(Brineria.Game.UI.ConstructionInfoLayout.LayoutType.ChestsAltar);
     }
 
     public static IPlacingBuilding GetVillageTrade()

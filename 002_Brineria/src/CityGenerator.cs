@@ -619,6 +619,42 @@ public partial class CityGenerator : MonoBehaviour
 
     #endregion
 
+    IEnumerator NewGenerationCoroutine()
+    {
+        IsGenerating = true;
+        ClearGenerationArea();
+
+        var mStart = GridCell.FromPosition(offset);
+        var mRoadGridGenerator = new RoadGridGenerator();
+        var mRoadCells = mRoadGridGenerator.RoadCells(mStart, minDistanceBetweenRoads, 5).Distinct().ToList();
+        var mAllowedCells = mRoadGridGenerator.GetCellAreas(mStart, minDistanceBetweenRoads, 5).SelectMany(item => item.GridCells).ToList();
+
+        mRoadCells.ForEach(item =>
+        {
+            GameService.Active.Player.City.Entity.AddRoad(new RoadEntity(item)
+            {
+                MaterialType = RoadMaterialType.Asphalt
+            });
+        });
+
+        var mSearchParam = new BuildingPositionSearchParameters
+        {
+            startPos = mStart.Pivot,
+            allowedCells = new CellArea(mAllowedCells)
+        };
+
+        var buildingEntities = GameData.Buildings.Where(entity => !TagUtility.HasTag(entity, GameTags.OLD)).ToList();
+
+        var placed = buildingEntities.Count > 0;
+        while (placed)
+        {
+            placed = PlaceEntity(buildingEntities.GetRandom(), mSearchParam);
+            yield return null;
+        }
+
+        IsGenerating = false;
+    }
+
     public IEnumerator GenerateOneXOne()
     {
 

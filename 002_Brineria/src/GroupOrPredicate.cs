@@ -1,10 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
 /// Any one predicate passing is enough. An empty group evaluates false.
 /// </summary>
-public class GroupOrPredicate<T>
+public class GroupOrPredicate<T> : IEnumerable<Predicate<T>>
 {
     protected List<Predicate<T>> predicates;
 
@@ -55,5 +56,15 @@ public class GroupOrPredicate<T>
     public static implicit operator Predicate<T>(GroupOrPredicate<T> predic)
     {
         return new Predicate<T>(predic.Evaluate);
+    }
+
+    public IEnumerator<Predicate<T>> GetEnumerator()
+    {
+        return predicates.GetEnumerator();
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+        return GetEnumerator();
     }
 }
