@@ -105,7 +105,7 @@ public class NpcDialog
 
 		}
         Transform cameraTransform = CameraControl.Mono.xRotateTransform;
-        if (runtimeNpc.IsMoana())
+        if (runtimeNpc.IsHeroine())
         {
             // This character faces a fixed world yaw of 202 instead of the camera.
             Vector3 newAngle = new Vector3(0, 202, 0);

@@ -30,7 +30,7 @@ namespace Brineria.Game {
         public const int CONSTRUCTIONS_STORAGE_TYPE = 4;
 
         public const int MOANA_CREATURE_ID = 30;
-        public const int MOANA_PROF_ID = 421;
+        public const int HEROINE_PROF_ID = 421;
         public const int TUI_PROF_ID = 422;
         public const int MAUI_PROF_ID = 423;
         public const int HEIHEI_PROF_ID = 546;

@@ -164,6 +164,12 @@ namespace Brineria.Game
 			return classifier.creatureSubtype == CreatureSubtype.SpecialCitizen	&& classifier.identifierID == 2;
 		}
 
+		public static bool IsHeroine(this RuntimeNpc npc)
+		{
+			var prof = npc as RuntimeProfessional;
+			return prof != null && prof.model != null && prof.model.Entity != null && prof.model.Entity.ID == GameConstants.HEROINE_PROF_ID;
+		}
+
 		public static bool IsMayor(this SpecialCitizen model)
 		{
 			var entity = GetCreatureEntity(model);

@@ -22,9 +22,9 @@ namespace Brineria.Game
         public static RuntimeProfessional GetMoana()
         {
             var managerNpc = Services.Get<NpcManager>();
-            // Finds the professional whose model answers IsMoana; the result depends on what
+            // Finds the professional whose model answers IsHeroine; the result depends on what
             // GetProfessional returns when no professional matches.
-            return managerNpc.GetProfessional(x => x.IsMoana() );
+            return managerNpc.GetProfessional(x => x.IsHeroine() );
         }
 
         public static RuntimeSpecialCitizen GetBusinessman()
