@@ -13,13 +13,13 @@ namespace BRARIMEX.Utility
 	/// </summary>
 	public static partial class UnityTools
 	{
-		public static void Activate(GameObject gameObject, bool active)
+		public static void Activate(this GameObject gameObject, bool active)
 		{
 			if (gameObject && gameObject.activeSelf != active)
 				gameObject.SetActive(active);
 		}
 
-		public static void Activate(Component component, bool active)
+		public static void Activate(this Component component, bool active)
 		{
 			if (component)
 				Activate(component.gameObject, active);
@@ -28,7 +28,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// False when there is no object to change.
 		/// </summary>
-		public static bool TrySetActive(GameObject gameObject, bool active)
+		public static bool TrySetActive(this GameObject gameObject, bool active)
 		{
 			if (!gameObject)
 				return false;
@@ -38,17 +38,17 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool TrySetActive(Component component, bool active)
+		public static bool TrySetActive(this Component component, bool active)
 		{
 			return component && TrySetActive(component.gameObject, active);
 		}
 
-		public static bool GetActive(GameObject gameObject)
+		public static bool GetActive(this GameObject gameObject)
 		{
 			return gameObject && gameObject.activeSelf;
 		}
 
-		public static bool TryEnable(Behaviour behaviour, bool enabled)
+		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
 				return false;
@@ -88,12 +88,12 @@ namespace BRARIMEX.Utility
 			return TryTransform(component) as RectTransform;
 		}
 
-		public static RectTransform RectTransform(GameObject gameObject)
+		public static RectTransform RectTransform(this GameObject gameObject)
 		{
 			return gameObject.transform as RectTransform;
 		}
 
-		public static RectTransform RectTransform(Component component)
+		public static RectTransform RectTransform(this Component component)
 		{
 			return component.transform as RectTransform;
 		}
@@ -128,12 +128,12 @@ namespace BRARIMEX.Utility
 			return TryComponent<T>(component);
 		}
 
-		public static Component GetComponentQuick(Component component, Type type)
+		public static Component GetComponentQuick(this Component component, Type type)
 		{
 			return component ? component.GetComponent(type) : null;
 		}
 
-		public static T GetComponentQuick<T>(Component component) where T : class
+		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
 		}
@@ -164,7 +164,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Appends the components of the type found on root and below it to results.
 		/// </summary>
-		public static void GetComponentsInChildren(Component root, Type type, bool includeInactive, IList results)
+		public static void GetComponentsInChildren(this Component root, Type type, bool includeInactive, IList results)
 		{
 			if (!root)
 				return;
@@ -175,7 +175,7 @@ namespace BRARIMEX.Utility
 			}
 		}
 
-		public static void GetComponentsInChildrenOfType<T>(Transform root, bool includeInactive, IList<T> results) where T : class
+		public static void GetComponentsInChildrenOfType<T>(this Transform root, bool includeInactive, IList<T> results) where T : class
 		{
 			if (!root)
 				return;
@@ -217,7 +217,7 @@ namespace BRARIMEX.Utility
 			return RequireComponent(owner.gameObject, initialize);
 		}
 
-		public static T Clone<T>(T original) where T : Object
+		public static T Clone<T>(this T original) where T : Object
 		{
 			return original ? Object.Instantiate(original) : null;
 		}
@@ -225,7 +225,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// A copy of source placed under parent.
 		/// </summary>
-		public static GameObject CloneTo(GameObject source, GameObject parent)
+		public static GameObject CloneTo(this GameObject source, GameObject parent)
 		{
 			if (!source)
 				return null;
@@ -247,7 +247,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The world position of the rectangle's centre.
 		/// </summary>
-		public static Vector3 CenterPoint(RectTransform rectTransform)
+		public static Vector3 CenterPoint(this RectTransform rectTransform)
 		{
 			return rectTransform.TransformPoint(rectTransform.rect.center);
 		}
@@ -270,7 +270,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The first transform below root, level by level, that matches.
 		/// </summary>
-		public static Transform FindByMatch(Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);
@@ -291,7 +291,7 @@ namespace BRARIMEX.Utility
 			return null;
 		}
 
-		public static List<Transform> FindMany(Transform root, Predicate<Transform> match)
+		public static List<Transform> FindMany(this Transform root, Predicate<Transform> match)
 		{
 			var results = new List<Transform>();
 			ForEach(root, x =>
