@@ -35,6 +35,11 @@ namespace BRARIMEX.Reactive
             get { return this._proxy; }
         }
 
+        public bool SetProperty<T>(ref T field, T value)
+        {
+            return SetProperty(ref field, value, String.Empty);
+        }
+
         public bool SetProperty<T>(ref T field, T value, string propertyName)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))

@@ -441,6 +441,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 	
 	using Brineria.Game.Controllers.Focuses_Controllers;
 	using Brineria.Game.Commands;
+	using BRARIMEX.Utility;
 
 	public struct ProfBubbleData {
 		public string speech;

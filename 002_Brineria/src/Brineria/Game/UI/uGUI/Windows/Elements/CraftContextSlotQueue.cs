@@ -14,6 +14,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	using Brineria.Motion;
 	using Brineria.Game.UI.Symbols;
 	using Brineria.Game.UI.Windows.TimeControl;
+	using BRARIMEX.Utility;
 
 	/// <summary>
 	/// Shows the queue slots, the rush button for the active contract, and the tutorial finger for

@@ -9,6 +9,7 @@ using Brineria.UI.uGUI;
 using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.Game.UI.Symbols;
+using BRARIMEX.Utility;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements
 {

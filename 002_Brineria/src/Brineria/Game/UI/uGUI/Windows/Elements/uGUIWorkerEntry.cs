@@ -5,6 +5,7 @@ using BRARIMEX.Collections;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI.Symbols;
+using BRARIMEX.Utility;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements
 {

@@ -14,6 +14,7 @@ using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD;
 using Project.Game.UI.uGUI.Elements;
 using Brineria.Game.UI.uGUI.Windows.WorldMap;
+using Brineria.ResourceSystem;
 
 
 /// <summary>

@@ -11,6 +11,7 @@ using BRARIMEX.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Brineria.ResourceSystem;
 
 namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
 {

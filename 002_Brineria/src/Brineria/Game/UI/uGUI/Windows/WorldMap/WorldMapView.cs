@@ -6,6 +6,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap
     using Brineria.Game.UI.uGUI.Windows.WorldMap.Elements;
     using ResourceSystem;
     using Brineria.UI;
+    using Brineria.ResourceSystem;
 
     /// <summary>
     /// World map window view: a list of parts plus one shared popup.

@@ -5,6 +5,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.Canoe
   using Brineria.UI;
   using BRARIMEX.ServiceLocation;
   using UnityEngine.UI;
+  using Brineria.ResourceSystem;
 
   /// <summary>
   /// Panel for editing one canoe slot's amount and price; shown only in edit mode.

@@ -6,6 +6,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements
     using Brineria.UI;
     using UnityEngine.UI;
     using Brineria.Game.UI.uGUI.Elements;
+    using Brineria.ResourceSystem;
 
     /// <summary>
     /// Popup content for an available island: buy or unlock when not owned, visit when bought, with

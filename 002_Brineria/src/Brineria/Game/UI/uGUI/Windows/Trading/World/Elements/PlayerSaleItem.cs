@@ -11,6 +11,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
+    using Brineria.ResourceSystem;
 
     /// <summary>
     /// Row for one player's offer: seller, amount, price, and the reason it is sold out or locked.
