@@ -48,6 +48,11 @@ namespace BRARIMEX.Utility
 			return gameObject && gameObject.activeSelf;
 		}
 
+		public static bool Active(this GameObject gameObject)
+		{
+			return GetActive(gameObject);
+		}
+
 		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)

@@ -342,7 +342,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
 
         public void CollectContract(PlayerContract contract) {
             var buildingGroup = UIBuildingControl.ByEntity(this.Data.Construction).BuildingObject;
-            buildingGroup.BuildingIconManager.CollectMoney();
+            buildingGroup.BuildingIconManager.CollectMoney(false);
 
             SetDirty();
         }

@@ -54,7 +54,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
 		/// The 0.4 second damping time is halved to 0.2 while the camera is already tweening, so
 		/// the zone keeps up with the moving camera.
 		/// </summary>
-		public void UpdateViewZone(bool animate) {
+		public void UpdateViewZone(bool animate = false) {
 			var duration = 0.4f;
 			if (animate) {
 				var cameraControl = CameraControl.Mono;
@@ -133,7 +133,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
 
 			var dir = cameraControl.GetDirection();
 			var cameraPoint = this.constructionBounds.center;
-			var d = CameraPointViewByPoints.RecalculateDistance(unityCameraMatrix, cameraPoint, dir);
+			var d = CameraPointViewByPoints.RecalculateDistance(unityCameraMatrix, cameraPoint, dir, true);
 
 			unityCameraMatrix.LookAt(cameraPoint, dir, d);
 

@@ -92,7 +92,7 @@ namespace Brineria.Game.UI.uGUI.Windows
             windowType = WindowType.Modal;
             UILinks.InitLinks(_, gameObject);
 
-            _.XButton.SetupButtonWithColorBurn(true);
+            UICreationTools.SetupButtonWithColorBurn(_.XButton, true);
             _.XButton.RequireComponent<uGUIEventListener>().TrySubscribe(uGUIEventListener.CLICK_EVENT, OnXClick);
 
             // Slider counts whole workers from 0 to MaxWorkersCount, so a value of 3 reads as

@@ -49,9 +49,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
             base.OnInitialize();
             this._.InitLinks();
 
-            _.PlusButton.SetupButtonWithColorBurn(true);
-            _.ActiveIcon.gameObject.SetupButtonWithColorBurn(true);
-            _.BuyButton.GetGameObject().SetupButtonWithColorBurn(true);
+            UICreationTools.SetupButtonWithColorBurn(_.PlusButton, true);
+            UICreationTools.SetupButtonWithColorBurn(_.ActiveIcon.gameObject, true);
+            UICreationTools.SetupButtonWithColorBurn(_.BuyButton.GetGameObject(), true);
 
             _.ActiveIcon.gameObject.RequireComponent<uGUIMaterialImageEffect>();
 
