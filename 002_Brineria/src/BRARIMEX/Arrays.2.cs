@@ -120,6 +120,18 @@ namespace BRARIMEX
             return Array.IndexOf(array, value, 0, array.Length);
         }
 
+        public static int IndexOf<T>(this T[] array, Func<T, bool> match)
+        {
+            if (array == null) return -1;
+
+            for (int i = 0, iMax = array.Length; i < iMax; ++i)
+            {
+                if (match(array[i])) return i;
+            }
+
+            return -1;
+        }
+
         public static int IndexOf<T>(this T[] array, T value, IEqualityComparer<T> comparer)
         {
             if (array == null) return -1;

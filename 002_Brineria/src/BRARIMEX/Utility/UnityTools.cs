@@ -238,7 +238,7 @@ namespace BRARIMEX.Utility
 			return Object.Instantiate(source, parent ? parent.transform : null, false);
 		}
 
-		public static void AttachTo(Transform child, Transform parent, bool worldPositionStays)
+		public static void AttachTo(this Transform child, Transform parent, bool worldPositionStays = true)
 		{
 			if (child)
 				child.SetParent(parent, worldPositionStays);

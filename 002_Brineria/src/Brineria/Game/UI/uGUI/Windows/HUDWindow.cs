@@ -58,8 +58,8 @@ namespace Brineria.Game.UI.uGUI.Windows
         public void CurrencyClick(CurrencyType currency)
         {
             var bank = WindowService.BankWindow;
-            // Any currency other than coins opens the gems tab.
-            bank.TabToSelect = currency == CurrencyType.Coins ? BankTabId.Coins : BankTabId.Gems;
+            // Any currency other than coins opens the money tab.
+            bank.TabToSelect = currency == CurrencyType.Coins ? BankTabId.Coins : BankTabId.Money;
             bank.Clenup();
             bank.Open(true).ToFront();
         }

@@ -109,7 +109,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
         /// </summary>
         public static void DeactivateCameraZones()
         {
-            ActivateCameraZones(ConstructionInfoLayout.LayoutType.None);
+            ActivateCameraZones(ConstructionInfoLayout.LayoutType.Empty);
         }
 
         /// <summary>

@@ -99,8 +99,8 @@ namespace Brineria.Game.UI.uGUI.Windows
 
 			base.OnInitialize();
 
-			_.CompleteNow.ColorMotion.SetupColorBurnBlink( false );
-			_.ZoneUI.TryTransform().AttachTo( transform );
+			UICreationTools.SetupColorBurnBlink( _.CompleteNow.ColorMotion, false );
+			(_.ZoneUI as UnityEngine.Component).TryTransform().AttachTo( transform );
 			this.completeNowTime = new Timeline()
 			{
 				Duration = 2f

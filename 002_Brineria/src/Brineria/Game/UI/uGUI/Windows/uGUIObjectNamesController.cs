@@ -93,7 +93,7 @@ namespace Brineria.Game.UI.uGUI.Windows
             if(name == null)
                 name = o.name;
 
-            GameObject label = _.ObjectNameSource.CloneTo(transform);
+            GameObject label = _.ObjectNameSource.CloneTo(gameObject);
             Text label_text = label.RequireComponent<Text>();
 
             label_text.gameObject.SetActive(true);

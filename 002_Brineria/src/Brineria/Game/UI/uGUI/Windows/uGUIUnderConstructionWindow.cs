@@ -133,7 +133,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			_.InitLinks(gameObject);
 			base.OnInitialize();
 
-			ServiceLocation.Services.Wait(typeof(UIService), (locator, service) =>
+			BRARIMEX.ServiceLocation.Services.Wait(typeof(UIService), (locator, service) =>
 			{
 				workersClockTicket = (service as UIService).CreateHideTicket(GameHoverType.CreatureWorkClock);
 				// The window may already be visible when the service arrives, so the ticket is
@@ -141,7 +141,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 				workersClockTicket.IsActive = Visible;
 			});
 
-			(_.ZoneUI as Component).TryTransform().AttachTo(transform, true);
+			(_.ZoneUI as UnityEngine.Component).TryTransform().AttachTo(transform, true);
 			uGUIResizeByContent resize = _.GameObject.TryComponent<uGUIResizeByContent>();
 			if (resize != null)
 			{

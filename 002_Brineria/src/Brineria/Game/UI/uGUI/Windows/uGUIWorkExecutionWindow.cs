@@ -89,7 +89,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			_.InitLinks(gameObject);
 			base.OnInitialize();
 
-			ServiceLocation.Services.Wait(typeof(UIService), (locator, service) =>
+			BRARIMEX.ServiceLocation.Services.Wait(typeof(UIService), (locator, service) =>
 			{
 				workersClockTicket = (service as UIService).CreateHideTicket(GameHoverType.CreatureWorkClock);
 				workersClockTicket.IsActive = Visible;

@@ -44,7 +44,7 @@ namespace Brineria.Game.UI.uGUI.Windows.HUD
             EventListener.AddEvent(EventTriggerType.PointerClick, evt => WidgetClickedHandler());
 
             UICreationTools.SetupButtonWithColorBurn(GameObject);
-            UICreationTools.SetupColorBurnBlink(links.ColorMotion);
+            UICreationTools.SetupColorBurnBlink(links.ColorMotion, false);
             links.ColorMotion.Continue();
             links.Animator.TryInitialize();
 

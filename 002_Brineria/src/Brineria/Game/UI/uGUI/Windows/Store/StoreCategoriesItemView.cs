@@ -2,6 +2,7 @@ using Brineria.Game.UI.uGUI.UIComponents;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
+using Brineria.MVCS;
 
 namespace Brineria.Game.UI.uGUI.Windows.Store
 {

@@ -10,6 +10,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
     using Brineria.Game.UI.uGUI.Controllers;
     using Brineria.Game.UI.uGUI.Elements;
     using Brineria.MVCS;
+    using Brineria.UI;
 
     /// <summary>
     /// Market tile for one player's offer. It shows a hint for the offered entity, and only

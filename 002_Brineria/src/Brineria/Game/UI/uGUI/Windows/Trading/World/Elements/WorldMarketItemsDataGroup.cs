@@ -1,6 +1,7 @@
 namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
 {
     using Brineria.Game.UI.uGUI.UIComponents;
+    using Brineria.MVCS;
 
     /// <summary>
     /// Forwards each item view's selection event to the group's dispatcher, and from there to the
