@@ -5,7 +5,13 @@ namespace Brineria.Game.UI.uGUI.Windows
 	/// </summary>
 	public class State<T> : View, IView<T>
 	{
-		public T Data { get; set; }
+		protected T data;
+
+		public T Data
+		{
+			get { return data; }
+			set { data = value; }
+		}
 
 		public virtual void UpdateState()
 		{

@@ -2,6 +2,7 @@ using Brineria.UI;
 using Brineria.UI.uGUI;
 using BRARIMEX.Extensions;
 using BRARIMEX.Reactive;
+using BRARIMEX;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {

@@ -76,7 +76,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar
             } else {
                 // force makes the tab re-emit its selection even when it is already selected, so
                 // the item list is refilled.
-                this.view.SelectTab(selectedTab, forse:true);
+                this.view.SelectTab(selectedTab, force:true);
             }
 
             UpdateObsidianCounter();

@@ -84,7 +84,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Chests
                     }
                 };
             
-                Queue.Enqueue(dummy);
+                WindowSystem.Mono.Queue.Enqueue(dummy);
             
                 // Completes the placeholder first so the queue can move on, then closes this
                 // window if no unopened chest is left.

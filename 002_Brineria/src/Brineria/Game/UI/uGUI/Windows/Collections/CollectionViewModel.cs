@@ -59,7 +59,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
 
             var reward = DynamicArray<GameEntityTransfer>.Lazy.Get();
 
-            var source = collectionType == CollectionType.Type_Pet ? this.petCollections : this.tuiCollections;
+            var source = collectionType == CollectionType.Pets ? this.petCollections : this.tuiCollections;
             foreach(var entity in source)
             {
                 if(entity == null)

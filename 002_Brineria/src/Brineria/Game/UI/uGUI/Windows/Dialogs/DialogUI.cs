@@ -128,7 +128,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 
 			// Assist dialogs that focus a building reveal character widgets; if focusing yields no
 			// handler they are hidden again.
-			if (data.dialog.ShowAssist && curSpeach.focusTarget.type == FocusType.Building) {
+			if (data.dialog.ShowAssist && curSpeach.focusTarget.type == GameEntity.CONSTRUCTION) {
 				this.notVisibleCharWidgets.IsActive = false;
 			}
 

@@ -3,6 +3,7 @@ using Brineria.UI.uGUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Brineria.MVCS;
 using UnityTools = BRARIMEX.Utility.UnityTools;
 
 namespace Brineria.Game.UI.uGUI.Windows.Store

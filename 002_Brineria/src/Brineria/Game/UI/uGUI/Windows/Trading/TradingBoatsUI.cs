@@ -174,10 +174,10 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading
 
             for (int i = 0; i < count; i++)
             {
-                // Only the slot right after the active ones is marked inactive, and it stands for
+                // Only the slot right after the active ones is marked AddNew, and it stands for
                 // the slot that can be bought.
                 bool needActivateSlot = i == activeBoatsCount;
-                itemsData.Add(needActivateSlot ? SlotItemView.States.Inactive : SlotItemView.States.Activated);
+                itemsData.Add(needActivateSlot ? SlotItemView.States.AddNew : SlotItemView.States.Active);
             }
 
             _.Slots.SetData(itemsData);

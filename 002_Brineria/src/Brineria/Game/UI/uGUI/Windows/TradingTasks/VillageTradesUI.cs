@@ -19,6 +19,7 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
     using BRARIMEX.Extensions;
     using UnityEngine;
     using System.Collections.Generic;
+    using BRARIMEX.Serialization;
 
     /// <summary>
     /// Village trade task window; it tracks the selection and a queue lock held while the sale

@@ -27,9 +27,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World
             base.OnInitialize();
 
             view.Dispatcher.Subscribe(UIEvents.CLOSE).ToAction(CloseClickHandler);
-            view.Dispatcher.Tie<SaleItemVO>(WorldMarketUIView.PlayerSaleSelected, PlayerSaleSelectedHandler);
-            view.Dispatcher.Tie<SaleItemVO>(WorldMarketUIView.SaleItemSelected, SaleItemSelectedHandler);
-            view.Dispatcher.Subscribe(WorldMarketUIView.GO_TO_PLAYER).ToAction(GoToPlayerHandler);
+            view.Dispatcher.Tie<SaleItemVO>(WorldMarketEvent.PLAYER_SALE_SELECTED, PlayerSaleSelectedHandler);
+            view.Dispatcher.Tie<SaleItemVO>(WorldMarketEvent.SALE_ITEM_SELECTED, SaleItemSelectedHandler);
+            view.Dispatcher.Subscribe(WorldMarketEvent.GO_TO_PLAYER).ToAction(GoToPlayerHandler);
         }
 
         protected override void OnOpened()
@@ -82,7 +82,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World
         }
         private void SaleItemSelectedHandler(SaleItemVO selectedItem)
         {
-            Context.app.Dispatcher.Emit(new DoCompleteWorldTradeEvent { trade = selectedItem.playerTrade });
+            Context.app.Emit(new DoCompleteWorldTradeEvent { trade = selectedItem.playerTrade });
         }
         private void CloseClickHandler()
         {

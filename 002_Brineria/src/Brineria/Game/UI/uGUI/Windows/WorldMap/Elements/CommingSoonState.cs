@@ -52,7 +52,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements {
       // current level.
       var playerLevel = GameData.DynamicConfig.locks.levelCup;
 
-      var targetLevel = mapData.unlockLevel;
+      var targetLevel = mapData.lockLevel;
       // An unlock level above the cap cannot be reached yet, so the popup shows Coming soon
       // instead of a level requirement.
       var isAutoUnlocked = targetLevel > playerLevel;
