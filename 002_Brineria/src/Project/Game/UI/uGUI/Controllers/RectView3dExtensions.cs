@@ -24,7 +24,7 @@ namespace Project.Game.UI.uGUI.Controllers
         /// </summary>
         /// <param name="profId">id profа</param>
         /// <param name="animations"> список, в порядке убывания приоритета, анимаций</param>
-        public static string GetKey(int profId, string[] animations)
+        public static string GetKey(this int profId, string[] animations)
         {
             // Example: prof 7 with reactions "wave", "idle" gives "7_wave-idle"; null reactions
             // give "7_".

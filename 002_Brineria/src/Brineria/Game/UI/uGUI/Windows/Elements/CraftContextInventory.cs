@@ -58,7 +58,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
             var size = defaultSize;
             // Width is twice the container's preferred size; for example a preferred size of 120
             // gives a width of 240.
-            size.x = @_.ItemsContainer.GetPreferredSize() * 2f;
+            size.x = @_.ItemsContainer.GetPreferredSize(0) * 2f;
             RectTransform.SetLocalSize(size);
 
             ResetScroll();

@@ -21,6 +21,7 @@ using BRARIMEX.Collections;
 using BRARIMEX.Utility;
 using UnityEngine;
 using System.Collections.Generic;
+using Promises;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	//===============================================//
@@ -594,13 +595,13 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 				case EventTriggerType.BeginDrag: {
 					// Keeps the grab point under the pointer, so the icon does not jump so that
 					// its centre sits on the touch.
-					pointerOffset = source.PointerData.position - BRARIMEX.Utility.uGUITools.GetScreenPosition(rt, true);
+					pointerOffset = source.PointerData.position - (Vector2)BRARIMEX.Utility.uGUITools.GetScreenPosition(rt, true);
 					freeMove = false;
 					}
 					break;
 
 				case EventTriggerType.Drag: {
-					var initialPosition = BRARIMEX.Utility.uGUITools.GetScreenPosition(rt, true);
+					var initialPosition = (Vector2)BRARIMEX.Utility.uGUITools.GetScreenPosition(rt, true);
 					var screenPosition = source.PointerData.position - pointerOffset;
 					var delta = screenPosition - initialPosition;
 

@@ -81,7 +81,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
             Vector2 size = this.defaultSize;
             // Only the width follows the content; the height keeps the size captured at
             // initialisation.
-            size.x = uGUITools.GetPreferredSize(this.@_.ItemsContainer, LayoutDirection.Horizontal, 0f);
+            size.x = uGUITools.GetPreferredSize(this.@_.ItemsContainer, 0, 0f);
             uGUITools.SetLocalSize(RectTransform, size);
             ResetScroll(true);
         }

@@ -555,7 +555,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 				{
 					harvestGesture = new HarvestGesture();
 				}
-				harvestGesture.Start(allBuildings, iconPositionRef, iconSpriteRef.Value);
+				harvestGesture.Start(allBuildings, LiveValue.Convert<Vector2, Vector3>(iconPositionRef, pos => pos), iconSpriteRef.Value);
             }
             else
             {

@@ -11,6 +11,7 @@ using BRARIMEX.Reactive;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Brineria.Game.UI.Symbols;
+using BRARIMEX.Utility;
 
 
 

@@ -58,11 +58,11 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
             uGUIEventListener.Get(this);
             // Buying is announced as WORKER_BUY_EVENT with this entry as source; the handler is
             // expected to act on Data.WorkerID.
-            _.BuyButton.GetGameObject().EventListener().TrySubscribe(Brineria.UI.uGUI.uGUIEventListener.CLICK_EVENT, this.OnBuyClick);
+            uGUIEventListener.Get(_.BuyButton.GetGameObject()).TrySubscribe(Brineria.UI.uGUI.uGUIEventListener.CLICK_EVENT, this.OnBuyClick);
             // Clicks on the plus button and icon bubble up to this entry's listener instead of
             // stopping there.
-            _.PlusButton.EventListener().EventRoute = EventRouting.Bubble;
-            _.ActiveIcon.gameObject.EventListener().EventRoute = EventRouting.Bubble;
+            uGUIEventListener.Get(_.PlusButton).EventRoute = EventRouting.Bubble;
+            uGUIEventListener.Get(_.ActiveIcon.gameObject).EventRoute = EventRouting.Bubble;
 
             this.iconStyle.Root = _.ActiveIcon;
 

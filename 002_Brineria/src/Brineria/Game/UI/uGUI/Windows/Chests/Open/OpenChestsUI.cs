@@ -195,7 +195,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Chests.Open
             // Cancel the pending reveal first so it cannot fire on a released view.
             PromiseHelpers.RejectClear(showRewardPromice);
             base.ReleaseResources();
-            this._.Chest3D.NextAsset(ResourceSystem.AssetUri.Empty);
+            this._.Chest3D.NextAsset(Brineria.ResourceSystem.AssetUri.Empty);
             this._.Chest3D.CleanView();
 
             foreach (var itemView in this._.RewardsDataGroup.itemViews)

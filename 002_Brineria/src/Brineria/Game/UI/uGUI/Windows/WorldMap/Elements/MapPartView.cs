@@ -53,7 +53,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements
 							return true;
 					}
 					return false;
-				}, ignoreCompleted: false, ignoreRewarded: false );
+				}, lookInCompleteQuests: true, lookInCompleteTasks: true );
 		}
 
 		protected void LateUpdate()
