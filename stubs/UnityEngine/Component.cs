@@ -48,6 +48,8 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
 		public Component GetComponentInParent(Type t) { return m_GameObject.GetComponentInParent(t); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+		public Component GetComponentInParent(Type t, bool includeInactive) { return m_GameObject.GetComponentInParent(t, includeInactive); }
+		public T GetComponentInParent<T>(bool includeInactive) { return m_GameObject.GetComponentInParent<T>(includeInactive); }
 		public Component[] GetComponentsInParent(Type t) { return m_GameObject.GetComponentsInParent(t); }
 		public Component[] GetComponentsInParent(Type t, bool includeInactive) { return m_GameObject.GetComponentsInParent(t, includeInactive); }
 		public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(); }

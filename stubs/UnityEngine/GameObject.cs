@@ -235,9 +235,20 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 
+		public Component GetComponentInParent(Type type, bool includeInactive)
+		{
+			Component[] all = GetComponentsInParent(type, includeInactive);
+			return all.Length > 0 ? all[0] : null;
+		}
+
 		public T GetComponentInParent<T>()
 		{
-			T[] all = GetComponentsInParent<T>(false);
+			return GetComponentInParent<T>(false);
+		}
+
+		public T GetComponentInParent<T>(bool includeInactive)
+		{
+			T[] all = GetComponentsInParent<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
