@@ -62,7 +62,7 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool GetEnabled(Behaviour behaviour)
+		public static bool GetEnabled(this Behaviour behaviour)
 		{
 			return behaviour && behaviour.enabled;
 		}
@@ -91,6 +91,21 @@ namespace BRARIMEX.Utility
 		public static RectTransform TryRectTransform(this Component component)
 		{
 			return TryTransform(component) as RectTransform;
+		}
+
+		public static Transform TryRootTransform(this Component component)
+		{
+			return component ? component.transform.root : null;
+		}
+
+		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
+		{
+			gameObject.layer = layer;
+			if (!recursive)
+				return;
+
+			foreach (Transform child in gameObject.transform)
+				SetLayer(child.gameObject, layer, true);
 		}
 
 		public static RectTransform RectTransform(this GameObject gameObject)
@@ -141,6 +156,16 @@ namespace BRARIMEX.Utility
 		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
+		}
+
+		public static Component GetComponentQuick(this GameObject gameObject, Type type)
+		{
+			return gameObject ? gameObject.GetComponent(type) : null;
+		}
+
+		public static T GetComponentQuick<T>(this GameObject gameObject) where T : class
+		{
+			return GetComponentQuick(gameObject, typeof(T)) as T;
 		}
 
 		/// <summary>
