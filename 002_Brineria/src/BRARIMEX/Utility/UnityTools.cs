@@ -138,12 +138,12 @@ namespace BRARIMEX.Utility
 			return component ? component.GetComponent(typeof(T)) as T : null;
 		}
 
-		public static T TryGetComponent<T>(GameObject gameObject) where T : class
+		public static T TryGetComponent<T>(this GameObject gameObject) where T : class
 		{
 			return TryComponent<T>(gameObject);
 		}
 
-		public static T TryGetComponent<T>(Component component) where T : class
+		public static T TryGetComponent<T>(this Component component) where T : class
 		{
 			return TryComponent<T>(component);
 		}
@@ -285,7 +285,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// Runs action on each child, and with recursive on every transform below.
 		/// </summary>
-		public static void ForEach(Transform transform, Action<Transform> action, bool recursive = false)
+		public static void ForEach(this Transform transform, Action<Transform> action, bool recursive = false)
 		{
 			for (int i = 0; i < transform.childCount; i++)
 			{
@@ -319,6 +319,21 @@ namespace BRARIMEX.Utility
 			}
 
 			return null;
+		}
+
+		public static Transform GetByName(this Transform root, string name, bool recursive = true)
+		{
+			if (!recursive)
+			{
+				for (int i = 0; i < root.childCount; i++)
+				{
+					var child = root.GetChild(i);
+					if (child.name == name)
+						return child;
+				}
+				return null;
+			}
+			return FindByMatch(root, t => t.name == name);
 		}
 
 		public static List<Transform> FindMany(this Transform root, Predicate<Transform> match)

@@ -1,5 +1,6 @@
 using Brineria.Game.UI.Data;
 using Brineria.UI;
+using Brineria.Game.UI.Data;
 
 namespace Brineria.Game.UI
 {
