@@ -37,7 +37,6 @@ namespace UnityEngine
 		public void GetComponents(Type type, List<Component> results) { m_GameObject.GetComponents(type, results); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
-		public void GetComponents(Type type, List<Component> results) { m_GameObject.GetComponents(type, results); }
 		public Component GetComponentInChildren(Type t) { return m_GameObject.GetComponentInChildren(t); }
 		public Component GetComponentInChildren(Type t, bool includeInactive) { return m_GameObject.GetComponentInChildren(t, includeInactive); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }

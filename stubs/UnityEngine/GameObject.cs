@@ -178,12 +178,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void GetComponents(Type type, List<Component> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents(type));
-		}
-
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
