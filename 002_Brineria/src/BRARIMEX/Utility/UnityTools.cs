@@ -48,6 +48,11 @@ namespace BRARIMEX.Utility
 			return gameObject && gameObject.activeSelf;
 		}
 
+		public static bool Active(this GameObject gameObject)
+		{
+			return GetActive(gameObject);
+		}
+
 		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
@@ -258,7 +263,7 @@ namespace BRARIMEX.Utility
 			return Object.Instantiate(source, parent ? parent.transform : null, false);
 		}
 
-		public static void AttachTo(Transform child, Transform parent, bool worldPositionStays)
+		public static void AttachTo(this Transform child, Transform parent, bool worldPositionStays = true)
 		{
 			if (child)
 				child.SetParent(parent, worldPositionStays);
