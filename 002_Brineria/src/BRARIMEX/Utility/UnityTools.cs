@@ -98,16 +98,6 @@ namespace BRARIMEX.Utility
 			return TryTransform(component) as RectTransform;
 		}
 
-		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
-		{
-			gameObject.layer = layer;
-			if (!recursive)
-				return;
-
-			foreach (Transform child in gameObject.transform)
-				SetLayer(child.gameObject, layer, true);
-		}
-
 		public static RectTransform RectTransform(this GameObject gameObject)
 		{
 			return gameObject.transform as RectTransform;
