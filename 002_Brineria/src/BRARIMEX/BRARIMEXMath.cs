@@ -162,7 +162,7 @@ namespace BRARIMEX
 			return Approximately(a, b, Epsilon);
 		}
 
-		public static bool Approximately(float a, float b, float epsilon)
+		public static bool Approximately(this float a, float b, float epsilon)
 		{
 			return Abs(a - b) <= epsilon;
 		}

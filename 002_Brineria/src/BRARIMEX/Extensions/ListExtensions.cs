@@ -73,6 +73,31 @@ namespace BRARIMEX.Extensions
 			return list;
 		}
 
+		/// <summary>
+		/// Adds the item when there is a list; gives the list back.
+		/// </summary>
+		public static IList<T> TryAdd<T>(this IList<T> list, T item)
+		{
+			if (list != null)
+				list.Add(item);
+			return list;
+		}
+
+		/// <summary>
+		/// The index of the first item that matches; -1 when none does or the list is null.
+		/// </summary>
+		public static int IndexOf<T>(this IList<T> list, Func<T, bool> match)
+		{
+			if (list == null)
+				return -1;
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (match(list[i]))
+					return i;
+			}
+			return -1;
+		}
+
 		public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
 		{
 			if (items == null)

@@ -146,7 +146,7 @@ namespace Brineria.Game
 				BoxCollider boxCollider = this.uiColliders[i];
 				if (!(boxCollider == null))
 				{
-					Vector3 vector = boxCollider.bounds.NearPoint(point);
+					Vector3 vector = boxCollider.bounds.ClosestPoint(point);
 					float num2 = Vector3.SqrMagnitude(vector - point);
 					if (num2 < num)
 					{

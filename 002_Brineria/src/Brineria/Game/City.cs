@@ -353,13 +353,12 @@ namespace Brineria.Game
         Environment,
     }
 
-    /// <summary>
-    /// The only member is 0x1, so a default value (0) names no member.
-    /// </summary>
     [Flags]
     public enum GameHoverType : byte
     {
+        None = 0x0,
         CreatureWorkClock = 0x1,    // 角色头上的休息时钟
+        Miniatures = CreatureWorkClock,
     }
 
     /// <summary>

@@ -807,7 +807,7 @@ namespace Brineria.Game
                 List<ModulePointEntity> mEntityPoints = mEntity.Points;
                 // Once a module has any contract point bound to decorId, its unbound contract
                 // points are no longer cloned. This lets repeated calls reuse the same points.
-                var hasExistingDecorContract = mEntityPoints.Any((it) => it.IsContractDecor && it.refId == decorId);
+                var hasExistingDecorContract = ListUtils.Any(mEntityPoints, (it) => it.IsContractDecor && it.refId == decorId);
                 newPoints.Clear();
 
                 for (var j = 0; j < mEntityPoints.Count; j++)

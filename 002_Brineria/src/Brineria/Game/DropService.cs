@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Brineria.Game.AI;
 using Brineria.Game.UI;
 using BRARIMEX.Collections;
+using BRARIMEX.Extensions;
 using UnityEngine;
 
 namespace Brineria.Game

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BRARIMEX;
 using System.Xml.Linq;
 using Brineria.Game.AI;
 using UnityEngine;

@@ -36,9 +36,9 @@ namespace Brineria.Game
 		
 		public void Initialize()
 		{
-            EventDispatcherExtensions.Tie(Context.Game, PlayerChestEvent.LAUNCHED, ChestLaunched);
+            EventDispatcherExtensions.Tie<PlayerChestEvent>(Context.Game, PlayerChestEvent.LAUNCHED, ChestLaunched);
             EventTemplateExtensions.Tie(Context.Game, PlayerChest.OPEN, OnChestOpen);
-            EventDispatcherExtensions.Tie(Context.Game, PlayerChestEvent.DEPOSITED, ChestDeposited);
+            EventDispatcherExtensions.Tie<PlayerChestEvent>(Context.Game, PlayerChestEvent.DEPOSITED, ChestDeposited);
         }
 
         /// <summary>

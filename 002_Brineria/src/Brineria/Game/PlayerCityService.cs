@@ -1,3 +1,4 @@
+using System;
 using CityBuilder;
 using CityBuilder.Buildings.Data;
 using Brineria.Game.Events;

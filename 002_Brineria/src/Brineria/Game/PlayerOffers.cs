@@ -1,5 +1,6 @@
 using Brineria;
 using Brineria.Game.Commands;
+using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 

@@ -21,8 +21,8 @@ namespace Brineria.Game
 
 		public ProfController()
 		{
-			Route<int>(ProfEvent.INTERACT, InteractWithProf);
-			Route<int>(ProfEvent.STOP_INTERACT, HideProfBubble);
+			this.Route<int>(ProfEvent.INTERACT, InteractWithProf);
+			this.Route<int>(ProfEvent.STOP_INTERACT, HideProfBubble);
 		}
 
 		static ProfController()

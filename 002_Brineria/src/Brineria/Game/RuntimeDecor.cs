@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brineria.Game.Config;
+using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;

@@ -110,7 +110,7 @@ namespace Brineria.Game
 
 		public void SetUserYears(int years)
 		{
-			Debug.Log("SwrveService::SetUserYears => years = " + years);
+			UnityEngine.Debug.Log("SwrveService::SetUserYears => years = " + years);
 		}
 
 		public void OnNotificationReceived(Dictionary<string, object> notificationJson)
