@@ -34,7 +34,7 @@ public static class BuildingHelper
         }
     }
 
-    public static PlacableRotation FromWorld(Vector3 rotation) {
+    public static PlacableRotation FromWorld(this Vector3 rotation) {
         // A pooled temporary list, returned below once the result has been read.
         var positions = DynamicArray<Vector3?>.Lazy.Get();
             

@@ -253,6 +253,14 @@ namespace BRARIMEX.Utility
 			return Object.Instantiate(source, parent ? parent.transform : null, false);
 		}
 
+		public static GameObject CloneTo(this GameObject source, Transform parent)
+		{
+			if (!source)
+				return null;
+
+			return Object.Instantiate(source, parent, false);
+		}
+
 		public static void AttachTo(this Transform child, Transform parent, bool worldPositionStays = true)
 		{
 			if (child)

@@ -23,7 +23,7 @@ namespace Brineria.Game
         {
             // Resolved lazily from the app container on first access, then cached for the lifetime
             // of the static field.
-            get { return mono ?? (mono = Domain.App.Get<BuffsService>()); }
+            get { return mono ?? (mono = Domain.App.GetObject<BuffsService>()); }
         }
 
         public DynamicArray<RuntimeBuff> Buffs = new DynamicArray<RuntimeBuff>();

@@ -281,16 +281,16 @@ namespace Brineria.Game
 
                             if( decorState == null ) continue;
                             // A state that matches the saved state is kept only with the
-                            // CurrentState flag. Every other state needs OtherStates. With neither
+                            // InActiveState flag. Every other state needs NotInActiveState. With neither
                             // flag set, no decor state is returned.
                             if( decorSave.state == decorState.index )
                             {
-                                if( ( filter.decorFlags & DecorFlags.CurrentState ) != DecorFlags.CurrentState )
+                                if( ( filter.decorFlags & DecorFlags.InActiveState ) != DecorFlags.InActiveState )
                                     continue;
                             }
                             else
                             {
-                                if( ( filter.decorFlags & DecorFlags.OtherStates ) != DecorFlags.OtherStates )
+                                if( ( filter.decorFlags & DecorFlags.NotInActiveState ) != DecorFlags.NotInActiveState )
                                     continue;
                             }
 

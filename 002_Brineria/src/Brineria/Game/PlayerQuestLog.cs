@@ -525,7 +525,7 @@ namespace Brineria.Game
             {
                 switch (cityObjective.Action)
                 {
-                    case CityAction.Unlock:
+                    case CityAction.OpenTerritory:
                         var country = this.player.country.GetDefaultCity();
                         return country.IsTerritoryUnlocked(cityObjective.Entity.ID);
                     default:

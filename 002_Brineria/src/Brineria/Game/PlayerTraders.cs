@@ -144,7 +144,7 @@ namespace Brineria.Game
 
 		public int UnlockedPortsCount(int cityId) {
 			DynamicArray<IPlacingBuilding> arr = DynamicArray<IPlacingBuilding>.Lazy.Get ();
-			BuildingManager.GetUnlockedPlacing (ConstructionInfoLayout.LayoutType.TradeAccepter, arr, cityId, 0);
+			BuildingManager.GetUnlockedPlacing (ConstructionInfoLayout.LayoutType.TradePort, arr, cityId, 0);
 			int unlockedCount = arr.size; 
 			DynamicArray<IPlacingBuilding>.Lazy.Return (ref arr);
 
@@ -162,7 +162,7 @@ namespace Brineria.Game
 
 			DynamicArray<IPlacingBuilding> arrBuildings = DynamicArray<IPlacingBuilding>.Lazy.Get();
 			// City ID 0 here, unlike UnlockedPortsCount which passes the given city.
-			BuildingManager.GetUnlockedPlacing (ConstructionInfoLayout.LayoutType.TradeAccepter, arrBuildings, 0, 0);
+			BuildingManager.GetUnlockedPlacing (ConstructionInfoLayout.LayoutType.TradePort, arrBuildings, 0, 0);
 
 			HashSet<IPlacingBuilding> bufferBuildings = HashSetPool<IPlacingBuilding>.Lazy.Get();
 			for (int i = 0; i < arrBuildings.size; i++) {

@@ -49,7 +49,7 @@ namespace Brineria.Game
                 // used.
                 playerID = entity.ID > 0 ? entity.ID : service.PlayerService.Player.ID;
 
-                actionRef = Context.Game.Tie<Player>(global::Player.LEVEL_UP, OnLevelUp);
+                actionRef = Context.Game.Tie<Player>(Brineria.Game.Player.LEVEL_UP, OnLevelUp);
             }
 
             void OnLevelUp(Player player) => Update(player);

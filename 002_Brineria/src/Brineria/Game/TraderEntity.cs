@@ -19,5 +19,43 @@ namespace Brineria.Game
 		{
 			get { return GameData.Items.GetByID(profID); }
 		}
+
+		public TraderLocationEntity GetLocationByID(int id)
+		{
+			if (locations == null) return null;
+			for (int i = 0; i < locations.size; i++)
+			{
+				var location = locations[i];
+				if (location != null && location.ID == id) return location;
+			}
+			return null;
+		}
+
+		public TraderTradeEntity GetTradeByID(int id)
+		{
+			if (trades == null) return null;
+			for (int i = 0; i < trades.size; i++)
+			{
+				var trade = trades[i];
+				if (trade != null && trade.ID == id) return trade;
+			}
+			return null;
+		}
+
+		public TraderLocationEntity LocationInCity(int cityID)
+		{
+			if (locations == null) return null;
+			for (int i = 0; i < locations.size; i++)
+			{
+				var location = locations[i];
+				if (location != null && location.cityID == cityID) return location;
+			}
+			return null;
+		}
+
+		public bool IsLocatedInCity(int cityID)
+		{
+			return LocationInCity(cityID) != null;
+		}
 	}
 }

@@ -13,5 +13,13 @@ namespace Brineria.Game
 		public RangeInt32 cooldownTime;
 
 		public int ID { get; set; }
+
+		/// <summary>
+		/// A city with no visit time is the trader's home: it never leaves it.
+		/// </summary>
+		public bool LivesHere
+		{
+			get { return visitTime.IsEmpty; }
+		}
 	}
 }

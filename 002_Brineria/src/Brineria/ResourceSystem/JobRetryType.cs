@@ -6,6 +6,7 @@ namespace Brineria.ResourceSystem
     /// </summary>
     public enum JobRetryType : byte
     {
+        Default = 0,
         Instantly = 1,
         Now = 16 + 0,
         NowAsync = 128 + 16,
