@@ -34,7 +34,7 @@ namespace Brineria.Game
 			info.indexRaw = pieces.GetByIndex(2);
 			if (!info.indexRaw.IsEmpty)
 			{
-				int.TryParse(info.indexRaw, out info.index);
+				int.TryParse(info.indexRaw.AsText(), out info.index);
 			}
 			
 			ListPool<TextPiece>.Lazy.Return(pieces);

@@ -55,7 +55,7 @@ namespace Brineria.Game
 		/// </summary>
 		protected IEnumerable<ItemFinderEntry> Process(int itemID)
 		{
-			PlayerCityEntity playerCity = this.player.City;
+			PlayerCityEntity playerCity = this.player.City.Entity;
 
 			// сначала перебираем все сделанные постройки
 			foreach (PlayerBuilding playerBuilding in playerCity.GetBuildings())
@@ -68,9 +68,9 @@ namespace Brineria.Game
 				}
 
 				// перебираем награды постройки
-				foreach (DropEntity drop in playerBuilding.Drops)
+				foreach (DropEntity drop in building.Drop)
 				{
-					if (drop.Item != itemID)
+					if (drop.ItemID != itemID)
 					{
 						continue;
 					}
@@ -99,9 +99,9 @@ namespace Brineria.Game
 					continue;
 				}
 
-				foreach (DropEntity drop in building.Drops)
+				foreach (DropEntity drop in building.Drop)
 				{
-					if (drop.Item != itemID)
+					if (drop.ItemID != itemID)
 					{
 						continue;
 					}

@@ -12,5 +12,12 @@ namespace Brineria.Game
 		public BuildingEntity building;
 		public DropEntity action;
 		public long eventPrice;
+		public Type entryType;
+
+		public enum Type
+		{
+			PlayerBuilding,
+			List,
+		}
 	}
 }

@@ -111,7 +111,7 @@ namespace Brineria.Game
                 var behaviour = pc.Behaviour;
                 // Matches the active challenge whose assigned professional is this trader;
                 // OceanFest is the fallback for no player, no challenges or no match.
-                if(behaviour != null && behaviour.GetAssignedProf() == prof.model){
+                if(behaviour != null && behaviour.GetAssignedProf(false) == prof.model){
 
                     return pc.Type;
                 }

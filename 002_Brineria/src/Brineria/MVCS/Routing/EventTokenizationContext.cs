@@ -27,7 +27,7 @@ namespace Brineria.MVCS.Routing
         /// Creates the per-event context lazily. Once created, it is reused for every later
         /// registration under that ID.
         /// </summary>
-        public TokenizationContext RequireEventContext(EventID eventID)
+        public TokenizationContext RequireEventContext(EventID eventID = default(EventID))
         {
             if (eventHooks == null)
             {
