@@ -121,7 +121,7 @@ namespace Brineria.Game.Config
         public NameGameObject GetPrefab(string prefab)
         {
             // Exact-name match. Returns null when the name is absent.
-            return prefabs.TryFind(x => string.Equals(x.name, prefab), null);
+            return prefabs.TryFind(x => string.Equals(x.name, prefab));
         }
 
         public static string GetHoverObjectName(HoverType hoverType)

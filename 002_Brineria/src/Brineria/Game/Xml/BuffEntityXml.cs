@@ -37,7 +37,7 @@ namespace Brineria.Game.Xml {
       {
         ID = xml.Attribute(xId).AsInt() ?? 0,
         Name = (string)xml.Attribute(xName) ?? string.Empty,
-        tags = ObjectWithTags.Parse((string)xml.Attribute(xTags)),
+        tags = ObjectWithTags.Parse((string)xml.Attribute(xTags), ' '),
         Type = (BuffType)(xml.Attribute(xType).AsInt() ?? 0),
         uiTrigger = (BuffState)(xml.Attribute(xUITrigger).AsInt() ?? 0),
         hintValue = (string)xml.Attribute(xHintValue) ?? string.Empty,

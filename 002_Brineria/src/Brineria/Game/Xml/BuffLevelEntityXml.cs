@@ -21,7 +21,7 @@ namespace Brineria.Game.Xml {
           probability = xml.Attribute("probability").AsFloat() ?? 0f,
           value = xml.Attribute("value").AsFloat() ?? 0f,
         },
-        Tags = ObjectWithTags.Parse((string) xml.Attribute("tags"))
+        Tags = ObjectWithTags.Parse((string) xml.Attribute("tags"), ' ')
       };
 
       return entity;

@@ -68,8 +68,8 @@ namespace Brineria.Game.Xml
 				}
 				// Random rewards ("Item") are added before fixed ones ("RewardItem"), so the fixed
 				// ones always come after them in chest.reward.
-				chest.reward.AddRange(RandomItemChestRewardXml.Default.ToDynamicArray(xRewards));
-				chest.reward.AddRange(ItemChestRewardXml.Default.ToDynamicArray(xRewards));
+				chest.reward.AddRange((System.Collections.ICollection)RandomItemChestRewardXml.Default.ToDynamicArray(xRewards));
+				chest.reward.AddRange((System.Collections.ICollection)ItemChestRewardXml.Default.ToDynamicArray(xRewards));
 				chest.visibleReward = visibleRewardXml.ToDynamicArray(xRewards) ?? new DynamicArray<GameEntityCount>();
 			}
 			return chest;

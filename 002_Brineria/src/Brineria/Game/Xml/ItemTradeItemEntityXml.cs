@@ -117,7 +117,7 @@ namespace Brineria.Game.Xml
                 result.type = type;
             }
             // Only the first PriceItem child is used.
-            result.priceItem = priceItemConverter.ToFirstObject(xml);
+            result.priceItem = new GameEntityCount(priceItemConverter.ToFirstObject(xml));
 
             // Item ids are separated by ';', not ','; tokens that are not integers are dropped by
             // TryInt32.

@@ -123,7 +123,7 @@ namespace Brineria.Game.Xml
             j.generatorDescriptions = jobGeneratorXml.ToObjectList<JobGeneratorDescription>(xml);
             // Building types are stored as their integer values, not as names; TryConvert casts
             // any integer, including values outside the enum.
-            j.allowedBuildingTypes = ((string)xml.Attribute(AllowedBuildingTypes) ?? String.Empty).Split(',', TryConvert);
+            j.allowedBuildingTypes = ((string)xml.Attribute(AllowedBuildingTypes) ?? String.Empty).Split<BuildingClass>(',', TryConvert);
             // Tags are added to the existing tag list and separated by single spaces, matching the
             // space-joined form that ToXml writes.
             j.tags += (IList<string>)XmlFormat.Split((string)xml.Attribute(Tags) ?? String.Empty, ' ');

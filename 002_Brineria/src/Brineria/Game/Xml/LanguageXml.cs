@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Web;
 using Brineria.Xml;
 using UnityEngine;
 

@@ -51,7 +51,7 @@ namespace Brineria.Game.Xml
 
 			// "model_id" holds a space-separated list of integers. Tokens that fail int.TryParse
 			// are passed to the split helper together with the parse result.
-			text.outfitBases = XmlFormat.Split((string)xml.Attribute(XOutfitBases) ?? string.Empty, this.TagDelimiter, int.TryParse);
+			text.outfitBases = XmlFormat.Split<int>((string)xml.Attribute(XOutfitBases) ?? string.Empty, this.TagDelimiter, int.TryParse);
 			return text;
 		}
 

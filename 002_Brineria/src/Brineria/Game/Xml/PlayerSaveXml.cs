@@ -483,9 +483,8 @@ namespace Brineria.Game.Xml
 				var stats = statisticsPackXml.ToFirstObject(root);
 				if (stats != null)
 				{
-					// All statistics are written, but on load only the serializable persistent set
-					// receives the copied values.
-					BRARIMEX.Serialization.PackUtils.CopyTo(stats, save.player.stats.Persistent(serializableOnly: true));
+					// All statistics are written, and on load they are copied into the persistent scope.
+					BRARIMEX.Serialization.PackUtils.CopyTo(stats, save.player.stats.Persistent(true));
 				}
 				
 				//Player Vault
@@ -681,7 +680,7 @@ namespace Brineria.Game.Xml
 				var statistics = player.stats;
 				if (statistics != null)
 				{
-					var pack = statistics.Persistent(serializableOnly: false);
+					var pack = statistics.Persistent(false);
 					xml.Add(statisticsPackXml.ToXml(pack));
 				}
 				xml.Add(playerABStatsXml.ToXml(value.ABStats));

@@ -61,7 +61,7 @@ namespace Brineria.Game.Xml
 			// Only buy="1" makes a buy trade; a missing attribute or any other value makes a sell
 			// trade.
 			entity.type = ((int?)xml.Attribute(xBuy) ?? 0) == 1 ? ItemTradeType.Buy : ItemTradeType.Sell;
-			entity.priceItem = priceItemConverter.ToFirstObject(xml);
+			entity.priceItem = new GameEntityCount(priceItemConverter.ToFirstObject(xml));
 			entity.levelRange = xml.Attribute(xLevelRange).AsInt() ?? 0;
 			entity.resourceTypeId = xml.Attribute(xResourceTypeId).AsInt() ?? 0;
 

@@ -25,7 +25,7 @@ namespace Brineria.Game.Xml
 		}
 
 		/// <summary>
-		/// A missing coordinate reads as -1, and a missing material reads as Dirt_Rocky.
+		/// A missing coordinate reads as -1, and a missing material reads as Dirt.
 		/// </summary>
 		public override RoadEntity ToObject(XElement xml)
 		{
@@ -34,7 +34,7 @@ namespace Brineria.Game.Xml
 				(int?)xml.Attribute(Meta.Y) ?? -1
 			)
 			{
-				MaterialType = (RoadMaterialType)((int?)xml.Attribute(Meta.Material)    ?? (int)RoadMaterialType.Dirt_Rocky)
+				MaterialType = (RoadMaterialType)((int?)xml.Attribute(Meta.Material)    ?? (int)RoadMaterialType.Dirt)
 			};
 		}
 

@@ -100,9 +100,9 @@ namespace Brineria.Game.Xml
 				(
 					ProbableRewardItem.Player
 					(
-						entityType: GameEntity.Money,
+						entity: GameEntity.Money,
 						count: moneyAttribute.Value,
-						announce: true
+						strict: true
 					)
 				);
 			}
@@ -114,9 +114,9 @@ namespace Brineria.Game.Xml
 				(
 					ProbableRewardItem.Player
 					(
-						entityType: GameEntity.Coins,
+						entity: GameEntity.Coins,
 						count: coinsAttribute.Value,
-						announce: true
+						strict: true
 					)
 				);
 			}
@@ -128,9 +128,9 @@ namespace Brineria.Game.Xml
 				(
 					ProbableRewardItem.Player
 					(
-						entityType: GameEntity.XP,
+						entity: GameEntity.XP,
 						count: xpAttribute.Value,
-						announce: true
+						strict: true
 					)
 				);
 			}
@@ -246,7 +246,7 @@ namespace Brineria.Game.Xml
 
 					// Only a player level condition is written as an attribute. Other player
 					// conditions, including city, go through the condition converter.
-					if (playerCondition.ConditionType == GameEntity.Level)
+					if (playerCondition.ConditionType == PlayerConditionType.Level)
 					{
 						element.Add(new XAttribute(xLevel, playerCondition.Value));
 						continue;

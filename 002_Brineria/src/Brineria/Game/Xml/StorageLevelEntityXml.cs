@@ -32,7 +32,7 @@ namespace Brineria.Game.Xml
 				xID = "item_id",
 				xType = "entity",
 				xCount = "count",
-				defaultType = (int)GameEntity.Item
+				defaultType = GameEntity.ITEM
 			};
 		}
 

@@ -250,7 +250,7 @@ namespace Brineria.Game.Xml
         /// Like Split, but each segment goes through tryConvert, and segments that fail to convert
         /// are dropped silently.
         /// </summary>
-        public static List<T> Split<T>(string value, char separator, TryConvert<string, T> tryConvert)
+        public static List<T> Split<T>(this string value, char separator, TryConvert<string, T> tryConvert)
         {
             if (string.IsNullOrEmpty(value))
                 return new List<T>(0);
@@ -422,7 +422,7 @@ namespace Brineria.Game.Xml
         /// Reads the status from the attribute "s" by default. A missing attribute passes null to
         /// EntityStatus.Parse.
         /// </summary>
-        public static EntityStatus ToEntityStatus(XElement xml, string attributeName = "s")
+        public static EntityStatus ToEntityStatus(this XElement xml, string attributeName = "s")
         {
             return EntityStatus.Parse((string)xml.Attribute(attributeName));
         }
