@@ -75,9 +75,9 @@ namespace BRARIMEX
 		}
 
 
-		public static void Initialize( Type type, Func<object> factory )
+		public static void Initialize( Type type, Func<object> req )
 		{
-			Factories[ type.GetHashCode() ] = new FactoryEntry( factory );
+			Factories[ type.GetHashCode() ] = new FactoryEntry( req );
 		}
 
 

@@ -47,7 +47,7 @@ namespace Brineria.Game.Commands
 
                     CityCondition cityCond = condition as CityCondition;
                     if (cityCond != null)
-                        if (cityCond.ConditionType == CityConditionType.Territory)
+                        if (cityCond.ConditionType == CityConditionType.TerritoryOpen)
                             if (cityCond.Satisfy(player) == false)
                                 if (cityLock.IsVoid)
                                 {

@@ -166,7 +166,7 @@ namespace Brineria.Game.Controllers
 			{
 				case GameTransferGenesis.Game:
 
-					this.Emit(GameSaveEvent.SAVE_INVOKE, GameSavePriority.Normal);
+					GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Normal);
 					break;
 
 				case GameTransferGenesis.Bank:
@@ -175,19 +175,19 @@ namespace Brineria.Game.Controllers
 
 					// Currency-bearing transfers request a High priority save; other genesis
 					// values request no save.
-					this.Emit(GameSaveEvent.SAVE_INVOKE, GameSavePriority.High);
+					GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.High);
 					break;
 			}
 		}
 
 		private void OnUnlockSlot()
 		{
-			this.Emit(GameSaveEvent.SAVE_INVOKE, GameSavePriority.High);
+			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.High);
 		}
 
 		private void OnForceContract(GameContract contract)
 		{
-			this.Emit(GameSaveEvent.SAVE_INVOKE, GameSavePriority.Normal);
+			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Normal);
 		}
 
 		private void OnBrokenSave(string save)
@@ -313,7 +313,7 @@ namespace Brineria.Game.Controllers
 
 				// The post runs on the next tick; the "Sending" state below is recorded first, so
 				// the result callbacks update that state.
-				Main.NextTick(doPostSave, new SavePostInfo(url, compressed));
+				Process.Main.NextTick(doPostSave, new SavePostInfo(url, compressed));
 				
 				var saveState = new NetworkSaveState("Sending", compressed.Length, data);
 				this.NotifyNetworkSaveState(saveState);

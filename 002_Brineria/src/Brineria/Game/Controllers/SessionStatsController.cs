@@ -64,7 +64,7 @@ namespace Brineria.Game.Controllers
             storage.stats.SubmitOverflow(products, price);
             DynamicArray<GameEntityCount>.Lazy.Return(ref products);
 
-            storage.Emit(StorageEvent.OVERFLOW, storage);
+            StorageEvent.OVERFLOW.Emit(storage);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BRARIMEX.Collections;
 using BRARIMEX.Serialization;
+using Brineria.MVCS;
 
 namespace Brineria.Game.Trades
 {
