@@ -83,7 +83,7 @@ namespace BRARIMEX
 			return changed;
 		}
 
-		public static float Clamp01(float value)
+		public static float Clamp01(this float value)
 		{
 			return Clamp(value, 0f, 1f);
 		}

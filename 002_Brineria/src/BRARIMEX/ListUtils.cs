@@ -41,5 +41,19 @@ namespace BRARIMEX
 			}
 			return false;
 		}
+
+		/// <summary>
+		/// The item at index clamped into the list's range; default(T) for a null or empty list.
+		/// </summary>
+		public static T GetClamped<T>(this IList<T> source, int index)
+		{
+			if (source == null || source.Count == 0)
+				return default(T);
+			if (index < 0)
+				index = 0;
+			else if (index >= source.Count)
+				index = source.Count - 1;
+			return source[index];
+		}
 	}
 }

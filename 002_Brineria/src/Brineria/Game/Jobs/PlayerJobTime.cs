@@ -1,5 +1,6 @@
 namespace Brineria.Game.Jobs {
     using System;
+    using BRARIMEX;
     using Game.Config;
     using UnityEngine;
     using Random = UnityEngine.Random;

@@ -514,7 +514,7 @@ namespace Brineria.Game.Trades
           // Fallback when no balance landed in range. Each slot is taken at no fewer than 1 unit.
           // If any item has tier above 0, tier-0 items are dropped. t is then the summed produce
           // time.
-          var needTier = slotItems.Any(it => it.item.TradeItem.item.Tier > 0);
+          var needTier = ListUtils.Any(slotItems, it => it.item.TradeItem.item.Tier > 0);
           // Try minimize by less tiered items
           t = 0;
           for (int pi = slotItems.size - 1; pi >= 0; --pi)
