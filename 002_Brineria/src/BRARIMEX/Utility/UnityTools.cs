@@ -13,13 +13,13 @@ namespace BRARIMEX.Utility
 	/// </summary>
 	public static partial class UnityTools
 	{
-		public static void Activate(GameObject gameObject, bool active)
+		public static void Activate(this GameObject gameObject, bool active)
 		{
 			if (gameObject && gameObject.activeSelf != active)
 				gameObject.SetActive(active);
 		}
 
-		public static void Activate(Component component, bool active)
+		public static void Activate(this Component component, bool active)
 		{
 			if (component)
 				Activate(component.gameObject, active);
@@ -28,7 +28,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// False when there is no object to change.
 		/// </summary>
-		public static bool TrySetActive(GameObject gameObject, bool active)
+		public static bool TrySetActive(this GameObject gameObject, bool active)
 		{
 			if (!gameObject)
 				return false;
@@ -38,7 +38,7 @@ namespace BRARIMEX.Utility
 			return true;
 		}
 
-		public static bool TrySetActive(Component component, bool active)
+		public static bool TrySetActive(this Component component, bool active)
 		{
 			return component && TrySetActive(component.gameObject, active);
 		}
@@ -48,7 +48,7 @@ namespace BRARIMEX.Utility
 			return gameObject && gameObject.activeSelf;
 		}
 
-		public static bool TryEnable(Behaviour behaviour, bool enabled)
+		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
 				return false;
@@ -128,12 +128,12 @@ namespace BRARIMEX.Utility
 			return TryComponent<T>(component);
 		}
 
-		public static Component GetComponentQuick(Component component, Type type)
+		public static Component GetComponentQuick(this Component component, Type type)
 		{
 			return component ? component.GetComponent(type) : null;
 		}
 
-		public static T GetComponentQuick<T>(Component component) where T : class
+		public static T GetComponentQuick<T>(this Component component) where T : class
 		{
 			return GetComponentQuick(component, typeof(T)) as T;
 		}
@@ -270,7 +270,7 @@ namespace BRARIMEX.Utility
 		/// <summary>
 		/// The first transform below root, level by level, that matches.
 		/// </summary>
-		public static Transform FindByMatch(Transform root, Predicate<Transform> match)
+		public static Transform FindByMatch(this Transform root, Predicate<Transform> match)
 		{
 			var queue = new Queue<Transform>();
 			queue.Enqueue(root);
