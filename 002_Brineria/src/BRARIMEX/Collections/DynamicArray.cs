@@ -563,6 +563,11 @@ namespace BRARIMEX.Collections
             this.size += length;
         }
 
+        public void AddRange(List<T> source)
+        {
+            this.AddRange( (ICollection<T>)source );
+        }
+
         public void AddRange(Array source)
         {
             var length = (source != null) ? source.Length : 0;

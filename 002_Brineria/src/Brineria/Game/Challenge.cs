@@ -28,7 +28,9 @@ namespace Brineria.Game
         Maui = 0,
         Tala = 1,
         Kakamora = 2,
-        OceanFest = 3
+        OceanFest = 3,
+        Daily = 4,
+        SpecialOrder = 5
     }
 
     /// <summary>

@@ -25,6 +25,8 @@ namespace Brineria.Game
 
 		public abstract void OnTaskCooldown(PlayerChallengeTask task);
 
+		public abstract void OnInitializeHandler();
+
 		public abstract void StopChallengeHandler();
 
 		public abstract void OnTimerExpired();

@@ -6,7 +6,7 @@ using Brineria.ResourceSystem;
 
 namespace Brineria.Game
 {
-	public interface IQuestEntity : ITableEntity<int>, IHaveTags
+	public interface IQuestEntity : ITableEntity<int>, IHaveTags, IHaveID
 	{
 		int ID { get; }
 		string Name { get; }

@@ -13,5 +13,10 @@ namespace Brineria.Game
 		public RangeInt32 cooldownTime;
 
 		public int ID { get; set; }
+
+		public CityMapEntity CityMapEntity
+		{
+			get { return GameData.Cities.GetByID(cityID); }
+		}
 	}
 }

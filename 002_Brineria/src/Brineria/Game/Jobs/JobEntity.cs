@@ -432,7 +432,7 @@ namespace Brineria.Game.Jobs {
         public InventoryCondition GetReceptCondition() {
             for (int i = 0; i < conditionEntities.Count; i++) {
                 var matCondition = conditionEntities[i] as InventoryCondition;
-                if (matCondition == null || matCondition.ConditionType != GameOperators.MORE_EQUAL)
+                if (matCondition == null || matCondition.ConditionType != InventoryConditionType.HasItem)
                     continue;
 
                 ItemEntity itemEntity;

@@ -113,7 +113,7 @@ namespace Brineria.Game.Trades
 					ChallengeStepConfig challengeStepConfig = challengeConfig.steps.array[i];
 					for (int j = 0; j < challengeStepConfig.reward.Count; j++)
 					{
-						ProbableRewardItem probableRewardItem = challengeStepConfig.reward[j];
+						GameEntityChance probableRewardItem = challengeStepConfig.reward[j];
 						if (probableRewardItem.entity == itemEntity)
 						{
 							type = challengeConfig.type;

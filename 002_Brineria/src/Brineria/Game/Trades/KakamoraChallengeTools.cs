@@ -32,7 +32,7 @@ namespace Brineria.Game.Trades
 		public void GenerateQuests ( PlayerChallenge challenge, int count, DynamicArray<ContentQuestEntity> buffer )
 		{
 			ChallengeTools challengeTools = ChallengeTools.Mono;
-			Brineria.Player player = challenge.Player;
+			Player player = challenge.Player;
 
 			// Returns a pooled array, so every exit path must hand it back with Lazy.Return.
 			DynamicArray<ChallengeTaskConfig> configs = challengeTools.GetAvailableTaskConfigs( player, challenge.Config, count );

@@ -43,7 +43,7 @@ namespace Brineria.Game.Trades
 		public void GenerateQuests ( PlayerChallenge challenge, int count, DynamicArray<ContentQuestEntity> buffer )
 		{
 			ChallengeTools challengeTools = ChallengeTools.Mono;
-			Brineria.Player player = challenge.Player;
+			Player player = challenge.Player;
 
 			DynamicArray<ChallengeTaskConfig> configs = challengeTools.GetAvailableTaskConfigs( player, challenge.Config, count );
 			if(configs.size <= 0)

@@ -4,7 +4,7 @@ namespace Brineria.Game.Trades
 	/// Emitted on the game context when a home trader's trade has come off its cooldown: the
 	/// cooldown contract is gone and the trade is offered again.
 	/// </summary>
-	public class PlayerHomeTraderTradeReadyEvent
+	public struct PlayerHomeTraderTradeReadyEvent
 	{
 		public PlayerTraderTrade trade;
 	}

@@ -157,8 +157,8 @@ namespace Brineria.Game.Trades
 					{
 						switch(cityObj.Action)
 						{
-							case  CityAction.Open:
-							requirements.OpenTerritories.AddUnique(cityObj.Entity.ID);
+							case  CityAction.OpenTerritory:
+							requirements.OpenTerritories.AddUnique(cityObj.Entity.ID, Int32Comparer.Default);
 							break;
 						}
 						continue;
