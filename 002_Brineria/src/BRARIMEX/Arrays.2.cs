@@ -104,7 +104,7 @@ namespace BRARIMEX
         /// Clears two parallel arrays that share one used length, then resets that shared length to
         /// 0.
         /// </summary>
-        public static void Clear(Array array1, Array array2, ref int size)
+        public static void Clear(this Array array1, Array array2, ref int size)
         {
             if (size > 0)
             {
@@ -361,6 +361,18 @@ namespace BRARIMEX
             size += count;
         }
         
+        public static void AddRange<T>(ref T[] array, ref int size, ICollection<T> items)
+        {
+            if (items == null) return;
+
+            int count = items.Count;
+            if (count < 1) return;
+
+            GrowPow2(ref array, size, size + count);
+            items.CopyTo(array, size);
+            size += count;
+        }
+
         /// <summary>
         /// items must hold at least count elements. Only that prefix is appended.
         /// </summary>

@@ -21,6 +21,8 @@ namespace Brineria
         None = 0,
         Move = 1,
         Rotate = 2,
+        All = Move | Rotate,
+        Any = All,
     }
 
     /// <summary>
@@ -64,6 +66,7 @@ namespace Brineria
     [Flags]
     public enum MessageStrategy
     {
+        None = 0,
         Target = 1,
         Children = 2,
         Ancestor = 4,

@@ -565,7 +565,7 @@ namespace BRARIMEX.Collections
 
         public void AddRange(List<T> source)
         {
-            this.AddRange( (ICollection<T>)source );
+            AddRange((ICollection<T>)source);
         }
 
         public void AddRange(Array source)
@@ -1386,7 +1386,7 @@ namespace BRARIMEX.Collections
         /// Struct enumerator: foreach over the public GetEnumerator avoids allocating. It does not
         /// detect changes made while iterating.
         /// </summary>
-        public struct Enumerator: IEnumerator, IDisposable
+        public struct Enumerator: IEnumerator
         {
             private int              _index;
             private DynamicArray<T> _instance;

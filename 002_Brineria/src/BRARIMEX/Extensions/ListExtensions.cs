@@ -30,10 +30,10 @@ namespace BRARIMEX.Extensions
 			return list[index];
 		}
 
-		public static T TryFind<T>(this IList<T> list, Predicate<T> match)
+		public static T TryFind<T>(this IList<T> list, Predicate<T> match, T defaultValue = default(T))
 		{
 			if (list == null)
-				return default(T);
+				return defaultValue;
 
 			for (int i = 0; i < list.Count; i++)
 			{
@@ -41,7 +41,7 @@ namespace BRARIMEX.Extensions
 					return list[i];
 			}
 
-			return default(T);
+			return defaultValue;
 		}
 
 		public static bool TryExists<T>(this IList<T> list, Predicate<T> match)
@@ -61,6 +61,25 @@ namespace BRARIMEX.Extensions
 		public static bool TryContains<T>(this ICollection<T> collection, T item)
 		{
 			return collection != null && collection.Contains(item);
+		}
+
+		/// <summary>
+		/// Empties the list when there is one; gives the list back.
+		/// </summary>
+		public static IList<T> TryClear<T>(this IList<T> list)
+		{
+			if (list != null)
+				list.Clear();
+			return list;
+		}
+
+		public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+		{
+			if (items == null)
+				return;
+
+			foreach (var item in items)
+				collection.Add(item);
 		}
 
 		public static int TryCount<T>(this ICollection<T> collection)

@@ -93,6 +93,9 @@ namespace Brineria.Game
         public static string HINT_STRING_TASK102 => Lang.GetText("HINT_STRING_TASK102");
         public static string KAKAMORA_GACHA_NAME_01 => Lang.GetText("KAKAMORA_GACHA_NAME_01");
         public static string NEWS_07_PUSH_ALT => Lang.GetText("NEWS_07_PUSH_ALT");
+        #endregion
+
+        #region Windows
         public static string NOTIFICATION_SOFT_PROMPT => Lang.GetText("NOTIFICATION_SOFT_PROMPT");
         public static string OCEANFEST => Lang.GetText("OCEANFEST");
         public static string PET_FAQ_DESCRIPTION => Lang.GetText("PET_FAQ_DESCRIPTION");
