@@ -1386,7 +1386,7 @@ namespace BRARIMEX.Collections
         /// Struct enumerator: foreach over the public GetEnumerator avoids allocating. It does not
         /// detect changes made while iterating.
         /// </summary>
-        public struct Enumerator: IEnumerator
+        public struct Enumerator: IEnumerator, IDisposable
         {
             private int              _index;
             private DynamicArray<T> _instance;
