@@ -429,7 +429,7 @@ namespace Brineria.Game.IAP
             promise.Reject(error);
         }
 
-        protected void ConfirmPurchase(IStoreTransaction transaction, bool consume)
+        protected void ConfirmPurchase(IStoreTransaction transaction, bool forceConsume = true)
         {
             if (transaction == null)
             {
@@ -446,7 +446,7 @@ namespace Brineria.Game.IAP
             var promise = _transactionPromise;
             ClearTransaction();
             
-            if (consume)
+            if (forceConsume)
             {
                 var future = Consume(transaction);
                 if (promise != null)

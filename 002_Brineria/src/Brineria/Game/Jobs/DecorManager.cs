@@ -747,8 +747,8 @@ namespace Brineria.Game.Jobs
 
       // The icon sits 0.1 above the top of the decor's collider bounds, centred on the decor's own
       // x and z.
-      Bounds bounds = decor.Transform.GetWorldColliderBounds(false);
-      Vector3 position = bounds.Top();
+      Bounds bounds = decor.Transform.GetColliderBounds(false);
+      Vector3 position = bounds.TopCenter();
       position.x = decor.Transform.position.x;
       position.z = decor.Transform.position.z;
 
@@ -1100,7 +1100,7 @@ namespace Brineria.Game.Jobs
       if (building != null)
       {
         building.Counter.Modify(
-          new ConstructionCounter.Key(ConstructionCounter.CUSTOMER_ANIMATION, waypoint.Interaction.animation));
+          new ConstructionCounter.Key(ConstructionCounter.CUSTOMER_ANIMATION, waypoint.Interaction.animation), 1);
       }
 
       PeopleItemEntity currentAttachedItem = null;
