@@ -24,6 +24,7 @@ using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;
+using ServiceLocation = BRARIMEX.ServiceLocation;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
