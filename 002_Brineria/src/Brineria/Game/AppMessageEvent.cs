@@ -2,13 +2,13 @@ using Brineria.MVCS;
 
 namespace Brineria.Game
 {
-    /// <summary>
-    /// A custom action string sent to the app by a message, under "game/app/message".
-    /// </summary>
-    public struct AppMessageEvent
-    {
-        private static readonly IEventScope routes = EventScopeFactory.OfType(typeof(AppMessageEvent), "game/app");
+	/// <summary>
+	/// A message sent to the app from outside (a push or campaign action); carries its url.
+	/// </summary>
+	public struct AppMessageEvent
+	{
+		private static readonly IEventScope events = EventScopeFactory.OfType(typeof(AppMessageEvent), null);
 
-        public static readonly EventTemplate<string> APP_MESSAGE = (EventTemplate<string>)routes.Require("/message");
-    }
+		public static readonly EventTemplate<string> APP_MESSAGE = (EventTemplate<string>)events.Require("APP_MESSAGE");
+	}
 }

@@ -21,5 +21,10 @@ namespace Brineria.Game
 		{
 			get { return visitTime.IsEmpty; }
 		}
+
+		public CityMapEntity CityMapEntity
+		{
+			get { return GameData.Cities.GetByID(cityID); }
+		}
 	}
 }
