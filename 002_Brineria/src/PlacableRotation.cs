@@ -29,7 +29,7 @@ public static class PlacableRotationHelper
     /// <summary>
     /// Steps clockwise and wraps from NorthWest to NorthEast; None or any other value gives None.
     /// </summary>
-    public static PlacableRotation GetNext(PlacableRotation placableRotation)
+    public static PlacableRotation GetNext(this PlacableRotation placableRotation)
     {
         switch (placableRotation)
         {
@@ -49,7 +49,7 @@ public static class PlacableRotationHelper
         }
     }
 
-    public static bool AllowInFlipMode(PlacableRotation rotation)
+    public static bool AllowInFlipMode(this PlacableRotation rotation)
     {
         return Array.IndexOf(AllowedInFlipModeRotations, rotation) >= 0;
     }

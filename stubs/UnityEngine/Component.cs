@@ -58,6 +58,7 @@ namespace UnityEngine
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 		public void GetComponentsInParent<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInParent(includeInactive, results); }
 		public void GetComponentsInParent<T>(Type t, bool includeInactive, List<T> results) { m_GameObject.GetComponentsInParent(t, includeInactive, results); }
+		public void GetComponentsInParent(Type t, bool includeInactive, System.Collections.IList results) { foreach (Component c in m_GameObject.GetComponentsInParent(t, includeInactive)) results.Add(c); }
 
 		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }

@@ -92,6 +92,8 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 
 		public bool useGravity { get; set; } = true;
+
+		public Vector3 velocity { get; set; }
 	}
 
 	public class Physics

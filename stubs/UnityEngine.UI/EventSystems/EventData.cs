@@ -40,6 +40,10 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
+		public const int kMouseLeftId = -1;
+		public const int kMouseRightId = -2;
+		public const int kMouseMiddleId = -3;
+
 		public enum InputButton
 		{
 			Left = 0,

@@ -444,6 +444,19 @@ namespace Brineria.Game
         {
             get { return tags.HasTag(GameTags.PRODUCT_STORAGE); }
         }
+        /// <summary>
+        /// 1 for raw storage, 2 for product storage, -1 for a building without storage.
+        /// </summary>
+        public int GetStorageType()
+        {
+            if (IsRawStorage) return 1;
+            if (IsProductStorage) return 2;
+            return -1;
+        }
+        public List<DropContent> GetDropItems(DropEvent eventType, bool always = false, int maxCount = 8)
+        {
+            return DropService.GetDropItems(drop, eventType, always, maxCount);
+        }
         public bool IsTravel
         {
             get { return tags.HasTag(GameTags.TRAVEL); }

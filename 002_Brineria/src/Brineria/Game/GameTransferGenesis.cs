@@ -17,6 +17,7 @@ namespace Brineria.Game
 		JobReward,
 		JobConclusion,
 		GatheredFromWorld,
-		AdminOrTutorial
+		AdminOrTutorial,
+		Dropping
 	}
 }

@@ -766,7 +766,7 @@ namespace Brineria.Game.UI
 
         public Category GetCategory(BuildingClass type)
         {
-            if (type == BuildingClass.Residential)
+            if (type == BuildingClass.Living)
             {
                 return Category.Living;
             }

@@ -369,9 +369,9 @@ namespace Brineria.Game.UI {
 
             if (enableItemWindow) {
                 var finderController = WindowService.FinderController;
-                // The finder is only updated while its layout is at or below StoreCollection in
+                // The finder is only updated while its layout is at or below ProfCollection in
                 // enum order. Other layouts are left untouched.
-                if (finderController.Layout <= uGUIFinderController.LayoutType.StoreCollection) {
+                if (finderController.Layout <= uGUIFinderController.LayoutType.ProfCollection) {
                     var data = finderController.Data;
                     data.Collection = workerCollection;
                     data.ActiveItem = itemCount;

@@ -760,7 +760,7 @@ namespace Brineria.Game.UI
         /// contract, not ready, wrong purpose, or the deposit was refused. Returns true once the
         /// contract is dequeued or handed to an item flow.
         /// </summary>
-        public bool CollectMoney(bool silent)
+        public bool CollectMoney(bool silent = false)
         {
             PlayerContract contract = PlayerBuilding.Contract;
             if (contract == null || !contract.view.IsReadyView) return false;
@@ -792,7 +792,7 @@ namespace Brineria.Game.UI
                     }
                     else
                     {
-                        using (Brineria.Collections.DynamicArray<GameEntityTransfer> dest = Brineria.Collections.DynamicArray<GameEntityTransfer>.Lazy.Get())
+                        using (DynamicArray<GameEntityTransfer> dest = DynamicArray<GameEntityTransfer>.Lazy.Get())
                         {
                             contract.GetOutcome(dest);
                             DropContent.GetDropContentData(dest, dropContentList);
@@ -807,7 +807,7 @@ namespace Brineria.Game.UI
                 // A negative CanDeposit result means the player cannot accept the outcome. The
                 // deposit window explains what is missing and the contract stays in the queue
                 // untouched.
-                var state = playerService.Player.CanDeposit(contract, out failInfo);
+                var state = contract.CanDeposit(playerService.Player, out failInfo);
                 if (state < 0)
                 {
                     WindowService.ShowDepositMoreItemsWindow(playerService.Player, contract, failInfo);
@@ -818,7 +818,7 @@ namespace Brineria.Game.UI
                 if (!silent)
                     dropControl.Drop(dropContentList, null, contract.FinishedByBoosting);
                 foreach (DropContent dropContent in dropContentList)
-                    playerService.Deposit(dropContent, TransferGenesis.Dropping, false);
+                    playerService.Deposit(dropContent, GameTransferGenesis.Dropping, false);
             }
             else
             {
@@ -827,7 +827,7 @@ namespace Brineria.Game.UI
                 // not advance quests.
                 var playerService = GameService.Active.View.ActiveView.PlayerService;
                 GameEntityTransfer failInfo;
-                var state = playerService.Player.CanDeposit(contract, out failInfo);
+                var state = contract.CanDeposit(playerService.Player, out failInfo);
                 if (state < 0)
                 {
                     WindowService.ShowDepositMoreItemsWindow(playerService.Player, contract, failInfo);
@@ -836,7 +836,7 @@ namespace Brineria.Game.UI
                 if (!silent)
                     dropControl.Drop(dropContentList, null, contract.FinishedByBoosting);
                 foreach (var dropContent in dropContentList)
-                    playerService.Deposit(dropContent, TransferGenesis.Dropping, false);
+                    playerService.Deposit(dropContent, GameTransferGenesis.Dropping, false);
                 AdvanceContractQuest(contract);
             }
 
@@ -964,7 +964,7 @@ namespace Brineria.Game.UI
             if (silent)
             {
                 foreach (var dropContent in dropItems)
-                    service.Deposit(dropContent, TransferGenesis.Dropping, false);
+                    service.Deposit(dropContent, GameTransferGenesis.Dropping, false);
             }
             else
                 this.dropControl.Drop(dropItems, null, false);
@@ -2532,7 +2532,7 @@ namespace Brineria.Game.UI
                 CityResources delayResources = playerBuilding.City.CalculateEffect(playerBuilding).Positive;
                 if (delayResources.HasValue)
                 {
-                    GameService.ActivePlayerService.cityService.StoreDelayResources(delayResources);
+                    GameService.ActivePlayerService.cityService.StoreDelayResources(delayResources, true);
                 }
             }
 

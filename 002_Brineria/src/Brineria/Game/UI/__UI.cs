@@ -1,3 +1,5 @@
+using Brineria.MVCS;
+
 namespace Brineria.Game.UI
 {
     public abstract class UFactory<T> : UService, IFactory<T>

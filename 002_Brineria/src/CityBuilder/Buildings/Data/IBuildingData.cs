@@ -66,7 +66,11 @@ namespace CityBuilder.Buildings.Data
         /// <summary>
         /// Drop
         /// </summary>
-        Drop = 11
+        Drop = 11,
+        /// <summary>
+        /// House taking contracts
+        /// </summary>
+        ContractHouse = 12
     }
 
     /// <summary>

@@ -146,6 +146,11 @@ namespace CityBuilder.Buildings.Wrappers
 			}
 		}
 
+		public BuildingRequest CreateRequest()
+		{
+			return NewRequest(ViewFloors.GetValueOrDefault());
+		}
+
 		protected BuildingRequest NewRequest(int floors)
 		{
 			return new BuildingRequest
@@ -349,6 +354,11 @@ namespace CityBuilder.Buildings.Wrappers
 			if (complexBuilding != null)
 				buildingColliders.AddRange(complexBuilding.Colliders);
 			buildingColliders.AddRange(constructionProcessor.constructionColliders);
+		}
+
+		public void ClearAnimationQueue()
+		{
+			contractReadyAnimation = false;
 		}
 
 		public void PlayContractAnimation()
