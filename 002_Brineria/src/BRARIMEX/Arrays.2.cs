@@ -19,6 +19,11 @@ namespace BRARIMEX
         /// </summary>
         private static readonly ArraySize<T> Null = default(ArraySize<T>);
 
+        /// <summary>
+        /// An empty array with size 0.
+        /// </summary>
+        public static readonly ArraySize<T> Empty = new ArraySize<T> { array = new T[0], size = 0 };
+
         public void Dispose()
         {
             array = null;

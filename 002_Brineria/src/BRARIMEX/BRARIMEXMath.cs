@@ -14,7 +14,7 @@ namespace BRARIMEX
 			return a < b ? a : b;
 		}
 
-		public static float Min(float a, float b)
+		public static float Min(this float a, float b)
 		{
 			return a < b ? a : b;
 		}
@@ -59,7 +59,7 @@ namespace BRARIMEX
 			return value < min ? min : (value > max ? max : value);
 		}
 
-		public static float Clamp(float value, float min, float max)
+		public static float Clamp(this float value, float min, float max)
 		{
 			return value < min ? min : (value > max ? max : value);
 		}
@@ -155,6 +155,11 @@ namespace BRARIMEX
 		public static bool IsZero(this float value, float epsilon)
 		{
 			return Abs(value) <= epsilon;
+		}
+
+		public static float Pow2(this float value)
+		{
+			return value * value;
 		}
 
 		public static bool Approximately(float a, float b)

@@ -113,6 +113,26 @@ namespace BRARIMEX.Extensions
 			}
 		}
 
+		public static void ForEach<T>(this IList<T> list, Action<T> action)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				action(list[i]);
+			}
+		}
+
+		/// <summary>
+		/// Only the items that match get the action.
+		/// </summary>
+		public static void ForEach<T>(this IList<T> list, Action<T> action, Predicate<T> match)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (match(list[i]))
+					action(list[i]);
+			}
+		}
+
 		/// <summary>
 		/// Adds default items until the list holds count items.
 		/// </summary>
@@ -128,6 +148,16 @@ namespace BRARIMEX.Extensions
 		{
 			if (list.Capacity < capacity)
 				list.Capacity = Math.Max(capacity, list.Capacity * 2);
+		}
+
+		/// <summary>
+		/// Only a List grows its capacity ahead; other lists are left as they are.
+		/// </summary>
+		public static void EnsureCapacity<T>(this IList<T> list, int capacity)
+		{
+			var asList = list as List<T>;
+			if (asList != null)
+				EnsureCapacity(asList, capacity);
 		}
 
 		/// <summary>

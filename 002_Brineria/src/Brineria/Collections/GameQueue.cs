@@ -72,7 +72,7 @@ namespace Brineria.Collections
 	}
 
 
-    public class GameQueueObject : PriorityObject
+    public class GameQueueObject : PriorityObject, IDisposable
     {
         protected float delay;
         protected object context;
@@ -91,6 +91,14 @@ namespace Brineria.Collections
         public void Complete()
         {
             state = GameQueueObjectState.Complete;
+        }
+
+        /// <summary>
+        /// Disposing completes the item, so the queue moves on.
+        /// </summary>
+        public void Dispose()
+        {
+            Complete();
         }
 
         /// <summary>

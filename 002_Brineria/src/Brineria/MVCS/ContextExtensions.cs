@@ -30,6 +30,13 @@ namespace Brineria.MVCS {
         }
 
         /// <summary>
+        /// The injectable's own form of AutoWire: fills its field from the context it is given.
+        /// </summary>
+        public static void AutoWire<T>(this IInjectable owner, IContext context, ref T value) where T:class {
+            context.AutoWire(ref value);
+        }
+
+        /// <summary>
         /// Tries the named service first and, when fallback is set, the unnamed one if that is
         /// missing. A null name goes straight to the unnamed lookup.
         /// </summary>

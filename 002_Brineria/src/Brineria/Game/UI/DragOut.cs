@@ -66,7 +66,7 @@ namespace Brineria.Game.UI
             }
 
             var hudWindow = WindowService.HUDWindow;
-            if (hudWindow.GetVisible() && hudWindow.Layout != GmHUDParser.MODE_CORE)
+            if (hudWindow.GetVisible() && hudWindow.Layout != HUDWindow.Layout.Main)
             {
                 return;
             }

@@ -342,7 +342,7 @@ namespace Brineria.Game.UI
         {
             if(contents == null)
             {
-                Utility.Dispose(ref effectQueueObject);
+                Disposer.Dispose(effectQueueObject);
                 yield break;
             }
 
@@ -353,7 +353,7 @@ namespace Brineria.Game.UI
             }
 
             yield return new WaitForSeconds(0.25f);
-            Utility.Dispose(ref effectQueueObject);
+            Disposer.Dispose(effectQueueObject);
 		}
 
         protected IEnumerator DropValueTween(UIWorldObject icon, DropContent content, Transform target)

@@ -5,5 +5,6 @@ namespace Project.Game.Configuration
         Default,
         Local,
         Remote,
+        AsSource,
     }
 }

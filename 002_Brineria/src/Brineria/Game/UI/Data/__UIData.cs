@@ -1,3 +1,6 @@
+using BRARIMEX.Collections;
+using BRARIMEX.Reactive;
+
 namespace Brineria.Game.UI.Data
 {
     [System.Serializable]

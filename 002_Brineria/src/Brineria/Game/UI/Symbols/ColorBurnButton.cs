@@ -96,7 +96,7 @@ namespace Brineria.Game.UI.Symbols
 		{
 			if (this.RequireColorBurn == true)
 			{
-				UICreationTools.SetupButtonWithColorBurn(this.GameObject, isOn: true);
+				UICreationTools.SetupButtonWithColorBurn(this.GameObject, isActive: true);
 			}
 		}
 
