@@ -23,6 +23,8 @@ namespace UnityEngine
 
 		public int sortingOrder { get; set; }
 
+		public bool pixelPerfect { get; set; }
+
 		public float referencePixelsPerUnit { get; set; } = 100f;
 
 		public float scaleFactor

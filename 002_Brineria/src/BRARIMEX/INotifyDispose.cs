@@ -1,6 +1,6 @@
 namespace BRARIMEX
 {
-	public interface INotifyDispose
+	public interface INotifyDispose : System.IDisposable
 	{
 		event DisposeEventHandler<INotifyDispose> Disposing;
 	}

@@ -74,16 +74,20 @@ namespace Brineria
 
     /// <summary>
     /// Every named state below includes the Down bit 1: Press is 3, Release is 5 and Click is 7. So
-    /// a test for Down also matches Press, Release and Click.
+    /// a test for Down also matches Press, Release and Click. Held (2) and Up (4) are the other two
+    /// bits of those states; Single (8) is a press and release within one frame.
     /// </summary>
     [Flags]
     public enum MouseButtonState : byte
     {
         None = 0,
         Down = 1,
+        Held = 2,
         Press = 3,
+        Up = 4,
         Release = 5,
         Click = 7,
+        Single = 8,
     }
 
     /// <summary>

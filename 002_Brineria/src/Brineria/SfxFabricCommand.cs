@@ -21,10 +21,10 @@ namespace Brineria
         /// </summary>
         private static readonly Dictionary<int, EventAction> actionDictionary = new Dictionary<int, EventAction>(Int32Comparer.Default)
         {
-            {(int)SfxAction.Play,       EventAction.PlaySound},
-            {(int)SfxAction.Stop,       EventAction.StopSound},
-            {(int)SfxAction.Mute,       EventAction.Mute},
-            {(int)SfxAction.UnMute,     EventAction.UnMute},
+            {(int)SfxEventAction.Play,       EventAction.PlaySound},
+            {(int)SfxEventAction.Stop,       EventAction.StopSound},
+            {(int)SfxEventAction.Mute,       EventAction.Mute},
+            {(int)SfxEventAction.UnMute,     EventAction.UnMute},
         };
 
         static SfxFabricCommand()

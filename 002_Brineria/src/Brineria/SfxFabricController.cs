@@ -140,7 +140,7 @@ namespace Brineria
         private void Emit(EventManager fabric, SfxEvent sfx)
         {
             EventAction action;
-            if (!sfxToFabricAction.TryGetValue(sfx.action, out action))
+            if (!sfxToFabricAction.TryGetValue((int)sfx.action, out action))
                 return;
             fabric.PostEvent(sfx.name, action, sfx.param, sfx.source);
             LogSfxEvent(sfx);

@@ -9,7 +9,7 @@ namespace BRARIMEX.Collections {
 	/// This is a struct enumerator, so GetEnumerator returns a fresh copy and each foreach starts
 	/// from the root again.
 	/// </summary>
-	public struct TransformLevelByLevel: IEnumerator, IEnumerable {
+	public struct TransformLevelByLevel: IEnumerator, IEnumerable, System.IDisposable {
 		
 		enum State: byte {
 			Unknown = 0,

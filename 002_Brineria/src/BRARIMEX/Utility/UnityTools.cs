@@ -406,6 +406,14 @@ namespace BRARIMEX.Utility
 			return GetPathOf(component.transform, null, '/');
 		}
 
+		public static string GetHierarchy(this GameObject gameObject)
+		{
+			if (!gameObject)
+				return "null";
+
+			return GetPathOf(gameObject.transform, null, '/');
+		}
+
 		/// <summary>
 		/// Appends the colour as "#RRGGBBAA".
 		/// </summary>

@@ -8,6 +8,8 @@ namespace Brineria.Game
 		Play,
 		Stop,
 		FadeIn,
-		FadeOut
+		FadeOut,
+		Mute,
+		UnMute
 	}
 }

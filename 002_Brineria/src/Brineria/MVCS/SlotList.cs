@@ -35,6 +35,10 @@ namespace Brineria.MVCS {
             return true;
         }
 
+        public int ListenersCount {
+            get { return slots.size; }
+        }
+
         public int RemoveAll() {
             int removed = slots.size;
             Arrays.Clear(slots.array, ref slots.size);

@@ -5,6 +5,7 @@ namespace Brineria.Motion
     /// </summary>
     public enum EaseType
     {
+        None = 0,
         Linear = 1,
         Sine = 2,
         Curve = 3,

@@ -642,7 +642,7 @@ namespace Brineria.UI.uGUI
                     // raycast GameObject is null, this throws.
                     for (var xform = pointer.pointerCurrentRaycast.gameObject.transform; xform != null; xform = xform.parent)
                     {
-                        var comp = GetComponentQuick<IEventSystemHandler>(xform);
+                        var comp = xform.GetComponentQuick<IEventSystemHandler>();
 
                         log.Append("[");
                         log.Append(comp != null ? comp.GetType().ToString() : "x");
