@@ -35,7 +35,7 @@ namespace BRARIMEX.Reactive
             get { return this._proxy; }
         }
 
-        public bool SetProperty<T>(ref T field, T value, string propertyName)
+        public bool SetProperty<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
             {

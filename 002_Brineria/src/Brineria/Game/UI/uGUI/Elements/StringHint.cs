@@ -1,5 +1,6 @@
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.UI.uGUI;
+using BRARIMEX;
 using BRARIMEX.Utility;
 using UnityEngine;
 
