@@ -35,7 +35,12 @@ namespace BRARIMEX.Reactive
             get { return this._proxy; }
         }
 
-        public bool SetProperty<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        public bool SetProperty<T>(ref T field, T value)
+        {
+            return SetProperty(ref field, value, String.Empty);
+        }
+
+        public bool SetProperty<T>(ref T field, T value, string propertyName)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
             {

@@ -48,6 +48,11 @@ namespace BRARIMEX.Utility
 			return gameObject && gameObject.activeSelf;
 		}
 
+		public static bool Active(this GameObject gameObject)
+		{
+			return GetActive(gameObject);
+		}
+
 		public static bool TryEnable(this Behaviour behaviour, bool enabled)
 		{
 			if (!behaviour)
@@ -91,16 +96,6 @@ namespace BRARIMEX.Utility
 		public static RectTransform TryRectTransform(this Component component)
 		{
 			return TryTransform(component) as RectTransform;
-		}
-
-		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
-		{
-			gameObject.layer = layer;
-			if (!recursive)
-				return;
-
-			foreach (Transform child in gameObject.transform)
-				SetLayer(child.gameObject, layer, true);
 		}
 
 		public static RectTransform RectTransform(this GameObject gameObject)
@@ -258,7 +253,7 @@ namespace BRARIMEX.Utility
 			return Object.Instantiate(source, parent ? parent.transform : null, false);
 		}
 
-		public static void AttachTo(Transform child, Transform parent, bool worldPositionStays)
+		public static void AttachTo(this Transform child, Transform parent, bool worldPositionStays = true)
 		{
 			if (child)
 				child.SetParent(parent, worldPositionStays);

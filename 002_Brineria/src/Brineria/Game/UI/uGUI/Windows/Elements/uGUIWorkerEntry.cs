@@ -5,6 +5,7 @@ using BRARIMEX.Collections;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI.Symbols;
+using BRARIMEX.Utility;
 
 namespace Brineria.Game.UI.uGUI.Windows.Elements
 {
@@ -48,20 +49,20 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
             base.OnInitialize();
             this._.InitLinks();
 
-            _.PlusButton.SetupButtonWithColorBurn(true);
-            _.ActiveIcon.gameObject.SetupButtonWithColorBurn(true);
-            _.BuyButton.GetGameObject().SetupButtonWithColorBurn(true);
+            UICreationTools.SetupButtonWithColorBurn(_.PlusButton, true);
+            UICreationTools.SetupButtonWithColorBurn(_.ActiveIcon.gameObject, true);
+            UICreationTools.SetupButtonWithColorBurn(_.BuyButton.GetGameObject(), true);
 
             _.ActiveIcon.gameObject.RequireComponent<uGUIMaterialImageEffect>();
 
             uGUIEventListener.Get(this);
             // Buying is announced as WORKER_BUY_EVENT with this entry as source; the handler is
             // expected to act on Data.WorkerID.
-            _.BuyButton.GetGameObject().EventListener().TrySubscribe(Brineria.UI.uGUI.uGUIEventListener.CLICK_EVENT, this.OnBuyClick);
+            uGUIEventListener.Get(_.BuyButton.GetGameObject()).TrySubscribe(Brineria.UI.uGUI.uGUIEventListener.CLICK_EVENT, this.OnBuyClick);
             // Clicks on the plus button and icon bubble up to this entry's listener instead of
             // stopping there.
-            _.PlusButton.EventListener().EventRoute = EventRouting.Bubble;
-            _.ActiveIcon.gameObject.EventListener().EventRoute = EventRouting.Bubble;
+            uGUIEventListener.Get(_.PlusButton).EventRoute = EventRouting.Bubble;
+            uGUIEventListener.Get(_.ActiveIcon.gameObject).EventRoute = EventRouting.Bubble;
 
             this.iconStyle.Root = _.ActiveIcon;
 
