@@ -48,6 +48,16 @@ public class AnimatorStateTracker : MonoBehaviour
 		return Subscribe(stateName, true);
 	}
 
+	/// <summary>
+	/// True once the named state is the current one and has played to its end.
+	/// </summary>
+	public bool PlaybackFinished(string stateName)
+	{
+		if (animator == null) return false;
+		var info = animator.GetCurrentAnimatorStateInfo(0);
+		return info.shortNameHash == Animator.StringToHash(stateName) && info.normalizedTime >= 1f;
+	}
+
 	IPromise Subscribe(string stateName, bool waitForEnd)
 	{
 		var subscription = new Subscription

@@ -46,6 +46,11 @@ namespace UnityEngine
 		{
 			get { return m_Name; }
 		}
+
+		public float normalizedTime
+		{
+			get { return m_NormalizedTime; }
+		}
 	}
 
 	public class RuntimeAnimatorController : Object

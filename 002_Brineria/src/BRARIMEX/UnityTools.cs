@@ -89,6 +89,24 @@ namespace BRARIMEX
 		
 		private static TerrainCollider _terrainPhysics;
 		private static Transform _terrainPhysicsTransform;
+
+		/// <summary>
+		/// layer holds the layer number itself, as UnityLayer gives it.
+		/// </summary>
+		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
+		{
+			if (!gameObject)
+				return;
+
+			gameObject.layer = layer;
+			if (!recursive)
+				return;
+
+			foreach (Transform child in gameObject.transform)
+			{
+				SetLayer(child.gameObject, layer, true);
+			}
+		}
 	}
 	}
 	

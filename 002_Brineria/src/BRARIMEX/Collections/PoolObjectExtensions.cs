@@ -9,5 +9,13 @@ namespace BRARIMEX.Collections
                    && instance.Pool != null 
                    && instance.Pool.ReturnObject( instance ); 
         }
+
+        /// <summary>
+        /// Releases the object through its pooled component; false when it has none.
+        /// </summary>
+        public static bool TryRelease(this UnityEngine.GameObject gameObject)
+        {
+            return gameObject != null && gameObject.GetComponent<IHavePool>().TryRelease();
+        }
     }
 }

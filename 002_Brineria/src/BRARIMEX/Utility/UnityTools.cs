@@ -401,6 +401,16 @@ namespace BRARIMEX.Utility
 			return GetPathOf(component.transform, null, '/');
 		}
 
+		/// <summary>
+		/// Puts the transform at its parent's origin with no rotation and unit scale.
+		/// </summary>
+		public static void ResetLocalMatrix(this Transform transform)
+		{
+			transform.localPosition = Vector3.zero;
+			transform.localRotation = Quaternion.identity;
+			transform.localScale = Vector3.one;
+		}
+
 		public static string GetHierarchy(this GameObject gameObject)
 		{
 			if (!gameObject)

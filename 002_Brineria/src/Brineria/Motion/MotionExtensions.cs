@@ -83,6 +83,11 @@ namespace Brineria.Motion
         /// Starts a fresh play if the motion is complete, otherwise resumes it, and in both cases
         /// activates the component.
         /// </summary>
+        public static bool ContinueOrPlay(this MotionComponent instance)
+        {
+            return instance != null && ContinueOrPlay(instance, instance.IsForward);
+        }
+
         public static bool ContinueOrPlay(this MotionComponent instance, bool forward)
         {
             if (instance == null)

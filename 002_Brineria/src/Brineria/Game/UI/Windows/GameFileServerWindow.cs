@@ -80,7 +80,7 @@ namespace Brineria.Game.UI.Windows {
 				GUILayout.TextField(Server.RootDirectory);
 				if (GUILayout.Button("Open", DoNotExpandWidth, minButtonHeight)) {
 					// Starting a process on the directory path opens it in the OS file browser.
-					new Process() { StartInfo = { FileName = Server.RootDirectory } }.Start();
+					new System.Diagnostics.Process() { StartInfo = { FileName = Server.RootDirectory } }.Start();
 				}
 				GUILayout.EndHorizontal();
 

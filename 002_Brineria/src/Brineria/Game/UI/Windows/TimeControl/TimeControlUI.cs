@@ -29,7 +29,7 @@ namespace Brineria.Game.UI.Windows.TimeControl
                 view.SetTimeOfDay(e.timeOfDay);
             });
 
-            Context.Game.Tie(SunTimeEvent.EVERY_MINUTE, (e) => {
+            Context.Game.Tie(SunTimeEvent.EVERY_MINUTE, (SunTimeEvent e) => {
                 view.SetTimeOfSun(e.time);
             });
         }
