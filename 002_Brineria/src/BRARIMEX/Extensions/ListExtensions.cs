@@ -113,6 +113,34 @@ namespace BRARIMEX.Extensions
 			}
 		}
 
+		public static int IndexOf<T>(this IList<T> list, Func<T, bool> match)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (match(list[i]))
+					return i;
+			}
+
+			return -1;
+		}
+
+		/// <summary>
+		/// The index of the matching item that sorts first by the comparison, or -1.
+		/// </summary>
+		public static int IndexOf<T>(this IList<T> list, Func<T, bool> match, Comparison<T> comparison)
+		{
+			int best = -1;
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (!match(list[i]))
+					continue;
+				if (best < 0 || comparison(list[i], list[best]) < 0)
+					best = i;
+			}
+
+			return best;
+		}
+
 		public static void ForEach<T>(this IList<T> list, Action<T> action)
 		{
 			for (int i = 0; i < list.Count; i++)

@@ -72,7 +72,7 @@ namespace Brineria.Motion
 
 		#region Methods
 
-		public bool ToDrivenCanvas(bool toSelfDriven, bool autoPlay)
+		public bool ToDrivenCanvas(bool toSelfDriven, bool autoPlay = true)
 		{
 			return toSelfDriven ? ToSelfDrivenCanvas(autoPlay) : ToHierarchyDrivenCanvas(autoPlay);
 		}

@@ -124,7 +124,7 @@ namespace Brineria.ResourceSystem
 		/// <summary>
 		/// If resource is not success now, create and submit to <see cref="JobService"/> as a retry operation.
 		/// </summary>
-		public static IDynamicResource RetryDynamic(ResourceOptions options, JobRetryType retryType)
+		public static IDynamicResource RetryDynamic(ResourceOptions options, JobRetryType retryType = default(JobRetryType))
 		{
             return RetryDynamic(options, ResourceProviders, retryType);
         }

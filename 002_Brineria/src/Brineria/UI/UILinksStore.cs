@@ -176,6 +176,22 @@ namespace Brineria.UI
 			return result;
 		}
 
+		/// <summary>
+		/// Uses the first of the names that is linked.
+		/// </summary>
+		public T RequireComponentByObject<T>(string[] names, Action<T> initialize = null) where T : Component
+		{
+			for (int i = 0; i < names.Length; i++)
+			{
+				if (this[names[i]] != null)
+				{
+					return RequireComponentByObject(names[i], initialize);
+				}
+			}
+
+			throw MissingLink(string.Join("|", names));
+		}
+
 		public T RequireComponent<T>(string key = null, string name = null, Action<T> initialize = null) where T : Component
 		{
 			return RequireCacheObject(key ?? typeof(T).FullName, store =>
