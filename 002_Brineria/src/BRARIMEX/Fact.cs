@@ -30,6 +30,30 @@ namespace BRARIMEX
             this.error = error;
         }
 
+        /// <summary>
+        /// A fact of a scope: the code, the error it stands for and the caller's data.
+        /// </summary>
+        public Fact(object scope, int errorCode, object error, object userData)
+        {
+            _info = error;
+            this.error = errorCode;
+            this.scope = scope;
+            this.userData = userData;
+        }
+
+        public Fact(int errorCode, object error, object userData)
+            : this(null, errorCode, error, userData)
+        {
+        }
+
+        public readonly object scope;
+        public readonly object userData;
+
+        public int errorCode
+        {
+            get { return error; }
+        }
+
         public object Info
         {
             get { return _info; }

@@ -57,7 +57,7 @@ namespace Brineria.ResourceSystem
 		
         public string GetFilePath(CacheUri cacheUri)
         {
-            return GetFileUrl(cacheUri).AsText(blockIfEmpty: false);
+            return GetFileUrl(cacheUri).AsText(tryScheme: false);
         }
 
         public AssetUrl GetFileUrl(CacheUri key)
@@ -125,7 +125,7 @@ namespace Brineria.ResourceSystem
             // The parent directory must exist before writing. OnFileModify runs before the write,
             // even when the write then fails.
             FileUtility.CreateDirectory(fileUrl);
-            string path = fileUrl.AsText(blockIfEmpty: false);
+            string path = fileUrl.AsText(tryScheme: false);
             this.OnFileModify(key, path);
             if(FileUtility.WriteSafely(path, value, overwrite, out error)) { return true; }
             return false;
@@ -140,7 +140,7 @@ namespace Brineria.ResourceSystem
         public bool Save(CacheUri key, string value, bool overwrite, out object error)
         {
             var fileUrl = GetFileUrl(key);
-            string path = fileUrl.AsText(blockIfEmpty: false);
+            string path = fileUrl.AsText(tryScheme: false);
             FileUtility.CreateDirectory(fileUrl);
             OnFileModify(key, path);
             return FileUtility.WriteSafely(path, value, overwrite, out error);
@@ -151,7 +151,7 @@ namespace Brineria.ResourceSystem
             object error;
             var fileUrl = GetFileUrl(key);
             FileUtility.CreateDirectory(fileUrl);
-            string path = fileUrl.AsText(blockIfEmpty: false);
+            string path = fileUrl.AsText(tryScheme: false);
             OnFileModify(key, path);
             if (FileUtility.WriteSafely(path, value, overwrite, out error)) { return true; }
             return false;
@@ -164,7 +164,7 @@ namespace Brineria.ResourceSystem
         {
             var fileUrl = GetFileUrl(key);
             FileUtility.CreateDirectory(fileUrl);
-            string path = fileUrl.AsText(blockIfEmpty: false);
+            string path = fileUrl.AsText(tryScheme: false);
             OnFileModify(key, path);
             // Returns the cached path on success and null on failure; the source file stays in
             // place.
@@ -178,7 +178,7 @@ namespace Brineria.ResourceSystem
         {
             var fileUrl = GetFileUrl(key);
             FileUtility.CreateDirectory(fileUrl);
-            string path = fileUrl.AsText(blockIfEmpty: false);
+            string path = fileUrl.AsText(tryScheme: false);
             OnFileModify(key, path);
             // On failure the original path is returned, so the caller still knows where the file
             // is.
@@ -243,7 +243,7 @@ namespace Brineria.ResourceSystem
             var uri = key.uri;
             var fileUrl = new AssetUrl()
             {
-                scheme = AssetUrlScheme.File,
+                scheme = AssetUrlScheme.FILE,
                 directory = FileUtility.PathCombine(directory, uri.directory),
             };
             var hash = key.hash;

@@ -219,6 +219,40 @@ namespace Brineria.ResourceSystem
             }
         }
 
+        /// <summary>
+        /// The out forms hand back the fault as error (null on success) and report success.
+        /// </summary>
+        public static bool WriteSafely(string path, string value, bool overwrite, out object error)
+        {
+            return Settle(WriteSafely(path, value, overwrite), out error);
+        }
+
+        public static bool WriteSafely(string path, byte[] value, bool overwrite, out object error)
+        {
+            return Settle(WriteSafely(path, value, overwrite), out error);
+        }
+
+        public static bool WriteSafely(string path, Stream value, bool overwrite, out object error)
+        {
+            return Settle(WriteSafely(path, value, overwrite), out error);
+        }
+
+        public static bool CopyFileSafely(string x, string y, bool overwrite, out object error)
+        {
+            return Settle(CopyFileSafely(x, y, overwrite), out error);
+        }
+
+        public static bool MoveFileSafely(string x, string y, out object error)
+        {
+            return Settle(MoveFileSafely(x, y), out error);
+        }
+
+        private static bool Settle(Fact fact, out object error)
+        {
+            error = fact.Faulty ? (object)fact : null;
+            return fact.Truth;
+        }
+
         public static Fact WriteSafely(string path, string value, bool overwrite)
         {
             if (string.IsNullOrEmpty(path))
