@@ -144,7 +144,7 @@ namespace Brineria.Game.UI.uGUI.Elements
             // shows empty text.
             if (showHaveCount)
             {
-                value = TextService.Formatters.ReqireHaveCount(ResourcesWindow.ResourceDataExt.HaveCount(item.entity), item.count);
+                value = TextService.Formatters.ReqireHaveCount(Windows.ResourcesWindow.ResourceDataExt.HaveCount(item.entity), item.count);
             }
             else if (cropCount && item.count == 0)
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -86,7 +87,7 @@ namespace Brineria.Game.UI.uGUI.Elements
                 x.adjustDeltaSize	= false;
                 x.ScaleType			= uGUIRectReferenceScale.Scaling.Physical;
             });
-            this.CreateHierarchy();
+            uGUIRaycastExclude.CreateHierarchy(this);
             if(defaultSize == null)
                 defaultSize = RectTransform.GetLocalSize();
             _[GetKey(TextureType.Default)].Activate(false);
