@@ -410,6 +410,24 @@ namespace BRARIMEX.Utility
 		}
 
 		/// <summary>
+		/// Puts the transform at its parent's origin with no rotation and unit scale.
+		/// </summary>
+		public static void ResetLocalMatrix(this Transform transform)
+		{
+			transform.localPosition = Vector3.zero;
+			transform.localRotation = Quaternion.identity;
+			transform.localScale = Vector3.one;
+		}
+
+		public static string GetHierarchy(this GameObject gameObject)
+		{
+			if (!gameObject)
+				return "null";
+
+			return GetPathOf(gameObject.transform, null, '/');
+		}
+
+		/// <summary>
 		/// Appends the colour as "#RRGGBBAA".
 		/// </summary>
 		public static void ToHex(Color color, StringBuilder text)
