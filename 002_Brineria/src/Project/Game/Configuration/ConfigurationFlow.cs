@@ -771,7 +771,7 @@ namespace Project.Game.Configuration
                             ).CatchThen(error =>
                             {
                                 NotifyDataSourceError(configID, sourceType, dataSource, error);
-                                return null;
+                                return (string)null;
                             });
 
                         loading.Add(load);

@@ -132,10 +132,10 @@ namespace Project.Game.Configuration {
 
 			// Order of precedence: the caller's source type, then the player's source type from
 			// XmlDataConfig, then the source declared by the text data source, and finally Local.
-			if( sourceType == ConfigSourceType.Unknown ) {
+			if( sourceType == ConfigSourceType.Default ) {
 				sourceType = XmlDataConfig.PlayerSourceType;
 			}
-			if( sourceType == ConfigSourceType.Unknown && textRef != null ) {
+			if( sourceType == ConfigSourceType.Default && textRef != null ) {
 				sourceType = textRef.Source;
 			}
 
@@ -163,7 +163,7 @@ namespace Project.Game.Configuration {
 				sourceType = ConfigSourceType.Local;
 			}
 
-			if( sourceType == ConfigSourceType.Unknown ) {
+			if( sourceType == ConfigSourceType.Default ) {
 				sourceType = ConfigSourceType.Local;
 			}
 

@@ -81,7 +81,7 @@ namespace Project.Game.L10n
 					if(ranges.Satisfy(value) == false) continue;
 
 					result = entry;
-					return Fact.Ok;
+					return Fact.OK;
 				}
 			}
 
@@ -93,7 +93,7 @@ namespace Project.Game.L10n
 			// When no rule matches, the last rule added is the fallback, so the final entry acts
 			// as the default.
 			result = entries.array[entries.size - 1];
-			return Fact.Ok;
+			return Fact.OK;
 		}
 
 		protected struct LocaleEntry

@@ -238,9 +238,9 @@ namespace Project.Game.Services
             // Reads back Source because the setter may adjust the value.
             sourceType          = dataSource.Source;
 
-            // Order of ConfigSourceType matters: Server and above also get a Local fallback asset
+            // Order of ConfigSourceType matters: Remote and above also get a Local fallback asset
             // through the second check.
-            if (sourceType >= ConfigSourceType.Server)
+            if (sourceType >= ConfigSourceType.Remote)
             {
                 dataSource.url  = string.Format(URL_TEMPLATE, locale);
             }
