@@ -87,6 +87,7 @@ namespace UnityEngine
 		OSXEditor = 0,
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
+		OSXDashboardPlayer = 4,
 		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
@@ -99,6 +100,7 @@ namespace UnityEngine
 		TizenPlayer = 23,
 		PS4 = 25,
 		XboxOne = 27,
+		SamsungTVPlayer = 28,
 		tvOS = 31,
 		Switch = 32
 	}

@@ -210,6 +210,33 @@ namespace BRARIMEX.Serialization
 			return false;
 		}
 
+		public static bool Ref( this IPackReadOnly pack, PackKey key, ref bool? value )
+		{
+			PackValue v;
+			bool result;
+			if( !pack.TryGetValue( key, out v ) || !v.AsBool( out result ) ) return false;
+			value = result;
+			return true;
+		}
+
+		public static bool Ref( this IPackReadOnly pack, PackKey key, ref int? value )
+		{
+			PackValue v;
+			int result;
+			if( !pack.TryGetValue( key, out v ) || !v.AsInt32( out result ) ) return false;
+			value = result;
+			return true;
+		}
+
+		public static bool Ref( this IPackReadOnly pack, PackKey key, ref float? value )
+		{
+			PackValue v;
+			float result;
+			if( !pack.TryGetValue( key, out v ) || !v.AsFloat( out result ) ) return false;
+			value = result;
+			return true;
+		}
+
 		public static bool EnumRef<T>( this IPackReadOnly pack, PackKey key, ref T value ) where T : struct, IComparable, IFormattable, IConvertible
 		{
 			PackValue v;

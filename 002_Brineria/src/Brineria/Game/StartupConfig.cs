@@ -243,6 +243,11 @@ namespace Brineria.Game
             }
         }
 
+        public bool HasReportType(string reportType)
+        {
+            return Reports.Contains(reportType);
+        }
+
         public override string ToString()
         {
             // RecordMemory, Strategy and Reports are left out of this text.

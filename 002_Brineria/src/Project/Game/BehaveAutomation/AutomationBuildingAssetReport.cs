@@ -55,7 +55,7 @@ namespace Project.Game.BehaveAutomation
         {
             builtBuildings = new DynamicArray<PlayerBuilding>();
             outputData = new DynamicArray<OutputData>();
-            buildingManager = Services.Get<CityBuilder.Managers.IBuildingManager>();
+            buildingManager = BRARIMEX.ServiceLocation.Services.Get<CityBuilder.Managers.IBuildingManager>();
             StartWhenNotTutor = true;
         }
 

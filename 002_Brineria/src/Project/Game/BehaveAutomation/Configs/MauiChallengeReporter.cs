@@ -150,7 +150,7 @@ namespace Project.Game.BehaveAutomation.Configs
 			Domain.App.Tie<PlayerChallenge>(PlayerChallengeEvent.INITIALIZED, OnChallengeStart);
 			Domain.App.Tie<PlayerChallenge>(PlayerChallengeEvent.DONE, OnChallengeEnd);
 			Domain.App.Tie<PlayerChallengeEvent>(PlayerChallengeEvent.TASK_DONE, OnChallengeTaskDone);
-			Domain.App.Tie<PlayerChallenge>(PlayerChallengeEvent.EXPIRED, OnChallengeExpired);
+			Domain.App.Tie<PlayerChallenge>(PlayerChallengeEvent.EXPIRE, OnChallengeExpired);
 
 			Domain.App.Tie<PlayerChest>(PlayerChest.OPEN_INSTANTLY, OnPlayerChestOpened);
 
