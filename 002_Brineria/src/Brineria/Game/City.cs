@@ -227,6 +227,8 @@ namespace Brineria.Game
         FactorySlots,
 
         LuckyAmulet,
+
+        Free,
     }
 
     /// <summary>

@@ -99,7 +99,7 @@ namespace Project.Game.Commands {
 		private IFuture GetProcessFuture()
 		{
 			if(paymentType == Brineria.Game.UI.uGUI.Windows.BankWindow.BankTabId.Offers) {
-				PlayerOffer offer = GameService.ActivePlayer.Offers.GetActiveOffer(payment.RelatedOffer);
+				PlayerOffer offer = GameService.ActivePlayer.Offers.GetActiveOffer(payment.relatedOffer);
 				return GameService.ActivePlayerService.AcceptSpecialOffer(offer);
 			}
 			else

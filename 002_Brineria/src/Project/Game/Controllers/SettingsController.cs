@@ -72,7 +72,7 @@ namespace Project.Game.Controllers {
 				// until then.
 				win.Events.AddEvent(
 					Brineria.UI.uGUI.uGUIObject.EVENT_CLOSE,
-					(_) => { obj.Resolve(); }
+					(_) => { obj.Complete(); }
 				);
 
 				win.Open();

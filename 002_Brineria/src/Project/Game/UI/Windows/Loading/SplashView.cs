@@ -1,3 +1,4 @@
+using BRARIMEX;
 using Brineria.Game.UI;
 using Brineria.ResourceSystem;
 using Brineria.UI;

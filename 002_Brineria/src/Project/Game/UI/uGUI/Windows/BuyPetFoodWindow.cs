@@ -77,7 +77,7 @@ namespace Project.Game.UI.uGUI.Windows
 		private void ItemClickHandler(BankItemSelectedEvent evt)
 		{
 			PlayerOffers offers = GameService.ActivePlayer.Offers;
-			PlayerOffer activeOffer = offers.GetActiveOffer(evt.item.RelatedOffer);
+			PlayerOffer activeOffer = offers.GetActiveOffer(evt.item.relatedOffer);
 			// A negative code means the offer cannot be accepted now, and the click is dropped
 			// without starting a purchase.
 			int code = offers.CanAcceptOffer(activeOffer);

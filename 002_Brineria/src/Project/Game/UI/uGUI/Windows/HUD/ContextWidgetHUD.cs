@@ -13,6 +13,7 @@ using Brineria.Game.UI.Symbols;
 using Brineria.UI;
 using BRARIMEX;
 using BRARIMEX.Utility;
+using BRARIMEX.Collections;
 using Brineria.MVCS;
 
 

@@ -168,8 +168,7 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 
 			ChallengeTools.Mono.DispatchTrade(oceanChallenge, trade);
 
-			// complete false collects the step reward without completing the whole challenge.
-			int collect = ChallengeManager.Mono.CollectChallengeReward(oceanChallenge, complete: false);
+			int collect = ChallengeManager.Mono.CollectChallengeReward(oceanChallenge, false);
 			if(collect < 0)
 			{
 				return;

@@ -7,6 +7,7 @@ namespace Project.Game.UI.uGUI.Windows.OceanFest
 	using Brineria.Game.UI;
 	using Brineria.Game.UI.Symbols;
 	using Brineria.Game.UI.uGUI.Elements;
+	using Brineria.Game.UI.uGUI.Windows.WorldMap;
 	using Brineria.MVCS;
 	using Brineria.ResourceSystem;
 	using Brineria.UI;
