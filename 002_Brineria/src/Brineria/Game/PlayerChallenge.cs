@@ -241,6 +241,24 @@ namespace Brineria.Game
             }
         }
 
+        public bool IsActiveQuest(QuestData quest)
+        {
+            if (activeTasks == null || quest == null)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < activeTasks.size; i++)
+            {
+                if (activeTasks.array[i].quest == quest)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         public void SetActiveQuests(DynamicArray<PlayerChallengeTask> value)
         {
             activeTasks = value;

@@ -51,6 +51,7 @@ namespace Brineria.Game
         public static readonly EventTemplate<PlayerChallengeEvent> TASK_START = (EventTemplate<PlayerChallengeEvent>)routes.Require("/task/start");
         public static readonly EventTemplate<PlayerChallengeEvent> TASK_SPEEDUP = (EventTemplate<PlayerChallengeEvent>)routes.Require("/task/speedup");
         public static readonly EventTemplate<PlayerChallengeEvent> TASK_TRADE_UPDATED = (EventTemplate<PlayerChallengeEvent>)routes.Require("/task/trade");
+        public static readonly EventTemplate<PlayerChallengeEvent> TASK_TRADE_ADVANCE_THIRD = (EventTemplate<PlayerChallengeEvent>)routes.Require("/task/trade/advance/third");
 
         /// <summary>
         /// Event Attributes:

@@ -30,7 +30,7 @@ namespace Project.Game.Commands
 		{
 			BRARIMEX.Factory.Initialize(
 				type: typeof(ShowTerritoryExpansionCommand),
-				req: delegate
+				factory: delegate
 				{
 					return new ShowTerritoryExpansionCommand();
 				});

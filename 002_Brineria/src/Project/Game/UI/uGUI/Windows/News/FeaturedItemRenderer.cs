@@ -32,7 +32,7 @@ namespace Project.Game.UI.uGUI.Windows.News
 			// The image loader binds to the same GameObject as the links.
 			imageWith.InitLinks(gameObject);
 			// The whole item acts as a button with a color-burn press effect.
-			UICreationTools.SetupButtonWithColorBurn(gameObject, hasBottomSection: true);
+			UICreationTools.SetupButtonWithColorBurn(gameObject);
 			// Dispatches the current Data, so the click follows the bound entity after the
 			// renderer is reused.
 			EventListener.AddEvent(EventTriggerType.PointerUp, e => itemClick.Dispatch(Data));

@@ -60,7 +60,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Events
             // The pooled set goes back to the pool on both exits below; a new early return must
             // also return it.
             var completed = HashSetPool<int>.Lazy.Get();
-            curPlayer.GetFullCollections(completed);
+            CollectionItemTools.GetFullCollections(curPlayer, completed);
 
             // Set order decides which collection is picked when several qualify, so the choice is
             // not stable.

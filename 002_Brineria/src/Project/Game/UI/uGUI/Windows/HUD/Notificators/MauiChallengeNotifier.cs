@@ -87,7 +87,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 
 		protected override void OpenRelatedWindow()
 		{
-			TaskService.FocusMauiChallengeBuildingLazy();
+			TaskService.FocusMauiChallengeBuilding();
 		}
 
 		public override void RenderStatic()
