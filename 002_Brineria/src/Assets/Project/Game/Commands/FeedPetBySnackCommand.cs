@@ -6,6 +6,7 @@ using Brineria.Game.Jobs;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI;
 using Brineria.MVCS;
+using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using System;
 using BRARIMEX;
