@@ -39,6 +39,11 @@ namespace Brineria.Game.UI.uGUI.Elements
             view.UpdateData(title, description);
         }
 
+        protected void SetHintData(GameEntity entity)
+        {
+            view.UpdateData(GetHintTitle(entity), GetHintDescription(entity));
+        }
+
         /// <summary>
         /// Uses the fixed XP title text; every other entity supplies its own localized name.
         /// </summary>
