@@ -6,6 +6,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
 	using Brineria;
 	using Brineria.Game;
 	using Brineria.Game.UI.Symbols;
+	using BRARIMEX.Utility;
 	using UnityEngine;
 	
 	public class RushButton : AnimatedButton

@@ -1,4 +1,6 @@
 using System;
+using BRARIMEX.Utility;
+using Brineria.MVCS;
 using Assets.Project.Game.UI.uGUI.Windows.BankWindow.Elements;
 
 namespace Project.Game.UI.uGUI.Windows.PetJournal
