@@ -148,7 +148,7 @@ public class BorderHighlighter : DisposableObject
     {
         var border = this.GetBroder();
         // A right edge sits at the cell's far X side, halfway along Z, with no rotation.
-        var position = new Vector3(cell.Pivot.x + Managers.GridManager.CellSize, 0f, cell.Pivot.z + Managers.GridManager.CellSize * 0.5f);
+        var position = new Vector3(cell.Pivot.x + CityBuilder.Managers.GridManager.CellSize, 0f, cell.Pivot.z + CityBuilder.Managers.GridManager.CellSize * 0.5f);
         position.y = TerrainManager.StaticHeight(position);
         var rotation = Vector3.zero;
 
@@ -164,7 +164,7 @@ public class BorderHighlighter : DisposableObject
         var border = this.GetBroder();
         // A top edge sits at the cell's far Z side, halfway along X, rotated 270 degrees about Y
         // to lie along X.
-        var position = new Vector3(cell.Pivot.x + 0.5f * Managers.GridManager.CellSize, 0f, cell.Pivot.z + Managers.GridManager.CellSize);
+        var position = new Vector3(cell.Pivot.x + 0.5f * CityBuilder.Managers.GridManager.CellSize, 0f, cell.Pivot.z + CityBuilder.Managers.GridManager.CellSize);
         position.y = TerrainManager.StaticHeight(position);
         var rotation = new Vector3(0, 270, 0);
 

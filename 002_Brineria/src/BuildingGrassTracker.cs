@@ -169,6 +169,26 @@ public partial class BuildingGrassTracker : MonoBehaviour
         return GetRect(cells, out rect) ? rect : (Rect?) null;
     }
 
+	public bool GetRect(List<GridCell> cells, out Rect rect)
+	{
+		rect = default(Rect);
+		if (cells == null || cells.Count < 1)
+			return false;
+
+		int minX = cells[0].X, minY = cells[0].Y, maxX = minX, maxY = minY;
+		for (int i = 1, count = cells.Count; i < count; i++)
+		{
+			minX = Mathf.Min(minX, cells[i].X);
+			minY = Mathf.Min(minY, cells[i].Y);
+			maxX = Mathf.Max(maxX, cells[i].X);
+			maxY = Mathf.Max(maxY, cells[i].Y);
+		}
+
+		var size = GridManager.CellSize;
+		rect = new Rect(minX * size, minY * size, (maxX - minX + 1) * size, (maxY - minY + 1) * size);
+		return true;
+	}
+
     /// <summary>
     /// ModifyRange takes the add list first and the remove list second, the reverse of this
     /// method's parameters.

@@ -14,7 +14,7 @@ public class CameraViewportTracker : MonoBehaviour
         {
             // When a flow is active the full viewport is used. Otherwise a 0.4 inset leaves the
             // middle 20% in each direction.
-            float viewportCoefficient = HasActiveFlow.HasActive() ? 0f : 0.4f;
+            float viewportCoefficient = Brineria.Game.GameTickets.HasActiveFlow.HasActive() ? 0f : 0.4f;
                 
             Vector3	viewPortPoint1 = gameCamera.ViewportToWorldPoint(new Vector3(viewportCoefficient, viewportCoefficient, gameCamera.nearClipPlane));
             Vector3	viewPortPoint2 = gameCamera.ViewportToWorldPoint(new Vector3(1f - viewportCoefficient, viewportCoefficient, gameCamera.nearClipPlane));

@@ -123,7 +123,7 @@ public class FlowMeetTheBoundProfessional : FlowFocusObject
 
 
 
-        npcViewManager = ServiceLocation.Services.Get<NpcViewManager>();
+        npcViewManager = BRARIMEX.ServiceLocation.Services.Get<NpcViewManager>();
         if( npcViewManager == null )
         {
             yield break;

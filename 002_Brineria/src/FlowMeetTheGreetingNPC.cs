@@ -139,7 +139,7 @@ public class FlowMeetTheGreetingNPC : FlowFocusObject
             var runTimeNpc = npcManager.GetCitizen(x => x.HasView == false);
             runTimeNpc.Mood = Brineria.Game.AI.Managers.Mood.Smile;
 
-            runTimeNpc.Gender = (Random.value > 0.5f? NpcGender.Boy : NpcGender.Girl);
+            runTimeNpc.Gender = (Random.value > 0.5f? NpcGender.Male : NpcGender.Female);
             var isOkay = npcCityManager.SpawnView(runTimeNpc);
             if (!isOkay)
             {
@@ -182,7 +182,7 @@ public class FlowMeetTheGreetingNPC : FlowFocusObject
         var object3D = runtimeCitizen.humanoid.gameObject;
 
         // Fade the citizen in
-        object3D.Fade(0, 1, 1.5f);
+        AlphaComponent.Fade(object3D, 0, 1, 1.5f);
 
         var goToEntrance = runtimeCitizen.humanoid.Engine.RunToWaypoint(entranceWaypoint);
 
@@ -214,7 +214,7 @@ public class FlowMeetTheGreetingNPC : FlowFocusObject
             placingBuilding.BuildingIconManager.FlyResources(resource, LiveValue.Create(flyPos.Value));
         }
 
-        runtimeCitizen.humanoid.PerformNpcActivity(Activity.Happy);
+        AITools.PerformNpcActivity(runtimeCitizen.humanoid, Activity.Happy);
 
         yield return new WaitForSeconds(1f);
 

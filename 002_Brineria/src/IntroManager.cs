@@ -127,8 +127,8 @@ public class IntroManager : MonoBehaviour
         SetBuildingUIEventsBlock(false);
         UIBuildingControl.EnableHighlight();
 
-        Ticket halfVisibleHud = GameTickets.HalfVisibleHUD.Create();
-        Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
+        Tickets.Ticket halfVisibleHud = GameTickets.HalfVisibleHUD.Create();
+        Tickets.Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
 
         var hudWindow = WindowService.HUDWindow as Brineria.Game.UI.uGUI.Windows.uGUIHUDWindow;
         if (hudWindow != null)

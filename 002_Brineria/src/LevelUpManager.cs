@@ -447,7 +447,7 @@ public class LevelUpManager : MonoBehaviour {
             new CameraEvent("level-up")
         );
         if (useViewTo) {
-            camera.ViewTo(follow, applyLimitsIfPossible: true);
+            camera.ViewTo(follow);
             yield return camera.WaitForMotionComplete();
         }
         else {
@@ -505,7 +505,7 @@ public class LevelUpManager : MonoBehaviour {
 
         camera.Unfollow();
         if (useSavedViewState)
-            camera.ViewTo(startCameraState, applyLimitsIfPossible: true);
+            camera.ViewTo(startCameraState);
         else
             camera.ApplyPreset(GameService.ActivePlayer.City.Camera);
 

@@ -1,3 +1,4 @@
+using CityBuilder.Grid;
 using Brineria.Game;
 using System;
 using Promises;

@@ -140,7 +140,7 @@ public class NpcComponent : MonoBehaviour
 
     public void OnPointerTrace(Brineria.UI.uGUI.uGUIEventListener source)
     {
-        var info = new GameEventInfo(this, GameEventReceiver.worldEntity, source);
+        var info = new GameEventInfo(this, GameEventReceiver.Human, source);
         var npc = gameObject.GetComponent<PeopleView>();
         bool isFocused = runtimeNpc.Focuser.IsFocused;
         // An unfocused character only reacts when the generic event check passes. A focused one

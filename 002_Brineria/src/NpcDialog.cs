@@ -120,7 +120,7 @@ public class NpcDialog
         }
 
 		// The head keeps following the camera until Reset disposes this handle.
-		this.headTrackTarget = humanoid.gameObject.HeadTrackTarget(() => { return cameraTransform.position; });
+		this.headTrackTarget = AITools.HeadTrackTarget(humanoid.gameObject, () => { return cameraTransform.position; });
 
 		if (playIntro)
 		{

@@ -39,11 +39,11 @@ public class NpcOutlookConfig : ConfigFile<NpcOutlookConfig>
     /// </summary>
     public Color GetRandomSkinColor()
     {
-        return skinColors.GetRandom(defaultSkinColor);
+        return skinColors != null && skinColors.Count > 0 ? skinColors.GetRandom() : defaultSkinColor;
     }
 
     public Color GetRandomHairColor()
     {
-        return hairColors.GetRandom(defaultHairColor);
+        return hairColors != null && hairColors.Count > 0 ? hairColors.GetRandom() : defaultHairColor;
     }
 }

@@ -66,7 +66,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
     public bool RoadBuildMode
     {
         get { return _roadBuildMode; }
-        private set { reactive.SetProperty(ref _roadBuildMode, value); }
+        private set { reactive.SetProperty(ref _roadBuildMode, value, RoadBuilderPrototype.RoadBuildModeProperty); }
     }
 
     [ViewField]
@@ -115,7 +115,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
             {
                 // Camera dragging is blocked while road build mode is on, so dragging across the
                 // grid lays roads instead of panning.
-                CameraControl.GlobalBlocker.SetBlock(CameraBlockFlags.Drag,
+                CameraControl.GlobalBlocker.SetBlock(CameraBlockFlags.Move,
                     ((SceneRoadBuilder) source).RoadBuildMode);
             }, 
             justReport:true);
@@ -158,7 +158,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
                         else
                         {
                             //watch for building changes
-                            placingBuilding.PlacementPivotPoint(BuildingPivotPointChanged, silent: true);
+                            placingBuilding.PlacementPivotPoint(BuildingPivotPointChanged);
                         }
                     }
 
@@ -188,7 +188,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
                         else
                         {
                             //watch for building changes
-                            placingBuilding.PlacementPivotPoint(BuildingPivotPointChanged, silent: true);
+                            placingBuilding.PlacementPivotPoint(BuildingPivotPointChanged);
                         }
                     }
                 }
@@ -291,7 +291,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
         // it.
         if (!persistant)
         {
-            _sceneBuildingEditor.StartEditing(building, justAction: false);
+            _sceneBuildingEditor.StartEditing(building);
         }
 
         return building;
@@ -426,7 +426,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
             if (!placingRoad.CanConnectWith((IPlacingRoad)futureRoad)) continue;
 
             // start editing
-            _sceneBuildingEditor.StartEditing(futureRoad, justAction: false);
+            _sceneBuildingEditor.StartEditing(futureRoad);
 
             ((IRoadNode)futureRoad).Connect(placingRoad);
             ((IRoadNode)futureRoad).Recalculate();
@@ -506,7 +506,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
 
             //#6357 [Critical] Cannot start building editing, just before it, there was another editing started that didn't 
             //    finish
-            _sceneBuildingEditor.StartEditing(roadNode as IPlacingBuilding, justAction: false);
+            _sceneBuildingEditor.StartEditing(roadNode as IPlacingBuilding);
 
             roadNode.RemoveConnection(placingRoad);
             roadNode.Recalculate();

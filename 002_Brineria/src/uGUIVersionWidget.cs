@@ -18,6 +18,6 @@ public class uGUIVersionWidget : uGUIElement
 
 		var info = Brineria.Game.GameInfo.Version;
 		// Builds without a version name show "development".
-		versionLabel.SetText(info.HasVersionName ? info.GetVersionName() : "development");
+		versionLabel.SetText(info.HasVersionName ? info.GetVersionName(false) : "development");
 	}
 }

@@ -29,7 +29,20 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
+		private readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
 		public float length { get; set; }
+
+		public AnimationEvent[] events
+		{
+			get { return m_Events.ToArray(); }
+			set { m_Events.Clear(); if (value != null) m_Events.AddRange(value); }
+		}
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_Events.Add(evt);
+		}
 	}
 
 	public sealed class AnimationState

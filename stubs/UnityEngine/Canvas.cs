@@ -92,6 +92,13 @@ namespace UnityEngine
 	{
 		private float m_Alpha = 1f;
 
+		private Color m_Color = Color.white;
+
+		public void SetColor(Color color)
+		{
+			m_Color = color;
+		}
+
 		public void SetAlpha(float alpha)
 		{
 			m_Alpha = alpha;

@@ -131,6 +131,18 @@ namespace BRARIMEX.Extensions
 		}
 
 		/// <summary>
+		/// The item at index taken modulo the count, or default when the list is null or empty.
+		/// </summary>
+		public static T GetWrapped<T>(this IList<T> list, int index)
+		{
+			if (list == null || list.Count < 1)
+				return default(T);
+
+			var count = list.Count;
+			return list[((index % count) + count) % count];
+		}
+
+		/// <summary>
 		/// A random item, or default when the list is null or empty.
 		/// </summary>
 		public static T GetRandom<T>(this IList<T> list)

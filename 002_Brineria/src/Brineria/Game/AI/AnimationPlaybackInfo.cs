@@ -16,6 +16,7 @@ namespace Brineria.Game.AI
 		public string clipName;
 		public int index;
 		public bool loop;
+		public bool instant;
 		public string tag;
 		public List<string> tags = new List<string>();
 		public List<AnimationEventItemOperation> itemOperations = new List<AnimationEventItemOperation>();

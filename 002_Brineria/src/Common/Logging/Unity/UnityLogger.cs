@@ -214,7 +214,7 @@ namespace Common.Logging.Unity {
         /// </summary>
         private void Format(LogLevel logLevel, object message, Exception e, MemoryWriter writer) {
             if(settings.ShowDateTime) {
-                writer.Write(DateTime.Now, settings.DateTimeFormat);
+                writer.Write(DateTime.Now.ToString(settings.DateTimeFormat));
                 writer.Write(' ');
             }
 
