@@ -369,7 +369,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
             }
 
             if (@_.Inventory.Visible) {
-                return @_.Inventory.@_.DataGroup.itemViews.Any(x => x.IsAvailable);
+                return ListUtils.Any(@_.Inventory.@_.DataGroup.itemViews, x => x.IsAvailable);
             }
 
             return false;

@@ -561,7 +561,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 				{
 					// In queue mode automation can act while a free slot exists, or while the
 					// finish-now button is visible.
-					var firstSlot = @_.Queue.slotViews.Any(it => it.IsAvailable);
+					var firstSlot = ListUtils.Any(@_.Queue.slotViews, it => it.IsAvailable);
 					if(firstSlot) return true;
 				}
 				
@@ -570,7 +570,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			}
 
 			var haveInventory = @_.Inventory.Visible;
-			return haveInventory && @_.Inventory.itemViews.Any(x => x.IsAvailable);
+			return haveInventory && ListUtils.Any(@_.Inventory.itemViews, x => x.IsAvailable);
 		}
 
 		protected override IUnitAction ResolveAutomationBody(IAutomationActor actor)

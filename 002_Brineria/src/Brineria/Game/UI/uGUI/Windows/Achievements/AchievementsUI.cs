@@ -94,7 +94,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Achievements
 
 		void SelectSpecifiedItem()
 		{
-			var q = model.achievements.Find((item) => item.achievement == selected);
+			var q = ListUtils.Find(model.achievements, (item) => item.achievement == selected);
 
 			if(q != null)
 				view.SelectItem(q);

@@ -67,7 +67,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar
 
         public static bool IsLocked(this ItemEntity item)
         {
-            return !CollectionItemTools.Mono.IsAllowedItem(item, GameService.ActivePlayer);
+            return !CollectionItemTools.Mono.IsAllowedItem(item, GameService.ActivePlayer, true);
         }
     }
 }

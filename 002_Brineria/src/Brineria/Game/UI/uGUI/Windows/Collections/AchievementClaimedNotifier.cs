@@ -33,7 +33,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
 
 			hidePos = RectTransform.anchoredPosition;
 
-			Context.Game.Tie<QuestData>(AchievementEvent.ACHIEVEMENT_REACHED, AchievementCompleteHandler);
+			Context.Game.Tie<QuestData>(AchievementEvent.ACHIEVEMENT_DONE, AchievementCompleteHandler);
 		}
 
 		/// <summary>

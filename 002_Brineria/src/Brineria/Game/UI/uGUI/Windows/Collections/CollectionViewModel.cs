@@ -55,7 +55,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
             // Without an active player a mock is used, so the screen still fills.
             var activePlayer = GameService.ActivePlayer ?? Player.CreateMock();
 
-            activePlayer.GetFullCollections(collectedCollections);
+            CollectionItemTools.GetFullCollections(activePlayer, collectedCollections);
 
             var reward = DynamicArray<GameEntityTransfer>.Lazy.Get();
 

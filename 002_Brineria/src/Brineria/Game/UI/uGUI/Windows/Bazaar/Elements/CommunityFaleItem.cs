@@ -125,7 +125,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar.Elements
         void Repaint()
         {
             _.TitleText.SetText(Data.Localize());
-            GameResources.NextOverrideSprite(_.Icon, Data.AsObject() as IHaveIcon);
+            GameResources.NextOverrideSprite(_.Icon, Data as IHaveIcon);
 
             _.Strobo.SetVisible(true);
 

@@ -12,6 +12,7 @@ using BRARIMEX.Collections;
 using BRARIMEX.Utility;
 using UnityEngine;
 using Brineria.Game.UI.uGUI.Elements;
+using Brineria.ResourceSystem;
 using Brineria.Game.UI.Symbols;
 
 namespace Brineria.Game.UI.uGUI.Windows.Chests.Open

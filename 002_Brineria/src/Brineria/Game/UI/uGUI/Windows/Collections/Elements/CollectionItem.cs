@@ -84,7 +84,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
     /// </summary>
     private void CheckAssist()
     {
-      PlayerQuestsModel quests = GameService.ActivePlayer.Quests;
+      PlayerQuestLog quests = GameService.ActivePlayer.Quests;
       assistTask = quests.FindIntentTaskData((Predicate<TaskData>) (it =>
       {
         InventoryObjective objective = it.TaskEntity.Objective as InventoryObjective;
