@@ -305,7 +305,7 @@ namespace Brineria.UI.uGUI
     /// The returned validation is already registered. Dispose it, or call RemoveValidation, to stop
     /// it vetoing events.
     /// </summary>
-    public static ExecuteEventValidation.Anonymous CreateValidation(Func<BaseEventData, EventTriggerType, bool> validation)
+    public static ExecuteEventValidation.Anonymous CreateValidation(Func<BaseEventData, EventTriggerType, bool> validation = null)
     {
       ExecuteEventValidation.Anonymous e = new ExecuteEventValidation.Anonymous(validation);
       ExecuteEventsHooks.validations.Add(e);

@@ -861,7 +861,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
                 return false;
             }
 
-            return other is IUIElement || other.GetProxyFocus() is IUIElement;
+            return other is IUIElement || FocusTools.GetProxyFocus(other) is IUIElement;
         }
         #endregion
 

@@ -25,6 +25,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs {
 
 	using Brineria.UI.uGUI;
 	using BRARIMEX;
+	using BRARIMEX.Extensions;
 	
 	using Brineria.Game.Controllers.Focuses_Controllers;
 	using Brineria.Automation;

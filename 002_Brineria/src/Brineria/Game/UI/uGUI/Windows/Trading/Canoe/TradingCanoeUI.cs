@@ -5,6 +5,7 @@ using Brineria.MVCS;
 using Brineria.UI.uGUI;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
+using BRARIMEX.ServiceLocation.Syntax;
 using UnityEngine;
 
 namespace Brineria.Game.UI.uGUI.Windows.Trading.Canoe

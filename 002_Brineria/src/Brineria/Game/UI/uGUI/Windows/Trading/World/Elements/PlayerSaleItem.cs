@@ -88,7 +88,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
                 {
                     // The condition that blocks the trade picks the message: a minimum level, a
                     // missing recipe, or a generic unavailable text.
-                    data.playerTrade.IsAvailable(out var condition);
+                    data.playerTrade.IsAvailable(out GameEntity condition);
                     if (condition.AsItem(out var availableItem))
                     {
                         lockedText = TextService.WorldMarket.UnlocksAtLevel(availableItem.MinLevel);
