@@ -14,6 +14,14 @@ namespace Brineria.Game
     {
         public static readonly string WorkersCountProperty = "WorkersCount";
 
+        /// <summary>
+        /// Result of BuyWorker; any other value is a failure.
+        /// </summary>
+        public enum ErrorCode
+        {
+            None = 0,
+        }
+
         public static readonly string BusyWorkersCountProperty = "BusyWorkersCount";
 
         public static readonly string FreeWorkersCountProperty = "FreeWorkersCount";

@@ -685,7 +685,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			{
 				var queue = queueRef.GetValue(null);
 				var index = indexRef.GetValue(0);
-				var contract = queue.GetContract(index);
+				var contract = queue[index];
 				bool success = ContractService.BoostContract(contract);
 
 				if(success)
@@ -775,7 +775,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 				if(queue == null) return false;
 				var index = indexRef.GetValue(-1);
 				if(index < 0) return false;
-				var contract = queue.GetContract(index);
+				var contract = queue[index];
 				if(contract == null) return false;
 				// Only the slot currently running can be finished early.
 				var slotContract = (queue.GetActiveContract() == contract);
