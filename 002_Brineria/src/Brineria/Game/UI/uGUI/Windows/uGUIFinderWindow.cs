@@ -3,6 +3,7 @@ using Brineria.Motion;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
+using BRARIMEX;
 using BRARIMEX.Extensions;
 using BRARIMEX.Utility;
 

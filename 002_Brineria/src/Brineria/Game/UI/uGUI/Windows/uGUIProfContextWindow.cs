@@ -10,6 +10,7 @@ using Brineria.Game.AI;
 using BRARIMEX;
 using BRARIMEX.Utility;
 using BRARIMEX.Collections;
+using Brineria.Motion;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {

@@ -19,6 +19,7 @@ using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.Utility;
+using Brineria.Motion;
 using Promises;
 using UnityEngine;
 using System.Collections.Generic;
