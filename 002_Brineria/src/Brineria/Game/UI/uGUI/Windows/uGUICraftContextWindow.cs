@@ -20,6 +20,7 @@ using Brineria.UI.uGUI;
 
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
+using Promises;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {

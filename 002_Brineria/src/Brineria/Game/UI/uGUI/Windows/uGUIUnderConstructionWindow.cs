@@ -157,7 +157,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			base.OnRepaint();
 			UpdateContractState();
 
-			PropertyCollection cache = LazyCache;
+			PropertyCollection cache = ViewData;
 			PlayerBuilding constraction = Construction;
 			// Construction is dereferenced before its null check on the next line, so repaint
 			// requires a non-null Construction.

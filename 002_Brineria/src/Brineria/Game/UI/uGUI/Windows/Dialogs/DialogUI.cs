@@ -287,6 +287,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Dialogs.Elements {
 	using Brineria.Game.AI.Runtime;
 	using Brineria.Game.UI.Symbols;
 	using BRARIMEX;
+	using BRARIMEX.Utility;
 
 	public class DialogViewState : State<SpeechEntity> {
 		public const string DEFAULT_ANIMATION = "calm_pose";

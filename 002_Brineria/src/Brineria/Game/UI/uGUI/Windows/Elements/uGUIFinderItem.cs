@@ -69,8 +69,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 
         protected PlayerContract Contract
         {
-            get { return viewCache.GetObject("Contract") as PlayerContract; }
-            set { LazyCache["Contract"] = value; }
+            get { return viewData.GetObject("Contract") as PlayerContract; }
+            set { ViewData["Contract"] = value; }
         }
 
         public ItemCount ItemCount

@@ -1,5 +1,6 @@
 using Brineria.Game.UI.uGUI.Controllers;
 using Brineria.Game.UI.uGUI.Elements;
+using Brineria.Game.UI.Symbols;
 using Brineria.MVCS;
 using Brineria.UI;
 using Project.Game.UI.uGUI.Controllers;
