@@ -48,5 +48,16 @@ namespace BRARIMEX
 				return default(T);
 			return source[index < 0 ? 0 : index >= source.Count ? source.Count - 1 : index];
 		}
+
+		/// <summary>
+		/// Calls action with each index and item in order; a null list calls nothing.
+		/// </summary>
+		public static void ForEachIndex<T>(this IList<T> source, Action<int, T> action)
+		{
+			if (source == null)
+				return;
+			for (int i = 0; i < source.Count; i++)
+				action(i, source[i]);
+		}
 	}
 }

@@ -7,6 +7,7 @@ using BRARIMEX.Engine;
 using BRARIMEX.UI;
 using BRARIMEX.uGUI;
 using BRARIMEX.Utility;
+using BRARIMEX.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UUID = java.util.UUID;

@@ -503,7 +503,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 						// when that bubble exists; otherwise the panel stays open.
 						if (bubble)
 						{
-							bubble.Views[0].Execute(EventTriggerType.PointerClick);
+							bubble.Views[0].EventListener.Execute(EventTriggerType.PointerClick);
 							this.Close(true);
 						}
 						break;
