@@ -20,6 +20,7 @@ using Brineria.UI.uGUI;
 
 using CityBuilder.Buildings.Data;
 using CityBuilder.Grid;
+using Promises;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {
@@ -561,7 +562,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 				{
 					// In queue mode automation can act while a free slot exists, or while the
 					// finish-now button is visible.
-					var firstSlot = @_.Queue.slotViews.Any(it => it.IsAvailable);
+					var firstSlot = ListUtils.Any(@_.Queue.slotViews, it => it.IsAvailable);
 					if(firstSlot) return true;
 				}
 				
@@ -570,7 +571,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			}
 
 			var haveInventory = @_.Inventory.Visible;
-			return haveInventory && @_.Inventory.itemViews.Any(x => x.IsAvailable);
+			return haveInventory && ListUtils.Any(@_.Inventory.itemViews, x => x.IsAvailable);
 		}
 
 		protected override IUnitAction ResolveAutomationBody(IAutomationActor actor)
@@ -685,7 +686,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			{
 				var queue = queueRef.GetValue(null);
 				var index = indexRef.GetValue(0);
-				var contract = queue.GetContract(index);
+				var contract = queue[index];
 				bool success = ContractService.BoostContract(contract);
 
 				if(success)
@@ -775,7 +776,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 				if(queue == null) return false;
 				var index = indexRef.GetValue(-1);
 				if(index < 0) return false;
-				var contract = queue.GetContract(index);
+				var contract = queue[index];
 				if(contract == null) return false;
 				// Only the slot currently running can be finished early.
 				var slotContract = (queue.GetActiveContract() == contract);

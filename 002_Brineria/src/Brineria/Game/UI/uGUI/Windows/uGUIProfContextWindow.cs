@@ -10,6 +10,7 @@ using Brineria.Game.AI;
 using BRARIMEX;
 using BRARIMEX.Utility;
 using BRARIMEX.Collections;
+using Brineria.Motion;
 
 namespace Brineria.Game.UI.uGUI.Windows
 {
@@ -502,7 +503,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 						// when that bubble exists; otherwise the panel stays open.
 						if (bubble)
 						{
-							bubble.Views[0].Execute(EventTriggerType.PointerClick);
+							bubble.Views[0].EventListener.Execute(EventTriggerType.PointerClick);
 							this.Close(true);
 						}
 						break;
