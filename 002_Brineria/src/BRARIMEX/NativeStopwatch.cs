@@ -171,6 +171,16 @@ namespace BRARIMEX
 		}
 
 
+		public int Compare( long ticks )
+		{
+			var span = taken;
+
+			if( start != 0 ) span += Stopwatch.GetTimestamp() - start;
+
+			return ( (long)( span * ( (double)TimeSpan.TicksPerSecond / SECONDS_FREQ ) ) ).CompareTo( ticks );
+		}
+
+
 		public int CompareByMilliseconds( int value )
 		{
 			var span = taken;

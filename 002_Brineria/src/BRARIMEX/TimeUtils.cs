@@ -29,6 +29,10 @@ namespace BRARIMEX {
 			}
 		}
 
+		public static long Ticks(double value, TimeUnitType unitType) {
+			return Create(value, unitType).Ticks;
+		}
+
 		/// <summary>
 		/// The float widens to double, so results match the double overload.
 		/// </summary>

@@ -53,6 +53,7 @@ namespace Brineria
     /// </summary>
     public enum DeployEnvironment
     {
+        None = 0,
         Local = 1,
         Development = 2,
         Integration = 3,

@@ -13,6 +13,11 @@ namespace BRARIMEX.Utility
 	/// </summary>
 	public static partial class UnityTools
 	{
+		public static ComponentTraverseByType TraverseComponentsByType(this Transform transform, Type type)
+		{
+			return new ComponentTraverseByType(transform, type);
+		}
+
 		public static void Activate(this GameObject gameObject, bool active)
 		{
 			if (gameObject && gameObject.activeSelf != active)

@@ -32,6 +32,13 @@ namespace Brineria.MVCS {
             return instance;
         }
 
+        public static IApplicationContext Run(Type type) {
+            var instance = (IApplicationContext)Activator.CreateInstance(type);
+            if (instance is Context) (instance as Context).Start();
+            if (_application == null) Initialzie(instance);
+            return instance;
+        }
+
         public static void Kill() {
             try {
                 // The field is cleared before disposal, so App is null even if disposing throws.

@@ -54,6 +54,14 @@ namespace Brineria.ResourceSystem
         [Conditional(ResourceLog.DEBUG)]
         [Conditional(ResourceLog.UNITY_EDITOR)]
         [Conditional(ResourceLog.DEBUG_RESOURCE)]
+        public static void Debug(object info)
+        {
+            UnityEngine.Debug.logger.Log(LogType.Log, DEFAULT_TAG, info ?? "null");
+        }
+
+        [Conditional(ResourceLog.DEBUG)]
+        [Conditional(ResourceLog.UNITY_EDITOR)]
+        [Conditional(ResourceLog.DEBUG_RESOURCE)]
         public static void Error(object info)
         {
             if (info == null) return;
@@ -115,6 +123,12 @@ namespace Brineria.ResourceSystem
         public static void Network(object info, LogType type = LogType.Log)
         {
             UnityEngine.Debug.logger.Log(type, NETWORK_TAG, info ?? "(null)");
+        }
+
+        [Conditional("DEBUG_RESOURCE_NETWORK")]
+        public static void Connection(object info)
+        {
+            UnityEngine.Debug.logger.Log(LogType.Log, NETWORK_TAG, info ?? "(null)");
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using Brineria.Analytics;
 using Brineria.Game.Analytics;
 using Brineria.ResourceSystem;
+using System;
 using System.Collections.Generic;
 using System.IO;
 using BRARIMEX;
@@ -46,7 +47,7 @@ namespace Brineria.Game.Analytics
             {
                 // Only one generation is kept: each start overwrites the ".prev" copy.
                 var previousFullPath = fullPath + ".prev";
-                Fact result = FileUtility.CopyFileSafely(from: fullPath, to: previousFullPath, true);
+                Fact result = FileUtility.CopyFileSafely(fullPath, previousFullPath, true);
                 if (!result.Truth)
                 {
                     Debug.LogError("AnalyticFileWriter:AnalyticFileWriter => backup error");

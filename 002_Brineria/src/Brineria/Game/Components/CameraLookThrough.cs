@@ -196,7 +196,7 @@ namespace Brineria.Game.Components
 
 						// When the hit sits under an IAlphaContainer, that container is faded in
 						// place of the scene root.
-						var remoteParent = hitTransform.gameObject.GetRemoteComponentInParent (typeof(IAlphaContainer)) as RemoteComponent;
+						var remoteParent = hitTransform.gameObject.GetRemoteComponentInParent<IAlphaContainer> () as RemoteComponent;
 
 						if (remoteParent != null)
 						{

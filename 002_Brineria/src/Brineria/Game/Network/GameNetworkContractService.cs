@@ -1,4 +1,5 @@
 using Brineria.Game.Data;
+using BRARIMEX.Extensions;
 
 namespace Brineria.Game.Network
 {

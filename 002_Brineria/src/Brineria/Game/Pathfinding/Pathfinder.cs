@@ -8,6 +8,7 @@ using CityBuilder.Managers;
 using Brineria.Game.Waypoints;
 
 using BRARIMEX.ServiceLocation;
+using BRARIMEX;
 using BRARIMEX.Extensions;
 using BRARIMEX.Collections;
 

@@ -607,16 +607,16 @@ namespace Brineria.Game.Waypoints {
 
             var retVal = SortWaypointsByLayer(allwps);
 
-            if (!retVal.ContainsKey((int)WaypointsLayerCode.ActorPedestrian)) {
+            if (!retVal.ContainsKey((int)WaypointsLayerCode.Pedestrian)) {
                 // The pooled list is reused as scratch space. ToList copies it so the result
                 // survives the pool return below.
                 allwps.Clear();
                 CreateGeneratedPedestrianWaypoints(wrapper, allwps);
-                retVal.Add((int)WaypointsLayerCode.ActorPedestrian, allwps.ToList());
-            } else if (retVal[(int)WaypointsLayerCode.ActorPedestrian].Count == 0) {
+                retVal.Add((int)WaypointsLayerCode.Pedestrian, allwps.ToList());
+            } else if (retVal[(int)WaypointsLayerCode.Pedestrian].Count == 0) {
                 allwps.Clear();
                 if (CreateGeneratedPedestrianWaypoints(wrapper, allwps) >= 0) {
-                    retVal[(int)WaypointsLayerCode.ActorPedestrian].AddRange(allwps);
+                    retVal[(int)WaypointsLayerCode.Pedestrian].AddRange(allwps);
                 }
             }
 

@@ -66,7 +66,11 @@ namespace CityBuilder.Buildings.Data
         /// <summary>
         /// Drop
         /// </summary>
-        Drop = 11
+        Drop = 11,
+        /// <summary>
+        /// Decoration
+        /// </summary>
+        Decoration = 12
     }
 
     /// <summary>
