@@ -16,6 +16,7 @@ public class AnimationEventReceiver : MonoBehaviour
     }
 
     private readonly List<Waiter> waiters = new List<Waiter>();
+    private readonly List<AnimationEventObserver> observers = new List<AnimationEventObserver>();
 
     public static AnimationEventReceiver Get(GameObject gameObject)
     {
@@ -40,9 +41,28 @@ public class AnimationEventReceiver : MonoBehaviour
         return waiter.deferred;
     }
 
+    public void SubscribeMany(AnimationEventObserver observer)
+    {
+        observers.Add(observer);
+    }
+
     public void OnAnimationEvent(AnimationEvent animationEvent)
     {
         FakeAnimationEvent received = null;
+        for (int i = 0; i < observers.Count; i++)
+        {
+            var observer = observers[i];
+            if (observer.IsDisposed)
+            {
+                observers.RemoveAt(i--);
+                continue;
+            }
+            if (observer.animationEventStringParameter != animationEvent.stringParameter)
+                continue;
+            received = received ?? FakeAnimationEvent.FromEvent(animationEvent);
+            if (observer.executor != null)
+                observer.executor(received);
+        }
         for (int i = 0; i < waiters.Count; i++)
         {
             var waiter = waiters[i];

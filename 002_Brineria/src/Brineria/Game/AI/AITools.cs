@@ -115,7 +115,7 @@ namespace Brineria.Game.AI
 
 			// The worker is made fully transparent at once, so the snap to the spawn point is
 			// never seen.
-			worker.gameObject.Fade (1, 0, 0);
+			AlphaComponent.Fade (worker.gameObject, 1, 0, 0);
 
 			// Minibusiness and electricity sites use a dedicated appear animation chosen by
 			// building kind. Other sites are placed directly and faded in.
@@ -137,7 +137,7 @@ namespace Brineria.Game.AI
 				yield return null;
 				worker.RuntimeNpc.animationPlayer.ForceNext("work", a => a.HasTag(spawn.animationName));
 				worker.PlayAnimation("work", "idle", -1f, true);
-				worker.gameObject.Fade(0, 1, 0.5f);
+				AlphaComponent.Fade(worker.gameObject, 0, 1, 0.5f);
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace Brineria.Game.AI
 					return min1 <= min2 ? 1 : -1;
 				});
 
-				return waypoint;
+				return Defer.Resolve(waypoint);
 			});
 		}
 
@@ -276,7 +276,7 @@ namespace Brineria.Game.AI
 
 			return waypointManager
 				.GetWaypoints(placing)
-				.Then            (buildingWaypoints => buildingWaypoints.GetWaypoint(WaypointsLayerCode.Pedestrian, item => (item.Type & WaypointType.Spawn) != 0 ));
+				.Then            (buildingWaypoints => Defer.Resolve(buildingWaypoints.GetWaypoint(WaypointsLayerCode.Pedestrian, item => (item.Type & WaypointType.Spawn) != 0 )));
 		}
 
 		public static IPromise<Waypoint> ProfessionalMeetTheWaypoint(PlayerBuilding playerBuilding)
@@ -369,7 +369,7 @@ namespace Brineria.Game.AI
 
 		#region Animations
 
-		public static IEnumerator PassItem(NPCHumanoid from, NPCHumanoid to, ItemEntity entity)
+		public static IEnumerator PassItem(this NPCHumanoid from, NPCHumanoid to, ItemEntity entity)
 		{
 			if (from == null || to == null || entity == null)
 			{
@@ -590,7 +590,7 @@ namespace Brineria.Game.AI
 			});
 
 			yield return new WaitForSeconds(0.3f);
-			containter.gameObject.Fade(1, 0, 0.3f);
+			AlphaComponent.Fade(containter.gameObject, 1, 0, 0.3f);
 
 			yield return tweenPromise;
 		}
@@ -865,7 +865,7 @@ namespace Brineria.Game.AI
 			yield return PassObjects(speeduper, constuctionWorkers.Select(x => x.humanoid).ToList(), "dollar3d", false).AsPromise();
 		}
 
-		public static IPromise<NPCHumanoid> HardTeleport(NPCHumanoid humanoid, Waypoint waypoint, Func<Vector3?> lookAt = null)
+		public static IPromise<NPCHumanoid> HardTeleport(this NPCHumanoid humanoid, Waypoint waypoint, Func<Vector3?> lookAt = null)
 		{
 			if (humanoid == null)
 			{
@@ -941,7 +941,7 @@ namespace Brineria.Game.AI
 			flow.AssignToBuilding(false);
 		}
 
-        public static IPromise<NPCHumanoid> HumanAppears(NPCHumanoid human, Func<Vector3> position, Func<Vector3?> lookAtTarget)
+        public static IPromise<NPCHumanoid> HumanAppears(this NPCHumanoid human, Func<Vector3> position, Func<Vector3?> lookAtTarget)
 		{
 			return HumanAppearingRoutine(human, position, lookAtTarget).AsPromise().Transform(human);
 		}
@@ -1057,7 +1057,7 @@ namespace Brineria.Game.AI
 			}
         }
 
-		public static IFuture<NPCHumanoid> HumanDisappears(NPCHumanoid human)
+		public static IFuture<NPCHumanoid> HumanDisappears(this NPCHumanoid human)
 		{
 			human.Bubble.Close (true, x => x.Dispose ());
 			human.Bubble.Close (true, x => x.Dispose ());
@@ -1068,7 +1068,7 @@ namespace Brineria.Game.AI
 			return RuntimePeopleItemPool.Mono.WarmUpItems(plaback).AsPromise().Thenf(() => human.PlayAnimation("disappear", "idle"));
 		}
 			
-		public static ICancelablePromise FollowTarget(NPCHumanoid thisHuman, NPCHumanoid otherHuman)
+		public static ICancelablePromise FollowTarget(this NPCHumanoid thisHuman, NPCHumanoid otherHuman)
 		{
 			var cancelable = new CancelableDeferred();
 			NpcHeadTracker thisTracker = thisHuman.gameObject.GetComponent<NpcHeadTracker>();
@@ -1103,7 +1103,7 @@ namespace Brineria.Game.AI
 			return cancelable;
 		}
 
-		public static ICancelablePromise FollowTarget(Transform thisTransform, Func<Vector3?> target)
+		public static ICancelablePromise FollowTarget(this Transform thisTransform, Func<Vector3?> target)
 		{
 			var cancelable = new CancelableDeferred();
 
@@ -1328,7 +1328,7 @@ namespace Brineria.Game.AI
 			var window = professionalView.Bubble as uGUICreatureContextBubble;
 			if (window == null)
 			{
-				window = professionalView.Bubble = uGUIRegistry.Mono.GetObject<uGUICreatureContextBubble>().CloneAsIs();
+				professionalView.Bubble = window = uGUIRegistry.Mono.GetObject<uGUICreatureContextBubble>().CloneAsIs();
 			}
 
 			// Filling and opening wait until the view exists, and the bubble is reused if one is
@@ -1742,8 +1742,8 @@ namespace Brineria.Game.AI
 
 			BuildingFocuser focuser = new BuildingFocuser();
 			focuser
-				.AddFakeHumanoid(workerWaypoint, isWorker: true, extraRadiusPerHuman: 2.0f)
-				.AddFakeHumanoid(professionalWaypoint, isWorker: false, extraRadiusPerHuman: 2.0f);
+				.AddFakeHumanoid(workerWaypoint, aroundNpcZone: 2.0f)
+				.AddFakeHumanoid(professionalWaypoint, aroundNpcZone: 2.0f);
 
 			focuser.LookAtCreatures(professionalWaypoint, workerWaypoint, rotateX, deltaRotateY);
 
@@ -1767,7 +1767,7 @@ namespace Brineria.Game.AI
 			yield return Promise.Yield(WorkerInteractionWaypoint(building.PlayerBuildingEntity)
 				.Tap(wp => workerWaypoint = wp));
 
-			focuser.AddFakeHumanoid(workerWaypoint, isWorker: true, extraRadiusPerHuman: 2.0f);
+			focuser.AddFakeHumanoid(workerWaypoint, aroundNpcZone: 2.0f);
 
 			focuser.LookAtBuilding(building, rotateX, deltaRotateY);
 			focuser.FillPointView(viewTo);
@@ -1790,7 +1790,7 @@ namespace Brineria.Game.AI
 			yield return Promise.Yield(ProfessionalInteractionWaypoint(building.PlayerBuildingEntity)
 				.Tap(wp => professionalWaypoint = wp));
 
-			focuser.AddFakeHumanoid(professionalWaypoint, isWorker: true, extraRadiusPerHuman: 2.0f);
+			focuser.AddFakeHumanoid(professionalWaypoint, aroundNpcZone: 2.0f);
 
 			focuser.LookAtBuilding(building, rotateX, deltaRotateY);
 			focuser.FillPointView(viewTo);
@@ -1810,7 +1810,7 @@ namespace Brineria.Game.AI
 
             var focuser = new BuildingFocuser();
             BuildingFocuser focuserAux = focuser.AddBuilding(building);
-            focuserAux.AddRuntimeNpc(prof, extraRadiusPerHuman: 2.0f).AddRuntimeNpc(worker, true, extraRadiusPerHuman: 2.0f);
+            focuserAux.AddRuntimeNpc(prof, aroundNpcZone: 2.0f).AddRuntimeNpc(worker, true, aroundNpcZone: 2.0f);
 
             focuser.LookAtBuilding(building, rotateX, deltaRotateY);
             focuser.FillPointView(byBounds);
@@ -2201,7 +2201,7 @@ namespace Brineria.Game.AI
 			return promise;
 		}
 
-		public static IDisposable HeadTrackTarget(GameObject npcGameObject, Func<Vector3> target)
+		public static IDisposable HeadTrackTarget(this GameObject npcGameObject, Func<Vector3> target)
 		{
 			if (!npcGameObject)
 			{

@@ -16,11 +16,14 @@ using Brineria.Game.UI.uGUI.Windows.Elements;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.UI.uGUI;
 using Brineria.Game.UI;
+using Brineria.UI;
 
 
 using BRARIMEX.Utility;
 
 using CityBuilder.Buildings;
+using CityBuilder.Buildings.Wrappers;
+using MonobehaviorExtensions;
 
 
 
@@ -152,12 +155,11 @@ namespace Brineria.Game.AI
 					}
 					for(int i = 0; i < holdingTransforms.Count; ++i) {
 						var item = prefabs[i];
-						// The item is scaled to zero before it is parented, then scaled up over
-						// half a second, so it appears to grow in the worker's hands instead of
-						// popping in.
-						item.Begin(0f, 0f);
-						item.ChildTo(holdingTransforms[i], Vector3.zero,Vector3.zero);
-						item.Begin(1f, 0.5f);
+						// The item is made transparent before it is parented, then faded in over
+						// half a second, so it appears in the worker's hands instead of popping in.
+						AlphaComponent.Begin(item, 0f, 0f);
+						item.transform.ChildTo(holdingTransforms[i], Vector3.zero,Vector3.zero);
+						AlphaComponent.Begin(item, 1f, 0.5f);
 					}		
 				}
 			}
@@ -407,7 +409,7 @@ namespace Brineria.Game.AI
 
 			// The fade runs over 2 s, at the same time as the run to the entrance. The view is
 			// despawned when the run finishes.
-			professionalView.gameObject.Fade(1f, 0f, 2f);
+			AlphaComponent.Fade(professionalView.gameObject, 1f, 0f, 2f);
 			yield return BRARIMEX.Promise.Yield(professional.engine.RunToWaypointNew(entranceWaypoint).
 			Tap(
 				prof => professional.TryDespawnView()

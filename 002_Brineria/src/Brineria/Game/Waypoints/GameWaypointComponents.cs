@@ -27,7 +27,8 @@ namespace Brineria.Game.Waypoints
         BuildingRoof = 1 << 9,
         WorkerInteraction = 1 << 10,
         ProfessionalInteracion = 1<<11,
-        MainBuildingEntrance = 1<<12
+        MainBuildingEntrance = 1<<12,
+        Land = 1<<13
     }
 
     /// <summary>

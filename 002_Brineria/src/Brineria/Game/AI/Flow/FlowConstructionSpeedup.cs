@@ -307,7 +307,7 @@ namespace Brineria.Game.AI.Flow
                     flowEvents.TryEnable(false);
                     // The alpha fade to zero takes 0.5 seconds, and GetValue uses the same 0.5
                     // seconds, so the view is despawned only once it is invisible.
-                    AlphaComponent.Begin(gameObject, 0f, 0.5f, canColoring:false);
+                    AlphaComponent.Begin(gameObject, 0f, 0.5f);
                     GetValue(0.5f,worker);
                     continue;
                 }
@@ -448,7 +448,7 @@ namespace Brineria.Game.AI.Flow
                 {
                     var flowEvents = gameObject.GetComponent<FlowAnimationEvents>();
                     flowEvents.TryEnable(false);
-                    AlphaComponent.Begin(gameObject, 0f, 0.5f, canColoring:false);
+                    AlphaComponent.Begin(gameObject, 0f, 0.5f);
                     GetValue(0.5f,worker);
                     continue;
                 }
