@@ -154,9 +154,9 @@ namespace Brineria.Game.AI {
             this.placingBuilding.InteractionsBlocked = false;
             // The window is not reopened if it is already visible or visuals were stopped, so it
             // does not replace another construction's data.
-            if (!this.isLoading && !((IUIElement)this.WindowService.ContractWindow).Visible && !this.VisualsStopped) {
-                this.WindowService.ContractWindow.Data.Construction = this.playerBuilding;
-                UIExtensions.Open(this.WindowService.ContractWindow, true);
+            if (!this.isLoading && !((IUIElement)WindowService.ContractWindow).Visible && !this.VisualsStopped) {
+                WindowService.ContractWindow.Data.Construction = this.playerBuilding;
+                UIExtensions.Open(WindowService.ContractWindow, true);
             }
             yield break;
         }
@@ -208,9 +208,9 @@ namespace Brineria.Game.AI {
             this.uiConstructionFocus.blockConstructionContext = false;
             this.placingBuilding.InteractionsBlocked = false;
             // Unlike the normal arrival, this ignores isLoading.
-            if (!((IUIElement)this.WindowService.ContractWindow).Visible && !this.VisualsStopped) {
-                this.WindowService.ContractWindow.Data.Construction = this.playerBuilding;
-                UIExtensions.Open(this.WindowService.ContractWindow, true);
+            if (!((IUIElement)WindowService.ContractWindow).Visible && !this.VisualsStopped) {
+                WindowService.ContractWindow.Data.Construction = this.playerBuilding;
+                UIExtensions.Open(WindowService.ContractWindow, true);
             }
             yield break;
         }
@@ -226,7 +226,7 @@ namespace Brineria.Game.AI {
             else {
                 // The ticket is disposed only after the camera reaches its view; if the promise
                 // never completes, the zone stays forced.
-                Ticket zoneTicket = Brineria.UI.uGUI.RectZoneExtensions.TryZoneUI(this.WindowService.UnderConstructionWindow).TryForceActivation().TryCreate(this);
+                Tickets.Ticket zoneTicket = Brineria.UI.uGUI.RectZoneExtensions.TryZoneUI(WindowService.UnderConstructionWindow).TryForceActivation().TryCreate(this);
                 CameraPointViewByLivePoints liveBounds = CameraPointViewByLivePoints.Get(this.NeedFollow);
                 Brineria.Game.AI.AITools.FocusBuildingAndWorkerPointView(liveBounds, this.placingBuilding, 10f, 0f, 1f, 1f).AsPromise().Done(delegate {
                     this.ViewTo((ICameraPointView)liveBounds).Done(delegate {
@@ -238,8 +238,8 @@ namespace Brineria.Game.AI {
             // Regaining focus after the worker already asks for the speed-up reopens the contract
             // window and restores head tracking, since DoLoseFocus closed and disposed them.
             if ((this.flowProgress == FlowConstructionAppears.FlowProgress.WorkerAsksForSpeedup)) {
-                this.WindowService.ContractWindow.Data.Construction = this.playerBuilding;
-                UIExtensions.Open(this.WindowService.ContractWindow, true);
+                WindowService.ContractWindow.Data.Construction = this.playerBuilding;
+                UIExtensions.Open(WindowService.ContractWindow, true);
                 this.LookAtDisposable = this.LookAtCamera();
             }
         }
@@ -293,10 +293,10 @@ namespace Brineria.Game.AI {
             this.Unfollow(false);
             this.RemoveRepulsionArea();
             this.RemoveBlockClocks();
-            this.HighlightService.HighlightOff(this.playerBuilding);
+            HighlightService.HighlightOff(this.playerBuilding);
             // A soft focus loss keeps the contract window open.
             if (!this.SoftFocusLose) {
-                UIExtensions.Close(this.WindowService.ContractWindow, true);
+                UIExtensions.Close(WindowService.ContractWindow, true);
             }
             this.LookAtDisposable.TryDispose();
             // Turns the worker back to the building rotation over 0.3 once it stops looking at the

@@ -267,7 +267,7 @@ namespace Brineria.Game.AI
             {
                 var viewTo = CameraPointView.Anonymous.Get(this.NeedFollow);
 
-                var a = this.CameraService.ViewToPoint(viewTo,
+                var a = CameraService.ViewToPoint(viewTo,
                     () => humanoid.view.transform.position,
                     this.camera.GetDirection(), this.camera.GetDistance(humanoid.view.transform.position));
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using MonobehaviorExtensions;
 using UnityEngine.Assertions;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;

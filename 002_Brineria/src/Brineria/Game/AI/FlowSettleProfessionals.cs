@@ -8,6 +8,7 @@ using CityBuilder.Grid;
 using Brineria.Collections;
 using Brineria.Game.UI.uGUI.Windows;
 using UnityEngine;
+using MonobehaviorExtensions;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;

@@ -4,6 +4,7 @@ using Promises;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using UnityEngine;
+using MonobehaviorExtensions;
 using Pool = BRARIMEX.Collections.Pool;
 
 namespace Brineria.Game.AI {

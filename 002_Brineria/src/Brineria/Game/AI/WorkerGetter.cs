@@ -17,6 +17,8 @@ namespace Brineria.Game.AI
 	/// </summary>
 	public class WorkerGetter
 	{
+		public const string UNABLE_TO_GET_WORKER = "Unable to get worker";
+
 		public RuntimeWorker worker;
 
 		protected IPlacingBuilding placingBuilding;
@@ -65,7 +67,7 @@ namespace Brineria.Game.AI
 				if(worker.HasView)
 				{
 					worker.DespawningProcess.TryCancel();
-					AITools.WorkerInteractionWaypoint(playerBuilding).AsPromise().Tap((wp) =>
+					AITools.WorkerInteractionWaypoint(playerBuilding).Tap((wp) =>
 					{
 						// Skips the appearance when the worker already belongs to this building;
 						// the promise resolves either way.
@@ -126,7 +128,7 @@ namespace Brineria.Game.AI
 				yield break;
 			}
 
-			worker.SetFlow();
+			worker.SetFlow(null);
 			
 			var workerOccupiedCurrent = worker.model.OccupiedBuilding;
 

@@ -543,7 +543,7 @@ namespace Brineria.Game.AI.Flow
             {
                 // The under-construction zone UI is held by this ticket until the camera has
                 // arrived. The ticket is then disposed after the block clocks are created.
-                Ticket zoneTicket = WindowService.UnderConstructionWindow.TryZoneUI().TryForceActivation().TryCreate(this);
+                Tickets.Ticket zoneTicket = WindowService.UnderConstructionWindow.TryZoneUI().TryForceActivation().TryCreate(this);
                 var liveBounds = CameraPointViewByLivePoints.Get(NeedFollow);
                 AITools.FocusBuildingAndWorkerPointView(liveBounds, placingBuilding,
                     
