@@ -1344,7 +1344,7 @@ namespace Brineria.Game.AI
 				});
 		}
 
-		public static void OpenConstructionContextButtons(PlayerBuilding playerBuildingEntity)
+		public static void OpenConstructionContextButtons(this PlayerBuilding playerBuildingEntity)
 		{
 			var window = WindowService.ContractWindow;
 			window.Data.Construction = playerBuildingEntity;
@@ -1947,6 +1947,20 @@ namespace Brineria.Game.AI
 			}
 			BuildingEntity buildingEntity = playerBuildingEntity.GetBuilding();
 			return buildingEntity.HasTag(GameTags.OUTDOOR_NPC);
+		}
+
+		public static bool CanDrop(this BuildingEntity buildingEntity, DropEvent dropEvent, ItemCount itemCount)
+		{
+			var drops = buildingEntity.Drop;
+			if (drops == null || itemCount == null)
+				return false;
+			for (int i = 0; i < drops.Count; i++)
+			{
+				var drop = drops[i];
+				if (drop.Event == dropEvent && drop.ItemID == itemCount.ItemID && drop.Chance > 0)
+					return true;
+			}
+			return false;
 		}
 
 		public static bool HasWorkingProfessional(this BuildingEntity playerBuildingEntity)

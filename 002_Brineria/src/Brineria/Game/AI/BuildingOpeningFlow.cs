@@ -28,6 +28,7 @@ namespace Brineria.Game.AI
 		public IPlacingBuilding PlacingBuilding
 		{
 			get { return BuildService.FindObject(playerBuildingEntity); }
+			set { playerBuildingEntity = value != null ? value.PlayerBuildingEntity : null; }
 		}
 
 		/// <summary>

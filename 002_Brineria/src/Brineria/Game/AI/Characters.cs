@@ -70,7 +70,7 @@ namespace Brineria.Game.AI {
             parameter.outfitTextures = new List<OutfitTexture>();
 
             bool createBeard = false;
-            createBeard |= outfitEntity.outfitTextureInfos.Any(x => x.textureType == OutfitTextureType.Beard);
+            createBeard |= outfitEntity.outfitTextureInfos.Exists(x => x.textureType == OutfitTextureType.Beard);
             // This roll happens on every call, even when the outfit already lists a beard. So the
             // same outfit can give different results on different calls.
             createBeard |= UnityEngine.Random.value < 0.1f; // default probability of beard
@@ -212,6 +212,31 @@ namespace Brineria.Game.AI {
             }
             return creatureEquipmentEntity;
 
+        }
+
+        /// <summary>
+        /// A custom colour comes from the outfit; skin and hair otherwise take a random or the
+        /// default colour of the outlook config. Other textures keep their own colours.
+        /// </summary>
+        protected bool HasColorOverride(OutfitTextureType textureType, OutfitTextureInfo textureInfo, out Color color) {
+            color = new Color();
+            var mode = textureInfo != null ? textureInfo.colorType : TextureColorMode.Default;
+            if (mode == TextureColorMode.Custom) {
+                color = textureInfo.color;
+                return true;
+            }
+            if (textureType != OutfitTextureType.Skin && textureType != OutfitTextureType.Hair)
+                return false;
+            NpcOutlookConfig config = ConfigService.NpcOutlookConfig;
+            if (config == null)
+                return false;
+            bool skin = textureType == OutfitTextureType.Skin;
+            List<Color> colors = skin ? config.skinColors : config.hairColors;
+            if (mode == TextureColorMode.Random && colors != null && colors.Count > 0)
+                color = colors[UnityEngine.Random.Range(0, colors.Count)];
+            else
+                color = skin ? config.defaultSkinColor : config.defaultHairColor;
+            return true;
         }
 
         private OutfitTexture GetOutfitSuit(int suitID) {

@@ -101,6 +101,7 @@ namespace Brineria.Game.AI
 			public const string FlowItemContractStart = "FlowItemContractStart";
 			public const string FlowMeetTheBoundProfessional = "FlowMeetTheBoundProfessional";
 			public const string FlowMeetTheGreetingNPC = "FlowMeetTheGreetingNPC";
+			public const string FlowPetInteraction = "FlowPetInteraction";
 			public const string FlowProfessionalArrives = "FlowProfessionalArrives";
 			public const string FlowProfessionalBuildingConstructionAppears = "FlowProfessionalBuildingConstructionAppears";
 			public const string FlowProfWaitingForItems = "FlowProfWaitingForItems";

@@ -80,7 +80,7 @@ namespace Brineria.Game.AI
 
             runtimeNpc = npcManager.GetCitizen((RuntimeCitizen x) => !x.HasView);
 
-            runtimeNpc.Gender = UnityEngine.Random.value > 0.5f ? NpcGender.F : NpcGender.M;
+            runtimeNpc.Gender = UnityEngine.Random.value > 0.5f ? NpcGender.Female : NpcGender.Male;
             runtimeNpc.Mood = Mood.Sad;
             runtimeNpc.TrySpawnView();
             runtimeNpc.SetFlow(this);
