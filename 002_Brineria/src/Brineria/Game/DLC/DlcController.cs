@@ -7,6 +7,7 @@ using Brineria.Data;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Collections;
+using BRARIMEX.Collections;
 using Brineria.Game.UI.Dlc;
 using Brineria.Game.UI.uGUI.Windows;
 using Project.Game.DLC;
@@ -193,7 +194,7 @@ namespace Brineria.Game.DLC {
 			
 			
 			// Only mandatory downloads show the popup; silent downloads run without UI.
-			bool showUi = Flag.HasFlag(options.downloadType, DlcDownloadType.Mandatory);
+			bool showUi = options.downloadType == DlcDownloadType.Mandatory;
 
 
 			if (showUi && options.progress == null) {
@@ -227,7 +228,7 @@ namespace Brineria.Game.DLC {
 				
 				// Completing the download also finishes the queue entry, so the window queue does
 				// not stay blocked on it.
-				downloadFuture.Always(queueObject);
+				downloadFuture.Always(queueObject.Complete);
 				downloadFuture.Always(() => {
 					popup.Close(true);
 				});

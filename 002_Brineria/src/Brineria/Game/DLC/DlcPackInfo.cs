@@ -322,12 +322,12 @@ namespace Brineria.Game.DLC
             PackUtils.Ref(info, "level", ref level);
             PackUtils.Ref(info, "order", ref order);
 
-            if (PackUtils.Get(info, "group", out var p0))
+            if (PackUtils.Get(info, "group", out PackValue p0))
             {
                 userGroup = UserGroupToInt32(p0);
             }
 
-            if (PackUtils.Get(info, "icon", out var p1))
+            if (PackUtils.Get(info, "icon", out PackValue p1))
             {
                 icon = AssetUri.Parse(p1.AsText());
             }

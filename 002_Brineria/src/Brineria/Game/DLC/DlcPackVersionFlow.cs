@@ -30,8 +30,8 @@ namespace Brineria.Game.DLC
         public void Submit(DlcPacksFile config)
         {
             if (config == null) return;
-            if (config.packs == null) return;
-            Submit(config.packs);
+            if (config.Packs == null) return;
+            Submit(config.Packs);
         }
         public void Submit(IList<DlcPackInfo> packs)
         {

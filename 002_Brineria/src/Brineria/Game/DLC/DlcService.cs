@@ -93,7 +93,7 @@ namespace Brineria.Game.DLC
             }
 
             latestsPacksRequest = DownloadConfig(async)
-                .CatchThen(error => { return null; });
+                .CatchThen(error => { return (DlcPacksFile)null; });
 
             return latestsPacksRequest;
         }
@@ -151,6 +151,51 @@ namespace Brineria.Game.DLC
             {
                 versionFlow.Reset();
             }
+        }
+
+        public void SelectPacksToDownload(DlcPacksFile config, DlcDownloadOptions options, IList<DlcPackInfo> results)
+        {
+            // A pack's own download type is not supported yet, so every pack counts as mandatory.
+            if (options.downloadType != DlcDownloadType.Mandatory) return;
+            SelectPacksToDownload(config, results);
+        }
+
+        public bool HasPacksToDownload(DlcPacksFile config, DlcDownloadOptions options)
+        {
+            if (config == null || config.IsEmpty) return false;
+            using (var packs = DynamicArray<DlcPackInfo>.Get())
+            {
+                SelectPacksToDownload(config, options, packs);
+                return packs.size > 0;
+            }
+        }
+
+        public IFuture DownloadPacks(DlcDownloadOptions options)
+        {
+            return FetchRemote().Then(config => DownloadPacks(config, options));
+        }
+
+        public IFuture DownloadPacks(DlcPacksFile config, DlcDownloadOptions options)
+        {
+            if (config == null || config.IsEmpty)
+            {
+                return Promise.Reject("DLC config is null or empty!");
+            }
+
+            using (var packs = DynamicArray<DlcPackInfo>.Get())
+            {
+                SelectPacksToDownload(config, options, packs);
+                return DownloadPacks(config, packs, options);
+            }
+        }
+
+        /// <summary>
+        /// Copies the packs, so the caller may return a pooled list at once.
+        /// </summary>
+        public IFuture DownloadPacks(DlcPacksFile config, IList<DlcPackInfo> packs, DlcDownloadOptions options)
+        {
+            var toDownload = new List<DlcPackInfo>(packs);
+            return Promise.Each(toDownload, (pack, index, count) => DownloadPack(config, pack));
         }
 
         public IFuture DownloadAllPacks(DlcPacksFile config, string output, bool async = true)

@@ -299,6 +299,84 @@ namespace Brineria.Game.DLC
             }
         }
 
+        /// <summary>
+        /// Reads the forms that Format writes: "*", "=1.2.3", "1.0.0 - 2.0.0", "1.x", "1.2.x",
+        /// "~1.2.3" and ranges such as ">=1.0.0 <2.0.0".
+        /// </summary>
+        public static bool TryParse(string text, out DlcVersionLimit value)
+        {
+            value = new DlcVersionLimit();
+            try
+            {
+                text = text == null ? string.Empty : text.Trim();
+                if (text.Length == 0 || (text.Length == 1 && IsXRangeChar(text[0])))
+                {
+                    return true;
+                }
+
+                int hyphen = text.IndexOf(" - ", StringComparison.Ordinal);
+                if (hyphen >= 0)
+                {
+                    value = new DlcVersionLimit(ParseSemVersion(new TextPiece(text.Substring(0, hyphen))), ParseSemVersion(new TextPiece(text.Substring(hyphen + 3))), true, true);
+                    return true;
+                }
+
+                if (text[0] == '=')
+                {
+                    var exact = ParseSemVersion(new TextPiece(text.Substring(1)));
+                    value = new DlcVersionLimit(exact, exact, true, true);
+                    return true;
+                }
+
+                if (text[0] == '~')
+                {
+                    var min = ParseSemVersion(new TextPiece(text.Substring(1)));
+                    value = new DlcVersionLimit(min, new SemVersion(min.major, min.minor + 1, 0, null, null), true, false);
+                    return true;
+                }
+
+                if (text[0] == '>' || text[0] == '<')
+                {
+                    var min = new SemVersion();
+                    var max = new SemVersion();
+                    bool minInclusive = false, maxInclusive = false;
+                    foreach (var part in text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        bool greater = part[0] == '>';
+                        if (!greater && part[0] != '<') return false;
+                        bool inclusive = part.Length > 1 && part[1] == '=';
+                        var version = ParseSemVersion(new TextPiece(part.Substring(inclusive ? 2 : 1)));
+                        if (greater) { min = version; minInclusive = inclusive; }
+                        else { max = version; maxInclusive = inclusive; }
+                    }
+                    value = new DlcVersionLimit(min, max, minInclusive, maxInclusive);
+                    return true;
+                }
+
+                var numbers = text.Split('.');
+                if (numbers.Length > 1 && IsXRangeChar(numbers[numbers.Length - 1][0]) && numbers[numbers.Length - 1].Length == 1)
+                {
+                    int major = int.Parse(numbers[0]);
+                    bool byMinor = numbers.Length > 2 && !(numbers[1].Length == 1 && IsXRangeChar(numbers[1][0]));
+                    int minor = byMinor ? int.Parse(numbers[1]) : 0;
+                    value = new DlcVersionLimit(
+                        new SemVersion(major, minor, 0, null, null),
+                        byMinor ? new SemVersion(major, minor + 1, 0, null, null) : new SemVersion(major + 1, 0, 0, null, null),
+                        true, false);
+                    return true;
+                }
+
+                var single = ParseSemVersion(new TextPiece(text));
+                value = new DlcVersionLimit(single, single, true, true);
+                return true;
+            }
+            catch (Exception)
+            {
+                value = new DlcVersionLimit();
+                return false;
+            }
+        }
+
         public enum MatchType
         {
             None,
