@@ -12,6 +12,16 @@ namespace Brineria.Automation
         protected const int EXECUTE_ASYNC = 0;
         protected const int EXECUTE_SUCCESS = 1;
         protected const int EXECUTE_FAILURE = -1;
+        protected const int Fail = EXECUTE_FAILURE;
+
+        /// <summary>
+        /// Check results that refuse the execution without counting as a failure of the action.
+        /// </summary>
+        protected enum Status
+        {
+            Retry = -3,
+            DoNothing = -2,
+        }
 
         protected int error;
         protected object errorContext;

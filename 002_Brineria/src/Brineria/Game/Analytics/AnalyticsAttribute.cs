@@ -5,6 +5,7 @@ using BRARIMEX.IO;
 
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
+using FormatEntry = BRARIMEX.FormatEntry;
 
 namespace Brineria.Game.Analytics
 {
@@ -75,7 +76,7 @@ namespace Brineria.Game.Analytics
 
             using (DynamicArray<FormatEntry> entries = DynamicArray<FormatEntry>.Get())
             {
-                RouteUtility.Parse(value, entries);
+                BRARIMEX.PackFormat.Parse(value, entries);
                 if (entries.size > 0)
                 {
                     // Several entries, for example text followed by a parameter, are kept as an

@@ -46,7 +46,7 @@ namespace Brineria.Game.Analytics
                     {
                         // Route literals are written to tokens first and again after defaults, so
                         // literals override default constants.
-                        extra.WriteConstants(mix.tokens);
+                        extra.WriteConstants(mix.tokens, true);
                     }
                     if (options != null)
                     {
@@ -55,11 +55,11 @@ namespace Brineria.Game.Analytics
                         analyticEvent.systems = options.systems;
                         if (writeDefaults)
                         {
-                            options.defaults.WriteConstants(mix.tokens);
+                            options.defaults.WriteConstants(mix.tokens, true);
                         }
                         if (writeLiterals)
                         {
-                            extra.WriteConstants(mix.tokens);
+                            extra.WriteConstants(mix.tokens, true);
                         }
 
                         if (options.tokenization != null)
@@ -69,7 +69,7 @@ namespace Brineria.Game.Analytics
                             {
                                 // Variance tokenization comes first; the plain Tokenize runs only
                                 // when no variance tokenizer handled the data.
-                                if (!options.tokenization.TokenizeVariance(eventData, mix.tokens))
+                                if (!TokenizationContext.TokenizeVariance(options.tokenization, eventData, mix.tokens))
                                 {
                                     options.tokenization.Tokenize(eventData, mix.tokens);
                                 }
@@ -87,13 +87,13 @@ namespace Brineria.Game.Analytics
                     }
                     if (writeDefaults)
                     {
-                        options.defaults.WriteAttributes(analyticEvent.attributes, mix.tokens);
+                        options.defaults.WriteAttributes(analyticEvent.attributes, mix.tokens, true);
                     }
                     if (writeExplicits)
                     {
                         if (writeLiterals)
                         {
-                            extra.WriteAttributes(analyticEvent.attributes, mix.tokens);
+                            extra.WriteAttributes(analyticEvent.attributes, mix.tokens, true);
                         }
                     }
                     else
@@ -103,7 +103,7 @@ namespace Brineria.Game.Analytics
                         mix.tokens.CopyTo(analyticEvent.attributes, RouteValuesCopyPolicy.Overwrite);
                         if (writeLiterals)
                         {
-                            extra.WriteAttributes(analyticEvent.attributes, mix.tokens);
+                            extra.WriteAttributes(analyticEvent.attributes, mix.tokens, true);
                         }
                         Tokens.PreventSystemTokens(analyticEvent.attributes);
                     }

@@ -58,7 +58,7 @@ namespace Brineria.Game.Automation
             stopwatch.Start();
             prevTicks = 0f;
 
-            global::Runtime.Aux.OnQuit += OnQuit;
+            Brineria.Runtime.Aux.OnQuit += OnQuit;
              // Only these two events are forwarded to Process.
              AnalyticSystem.AddProcessor(this, new List<AnalyticEvent> {
                  GameAnalyticEvent.GAMEFLOW_INTRO_START, GameAnalyticEvent.GAMEFLOW_INTRO_FINISH
