@@ -1,3 +1,6 @@
+using System.Collections;
+using BRARIMEX;
+using Promises;
 using UnityEngine;
 
 namespace Brineria.Automation
@@ -9,6 +12,11 @@ namespace Brineria.Automation
 		public PromiseUnitAction(Promises.IPromise promise)
 		{
 			this.promise = promise;
+		}
+
+		public IPromise Promise
+		{
+			get { return promise; }
 		}
 
 		protected override int DoExecute(IAutomationActor actor)
@@ -48,6 +56,33 @@ namespace Brineria.Automation
 
 			action = behavior.Resolve(actor);
 			return action != null;
+		}
+
+		//---------------------------------------------------------------
+
+		/// <summary>
+		/// Resolves once the action succeeds and rejects once it fails; a promise action gives its
+		/// own promise.
+		/// </summary>
+		public static Promises.IPromise AsPromise(this IUnitAction action)
+		{
+			var promiseAction = action as PromiseUnitAction;
+			if (promiseAction != null && promiseAction.Promise != null) return promiseAction.Promise;
+			if (action == null) return Defer.Reject();
+
+			var deferred = new Deferred();
+			WaitForCompletion(action, deferred).AsPromise();
+			return deferred;
+		}
+
+		private static IEnumerator WaitForCompletion(IUnitAction action, Deferred deferred)
+		{
+			while (!action.IsComplete())
+				yield return null;
+			if (action.State == UnitActionState.Success)
+				deferred.Resolve();
+			else
+				deferred.Reject("Unit action failed");
 		}
 
 		//---------------------------------------------------------------

@@ -451,7 +451,7 @@ namespace Brineria.Game.AI
 				else
 				{
 					// Falls back to a straight line when the pathfinder finds no path.
-					var path = Pathfinder.Search(transform.position, waypoint.position, WaypointsLayerCode.Pedestrian);
+					var path = Pathfinder.Search(transform.position, waypoint.position, WaypointsLayerCode.Pedestrian, WaypointType.None, WaypointType.None);
 
 					if(path == null || path.Count == 0)
 						AddPathNode(waypoint, action);
@@ -512,7 +512,7 @@ namespace Brineria.Game.AI
 				}
 				else
 				{
-					var path = Pathfinder.Search(transform.position, waypoint.position, WaypointsLayerCode.Pedestrian);
+					var path = Pathfinder.Search(transform.position, waypoint.position, WaypointsLayerCode.Pedestrian, WaypointType.None, WaypointType.None);
 
 					if(path == null || path.Count == 0)
 						AddPathNode(waypoint, action);
