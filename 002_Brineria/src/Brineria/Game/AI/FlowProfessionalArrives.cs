@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using MonobehaviorExtensions;
 using UnityEngine.Assertions;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
@@ -139,7 +140,7 @@ namespace Brineria.Game.AI
 
 		protected override IPromise DoInitialize()
 		{
-			return this.StatementCheck(()=>!Failed, FailureReason);
+			return PromiseHelpers.StatementCheck(()=>!Failed, FailureReason);
 		}
         
 		protected override void DoStart ()

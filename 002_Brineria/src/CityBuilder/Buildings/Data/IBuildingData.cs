@@ -70,7 +70,11 @@ namespace CityBuilder.Buildings.Data
         /// <summary>
         /// House taking contracts
         /// </summary>
-        ContractHouse = 12
+        ContractHouse = 12,
+        /// <summary>
+        /// Decoration
+        /// </summary>
+        Decoration = 13
     }
 
     /// <summary>
