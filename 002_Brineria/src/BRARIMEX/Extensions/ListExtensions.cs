@@ -138,17 +138,6 @@ namespace BRARIMEX.Extensions
 			}
 		}
 
-		public static int IndexOf<T>(this IList<T> list, Func<T, bool> match)
-		{
-			for (int i = 0; i < list.Count; i++)
-			{
-				if (match(list[i]))
-					return i;
-			}
-
-			return -1;
-		}
-
 		/// <summary>
 		/// The index of the matching item that sorts first by the comparison, or -1.
 		/// </summary>
