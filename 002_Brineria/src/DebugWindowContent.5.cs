@@ -459,16 +459,12 @@ public partial class DebugWindowContent : MonoBehaviour
 
     private static IEnumerable<IPlacingBuilding> OrderedBuildings(List<IPlacingBuilding> placingBuildings)
     {
-        // Sort key is 54 * rows * (x + z * rows), with x and z rounded to whole cells, so
-        // buildings are visited row by row. With rows = 10, a building at (3, 2) gets 54 * 10 * 23
-        // = 12420. Ties on the rounded key fall back to the exact z.
-        return placingBuildings.OrderBy(x =>
-                54 * ((IConstants<Brineria.Game.IDataRepository>) Services.Get<IOrientationSystem>()).Active.RowsDimension *
-                (int) (Mathf.RoundToInt(x.CenterPosition.x) +
-                       Mathf.RoundToInt(x.CenterPosition.z) *
-                       ((IConstants<Brineria.Game.IDataRepository>) Services.Get<IOrientationSystem>()).Active
-                       .RowsDimension))
-            .ThenBy(y => y.CenterPosition.z);
+        // Buildings are visited row by row: by z, then x, both rounded to whole cells. Ties on the
+        // rounded position fall back to the exact z.
+        return placingBuildings
+            .OrderBy(x => Mathf.RoundToInt(x.BuildingMovementResult.CenterPoint.z))
+            .ThenBy(x => Mathf.RoundToInt(x.BuildingMovementResult.CenterPoint.x))
+            .ThenBy(y => y.BuildingMovementResult.CenterPoint.z);
     }
 
     private static void PlantAllGardens(Brineria.Game.UI.Windows.DebugWindow.Button btn)
@@ -578,7 +574,7 @@ public partial class DebugWindowContent : MonoBehaviour
 
     protected static void ChangeTerrain(string name)
     {
-        IPlayer player = GameService.Active.Player;
+        var player = GameService.Active.Player;
         // The scene name is saved before the view is reloaded, so the reload picks up the new map.
         player.City.Entity.SceneName = name;
         GameService.Active.SaveGame();

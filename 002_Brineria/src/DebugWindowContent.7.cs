@@ -16,6 +16,7 @@ using CityBuilder.Buildings.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Linq.Expressions;
+using Layout = BRARIMEX.IMGUI.Layout;
 
 public partial class DebugWindowContent : MonoBehaviour
 {

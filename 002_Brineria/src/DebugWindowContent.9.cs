@@ -1,6 +1,7 @@
 using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.Trades;
+using Brineria.Game.UI.Windows;
 using BRARIMEX.Collections;
 using UnityEngine;
 using Button = Brineria.Game.UI.Windows.DebugWindow.Button;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Grid;
 using Brineria.App;
+using Brineria.Game;
 using UnityEngine;
 using GridCell = CityBuilder.Grid.GridCell;
 using Operation = ZoneEditor.Operation;

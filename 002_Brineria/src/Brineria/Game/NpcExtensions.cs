@@ -380,7 +380,7 @@ namespace Brineria.Game
 			return model.ProfId == 726;
         }
 
-		public static IEnumerable<RuntimeNpc> GetConstructionWorkers( IPlacingBuilding placingBuilding )
+		public static IEnumerable<RuntimeNpc> GetConstructionWorkers( this IPlacingBuilding placingBuilding )
 		{
 			var npcManager = Services.Get<NpcManager>();
 			return npcManager.GetSpecialCitizens()
