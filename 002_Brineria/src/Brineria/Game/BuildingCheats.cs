@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
+using Brineria.Game.UI;
+using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 
@@ -101,7 +103,9 @@ namespace Brineria.Game
 		}
 			public static void RandomDecorationsAll()
 		{
-			Unsupported("RandomDecorationsAll");
+			var contextWindow = ContextWindow.Mono;
+			foreach (var construction in PlacedConstructions())
+				contextWindow.DecorateConstruction(construction);
 		}
 
 		public static void SpawnAllPersistentDecorations()
@@ -121,7 +125,12 @@ namespace Brineria.Game
 
 		public static void ToggleCityDecors()
 		{
-			Unsupported("ToggleCityDecors");
+			foreach (var decor in RemoteComponents.FindObjectsOfType<Decor>())
+			{
+				if (decor.Building != null || decor.States.Count < 2)
+					continue;
+				decor.SwitchState((decor.CurrentStateIndex + 1) % decor.States.Count, -1, true);
+			}
 		}
 
 		public static GameObject HighlightCityDecors()
@@ -132,12 +141,25 @@ namespace Brineria.Game
 
 		public static void LaunchAllContracts()
 		{
-			Unsupported("LaunchAllContracts");
+			var commerce = new LazyService<PlayerCommerceService>().Service;
+			foreach (var construction in PlacedConstructions())
+			{
+				if (construction.Contract != null || !construction.IsOpen)
+					continue;
+				var contract = commerce.CreateContract(construction, 1);
+				if (contract != null && commerce.CanLaunchContract(contract) >= 0)
+					commerce.LaunchContract(contract);
+			}
 		}
 
 		public static void CollectAllContracts()
 		{
-			Unsupported("CollectAllContracts");
+			foreach (var construction in PlacedConstructions())
+			{
+				var uiBuilding = UIBuildingControl.ByEntity(construction);
+				if (uiBuilding != null)
+					uiBuilding.CollectMoney(true);
+			}
 		}
 
 		public static void MeetThe(string profession, string name = null)
