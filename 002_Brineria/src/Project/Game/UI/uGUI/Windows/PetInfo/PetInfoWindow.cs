@@ -111,7 +111,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
 
         private void PlaceButtonHandler(AvailablePet pet)
         {
-            var entity = GameData.Buildings.Find(pet.pet.buildingID);
+            var entity = GameData.Buildings.GetByID(pet.pet.buildingID);
 
             var e = new ConstructionSelectedEvent
             {

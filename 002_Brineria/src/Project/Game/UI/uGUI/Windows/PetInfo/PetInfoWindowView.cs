@@ -385,7 +385,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
 				}
 			}
 			
-			var decorEntity = GameData.Buildings.Find(decorEntityId);
+			var decorEntity = GameData.Buildings.GetByID(decorEntityId);
 			GameResources.NextOverrideSprite(_.PetDecorWidget.Icon, decorEntity);
 			_.PetDecorWidget.Value.SetText(decorEntity.Localize());
 			// The effect is enabled only when a decor is missing.

@@ -242,7 +242,7 @@ namespace Project.Game.UI.uGUI.Windows.PetJournal
 
         void PetPlaceHandler(AvailablePet petData)
         {
-            var building = GameData.Buildings.Find(petData.pet.buildingID);
+            var building = GameData.Buildings.GetByID(petData.pet.buildingID);
             Context.Game.Emit(new ConstructionSelectedEvent()
             {
                 item = building,
