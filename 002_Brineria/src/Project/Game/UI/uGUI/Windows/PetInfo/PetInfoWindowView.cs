@@ -1,4 +1,5 @@
 using System;
+using Brineria;
 using Brineria.Game;
 using Brineria.Game.Jobs;
 using Brineria.Game.UI;
