@@ -214,7 +214,7 @@ namespace Brineria.Game.UI.uGUI.Windows
                     else
                     {
                         var building1 = building.GetPlacingBuilding();
-                        var focuser = building1.Focuser();
+                        var focuser = building1.BuildingIconManager.Focuser;
                         focuser.Focus();
                     }
                 }

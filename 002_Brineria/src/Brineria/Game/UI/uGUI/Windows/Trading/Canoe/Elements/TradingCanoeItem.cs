@@ -45,7 +45,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.Canoe.Elements
         _freeMove = value;
         // While free-moving, list events are routed backward so the scroll list stops reacting to
         // the drag; otherwise they flow forward and the list scrolls.
-        TradingCanoeWindowView.I.@_.Items.EventListener.EventRoute = (_freeMove) ? EventRouting.RouteBackward : EventRouting.RouteForward;
+        TradingCanoeWindowView.I.@_.Items.EventListener.EventRoute = (_freeMove) ? EventRouting.Direct : EventRouting.Bubble;
       }
     }
 
