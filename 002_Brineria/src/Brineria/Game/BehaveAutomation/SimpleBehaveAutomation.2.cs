@@ -1002,7 +1002,7 @@ namespace Brineria.Game.BehaveAutomation
             villageTrades.Shuffle();
             villageTrades.Sort(PlayerQuestTradeComparer.Default);
 
-            result.AddRange(villageTrades);
+            result.AddRange((IEnumerable<IAvailableCommerceAgent>)villageTrades);
             DynamicArray<Trades.PlayerTrade>.Lazy.Return(ref villageTrades);
 
             PushAims(result);

@@ -205,7 +205,7 @@ namespace Brineria.Game.BehaveAutomation
                                             agentImpl.context = jobEntity;
                                             agentImpl.price.AddRange(jobEntity.price);
                                             containerMus.Add(agentImpl);
-                                            containerMus.AddRange(currentAims);
+                                            containerMus.AddRange((IEnumerable<IAvailableCommerceAgent>)currentAims);
                                             // Rebuilds the queue with the new job aim at the
                                             // front, ahead of the existing aims.
                                             currentAims = new Queue<IAvailableCommerceAgent>(containerMus);
