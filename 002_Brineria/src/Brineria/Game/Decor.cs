@@ -43,6 +43,7 @@ namespace Brineria.Game
 
         public Action<Decor, bool> groupStateChanged;
         public Action<Decor, bool> OnActivityChanged;
+        public UIHoverControl AvaliableIcon;
 
         #endregion
 

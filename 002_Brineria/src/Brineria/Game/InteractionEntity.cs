@@ -25,6 +25,8 @@ namespace Brineria.Game
 
 		public string animation = String.Empty;
 
+		public string action = String.Empty;
+
 		protected ItemEntity prof;
 
 		public bool HasProf

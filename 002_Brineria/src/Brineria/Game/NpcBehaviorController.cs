@@ -273,7 +273,7 @@ namespace Brineria.Game
 			if(RuntimeNpc.Focuser.IsFocused)
 			{
 				var viewTo = CameraPointView.Anonymous.Get(false);
-				viewTo.FollowDrop(wanderer.transform, waypoint);
+				AITools.FollowDrop(viewTo, wanderer.transform, waypoint);
 				CameraControl.Mono.ViewTo(viewTo, true, false);
 				RuntimeNpc.peopleView.Follow(true, false);
 			}

@@ -69,7 +69,7 @@ namespace Brineria.Game.AI
 			do
 			{
 				placingBuilding.Focuser().Focus();
-				runtimeNpc.peopleView.Follow();
+				runtimeNpc.peopleView.Follow(true);
 				yield return new WaitForSeconds(1);
 				camera.Unfollow();
 				var constructionContext = WindowService.ContractWindow;

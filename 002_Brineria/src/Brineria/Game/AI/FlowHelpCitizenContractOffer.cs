@@ -10,6 +10,7 @@ using Brineria.Game.Components;
 using Brineria.Game.Waypoints;
 using Brineria.UI;
 using Promises;
+using BRARIMEX;
 using UnityEngine;
 
 namespace Brineria.Game.AI

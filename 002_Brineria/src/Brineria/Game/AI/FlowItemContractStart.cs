@@ -81,7 +81,7 @@ namespace Brineria.Game.AI
             Runtime.RuntimeWorker worker = null;
             // The worker is captured through Tap; if the getter yields nothing, worker stays null
             // and the flow fails below.
-            yield return workerGetter.GetWorkerForBuildingAndArrive(playerBuilding, () => camera.transform.position).Tap(x => worker = x).AsTask();
+            yield return workerGetter.GetWorkerForBuildingAndArrive(playerBuilding, () => camera.transform.position).Tap(x => worker = x).Yield();
             if (worker == null)
             {
                 this.Fail(UNABLE_TO_GET_WORKER);
@@ -168,7 +168,7 @@ namespace Brineria.Game.AI
                 // The professional's view is despawned once the entrance is reached; the contract
                 // animation plays only after that.
                 yield return this.professionalView.Engine.RunToWaypointNew(this.entranceWaypoint)
-                    .Tap(humanoid => this.professional.TryDespawnView()).AsTask();
+                    .Tap(humanoid => this.professional.TryDespawnView()).Yield();
 
                 this.placingBuilding.PlacingWrapper.PlayContractAnimation();
             }

@@ -11,6 +11,8 @@ using UnityEngine.UI;
 
 using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Game.UI;
+using CityBuilder.Buildings.Data;
 
 namespace Brineria.Game.AI
 {

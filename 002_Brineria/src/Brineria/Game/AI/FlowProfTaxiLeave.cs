@@ -78,7 +78,7 @@ namespace Brineria.Game.AI
 
             // Blocks initialization until the sequence asset has loaded; the reference is cleared
             // when the flow ends.
-            ResourceSystem.GameResources.NextAsset(this.sequenceRef, GamePath.EngineerArrive, typeof(GameObject));
+            Brineria.ResourceSystem.GameResources.NextAsset(this.sequenceRef, GamePath.EngineerArrive, typeof(GameObject));
             while (!this.sequenceRef.IsDone())
                 yield return null;
         }

@@ -359,7 +359,7 @@ namespace Brineria.Game.AI
 					DraggingBehaviorDescription draggingBehaviorDescription = RuntimeNpc.BehaviorController.CurrentBehavior as DraggingBehaviorDescription;
 					Vector3 lookAtPosition = draggingBehaviorDescription != null && draggingBehaviorDescription.returnPosition != null ? draggingBehaviorDescription.returnPosition.Value : hit.point;
 					CameraPointView.Anonymous pointView = CameraPointView.Anonymous.Get();
-					pointView.FollowDrop(transform, lookAtPosition);
+					AITools.FollowDrop(pointView, transform, lookAtPosition);
 					CameraControl.Mono.ViewTo(pointView);
 					transform.LinearSmoothMove(transform.position, lookAtPosition, 0.5f).Done(() =>
 					{

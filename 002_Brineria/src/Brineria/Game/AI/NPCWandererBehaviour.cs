@@ -405,6 +405,22 @@ namespace Brineria.Game.AI {
             return nearest;
         }
 
+        public void Wander() {
+            if (travelingToNextWaypoint || IsBusy) {
+                return;
+            }
+            var source = Engine.CurrentWaypoint ?? GetNearestWaypoint(transform.position);
+            if (source == null) {
+                return;
+            }
+            var next = NextRandomWaypoint(source);
+            if (next == null) {
+                return;
+            }
+            travelingToNextWaypoint = true;
+            Engine.AddPathNode(next, ArrivedToWaypoint, ApproachedWaypoint);
+        }
+
         protected virtual bool ApproachedWaypoint(Waypoints.Waypoint wp) {
             return DecorManager.Mono.CanExecuteJobNow(wp, RuntimeNpc);
         }

@@ -201,14 +201,14 @@ namespace Brineria.Game.AI {
 							return false;
 						}
 						// Assist indices below zero mean no assist was started.
-						if (nextTask.TaskAssist() >= 0) {
+						if (TaskService.TaskAssist(nextTask) >= 0) {
 							return true;
 						}
 					}
 				}
 			}
 			if (questData != null) {
-				return questData.QuestAssist() >= 0;
+				return TaskService.QuestAssist(questData) >= 0;
 			}
 			return TaskService.QuestAssist(statQuestEntity, null) >= 0;
 		}

@@ -53,7 +53,7 @@ namespace Brineria.Game.AI
 		public void OnPointerClick() 
 		{
 			// Taps are ignored while the HUD editor is in any mode.
-			if(uGUIHUDWindow.EditorLogic.GetMode() != uGUIHUDWindow.EditorLogic.EditorMode.None)
+			if(uGUIHUDWindow.EditorLogic.GetMode() != HUDWindow.EditMode.None)
 				return;
 
 			FocusService.Mono.UI.Focus(this);

@@ -26,6 +26,8 @@ namespace Brineria.Game.Jobs {
         public int       interactionID;
         public int       duration;
         public ObjectWithTags    tags;
+        public InteractionEntity interactionRequired;
+        public GameObject actionIcon;
         public int       maxCount;
         public int       coinsSkipPrice;
         public int       professionalID;

@@ -25,6 +25,7 @@ namespace Brineria.Game.UI
         public const int USE_2D_OBJECT = 1;
         public const int USE_3D_OBJECT = 2;
         public const int USE_OBJECT_TYPE = USE_2D_OBJECT;
+        public string Name;
 
         /// <summary>
         /// Property names raised through the reactive proxy. HoverTypeProperty is passed to

@@ -43,6 +43,7 @@ namespace Brineria.Game.Waypoints
         public bool HasGreetingInteraction { get { return Interaction != null && Interaction.animation == InteractionEntity.Animations.Greeting; } }
         public bool HasSittingInteraction { get { return Interaction != null && Interaction.animation == InteractionEntity.Animations.Sitting; } }
         public bool IsOnRoad { get; protected set; }
+        public UnityEngine.GameObject OverrideParent;
 
         /// <summary>
         /// Reads Entity.name directly, so debug output and comparer equality both depend on the
