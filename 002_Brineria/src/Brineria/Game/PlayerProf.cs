@@ -35,6 +35,8 @@ namespace Brineria.Game
 
         public int overrideOutfitEntity = 0;
 
+        public RuntimeNpcStats ProfStats = new RuntimeNpcStats();
+
         static readonly IEventScope routes = EventScopeFactory.OfType(typeof(PlayerProf), "game/prof");
         public static readonly EventTemplate<PlayerProf> LEVEL_UP = (EventTemplate<PlayerProf>)routes.Require("/level-up");
         public static readonly EventTemplate<PlayerProf> GAIN_EXP = (EventTemplate<PlayerProf>)routes.Require("/gain-exp");

@@ -20,6 +20,8 @@ namespace Brineria.Game
 
 		protected PlayerStaff staff;
 
+		public RuntimeNpcStats RuntimeNpcStats = new RuntimeNpcStats();
+
 		[ViewField]
 		protected WorkerEntity entity;
 

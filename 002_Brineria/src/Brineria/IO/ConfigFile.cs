@@ -64,5 +64,18 @@ namespace Brineria.IO
 			// Never returns null: falls back to an in-memory instance if nothing loads.
 			return (asset) ? asset : ScriptableObject.CreateInstance<T>();
 		}
+
+		public static T LoadJSON()
+		{
+			var result = ScriptableObject.CreateInstance<T>();
+			for (int i = 0; i < defaultPaths.Count; ++i) {
+				var text = Brineria.ResourceSystem.GameResources.Load<TextAsset>(defaultPaths[i]);
+				if (text != null) {
+					Newtonsoft.Json.JsonConvert.PopulateObject(text.text, result);
+					break;
+				}
+			}
+			return result;
+		}
 	}
 }

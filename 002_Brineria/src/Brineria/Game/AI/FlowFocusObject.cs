@@ -26,6 +26,8 @@ namespace Brineria.Game.AI
 		public const string FAILED_WAYPOINT_INITIALIZATION = "FAILED_WAYPOINT_INITIALIZATION";
 		public const string NO_BUILDING_OPENING_FLOW = "NO_BUILDING_OPENING_FLOW";
 
+		public Waypoint Waypoint;
+
 		[ViewField]
 		public string Name
 		{

@@ -15,6 +15,7 @@ namespace Brineria.Game.AI
     {
         public List<AutomationAnimationSettings> animationSettings;
         public List<CarEntry> carEntries;
+        public List<WaypointOutfitCategory> waypointCategories = new List<WaypointOutfitCategory>();
 
         public NpcOutfitConfig() : base()
         {

@@ -39,6 +39,15 @@ namespace Brineria.Game.AI {
 
 		public object FocusElement => peopleView;
 
+		public System.Collections.IEnumerator OutfitChange(IPrefabSpawnActions spawnActions, Action onComplete) {
+			if (peopleView != null && peopleView.humanoid != null) {
+				yield return spawnActions.Spawn(peopleView.humanoid.gameObject);
+			}
+			if (onComplete != null) {
+				onComplete();
+			}
+		}
+
 		public override bool CanGetFocus(FocusScope scope) {
 			if (!base.CanGetFocus(scope)) {
 				return false;

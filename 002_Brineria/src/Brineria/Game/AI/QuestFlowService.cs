@@ -24,6 +24,13 @@ namespace Brineria.Game.AI {
 			// already focused.
 			greetingFlow.AssignToBuilding(!placingBuilding.Focuser().IsFocused);
 		}
+		private void AfterTask(IAdvanceData advanceData, TaskData task) {
+			var construction = advanceData as ConstructionAdvanceData;
+			if (!task.IsComplete || construction == null || construction.PlacingBuilding == null) {
+				return;
+			}
+			CreateGreetingProf(construction.PlacingBuilding);
+		}
 		public void OnQuestAdvance(IAdvanceData advanceData, IList<QuestData> quests) {
 			foreach (var quest in quests) {
 				var list = quest.GetTasks();

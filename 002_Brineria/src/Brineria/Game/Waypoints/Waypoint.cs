@@ -44,6 +44,7 @@ namespace Brineria.Game.Waypoints
         public bool HasSittingInteraction { get { return Interaction != null && Interaction.animation == InteractionEntity.Animations.Sitting; } }
         public bool IsOnRoad { get; protected set; }
         public UnityEngine.GameObject OverrideParent;
+        public WaypointCategory category;
 
         /// <summary>
         /// Reads Entity.name directly, so debug output and comparer equality both depend on the

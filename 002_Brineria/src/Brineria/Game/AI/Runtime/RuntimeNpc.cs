@@ -218,6 +218,8 @@ namespace Brineria.Game.AI.Runtime
 
     public class RuntimeCitizen : RuntimeNpc
     {
+        [ViewField] public PlayerCitizen model = new PlayerCitizen();
+
         public override string ToString()
         {
             if (npcViewSettings == null)

@@ -1,0 +1,7 @@
+namespace Brineria.Game.AI
+{
+	public class OutfitSlot
+	{
+		public string guid;
+	}
+}

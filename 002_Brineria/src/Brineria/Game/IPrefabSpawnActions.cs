@@ -1,0 +1,10 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Brineria.Game
+{
+	public interface IPrefabSpawnActions
+	{
+		IEnumerator Spawn(GameObject target);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Brineria.Game
+{
+	public class KeyPrefabResource : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public class PlayerCitizen
+	{
+		public RuntimeNpcStats RuntimeNpcStats = new RuntimeNpcStats();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brineria.Game
+{
+	public class RuntimeNpcStats
+	{
+		public int PlayerOccupationDifficulty;
+	}
+}

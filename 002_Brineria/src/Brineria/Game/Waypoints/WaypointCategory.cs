@@ -1,0 +1,7 @@
+namespace Brineria.Game.Waypoints
+{
+	public class WaypointCategory
+	{
+		public string unmaskedName;
+	}
+}
