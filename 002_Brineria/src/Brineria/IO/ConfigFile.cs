@@ -69,7 +69,10 @@ namespace Brineria.IO
 		{
 			var result = ScriptableObject.CreateInstance<T>();
 			for (int i = 0; i < defaultPaths.Count; ++i) {
-				var text = Brineria.ResourceSystem.GameResources.Load<TextAsset>(defaultPaths[i]);
+				if (GetPathType(defaultPaths[i]) != PathType.Resource) {
+					continue;
+				}
+				var text = Resources.Load<TextAsset>(defaultPaths[i].Substring(RESOURCE_PATH.Length));
 				if (text != null) {
 					Newtonsoft.Json.JsonConvert.PopulateObject(text.text, result);
 					break;
