@@ -83,7 +83,7 @@ namespace Brineria.Automation
 
 			// Reset comes before Play so a reused routine starts from its first step.
 			_activeRoutine.Reset();
-			_activeRoutine.Play(manualStep: true);
+			_activeRoutine.Play(replay: true);
 			return promise;
 		}
 	}

@@ -14,6 +14,7 @@ namespace Brineria.Game
 		SwitchTime,
 		VisitPlayer,
 		CompleteVisitPlayer,
+		OpenMap,
 	}
 
 	public enum CityConditionType

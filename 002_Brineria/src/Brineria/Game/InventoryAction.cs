@@ -15,6 +15,14 @@ namespace Brineria.Game
 		ProduceCrop,
 		ProduceItem,
 		UpgradeStorage,
-		HaveItem
+		HaveItem,
+		OpenStore,
+		ResourceStorage,
+		ProductStorage,
+		ResizeProductStorage,
+		ResizeRawStorage,
+		CollectionUI,
+		TaskUI,
+		CookBook
 	}
 }

@@ -11,7 +11,7 @@ namespace Brineria.Game
         void GetPrice(DynamicArray<GameEntityCount> buffer);
         void GetReward(DynamicArray<GameEntityTransfer> buffer);
     }
-    public interface IAvailableCommerceAgent
+    public interface IAvailableCommerceAgent : ICommerceAgent
     {
         bool Available { get; }
     }

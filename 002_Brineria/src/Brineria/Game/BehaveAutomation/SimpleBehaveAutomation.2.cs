@@ -115,7 +115,7 @@ namespace Brineria.Game.BehaveAutomation
         {
             var uGuihudWindow = WindowService.ContextWidgetHUD;
             HUDAchievementsWidget hudAchievementsWidget = uGuihudWindow.View._.AchievementsButton;
-            WindowService.AchievementsUI.Focus(false, true);
+            WindowService.AchievementsUI.Focus(false);
 
             // start animation
             yield return null;
@@ -678,7 +678,7 @@ namespace Brineria.Game.BehaveAutomation
         /// </summary>
         private bool canResizeProductStorage
         {
-            get { return GameService.ActivePlayerService.CanResizeStorage(CityBuilder.Resources.ResourceType.Product); }
+            get { return GameService.ActivePlayerService.CanResizeStorage(StorageType.product); }
         }
 
         /// <summary>
@@ -686,7 +686,7 @@ namespace Brineria.Game.BehaveAutomation
         /// </summary>
         private bool canResizeResourceStorage
         {
-            get { return GameService.ActivePlayerService.CanResizeStorage(CityBuilder.Resources.ResourceType.Raw); }
+            get { return GameService.ActivePlayerService.CanResizeStorage(StorageType.resources); }
         }
 
         public override BehaveResult TickCanResizProductStorageAction(Tree sender)

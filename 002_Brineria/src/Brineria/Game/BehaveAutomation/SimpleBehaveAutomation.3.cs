@@ -18,6 +18,7 @@ using Brineria.Game.UI.uGUI.Windows.Store;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.Game.UI.uGUI.Windows.TradingTasks;
 using Promises;
+using Project.Game.BehaveAutomation.Configs;
 using Project.Game.UI.uGUI.Windows.HUD;
 using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
@@ -50,6 +51,38 @@ namespace Brineria.Game.BehaveAutomation
 
         #region Activate Action
         public bool AutomationActive { get; protected set; }
+
+        public AutomationConfig Config { get; protected set; }
+
+        public bool IsPaused { get; set; }
+
+        public event Action Finished;
+
+        private int startLevel;
+
+        public void Initialize(AutomationConfig config)
+        {
+            Config = config;
+            startLevel = GameService.ActivePlayer.Level;
+        }
+
+        /// <summary>
+        /// The run ends at the config's MaxLevel, or once StopAfterLevelIncrement levels were
+        /// gained and the player is at least at StopAfterLevelIncrementMinLevel.
+        /// </summary>
+        private bool RunCompleted()
+        {
+            if (Config == null)
+                return false;
+
+            int level = GameService.ActivePlayer.Level;
+            if (Config.MaxLevel != null && level >= Config.MaxLevel.Value)
+                return true;
+
+            return Config.StopAfterLevelIncrement != null
+                && level - startLevel >= Config.StopAfterLevelIncrement.Value
+                && (Config.StopAfterLevelIncrementMinLevel == null || level >= Config.StopAfterLevelIncrementMinLevel.Value);
+        }
 
         public static IBuildingManager BuildingManagerReference
         {
@@ -102,6 +135,20 @@ namespace Brineria.Game.BehaveAutomation
         {
             while (true)
             {
+                if (IsPaused)
+                {
+                    yield return null;
+                    continue;
+                }
+
+                if (RunCompleted())
+                {
+                    SetActive(false);
+                    if (Finished != null)
+                        Finished();
+                    yield break;
+                }
+
                 // evaluate tick of tree
                 if (behaviorTree != null)
                     behaviorTree.Tick();
