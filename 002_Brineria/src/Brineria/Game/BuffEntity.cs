@@ -27,5 +27,13 @@ namespace Brineria.Game
 		public int PrimaryKey { get { return ID; } }
 
 		public IObjectWithTags Tags { get { return tags; } }
+
+		/// <summary>
+		/// The config's value as shown to the player, rounded to a whole number.
+		/// </summary>
+		public string GetViewValue(BuffConfig config)
+		{
+			return config == null ? string.Empty : config.Int32Value.ToString();
+		}
 	}
 }

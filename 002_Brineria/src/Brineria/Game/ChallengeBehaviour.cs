@@ -43,6 +43,27 @@ namespace Brineria.Game
 		public abstract void GetReward(DynamicArray<GameEntityTransfer> buffer);
 
 		/// <summary>
+		/// Adds the pets among the challenge's rewards to the buffer; true when there is one.
+		/// </summary>
+		public bool GetPetRewards(DynamicArray<PetEntity> buffer)
+		{
+			using (var rewards = DynamicArray<GameEntityTransfer>.Get())
+			{
+				GetReward(rewards);
+				for (int i = 0; i < rewards.size; i++)
+				{
+					var entity = rewards.array[i].item.entity;
+					if (entity.type != GameEntity.PET)
+						continue;
+					var pet = GameData.Pets.Find(entity.ID);
+					if (pet != null)
+						buffer.Add(pet);
+				}
+			}
+			return buffer.size > 0;
+		}
+
+		/// <summary>
 		/// With safe set, a professional the player does not have yet is created.
 		/// </summary>
 		public abstract PlayerProf GetAssignedProf(bool safe);

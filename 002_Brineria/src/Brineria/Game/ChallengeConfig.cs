@@ -8,8 +8,12 @@ using Debug = UnityEngine.Debug;
 
 namespace Brineria.Game
 {
-    public class ChallengeConfig:IHaveID, IHaveName, IHaveEventTriggers
+    public class ChallengeConfig:IHaveID, IHaveName, IHaveEventTriggers, IHaveTags
     {
+        public ObjectWithTags tags;
+
+        public IObjectWithTags Tags { get { return tags; } }
+
         public int duration;
         public ChallengeType type;
 

@@ -50,6 +50,7 @@ namespace Brineria.Game {
         public const int PRODUCTS_ID = 1006;
         public const int REPUTATION_ID = 1007;
         public const int KAKAMORA_REPUTATION_ID = 1008;
+        public const int PET_BUFF_LEVEL_ID = 1009;
 
         public static readonly GameEntity XP;
         public static readonly GameEntity Money;
@@ -59,6 +60,7 @@ namespace Brineria.Game {
         public static readonly GameEntity Product;
         public static readonly GameEntity Reputation;
         public static readonly GameEntity KakamoraReputation;
+        public static readonly GameEntity PetBuffLevel;
         /// <summary>
         /// Maps a type code to its name and is filled by SubmitType. Only codes submitted in
         /// InitializeTypes have names; the rest read as "unknown".
@@ -96,6 +98,7 @@ namespace Brineria.Game {
             Product = GameEntity.Generic( PRODUCTS_ID );
             Reputation = GameEntity.Generic( REPUTATION_ID );
             KakamoraReputation = GameEntity.Generic( KAKAMORA_REPUTATION_ID );
+            PetBuffLevel = GameEntity.Generic( PET_BUFF_LEVEL_ID );
             InitializeTypes();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BRARIMEX.Collections;
 using BRARIMEX.Extensions;
 using UnityEngine;
 
@@ -126,6 +127,24 @@ namespace Brineria.Game
 			}
 			entity = default(GameEntity);
 			return false;
+		}
+
+		/// <summary>
+		/// Puts the pets among the rewards into the emptied buffer; true when there is one.
+		/// </summary>
+		public bool GetPetRewards(DynamicArray<PetEntity> buffer)
+		{
+			buffer.Clear();
+			var rewards = award.RewardItems;
+			for(int i = 0, sz = rewards.size; i < sz; i++)
+			{
+				GameEntity entity = rewards.array[i].item.entity;
+				if(entity.type != AnimalEntityType)continue;
+				var pet = GameData.Pets.Find(entity.ID);
+				if(pet != null)
+					buffer.Add(pet);
+			}
+			return buffer.size > 0;
 		}
 
 		/// <summary>

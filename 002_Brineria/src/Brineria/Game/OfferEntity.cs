@@ -205,6 +205,22 @@ namespace Brineria.Game
 
         #endregion
 
+        /// <summary>
+        /// Adds the pets among the offer's rewards to the buffer.
+        /// </summary>
+        public void GetPetRewards(DynamicArray<PetEntity> buffer)
+        {
+            foreach (var itemRew in reward)
+            {
+                var entity = itemRew.item.entity;
+                if (entity.type != GameEntity.PET)
+                    continue;
+                var pet = GameData.Pets.Find(entity.ID);
+                if (pet != null)
+                    buffer.Add(pet);
+            }
+        }
+
         public void GetPrice(DynamicArray<GameEntityCount> buffer)
         {
             // Coins come first in the buffer, and only when the price is positive.

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using BRARIMEX.Collections;
 using Brineria.Data;
 using Brineria.ResourceSystem;
 
@@ -40,6 +42,27 @@ namespace Brineria.Game
         public string Name { get { return GameData.Buildings.GetByID(buildingID).Name; } }
 
         public BuffEntity Buff;
+
+        public DynamicArray<BuffLevelEntity> buffs = new DynamicArray<BuffLevelEntity>();
+
+        public string BuffName;
+
+        public PetNature nature;
+
+        public PetRariry rarity;
+
+        public int sortId;
+
+        public AssetUri LargeIcon;
+
+        public List<int> Decors = new List<int>();
+
+        /// <summary>
+        /// Unix time from which the pet is offered; zero means at once.
+        /// </summary>
+        public TimeSpan activationTime;
+
+        public bool Additional;
 
         public AssetUri GetIconPath()
         {

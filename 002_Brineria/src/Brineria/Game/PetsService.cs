@@ -55,7 +55,7 @@ namespace Brineria.Game
         {
             base.Extend(context);
             context.Tie<PlayerChallenge>(PlayerChallengeEvent.START, OnChallengeStart);
-            context.Tie<PlayerChallenge>(PlayerChallengeEvent.EXPIRED, OnChallengeComplete);
+            context.Tie<PlayerChallenge>(PlayerChallengeEvent.EXPIRE, OnChallengeComplete);
             context.Tie<PlayerChallenge>(PlayerChallengeEvent.DONE, OnChallengeExpire);
             context.Tie<PlayerOffer>(OfferEvent.ACTIVE, OnOfferActivate);
             context.Tie<PlayerOffer>(OfferEvent.EXPIRE, OnOfferInactivate);
@@ -278,7 +278,7 @@ namespace Brineria.Game
 
         private void RemovedPet(AvailablePet pet)
         {
-            Brineria.Emit(AvailablePet.PET_REMOVED, pet);
+            AvailablePet.PET_REMOVED.Emit(pet);
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace Brineria.Game
             }
 
             AvailablePets.Add(pet);
-            Brineria.Emit(AvailablePet.PET_ADDED, pet);
+            AvailablePet.PET_ADDED.Emit(pet);
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace Brineria.Game
 
         private void PetUpdated(AvailablePet pet)
         {
-            Brineria.Emit(AvailablePet.PET_UPDATED, pet);
+            AvailablePet.PET_UPDATED.Emit(pet);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Brineria.Game
             return entity != null ? BuildService.FindObject(entity) : null;
         }
 
-        public static RuntimeNpc GetBoundPet(this PlayerBuilding entity)
+        public static RuntimePet GetBoundPet(this PlayerBuilding entity)
         {
             return NpcManager.Mono.GetRuntimePet(entity.ID);
         }

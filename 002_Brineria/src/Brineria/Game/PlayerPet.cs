@@ -1,4 +1,5 @@
 using Brineria.Game.AI.Outfit.Runtime;
+using Brineria.MVCS;
 
 namespace Brineria.Game
 {
@@ -17,6 +18,14 @@ namespace Brineria.Game
         protected PetEntity petEntity;
         protected CreatureEntity creatureEntity;
 
+        protected Proficiency proficiency = new Proficiency(null);
+
+        protected int buffLevel;
+
+        static readonly IEventScope routes = EventScopeFactory.OfType(typeof(PlayerPet), "game/pet");
+        public static readonly EventTemplate<PlayerPet> ADDED = (EventTemplate<PlayerPet>)routes.Require("/added");
+        public static readonly EventTemplate<PlayerPet> LEVEL_UP = (EventTemplate<PlayerPet>)routes.Require("/level-up");
+
         public PlayerPet(PetEntity petEntity, PlayerStaff playerStaff)
         {
             this.petEntity = petEntity;
@@ -24,6 +33,24 @@ namespace Brineria.Game
         }
         public PlayerPet()
         {
+        }
+
+        public Proficiency Proficiency
+        {
+            get { return proficiency; }
+        }
+
+        /// <summary>
+        /// How many of the pet's buff levels are unlocked.
+        /// </summary>
+        public int GetBuffLevel()
+        {
+            return buffLevel;
+        }
+
+        public void SetBuffLevel(int value)
+        {
+            buffLevel = value;
         }
 
         public PlayerStaff PlayerStaff { get; set; }

@@ -556,6 +556,24 @@ namespace Brineria.Game
 
 
         /// <summary>
+        /// Returns 1 on a level-up and -1 otherwise; each buff level the new pet level reaches is
+        /// unlocked.
+        /// </summary>
+        public int LevelupPet(PlayerPet playerPet)
+        {
+            var result = playerPet.Proficiency.TryLevelup();
+            if (result <= 0)
+                return result;
+            var buffs = playerPet.PetEntity.buffs;
+            int buffLevel = playerPet.GetBuffLevel();
+            while (buffs != null && buffLevel < buffs.Count && buffs[buffLevel].level <= playerPet.Proficiency.Level)
+                buffLevel++;
+            playerPet.SetBuffLevel(buffLevel);
+            PlayerPet.LEVEL_UP.Emit(playerPet);
+            return result;
+        }
+
+        /// <summary>
         /// Return true if we need to set tutorial ready state
         /// </summary>
         public bool SatisfyToCompleteTutorial()

@@ -467,6 +467,42 @@ namespace Brineria.Game
             playerPet.PlayerStaff = this;
             Pets.Add(playerPet);
         }
+
+        public PlayerPet GetPet(PetEntity petEntity)
+        {
+            for (int index = 0, count = Pets.Count; index < count; index++)
+            {
+                if (Pets[index].PetEntity == petEntity)
+                    return Pets[index];
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Counts the player's pets of this kind, placed ones (with a building) and/or unplaced ones.
+        /// </summary>
+        public int GetPetCount(PetEntity petEntity, bool placed, bool unplaced)
+        {
+            int result = 0;
+            for (int index = 0, count = Pets.Count; index < count; index++)
+            {
+                var pet = Pets[index];
+                if (pet.PetEntity != petEntity)
+                    continue;
+                bool isPlaced = pet.buildingID > 0;
+                if ((isPlaced && placed) || (!isPlaced && unplaced))
+                    result++;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// A pet of each kind can be had once.
+        /// </summary>
+        public bool CanAddPet(PetEntity petEntity)
+        {
+            return GetPetCount(petEntity, true, true) == 0;
+        }
         #endregion
 
         /// <summary>

@@ -157,6 +157,17 @@ namespace Brineria.Game
             return (float)offsetXP/requireXP;
         }
 
+        /// <summary>
+        /// Orders by level, then by XP toward the next level.
+        /// </summary>
+        public int CompareTo(Proficiency other)
+        {
+            if (other == null)
+                return 1;
+            int byLevel = level.CompareTo(other.level);
+            return byLevel != 0 ? byLevel : offsetXP.CompareTo(other.offsetXP);
+        }
+
         public void SetLevel(int value)
         {
             level = value;

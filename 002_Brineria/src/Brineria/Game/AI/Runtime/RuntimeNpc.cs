@@ -352,5 +352,6 @@ namespace Brineria.Game.AI.Runtime
     {
         public PlayerPet model;
         public RuntimePet pairedTo;
+        public ISpawnPoint AssignedPoint;
     }
 }

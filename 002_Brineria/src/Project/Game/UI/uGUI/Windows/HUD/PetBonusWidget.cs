@@ -1,4 +1,5 @@
 using Brineria.Game;
+using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.UI;
 using Brineria.UI.uGUI;
@@ -53,7 +54,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD
 		{
 			// Only pops up for an active state matching the buff's configured UI trigger, and not
 			// while a previous popup is still showing or hiding.
-			if (state == BuffState.Inactive || buff.entity.uiTrigger != state || !isReadyToShow) return;
+			if (state == BuffState.None || buff.entity.uiTrigger != state || !isReadyToShow) return;
 			UpdateData(buff);
 			Show();
 		}

@@ -333,7 +333,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
 				var buffConfig = buffes[level].buffConfig;
 				
 				var valueFormat = playerPet.PetEntity.Buff.GetViewValue(buffConfig);
-				value = playerPet.PetEntity.Buff.nextLevelValue.GetText();
+				value = TextService.GetText(playerPet.PetEntity.Buff.nextLevelValue);
 				value = string.Format(value, valueFormat);				
 				return true;
 			}
