@@ -60,6 +60,8 @@ namespace UnityEngine
 
 		public float time { get; set; }
 
+		public float speed { get; set; } = 1f;
+
 		public WrapMode wrapMode { get; set; }
 	}
 

@@ -21,6 +21,12 @@ namespace Brineria.Game
             try { return repository[identity]; } catch { return defaultValue; }
         }
 
+        public static bool Exists<T>(this IKeyRepository<int, T> repository, int identity)
+        where T : class
+        {
+            return repository.GetByID(identity) != null;
+        }
+
         /// <summary>
         /// Name lookup; any exception from the indexer yields default(T).
         /// </summary>

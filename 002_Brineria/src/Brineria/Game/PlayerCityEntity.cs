@@ -199,6 +199,14 @@ namespace Brineria.Game
             return null;
         }
 
+        /// <summary>
+        /// The first building of the given entity, or null.
+        /// </summary>
+        public PlayerBuilding GetBuildingByEntityID(int buildingID)
+        {
+            return GetBuilding(x => x.BuildingID == buildingID);
+        }
+
         public int GetBuildingCount(int buildingID)
         {
             int count = 0;

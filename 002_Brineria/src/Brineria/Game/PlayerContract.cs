@@ -158,6 +158,11 @@ namespace Brineria.Game
 
 		public bool IsUpgradeContract { get; set; }
 
+		/// <summary>
+		/// Exchanges made for a contract may overflow storage, as ContextWindow allows them.
+		/// </summary>
+		public bool AllowOverflowStorage { get { return true; } }
+
 		public ContractState DataState { get { return view.DataState; } }
 		public ContractState ViewState { get { return view.ViewState; } }
 

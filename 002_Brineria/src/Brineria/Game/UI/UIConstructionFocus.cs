@@ -201,11 +201,11 @@ namespace Brineria.Game.UI {
 			}
 		}
 
-		public void UpdateUI() {
+		public void UpdateUI(bool force = false) {
 
-			// Does nothing while a flow runs, since the flow then drives the windows.
+			// Does nothing while a flow runs, since the flow then drives the windows, unless forced.
 			if (!IsFocused) { return; }
-			if (HasRunningFlow()) { return; }
+			if (!force && HasRunningFlow()) { return; }
 
 			//base resource refresh
 			view.SetDirtyHover();

@@ -73,7 +73,7 @@ namespace Brineria.Game.UI.uGUI.UIComponents
 	{
 		protected IView selectedTab;
 
-		private DynamicArray<IView> tabs = new DynamicArray<IView>();
+		public DynamicArray<IView> tabs = new DynamicArray<IView>();
 		
 		public void RegisterTab(IView tab)
 		{

@@ -9,5 +9,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
 
         //// false, if constructioEvent: not double click and not drag'n'drop
         public bool isDraggedOut;
+
+        public bool blockReturn;
     }
 }

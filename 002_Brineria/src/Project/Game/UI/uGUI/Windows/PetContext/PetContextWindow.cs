@@ -88,7 +88,7 @@ namespace Project.Game.UI.uGUI.Windows.PetContext
 			// The watch is disposed first so the ready callback runs once per contract before
 			// money is collected.
 			DestroyWatcher();
-			UIBuildingControl.ByEntity(construction).CollectMoney(false, false);
+			UIBuildingControl.ByEntity(construction).CollectMoney(false);
 			SetDirty();
 		}
 

@@ -18,7 +18,7 @@ namespace Project.Game.UI.uGUI.Windows.PetContext
         public class Links : UILinksStore
         {
             public IUIText TitleTxt { get { return RequireCacheByObject<IUIText>("title-txt", UIFactory.GetTextFunc); } }
-            public TimeControlView.RushButton NowBtn { get { return RequireLinks<TimeControlView.RushButton>("now-btn"); } }
+            public PetInfo.RushButton NowBtn { get { return RequireLinks<PetInfo.RushButton>("now-btn"); } }
             public FilledProgressBar ProgressBar { get { return RequireLinks<FilledProgressBar>("progress-bar"); } }
         }
 

@@ -209,7 +209,7 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
 
             // A player level-up or the level-up window opening closes this window, so the two do
             // not overlap.
-            disposer.Add(Context.Game.Tie<Player>(Player.LEVEL_UP, delegate
+            disposer.Add(Context.Game.Tie<Player>(Player.LEVEL_UP, delegate (Player player)
             {
                 CloseHandler();
             }));

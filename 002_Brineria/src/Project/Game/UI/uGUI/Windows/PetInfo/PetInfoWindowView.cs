@@ -46,16 +46,16 @@ namespace Project.Game.UI.uGUI.Windows.PetInfo
 			base.OnInitialize();
 			
 			_.CloseButton.SubscribeClick(NotifyClose);
-			_.FoodWidgetButton.SubscribeClick(()=>Dispatcher.Emit(PetJournalViewEvents.ADD_PET_FEEDING));
-			_.RightArrow.SubscribeClick(()=>Dispatcher.Emit(PetInfoEvents.SHOW_NEXT_PET, petData));
-			_.LeftArrow.SubscribeClick(()=>Dispatcher.Emit(PetInfoEvents.SHOW_PREV_PET, petData));
-			_.RushButton.SubscribeClick(()=>Dispatcher.Emit(PetInfoEvents.RUSH_PET_FEEDING));
-			_.FeedButton.SubscribeClick(()=>Dispatcher.Emit(PetInfoEvents.FEED_PET_BY_PET_SNACK, playerPet));
-			_.GetPetCarvingsButton.SubscribeClick(()=>Dispatcher.Emit(PetInfoEvents.GET_CARVINGS));
-			_.ExchangePetButton.SubscribeClick(()=>Dispatcher.Emit(PetCardsEvents.PET_EXCHANGE, petData));
-			_.PlaceButton.SubscribeClick(()=>Dispatcher.Emit(PetCardsEvents.PET_PLACE, petData));
-			_.BuyOfferButton.SubscribeClick(()=>Dispatcher.Emit(PetCardsEvents.PET_BUY_OFFER, petData));
-			_.GoToChallenge.SubscribeClick(()=>Dispatcher.Emit(PetCardsEvents.PET_CHALLENGE, petData));
+			_.FoodWidgetButton.SubscribeClick(()=>PetJournalViewEvents.ADD_PET_FEEDING.Emit(Dispatcher));
+			_.RightArrow.SubscribeClick(()=>PetInfoEvents.SHOW_NEXT_PET.Emit(petData, Dispatcher));
+			_.LeftArrow.SubscribeClick(()=>PetInfoEvents.SHOW_PREV_PET.Emit(petData, Dispatcher));
+			_.RushButton.SubscribeClick(()=>PetInfoEvents.RUSH_PET_FEEDING.Emit(Dispatcher));
+			_.FeedButton.SubscribeClick(()=>PetInfoEvents.FEED_PET_BY_PET_SNACK.Emit(playerPet, Dispatcher));
+			_.GetPetCarvingsButton.SubscribeClick(()=>PetInfoEvents.GET_CARVINGS.Emit(Dispatcher));
+			_.ExchangePetButton.SubscribeClick(()=>PetCardsEvents.PET_EXCHANGE.Emit(petData, Dispatcher));
+			_.PlaceButton.SubscribeClick(()=>PetCardsEvents.PET_PLACE.Emit(petData, Dispatcher));
+			_.BuyOfferButton.SubscribeClick(()=>PetCardsEvents.PET_BUY_OFFER.Emit(petData, Dispatcher));
+			_.GoToChallenge.SubscribeClick(()=>PetCardsEvents.PET_CHALLENGE.Emit(petData, Dispatcher));
 			_.FoodWidget.valueFormat = ValueFormat.CrossNumber;
 		}
 		
