@@ -130,6 +130,12 @@ public class IntroManager : MonoBehaviour
         Tickets.Ticket halfVisibleHud = GameTickets.HalfVisibleHUD.Create();
         Tickets.Ticket blockConstructionHovers = GameTickets.BlockConstructionHoverHighlight.Create();
 
+        var hudWindow = WindowService.HUDWindow as Brineria.Game.UI.uGUI.Windows.uGUIHUDWindow;
+        if (hudWindow != null)
+        {
+            hudWindow.SetTransparent(true);
+        }
+
         // The validation hook lasts only for this block, so both dialogs and NextQuest run with
         // input limited to the talk window.
         using (ExecuteEventsHooks.CreateValidation((eventData, type) =>

@@ -334,6 +334,16 @@ namespace Brineria.Game.UI.uGUI.Windows {
             UpdateHalfVisibility();
         }
 
+        /// <summary>
+        /// A transparent HUD lets input through to what lies under it; its alpha follows the
+        /// visibility tickets.
+        /// </summary>
+        public void SetTransparent(bool transparent) {
+            var canvasGroup = transparencyMotion.RequireComponent<CanvasGroup>();
+            if(canvasGroup != null) canvasGroup.blocksRaycasts = !transparent;
+            UpdateHalfVisibility();
+        }
+
         private void UpdateHalfVisibility() {
             // RequireComponent can add a CanvasGroup if none is present, so the null check only
             // guards the case where adding fails.
