@@ -14,5 +14,19 @@ namespace Brineria.Game
 		public DynamicArray<BaseTradeItemEntity> items;
 
 		public int ID { get; set; }
+
+		/// <summary>
+		/// One of the listed items, picked at random, made into a trade for the player.
+		/// </summary>
+		public TradeItem GetTrade(Player player, PlayerTrader trader)
+		{
+			if (items == null || items.size == 0)
+			{
+				return new TradeItem();
+			}
+
+			BaseTradeItemEntity item = items.array[UnityEngine.Random.Range(0, items.size)];
+			return item.GetTrade(player, trader.Entity);
+		}
 	}
 }

@@ -64,6 +64,19 @@ namespace Brineria.UI
 			return focusable != null && focusable.FocusObject.Focus(force);
 		}
 
+		/// <summary>
+		/// Opens the element first when asked, then focuses it.
+		/// </summary>
+		public static bool Focus(this IUIElement element, bool force, bool open)
+		{
+			if (open)
+			{
+				element.Open();
+			}
+
+			return element.Focus(force);
+		}
+
 		public static void SubscribeClick(this uGUIEventListener listener, Action<uGUIEventListener> action)
 		{
 			listener.TrySubscribe(EventTriggerType.PointerClick, action);
