@@ -41,7 +41,7 @@ namespace Brineria {
                         continue;
                     }
 
-                    element.Close(immediately: true);
+                    element.Close(animate: false);
                 }
             }
         }

@@ -57,5 +57,11 @@ namespace Brineria.Game
 		{
 			return LocationInCity(cityID) != null;
 		}
+
+		public bool CanLivesInCity(int cityID)
+		{
+			var location = LocationInCity(cityID);
+			return location != null && location.LivesHere;
+		}
 	}
 }

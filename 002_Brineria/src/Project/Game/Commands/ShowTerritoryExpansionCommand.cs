@@ -30,7 +30,7 @@ namespace Project.Game.Commands
 		{
 			BRARIMEX.Factory.Initialize(
 				type: typeof(ShowTerritoryExpansionCommand),
-				factory: delegate
+				req: delegate
 				{
 					return new ShowTerritoryExpansionCommand();
 				});

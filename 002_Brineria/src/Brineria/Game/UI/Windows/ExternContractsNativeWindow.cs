@@ -76,7 +76,7 @@ namespace Brineria.Game.UI.Windows {
 				// Once a visit is requested, focusing may wait several updates for the target
 				// city. The request stays pending until MoveToConstruction reports success.
 				PlayerBuilding b = ActivePlayer.City.Entity.GetConstructionByID(focusConstruction.Value);
-				if (CameraService.MoveToConstruction(b, useOffset: true)) {
+				if (CameraService.MoveToConstruction(b)) {
 					focusConstruction = null;
 				}
 			}

@@ -388,7 +388,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			PlayerContract contract = construction.Contract;
 
 			// detector-enabled
-			bool hasConstructionContract = building.CanHaveContract( Contract.Type.Construction ) && !building.HasContractJobs();
+			bool hasConstructionContract = building.CanHaveContract() && !building.HasContractJobs();
 			bool hasUpgrade = building.CanHaveUpgrade();
 
 			// detector-disabled

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace Brineria.Game.UI.uGUI.Windows.Store
 {
+    using System;
     using UnityEngine.UI;
     using System.Collections;
     using System.Collections.Generic;
