@@ -1,4 +1,5 @@
 using BRARIMEX.Reactive;
+using Brineria.UI;
 using UnityEngine;
 
 namespace Brineria {

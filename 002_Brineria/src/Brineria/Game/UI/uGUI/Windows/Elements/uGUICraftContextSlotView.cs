@@ -5,6 +5,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 	using UnityEngine.EventSystems;
 	using BRARIMEX;
 	using BRARIMEX.Utility;
+	using Brineria.Automation;
 	using Brineria.Game.UI.Symbols;
 	using Brineria.Game.UI.Windows.TimeControl;
 	using Brineria.ResourceSystem;
@@ -42,6 +43,14 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 		public bool IsAvailable
 		{
 			get { return queue != null && index < queue.Capacity && queue[index] == null; }
+		}
+
+		/// <summary>
+		/// Taps the slot.
+		/// </summary>
+		public IUnitAction Resolve(IAutomationActor actor)
+		{
+			return window ? window.windowUnit.concreteButtonClick.UseButton(gameObject) : null;
 		}
 
 		protected override void OnInitialize()
