@@ -850,6 +850,23 @@ namespace Brineria.Game
             return tags.HasTag(GameTags.TREE);
         }
 
+        /// <summary>
+        /// Whether a drop of the item on the event has a chance above minChance.
+        /// </summary>
+        public bool HasDrop(int minChance, DropEvent eventType, int itemID)
+        {
+            for (int i = 0; drop != null && i < drop.Count; i++)
+            {
+                var entity = drop[i];
+                if (entity != null && entity.ItemID == itemID && entity.Event == eventType && entity.Chance > minChance)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         public bool CanHaveContract()
         {
             return contractID >= 0;

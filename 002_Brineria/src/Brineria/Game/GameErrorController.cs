@@ -6,6 +6,7 @@ using Brineria.Game.UI.uGUI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.MVCS.Routing;
+using Brineria.UI;
 using Project.Game;
 using Project.Game.Services;
 using BRARIMEX;

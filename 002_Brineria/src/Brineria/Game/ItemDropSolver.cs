@@ -175,7 +175,7 @@ namespace Brineria.Game
                     var lootInfo = ItemEntityExtensions.GetOriginalItemDropDelta(drop.ItemID);
 
                     bool dropItemIdMatches = drop.ItemID == itemID;
-                    bool lootInfoItemIdMatches = !itemID.IsZero() && lootInfo.originalItemId == itemID;
+                    bool lootInfoItemIdMatches = itemID != 0 && lootInfo.originalItemId == itemID;
 
                     if (!dropItemIdMatches && !lootInfoItemIdMatches) continue;
 
@@ -183,10 +183,10 @@ namespace Brineria.Game
                     // A direct drop with no chance but a positive loot delta gets a copy whose
                     // chance is derived from the delta. After that the extra filter is disabled
                     // for the rest of this building and for all later buildings.
-                    if (dropItemIdMatches && chance.IsNone() && lootInfo.hasLootInfoId && lootInfo.itemDelta > 0)
+                    if (dropItemIdMatches && chance == 0 && lootInfo.hasLootInfoId && lootInfo.itemDelta > 0)
                     {
-                        replacer = drop.Copy();
-                        replacer.Chance.Value = GameUtils.CalculateChanceByItemDelta(chance.Value, lootInfo.itemDelta);
+                        replacer = drop.Clone();
+                        replacer.Chance = GameUtils.CalculateChanceByItemDelta(chance, lootInfo.itemDelta);
                         extra = null;
                     }
 
@@ -233,10 +233,10 @@ namespace Brineria.Game
                     if (!dropItemIdMatches && !lootInfoItemIdMatches) continue;
 
                     var chance = drop.Chance;
-                    if (dropItemIdMatches && chance.IsNone() && lootInfo.hasLootInfoId && lootInfo.itemDelta > 0)
+                    if (dropItemIdMatches && chance == 0 && lootInfo.hasLootInfoId && lootInfo.itemDelta > 0)
                     {
-                        replacer = drop.Copy();
-                        replacer.Chance.Value = GameUtils.CalculateChanceByItemDelta(chance.Value, lootInfo.itemDelta);
+                        replacer = drop.Clone();
+                        replacer.Chance = GameUtils.CalculateChanceByItemDelta(chance, lootInfo.itemDelta);
                         extra = null;
                     }
 
@@ -351,7 +351,7 @@ namespace Brineria.Game
         {
             if (field == null) field = new BestCityConstructionWithItem();
             field.cityConstruction = value;
-            field.dropEntity = entity.WithGreaterChance();
+            field.dropEntity = GetMostPossible(entity);
             return field;
         }
 

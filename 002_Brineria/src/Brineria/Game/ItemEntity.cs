@@ -50,6 +50,12 @@ namespace Brineria.Game
         
         public bool genVillageTrade;
 
+        /// <summary>
+        /// The item this one drops in place of, and how much it adds to that item's drop chance.
+        /// </summary>
+        public int originalItemID;
+        public int dropDelta;
+
 
         /// <summary>
         /// Always creates tags, so IsRare and the IHaveTags view never see a null tag set on

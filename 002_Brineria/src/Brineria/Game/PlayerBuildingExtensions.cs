@@ -14,6 +14,12 @@ namespace Brineria.Game
             return entity != null ? entity.Building : null;
         }
 
+        public static bool HasDropDelta(this PlayerBuilding entity, int minChance, DropEvent eventType, int itemID)
+        {
+            var building = entity.GetBuilding();
+            return building != null && building.HasDrop(minChance, eventType, itemID);
+        }
+
         public static IPlacingBuilding GetPlacingBuilding(this PlayerBuilding entity)
         {
             return entity != null ? BuildService.FindObject(entity) : null;

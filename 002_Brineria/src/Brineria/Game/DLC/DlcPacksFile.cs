@@ -23,6 +23,7 @@ namespace Brineria.Game.DLC
         protected readonly Dictionary<string, DlcNewsInfo> news;
 
         public string baseUrl;
+        public DlcUpdateVersion UpdateVersion;
 
         public DlcPacksFile()
         {

@@ -173,6 +173,13 @@ namespace Brineria.Game.UI.uGUI.Windows {
         /// Back acts as a close-button click only when that button is shown, so dialogs without it
         /// ignore back.
         /// </summary>
+        public void ShowBackground(bool show) {
+            var background = _.Background;
+            if (background != null) {
+                background.SetActive(show);
+            }
+        }
+
         public void OnBackTouched() {
             if (_.xButton.GameObject.activeSelf)
                 _.xButton.Events.Execute(EventTriggerType.PointerClick);
@@ -184,6 +191,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
             public InfoButtonLinks BlueButton { get { return RequireLinks<InfoButtonLinks>("blue-button"); } }
             public InfoButtonLinks OrangeButton { get { return RequireLinks<InfoButtonLinks>("orange-button"); } }
             public InfoButtonLinks xButton { get { return RequireLinks<InfoButtonLinks>("x-button"); } }
+            public GameObject Background { get { return this["background"]; } }
         }
     }
 
