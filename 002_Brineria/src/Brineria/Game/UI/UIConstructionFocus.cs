@@ -5,6 +5,7 @@ using UnityEngine;
 
 using DG.Tweening;
 using CityBuilder.Buildings.Wrappers;
+using CityBuilder.Buildings.Data;
 using Brineria.Game.AI;
 using Brineria.Game.Components;
 using Brineria.UI;
@@ -124,8 +125,8 @@ namespace Brineria.Game.UI {
 			var sceneBuildingEditor = Services.Get<CityBuilder.Building.Editing.ISceneBuildingEditor>();
 			if (sceneBuildingEditor != null) {
 				switch (sceneBuildingEditor.EditMode) {
-					case CityBuilder.Building.Editing.EditMode.Building:
-					case CityBuilder.Building.Editing.EditMode.Editing:						
+					case global::EditMode.Building:
+					case global::EditMode.Editing:						
 						return false;
 				}
 			}
@@ -162,7 +163,7 @@ namespace Brineria.Game.UI {
 			var sceneBuildingEditor = Services.Get<CityBuilder.Building.Editing.ISceneBuildingEditor>();
 			if (sceneBuildingEditor != null) {
 				var editMode = sceneBuildingEditor.EditMode;
-				if (editMode == CityBuilder.Building.Editing.EditMode.Building) {
+				if (editMode == global::EditMode.Building) {
 					return false;
 				}
 			}
@@ -284,16 +285,18 @@ namespace Brineria.Game.UI {
 
 			if (view == null) { return; }
 			// view is checked for null here, but BuildingObject is used unchecked below.
-			this.Emit<IStore<PlayerBuilding>>(BuildingViewEvent.SELECT, view);
+			BuildingViewEvent.SELECT.Emit<IStore<PlayerBuilding>>(view);
 
-			editingSubscription = view.BuildingObject.Editing(OnPlacingBuildingEditingChanged);
+			var editedBuilding = view.BuildingObject;
+			editedBuilding.PropertyChanged += OnPlacingBuildingEditingChanged;
+			editingSubscription = System.Reactive.Disposables.Disposable.Create(() => editedBuilding.PropertyChanged -= OnPlacingBuildingEditingChanged);
 			view.StopHint();
 
 			view.SetDirtyHover();
 			view.SetDirtyBounds();
 			SetCameraFocus(true);
 
-			var editor = Services.Get<CityBuilder.Building.Editing.INewSceneBuildingEditor>();
+			var editor = Services.Get<global::INewSceneBuildingEditor>();
 			if (editor.InEditMode) {
 				var moveWindow = ContextWindow.Mono.GetMoveContextWindow(View.BuildingObject);
 				moveWindow.FocusObject.Attach(FocusService.ContextWindowKey);
@@ -420,7 +423,7 @@ namespace Brineria.Game.UI {
 
 			// Flow and tickets are cleaned up before this check so they reset even without a view.
 			if (view == null) { return; }
-			this.Emit<IStore<PlayerBuilding>>(BuildingViewEvent.DESELECT, view);
+			BuildingViewEvent.DESELECT.Emit<IStore<PlayerBuilding>>(view);
 
 			var sceneBuildingEditor = Services.Get<CityBuilder.Building.Editing.ISceneBuildingEditor>();
 			if (sceneBuildingEditor != null) {
@@ -460,7 +463,7 @@ namespace Brineria.Game.UI {
 		public void SetHighlight(bool activate) {
 			if (view == null) { return; }
 			if (activate) {
-				HighlightService.Highlight(view.gameObject, HighlightService.activeColor);
+				HighlightService.Highlight(view.gameObject, HighlightService.activeColor, true);
 			}
 			else {
 				HighlightService.HighlightOff(view.gameObject);
@@ -593,8 +596,8 @@ namespace Brineria.Game.UI {
 			var sceneBuildingEditor = Services.Get<CityBuilder.Building.Editing.ISceneBuildingEditor>();
 			if (sceneBuildingEditor != null) {
 				switch (sceneBuildingEditor.EditMode) {
-					case CityBuilder.Building.Editing.EditMode.Building:
-					case CityBuilder.Building.Editing.EditMode.Editing:
+					case global::EditMode.Building:
+					case global::EditMode.Editing:
 						return;
 				}
 			}
@@ -621,7 +624,7 @@ namespace Brineria.Game.UI {
 			// Camera zones are active only during the ViewTo call and turned off right after.
 			if (has_camera_zone || is_tutorial || entity.HasTag(GameTags.CUTSCENE_BUILDING)) {
 				uGUIConstructionContextController.ActivateCameraZones(this.View.PlayerBuilding);
-				camera.ViewTo(followConstruction, zoom:true);
+				camera.ViewTo(followConstruction);
 				camera.moveTimeline.Duration = 1.25f;
 
 				uGUIConstructionContextController.DeactivateCameraZones();
