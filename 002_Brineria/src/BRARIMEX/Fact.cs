@@ -161,6 +161,24 @@ namespace BRARIMEX
             return fact._info != null ? fact._info as string ?? fact._info.ToString() : null;
         }
 
+        public bool IsException()
+        {
+            return _info is System.Exception;
+        }
+
+        public bool IsException<T>() where T : System.Exception
+        {
+            return _info is T;
+        }
+
+        /// <summary>
+        /// The text the fact carries as its user data.
+        /// </summary>
+        public string ErrorText
+        {
+            get { return userData as string; }
+        }
+
         public System.Exception Throwable
         {
             // Exception info is returned as is. Any other info, including null, is wrapped in a

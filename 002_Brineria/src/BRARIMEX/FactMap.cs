@@ -71,6 +71,11 @@ namespace BRARIMEX {
 
       return (T)fact.userData;
     }
+
+    [NotNull]
+    public static implicit operator Fact(FactArchetype<T> archetype) {
+      return new Fact(archetype.scope, archetype.errorCode, archetype.error, null);
+    }
   }
 
   public struct FactID {

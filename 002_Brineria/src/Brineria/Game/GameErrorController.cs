@@ -56,11 +56,11 @@ namespace Brineria.Game {
             context.Tie(GameEvent.ERROR, OnGameError);
             // The fact map gets the same errors, so specific codes such as save parse failures get
             // their own handler.
-            context.Tie(GameEvent.ERROR, factMap);
+            context.Tie(GameEvent.ERROR, factMap.Dispatch);
 
             // save system error
             context.Tie(GameSaveEvent.ERROR, OnGameSaveError);
-            context.Tie(GameSaveEvent.ERROR, factMap);
+            context.Tie(GameSaveEvent.ERROR, factMap.Dispatch);
 
             context.Tie(SessionEvent.START, OnSessionStart);
         }

@@ -247,7 +247,7 @@ namespace Brineria.Game.Controllers
 			this.prefsUserLevel.SetValue(userLevel);
 		}
 
-		private void SaveToNetwork(string data, string status)
+		public void SaveToNetwork(string data, string status)
 		{
 			try
 			{
