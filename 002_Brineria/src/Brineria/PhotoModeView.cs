@@ -1,4 +1,5 @@
 using BRARIMEX.Reactive;
+using Brineria.UI;
 using UnityEngine;
 
 namespace Brineria {
@@ -41,7 +42,7 @@ namespace Brineria {
                         continue;
                     }
 
-                    element.Close(immediately: true);
+                    element.Close(animate: false);
                 }
             }
         }
