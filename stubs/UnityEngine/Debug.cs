@@ -5,6 +5,10 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
+		// The console as the process started with it: the game may point Console.Out at Unity's log.
+		static readonly System.IO.TextWriter s_Out = new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+		static readonly System.IO.TextWriter s_Error = new System.IO.StreamWriter(Console.OpenStandardError()) { AutoFlush = true };
+
 		static readonly Logger s_Logger = new Logger();
 
 		public static ILogger logger { get { return s_Logger; } }
@@ -72,8 +76,8 @@ namespace UnityEngine
 		static void Output(LogType type, string text, string stackTrace)
 		{
 			string prefix = type == LogType.Log ? string.Empty : type + ": ";
-			if (type == LogType.Log || type == LogType.Warning) Console.Out.WriteLine(prefix + text);
-			else Console.Error.WriteLine(prefix + text + (stackTrace.Length > 0 ? Environment.NewLine + stackTrace : string.Empty));
+			if (type == LogType.Log || type == LogType.Warning) s_Out.WriteLine(prefix + text);
+			else s_Error.WriteLine(prefix + text + (stackTrace.Length > 0 ? Environment.NewLine + stackTrace : string.Empty));
 			Application.RaiseLogMessage(text, stackTrace, type);
 		}
 	}

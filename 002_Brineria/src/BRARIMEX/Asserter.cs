@@ -326,19 +326,14 @@ namespace BRARIMEX {
 		/// value and uint64 overlay the same bytes, so uint64 reads an enum's raw underlying number
 		/// without calling Equals or converting.
 		/// </summary>
-		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit)]
 		protected struct Enum<T> where T : struct, IComparable, IFormattable, IConvertible {
-			[System.Runtime.InteropServices.FieldOffset(0)]
 			public readonly T value;
-			[System.Runtime.InteropServices.FieldOffset(0)]
-			public readonly ulong uint64;
+			public ulong uint64 { get { ulong bits = 0UL; System.Runtime.CompilerServices.Unsafe.As<ulong, T>(ref bits) = value; return bits; } }
 			/// <summary>
-			/// Zeroing uint64 before storing value matters: both fields share offset 0, so an enum
-			/// narrower than eight bytes overwrites only its own low bytes and the rest stay zero.
-			/// Reversing the two assignments would erase value.
+			/// uint64 copies value's bytes over a zeroed ulong (the runtime refuses explicit layout
+			/// on generic structs), so an enum narrower than eight bytes leaves the rest zero.
 			/// </summary>
 			public Enum(T value) {
-				uint64 = 0UL;
 				this.value = value;
 			}
 			public override int GetHashCode() {

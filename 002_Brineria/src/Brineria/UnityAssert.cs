@@ -332,21 +332,16 @@ namespace Brineria
         /// value and uint64 share the same 8 bytes. Any enum, whatever its underlying type, can
         /// then be read and compared as one ulong.
         /// </summary>
-        [StructLayout(LayoutKind.Explicit)]
         struct Enum<T> where T : struct, IComparable, IFormattable, IConvertible
         {
-            [FieldOffset(0)]
             public readonly T value;
 
-            [FieldOffset(0)]
-            public readonly ulong uint64;
+            public ulong uint64 { get { ulong bits = 0UL; System.Runtime.CompilerServices.Unsafe.As<ulong, T>(ref bits) = value; return bits; } }
 
             public Enum(T value)
             {
-                // The full 8 bytes are zeroed before value is written. Bytes past a smaller enum's
-                // size stay 0, so they cannot affect comparisons. In the other order, writing
-                // uint64 would erase value.
-                this.uint64 = 0UL;
+                // uint64 copies value over a zeroed ulong (the runtime refuses explicit layout on
+                // generic structs), so bytes past a smaller enum's size stay 0.
                 this.value = value;
             }
 
