@@ -1,0 +1,40 @@
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Brineria.Game.Loading;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	public class XmlLoadingTests
+	{
+		static string ShippedXml(string name)
+		{
+			return File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", name));
+		}
+
+		[Fact]
+		public void ShippedBuildingsAndCitiesBecomeEntities()
+		{
+			using (var xml = new XmlLoading())
+			{
+				xml.LoadConstructions(ShippedXml("buildings.xml"));
+				xml.LoadCities(ShippedXml("cities.xml"));
+
+				Assert.Equal(new[] { 1001, 1002 }, xml.constructions.Select(b => b.ID));
+				Assert.Equal(new[] { "Town Hall", "Sawmill" }, xml.constructions.Select(b => b.Name));
+				Assert.Equal(1, Assert.Single(xml.citiEntities).ID);
+			}
+		}
+
+		[Fact]
+		public void BrokenXmlIsRefusedAndLeavesTheListUnset()
+		{
+			using (var xml = new XmlLoading())
+			{
+				Assert.Throws<XmlException>(() => xml.LoadConstructions("<Buildings><Building id=\"1001\"></Buildings>"));
+				Assert.Null(xml.constructions);
+			}
+		}
+	}
+}
