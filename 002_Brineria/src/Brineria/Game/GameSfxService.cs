@@ -8,7 +8,7 @@ namespace Brineria.Game
     /// <summary>
     /// Tracks whether an external music player is active, so game audio settings can follow it.
     /// </summary>
-    public class GameSfxService : TinyDisposableObject, IInitializingService, IService
+    public class GameSfxService : TinyDisposableObject, IInjectable, IInitializingService, IService
     {
         protected SettingsService settings;
 

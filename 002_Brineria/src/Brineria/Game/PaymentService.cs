@@ -37,7 +37,7 @@ namespace Brineria.Game
 		}
     }
 
-    public class PaymentService : TinyDisposableObject, IInitializingService
+    public class PaymentService : TinyDisposableObject, IInjectable, IInitializingService
     {
         protected Runtime runtime;
         protected GameService gameService;

@@ -8,7 +8,7 @@ namespace Brineria.Game
 	/// <summary>
 	/// Base for services that track the current player through the switch event.
 	/// </summary>
-	public class PlayerAwareService : IEventInjection, IExtension, IInitializingService {
+	public class PlayerAwareService : IInjectable, IEventInjection, IExtension, IInitializingService {
 
 		protected Player player;
 		

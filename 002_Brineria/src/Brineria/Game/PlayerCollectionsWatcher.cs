@@ -11,7 +11,7 @@ namespace Brineria.Game
     /// Emits READY for collections that became full since the last check, and PARTIAL every time
     /// for the partial list; the work is deferred to late update by toggling Enabled.
     /// </summary>
-    public class PlayerCollectionsWatcher : RuntimeComponent, IEventInjection, IInitializingService
+    public class PlayerCollectionsWatcher : RuntimeComponent, IInjectable, IEventInjection, IInitializingService
     {
         protected GameService game;
         protected HashSet<int> buffer;

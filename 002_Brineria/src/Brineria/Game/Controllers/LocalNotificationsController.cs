@@ -52,7 +52,7 @@ namespace Brineria.Game.Controllers
 		}
 	}
 	
-	public class LocalNotificationsController : IEventInjection, IService
+	public class LocalNotificationsController : IInjectable, IEventInjection, IService
 	{
 		protected ILocalNotificationService service;
 		protected SwrveService swrve;

@@ -12,7 +12,7 @@ namespace Brineria.Game.Routing {
     /// Routing token context that adds player facts as defaults and registers every standard
     /// tokenizer for game objects and events.
     /// </summary>
-    public class GameTokenizer : TokenizationContext, IInitializingService {
+    public class GameTokenizer : TokenizationContext, IInjectable, IInitializingService {
         protected GameService game;
         protected ABService abService;
         protected readonly DynamicRouteValues dynamics;

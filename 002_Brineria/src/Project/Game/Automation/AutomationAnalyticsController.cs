@@ -10,7 +10,7 @@ namespace Project.Game.Automation
 	/// Turns configured report names into tracked report types and submits every report when the
 	/// game quits.
 	/// </summary>
-	public class AutomationAnalyticsController : IEventInjection, IInitializingService
+	public class AutomationAnalyticsController : IInjectable, IEventInjection, IInitializingService
 	{
 		protected AutomationReportService automationReportService;
 

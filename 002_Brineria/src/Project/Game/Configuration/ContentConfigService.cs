@@ -16,7 +16,7 @@ using BRARIMEX.Collections;
 
 
 namespace Project.Game.Configuration {
-	public class ContentConfigService : IInitializingService {
+	public class ContentConfigService : IInjectable, IInitializingService {
 
 		/// <summary>
 		/// Each entry ties a config ID to the XML filename looked up in packs and to the

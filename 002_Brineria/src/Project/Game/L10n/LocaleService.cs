@@ -3,7 +3,7 @@ using BRARIMEX.ServiceLocation;
 
 namespace Project.Game.L10n
 {
-	public class LocaleService : IInitializingService, ILocaleService
+	public class LocaleService : IInjectable, IInitializingService, ILocaleService
 	{
 		protected ILocaleProvider provider;
 		protected LocaleConfigurator configurator;
