@@ -10,6 +10,7 @@ namespace Brineria.MVCS
 		{
 			base.OnInitialize();
 
+			Bind(typeof(Runtime)).ToConstant(Runtime.Main);
 			Runtime.Main.OnQuit += OnQuit;
 		}
 
