@@ -40,7 +40,15 @@ namespace Brineria
 
 		public static Runtime Main
 		{
-			get { return main ?? (main = new Runtime("#runtime")); }
+			get
+			{
+				if (main != null) return main;
+				main = new Runtime("#runtime");
+				// The main loop pumps BRARIMEX.Process.Main; the first tick makes it the current process of
+				// the thread that runs the loop, before the first frame.
+				BRARIMEX.Process.Main.Tick();
+				return main;
+			}
 		}
 
 		public static Runtime Aux
@@ -171,6 +179,7 @@ namespace Brineria
 				case EventType.Update:
 					if (!onlyGUI)
 					{
+						if (this == main) BRARIMEX.Process.Main.Tick();
 						Tick(TICK_UPDATE);
 						Raise(OnUpdate);
 					}
