@@ -158,7 +158,7 @@ namespace BRARIMEX.Serialization
             var type = typeof(T);
             // Reference types go to the object overload, which handles null, lists and
             // dictionaries.
-            if (!type.IsValueType) return Serialize(value);
+            if (!type.IsValueType) return Serialize((object)value);
             if (PackValue.IsNativeType(typeof(T))) return PackValue.Generic(value);
 
             var serable = value as ISerializeable;
