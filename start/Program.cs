@@ -42,6 +42,8 @@ namespace Brineria.Start
 				frame++;
 			}
 			Console.WriteLine("Brineria: {0} after {1} frames", EngineLoop.QuitRequested ? "quit" : "stopped", frame);
+			// The game's own worker threads (saves) would keep the process alive past the last frame.
+			Environment.Exit(0);
 			return 0;
 		}
 
