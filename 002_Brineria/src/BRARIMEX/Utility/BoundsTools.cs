@@ -110,27 +110,7 @@ namespace BRARIMEX.Utility
 		/// </summary>
 		public static Bounds GetRenderBounds(this IList<Renderer> renderers, Predicate<Renderer> match)
 		{
-			bool found = false;
-			var bounds = new Bounds(Vector3.zero, Vector3.zero);
-
-			for (int i = 0; i < renderers.Count; i++)
-			{
-				var renderer = renderers[i];
-				if (!renderer || (match != null && !match(renderer)))
-					continue;
-
-				if (found)
-				{
-					bounds.Encapsulate(renderer.bounds);
-				}
-				else
-				{
-					bounds = renderer.bounds;
-					found = true;
-				}
-			}
-
-			return bounds;
+			return Encapsulate(renderers, match, x => x.bounds);
 		}
 
 		/// <summary>
@@ -151,22 +131,27 @@ namespace BRARIMEX.Utility
 		/// </summary>
 		public static Bounds GetColliderBounds(this IList<Collider> colliders, Predicate<Collider> match)
 		{
+			return Encapsulate(colliders, match, x => x.bounds);
+		}
+
+		static Bounds Encapsulate<T>(IList<T> items, Predicate<T> match, Func<T, Bounds> boundsOf) where T : Component
+		{
 			bool found = false;
 			var bounds = new Bounds(Vector3.zero, Vector3.zero);
 
-			for (int i = 0; i < colliders.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				var collider = colliders[i];
-				if (!collider || (match != null && !match(collider)))
+				var item = items[i];
+				if (!item || (match != null && !match(item)))
 					continue;
 
 				if (found)
 				{
-					bounds.Encapsulate(collider.bounds);
+					bounds.Encapsulate(boundsOf(item));
 				}
 				else
 				{
-					bounds = collider.bounds;
+					bounds = boundsOf(item);
 					found = true;
 				}
 			}
