@@ -160,9 +160,17 @@ namespace Brineria.UI
 			}
 		}
 
+		/// <summary>
+		/// Null when nothing is linked under the name; a linked object gets the component if it lacks it.
+		/// </summary>
 		public T RequireComponentByObject<T>(string name, Action<T> initialize = null) where T : Component
 		{
-			var target = RequireContainer(name);
+			var target = this[name];
+			if (target == null)
+			{
+				return null;
+			}
+
 			var result = target.GetComponent<T>();
 			if (result == null)
 			{
@@ -214,7 +222,10 @@ namespace Brineria.UI
 		public T RequireView<T>(string name, Action<T> initialize = null) where T : View
 		{
 			var view = RequireComponentByObject(name, initialize);
-			view.Initialize();
+			if (view != null)
+			{
+				view.Initialize();
+			}
 			return view;
 		}
 

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using Brineria.Game;
+using Brineria.Game.Controllers;
+using Brineria.Game.UI.uGUI.Windows;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Brineria.Tests.UI
+{
+	[Collection("Engine")]
+	public class GameWindowTests : IDisposable
+	{
+		public GameWindowTests()
+		{
+			EngineLoop.Reset();
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			CachedWindows.Forget();
+		}
+
+		private class CachedWindows : WindowService
+		{
+			public static void Forget()
+			{
+				infoDialog = null;
+			}
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform);
+			return child;
+		}
+
+		private static InfoDialogWindow ArrangeDialog(params string[] buttons)
+		{
+			var root = new GameObject("info-dialog", typeof(RectTransform));
+			Child(root, "title-text").AddComponent<Text>();
+			Child(root, "description-text").AddComponent<Text>();
+			foreach (var name in buttons)
+			{
+				var button = Child(root, name);
+				button.AddComponent<RectTransform>();
+				button.AddComponent<Button>();
+				Child(button, "label").AddComponent<Text>();
+			}
+
+			return root.AddComponent<InfoDialogWindow>();
+		}
+
+		[Fact]
+		public void QuitDialogOpensThroughWindowServiceAndItsButtonQuits()
+		{
+			var dialog = ArrangeDialog("blue-button", "orange-button", "x-button");
+			var controller = new HardwareInputContoller();
+
+			controller.CloseApp();
+			EngineLoop.RunFrame();
+
+			Assert.Same(dialog, WindowService.InfoDialogWindow);
+			Assert.True(dialog.Visible);
+			Assert.Equal("Quit", dialog.transform.Find("title-text").GetComponent<Text>().text);
+			Assert.True(dialog._.BlueButton.GameObject.activeSelf);
+			Assert.False(dialog._.OrangeButton.GameObject.activeSelf);
+			Assert.True(dialog._.xButton.GameObject.activeSelf);
+
+			var blue = dialog.transform.Find("blue-button").gameObject;
+			ExecuteEvents.Execute(blue, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			for (int i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+
+			Assert.True(EngineLoop.QuitRequested);
+			Assert.False(dialog.Visible);
+			controller.Dispose();
+		}
+
+		[Fact]
+		public void DialogWithoutItsCloseButtonFailsToOpenNamingTheMissingLink()
+		{
+			ArrangeDialog("blue-button", "orange-button");
+			var controller = new HardwareInputContoller();
+
+			var error = Assert.Throws<KeyNotFoundException>(() => controller.CloseApp());
+
+			Assert.Contains("x-button", error.Message);
+			controller.Dispose();
+		}
+	}
+}
