@@ -222,8 +222,10 @@ namespace Brineria
 			Action onLoaded = () => loaded = true;
 			gameService.OnLoadGameComplete += onLoaded;
 
+			Action<GameService> onPlayer = service => Debug.Log("Main::Initialize => player " + service.Player.ID + " (" + service.Player.OfflineID + "), level " + service.Player.Level + ", city " + service.Player.City.Entity.SceneName);
+			GameService.SystemEvents.AddEvent(GameService.GameServiceEvent.MainPlayerSwitch, onPlayer);
 			LoadGame();
-			Debug.Log("Main::Initialize => player " + gameService.Player.OfflineID + ", level " + gameService.Player.Level);
+			GameService.SystemEvents.RemoveEvent(GameService.GameServiceEvent.MainPlayerSwitch, onPlayer);
 
 			while (!loaded) yield return null;
 			gameService.OnLoadGameComplete -= onLoaded;
