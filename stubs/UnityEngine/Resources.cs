@@ -10,7 +10,18 @@ namespace UnityEngine
 		static readonly string[] s_Extensions = { ".txt", ".xml", ".json", ".bytes" };
 		static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
 
-		public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static string s_Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+		// The loaded assets belong to the folder they were read from.
+		public static string Folder
+		{
+			get { return s_Folder; }
+			set
+			{
+				if (value != s_Folder) s_Cache.Clear();
+				s_Folder = value;
+			}
+		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 

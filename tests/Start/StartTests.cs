@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Brineria.Components;
+using Brineria.MVCS;
+using Brineria.Tests.Game;
+using UnityEngine;
+using Xunit;
+
+namespace Brineria.Tests.Start
+{
+	[Collection("Engine")]
+	public class StartTests : IDisposable
+	{
+		readonly string resources = Resources.Folder;
+		readonly List<string> scratch = new List<string>();
+
+		static string ShippedResources()
+		{
+			return Path.Combine(SettingsTests.DataFolder(), "Resources");
+		}
+
+		string Scratch()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "brineria-start-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			scratch.Add(folder);
+			return folder;
+		}
+
+		// What start/Program.cs does: the folders, EntryPoint on a new object, frames; here until the player
+		// is there. Gives the errors logged on the way.
+		List<string> RunStart(string resourcesFolder)
+		{
+			string data = SettingsTests.DataFolder();
+			string persistent = Scratch();
+			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(persistent, "cache"));
+			Resources.Folder = resourcesFolder;
+			EngineLoop.Reset();
+			Domain.Kill();
+
+			var errors = new List<string>();
+			Application.LogCallback onLog = (text, stack, type) =>
+			{
+				if (type == LogType.Error) errors.Add(text);
+			};
+			Application.logMessageReceived += onLog;
+			try
+			{
+				new GameObject("EntryPoint").AddComponent<EntryPoint>();
+				for (int frame = 0; frame < 120 && (Domain.App == null || GameService.ActivePlayer == null); frame++)
+				{
+					EngineLoop.RunFrame();
+				}
+			}
+			finally
+			{
+				Application.logMessageReceived -= onLog;
+			}
+			return errors;
+		}
+
+		string ResourcesWith(string xmlName, string text)
+		{
+			string copy = Scratch();
+			string shipped = ShippedResources();
+			foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(copy, Path.GetRelativePath(shipped, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			string xml = Path.Combine(copy, "Xml", xmlName + ".xml");
+			if (text == null) File.Delete(xml);
+			else File.WriteAllText(xml, text);
+			return copy;
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			Domain.Kill();
+			Resources.Folder = resources;
+			foreach (string folder in scratch)
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void StartCreatesThePlayerFromTheDefaultSaveInItsMappedCity()
+		{
+			var errors = RunStart(ShippedResources());
+
+			Assert.Empty(errors);
+			var player = GameService.ActivePlayer;
+			Assert.NotNull(player);
+			Assert.Equal(1, player.ID);
+			Assert.Equal("local-player", player.OfflineID);
+			Assert.Equal(1, player.Level);
+			Assert.Equal("City-3", player.City.Entity.SceneName);
+			Assert.Equal(64, Assert.Contains(1, player.City.Map.Territories).Area.Count);
+			Assert.NotNull(player.City.Map.GetBuildingZone(AreaPurpose.City));
+		}
+
+		[Fact]
+		public void AMissingOrBrokenContentConfigIsLoggedAndTheStartGoesOnToThePlayer()
+		{
+			var errors = RunStart(ResourcesWith("cities", null));
+			Assert.Contains("Error while loading configurations: Unable to load provided configurations from any source: Cities ", errors);
+			Assert.NotNull(GameService.ActivePlayer);
+
+			errors = RunStart(ResourcesWith("cities", "<Cities><city id=\"1\" name=\"City-3\">"));
+			Assert.Contains(errors, e => e.StartsWith("Error while loading configurations: System.Xml.XmlException"));
+			Assert.NotNull(GameService.ActivePlayer);
+		}
+	}
+}
