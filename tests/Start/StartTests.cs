@@ -13,6 +13,7 @@ namespace Brineria.Tests.Start
 	public class StartTests : IDisposable
 	{
 		readonly string resources = Resources.Folder;
+		readonly string[] paths = { Application.dataPath, Application.streamingAssetsPath, Application.persistentDataPath, Application.temporaryCachePath };
 		readonly List<string> scratch = new List<string>();
 
 		static string ShippedResources()
@@ -81,6 +82,7 @@ namespace Brineria.Tests.Start
 			EngineLoop.Reset();
 			Domain.Kill();
 			Resources.Folder = resources;
+			Application.SetPaths(paths[0], paths[1], paths[2], paths[3]);
 			foreach (string folder in scratch)
 			{
 				Directory.Delete(folder, true);
