@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using Brineria.Game;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.Commands;
+using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows;
+using Brineria.MVCS;
+using CityBuilder.Buildings.Data;
+using CityBuilder.Managers;
+using Project.Game.Configuration;
+using UnityEngine;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class JobTests
+	{
+		const string StorageConfig =
+			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>";
+
+		static readonly GameEntity Wood = GameEntity.Item(10001);
+		static readonly GameEntity Ore = GameEntity.Item(10002);
+
+		/// <summary>
+		/// Loads the shipped configs and the default save the way the start does, with the scene
+		/// objects a Unity city scene would hold.
+		/// </summary>
+		static Player LoadDefaultGame()
+		{
+			EngineLoop.Reset();
+			var data = SettingsTests.DataFolder();
+			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(persistent);
+			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(persistent, "cache"));
+			Resources.Folder = Path.Combine(data, "Resources");
+			Domain.Main<GameContext>();
+			Main.LoadXml(ConfigSourceType.Local);
+			Main.LoadXmlConfig(ContentConfigID.Storages, StorageConfig);
+
+			var scene = new GameObject("City-3");
+			scene.AddComponent<Camera>();
+			scene.AddComponent<CameraControl>();
+			scene.AddComponent<ChallengeManager>();
+			scene.AddComponent<TradeManager>();
+			scene.AddComponent<SunComponent>();
+			scene.AddComponent<NpcManager>();
+			new GameObject("loading").AddComponent<uGUILoadingWindow>();
+
+			var game = GameService.Active;
+			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
+			return GameService.ActivePlayer;
+		}
+
+		[Fact]
+		public void StorageTakesItsCapacityFromTheConfigAndRefusesMore()
+		{
+			var player = LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+
+			Assert.Equal(0, service.Deposit(Wood, 4));
+			Assert.True(service.Deposit(Ore, 2) < 0);
+
+			var storage = player.Inventory.GetStorage(Wood);
+			Assert.Equal(5, storage.Capacity);
+			Assert.Equal(4, player.Inventory.Count(Wood));
+			Assert.Equal(0, player.Inventory.Count(Ore));
+		}
+
+		[Fact]
+		public void QuestTaskAdvancesOnlyOnTheItemItWaitsForAndPaysOnCompletion()
+		{
+			var player = LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+			QuestService.UpdatePlayerQuests();
+			var quest = player.Quests.GetPlayerQuest(player.Quests.FindActiveQuestEntity(q => q.ID == 2), false);
+			var task = quest.GetTasks()[0];
+			var coins = player.Coins;
+
+			service.Deposit(Wood, 2);
+			service.Deposit(Ore, 1);
+			Assert.Equal(2, task.Step);
+			Assert.False(player.Quests.HasDone(2));
+
+			service.Deposit(Wood, 1);
+			Assert.True(player.Quests.HasDone(2));
+			Assert.Equal(coins + 7, player.Coins);
+		}
+
+		[Fact]
+		public void CompletedQuestTradeTakesItsPriceFromStorageAndPaysItsReward()
+		{
+			var player = LoadDefaultGame();
+			var trade = StartQuestTrade(player);
+			GameService.ActivePlayerService.Deposit(Wood, 2);
+			GameService.ActivePlayerService.Deposit(Ore, 1);
+			var money = player.Money;
+			var reward = trade.Reward.array[0].item;
+			Assert.Equal(GameEntity.Money, reward.entity);
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.Equal(1, player.Inventory.Count(Ore));
+			Assert.Equal(money + reward.count, player.Money);
+			Assert.Empty(player.Trades.ActiveVillageTrades);
+			Assert.True(player.Quests.GetPlayerQuest(trade.GetQuestData(), false).IsComplete);
+		}
+
+		[Fact]
+		public void TradeWithoutTheAskedResourcesIsRefusedAndStaysOpen()
+		{
+			var player = LoadDefaultGame();
+			var trade = StartQuestTrade(player);
+			GameService.ActivePlayerService.Deposit(Wood, 1);
+			var money = player.Money;
+
+			Assert.True(GameService.ActivePlayerService.ExchangeTrade(trade, false) < 0);
+
+			Assert.Equal(1, player.Inventory.Count(Wood));
+			Assert.Equal(money, player.Money);
+			Assert.Same(trade, Assert.Single(player.Trades.ActiveVillageTrades));
+		}
+
+		/// <summary>
+		/// What the city view does once its level is loaded: quests first, then the trades they
+		/// ask for.
+		/// </summary>
+		static PlayerTrade StartQuestTrade(Player player)
+		{
+			QuestService.UpdatePlayerQuests();
+			TradeManager.Mono.Initialize();
+			TradeManager.Mono.InitializeTrades();
+			return Assert.Single(player.Trades.ActiveVillageTrades);
+		}
+	}
+}
