@@ -6,7 +6,9 @@ using Brineria.Game.Commands;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
+using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
@@ -18,7 +20,8 @@ namespace Brineria.Tests.Game
 	public class JobTests
 	{
 		const string StorageConfig =
-			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>";
+			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level>" +
+			"<Level level=\"3\" capacity=\"12\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>";
 
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 		static readonly GameEntity Ore = GameEntity.Item(10002);
@@ -54,6 +57,42 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
+		{
+			LoadDefaultGame();
+			var grid = new GameObject("Grid");
+			grid.SetActive(false);
+			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
+			grid.AddComponent<GridCellManager>();
+			grid.AddComponent<GridOperations>();
+			grid.AddComponent<BuildingManager>();
+			grid.AddComponent<BuildingPlacementTool>();
+			grid.SetActive(true);
+			EngineLoop.RunFrame();
+			var manager = Services.Get<IBuildingManager>();
+
+			var spot = new BuildingSpot { position = GridCell.Get(10, 10).Pivot, rotation = PlacableRotation.NorthWest };
+			var sawmill = BuildingPlacementTool.Mono.PlaceBuilding(1002, spot);
+
+			var cells = sawmill.BuildingMovementResult.OccupiedCells;
+			Assert.Equal(4, cells.Count);
+			Assert.All(cells, cell => Assert.Same(sawmill, GridCellManager.Mono.confirmedBuildings[cell]));
+
+			Func<int, int, IPlacingBuilding> placeAt = (x, y) => manager.Build(new BuildingAddingParam(1002)
+			{
+				testForPlacementConflicts = true,
+				actionAfterCreating = building =>
+				{
+					building.ChangeRotation(PlacableRotation.NorthWest);
+					building.ChangePosition(GridCell.Get(x, y).Pivot);
+				}
+			});
+			Assert.Null(placeAt(11, 11));
+			Assert.NotNull(placeAt(12, 10));
+			Assert.Equal(2, manager.PlacedBuildings.Count);
+		}
+
+		[Fact]
 		public void StorageTakesItsCapacityFromTheConfigAndRefusesMore()
 		{
 			var player = LoadDefaultGame();
@@ -66,6 +105,25 @@ namespace Brineria.Tests.Game
 			Assert.Equal(5, storage.Capacity);
 			Assert.Equal(4, player.Inventory.Count(Wood));
 			Assert.Equal(0, player.Inventory.Count(Ore));
+		}
+
+		[Fact]
+		public void StorageUpgradePaysTheNextLevelAndIsRefusedWhenThePlayerCannotPay()
+		{
+			var player = LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+			service.Deposit(Wood, 1);
+			var storage = player.Inventory.GetStorage(Wood);
+			var coins = player.Coins;
+
+			Assert.Equal(0, service.ResizeStorage(storage.type));
+			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(coins - 15, player.Coins);
+
+			Assert.True(service.ResizeStorage(storage.type) < 0);
+			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(2, storage.Level);
+			Assert.Equal(coins - 15, player.Coins);
 		}
 
 		[Fact]
