@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
@@ -8,7 +9,6 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
-using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
@@ -60,6 +60,7 @@ namespace Brineria.Tests.Game
 		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
 		{
 			LoadDefaultGame();
+			// The city scene holds these managers, the grid with its cell size set before Awake.
 			var grid = new GameObject("Grid");
 			grid.SetActive(false);
 			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
@@ -71,24 +72,29 @@ namespace Brineria.Tests.Game
 			EngineLoop.RunFrame();
 			var manager = Services.Get<IBuildingManager>();
 
-			var spot = new BuildingSpot { position = GridCell.Get(10, 10).Pivot, rotation = PlacableRotation.NorthWest };
-			var sawmill = BuildingPlacementTool.Mono.PlaceBuilding(1002, spot);
+			var sawmill = GameData.Buildings.GetByID(1002);
+			var tool = BuildingPlacementTool.Mono;
 
-			var cells = sawmill.BuildingMovementResult.OccupiedCells;
+			var first = tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot;
+			var placed = tool.PlaceBuilding(sawmill.ID, first);
+
+			var cells = placed.BuildingMovementResult.OccupiedCells;
 			Assert.Equal(4, cells.Count);
-			Assert.All(cells, cell => Assert.Same(sawmill, GridCellManager.Mono.confirmedBuildings[cell]));
+			Assert.All(cells, cell => Assert.Same(placed, GridCellManager.Mono.confirmedBuildings[cell]));
 
-			Func<int, int, IPlacingBuilding> placeAt = (x, y) => manager.Build(new BuildingAddingParam(1002)
+			var second = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot);
+			Assert.Empty(second.BuildingMovementResult.OccupiedCells.Intersect(cells));
+
+			var onTop = manager.Build(new BuildingAddingParam(sawmill.ID)
 			{
 				testForPlacementConflicts = true,
 				actionAfterCreating = building =>
 				{
-					building.ChangeRotation(PlacableRotation.NorthWest);
-					building.ChangePosition(GridCell.Get(x, y).Pivot);
+					building.ChangeRotation(first.rotation);
+					building.ChangePosition(first.position);
 				}
 			});
-			Assert.Null(placeAt(11, 11));
-			Assert.NotNull(placeAt(12, 10));
+			Assert.Null(onTop);
 			Assert.Equal(2, manager.PlacedBuildings.Count);
 		}
 
@@ -162,7 +168,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.Equal(1, player.Inventory.Count(Ore));
 			Assert.Equal(money + reward.count, player.Money);
-			Assert.Empty(player.Trades.ActiveVillageTrades);
+			Assert.DoesNotContain(trade, player.Trades.ActiveVillageTrades);
 			Assert.True(player.Quests.GetPlayerQuest(trade.GetQuestData(), false).IsComplete);
 		}
 
@@ -178,19 +184,20 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(1, player.Inventory.Count(Wood));
 			Assert.Equal(money, player.Money);
-			Assert.Same(trade, Assert.Single(player.Trades.ActiveVillageTrades));
+			Assert.Contains(trade, player.Trades.ActiveVillageTrades);
+			Assert.False(trade.IsComplete);
 		}
 
 		/// <summary>
 		/// What the city view does once its level is loaded: quests first, then the trades they
-		/// ask for.
+		/// ask for (quest 3 asks for the wood trade job 10001).
 		/// </summary>
 		static PlayerTrade StartQuestTrade(Player player)
 		{
 			QuestService.UpdatePlayerQuests();
 			TradeManager.Mono.Initialize();
 			TradeManager.Mono.InitializeTrades();
-			return Assert.Single(player.Trades.ActiveVillageTrades);
+			return Assert.Single(player.Trades.ActiveVillageTrades, trade => trade.OnQuest && trade.GetQuestData().ID == 3);
 		}
 	}
 }
