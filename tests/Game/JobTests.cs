@@ -1,0 +1,203 @@
+using System;
+using System.IO;
+using System.Linq;
+using Brineria.Game;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.Commands;
+using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows;
+using Brineria.MVCS;
+using BRARIMEX.ServiceLocation;
+using CityBuilder.Buildings.Data;
+using CityBuilder.Managers;
+using Project.Game.Configuration;
+using UnityEngine;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class JobTests
+	{
+		const string StorageConfig =
+			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level>" +
+			"<Level level=\"3\" capacity=\"12\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>";
+
+		static readonly GameEntity Wood = GameEntity.Item(10001);
+		static readonly GameEntity Ore = GameEntity.Item(10002);
+
+		/// <summary>
+		/// Loads the shipped configs and the default save the way the start does, with the scene
+		/// objects a Unity city scene would hold.
+		/// </summary>
+		static Player LoadDefaultGame()
+		{
+			EngineLoop.Reset();
+			var data = SettingsTests.DataFolder();
+			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(persistent);
+			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(persistent, "cache"));
+			Resources.Folder = Path.Combine(data, "Resources");
+			Domain.Main<GameContext>();
+			Main.LoadXml(ConfigSourceType.Local);
+			Main.LoadXmlConfig(ContentConfigID.Storages, StorageConfig);
+
+			var scene = new GameObject("City-3");
+			scene.AddComponent<Camera>();
+			scene.AddComponent<CameraControl>();
+			scene.AddComponent<ChallengeManager>();
+			scene.AddComponent<TradeManager>();
+			scene.AddComponent<SunComponent>();
+			scene.AddComponent<NpcManager>();
+			new GameObject("loading").AddComponent<uGUILoadingWindow>();
+
+			var game = GameService.Active;
+			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
+			return GameService.ActivePlayer;
+		}
+
+		[Fact]
+		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
+		{
+			LoadDefaultGame();
+			// The city scene holds these managers, the grid with its cell size set before Awake.
+			var grid = new GameObject("Grid");
+			grid.SetActive(false);
+			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
+			grid.AddComponent<GridCellManager>();
+			grid.AddComponent<GridOperations>();
+			grid.AddComponent<BuildingManager>();
+			grid.AddComponent<BuildingPlacementTool>();
+			grid.SetActive(true);
+			EngineLoop.RunFrame();
+			var manager = Services.Get<IBuildingManager>();
+
+			var sawmill = GameData.Buildings.GetByID(1002);
+			var tool = BuildingPlacementTool.Mono;
+
+			var first = tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot;
+			var placed = tool.PlaceBuilding(sawmill.ID, first);
+
+			var cells = placed.BuildingMovementResult.OccupiedCells;
+			Assert.Equal(4, cells.Count);
+			Assert.All(cells, cell => Assert.Same(placed, GridCellManager.Mono.confirmedBuildings[cell]));
+
+			var second = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot);
+			Assert.Empty(second.BuildingMovementResult.OccupiedCells.Intersect(cells));
+
+			var onTop = manager.Build(new BuildingAddingParam(sawmill.ID)
+			{
+				testForPlacementConflicts = true,
+				actionAfterCreating = building =>
+				{
+					building.ChangeRotation(first.rotation);
+					building.ChangePosition(first.position);
+				}
+			});
+			Assert.Null(onTop);
+			Assert.Equal(2, manager.PlacedBuildings.Count);
+		}
+
+		[Fact]
+		public void StorageTakesItsCapacityFromTheConfigAndRefusesMore()
+		{
+			var player = LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+
+			Assert.Equal(0, service.Deposit(Wood, 4));
+			Assert.True(service.Deposit(Ore, 2) < 0);
+
+			var storage = player.Inventory.GetStorage(Wood);
+			Assert.Equal(5, storage.Capacity);
+			Assert.Equal(4, player.Inventory.Count(Wood));
+			Assert.Equal(0, player.Inventory.Count(Ore));
+		}
+
+		[Fact]
+		public void StorageUpgradePaysTheNextLevelAndIsRefusedWhenThePlayerCannotPay()
+		{
+			var player = LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+			service.Deposit(Wood, 1);
+			var storage = player.Inventory.GetStorage(Wood);
+			var coins = player.Coins;
+
+			Assert.Equal(0, service.ResizeStorage(storage.type));
+			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(coins - 15, player.Coins);
+
+			Assert.True(service.ResizeStorage(storage.type) < 0);
+			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(2, storage.Level);
+			Assert.Equal(coins - 15, player.Coins);
+		}
+
+		[Fact]
+		public void QuestTaskAdvancesOnlyOnTheItemItWaitsForAndPaysOnCompletion()
+		{
+			var player = LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+			QuestService.UpdatePlayerQuests();
+			var quest = player.Quests.GetPlayerQuest(player.Quests.FindActiveQuestEntity(q => q.ID == 2), false);
+			var task = quest.GetTasks()[0];
+			var coins = player.Coins;
+
+			service.Deposit(Wood, 2);
+			service.Deposit(Ore, 1);
+			Assert.Equal(2, task.Step);
+			Assert.False(player.Quests.HasDone(2));
+
+			service.Deposit(Wood, 1);
+			Assert.True(player.Quests.HasDone(2));
+			Assert.Equal(coins + 7, player.Coins);
+		}
+
+		[Fact]
+		public void CompletedQuestTradeTakesItsPriceFromStorageAndPaysItsReward()
+		{
+			var player = LoadDefaultGame();
+			var trade = StartQuestTrade(player);
+			GameService.ActivePlayerService.Deposit(Wood, 2);
+			GameService.ActivePlayerService.Deposit(Ore, 1);
+			var money = player.Money;
+			var reward = trade.Reward.array[0].item;
+			Assert.Equal(GameEntity.Money, reward.entity);
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.Equal(1, player.Inventory.Count(Ore));
+			Assert.Equal(money + reward.count, player.Money);
+			Assert.DoesNotContain(trade, player.Trades.ActiveVillageTrades);
+			Assert.True(player.Quests.GetPlayerQuest(trade.GetQuestData(), false).IsComplete);
+		}
+
+		[Fact]
+		public void TradeWithoutTheAskedResourcesIsRefusedAndStaysOpen()
+		{
+			var player = LoadDefaultGame();
+			var trade = StartQuestTrade(player);
+			GameService.ActivePlayerService.Deposit(Wood, 1);
+			var money = player.Money;
+
+			Assert.True(GameService.ActivePlayerService.ExchangeTrade(trade, false) < 0);
+
+			Assert.Equal(1, player.Inventory.Count(Wood));
+			Assert.Equal(money, player.Money);
+			Assert.Contains(trade, player.Trades.ActiveVillageTrades);
+			Assert.False(trade.IsComplete);
+		}
+
+		/// <summary>
+		/// What the city view does once its level is loaded: quests first, then the trades they
+		/// ask for (quest 3 asks for the wood trade job 10001).
+		/// </summary>
+		static PlayerTrade StartQuestTrade(Player player)
+		{
+			QuestService.UpdatePlayerQuests();
+			TradeManager.Mono.Initialize();
+			TradeManager.Mono.InitializeTrades();
+			return Assert.Single(player.Trades.ActiveVillageTrades, trade => trade.OnQuest && trade.GetQuestData().ID == 3);
+		}
+	}
+}
