@@ -1,0 +1,170 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Brineria.Game;
+using Brineria.Game.IAP;
+using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Game.UI.uGUI.Windows.BankWindow;
+using Brineria.MVCS;
+using Brineria.Tests.Game;
+using Brineria.UI.uGUI;
+using BRARIMEX.Collections;
+using BRARIMEX.ServiceLocation;
+using Project.Game.Commands;
+using Project.Game.UI.uGUI.Elements;
+using Project.Game.UI.uGUI.Windows;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Brineria.Tests.Store
+{
+	[Collection("Engine")]
+	public class BankPurchaseTests : IDisposable
+	{
+		private readonly PaymentBountyEntity pack = new PaymentBountyEntity
+		{
+			id = 9001,
+			SKU = "coins_pack",
+			realCost = 199,
+			Name = "Coins pack",
+			rewards = new DynamicArray<GameEntityTransfer> { GameEntityTransfer.Player(new GameEntityCount(GameEntity.Coins, 100)) },
+			bonus = new DynamicArray<GameEntityTransfer>(),
+		};
+
+		private readonly Player player;
+		private readonly InGameLoading loading;
+		private readonly InfoDialogWindow dialog;
+		private readonly BankWindow bank;
+		private int rewardsShown;
+
+		public BankPurchaseTests()
+		{
+			EngineLoop.Reset();
+			Resources.Folder = Path.Combine(SettingsTests.DataFolder(), "Resources");
+			Domain.Run<GameContext>();
+			var game = GameService.Active;
+			player = game.CreatePlayer(game.SaveService.CreateNewGameSave());
+			game.PlayerService.SetPlayer(player);
+			GameData.BankIAPs.Save(pack);
+			Context.Game.Tie(PaymentRewardEvent.SHOW_PAYMENT_REWARDS, () => rewardsShown++);
+
+			loading = Hidden(new GameObject("in-game-loading", typeof(RectTransform)).AddComponent<InGameLoading>());
+			dialog = Hidden(ArrangeDialog());
+			bank = Hidden(ArrangeBank());
+		}
+
+		public void Dispose()
+		{
+			GameData.BankIAPs.Delete(pack.id);
+			Domain.Kill();
+			EngineLoop.Reset();
+			CachedWindows.Forget();
+		}
+
+		private class CachedWindows : WindowService
+		{
+			public static void Forget()
+			{
+				cacheBankWindow = null;
+				infoDialog = null;
+				inGameLoading = null;
+			}
+		}
+
+		private static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform);
+			foreach (var type in components)
+				child.AddComponent(type);
+			return child;
+		}
+
+		/// <summary>
+		/// A scene window waits hidden after its Start, so that opening it raises its open event.
+		/// </summary>
+		private static T Hidden<T>(T window) where T : uGUIWindow
+		{
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
+		private static void Item(GameObject group)
+		{
+			var item = Child(group, "item");
+			foreach (var name in new[] { "label", "value", "amount-text", "title-text" })
+				Child(item, name, typeof(Text));
+			Child(item, "icon", typeof(Image));
+			Child(item, "hint-options").AddComponent<HintOptionElement>().follow = item;
+			var buy = Child(item, "buy-button");
+			Child(buy, "value", typeof(Text));
+			Child(buy, "icon", typeof(Image));
+			Child(item, "loading-button");
+		}
+
+		private static BankWindow ArrangeBank()
+		{
+			var root = new GameObject("bank-window", typeof(RectTransform));
+			Child(root, "title-text", typeof(Text));
+			Child(root, "close-button");
+			var tabs = Child(root, "tabs-container");
+			foreach (var name in new[] { "coin-tab", "money-tab", "offers-tab" })
+			{
+				var tab = Child(tabs, name);
+				Child(tab, "label", typeof(Text));
+				Child(tab, "enabled");
+				Child(tab, "disabled");
+				Child(tab, "badge");
+			}
+			var badge = Child(root, "promo-badge");
+			Child(badge, "label", typeof(Text));
+			Child(badge, "timer-text", typeof(Text));
+			Item(Child(Child(root, "items-scroll"), "items"));
+			Item(Child(Child(root, "offers-scroll"), "offer-items"));
+			return root.AddComponent<BankWindow>();
+		}
+
+		private static InfoDialogWindow ArrangeDialog()
+		{
+			var root = new GameObject("info-dialog", typeof(RectTransform));
+			Child(root, "title-text", typeof(Text));
+			Child(root, "description-text", typeof(Text));
+			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
+				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
+			return root.AddComponent<InfoDialogWindow>();
+		}
+
+		[Fact]
+		public void BuyingAPackFromTheBankEndsInTheConnectionErrorWithNothingDelivered()
+		{
+			var coins = player.Coins;
+			WindowService.OpenBankWindow(BankTabId.Coins);
+			EngineLoop.RunFrame();
+			// The buy button shows once the store has answered the product query.
+			var buy = bank.transform.Find("items-scroll/items/item0/buy-button").gameObject;
+			var clock = Stopwatch.StartNew();
+			while (!buy.activeInHierarchy && clock.ElapsedMilliseconds < 3000)
+			{
+				Thread.Sleep(20);
+				EngineLoop.RunFrame();
+			}
+
+			ExecuteEvents.Execute(buy, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			for (int i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+
+			Assert.True(dialog.Visible);
+			Assert.Equal(TextService.IAPWindows.NoInternetTitle, dialog.transform.Find("title-text").GetComponent<Text>().text);
+			Assert.False(loading.Visible);
+			Assert.True(bank.Visible);
+			Assert.Equal(coins, player.Coins);
+			Assert.Equal(0, rewardsShown);
+			Assert.False(Context.Game.Get<IStoreService>().HasActiveTransaction);
+		}
+	}
+}
