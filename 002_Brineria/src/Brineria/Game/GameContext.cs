@@ -198,7 +198,7 @@ namespace Brineria.Game
 				QuestService.NextQuestAssist();
 			});
 			
-			(this as IContext).TieType<PaymentEvents, PurchasePayment>(PaymentEvents.DO_PURCHASE);
+			this.BindEvent(PaymentEvents.DO_PURCHASE).To<PurchasePayment>();
 			this.BindEvent<PaymentErrorEvent>().To<HandlerPaymentErrorCommand>();
 			this.BindEvent<SwitchLanguageEvent>().To<SwitchLanguageCommand>();
 			
