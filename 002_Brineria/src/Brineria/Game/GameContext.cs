@@ -198,6 +198,7 @@ namespace Brineria.Game
 				QuestService.NextQuestAssist();
 			});
 			
+			this.BindEvent(PaymentEvents.DO_PURCHASE).To<PurchasePayment>();
 			this.BindEvent<PaymentErrorEvent>().To<HandlerPaymentErrorCommand>();
 			this.BindEvent<SwitchLanguageEvent>().To<SwitchLanguageCommand>();
 			
