@@ -17,7 +17,7 @@ using Xunit;
 namespace Brineria.Tests.Game
 {
 	[Collection("Engine")]
-	public class JobTests
+	public class JobTests : IDisposable
 	{
 		const string StorageConfig =
 			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level>" +
@@ -54,6 +54,12 @@ namespace Brineria.Tests.Game
 			var game = GameService.Active;
 			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
 			return GameService.ActivePlayer;
+		}
+
+		public void Dispose()
+		{
+			Domain.Kill();
+			EngineLoop.Reset();
 		}
 
 		[Fact]

@@ -42,7 +42,8 @@ namespace Brineria
 		{
 			get
 			{
-				if (main != null) return main;
+				// Like the routine scheduler's service, a runtime whose service object was destroyed is made anew.
+				if (main != null && main.service) return main;
 				main = new Runtime("#runtime");
 				// The main loop pumps BRARIMEX.Process.Main; the first tick makes it the current process of
 				// the thread that runs the loop, before the first frame.
@@ -81,6 +82,7 @@ namespace Brineria
 		public bool onlyGUI;
 
 		public readonly string name;
+		private readonly RuntimeService service;
 
 		private readonly object sync = new object();
 		private readonly List<Entry> entries = new List<Entry>();
@@ -93,7 +95,7 @@ namespace Brineria
 		private Runtime(string name)
 		{
 			this.name = name;
-			RuntimeService.Create(this);
+			service = RuntimeService.Create(this);
 		}
 
 		/// <summary>
