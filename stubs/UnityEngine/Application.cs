@@ -39,7 +39,8 @@ namespace UnityEngine
 		public static string productName { get; set; } = "Brineria";
 		public static string version { get; set; } = "1.0";
 		public static string bundleIdentifier { get; set; } = "com.brineria.game";
-		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		// No network by default; only a test's own call reports one.
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
 		public static bool runInBackground { get; set; }
 
 		public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }

@@ -60,6 +60,7 @@ namespace Brineria.Tests.Store
 		public void Dispose()
 		{
 			GameData.BankIAPs.Delete(pack.id);
+			Application.internetReachability = NetworkReachability.NotReachable;
 			Domain.Kill();
 			EngineLoop.Reset();
 			CachedWindows.Forget();
@@ -139,27 +140,39 @@ namespace Brineria.Tests.Store
 			return root.AddComponent<InfoDialogWindow>();
 		}
 
-		[Fact]
-		public void BuyingAPackFromTheBankEndsInTheConnectionErrorWithNothingDelivered()
+		private static void RunFramesUntil(Func<bool> done)
 		{
+			var clock = Stopwatch.StartNew();
+			while (!done() && clock.ElapsedMilliseconds < 3000)
+			{
+				Thread.Sleep(20);
+				EngineLoop.RunFrame();
+			}
+			for (int i = 0; i < 5; i++)
+				EngineLoop.RunFrame();
+		}
+
+		[Theory]
+		[InlineData(NetworkReachability.NotReachable)]
+		[InlineData(NetworkReachability.ReachableViaLocalAreaNetwork)]
+		public void BuyingAPackFromTheBankEndsUnpaidWithNothingDelivered(NetworkReachability network)
+		{
+			Application.internetReachability = network;
 			var coins = player.Coins;
 			WindowService.OpenBankWindow(BankTabId.Coins);
 			EngineLoop.RunFrame();
 			// The buy button shows once the store has answered the product query.
 			var buy = bank.transform.Find("items-scroll/items/item0/buy-button").gameObject;
-			var clock = Stopwatch.StartNew();
-			while (!buy.activeInHierarchy && clock.ElapsedMilliseconds < 3000)
-			{
-				Thread.Sleep(20);
-				EngineLoop.RunFrame();
-			}
+			RunFramesUntil(() => buy.activeInHierarchy);
 
 			ExecuteEvents.Execute(buy, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			for (int i = 0; i < 30; i++)
-				EngineLoop.RunFrame();
+			// The store answers once its start-up delay has passed in real time.
+			RunFramesUntil(() => dialog.Visible && !loading.Visible);
 
 			Assert.True(dialog.Visible);
-			Assert.Equal(TextService.IAPWindows.NoInternetTitle, dialog.transform.Find("title-text").GetComponent<Text>().text);
+			// Without a network the payment service refuses before the store; with one the billing stand-in cancels.
+			var title = network == NetworkReachability.NotReachable ? TextService.IAPWindows.NoInternetTitle : TextService.IAPWindows.PurchaseFailedTitle;
+			Assert.Equal(title, dialog.transform.Find("title-text").GetComponent<Text>().text);
 			Assert.False(loading.Visible);
 			Assert.True(bank.Visible);
 			Assert.Equal(coins, player.Coins);
