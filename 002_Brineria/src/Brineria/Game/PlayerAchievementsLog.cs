@@ -398,7 +398,7 @@ namespace Brineria.Game
                 {
                     XElement xDone = new XElement(xDoneQuests);
                     // The separator must match the one ParseCSV uses when loading.
-                    xDone.Value = XmlFormat.ToCSV(value.doneQuests, ';');
+                    xDone.Value = XmlFormat.ToCSV(value.doneQuests, ';') ?? string.Empty;
                     xmp.Add(xDone);
                 }
                 if (value.questDict != null)
