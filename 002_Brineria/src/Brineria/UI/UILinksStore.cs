@@ -12,7 +12,7 @@ namespace Brineria.UI
 	/// Named links to the child objects of one root, with lazily required components, views and
 	/// nested stores cached by name.
 	/// </summary>
-	public class UILinksStore : IUILinks, IView
+	public class UILinksStore : IUILinks, IView, IUnityView
 	{
 		public static readonly NativeObjectPool<UILinksStore> Lazy = new NativeObjectPool<UILinksStore>();
 
