@@ -26,46 +26,15 @@ namespace Brineria.Tests.Game
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 		static readonly GameEntity Ore = GameEntity.Item(10002);
 
-		/// <summary>
-		/// Loads the shipped configs and the default save the way the start does, with the scene
-		/// objects a Unity city scene would hold.
-		/// </summary>
-		static Player LoadDefaultGame()
-		{
-			EngineLoop.Reset();
-			var data = SettingsTests.DataFolder();
-			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(persistent);
-			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(persistent, "cache"));
-			Resources.Folder = Path.Combine(data, "Resources");
-			Domain.Main<GameContext>();
-			Main.LoadXml(ConfigSourceType.Local);
-			Main.LoadXmlConfig(ContentConfigID.Storages, StorageConfig);
-
-			var scene = new GameObject("City-3");
-			scene.AddComponent<Camera>();
-			scene.AddComponent<CameraControl>();
-			scene.AddComponent<ChallengeManager>();
-			scene.AddComponent<TradeManager>();
-			scene.AddComponent<SunComponent>();
-			scene.AddComponent<NpcManager>();
-			new GameObject("loading").AddComponent<uGUILoadingWindow>();
-
-			var game = GameService.Active;
-			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
-			return GameService.ActivePlayer;
-		}
-
 		public void Dispose()
 		{
-			Domain.Kill();
-			EngineLoop.Reset();
+			TestGame.Unload();
 		}
 
 		[Fact]
 		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
 		{
-			LoadDefaultGame();
+			TestGame.Load((ContentConfigID.Storages, StorageConfig));
 			// The city scene holds these managers, the grid with its cell size set before Awake.
 			var grid = new GameObject("Grid");
 			grid.SetActive(false);
@@ -107,7 +76,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void StorageTakesItsCapacityFromTheConfigAndRefusesMore()
 		{
-			var player = LoadDefaultGame();
+			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
 			var service = GameService.ActivePlayerService;
 
 			Assert.Equal(0, service.Deposit(Wood, 4));
@@ -122,7 +91,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void StorageUpgradePaysTheNextLevelAndIsRefusedWhenThePlayerCannotPay()
 		{
-			var player = LoadDefaultGame();
+			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
 			var service = GameService.ActivePlayerService;
 			service.Deposit(Wood, 1);
 			var storage = player.Inventory.GetStorage(Wood);
@@ -141,7 +110,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void QuestTaskAdvancesOnlyOnTheItemItWaitsForAndPaysOnCompletion()
 		{
-			var player = LoadDefaultGame();
+			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
 			var service = GameService.ActivePlayerService;
 			QuestService.UpdatePlayerQuests();
 			var quest = player.Quests.GetPlayerQuest(player.Quests.FindActiveQuestEntity(q => q.ID == 2), false);
@@ -161,7 +130,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void CompletedQuestTradeTakesItsPriceFromStorageAndPaysItsReward()
 		{
-			var player = LoadDefaultGame();
+			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
 			var trade = StartQuestTrade(player);
 			GameService.ActivePlayerService.Deposit(Wood, 2);
 			GameService.ActivePlayerService.Deposit(Ore, 1);
@@ -181,7 +150,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void TradeWithoutTheAskedResourcesIsRefusedAndStaysOpen()
 		{
-			var player = LoadDefaultGame();
+			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
 			var trade = StartQuestTrade(player);
 			GameService.ActivePlayerService.Deposit(Wood, 1);
 			var money = player.Money;

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Brineria.Game;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows;
+using Brineria.MVCS;
+using Brineria.Tests.Game;
+using Project.Game.Configuration;
+using UnityEngine;
+
+namespace Brineria.Tests
+{
+	internal static class TestGame
+	{
+		/// <summary>
+		/// Loads the shipped configs and the default save the way the start does, with the scene
+		/// objects a Unity city scene would hold. The configs given replace the shipped ones.
+		/// </summary>
+		internal static Player Load(params (ContentConfigID id, string xml)[] configs)
+		{
+			EngineLoop.Reset();
+			var data = SettingsTests.DataFolder();
+			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(persistent);
+			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(persistent, "cache"));
+			Resources.Folder = Path.Combine(data, "Resources");
+			Domain.Main<GameContext>();
+			Main.LoadXml(ConfigSourceType.Local);
+			foreach (var config in configs)
+				Main.LoadXmlConfig(config.id, config.xml);
+
+			var scene = new GameObject("City-3");
+			scene.AddComponent<Camera>();
+			scene.AddComponent<CameraControl>();
+			scene.AddComponent<ChallengeManager>();
+			scene.AddComponent<TradeManager>();
+			scene.AddComponent<SunComponent>();
+			scene.AddComponent<NpcManager>();
+			new GameObject("loading").AddComponent<uGUILoadingWindow>();
+
+			var game = GameService.Active;
+			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
+			return GameService.ActivePlayer;
+		}
+
+		internal static void Unload()
+		{
+			Domain.Kill();
+			EngineLoop.Reset();
+		}
+	}
+}
