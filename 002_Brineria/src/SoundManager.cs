@@ -21,6 +21,7 @@ public class SoundManager : MonoBehaviour
 	protected virtual void Awake()
 	{
 		Instance = this;
+		BRARIMEX.ServiceLocation.Services.Bind<SoundManager>().ToConstant(this);
 	}
 
 	protected virtual void OnDestroy()
