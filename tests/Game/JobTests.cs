@@ -1,11 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using Brineria.Game;
-using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
 using Brineria.Game.Trades;
-using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
