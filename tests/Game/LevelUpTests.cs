@@ -2,6 +2,7 @@ using System;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows.Levelup;
 using Brineria.MVCS;
+using Brineria.UI;
 using Project.Game.Configuration;
 using Xunit;
 
@@ -17,6 +18,10 @@ namespace Brineria.Tests.Game
 		{
 			TestGame.Unload();
 			GameData.DynamicConfig.Clear();
+			// The level-up windows queued here have no scene window to close them.
+			var queue = WindowSystem.Mono.Queue;
+			while (queue.Count > 0)
+				queue.Dequeue();
 		}
 
 		[Fact]
