@@ -51,7 +51,7 @@ namespace Brineria.Tests.Game
 			achievements.onAchievementsChanged = data => changed++;
 			QuestData done = null;
 			Context.Game.Tie<QuestData>(AchievementEvent.ACHIEVEMENT_DONE, quest => done = quest);
-			// What the first quest advance of a session does before any achievement can progress.
+			// What QuestService's advance on player switch does; it ties that only for the process's first context.
 			player.achievements.UpdateAvailableQuests();
 
 			service.Deposit(Shell, 1);
