@@ -47,5 +47,23 @@ namespace Brineria.Tests.Game
 				Assert.Empty(rewards);
 			}
 		}
+
+		[Fact]
+		public void ChallengeManagerKeepsOnlyTheThreeChallengeKindsAndDropsThoseWithoutAConfig()
+		{
+			var player = TestGame.Load();
+			// An old save may still hold the retired Tala challenge.
+			player.Challenges.RequireChallenge(ChallengeType.Tala);
+
+			ChallengeManager.Mono.Initialize();
+			Assert.Null(player.Challenges.TalaChallenge);
+			Assert.NotNull(player.Challenges.MauiChallenge);
+			Assert.NotNull(player.Challenges.Oceanfest);
+			Assert.NotNull(player.Challenges.Kakamora);
+
+			// The shipped challenges config holds none of them.
+			ChallengeManager.Mono.InitializeChallenges();
+			Assert.Empty(player.Challenges.ActiveChallenges);
+		}
 	}
 }
