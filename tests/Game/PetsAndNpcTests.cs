@@ -1,5 +1,12 @@
 using System;
 using Brineria.Game;
+using Brineria.MVCS;
+using BRARIMEX.Collections;
+using CityBuilder.Buildings.Data;
+using CityBuilder.Managers;
+using Project.Game.Configuration;
+using Project.Game.UI.uGUI.Windows.PetInfo;
+using UnityEngine;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -7,6 +14,11 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class PetsAndNpcTests : IDisposable
 	{
+		const string PetSnack = "<Collections><MC_CollItem id=\"991\" type=\"0\" name=\"Pet Snack\" tags=\"\" /></Collections>";
+		const string PetHouse = "<Buildings><Building id=\"23000\" name=\"Pet House\" building_class=\"0\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" tags=\"\" cidrop=\"\" delivery_type=\"0\" job_ids=\"23000\" slots_price_on_level=\"0=0=0\" spawn_cars=\"0\" /></Buildings>";
+		const string SnackJob = "<Jobs><Job id=\"23000\" caption=\"FEED_PET\" duration=\"60\" tags=\"FEEDING\"><Price><Item entity=\"5\" objectid=\"991\" count=\"1\" /></Price><Reward exp=\"5\" /></Job></Jobs>";
+		const string Pet = "<Pets><Pet id=\"23000\" name=\"Pua\" building_id=\"23000\" /></Pets>";
+
 		public void Dispose()
 		{
 			TestGame.Unload();
@@ -41,6 +53,49 @@ namespace Brineria.Tests.Game
 			Assert.Equal(-4, staff.BuyWorker(4));
 			Assert.False(staff.HasEmployedWorker(4));
 			Assert.Equal(3, staff.WorkersCount);
+		}
+
+		[Fact]
+		public void FeedingAPetBySnackTakesTheSnackAndStartsItsBuildingsFeedingJob()
+		{
+			var player = TestGame.Load((ContentConfigID.Collections, PetSnack), (ContentConfigID.Buildings, PetHouse), (ContentConfigID.Jobs, SnackJob), (ContentConfigID.Pets, Pet));
+			// The build service leaves the player's pet with its house once the house is placed.
+			var pet = player.Staff.CreatePet(GameData.Pets.Find(23000));
+			pet.buildingID = PlacePetHouse().ID;
+			GameService.ActivePlayerService.Deposit(GameConstants.PET_FOOD, 1);
+			PlayerPet fed = null;
+			Context.Game.Tie<PlayerPet, DynamicArray<GameEntityTransfer>>(PetInfoEvents.PET_FEEDED_BY_SNACK, (p, rewards) => fed = p);
+
+			PetInfoEvents.FEED_PET_BY_PET_SNACK.Emit(pet);
+
+			Assert.Equal(0, player.Inventory.Count(GameConstants.PET_FOOD));
+			Assert.Equal(23000, pet.GetBuilding(player).contractQueue.GetActiveContract().JobEntity.ID);
+			Assert.Same(pet, fed);
+		}
+
+		/// <summary>
+		/// The city scene's grid and building managers, and the pet house placed on it with the
+		/// building control its prefab carries.
+		/// </summary>
+		static PlayerBuilding PlacePetHouse()
+		{
+			var grid = new GameObject("Grid");
+			grid.SetActive(false);
+			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
+			grid.AddComponent<GridCellManager>();
+			grid.AddComponent<GridOperations>();
+			grid.AddComponent<BuildingManager>();
+			grid.AddComponent<BuildingPlacementTool>();
+			grid.AddComponent<SceneRoadBuilder>();
+			grid.AddComponent<SoundManager>();
+			grid.SetActive(true);
+			EngineLoop.RunFrame();
+			var tool = BuildingPlacementTool.Mono;
+			var spot = tool.FindSpotForBuilding(GameData.Buildings.GetByID(23000), Vector3.zero).buildingSpot;
+			var placed = tool.PlaceBuilding(23000, spot);
+			new GameObject("Pet House").AddComponent<Brineria.Game.UI.UIBuildingControl>().Init(placed);
+			Assert.Equal(0, GameService.ActivePlayer.City.Build(placed.PlayerBuildingEntity));
+			return placed.PlayerBuildingEntity;
 		}
 	}
 }

@@ -188,6 +188,7 @@ namespace Brineria.Game
 			this.BindEvent<ShowTerritoryExpansionEvent>().To<ShowTerritoryExpansionCommand>();
 			
 			(this as IContext).TieType<PlayerProf, ProfLevelUpCommand>(ProfEvent.TRY_LEVEL_UP);
+			this.BindEvent(Project.Game.UI.uGUI.Windows.PetInfo.PetInfoEvents.FEED_PET_BY_PET_SNACK).To<Assets.Project.Game.Commands.FeedPetBySnackCommand>();
 			this.BindEvent(OfferEvent.BUY_INVOKE).To<AcceptSpecialOfferCommand>();
 			(this as IContext).TieType<OfferEvent, OpenOfferCommand>();
 

@@ -415,9 +415,9 @@ namespace Brineria.Game.Jobs {
         public bool IsDestroyJob { get { return this.HasTag(GameTags.DESTROY_BUILDING); } }
         public bool IsRestorationJob { get { return this.HasTag(GameTags.RESTORATION); } }
         /// <summary>
-        /// A feeding job paid in coins.
+        /// A feeding job paid in pet snacks.
         /// </summary>
-        public bool IsHCPetFeeding { get { return this.HasTag(GameTags.FEEDING) && GetMainPrice().entity == GameEntity.Coins; } }
+        public bool IsHCPetFeeding { get { return this.HasTag(GameTags.FEEDING) && GetMainPrice().entity == GameConstants.PET_FOOD; } }
         public bool HasChestInReward() {
             for (int i = 0; i < reward.Count; i ++) {
                 ProbableRewardItem rewardItem = reward[i];
