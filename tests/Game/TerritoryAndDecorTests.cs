@@ -1,0 +1,105 @@
+using System;
+using Brineria.Game;
+using Brineria.Game.UI;
+using Brineria.Game.UI.uGUI.Windows.Territory;
+using Brineria.UI;
+using Project.Game.Configuration;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class TerritoryAndDecorTests : IDisposable
+	{
+		const int Territory = 21001;
+
+		public void Dispose()
+		{
+			TestGame.Unload();
+		}
+
+		static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform);
+			foreach (var type in components)
+				child.AddComponent(type);
+			return child;
+		}
+
+		/// <summary>
+		/// Loads the default game and runs the frames of the city's loading, whose scene load
+		/// clears the objects made before it.
+		/// </summary>
+		static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
+		{
+			var player = TestGame.Load(configs);
+			for (var i = 0; i < 200; i++)
+				EngineLoop.RunFrame();
+			return player;
+		}
+
+		[Fact]
+		public void BuyingALockedTerritoryInItsWindowPaysItsPriceAndOpensIt()
+		{
+			var player = LoadCity();
+			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
+			Assert.False(player.City.IsTerritoryUnlocked(Territory));
+			var money = player.Money;
+
+			var root = new GameObject("locked-territory-window", typeof(RectTransform));
+			Child(root, "title-text", typeof(Text));
+			Child(root, "description-text", typeof(Text));
+			var buy = Child(root, "buy-button");
+			Child(buy, "label", typeof(Text));
+			Child(buy, "value", typeof(Text));
+			Child(buy, "icon", typeof(Image));
+			Child(root, "x-button");
+			root.AddComponent<LockedTerritoryWindow>();
+			EngineLoop.RunFrame();
+
+			// What ShowTerritoryExpandCommand gives the window for a territory with no unmet condition.
+			var window = WindowService.LockedTerritoryWindow;
+			window.data = new TrritoryLockedViewData
+			{
+				hasButton = true,
+				territory = territory,
+				cost = new GameEntityCount(GameEntity.Money, territory.moneyPrice)
+			};
+			window.Focus();
+			for (var i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+			Assert.True(window.Visible);
+
+			ExecuteEvents.Execute(buy, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			for (var i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+
+			Assert.True(player.City.IsTerritoryUnlocked(Territory));
+			Assert.Equal(money - 50, player.Money);
+			Assert.False(window.Visible);
+
+			Assert.True(WindowTools.territory.UnlockTerritory(territory) < 0);
+			Assert.Equal(money - 50, player.Money);
+		}
+
+		[Fact]
+		public void TerritoryWhoseLevelIsNotReachedStaysLockedAndCostsNothing()
+		{
+			var player = LoadCity((ContentConfigID.Cities,
+				"<Cities><city id=\"1\" name=\"City-3\" string_id=\"CITY_HOME\" tags=\"\"><CameraBounds /><areas><area id=\"1\" />" +
+				"<area id=\"21001\" cost=\"50\" level=\"5\" /></areas></city></Cities>"));
+			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
+			var money = player.Money;
+
+			Assert.False(WindowTools.territory.CanUnlockTerritory(territory));
+			Assert.True(WindowTools.territory.UnlockTerritory(territory) < 0);
+
+			Assert.False(player.City.IsTerritoryUnlocked(Territory));
+			Assert.Equal(money, player.Money);
+		}
+	}
+}
