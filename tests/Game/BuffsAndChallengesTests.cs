@@ -23,9 +23,11 @@ namespace Brineria.Tests.Game
 		public void LuckyAmuletDiscountAddsTheAmuletDropBuffToContractRewardsUntilItExpires()
 		{
 			var player = TestGame.Load((ContentConfigID.Discounts, LuckyAmuletDiscount));
+			// The city's scene loads first (within two frames); it clears the objects made before it.
+			EngineLoop.RunFrame();
+			EngineLoop.RunFrame();
 			// The city scene holds the discounts manager; the city view initializes it once it registers.
 			new GameObject("Discounts").AddComponent<DiscountsManager>();
-			DiscountsManager.Mono.Initialize();
 			EngineLoop.RunFrame();
 			EngineLoop.RunFrame();
 

@@ -6,10 +6,12 @@ using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using BRARIMEX;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -22,11 +24,30 @@ namespace Brineria.Tests.Game
 		const string StorageConfig =
 			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"50\" /></Storage></Storages>";
 
+		// A workshop with one free job slot, its two jobs making wood: one of a minute, one of a second.
+		const string BuildingsConfig =
+			"<Buildings><Building id=\"21001\" name=\"Workshop\" building_class=\"2\" construction_type=\"1\" buildZoneX=\"2\" buildZoneY=\"2\" " +
+			"neer=\"false\" delivery_type=\"0\" slots_price_on_level=\"0=0=0\" job_ids=\"21001,21002\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>";
+
+		const string JobsConfig =
+			"<Jobs><Job id=\"21001\" caption=\"CRAFT_WOOD\" duration=\"60\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job>" +
+			"<Job id=\"21002\" caption=\"CRAFT_WOOD_FAST\" duration=\"1\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
+
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 
 		public void Dispose()
 		{
+			Unload();
+		}
+
+		/// <summary>
+		/// The scene objects' services are unbound with them, so a later test's scene binds its own.
+		/// </summary>
+		internal static void Unload()
+		{
 			TestGame.Unload();
+			Services.Unbind<BuildingDisplayer>();
+			Services.Unbind<SceneRoadBuilder>();
 		}
 
 		[Fact]
@@ -59,6 +80,8 @@ namespace Brineria.Tests.Game
 		public void CompleteNowPaysCoinsForTheTimeLeftAndTheItemIsCollectedWithoutWaiting()
 		{
 			var player = LoadCity();
+			// Speed-ups are free during the primary tutorial; this player is past it.
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
 			var building = PlaceWorkshop(player);
 			var contract = Launch(building);
 			var coins = player.Coins;
@@ -107,27 +130,38 @@ namespace Brineria.Tests.Game
 			return contract;
 		}
 
-		/// <summary>
-		/// Loads the game with the objects the City-3 scene holds, created when the scene loads,
-		/// and runs the frames of the city's loading.
-		/// </summary>
 		static Player LoadCity()
 		{
-			SceneManager.sceneLoaded += AddSceneObjects;
+			return LoadCity((ContentConfigID.Storages, StorageConfig), (ContentConfigID.Buildings, BuildingsConfig), (ContentConfigID.Jobs, JobsConfig));
+		}
+
+		/// <summary>
+		/// Loads the game and its city scene, then adds the objects the City-3 scene holds (scenes
+		/// load empty here) and runs the rest of the city's loading.
+		/// </summary>
+		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
+		{
+			var loaded = false;
+			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
+			SceneManager.sceneLoaded += onLoaded;
 			try
 			{
-				var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+				var player = TestGame.Load(configs);
+				for (var i = 0; i < 10 && !loaded; i++)
+					EngineLoop.RunFrame();
+				Assert.True(loaded);
+				AddSceneObjects();
 				for (var i = 0; i < 200; i++)
 					EngineLoop.RunFrame();
 				return player;
 			}
 			finally
 			{
-				SceneManager.sceneLoaded -= AddSceneObjects;
+				SceneManager.sceneLoaded -= onLoaded;
 			}
 		}
 
-		static void AddSceneObjects(Scene scene, LoadSceneMode mode)
+		static void AddSceneObjects()
 		{
 			var city = new GameObject("City-3");
 			city.AddComponent<Camera>();
@@ -150,7 +184,7 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The workshop (data 21001) placed and given to the city open, as a finished construction.
+		/// The workshop placed and given to the city open, as a finished construction.
 		/// </summary>
 		static PlayerBuilding PlaceWorkshop(Player player)
 		{

@@ -18,7 +18,7 @@ namespace Brineria.Tests.Game
 
 		public void Dispose()
 		{
-			TestGame.Unload();
+			ContractTests.Unload();
 		}
 
 		static GameObject Child(GameObject parent, string name, params Type[] components)
@@ -30,22 +30,10 @@ namespace Brineria.Tests.Game
 			return child;
 		}
 
-		/// <summary>
-		/// Loads the default game and runs the frames of the city's loading, whose scene load
-		/// clears the objects made before it.
-		/// </summary>
-		static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
-		{
-			var player = TestGame.Load(configs);
-			for (var i = 0; i < 200; i++)
-				EngineLoop.RunFrame();
-			return player;
-		}
-
 		[Fact]
 		public void BuyingALockedTerritoryInItsWindowPaysItsPriceAndOpensIt()
 		{
-			var player = LoadCity();
+			var player = ContractTests.LoadCity();
 			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
 			Assert.False(player.City.IsTerritoryUnlocked(Territory));
 			var money = player.Money;
@@ -89,7 +77,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void TerritoryWhoseLevelIsNotReachedStaysLockedAndCostsNothing()
 		{
-			var player = LoadCity((ContentConfigID.Cities,
+			var player = ContractTests.LoadCity((ContentConfigID.Cities,
 				"<Cities><city id=\"1\" name=\"City-3\" string_id=\"CITY_HOME\" tags=\"\"><CameraBounds /><areas><area id=\"1\" />" +
 				"<area id=\"21001\" cost=\"50\" level=\"5\" /></areas></city></Cities>"));
 			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
