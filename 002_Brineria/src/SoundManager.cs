@@ -1,3 +1,4 @@
+using BRARIMEX.ServiceLocation;
 using UnityEngine;
 
 /// <summary>
@@ -21,6 +22,7 @@ public class SoundManager : MonoBehaviour
 	protected virtual void Awake()
 	{
 		Instance = this;
+		Services.Bind<SoundManager>().ToConstant(this);
 	}
 
 	protected virtual void OnDestroy()

@@ -215,9 +215,11 @@ namespace Brineria
 			Debug.Log("Main::Initialize => routes");
 
 			sfxService.UpdateExternalMusicStatus();
+			AmplifyService.Initialize();
 			Debug.Log("Main::Initialize => sound");
 
 			var gameService = GameService.Active;
+			gameService.Server = fileServer;
 			var loaded = false;
 			Action onLoaded = () => loaded = true;
 			gameService.OnLoadGameComplete += onLoaded;

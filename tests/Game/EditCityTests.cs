@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using Brineria.Game;
+using Brineria.Game.UI.uGUI.Windows.Store;
+using CityBuilder.Buildings.Data;
+using Promises;
+using CityBuilder.Managers;
+using BRARIMEX.ServiceLocation;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class EditCityTests : IDisposable
+	{
+		public void Dispose()
+		{
+			SceneManager.sceneLoaded -= ArrangeCityScene;
+			TestGame.Unload();
+		}
+
+		[Fact]
+		public void MovedBuildingFreesItsOldCellsAndOneStoredToTheBoxLeavesTheGridForTheInventory()
+		{
+			var player = LoadCity();
+			var tool = BuildingPlacementTool.Mono;
+			var sawmill = GameData.Buildings.GetByID(1002);
+			var placed = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot);
+			placed.GetUnitOfWork().Dispose();
+			Assert.True(player.City.Build(placed.PlayerBuildingEntity) >= 0);
+			var cells = GridCellManager.Mono.confirmedBuildings;
+			var oldCells = placed.BuildingMovementResult.OccupiedCells.ToList();
+
+			var edit = placed.GetUnitOfWork();
+			placed.ChangePosition(placed.PlacementStaticPoint + new Vector3(3 * GridManager.CellSize, 0, 0));
+			edit.Dispose();
+
+			var newCells = placed.BuildingMovementResult.OccupiedCells.ToList();
+			Assert.Empty(newCells.Intersect(oldCells));
+			Assert.All(oldCells, cell => Assert.False(cells.ContainsKey(cell)));
+			Assert.All(newCells, cell => Assert.Same(placed, cells[cell]));
+			Assert.Equal(placed.PlacementPivotPoint, placed.PlayerBuildingEntity.PivotPoint);
+
+			var box = sawmill.GetFreeCount();
+			GameState.DestroyBuildingFLow(placed, true).AsPromise();
+			for (int i = 0; i < 5; i++) EngineLoop.RunFrame();
+
+			Assert.Equal(box + 1, sawmill.GetFreeCount());
+			Assert.False(player.City.Entity.ContainsBuilding(placed.PlayerBuildingEntity));
+			Assert.DoesNotContain(placed, Services.Get<IBuildingManager>().PlacedBuildings);
+			Assert.All(newCells, cell => Assert.False(cells.ContainsKey(cell)));
+		}
+
+		/// <summary>
+		/// Loads the game and runs until its city's scene is loaded; each loaded scene gets the
+		/// objects a Unity city scene holds (the grid managers, the road builder).
+		/// </summary>
+		internal static Player LoadCity()
+		{
+			var loaded = false;
+			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
+			SceneManager.sceneLoaded += ArrangeCityScene;
+			SceneManager.sceneLoaded += onLoaded;
+			var player = TestGame.Load();
+			for (int i = 0; i < 100 && !loaded; i++) EngineLoop.RunFrame();
+			SceneManager.sceneLoaded -= onLoaded;
+			Assert.True(loaded);
+			EngineLoop.RunFrame();
+			return player;
+		}
+
+		internal static void ArrangeCityScene(Scene scene, LoadSceneMode mode)
+		{
+			var grid = new GameObject("Grid");
+			grid.SetActive(false);
+			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
+			grid.AddComponent<GridCellManager>();
+			grid.AddComponent<GridOperations>();
+			grid.AddComponent<BuildingManager>();
+			grid.AddComponent<BuildingDisplayer>();
+			grid.AddComponent<BuildingPlacementTool>();
+			grid.AddComponent<SceneRoadBuilder>();
+			grid.AddComponent<RoadConnectionService>();
+			grid.SetActive(true);
+		}
+	}
+}
