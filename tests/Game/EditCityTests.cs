@@ -1,11 +1,14 @@
 using System;
+using System.IO;
 using System.Linq;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows.Store;
-using CityBuilder.Buildings.Data;
-using Promises;
-using CityBuilder.Managers;
 using BRARIMEX.ServiceLocation;
+using CityBuilder.Buildings.Data;
+using CityBuilder.Managers;
+using CityBuilder.Roads;
+using Project.Game.Configuration;
+using Promises;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -26,11 +29,8 @@ namespace Brineria.Tests.Game
 		public void MovedBuildingFreesItsOldCellsAndOneStoredToTheBoxLeavesTheGridForTheInventory()
 		{
 			var player = LoadCity();
-			var tool = BuildingPlacementTool.Mono;
-			var sawmill = GameData.Buildings.GetByID(1002);
-			var placed = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot);
-			placed.GetUnitOfWork().Dispose();
-			Assert.True(player.City.Build(placed.PlayerBuildingEntity) >= 0);
+			var placed = PlaceSawmill(player);
+			var sawmill = placed.BuildingEntity;
 			var cells = GridCellManager.Mono.confirmedBuildings;
 			var oldCells = placed.BuildingMovementResult.OccupiedCells.ToList();
 
@@ -54,17 +54,81 @@ namespace Brineria.Tests.Game
 			Assert.All(newCells, cell => Assert.False(cells.ContainsKey(cell)));
 		}
 
+		[Fact]
+		public void CancelledMovePutsTheBuildingBackOnItsCells()
+		{
+			var placed = PlaceSawmill(LoadCity());
+			var oldCells = placed.BuildingMovementResult.OccupiedCells.ToList();
+			var pivot = placed.PlacementPivotPoint;
+
+			var edit = placed.GetUnitOfWork();
+			placed.ChangePosition(placed.PlacementStaticPoint + new Vector3(3 * GridManager.CellSize, 0, 0));
+			edit.Revert();
+			edit.Dispose();
+
+			Assert.Equal(pivot, placed.PlacementPivotPoint);
+			Assert.Equal(pivot, placed.PlayerBuildingEntity.PivotPoint);
+			Assert.All(oldCells, cell => Assert.Same(placed, GridCellManager.Mono.confirmedBuildings[cell]));
+		}
+
+		[Fact]
+		public void AsphaltRoadPlacedInFrontOfABuildingConnectsIt()
+		{
+			var placed = PlaceSawmill(LoadCity(WithRoadBuilding()));
+			Assert.False(placed.NearRoad);
+
+			Services.Get<SceneRoadBuilder>().PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
+
+			Assert.True(placed.NearRoad);
+		}
+
+		[Fact]
+		public void DirtRoadInFrontOfABuildingDoesNotConnectIt()
+		{
+			var placed = PlaceSawmill(LoadCity(WithRoadBuilding()));
+
+			var builder = Services.Get<SceneRoadBuilder>();
+			var front = placed.BuildingMovementResult.FrontCells;
+
+			builder.PlaceRoads(front, RoadMaterialType.Dirt);
+
+			Assert.All(front, cell => Assert.True(builder.placingRoads.ContainsKey(cell)));
+			Assert.False(placed.NearRoad);
+		}
+
+		/// <summary>
+		/// The shipped buildings and the one a road is built as (the roads config's default asset).
+		/// </summary>
+		static (ContentConfigID, string) WithRoadBuilding()
+		{
+			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
+			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
+		}
+
+		/// <summary>
+		/// A sawmill placed by the placement tool and committed to the city, as the build flow does.
+		/// </summary>
+		internal static IPlacingBuilding PlaceSawmill(Player player)
+		{
+			var tool = BuildingPlacementTool.Mono;
+			var sawmill = GameData.Buildings.GetByID(1002);
+			var placed = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot);
+			placed.GetUnitOfWork().Dispose();
+			Assert.True(player.City.Build(placed.PlayerBuildingEntity) >= 0);
+			return placed;
+		}
+
 		/// <summary>
 		/// Loads the game and runs until its city's scene is loaded; each loaded scene gets the
 		/// objects a Unity city scene holds (the grid managers, the road builder).
 		/// </summary>
-		internal static Player LoadCity()
+		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
 			var loaded = false;
 			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
 			SceneManager.sceneLoaded += ArrangeCityScene;
 			SceneManager.sceneLoaded += onLoaded;
-			var player = TestGame.Load();
+			var player = TestGame.Load(configs);
 			for (int i = 0; i < 100 && !loaded; i++) EngineLoop.RunFrame();
 			SceneManager.sceneLoaded -= onLoaded;
 			Assert.True(loaded);

@@ -3,14 +3,14 @@ using System.IO;
 using Brineria.Game;
 using Brineria.Game.Config;
 using Brineria.Game.Network;
-using Brineria.IO;
 using Brineria.Game.UI.uGUI;
-using Brineria.MVCS;
-using UnityEngine.Events;
+using Brineria.IO;
+using BRARIMEX.ServiceLocation;
+using CityBuilder.Managers;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -20,28 +20,52 @@ namespace Brineria.Tests.Game
 	{
 		public void Dispose()
 		{
+			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
 			TestGame.Unload();
 		}
 
 		[Fact]
-		public void VisitedPlayerComesFromTheLocalFileServerAndGoingHomeLeavesIt()
+		public void VisitedPlayersCityComesFromTheLocalFileServerAndGoingHomeBringsBackOurs()
 		{
-			var player = TestGame.Load();
+			var player = EditCityTests.LoadCity();
 			var game = GameService.Active;
 			var server = GameFileServer.Active = new GameFileServer();
 			server.Init(ConfigFile<NetworkConfig>.SafeLoad().localServer.GetHostDirectory());
 			game.Server = server;
+			var ours = EditCityTests.PlaceSawmill(player).PlayerBuildingEntity;
 			var other = game.SaveService.CreateDefaultPlayerSave(player.ID + 7);
+			Assert.True(other.player.City.AddBuilding(new PlayerBuilding(ours.BuildingID) { PivotPoint = ours.PivotPoint, Rotation = ours.Rotation }));
 			server.WritePlayerByID(other.player.ID, GameSaveService.TextToBytes(game.SaveService.PlayerSaveToXml(other)));
 
 			Assert.True(game.GoToPlayerCity(other.player.ID));
-			for (int i = 0; i < 5; i++) EngineLoop.RunFrame();
+			RunFrames(10);
+
+			var visited = game.View.VisitView.Player;
 			Assert.Equal(GameViewMode.Visit, game.View.ViewMode);
-			Assert.Equal(other.player.ID, game.View.VisitView.Player.ID);
+			Assert.Equal(other.player.ID, visited.ID);
 			Assert.Same(player, GameService.ActivePlayer);
+			var shown = Assert.Single(Services.Get<IBuildingManager>().PlacedBuildings);
+			Assert.True(visited.City.Entity.ContainsBuilding(shown.PlayerBuildingEntity));
 
 			game.GoToMainCity();
-			for (int i = 0; i < 5; i++) EngineLoop.RunFrame();
+			RunFrames(10);
+
+			Assert.Equal(GameViewMode.Main, game.View.ViewMode);
+			Assert.Null(game.View.VisitView.Player);
+			shown = Assert.Single(Services.Get<IBuildingManager>().PlacedBuildings);
+			Assert.True(player.City.Entity.ContainsBuilding(shown.PlayerBuildingEntity));
+		}
+
+		[Fact]
+		public void VisitOfAPlayerWithOurOwnIdIsRefused()
+		{
+			var player = EditCityTests.LoadCity();
+			var game = GameService.Active;
+			var copy = game.CreatePlayer(GameSaveService.XmlToPlayerSave(game.SaveService.PlayerSaveToXml(game.SaveService.CreatePlayerSaveWithContents(player))));
+			Assert.NotSame(player, copy);
+
+			Assert.False(game.GoToPlayerCity(copy));
+
 			Assert.Equal(GameViewMode.Main, game.View.ViewMode);
 			Assert.Null(game.View.VisitView.Player);
 		}
@@ -49,51 +73,40 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void PhotoModeSwitchesTheLensAndBackRestoresTheCity()
 		{
-			LoadCity();
-			var city = new GameObject("Main Camera");
-			city.AddComponent<Camera>();
-			city.AddComponent<CameraControl>();
-			city.AddComponent<SoundManager>();
+			EditCityTests.LoadCity();
+			// The city scene's camera and sound manager.
+			var scene = new GameObject("Main Camera");
+			var camera = scene.AddComponent<Camera>();
+			scene.AddComponent<CameraControl>();
+			scene.AddComponent<SoundManager>();
 			AmplifyService.Initialize();
 			var layout = ArrangePhotoLayout();
 			EngineLoop.RunFrame();
-			var camera = city.GetComponent<Camera>();
 
 			layout.ActivatePhotoMode(true);
 			Assert.True(GameService.Active.View.PhotoView.Active);
 			Assert.True(GameTickets.NotVisibleHUD.HasActive());
 
 			layout._.Orthographic.Toggle.isOn = true;
-			for (int i = 0; i < 60; i++) EngineLoop.RunFrame();
+			RunFrames(60);
 			Assert.True(camera.orthographic);
 			Assert.Equal(40f, camera.orthographicSize);
 
 			Click(layout._.Capture.GameObject);
-			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
+			RunFrames(3);
 			var shot = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "Screenshot_*.png"));
 			Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(shot)[..4]);
 
 			Click(layout._.Back.GameObject);
-			for (int i = 0; i < 60; i++) EngineLoop.RunFrame();
+			RunFrames(60);
 			Assert.False(GameService.Active.View.PhotoView.Active);
 			Assert.False(camera.orthographic);
 			Assert.False(GameTickets.NotVisibleHUD.HasActive());
 		}
 
-		/// <summary>
-		/// Loads the game and runs until its city's scene is loaded; Unity would then hold the
-		/// scene's objects, which the caller arranges.
-		/// </summary>
-		internal static Player LoadCity()
+		static void RunFrames(int count)
 		{
-			var loaded = false;
-			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
-			SceneManager.sceneLoaded += onLoaded;
-			var player = TestGame.Load();
-			for (int i = 0; i < 100 && !loaded; i++) EngineLoop.RunFrame();
-			SceneManager.sceneLoaded -= onLoaded;
-			Assert.True(loaded);
-			return player;
+			for (int i = 0; i < count; i++) EngineLoop.RunFrame();
 		}
 
 		static void Click(GameObject target)
@@ -108,6 +121,9 @@ namespace Brineria.Tests.Game
 			return child;
 		}
 
+		/// <summary>
+		/// The HUD's photo layout with the children its links ask for.
+		/// </summary>
 		static uGUIPhotoModeLayout ArrangePhotoLayout()
 		{
 			var root = new GameObject("PHOTO_LAYOUT", typeof(RectTransform));
