@@ -4,6 +4,8 @@ using Brineria.Game.Trades;
 using BRARIMEX.Collections;
 using Project.Game.Configuration;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -22,8 +24,14 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void LuckyAmuletDiscountAddsTheAmuletDropBuffToContractRewardsUntilItExpires()
 		{
+			bool cityLoaded = false;
+			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => cityLoaded = true;
+			SceneManager.sceneLoaded += onLoaded;
 			var player = TestGame.Load((ContentConfigID.Discounts, LuckyAmuletDiscount));
-			// The city scene holds the discounts manager; the city view initializes it once it registers.
+			for (int frame = 0; frame < 10 && !cityLoaded; frame++)
+				EngineLoop.RunFrame();
+			SceneManager.sceneLoaded -= onLoaded;
+			// The loaded city scene holds the discounts manager; the city view initializes it once it registers.
 			new GameObject("Discounts").AddComponent<DiscountsManager>();
 			DiscountsManager.Mono.Initialize();
 			EngineLoop.RunFrame();
