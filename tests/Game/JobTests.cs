@@ -30,7 +30,7 @@ namespace Brineria.Tests.Game
 		/// Loads the shipped configs and the default save the way the start does, with the scene
 		/// objects a Unity city scene would hold.
 		/// </summary>
-		static Player LoadDefaultGame()
+		internal static Player LoadDefaultGame()
 		{
 			EngineLoop.Reset();
 			var data = SettingsTests.DataFolder();

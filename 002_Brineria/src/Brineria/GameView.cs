@@ -162,6 +162,11 @@ namespace Brineria
         {
             base.Dispose(disposing);
 
+            if (!disposing)
+            {
+                return;
+            }
+
             // Views in the list were already disposed above, so Disposer may see the same object
             // twice.
             Disposer.Dispose(gameService);

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using Brineria.Game;
+using Brineria.MVCS;
+using UnityEngine;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class SaveTests : IDisposable
+	{
+		static readonly GameEntity Wood = GameEntity.Item(10001);
+
+		static string SaveFile(string name)
+		{
+			return GameSaveService.DirectoryPath + '/' + name;
+		}
+
+		// What GameSaveLegacy emits on pause or quit; the save worker writes it at once.
+		static void SaveNow()
+		{
+			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Critical);
+		}
+
+		public void Dispose()
+		{
+			foreach (string name in new[] { "save.xml", "save_prev.xml", "save_temp.xml" })
+			{
+				File.Delete(SaveFile(name));
+			}
+			Domain.Kill();
+			EngineLoop.Reset();
+		}
+
+		[Fact]
+		public void SavedPlayerIsLoadedBackWithItsCoinsAndStorage()
+		{
+			var player = JobTests.LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+			var coins = player.Coins;
+			service.Deposit(Wood, 4);
+			service.Deposit(GameEntity.Coins, 25);
+
+			SaveNow();
+
+			Assert.True(File.Exists(SaveFile("save.xml")));
+			var game = GameService.Active;
+			var loaded = game.CreatePlayer(game.SaveService.GetRecentPlayerSave());
+			Assert.NotSame(player, loaded);
+			Assert.Equal(player.ID, loaded.ID);
+			Assert.Equal(coins + 25, loaded.Coins);
+			Assert.Equal(4, loaded.Inventory.Count(Wood));
+		}
+
+		[Fact]
+		public void BrokenSaveFileFallsBackToThePreviousSave()
+		{
+			JobTests.LoadDefaultGame();
+			var service = GameService.ActivePlayerService;
+			service.Deposit(Wood, 2);
+			SaveNow();
+			service.Deposit(Wood, 1);
+			SaveNow();
+			File.WriteAllText(SaveFile("save.xml"), "<PlayerSave version=\"4\"><Player");
+
+			var save = GameService.Active.SaveService.GetRecentPlayerSave();
+
+			Assert.Equal(2, save.Inventory.Count(Wood));
+		}
+	}
+}
