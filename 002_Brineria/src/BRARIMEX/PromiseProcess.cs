@@ -68,7 +68,7 @@ namespace BRARIMEX
 		public void Delay(IResolvable resolvable, TimeSpan delay)
 		{
 			var ticks = Stopwatch.GetTimestamp();
-			var next = (ticks + delay.Ticks);
+			var next = ticks + delay.Ticks * Stopwatch.Frequency / TimeSpan.TicksPerSecond;
 			ResolveAt(next, resolvable);
 		}
 
