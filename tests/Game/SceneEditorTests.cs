@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using Brineria.Game;
+using BRARIMEX.ServiceLocation;
+using CityBuilder.Building.Editing;
+using CityBuilder.Buildings.Data;
+using CityBuilder.Managers;
+using CityBuilder.Roads;
+using Project.Game.Configuration;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class SceneEditorTests : IDisposable
+	{
+		/// <summary>
+		/// Services keep the first binding of a type, so the scene objects an earlier test bound
+		/// are set aside for this test's scene to take their place, and bound again after it.
+		/// </summary>
+		static readonly Type[] SceneServices =
+		{
+			typeof(GridManager), typeof(GridCellManager), typeof(GridOperations), typeof(IBuildingManager),
+			typeof(PublicReadonlyObservableCollection<IPlacingBuilding>), typeof(BuildingDisplayer),
+			typeof(BuildingPlacementTool), typeof(SceneRoadBuilder), typeof(INewSceneBuildingEditor),
+			typeof(ISceneBuildingEditor), typeof(ISceneEditorSfAdaptor),
+		};
+
+		readonly (Type type, object service)[] earlier;
+
+		public SceneEditorTests()
+		{
+			earlier = SceneServices.Where(type => Services.Locator.HasService(type, null))
+				.Select(type => (type, Services.Locator.GetService(type, null))).ToArray();
+			foreach (var type in SceneServices) Services.Locator.Unbind(type);
+			SceneManager.sceneLoaded += ArrangeEditor;
+		}
+
+		public void Dispose()
+		{
+			foreach (var type in SceneServices) Services.Locator.Unbind(type);
+			foreach (var (type, service) in earlier) Services.Locator.Bind(type).ToConstant(service);
+			SceneManager.sceneLoaded -= ArrangeEditor;
+			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
+			TestGame.Unload();
+		}
+
+		/// <summary>
+		/// The move window's path: StartEditing and the Editing mode as ContextWindow.MoveConstruction
+		/// sets them, then its reject and confirm commands.
+		/// </summary>
+		[Fact]
+		public void MovedBuildingIsPutBackOnCancelAndKeptOnAccept()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
+			var editor = Services.Get<INewSceneBuildingEditor>();
+			var commands = Services.Get<ISceneEditorSfAdaptor>();
+			var pivot = placed.PlacementPivotPoint;
+			var aside = placed.PlacementStaticPoint + new Vector3(3 * GridManager.CellSize, 0, 0);
+
+			editor.StartEditing(placed, false);
+			editor.EditMode = EditMode.Editing;
+			Assert.True(editor.InEditMode);
+			editor.BuildingMover.PlacingBuilding.ChangePosition(aside);
+			Assert.NotEqual(pivot, placed.PlacementPivotPoint);
+			commands.CancelEditing();
+
+			Assert.False(editor.InEditMode);
+			Assert.Equal(EditCancelingReason.Cancel, editor.EditCancelingReason);
+			Assert.Equal(pivot, placed.PlacementPivotPoint);
+			Assert.Equal(pivot, placed.PlayerBuildingEntity.PivotPoint);
+
+			editor.StartEditing(placed, false);
+			editor.BuildingMover.PlacingBuilding.ChangePosition(aside);
+			Assert.True(commands.CanCommit);
+			commands.AcceptChanges();
+			commands.CancelEditing();
+
+			Assert.Empty(editor.ObservableEditedBuildings);
+			Assert.Null(editor.BuildingMover);
+			Assert.False(placed.Editing);
+			Assert.NotEqual(pivot, placed.PlacementPivotPoint);
+			Assert.Equal(placed.PlacementPivotPoint, placed.PlayerBuildingEntity.PivotPoint);
+		}
+
+		/// <summary>
+		/// Road mode as the HUD's EditorLogic.SetMode(Road) starts it, then a tap's PlaceRoad.
+		/// </summary>
+		[Fact]
+		public void RoadPlacedInRoadModeIsEditedUntilAccepted()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(WithRoadBuilding()));
+			var editor = Services.Get<INewSceneBuildingEditor>();
+			var commands = Services.Get<ISceneEditorSfAdaptor>();
+			var builder = Services.Get<SceneRoadBuilder>();
+
+			commands.StartEditing();
+			commands.BuildRoad();
+			Assert.True(builder.RoadBuildMode);
+			var road = builder.PlaceRoad(RoadType.Straight, RoadMaterialType.Asphalt, placed.BuildingMovementResult.FrontCells.First().Pivot, false);
+
+			Assert.Contains(road, editor.ObservableEditedBuildings);
+			Assert.False(road.Persistent);
+			commands.AcceptChanges();
+
+			Assert.False(builder.RoadBuildMode);
+			Assert.False(editor.InEditMode);
+			Assert.True(road.Persistent);
+			Assert.Contains(road, Services.Get<IBuildingManager>().PlacedBuildings);
+		}
+
+		static void ArrangeEditor(Scene scene, LoadSceneMode mode)
+		{
+			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
+		}
+
+		static (ContentConfigID, string) WithRoadBuilding()
+		{
+			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
+			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
+		}
+	}
+}
