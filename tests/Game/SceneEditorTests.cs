@@ -84,6 +84,8 @@ namespace Brineria.Tests.Game
 			Assert.False(placed.Editing);
 			Assert.NotEqual(pivot, placed.PlacementPivotPoint);
 			Assert.Equal(placed.PlacementPivotPoint, placed.PlayerBuildingEntity.PivotPoint);
+			Assert.Equal(EditCancelingReason.Accept, editor.EditCancelingReason);
+			Assert.All(placed.BuildingMovementResult.OccupiedCells, cell => Assert.Same(placed, GridCellManager.Mono.confirmedBuildings[cell]));
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace CityBuilder.Building.Editing
 {
 	/// <summary>
 	/// The scene's building editor: holds the edit tickets opened on buildings and commits or
-	/// reverts them together.
+	/// reverts them together. EditCancelingReason tells how the last edit session ended.
 	/// </summary>
 	public class SceneBuildingEditor : MonoBehaviour, INewSceneBuildingEditor, ISceneEditorSfAdaptor
 	{
@@ -180,7 +180,8 @@ namespace CityBuilder.Building.Editing
 		public void CancelEditing()
 		{
 			EditingCanceling?.Invoke();
-			EditCancelingReason = EditCancelingReason.Cancel;
+			if (InEditMode)
+				EditCancelingReason = EditCancelingReason.Cancel;
 			for (int i = editedBuildings.Count - 1; i >= 0; i--)
 			{
 				unitsOfWork[editedBuildings[i]].Revert();
@@ -191,7 +192,8 @@ namespace CityBuilder.Building.Editing
 		public void AcceptChanges()
 		{
 			AcceptingChanges?.Invoke();
-			EditCancelingReason = EditCancelingReason.Accept;
+			if (InEditMode)
+				EditCancelingReason = EditCancelingReason.Accept;
 			EndEditing();
 		}
 
