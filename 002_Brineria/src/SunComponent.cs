@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// The day cycle of the scene: Now is the hour of day (0 to 24) and advances by timeSpeed game
-/// hours per real second. Night shaders registered with AddNightWater follow it.
+/// hours per real second. Night shaders registered with AddNightWater follow it, and the city
+/// lights switch on when night is full and off when it starts to lift.
 /// </summary>
 public class SunComponent : MonoBehaviour
 {
@@ -19,6 +20,7 @@ public class SunComponent : MonoBehaviour
 
 	protected float now;
 	protected float defaultTimeSpeed;
+	protected int lightingLevel = -1;
 	protected readonly List<NightShaderTween> nightWater = new List<NightShaderTween>();
 
 	public float Now
@@ -88,6 +90,12 @@ public class SunComponent : MonoBehaviour
 		{
 			if (nightWater[i] == null) nightWater.RemoveAt(i);
 			else nightWater[i].UpdateTime(factor);
+		}
+		int level = factor < 1f ? 0 : 1;
+		if (level != lightingLevel)
+		{
+			lightingLevel = level;
+			LightingService.Mono.UpdateLight(factor);
 		}
 	}
 

@@ -9,25 +9,63 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class TimeOfDayTests : IDisposable
 	{
+		private GameObject car;
+
 		public void Dispose()
 		{
+			if (car != null)
+				Spawner.Mono.vehicles.Remove(car);
 			TestGame.Unload();
 		}
 
+		/// <summary>
+		/// What the day-time widget's buy button emits.
+		/// </summary>
+		private static void BuyShift(TimeOfDay timeOfDay)
+		{
+			TimeOfDayEvent.BUY_SHIFT.Emit(new TimeOfDayEvent { timeOfDay = timeOfDay }, Context.Game);
+		}
+
 		[Fact]
-		public void BuyingAShiftToNightPaysTheCoinsAndMovesTheCityAndTheSun()
+		public void BuyingAShiftToNightPaysTheCoinsMovesTheCityAndTheSunAndSwitchesTheLightsOn()
 		{
 			var player = TestGame.Load();
-			var city = player.City;
-			Console.WriteLine("local " + city.LocalTime + " coins " + player.Coins + " tutorial " + player.Tutorial.IsPrimaryTutorial());
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
+			// A car the city's spawner drives, with its night lights off by day.
+			car = new GameObject("car");
+			var lights = new GameObject("night-lights");
+			lights.transform.SetParent(car.transform);
+			lights.SetActive(false);
+			Spawner.Mono.vehicles.Add(car);
 			var coins = player.Coins;
+			Assert.Equal(TimeOfDay.Day, player.City.LocalTimeOfDay);
 
-			TimeOfDayEvent.BUY_SHIFT.Emit(new TimeOfDayEvent { timeOfDay = TimeOfDay.Night }, Context.Game);
-			EngineLoop.RunFrame();
+			BuyShift(TimeOfDay.Night);
 
-			Assert.Equal(TimeOfDay.Night, city.LocalTimeOfDay);
+			Assert.Equal(TimeOfDay.Night, player.City.LocalTimeOfDay);
 			Assert.Equal(PlayerCity.NightTimeFrom, SunComponent.Instance.Now);
 			Assert.Equal(coins - 10, player.Coins);
+			Assert.True(LightingService.Mono.IsNight);
+			Assert.True(lights.activeSelf);
+		}
+
+		[Fact]
+		public void ShiftIsFreeInThePrimaryTutorialAndAShiftToTheTimeOfDayTheCityHasIsRefusedUnpaid()
+		{
+			var player = TestGame.Load();
+			var coins = player.Coins;
+
+			BuyShift(TimeOfDay.Night);
+			Assert.Equal(TimeOfDay.Night, player.City.LocalTimeOfDay);
+			Assert.Equal(coins, player.Coins);
+
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
+			SunComponent.Instance.Now = 1f;
+			player.City.LocalTime = 1f;
+			BuyShift(TimeOfDay.Night);
+			Assert.Equal(1f, player.City.LocalTime);
+			Assert.Equal(1f, SunComponent.Instance.Now);
+			Assert.Equal(coins, player.Coins);
 		}
 	}
 }
