@@ -8,8 +8,12 @@ using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows.Chests;
 using Brineria.MVCS;
 using Brineria.UI;
+using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
+using Brineria.Game.Controllers;
+using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Windows;
+using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Project.Game.UI.uGUI.Windows.RewardSplash;
 using UnityEngine;
 using UnityEngine.Events;
@@ -22,6 +26,10 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class ChestsAndOffersTests : IDisposable
 	{
+		const string CoinsDiscount =
+			"<Discounts><Discount id=\"22001\" type=\"1\" bonus=\"100\" enabled=\"true\" include_tags=\"DOUBLE\" exclude_tags=\"DEFAULT\">" +
+			"<Schedule startDate=\"0\" endDate=\"4102444800\" /><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Discount></Discounts>";
+
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 		static readonly GameEntity WoodenChest = GameEntity.Item(22001);
 
@@ -33,6 +41,8 @@ namespace Brineria.Tests.Game
 		public void Dispose()
 		{
 			Application.internetReachability = NetworkReachability.NotReachable;
+			GameData.BankIAPs.Delete(22001);
+			GameData.BankIAPs.Delete(22002);
 			TestGame.Unload();
 			Forget();
 		}
@@ -83,12 +93,12 @@ namespace Brineria.Tests.Game
 		/// few frames in, unless it is the active one already); the scene objects a test arranges
 		/// come after it.
 		/// </summary>
-		private static Player LoadCity()
+		private static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
 			bool loaded = false;
 			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
 			SceneManager.sceneLoaded += onLoaded;
-			var player = TestGame.Load();
+			var player = TestGame.Load(configs);
 			for (int i = 0; i < 10 && !loaded; i++)
 				EngineLoop.RunFrame();
 			SceneManager.sceneLoaded -= onLoaded;
@@ -129,39 +139,65 @@ namespace Brineria.Tests.Game
 			return splash;
 		}
 
+		/// <summary>
+		/// The chests window's model, as the window links it.
+		/// </summary>
+		private static ChestsUIViewModel ChestsWindow(Action<string, PlayerChest> seen)
+		{
+			var model = new ChestsUIViewModel
+			{
+				onChestLaunched = c => seen("launched", c),
+				onChestReady = c => seen("ready", c),
+				onChestOpened = c => seen("opened", c),
+				onLockedByAnotherChest = () => seen("locked", null),
+			};
+			model.Update();
+			return model;
+		}
+
 		[Fact]
 		public void ChestIsLaunchedSpedUpAndOpenedIntoItsReward()
 		{
 			var player = LoadCity();
-			var service = GameService.ActivePlayerService;
-			int ready = 0;
-			Context.Game.Tie<PlayerChestEvent>(PlayerChestEvent.READY_TO_OPEN, e => ready++);
-			Console.WriteLine("deposit " + service.Deposit(WoodenChest, 1));
+			Assert.Equal(1, GameService.ActivePlayerService.Deposit(WoodenChest, 1));
 			var chest = Assert.Single(player.Chests.chests);
+			var seen = new System.Collections.Generic.List<string>();
+			var window = ChestsWindow((what, c) => { Assert.Same(chest, c); seen.Add(what); });
 
-			var model = new ChestsUIViewModel();
-			PlayerChest launched = null, opened = null;
-			model.onChestLaunched = c => launched = c;
-			model.onChestOpened = c => opened = c;
-			model.onChestReady = c => { };
-			model.onLockedByAnotherChest = () => { };
-			model.Update();
-			model.OpenChest(chest);
-			Assert.Same(chest, launched);
+			window.OpenChest(chest);
 			Assert.True(chest.IsOpening);
-
-			var coins = player.Coins;
-			model.SpeedupChest(chest);
+			window.SpeedupChest(chest);
 			EngineLoop.RunFrame();
-			Console.WriteLine("coins " + coins + " -> " + player.Coins + " ready " + chest.IsReadyToOpen + " ev " + ready);
+			Assert.True(chest.IsReadyToOpen);
+			window.OpenChest(chest);
 
-			model.OpenChest(chest);
-			Assert.Same(chest, opened);
+			Assert.Equal(new[] { "launched", "ready", "opened" }, seen);
 			Assert.Equal(3, player.Inventory.Count(Wood));
 			Assert.Equal(0, player.Inventory.Count(WoodenChest));
 			Assert.Empty(player.Chests.chests);
 		}
-	
+
+		[Fact]
+		public void SecondChestWaitsWhileOneUnlocksAndAnUnlockingChestDoesNotOpen()
+		{
+			var player = LoadCity();
+			GameService.ActivePlayerService.Deposit(WoodenChest, 2);
+			var first = player.Chests.chests[0];
+			var second = player.Chests.chests[1];
+			var seen = new System.Collections.Generic.List<string>();
+			var window = ChestsWindow((what, c) => seen.Add(what));
+
+			window.OpenChest(first);
+			window.OpenChest(second);
+			window.OpenChest(first);
+
+			Assert.Equal(new[] { "launched", "locked" }, seen);
+			Assert.False(second.IsOpening);
+			Assert.True(GameService.ActivePlayerService.OpenChest(first) < 0);
+			Assert.Equal(2, player.Chests.chests.Count);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+		}
+
 		[Fact]
 		public void InstantChestPaysAtOnceAndShowsItsRewardInTheSplash()
 		{
@@ -246,6 +282,68 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(GameEntity.Item(10002)));
 			Assert.Same(offer, Active(offers, 22002));
 			Assert.Equal(0, offers.GetOfferStatistic(22002).completeCount);
+		}
+	
+		/// <summary>
+		/// The bank's default coin pack and the double pack a coins discount puts in its place.
+		/// </summary>
+		private static (PaymentBountyEntity normal, PaymentBountyEntity doubled) ArrangeBank()
+		{
+			var normal = new PaymentBountyEntity { id = 22001, SKU = "coins_pack", tags = new ObjectWithTags() };
+			normal.tags.AddRange(new[] { "DEFAULT" });
+			var doubled = new PaymentBountyEntity { id = 22002, SKU = "coins_pack_double", tags = new ObjectWithTags(), enabled = false };
+			doubled.tags.AddRange(new[] { "DOUBLE" });
+			GameData.BankIAPs.Save(normal);
+			GameData.BankIAPs.Save(doubled);
+			return (normal, doubled);
+		}
+
+		private static void ArrangeDiscounts()
+		{
+			new GameObject("Discounts").AddComponent<DiscountsManager>();
+			DiscountsManager.Mono.Initialize();
+			DiscountsManager.Mono.InitializeDiscounts();
+		}
+
+		[Fact]
+		public void CoinsDiscountSwapsTheBankPackOnItsScheduleAndPaysItsRewardWhenItIsDone()
+		{
+			var player = LoadCity((ContentConfigID.Discounts, CoinsDiscount));
+			var (normal, doubled) = ArrangeBank();
+			int started = 0, done = 0;
+			Context.Game.Tie(PlayerDiscount.START, (PlayerDiscount d) => started++);
+			Context.Game.Tie(PlayerDiscount.DONE, (PlayerDiscount d) => done++);
+
+			ArrangeDiscounts();
+			EngineLoop.RunFrame();
+
+			var discount = Assert.Single(player.Discounts.ActiveDiscounts);
+			Assert.Equal(1, started);
+			Assert.False(normal.enabled);
+			Assert.True(doubled.enabled);
+
+			// An A/B test action takes the discount back before its schedule ends.
+			new DiscountAction { actionType = DiscountAction.DiscountActionType.Unapply, values = new DynamicArray<int> { 22001 } }.Execute(GameService.Active);
+
+			Assert.Empty(player.Discounts.ActiveDiscounts);
+			Assert.Equal(1, done);
+			Assert.True(normal.enabled);
+			Assert.False(doubled.enabled);
+			Assert.Equal(2, player.Inventory.Count(Wood));
+		}
+
+		[Fact]
+		public void CoinsDiscountStillRunningAtTheNextSessionShowsItsBannerAgain()
+		{
+			var player = LoadCity((ContentConfigID.Discounts, CoinsDiscount));
+			var entity = GameData.Discounts.GetByID(22001);
+			player.Discounts.ActivateDiscount(entity, entity.GetNearestDate());
+			PlayerDiscount shown = null;
+			Context.Game.Tie(DiscountViewEvents.SHOW_DISCOUNT_BANNER, (PlayerDiscount d) => shown = d);
+
+			ArrangeDiscounts();
+
+			Assert.Same(Assert.Single(player.Discounts.ActiveDiscounts), shown);
 		}
 	}
 }
