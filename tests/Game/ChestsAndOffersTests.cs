@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using Brineria.Game;
 using Brineria.Game.Commands;
+using Brineria.Game.Controllers;
 using Brineria.Game.IAP;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows.Chests;
@@ -10,7 +11,6 @@ using Brineria.MVCS;
 using Brineria.UI;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
-using Brineria.Game.Controllers;
 using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD.Events;
@@ -214,7 +214,7 @@ namespace Brineria.Tests.Game
 			// The splash is shown, or waits in the window queue while the city view still loads.
 			Assert.True(splash.Visible || Queued(splash, -1000));
 		}
-	
+
 		/// <summary>
 		/// The city scene holds the offers manager; the city view initializes it once it
 		/// registers, then shows the offers the player's level triggers.
@@ -252,7 +252,8 @@ namespace Brineria.Tests.Game
 			Assert.Equal(4, player.Inventory.Count(Wood));
 			Assert.Null(Active(offers, 22001));
 			Assert.Equal(1, offers.GetOfferStatistic(22001).completeCount);
-			Assert.Equal(-6 + 0, offers.SatisfyConditions(GameData.Offers.GetByID(22001)) < 0 ? -6 : 0);
+			// Bought once of once: the offer cannot come back.
+			Assert.Equal(-4, offers.SatisfyConditions(GameData.Offers.GetByID(22001)));
 		}
 
 		[Fact]
@@ -283,7 +284,7 @@ namespace Brineria.Tests.Game
 			Assert.Same(offer, Active(offers, 22002));
 			Assert.Equal(0, offers.GetOfferStatistic(22002).completeCount);
 		}
-	
+
 		/// <summary>
 		/// The bank's default coin pack and the double pack a coins discount puts in its place.
 		/// </summary>
