@@ -3,12 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using Brineria;
 using Brineria.Game;
+using Brineria.MVCS;
 using UnityEngine;
 
 /// <summary>
 /// The day cycle of the scene: Now is the hour of day (0 to 24) and advances by timeSpeed game
-/// hours per real second. Night shaders registered with AddNightWater follow it, and the city
-/// lights switch on when night is full and off when it starts to lift.
+/// hours per real second. Night shaders registered with AddNightWater follow it, the city lights
+/// switch on when night is full and off when it starts to lift, and each new minute of the day is
+/// announced as SunTimeEvent.EVERY_MINUTE.
 /// </summary>
 public class SunComponent : MonoBehaviour
 {
@@ -21,6 +23,7 @@ public class SunComponent : MonoBehaviour
 	protected float now;
 	protected float defaultTimeSpeed;
 	protected int lightingLevel = -1;
+	protected int minute = -1;
 	protected readonly List<NightShaderTween> nightWater = new List<NightShaderTween>();
 
 	public float Now
@@ -30,6 +33,7 @@ public class SunComponent : MonoBehaviour
 		{
 			now = Mathf.Repeat(value, 24f);
 			UpdateNight();
+			UpdateClock();
 		}
 	}
 
@@ -97,6 +101,14 @@ public class SunComponent : MonoBehaviour
 			lightingLevel = level;
 			LightingService.Mono.UpdateLight(factor);
 		}
+	}
+
+	protected void UpdateClock()
+	{
+		int value = (int)(now * 60f);
+		if (value == minute) return;
+		minute = value;
+		Context.Game.Emit(SunTimeEvent.EVERY_MINUTE, new SunTimeEvent { time = TimeSpan.FromMinutes(value) });
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void BuyingAShiftToNightPaysTheCoinsMovesTheCityAndTheSunAndSwitchesTheLightsOn()
+		public void BuyingAShiftToNightPaysTheCoinsMovesTheCityTheSunAndItsClockAndSwitchesTheLightsOn()
 		{
 			var player = TestGame.Load();
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
@@ -37,6 +37,8 @@ namespace Brineria.Tests.Game
 			lights.transform.SetParent(car.transform);
 			lights.SetActive(false);
 			Spawner.Mono.vehicles.Add(car);
+			var clock = TimeSpan.Zero;
+			Context.Game.Tie(SunTimeEvent.EVERY_MINUTE, (SunTimeEvent e) => clock = e.time);
 			var coins = player.Coins;
 			Assert.Equal(TimeOfDay.Day, player.City.LocalTimeOfDay);
 
@@ -44,6 +46,8 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(TimeOfDay.Night, player.City.LocalTimeOfDay);
 			Assert.Equal(PlayerCity.NightTimeFrom, SunComponent.Instance.Now);
+			// The time-control window's clock follows the sun.
+			Assert.Equal(TimeSpan.FromHours(23), clock);
 			Assert.Equal(coins - 10, player.Coins);
 			Assert.True(LightingService.Mono.IsNight);
 			Assert.True(lights.activeSelf);
