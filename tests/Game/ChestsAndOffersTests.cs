@@ -237,10 +237,11 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void CoinOfferBoughtFromItsButtonPaysItsRewardAndIsNotOfferedAgain()
+		public void CoinOfferBoughtFromItsButtonPaysAndShowsItsRewardAndIsNotOfferedAgain()
 		{
 			var player = LoadCity();
 			var offers = ArrangeOffers(player, out _);
+			var splash = ArrangeSplash();
 			var offer = Active(offers, 22001);
 			Assert.NotNull(offer);
 			var coins = player.Coins;
@@ -252,6 +253,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal(4, player.Inventory.Count(Wood));
 			Assert.Null(Active(offers, 22001));
 			Assert.Equal(1, offers.GetOfferStatistic(22001).completeCount);
+			Assert.True(splash.Visible || Queued(splash, -1000));
 			// Bought once of once: the offer cannot come back.
 			Assert.Equal(-4, offers.SatisfyConditions(GameData.Offers.GetByID(22001)));
 		}
