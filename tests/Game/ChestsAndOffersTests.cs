@@ -43,6 +43,8 @@ namespace Brineria.Tests.Game
 			Application.internetReachability = NetworkReachability.NotReachable;
 			GameData.BankIAPs.Delete(22001);
 			GameData.BankIAPs.Delete(22002);
+			// A config a test gives is kept by the data after the test; the next load does not clear it.
+			GameData.Discounts.DeleteMany(discount => discount.ID == 22001);
 			TestGame.Unload();
 			Forget();
 		}
