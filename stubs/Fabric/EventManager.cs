@@ -22,7 +22,7 @@ namespace Fabric
 				Instance = null;
 		}
 
-		public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
+		public virtual bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
 		{
 			return Instance == this && !string.IsNullOrEmpty(eventName);
 		}

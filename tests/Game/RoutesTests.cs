@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using Brineria.Game;
+using Brineria.Game.Controllers;
+using Brineria.Game.UI.uGUI.Windows;
+using Brineria.MVCS;
+using Brineria.UI;
+using BRARIMEX.ServiceLocation;
+using Cytera.ELVOFENAnalytics;
+using Cytera.ELVOFENAnalytics.Framework;
+using Fabric;
+using Project.Game.Configuration;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class RoutesTests : IDisposable
+	{
+		public void Dispose()
+		{
+			ELVOFENAnalytics.SharedAnalytics.Request = null;
+			TestGame.Unload();
+			CachedWindows.Forget();
+		}
+
+		private class CachedWindows : WindowService
+		{
+			public static void Forget()
+			{
+				infoDialog = null;
+			}
+		}
+
+		/// <summary>
+		/// The audio scene's event manager, keeping what the game posts to it.
+		/// </summary>
+		private class AudioScene : EventManager
+		{
+			public readonly List<(string name, EventAction action)> posted = new List<(string, EventAction)>();
+
+			public override bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
+			{
+				posted.Add((eventName, eventAction));
+				return base.PostEvent(eventName, eventAction, parameter, parentGameObject);
+			}
+		}
+
+		/// <summary>
+		/// The analytics network request: what the SDK would send.
+		/// </summary>
+		private class Network : IDMONetworkRequest
+		{
+			public readonly List<Dictionary<string, object>> sent = new List<Dictionary<string, object>>();
+
+			public MonoBehaviour GameObj { set { } }
+
+			public void StartCoroutine(Dictionary<string, object> data)
+			{
+				sent.Add(data);
+			}
+
+			public void FlushQueue()
+			{
+			}
+		}
+
+		private static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform);
+			foreach (var type in components)
+				child.AddComponent(type);
+			return child;
+		}
+
+		[Fact]
+		public void ButtonClickReachesItsSoundThroughTheRoutes()
+		{
+			TestGame.Load();
+			Context.app.GetObject<GameRoutesService>().FetchRouter();
+			// The audio manager and the UI outlive the city scene's load.
+			var audio = new GameObject("fabric").AddComponent<AudioScene>();
+			UnityEngine.Object.DontDestroyOnLoad(audio.gameObject);
+			var root = new GameObject("info-dialog", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "title-text", typeof(Text));
+			Child(root, "description-text", typeof(Text));
+			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
+				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
+			var dialog = root.AddComponent<InfoDialogWindow>();
+			EngineLoop.RunFrame();
+			// A scene window waits hidden after its Start, so that opening it repaints its buttons.
+			dialog.Visible = false;
+			Context.Game.Get<HardwareInputContoller>().CloseApp();
+			EngineLoop.RunFrame();
+
+			ExecuteEvents.Execute(root.transform.Find("x-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+			Assert.Equal(new[] { ("ui/click", EventAction.PostEvent) }, audio.posted);
+		}
+
+		[Fact]
+		public void StorageUpgradeRoutedToAnalyticsIsSentWhenTheSessionEnds()
+		{
+			var player = TestGame.Load((ContentConfigID.Storages,
+				"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>"));
+			Context.app.GetObject<GameRoutesService>().FetchRouter();
+			var network = new Network();
+			ELVOFENAnalytics.SharedAnalytics.Request = network;
+			var service = GameService.ActivePlayerService;
+			service.Deposit(GameEntity.Item(10001), 1);
+
+			Assert.Equal(0, service.ResizeStorage(player.Inventory.GetStorage(GameEntity.Item(10001)).type));
+			Assert.Empty(network.sent);
+			SessionEvent.END.Emit();
+
+			var sent = Assert.Single(network.sent, data => data.TryGetValue("context", out var context) && "storage".Equals(context));
+			Assert.Equal("game_action", sent["event"]);
+			Assert.Equal("upgrade", sent["action"]);
+			Assert.Equal(player.OfflineID, sent["player_id"]);
+			Assert.Equal(player.Level, sent["level"]);
+		}
+	}
+}
