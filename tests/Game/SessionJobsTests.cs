@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Brineria.Game;
+using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows.AgeVerify;
 using Brineria.MVCS;
 using UnityEngine;
@@ -23,6 +26,32 @@ namespace Brineria.Tests.Game
 			public static void Forget()
 			{
 				ageVerifyUI = null;
+			}
+		}
+
+		/// <summary>
+		/// The device's notification scheduler, keeping what the game registers on it.
+		/// </summary>
+		private class Device : ILocalNotificationService
+		{
+			public readonly List<LocalNotificationVO> scheduled = new List<LocalNotificationVO>();
+
+			public int CancellAllNotifications()
+			{
+				int count = scheduled.Count;
+				scheduled.Clear();
+				return count;
+			}
+
+			public int RegisterLocalNotification(LocalNotificationVO notification)
+			{
+				scheduled.Add(notification);
+				return 1;
+			}
+
+			public int GetLocalNotifications(IList<ReceivedLocalNotificationVO> notifications)
+			{
+				return 0;
 			}
 		}
 
@@ -87,6 +116,28 @@ namespace Brineria.Tests.Game
 			// The gate closes through its hiding animation.
 			EngineLoop.RunFrames(30);
 			Assert.False(window.Visible);
+		}
+
+		[Fact]
+		public void PausingSchedulesTheReturnRemindersForAnAdultOnly()
+		{
+			var player = TestGame.Load();
+			var device = new Device();
+			var controller = Context.app.GetObject<LocalNotificationsController>();
+			typeof(LocalNotificationsController).GetField("service", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, device);
+
+			Runtime.Main.NotifyPause(true);
+			Assert.Empty(device.scheduled);
+			Runtime.Main.NotifyPause(false);
+
+			player.Profile.birthDay = (DateTime.Now.Year - 30).ToString();
+			Runtime.Main.NotifyPause(true);
+
+			var actions = device.scheduled.ConvertAll(n => (string)n.extra["action"]);
+			Assert.Contains("PUSH_MESSAGE_RETURN_24_HOURS", actions);
+			Assert.Contains("PUSH_MESSAGE_RETURN_7_DAYS", actions);
+			// Night-time reminders are moved to the next morning (to 9 o'clock, within a rounding).
+			Assert.All(device.scheduled, n => Assert.InRange(n.fireData.TimeOfDay.TotalHours, 8.99, 22));
 		}
 	}
 }
