@@ -4,7 +4,6 @@ using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
-using Brineria.UI;
 using BRARIMEX.ServiceLocation;
 using Cytera.ELVOFENAnalytics;
 using Cytera.ELVOFENAnalytics.Framework;
@@ -116,13 +115,15 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(0, service.ResizeStorage(player.Inventory.GetStorage(GameEntity.Item(10001)).type));
 			Assert.Empty(network.sent);
-			SessionEvent.END.Emit();
+			// Going to the background ends the session, which sends the queued events.
+			Runtime.Main.NotifyPause(true);
 
 			var sent = Assert.Single(network.sent, data => data.TryGetValue("context", out var context) && "storage".Equals(context));
 			Assert.Equal("game_action", sent["event"]);
 			Assert.Equal("upgrade", sent["action"]);
 			Assert.Equal(player.OfflineID, sent["player_id"]);
 			Assert.Equal(player.Level, sent["level"]);
+			Runtime.Main.NotifyPause(false);
 		}
 	}
 }
