@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Brineria.Game;
+using Brineria.Game.Controllers;
+using Brineria.Game.UI.uGUI.Windows.AgeVerify;
+using Brineria.MVCS;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class SessionJobsTests : IDisposable
+	{
+		public void Dispose()
+		{
+			TestGame.Unload();
+			CachedWindows.Forget();
+		}
+
+		private class CachedWindows : WindowService
+		{
+			public static void Forget()
+			{
+				ageVerifyUI = null;
+			}
+		}
+
+		/// <summary>
+		/// The device's notification scheduler, keeping what the game registers on it.
+		/// </summary>
+		private class Device : ILocalNotificationService
+		{
+			public readonly List<LocalNotificationVO> scheduled = new List<LocalNotificationVO>();
+
+			public int CancellAllNotifications()
+			{
+				int count = scheduled.Count;
+				scheduled.Clear();
+				return count;
+			}
+
+			public int RegisterLocalNotification(LocalNotificationVO notification)
+			{
+				scheduled.Add(notification);
+				return 1;
+			}
+
+			public int GetLocalNotifications(IList<ReceivedLocalNotificationVO> notifications)
+			{
+				return 0;
+			}
+		}
+
+		private static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform);
+			foreach (var type in components)
+				child.AddComponent(type);
+			return child;
+		}
+
+		/// <summary>
+		/// The age gate as its prefab holds it: texts and a keypad of twelve keys, kept over the
+		/// city scene's load and hidden after its Start.
+		/// </summary>
+		private static AgeVerifyUI ArrangeAgeGate()
+		{
+			var root = new GameObject("age-verify", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			foreach (var name in new[] { "title-text", "license-text", "value-text" })
+				Child(root, name, typeof(Text));
+			var keys = Child(root, "keys");
+			for (int i = 0; i < 12; i++)
+				Child(Child(keys, "key" + i, typeof(Button), typeof(AgeVerifyKeyView)), "value", typeof(Text));
+			var window = root.AddComponent<AgeVerifyUI>();
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
+		private static void Press(AgeVerifyUI window, string keys)
+		{
+			foreach (var key in keys)
+			{
+				var view = Array.Find(window.GetComponentsInChildren<AgeVerifyKeyView>(true), v => v.Data == (AgeVerifyKey)key);
+				ExecuteEvents.Execute(view.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			}
+			EngineLoop.RunFrame();
+		}
+
+		[Fact]
+		public void AgeGateRefusesAnAgeUnderTheLimitAndPassesAnAllowedOne()
+		{
+			var player = TestGame.Load();
+			var window = ArrangeAgeGate();
+			int verified = 0;
+			Context.Game.Tie(DateOfBirthEvent.VERIFY_SUCCESS, () => verified++);
+
+			DateOfBirthEvent.INITIALIZE.Emit();
+			EngineLoop.RunFrame();
+			Assert.True(window.Visible);
+
+			Press(window, "12O");
+			Assert.True(window.Visible);
+			Assert.Equal(0, verified);
+			Assert.Null(player.Profile.birthDay);
+
+			Press(window, "XX30O");
+			Assert.Equal(1, verified);
+			Assert.Equal(30, player.Profile.Years);
+			// The gate closes through its hiding animation.
+			EngineLoop.RunFrames(30);
+			Assert.False(window.Visible);
+		}
+
+		[Fact]
+		public void PausingSchedulesTheReturnRemindersForAnAdultOnly()
+		{
+			var player = TestGame.Load();
+			var device = new Device();
+			var controller = Context.app.GetObject<LocalNotificationsController>();
+			typeof(LocalNotificationsController).GetField("service", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, device);
+
+			Runtime.Main.NotifyPause(true);
+			Assert.Empty(device.scheduled);
+			Runtime.Main.NotifyPause(false);
+
+			player.Profile.birthDay = (DateTime.Now.Year - 30).ToString();
+			Runtime.Main.NotifyPause(true);
+
+			var actions = device.scheduled.ConvertAll(n => (string)n.extra["action"]);
+			Assert.Contains("PUSH_MESSAGE_RETURN_24_HOURS", actions);
+			Assert.Contains("PUSH_MESSAGE_RETURN_7_DAYS", actions);
+			// Night-time reminders are moved to the next morning (to 9 o'clock, within a rounding).
+			Assert.All(device.scheduled, n => Assert.InRange(n.fireData.TimeOfDay.TotalHours, 8.99, 22));
+		}
+	}
+}

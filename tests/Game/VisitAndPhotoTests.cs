@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using Brineria.Game;
+using Brineria.Game.Config;
+using Brineria.Game.Network;
+using Brineria.Game.UI.uGUI;
+using Brineria.IO;
+using BRARIMEX.ServiceLocation;
+using CityBuilder.Managers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class VisitAndPhotoTests : IDisposable
+	{
+		public void Dispose()
+		{
+			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
+			TestGame.Unload();
+		}
+
+		[Fact]
+		public void VisitedPlayersCityComesFromTheLocalFileServerAndGoingHomeBringsBackOurs()
+		{
+			var player = EditCityTests.LoadCity();
+			var game = GameService.Active;
+			var server = GameFileServer.Active = new GameFileServer();
+			server.Init(ConfigFile<NetworkConfig>.SafeLoad().localServer.GetHostDirectory());
+			game.Server = server;
+			var ours = EditCityTests.PlaceSawmill(player).PlayerBuildingEntity;
+			var other = game.SaveService.CreateDefaultPlayerSave(player.ID + 7);
+			Assert.True(other.player.City.AddBuilding(new PlayerBuilding(ours.BuildingID) { PivotPoint = ours.PivotPoint, Rotation = ours.Rotation }));
+			server.WritePlayerByID(other.player.ID, GameSaveService.TextToBytes(game.SaveService.PlayerSaveToXml(other)));
+
+			Assert.True(game.GoToPlayerCity(other.player.ID));
+			RunFrames(10);
+
+			var visited = game.View.VisitView.Player;
+			Assert.Equal(GameViewMode.Visit, game.View.ViewMode);
+			Assert.Equal(other.player.ID, visited.ID);
+			Assert.Same(player, GameService.ActivePlayer);
+			var shown = Assert.Single(Services.Get<IBuildingManager>().PlacedBuildings);
+			Assert.True(visited.City.Entity.ContainsBuilding(shown.PlayerBuildingEntity));
+
+			game.GoToMainCity();
+			RunFrames(10);
+
+			Assert.Equal(GameViewMode.Main, game.View.ViewMode);
+			Assert.Null(game.View.VisitView.Player);
+			shown = Assert.Single(Services.Get<IBuildingManager>().PlacedBuildings);
+			Assert.True(player.City.Entity.ContainsBuilding(shown.PlayerBuildingEntity));
+		}
+
+		[Fact]
+		public void VisitOfAPlayerWithOurOwnIdIsRefused()
+		{
+			var player = EditCityTests.LoadCity();
+			var game = GameService.Active;
+			var copy = game.CreatePlayer(GameSaveService.XmlToPlayerSave(game.SaveService.PlayerSaveToXml(game.SaveService.CreatePlayerSaveWithContents(player))));
+			Assert.NotSame(player, copy);
+
+			Assert.False(game.GoToPlayerCity(copy));
+
+			Assert.Equal(GameViewMode.Main, game.View.ViewMode);
+			Assert.Null(game.View.VisitView.Player);
+		}
+
+		[Fact]
+		public void PhotoModeSwitchesTheLensAndBackRestoresTheCity()
+		{
+			EditCityTests.LoadCity();
+			// The city scene's camera and sound manager.
+			var scene = new GameObject("Main Camera");
+			var camera = scene.AddComponent<Camera>();
+			scene.AddComponent<CameraControl>();
+			scene.AddComponent<SoundManager>();
+			AmplifyService.Initialize();
+			var layout = ArrangePhotoLayout();
+			EngineLoop.RunFrame();
+
+			layout.ActivatePhotoMode(true);
+			Assert.True(GameService.Active.View.PhotoView.Active);
+			Assert.True(GameTickets.NotVisibleHUD.HasActive());
+
+			layout._.Orthographic.Toggle.isOn = true;
+			RunFrames(60);
+			Assert.True(camera.orthographic);
+			Assert.Equal(40f, camera.orthographicSize);
+
+			Click(layout._.Capture.GameObject);
+			RunFrames(3);
+			var shot = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "Screenshot_*.png"));
+			Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(shot)[..4]);
+
+			Click(layout._.Back.GameObject);
+			RunFrames(60);
+			Assert.False(GameService.Active.View.PhotoView.Active);
+			Assert.False(camera.orthographic);
+			Assert.False(GameTickets.NotVisibleHUD.HasActive());
+		}
+
+		static void RunFrames(int count)
+		{
+			for (int i = 0; i < count; i++) EngineLoop.RunFrame();
+		}
+
+		static void Click(GameObject target)
+		{
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform);
+			return child;
+		}
+
+		/// <summary>
+		/// The HUD's photo layout with the children its links ask for.
+		/// </summary>
+		static uGUIPhotoModeLayout ArrangePhotoLayout()
+		{
+			var root = new GameObject("PHOTO_LAYOUT", typeof(RectTransform));
+			var view = Child(root, "VIEW_CONTROL");
+			var lenses = view.AddComponent<ToggleGroup>();
+			var filters = Child(root, "FILTER_CONTROL").AddComponent<ToggleGroup>();
+			foreach (var name in new[] { "NORMAL", "FISHEYE", "ORTHOGRAPHIC", "FILTER_TOGGLE", "BACK", "CAPTURE" })
+			{
+				var button = Child(name.EndsWith("TOGGLE") ? filters.gameObject : name == "BACK" || name == "CAPTURE" ? root : view, name);
+				Child(button, "label").AddComponent<Text>();
+				if (name == "BACK" || name == "CAPTURE") continue;
+				var toggle = Child(button, "TOGGLE").AddComponent<Toggle>();
+				toggle.group = name.EndsWith("TOGGLE") ? filters : lenses;
+			}
+			return root.AddComponent<uGUIPhotoModeLayout>();
+		}
+	}
+}
