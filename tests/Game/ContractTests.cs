@@ -37,17 +37,7 @@ namespace Brineria.Tests.Game
 
 		public void Dispose()
 		{
-			Unload();
-		}
-
-		/// <summary>
-		/// The scene objects' services are unbound with them, so a later test's scene binds its own.
-		/// </summary>
-		internal static void Unload()
-		{
 			TestGame.Unload();
-			Services.Unbind<BuildingDisplayer>();
-			Services.Unbind<SceneRoadBuilder>();
 		}
 
 		[Fact]
@@ -150,6 +140,8 @@ namespace Brineria.Tests.Game
 				for (var i = 0; i < 10 && !loaded; i++)
 					EngineLoop.RunFrame();
 				Assert.True(loaded);
+				// Services keep the first binding of a type; an earlier test's displayer is set aside.
+				Services.Unbind<BuildingDisplayer>();
 				AddSceneObjects();
 				for (var i = 0; i < 200; i++)
 					EngineLoop.RunFrame();
@@ -184,13 +176,19 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The workshop placed and given to the city open, as a finished construction.
+		/// The workshop placed and given to the city open, as a finished construction, with the
+		/// control a building's view carries on its root (its prefab is not here).
 		/// </summary>
 		static PlayerBuilding PlaceWorkshop(Player player)
 		{
 			var workshop = GameData.Buildings.GetByID(21001);
 			var tool = BuildingPlacementTool.Mono;
-			var building = tool.PlaceBuilding(workshop.ID, tool.FindSpotForBuilding(workshop, Vector3.zero).buildingSpot).PlayerBuildingEntity;
+			var placed = tool.PlaceBuilding(workshop.ID, tool.FindSpotForBuilding(workshop, Vector3.zero).buildingSpot);
+			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
+			control.ViewMode = GameViewMode.Main;
+			control.Init(placed.PlacingWrapper);
+			placed.BuildingIconManager = control;
+			var building = placed.PlayerBuildingEntity;
 			Assert.Equal(0, player.City.Build(building));
 			player.City.OpenBaseConstruction(building);
 			return building;

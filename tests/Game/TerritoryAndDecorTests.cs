@@ -18,7 +18,7 @@ namespace Brineria.Tests.Game
 
 		public void Dispose()
 		{
-			ContractTests.Unload();
+			TestGame.Unload();
 		}
 
 		static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -89,10 +89,6 @@ namespace CityBuilder.Buildings.Wrappers
 			constructionProcessor = new ConstructionProcessor(root, placingBuilding);
 
 			placingBuilding.PropertyChanged += OnPlacingPropertyChanged;
-
-			placingBuilding.BuildingIconManager = root.AddComponent<Brineria.Game.UI.UIBuildingControl>();
-			placingBuilding.BuildingIconManager.ViewMode = GameViewMode.Main;
-			placingBuilding.BuildingIconManager.Init(this);
 		}
 
 		public GameObject RootGameObject
