@@ -1,6 +1,10 @@
 using System;
 using Brineria.Game;
+using Brineria.Game.Commands;
 using Brineria.Game.UI;
+using Brineria.MVCS;
+using BRARIMEX.ServiceLocation;
+using CityBuilder.Building.Editing;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.UI;
 using Project.Game.Configuration;
@@ -34,6 +38,8 @@ namespace Brineria.Tests.Game
 		public void BuyingALockedTerritoryInItsWindowPaysItsPriceAndOpensIt()
 		{
 			var player = ContractTests.LoadCity();
+			// The expand window is not offered during the primary tutorial; this player is past it.
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
 			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
 			Assert.False(player.City.IsTerritoryUnlocked(Territory));
 			var money = player.Money;
@@ -47,20 +53,17 @@ namespace Brineria.Tests.Game
 			Child(buy, "icon", typeof(Image));
 			Child(root, "x-button");
 			root.AddComponent<LockedTerritoryWindow>();
+			// The city scene's building editor; an earlier test's is set aside.
+			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
+			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
 			EngineLoop.RunFrame();
 
-			// What ShowTerritoryExpandCommand gives the window for a territory with no unmet condition.
-			var window = WindowService.LockedTerritoryWindow;
-			window.data = new TrritoryLockedViewData
-			{
-				hasButton = true,
-				territory = territory,
-				cost = new GameEntityCount(GameEntity.Money, territory.moneyPrice)
-			};
-			window.Focus();
+			Context.Game.Emit(new ShowExpandTerritoryEvent { territory = territory });
 			for (var i = 0; i < 30; i++)
 				EngineLoop.RunFrame();
-			Assert.True(window.Visible);
+			var window = WindowService.LockedTerritoryWindow;
+			Assert.Same(territory, window.data.territory);
+			Assert.Equal(new GameEntityCount(GameEntity.Money, 50), window.data.cost);
 
 			ExecuteEvents.Execute(buy, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 			for (var i = 0; i < 30; i++)
