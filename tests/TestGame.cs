@@ -6,6 +6,8 @@ using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.Tests.Game;
+using CityBuilder.Managers;
+using CityBuilder.Buildings.Data;
 using Project.Game.Configuration;
 using UnityEngine;
 
@@ -42,6 +44,25 @@ namespace Brineria.Tests
 			var game = GameService.Active;
 			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
 			return GameService.ActivePlayer;
+		}
+
+		/// <summary>
+		/// The city scene's grid, building and road managers, the cell size set before their Awake.
+		/// </summary>
+		internal static GameObject ArrangeGrid()
+		{
+			var grid = new GameObject("Grid");
+			grid.SetActive(false);
+			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
+			grid.AddComponent<GridCellManager>();
+			grid.AddComponent<GridOperations>();
+			grid.AddComponent<BuildingManager>();
+			grid.AddComponent<BuildingDisplayer>();
+			grid.AddComponent<BuildingPlacementTool>();
+			grid.AddComponent<SceneRoadBuilder>();
+			grid.AddComponent<RoadConnectionService>();
+			grid.SetActive(true);
+			return grid;
 		}
 
 		internal static void Unload()

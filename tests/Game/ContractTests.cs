@@ -163,16 +163,7 @@ namespace Brineria.Tests.Game
 			city.AddComponent<SunComponent>();
 			city.AddComponent<NpcManager>();
 			city.AddComponent<SoundManager>();
-			var grid = new GameObject("Grid");
-			grid.SetActive(false);
-			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
-			grid.AddComponent<GridCellManager>();
-			grid.AddComponent<GridOperations>();
-			grid.AddComponent<BuildingManager>();
-			grid.AddComponent<BuildingPlacementTool>();
-			grid.AddComponent<BuildingDisplayer>();
-			grid.AddComponent<SceneRoadBuilder>();
-			grid.SetActive(true);
+			TestGame.ArrangeGrid();
 		}
 
 		/// <summary>

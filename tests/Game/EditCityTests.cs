@@ -138,17 +138,7 @@ namespace Brineria.Tests.Game
 
 		internal static void ArrangeCityScene(Scene scene, LoadSceneMode mode)
 		{
-			var grid = new GameObject("Grid");
-			grid.SetActive(false);
-			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
-			grid.AddComponent<GridCellManager>();
-			grid.AddComponent<GridOperations>();
-			grid.AddComponent<BuildingManager>();
-			grid.AddComponent<BuildingDisplayer>();
-			grid.AddComponent<BuildingPlacementTool>();
-			grid.AddComponent<SceneRoadBuilder>();
-			grid.AddComponent<RoadConnectionService>();
-			grid.SetActive(true);
+			TestGame.ArrangeGrid();
 		}
 	}
 }

@@ -32,15 +32,7 @@ namespace Brineria.Tests.Game
 		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
 		{
 			TestGame.Load((ContentConfigID.Storages, StorageConfig));
-			// The city scene holds these managers, the grid with its cell size set before Awake.
-			var grid = new GameObject("Grid");
-			grid.SetActive(false);
-			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
-			grid.AddComponent<GridCellManager>();
-			grid.AddComponent<GridOperations>();
-			grid.AddComponent<BuildingManager>();
-			grid.AddComponent<BuildingPlacementTool>();
-			grid.SetActive(true);
+			TestGame.ArrangeGrid();
 			EngineLoop.RunFrame();
 			var manager = Services.Get<IBuildingManager>();
 

@@ -79,16 +79,7 @@ namespace Brineria.Tests.Game
 		/// </summary>
 		static PlayerBuilding PlacePetHouse()
 		{
-			var grid = new GameObject("Grid");
-			grid.SetActive(false);
-			grid.AddComponent<GridManager>().cellSize = GridManager.CellSize;
-			grid.AddComponent<GridCellManager>();
-			grid.AddComponent<GridOperations>();
-			grid.AddComponent<BuildingManager>();
-			grid.AddComponent<BuildingPlacementTool>();
-			grid.AddComponent<SceneRoadBuilder>();
-			grid.AddComponent<SoundManager>();
-			grid.SetActive(true);
+			TestGame.ArrangeGrid().AddComponent<SoundManager>();
 			EngineLoop.RunFrame();
 			var tool = BuildingPlacementTool.Mono;
 			var spot = tool.FindSpotForBuilding(GameData.Buildings.GetByID(23000), Vector3.zero).buildingSpot;
