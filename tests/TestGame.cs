@@ -65,6 +65,18 @@ namespace Brineria.Tests
 			return grid;
 		}
 
+		/// <summary>
+		/// A child under the name a window's links ask for, as its prefab holds it.
+		/// </summary>
+		internal static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform);
+			foreach (var type in components)
+				child.AddComponent(type);
+			return child;
+		}
+
 		internal static void Unload()
 		{
 			Domain.Kill();

@@ -20,6 +20,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -115,15 +116,6 @@ namespace Brineria.Tests.Game
 					return true;
 			}
 			return false;
-		}
-
-		private static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform);
-			foreach (var type in components)
-				child.AddComponent(type);
-			return child;
 		}
 
 		/// <summary>

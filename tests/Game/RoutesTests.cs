@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -65,15 +66,6 @@ namespace Brineria.Tests.Game
 			public void FlushQueue()
 			{
 			}
-		}
-
-		private static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform);
-			foreach (var type in components)
-				child.AddComponent(type);
-			return child;
 		}
 
 		[Fact]

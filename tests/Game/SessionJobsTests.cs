@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -53,15 +54,6 @@ namespace Brineria.Tests.Game
 			{
 				return 0;
 			}
-		}
-
-		private static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform);
-			foreach (var type in components)
-				child.AddComponent(type);
-			return child;
 		}
 
 		/// <summary>

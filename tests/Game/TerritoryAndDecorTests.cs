@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -23,15 +24,6 @@ namespace Brineria.Tests.Game
 		public void Dispose()
 		{
 			TestGame.Unload();
-		}
-
-		static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform);
-			foreach (var type in components)
-				child.AddComponent(type);
-			return child;
 		}
 
 		[Fact]

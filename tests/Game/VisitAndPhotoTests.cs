@@ -12,6 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -112,13 +113,6 @@ namespace Brineria.Tests.Game
 		static void Click(GameObject target)
 		{
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform);
-			return child;
 		}
 
 		/// <summary>

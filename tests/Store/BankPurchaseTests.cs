@@ -18,6 +18,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 using Assert = Xunit.Assert;
 
 namespace Brineria.Tests.Store
@@ -74,15 +75,6 @@ namespace Brineria.Tests.Store
 				infoDialog = null;
 				inGameLoading = null;
 			}
-		}
-
-		private static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform);
-			foreach (var type in components)
-				child.AddComponent(type);
-			return child;
 		}
 
 		/// <summary>
