@@ -10,6 +10,8 @@ using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
 using Project.Game.Configuration;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 
 namespace Brineria.Tests
 {
@@ -44,6 +46,28 @@ namespace Brineria.Tests
 			var game = GameService.Active;
 			game.LoadGame(game.SaveService.CreateNewGameSave(), true);
 			return GameService.ActivePlayer;
+		}
+
+		/// <summary>
+		/// Load, then the frames until the city view has loaded its scene, which replaces the one
+		/// holding the objects above; the objects a test adds after it stay. True once it has loaded.
+		/// </summary>
+		internal static bool LoadCity(out Player player, params (ContentConfigID id, string xml)[] configs)
+		{
+			var loaded = false;
+			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
+			SceneManager.sceneLoaded += onLoaded;
+			try
+			{
+				player = Load(configs);
+				for (int i = 0; i < 10 && !loaded; i++)
+					EngineLoop.RunFrame();
+				return loaded;
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= onLoaded;
+			}
 		}
 
 		/// <summary>

@@ -4,8 +4,6 @@ using Brineria.Game.Trades;
 using BRARIMEX.Collections;
 using Project.Game.Configuration;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -24,13 +22,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void LuckyAmuletDiscountAddsTheAmuletDropBuffToContractRewardsUntilItExpires()
 		{
-			bool cityLoaded = false;
-			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => cityLoaded = true;
-			SceneManager.sceneLoaded += onLoaded;
-			var player = TestGame.Load((ContentConfigID.Discounts, LuckyAmuletDiscount));
-			for (int frame = 0; frame < 10 && !cityLoaded; frame++)
-				EngineLoop.RunFrame();
-			SceneManager.sceneLoaded -= onLoaded;
+			TestGame.LoadCity(out var player, (ContentConfigID.Discounts, LuckyAmuletDiscount));
 			// The loaded city scene holds the discounts manager; the city view initializes it once it registers.
 			new GameObject("Discounts").AddComponent<DiscountsManager>();
 			DiscountsManager.Mono.Initialize();

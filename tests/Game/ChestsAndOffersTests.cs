@@ -16,8 +16,6 @@ using Project.Game.UI.uGUI.Windows;
 using Project.Game.UI.uGUI.Windows.HUD.Events;
 using Project.Game.UI.uGUI.Windows.RewardSplash;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -98,13 +96,7 @@ namespace Brineria.Tests.Game
 		/// </summary>
 		private static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
-			bool loaded = false;
-			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
-			SceneManager.sceneLoaded += onLoaded;
-			var player = TestGame.Load(configs);
-			for (int i = 0; i < 10 && !loaded; i++)
-				EngineLoop.RunFrame();
-			SceneManager.sceneLoaded -= onLoaded;
+			TestGame.LoadCity(out var player, configs);
 			return player;
 		}
 

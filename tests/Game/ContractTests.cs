@@ -11,8 +11,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -131,26 +129,13 @@ namespace Brineria.Tests.Game
 		/// </summary>
 		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
-			var loaded = false;
-			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
-			SceneManager.sceneLoaded += onLoaded;
-			try
-			{
-				var player = TestGame.Load(configs);
-				for (var i = 0; i < 10 && !loaded; i++)
-					EngineLoop.RunFrame();
-				Assert.True(loaded);
-				// Services keep the first binding of a type; an earlier test's displayer is set aside.
-				Services.Unbind<BuildingDisplayer>();
-				AddSceneObjects();
-				for (var i = 0; i < 200; i++)
-					EngineLoop.RunFrame();
-				return player;
-			}
-			finally
-			{
-				SceneManager.sceneLoaded -= onLoaded;
-			}
+			Assert.True(TestGame.LoadCity(out var player, configs));
+			// Services keep the first binding of a type; an earlier test's displayer is set aside.
+			Services.Unbind<BuildingDisplayer>();
+			AddSceneObjects();
+			for (var i = 0; i < 200; i++)
+				EngineLoop.RunFrame();
+			return player;
 		}
 
 		static void AddSceneObjects()

@@ -124,14 +124,8 @@ namespace Brineria.Tests.Game
 		/// </summary>
 		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
-			var loaded = false;
-			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
 			SceneManager.sceneLoaded += ArrangeCityScene;
-			SceneManager.sceneLoaded += onLoaded;
-			var player = TestGame.Load(configs);
-			for (int i = 0; i < 100 && !loaded; i++) EngineLoop.RunFrame();
-			SceneManager.sceneLoaded -= onLoaded;
-			Assert.True(loaded);
+			Assert.True(TestGame.LoadCity(out var player, configs));
 			EngineLoop.RunFrame();
 			return player;
 		}
