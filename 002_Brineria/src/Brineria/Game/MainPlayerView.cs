@@ -597,6 +597,7 @@ namespace Brineria.Game
 
         void DebugStartAutomationRunnder()
         {
+            DebugStartAutomation();
         }
 
         [System.Diagnostics.Conditional("UNITY_EDITOR"), System.Diagnostics.Conditional("DEBUG")]

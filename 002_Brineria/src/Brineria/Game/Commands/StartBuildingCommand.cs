@@ -233,9 +233,9 @@ namespace Brineria.Game.Commands
 
 		void ResourceChceckSuccess(BuildingEntity relatedBulding)
 		{
-			// Any coin price above zero selects Money as the payment type, otherwise Coins.
-			bool cashBuilding = BuildingCalc.GetPrice(relatedBulding, GameService.ActivePlayer, CurrencyType.Coins) > 0;
-			var paynemtType = cashBuilding ? CurrencyType.Money : CurrencyType.Coins;
+			// Any coin price above zero selects Coins as the payment type, otherwise Money.
+			bool coinsBuilding = BuildingCalc.GetPrice(relatedBulding, GameService.ActivePlayer, CurrencyType.Coins) > 0;
+			var paynemtType = coinsBuilding ? CurrencyType.Coins : CurrencyType.Money;
 
 			// Reserve resources
 			var placeResult = Tools.BuildPreview(paynemtType);
