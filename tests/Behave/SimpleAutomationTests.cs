@@ -1,4 +1,14 @@
+using System;
+using System.Reflection;
 using Behave.Runtime;
+using Brineria.Game;
+using Brineria.Tests.Game;
+using BRARIMEX.Serialization;
+using Newtonsoft.Json;
+using UnityEngine.SceneManagement;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.Jobs;
+using Brineria.Game.Trades;
 using Brineria.Game.BehaveAutomation;
 using Brineria.Game.UI.uGUI.Windows.ResourcesWindow;
 using UnityEngine;
@@ -8,8 +18,44 @@ using Assert = Xunit.Assert;
 namespace Brineria.Tests.Behave
 {
 	[Collection("Engine")]
-	public class SimpleAutomationTests
+	public class SimpleAutomationTests : IDisposable
 	{
+		static readonly FieldInfo StartupConfig = typeof(GameStartup).GetField("config", BindingFlags.NonPublic | BindingFlags.Static);
+
+		public void Dispose()
+		{
+			SimpleBehaveAutomation.Mono.SetActive(false);
+			ChestsAndOffersTests.SceneOffers.Forget();
+			ChestsAndOffersTests.SceneDiscounts.Forget();
+			StartupConfig.SetValue(null, null);
+			TestGame.Unload();
+		}
+
+		[Fact]
+		public void BotStartsAfterTheCityViewLoadsWhenTheStartupConfigSaysAutoStart()
+		{
+			StartupConfig.SetValue(null, new StartupConfig(JsonConvert.DeserializeObject<LazyPack>(
+				"{ \"save\": { \"action\": \"None\" }, \"game\": { \"noIntro\": true }, \"automation\": { \"autoStart\": true } }", PackJson.Default)));
+
+			ChestsAndOffersTests.SceneOffers.Forget();
+			ChestsAndOffersTests.SceneDiscounts.Forget();
+			SceneManager.sceneLoaded += ArrangeCityManagers;
+			ContractTests.LoadCity();
+			SceneManager.sceneLoaded -= ArrangeCityManagers;
+
+			Assert.True(SimpleBehaveAutomation.Mono.AutomationActive);
+		}
+
+		static void ArrangeCityManagers(Scene scene, LoadSceneMode mode)
+		{
+			var managers = new GameObject("Managers");
+			managers.AddComponent<NpcCityManager>();
+			managers.AddComponent<DecorManager>();
+			managers.AddComponent<TradersManager>();
+			managers.AddComponent<OffersManager>();
+			managers.AddComponent<DiscountsManager>();
+		}
+
 		[Fact]
 		public void SimpleTreeSucceedsOnceTheBotResolvesAShownNotEnoughResourcesWindow()
 		{

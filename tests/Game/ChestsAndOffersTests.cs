@@ -69,7 +69,7 @@ namespace Brineria.Tests.Game
 			}
 		}
 
-		private class SceneOffers : OffersManager
+		internal class SceneOffers : OffersManager
 		{
 			public static void Forget()
 			{
@@ -79,7 +79,7 @@ namespace Brineria.Tests.Game
 			}
 		}
 
-		private class SceneDiscounts : DiscountsManager
+		internal class SceneDiscounts : DiscountsManager
 		{
 			public static void Forget()
 			{

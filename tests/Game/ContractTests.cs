@@ -142,6 +142,7 @@ namespace Brineria.Tests.Game
 		{
 			var city = new GameObject("City-3");
 			city.AddComponent<Camera>();
+			city.AddComponent<UnboundsCamera>();
 			city.AddComponent<CameraControl>();
 			city.AddComponent<ChallengeManager>();
 			city.AddComponent<TradeManager>();

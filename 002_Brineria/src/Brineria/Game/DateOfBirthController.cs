@@ -53,6 +53,8 @@ namespace Brineria.Game {
       profile.birthDay = dateOfBirth;
 
       OnVerifyComplete();
+
+      DateOfBirthEvent.SUBMITTED.Emit();
     }
 
     public bool CanUseDateOfBirth(string dateOfBirth) {

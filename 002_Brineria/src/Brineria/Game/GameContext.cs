@@ -142,6 +142,7 @@ namespace Brineria.Game
 			this.Injection<SessionStatsController>();
 			this.Injection<AppMessageController>();
 			this.Injection<LocalNotificationsController>();
+			this.Injection<global::Project.Game.Controllers.SettingsController>();
 			this.Injection<HardwareInputContoller>();
 			this.Injection<ABTestingController>();
 			this.Injection<GameSfxService>();

@@ -16,7 +16,7 @@ namespace Brineria.MVCS
 		}
 
 		/// <summary>
-		/// Order matters: the context is assigned first, then Inject, then InjectEvents, and
+		/// Order matters: the context is assigned first, then Inject, InjectEvents and Extend, and
 		/// AfterPropertiesSet runs last, so each step can rely on the ones before it.
 		/// </summary>
 		public void ApplyInjections(object instance)
@@ -27,6 +27,7 @@ namespace Brineria.MVCS
 				var requireInjection            = instance as IEventInjection;
 				var requireApplicationContext   = instance as IApplicationContextAware;
 				var initializableService        = instance as IInitializingService;
+				var extension                   = instance as IExtension;
 
 				if (requireApplicationContext != null)
 				{
@@ -43,6 +44,11 @@ namespace Brineria.MVCS
 					requireInjection.InjectEvents(context);
 				}
 				
+				if (extension != null)
+				{
+					extension.Extend(context);
+				}
+				
 				if (initializableService != null)
 				{
 					initializableService.AfterPropertiesSet(context);
@@ -56,6 +62,7 @@ namespace Brineria.MVCS
 				if (injectable != null) break;
 				if (requireInjection != null) break;
 				if (initializableService != null) break;
+				if (extension != null) break;
 #endregion
 				
 				var provider = instance as IProvider;

@@ -8,7 +8,7 @@ using BRARIMEX.ServiceLocation;
 using UnityEngine;
 
 namespace Brineria.Game.Controllers {
-  public class AnalyticsController : IInjectable, IEventInjection, IInitializingService {
+  public class AnalyticsController : IInjectable, IEventInjection, IInitializingService, IService {
     const int CURRENCY_TYPE = 255;
     const int COINS_ID = 1002;
     const int MONEY_ID = 1001;
