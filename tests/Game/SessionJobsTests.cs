@@ -5,9 +5,14 @@ using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows.AgeVerify;
 using Brineria.MVCS;
+using Brineria.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Brineria.Game.Events;
+using Brineria.Game.Trades;
+using SwrveUnity;
+using SwrveUnity.ResourceManager;
 using Xunit;
 using static Brineria.Tests.TestGame;
 
@@ -20,6 +25,7 @@ namespace Brineria.Tests.Game
 		{
 			TestGame.Unload();
 			CachedWindows.Forget();
+			ChestsAndOffersTests.SceneOffers.Forget();
 		}
 
 		private class CachedWindows : WindowService
@@ -105,9 +111,37 @@ namespace Brineria.Tests.Game
 			Press(window, "XX30O");
 			Assert.Equal(1, verified);
 			Assert.Equal(30, player.Profile.Years);
-			// The gate closes through its hiding animation.
+			// The gate closes through its hiding animation; the notifications offer is queued after it.
 			EngineLoop.RunFrames(30);
 			Assert.False(window.Visible);
+			var offered = false;
+			foreach (var entry in WindowSystem.Mono.Queue)
+				offered |= entry.Priority == -10000;
+			Assert.True(offered);
+		}
+
+		/// <summary>
+		/// The Swrve SDK hands the user's resources to the game through its updated callback.
+		/// </summary>
+		[Fact]
+		public void SwrveResourcesReachTheABTests()
+		{
+			var player = TestGame.Load();
+			var sdk = GameObject.Find("[swrve]").GetComponent<SwrveComponent>().SDK;
+			ChestsAndOffersTests.SceneOffers.Forget();
+			new GameObject("Offers").AddComponent<OffersManager>();
+			EngineLoop.RunFrame();
+			int applied = 0;
+			Context.Game.Tie(ABTestingEvent.APPLY, pack => applied++);
+
+			sdk.ResourceManager.UserResources["offers"] = new SwrveResource(new Dictionary<string, string>
+			{
+				{ "uid", "offers-test" }, { "item_class", "test.offer.config" }, { "variation", "b" }, { "test", "1" }, { "message", "" },
+			});
+			sdk.ResourcesUpdatedCallback();
+
+			Assert.Equal(1, applied);
+			Assert.Contains(player.ABStats.Active, test => test.name == "offers-test" && !test.inControlGroup);
 		}
 
 		[Fact]
