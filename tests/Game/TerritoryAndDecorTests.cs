@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Brineria.Game.Config;
 using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.Game.UI;
@@ -67,6 +69,30 @@ namespace Brineria.Tests.Game
 
 			Assert.True(WindowTools.territory.UnlockTerritory(territory) < 0);
 			Assert.Equal(money - 50, player.Money);
+		}
+
+		/// <summary>
+		/// The debug window's city decor buttons; a world decor of the city (one of no building)
+		/// as DecorManager places it, two states: broken, then fixed.
+		/// </summary>
+		[Fact]
+		public void BreakingTheCityDecorsPutsThemInTheirFirstStateAndFixingInTheirLast()
+		{
+			Load();
+			var entity = new DecorEntity { set = "city", states = new List<DecorStateEntity>
+			{
+				new DecorStateEntity { index = 0, views = new List<string> { "broken" } },
+				new DecorStateEntity { index = 1, views = new List<string> { "fixed" } },
+				new DecorStateEntity { index = 2, views = new List<string> { "fixed-flowers" } },
+			} };
+			var decor = Decor.Create(new GameObject("#WorldDecor#1"), new ModulePointEntity { type = ModulePointType.Decor, DecorEntity = entity, name = "fakeDecor#1" });
+			decor.SwitchState(1);
+
+			BuildingCheats.BreakCityDecors();
+			Assert.Equal(0, decor.CurrentStateIndex);
+
+			BuildingCheats.FixCityDecors();
+			Assert.Equal(2, decor.CurrentStateIndex);
 		}
 
 		[Fact]

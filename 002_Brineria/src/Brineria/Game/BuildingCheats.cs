@@ -110,17 +110,29 @@ namespace Brineria.Game
 
 		public static void SpawnAllPersistentDecorations()
 		{
-			Unsupported("SpawnAllPersistentDecorations");
+			foreach (var placing in Services.Get<IBuildingManager>().PlacedBuildings)
+			{
+				if (placing is IPlacingRoad || placing.PlacingWrapper == null || placing.PlacingWrapper.complexBuilding == null)
+					continue;
+				placing.PlacingWrapper.complexBuilding.FillPersistentDecorSlots(true);
+			}
+		}
+
+		static IEnumerable<Decor> CityDecors()
+		{
+			return RemoteComponents.FindObjectsOfType<Decor>().Where(decor => decor.Building == null && decor.States.Count >= 2);
 		}
 
 		public static void BreakCityDecors()
 		{
-			Unsupported("BreakCityDecors");
+			foreach (var decor in CityDecors())
+				decor.SwitchState(0, -1, true);
 		}
 
 		public static void FixCityDecors()
 		{
-			Unsupported("FixCityDecors");
+			foreach (var decor in CityDecors())
+				decor.SwitchState(decor.States.Count - 1, -1, true);
 		}
 
 		public static void ToggleCityDecors()
@@ -135,8 +147,22 @@ namespace Brineria.Game
 
 		public static GameObject HighlightCityDecors()
 		{
-			Unsupported("HighlightCityDecors");
-			return new GameObject("HighlightedDecors");
+			var highlighted = new GameObject("HighlightedDecors").AddComponent<HighlightedDecors>();
+			highlighted.decors = CityDecors().ToList();
+			foreach (var decor in highlighted.decors)
+				decor.Highlight(true, Color.yellow, true);
+			return highlighted.gameObject;
+		}
+
+		class HighlightedDecors : MonoBehaviour
+		{
+			public List<Decor> decors;
+
+			void OnDestroy()
+			{
+				foreach (var decor in decors)
+					decor.Highlight(false);
+			}
 		}
 
 		public static void LaunchAllContracts()
