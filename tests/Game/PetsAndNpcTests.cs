@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.Automation;
 using Brineria.MVCS;
 using BRARIMEX.Collections;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
@@ -22,6 +26,19 @@ namespace Brineria.Tests.Game
 		public void Dispose()
 		{
 			TestGame.Unload();
+			SceneNpcs.Forget();
+		}
+
+		/// <summary>
+		/// The NPC manager of an earlier test's scene is set aside for this test's scene to bind its own.
+		/// </summary>
+		private class SceneNpcs : NpcManager
+		{
+			public static void Forget()
+			{
+				Services.Unbind<NpcManager>();
+				mono = null;
+			}
 		}
 
 		[Fact]
@@ -71,6 +88,27 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(GameConstants.PET_FOOD));
 			Assert.Equal(23000, pet.GetBuilding(player).contractQueue.GetActiveContract().JobEntity.ID);
 			Assert.Same(pet, fed);
+		}
+
+		/// <summary>
+		/// A trader who lives elsewhere and visits City-3, as its professional.
+		/// </summary>
+		[Fact]
+		public void CaptureVisitorsFocusesATraderOnlyWhileItVisitsTheCity()
+		{
+			SceneNpcs.Forget();
+			var player = TestGame.Load((ContentConfigID.Collections, "<Collections><MC_CollItem id=\"30001\" type=\"1\" name=\"Trader\" tags=\"\" /></Collections>"),
+				(ContentConfigID.NpcEntities, "<Npcs><Creature id=\"1\" name=\"Trader\" outfitID=\"0\" characterType=\"2\" characterID=\"30001\" /></Npcs>"),
+				(ContentConfigID.Traders, "<Traders><Trader id=\"1\" prof_id=\"30001\"><Cities><City id=\"1\" city_id=\"1\" min_visit_time=\"60\" max_visit_time=\"60\" /></Cities></Trader></Traders>"));
+			player.Traders.ValidateIslandTraders();
+			// The city view's load hands the player to the scene's NPC manager.
+			NpcManager.Mono.Initialize(player);
+			var visit = player.Traders.GetTrader(GameData.Traders.First()).GetTraderLocation(player.City.ID);
+			var unit = new CaptureVisitors();
+
+			Assert.Null(unit.Resolve(null));
+			visit.PresentHereNow = true;
+			Assert.NotNull(unit.Resolve(null));
 		}
 
 		/// <summary>
