@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Game.UI.uGUI.Windows.Store;
+using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
 using CityBuilder.Buildings.Data;
@@ -9,8 +12,10 @@ using CityBuilder.Managers;
 using CityBuilder.Roads;
 using Project.Game.Configuration;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -46,6 +51,9 @@ namespace Brineria.Tests.Game
 			SceneManager.sceneLoaded -= ArrangeEditor;
 			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
 			TestGame.Unload();
+			CachedWindows.Forget();
+			// A placed business building leaves the next one's preview pending.
+			BuildService.Active.Clear();
 		}
 
 		/// <summary>
@@ -114,6 +122,39 @@ namespace Brineria.Tests.Game
 			Assert.Contains(road, Services.Get<IBuildingManager>().PlacedBuildings);
 		}
 
+		/// <summary>
+		/// The store's pick (its ConstructionSelectedEvent) and the move window's confirm button,
+		/// with the store, move window and HUD the scene holds.
+		/// </summary>
+		[Fact]
+		public void BuildingPricedInMoneyTakesTheMoney()
+		{
+			var player = EditCityTests.LoadCity(WithBakery());
+			var store = new GameObject("store", typeof(RectTransform));
+			Child(store, "constructions", typeof(StoreItemsDataGroup));
+			Child(store, "categories", typeof(StoreCategoriesTabGroup));
+			Child(store, "close-button");
+			store.AddComponent<StoreUI>();
+			var move = new GameObject("move-context", typeof(RectTransform));
+			foreach (var name in new[] { "CONFIRM-BTN", "DESTROY-BTN", "ROTATE-BTN", "REJECT-BTN" })
+				Child(move, name);
+			move.AddComponent<uGUIMoveContextWindow>();
+			new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
+			EngineLoop.RunFrame();
+			var money = player.Money;
+			var coins = player.Coins;
+
+			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(21003) });
+			EngineLoop.RunFrame();
+			ExecuteEvents.Execute(move.transform.Find("CONFIRM-BTN").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			for (var i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+
+			Assert.Equal(money - 30, player.Money);
+			Assert.Equal(coins, player.Coins);
+			Assert.Equal(1, player.City.ActiveBuildingsCount(21003));
+		}
+
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)
 		{
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
@@ -121,8 +162,31 @@ namespace Brineria.Tests.Game
 
 		static (ContentConfigID, string) WithRoadBuilding()
 		{
+			return WithBuilding("<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" />");
+		}
+
+		/// <summary>
+		/// A bakery: the first five cost 30 money each.
+		/// </summary>
+		static (ContentConfigID, string) WithBakery()
+		{
+			return WithBuilding("<Building id=\"21003\" name=\"Bakery\" building_class=\"2\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" count_price_on_level=\"1=5=30=0\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" />");
+		}
+
+		static (ContentConfigID, string) WithBuilding(string building)
+		{
 			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
-			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
+			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", building + "</Buildings>"));
+		}
+
+		private class CachedWindows : WindowService
+		{
+			public static void Forget()
+			{
+				cacheHUDWindow = null;
+				cacheStoreUI = null;
+				moveContextWindow = null;
+			}
 		}
 	}
 }
