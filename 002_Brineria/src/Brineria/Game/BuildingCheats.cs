@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.AI.Runtime;
 using Brineria.Game.UI;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
@@ -188,14 +190,22 @@ namespace Brineria.Game
 			}
 		}
 
+		/// <summary>
+		/// The mayor or the professional of that name spawns and talks, playing its first-meeting
+		/// intro when the player has not met it yet.
+		/// </summary>
 		public static void MeetThe(string profession, string name = null)
 		{
-			Unsupported("MeetThe " + (name ?? profession));
-		}
-
-		static void Unsupported(string cheat)
-		{
-			Debug.LogWarning("BuildingCheats: " + cheat + " has no effect in this build");
+			var npcManager = Services.Get<NpcManager>();
+			if (npcManager == null)
+				return;
+			npcManager.UpdateRuntimeFromModel();
+			RuntimeNpc npc = profession == "Mayor"
+				? NpcTools.GetMayor()
+				: npcManager.GetProfessional(x => x.model != null && x.model.Entity != null && x.model.Entity.Name == profession);
+			if (npc == null || npc.TrySilentSpawnView() < 0)
+				return;
+			new NpcDialog(npc) { playIntro = true }.Start(name ?? profession);
 		}
 	}
 }
