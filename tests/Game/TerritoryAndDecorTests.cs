@@ -9,6 +9,7 @@ using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.UI;
+using BRARIMEX.Utility;
 using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -76,7 +77,7 @@ namespace Brineria.Tests.Game
 		/// as DecorManager places it, two states: broken, then fixed.
 		/// </summary>
 		[Fact]
-		public void BreakingTheCityDecorsPutsThemInTheirFirstStateAndFixingInTheirLast()
+		public void CityDecorCheatsBreakFixAndHighlightTheDecorsOfNoBuilding()
 		{
 			Load();
 			var entity = new DecorEntity { set = "city", states = new List<DecorStateEntity>
@@ -93,6 +94,10 @@ namespace Brineria.Tests.Game
 
 			BuildingCheats.FixCityDecors();
 			Assert.Equal(2, decor.CurrentStateIndex);
+
+			// Highlighting puts the selection beam on the decor.
+			BuildingCheats.HighlightCityDecors();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ColorCylinderGfx>());
 		}
 
 		[Fact]
