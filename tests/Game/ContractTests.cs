@@ -19,17 +19,10 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class ContractTests : IDisposable
 	{
-		const string StorageConfig =
-			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"50\" /></Storage></Storages>";
+		const int Sawmill = 1002, SawmillJob = 1002;
 
-		// A workshop with one free job slot, its two jobs making wood: one of a minute, one of a second.
-		const string BuildingsConfig =
-			"<Buildings><Building id=\"21001\" name=\"Workshop\" building_class=\"2\" construction_type=\"1\" buildZoneX=\"2\" buildZoneY=\"2\" " +
-			"neer=\"false\" delivery_type=\"0\" slots_price_on_level=\"0=0=0\" job_ids=\"21001,21002\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>";
-
-		const string JobsConfig =
-			"<Jobs><Job id=\"21001\" caption=\"CRAFT_WOOD\" duration=\"60\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job>" +
-			"<Job id=\"21002\" caption=\"CRAFT_WOOD_FAST\" duration=\"1\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
+		const string OneSecondJob =
+			"<Jobs><Job id=\"1002\" caption=\"CRAFT_WOOD\" duration=\"1\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
 
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 
@@ -41,15 +34,15 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void ContractStartedInABuildingProducesItsItemAfterItsDurationAndCollectingStoresIt()
 		{
-			var player = LoadCity();
-			var building = PlaceWorkshop(player);
+			// The sawmill's job made a second long: game time runs with the clock.
+			var player = LoadCity((ContentConfigID.Jobs, OneSecondJob));
+			var building = PlaceBuilding(player, Sawmill);
 
-			var contract = Launch(building, 21002);
+			var contract = Launch(building);
 			ContextWindow.Mono.CollectMoney(building);
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.Same(contract, building.contractQueue.GetActiveContract());
 
-			// The job lasts one second of game time, which runs with the clock.
 			var end = DateTime.UtcNow.AddSeconds(3);
 			while (!contract.IsComplete() && DateTime.UtcNow < end)
 			{
@@ -70,7 +63,7 @@ namespace Brineria.Tests.Game
 			var player = LoadCity();
 			// Speed-ups are free during the primary tutorial; this player is past it.
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
-			var building = PlaceWorkshop(player);
+			var building = PlaceBuilding(player, Sawmill);
 			var contract = Launch(building);
 			var coins = player.Coins;
 			var price = contract.GetCoinsPriceToForce();
@@ -98,29 +91,44 @@ namespace Brineria.Tests.Game
 		public void SecondContractIsRefusedWhileTheBuildingsOnlySlotIsTaken()
 		{
 			var player = LoadCity();
-			var building = PlaceWorkshop(player);
+			var building = PlaceBuilding(player, Sawmill);
 			var first = Launch(building);
 
-			var second = ContextWindow.Mono.CreateContract(building, building.ContractMaxLevel, GameData.Jobs.GetByID(21001));
+			var second = ContextWindow.Mono.CreateContract(building, building.ContractMaxLevel, GameData.Jobs.GetByID(SawmillJob));
 			Assert.Equal((int)PlayerCommerce.Error.ContractQueueIsFull, ContextWindow.Mono.LaunchContract(building, second));
 
 			Assert.Equal(new[] { first }, building.contractQueue.Contracts);
 			Assert.DoesNotContain(second, player.Commerce.contracts);
 		}
 
+		[Theory]
+		[InlineData(1003, 10001)]
+		[InlineData(1004, 10002)]
+		public void ClearingAWorldObjectPaysItsRewardAndRemovesItFromTheCity(int worldObject, int item)
+		{
+			var player = LoadCity();
+			var building = PlaceBuilding(player, worldObject);
+			var job = GameData.Jobs.GetByID(worldObject);
+			Assert.True(job.IsDestroyJob);
+
+			// A clearing job is ready as it starts; its reward is collected and the object goes.
+			Launch(building, job.ID);
+			for (var i = 0; i < 10; i++)
+				EngineLoop.RunFrame();
+
+			Assert.Equal(2, player.Inventory.Count(GameEntity.Item(item)));
+			Assert.False(player.City.Entity.ContainsBuilding(building));
+			Assert.Null(Services.Get<IBuildingManager>().GetByEntity(building));
+		}
+
 		/// <summary>
 		/// What the craft window does when the job is dropped on the building.
 		/// </summary>
-		static PlayerContract Launch(PlayerBuilding building, int job = 21001)
+		static PlayerContract Launch(PlayerBuilding building, int job = SawmillJob)
 		{
 			var contract = ContextWindow.Mono.CreateContract(building, building.ContractMaxLevel, GameData.Jobs.GetByID(job));
 			Assert.Equal(0, ContextWindow.Mono.LaunchContract(building, contract));
 			return contract;
-		}
-
-		static Player LoadCity()
-		{
-			return LoadCity((ContentConfigID.Storages, StorageConfig), (ContentConfigID.Buildings, BuildingsConfig), (ContentConfigID.Jobs, JobsConfig));
 		}
 
 		/// <summary>
@@ -152,14 +160,14 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The workshop placed and given to the city open, as a finished construction, with the
+		/// The building placed and given to the city open, as a finished construction, with the
 		/// control a building's view carries on its root (its prefab is not here).
 		/// </summary>
-		static PlayerBuilding PlaceWorkshop(Player player)
+		static PlayerBuilding PlaceBuilding(Player player, int id)
 		{
-			var workshop = GameData.Buildings.GetByID(21001);
+			var entity = GameData.Buildings.GetByID(id);
 			var tool = BuildingPlacementTool.Mono;
-			var placed = tool.PlaceBuilding(workshop.ID, tool.FindSpotForBuilding(workshop, Vector3.zero).buildingSpot);
+			var placed = tool.PlaceBuilding(entity.ID, tool.FindSpotForBuilding(entity, Vector3.zero).buildingSpot);
 			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
 			control.ViewMode = GameViewMode.Main;
 			control.Init(placed.PlacingWrapper);

@@ -7,7 +7,6 @@ using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
-using Project.Game.Configuration;
 using UnityEngine;
 using Xunit;
 
@@ -16,10 +15,6 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class JobTests : IDisposable
 	{
-		const string StorageConfig =
-			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level>" +
-			"<Level level=\"3\" capacity=\"12\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>";
-
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 		static readonly GameEntity Ore = GameEntity.Item(10002);
 
@@ -31,7 +26,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
 		{
-			TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			TestGame.Load();
 			TestGame.ArrangeGrid();
 			EngineLoop.RunFrame();
 			var manager = Services.Get<IBuildingManager>();
@@ -65,33 +60,34 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void StorageTakesItsCapacityFromTheConfigAndRefusesMore()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 
-			Assert.Equal(0, service.Deposit(Wood, 4));
-			Assert.True(service.Deposit(Ore, 2) < 0);
+			Assert.Equal(0, service.Deposit(Wood, 48));
+			Assert.True(service.Deposit(Ore, 3) < 0);
 
 			var storage = player.Inventory.GetStorage(Wood);
-			Assert.Equal(5, storage.Capacity);
-			Assert.Equal(4, player.Inventory.Count(Wood));
+			Assert.Equal(50, storage.Capacity);
+			Assert.Equal(48, player.Inventory.Count(Wood));
 			Assert.Equal(0, player.Inventory.Count(Ore));
 		}
 
 		[Fact]
 		public void StorageUpgradePaysTheNextLevelAndIsRefusedWhenThePlayerCannotPay()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 			service.Deposit(Wood, 1);
 			var storage = player.Inventory.GetStorage(Wood);
 			var coins = player.Coins;
 
 			Assert.Equal(0, service.ResizeStorage(storage.type));
-			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(75, storage.Capacity);
 			Assert.Equal(coins - 15, player.Coins);
 
+			// The third level asks 20 coins; 5 are left.
 			Assert.True(service.ResizeStorage(storage.type) < 0);
-			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(75, storage.Capacity);
 			Assert.Equal(2, storage.Level);
 			Assert.Equal(coins - 15, player.Coins);
 		}
@@ -99,7 +95,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void QuestTaskAdvancesOnlyOnTheItemItWaitsForAndPaysOnCompletion()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 			QuestService.UpdatePlayerQuests();
 			var quest = player.Quests.GetPlayerQuest(player.Quests.FindActiveQuestEntity(q => q.ID == 2), false);
@@ -119,7 +115,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void CompletedQuestTradeTakesItsPriceFromStorageAndPaysItsReward()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var trade = StartQuestTrade(player);
 			GameService.ActivePlayerService.Deposit(Wood, 2);
 			GameService.ActivePlayerService.Deposit(Ore, 1);
@@ -139,7 +135,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void TradeWithoutTheAskedResourcesIsRefusedAndStaysOpen()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var trade = StartQuestTrade(player);
 			GameService.ActivePlayerService.Deposit(Wood, 1);
 			var money = player.Money;

@@ -8,7 +8,6 @@ using BRARIMEX.ServiceLocation;
 using Cytera.ELVOFENAnalytics;
 using Cytera.ELVOFENAnalytics.Framework;
 using Fabric;
-using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -97,8 +96,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void StorageUpgradeRoutedToAnalyticsIsSentWhenTheSessionEnds()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages,
-				"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>"));
+			var player = TestGame.Load();
 			Context.app.GetObject<GameRoutesService>().FetchRouter();
 			var network = new Network();
 			ELVOFENAnalytics.SharedAnalytics.Request = network;
