@@ -2,11 +2,13 @@ using System;
 using System.Threading;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
+using Brineria.Game.Components;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
+using CityBuilder.Building.Editing;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
@@ -101,6 +103,32 @@ namespace Brineria.Tests.Game
 			Assert.DoesNotContain(second, player.Commerce.contracts);
 		}
 
+		[Fact]
+		public void SawmillBoughtFromTheStoreIsPlacedAndOpensInTheCity()
+		{
+			var player = LoadCity();
+			// The city scene's building editor and camera look-through; an earlier test's editor is set aside.
+			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
+			Services.Locator.Unbind(typeof(ISceneBuildingEditor));
+			Services.Locator.Unbind(typeof(ISceneEditorSfAdaptor));
+			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
+			new GameObject("LookThrough").AddComponent<CameraLookThrough>();
+			EngineLoop.RunFrame();
+			var sawmill = GameData.Buildings.GetByID(Sawmill);
+
+			// The store's pick places a preview; buying it builds the construction there.
+			Assert.True(BuildService.TryBuild(sawmill, CurrencyType.Money));
+			var placed = BuildService.Active.Construction;
+			Assert.NotNull(placed.PlacingWrapper.complexBuilding);
+			AddControl(placed);
+			Assert.True(BuildService.Build(sawmill, CurrencyType.Money));
+
+			var building = placed.PlayerBuildingEntity;
+			Assert.True(player.City.Entity.ContainsBuilding(building));
+			Assert.True(building.IsOpen);
+			Assert.Same(placed, Services.Get<IBuildingManager>().GetByEntity(building));
+		}
+
 		[Theory]
 		[InlineData(1003, 10001)]
 		[InlineData(1004, 10002)]
@@ -159,6 +187,14 @@ namespace Brineria.Tests.Game
 			TestGame.ArrangeGrid();
 		}
 
+		static void AddControl(IPlacingBuilding placed)
+		{
+			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
+			control.ViewMode = GameViewMode.Main;
+			control.Init(placed.PlacingWrapper);
+			placed.BuildingIconManager = control;
+		}
+
 		/// <summary>
 		/// The building placed and given to the city open, as a finished construction, with the
 		/// control a building's view carries on its root (its prefab is not here).
@@ -168,10 +204,7 @@ namespace Brineria.Tests.Game
 			var entity = GameData.Buildings.GetByID(id);
 			var tool = BuildingPlacementTool.Mono;
 			var placed = tool.PlaceBuilding(entity.ID, tool.FindSpotForBuilding(entity, Vector3.zero).buildingSpot);
-			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
-			control.ViewMode = GameViewMode.Main;
-			control.Init(placed.PlacingWrapper);
-			placed.BuildingIconManager = control;
+			AddControl(placed);
 			var building = placed.PlayerBuildingEntity;
 			Assert.Equal(0, player.City.Build(building));
 			player.City.OpenBaseConstruction(building);
