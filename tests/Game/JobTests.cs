@@ -148,6 +148,29 @@ namespace Brineria.Tests.Game
 			Assert.False(trade.IsComplete);
 		}
 
+		[Fact]
+		public void VillageOrderAsksForWhatTheCityProducesAndIsNotRepeatedWhileItIsOpen()
+		{
+			var player = TestGame.Load();
+			TestGame.ArrangeGrid();
+			EngineLoop.RunFrame();
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
+			var sawmill = GameData.Buildings.GetByID(1002);
+			var tool = BuildingPlacementTool.Mono;
+			var building = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot).PlayerBuildingEntity;
+			Assert.Equal(0, player.City.Build(building));
+			player.City.OpenBaseConstruction(building);
+
+			StartQuestTrade(player);
+			var order = Assert.Single(player.Trades.ActiveVillageTrades, trade => !trade.OnQuest);
+			Assert.Equal(PlayerTradeType.Normal, order.type);
+			Assert.Equal(Wood, Assert.Single(order.Price).entity);
+
+			// The level's one normal order is open, so the next update makes no other.
+			TradeManager.Mono.ForceValidateVillageTradesNowInstantNoAlloc();
+			Assert.Equal(new[] { order }, player.Trades.ActiveVillageTrades.Where(trade => !trade.OnQuest));
+		}
+
 		/// <summary>
 		/// What the city view does once its level is loaded: quests first, then the trades they
 		/// ask for (quest 3 asks for the wood trade job 10001).

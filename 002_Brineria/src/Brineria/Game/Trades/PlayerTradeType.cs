@@ -1,12 +1,13 @@
 namespace Brineria.Game.Trades
 {
+	[System.Flags]
 	public enum PlayerTradeType
 	{
 		Regular = 0,
 		None = 0,
-		Normal,
-		Fast,
-		Hard,
-		Motivated
+		Normal = 1,
+		Fast = 2,
+		Hard = 4,
+		Motivated = 8
 	}
 }

@@ -106,14 +106,14 @@ namespace Brineria.Game.Trades
 		}
 
 		/// <summary>
-		/// The player's own open village orders of this kind (quest orders are not counted).
+		/// The player's own open village orders of these kinds (quest orders are not counted).
 		/// </summary>
 		public void GetAvailableVillageTrades(PlayerTradeType type, DynamicArray<PlayerTrade> buffer)
 		{
 			for (int i = 0; i < villageTrades.size; i++)
 			{
 				var trade = villageTrades.array[i];
-				if (trade != null && !trade.IsComplete && trade.OnPlayer && trade.type == type)
+				if (trade != null && !trade.IsComplete && trade.OnPlayer && (trade.type & type) != 0)
 					buffer.Add(trade);
 			}
 		}
