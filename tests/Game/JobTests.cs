@@ -171,6 +171,26 @@ namespace Brineria.Tests.Game
 			Assert.Equal(new[] { order }, player.Trades.ActiveVillageTrades.Where(trade => !trade.OnQuest));
 		}
 
+		[Fact]
+		public void WorldMarketOffersTheShippedItemsAndBuyingOnePaysItsPrice()
+		{
+			var player = TestGame.Load();
+			TradeManager.Mono.Initialize();
+			TradeManager.Mono.InitializeTrades();
+			Assert.NotEmpty(player.Trades.WorldTrades);
+			var trade = player.Trades.WorldTrades.array[0].Trades.array[0];
+			var price = Assert.Single(trade.Price);
+			var reward = trade.Reward.array[0].item;
+			Assert.Equal(GameEntity.Money, price.entity);
+			var money = player.Money;
+
+			Context.Game.Emit(new DoCompleteWorldTradeEvent { trade = trade });
+
+			Assert.True(trade.IsComplete);
+			Assert.Equal(money - price.count, player.Money);
+			Assert.Equal(reward.count, player.Inventory.Count(reward.entity));
+		}
+
 		/// <summary>
 		/// What the city view does once its level is loaded: quests first, then the trades they
 		/// ask for (quest 3 asks for the wood trade job 10001).
