@@ -191,6 +191,31 @@ namespace Brineria.Tests.Game
 			Assert.Equal(reward.count, player.Inventory.Count(reward.entity));
 		}
 
+		[Fact]
+		public void HomeTraderOffersItsTradeAndGoesOnCooldownOnceItIsDone()
+		{
+			var player = TestGame.Load();
+			// The city scene holds the traders manager; the city view initializes its traders.
+			new GameObject("Traders").AddComponent<TradersManager>();
+			TradersManager.Mono.Initialize();
+			TradersManager.Mono.InitializeTraders();
+			var trader = Assert.Single(player.Traders.Traders);
+			var home = Assert.Single(trader.Locations);
+			Assert.True(home.LivesHere);
+			var slot = Assert.Single(home.Trades);
+			var trade = slot.PlayerTrade;
+			Assert.Equal(new GameEntityCount(Wood, 2), Assert.Single(trade.Price));
+			GameService.ActivePlayerService.Deposit(Wood, 2);
+			var money = player.Money;
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+
+			Assert.True(trade.IsComplete);
+			Assert.True(slot.IsOnCooldown);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.True(player.Money > money);
+		}
+
 		/// <summary>
 		/// What the city view does once its level is loaded: quests first, then the trades they
 		/// ask for (quest 3 asks for the wood trade job 10001).
