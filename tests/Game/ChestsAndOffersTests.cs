@@ -40,8 +40,6 @@ namespace Brineria.Tests.Game
 		public void Dispose()
 		{
 			Application.internetReachability = NetworkReachability.NotReachable;
-			GameData.BankIAPs.Delete(22001);
-			GameData.BankIAPs.Delete(22002);
 			// A config a test gives is kept by the data after the test; the next load does not clear it.
 			GameData.Discounts.DeleteMany(discount => discount.ID == 22001);
 			TestGame.Unload();
@@ -274,17 +272,14 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The bank's default coin pack and the double pack a coins discount puts in its place.
+		/// The bank's default coin pack and the double pack a coins discount puts in its place,
+		/// the double one held back until a discount brings it in.
 		/// </summary>
-		private static (PaymentBountyEntity normal, PaymentBountyEntity doubled) ArrangeBank()
+		private static (PaymentBountyEntity normal, PaymentBountyEntity doubled) ShippedBank()
 		{
-			var normal = new PaymentBountyEntity { id = 22001, SKU = "coins_pack", tags = new ObjectWithTags() };
-			normal.tags.AddRange(new[] { "DEFAULT" });
-			var doubled = new PaymentBountyEntity { id = 22002, SKU = "coins_pack_double", tags = new ObjectWithTags(), enabled = false };
-			doubled.tags.AddRange(new[] { "DOUBLE" });
-			GameData.BankIAPs.Save(normal);
-			GameData.BankIAPs.Save(doubled);
-			return (normal, doubled);
+			var doubled = GameData.BankIAPs.Find(22002);
+			doubled.enabled = false;
+			return (GameData.BankIAPs.Find(22001), doubled);
 		}
 
 		private static void ArrangeDiscounts()
@@ -295,23 +290,25 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void CoinsDiscountSwapsTheBankPackOnItsScheduleAndPaysItsRewardWhenItIsDone()
+		public void CoinsDiscountAnABTestAppliesSwapsTheBankPackAndPaysItsRewardWhenItIsTakenBack()
 		{
-			var player = LoadCity((ContentConfigID.Discounts, CoinsDiscount));
-			var (normal, doubled) = ArrangeBank();
+			var player = LoadCity();
+			var (normal, doubled) = ShippedBank();
 			int started = 0, done = 0;
 			Context.Game.Tie(PlayerDiscount.START, (PlayerDiscount d) => started++);
 			Context.Game.Tie(PlayerDiscount.DONE, (PlayerDiscount d) => done++);
 
+			// The shipped discount is disabled until an A/B test action applies it.
 			ArrangeDiscounts();
 			EngineLoop.RunFrame();
+			Assert.Empty(player.Discounts.ActiveDiscounts);
+			new DiscountAction { actionType = DiscountAction.DiscountActionType.Apply, values = new DynamicArray<int> { 22001 } }.Execute(GameService.Active);
 
-			var discount = Assert.Single(player.Discounts.ActiveDiscounts);
+			Assert.Single(player.Discounts.ActiveDiscounts);
 			Assert.Equal(1, started);
 			Assert.False(normal.enabled);
 			Assert.True(doubled.enabled);
 
-			// An A/B test action takes the discount back before its schedule ends.
 			new DiscountAction { actionType = DiscountAction.DiscountActionType.Unapply, values = new DynamicArray<int> { 22001 } }.Execute(GameService.Active);
 
 			Assert.Empty(player.Discounts.ActiveDiscounts);

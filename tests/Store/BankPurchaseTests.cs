@@ -12,6 +12,7 @@ using Brineria.UI.uGUI;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using Project.Game.Commands;
+using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Elements;
 using Project.Game.UI.uGUI.Windows;
 using UnityEngine;
@@ -26,16 +27,6 @@ namespace Brineria.Tests.Store
 	[Collection("Engine")]
 	public class BankPurchaseTests : IDisposable
 	{
-		private readonly PaymentBountyEntity pack = new PaymentBountyEntity
-		{
-			id = 9001,
-			SKU = "coins_pack",
-			realCost = 199,
-			Name = "Coins pack",
-			rewards = new DynamicArray<GameEntityTransfer> { GameEntityTransfer.Player(new GameEntityCount(GameEntity.Coins, 100)) },
-			bonus = new DynamicArray<GameEntityTransfer>(),
-		};
-
 		private readonly Player player;
 		private readonly InGameLoading loading;
 		private readonly InfoDialogWindow dialog;
@@ -47,10 +38,10 @@ namespace Brineria.Tests.Store
 			EngineLoop.Reset();
 			Resources.Folder = Path.Combine(SettingsTests.DataFolder(), "Resources");
 			Domain.Run<GameContext>();
+			Main.LoadXml(ConfigSourceType.Local);
 			var game = GameService.Active;
 			player = game.CreatePlayer(game.SaveService.CreateNewGameSave());
 			game.PlayerService.SetPlayer(player);
-			GameData.BankIAPs.Save(pack);
 			Context.Game.Tie(PaymentRewardEvent.SHOW_PAYMENT_REWARDS, () => rewardsShown++);
 
 			loading = Hidden(new GameObject("in-game-loading", typeof(RectTransform)).AddComponent<InGameLoading>());
@@ -60,7 +51,6 @@ namespace Brineria.Tests.Store
 
 		public void Dispose()
 		{
-			GameData.BankIAPs.Delete(pack.id);
 			Application.internetReachability = NetworkReachability.NotReachable;
 			Domain.Kill();
 			EngineLoop.Reset();
