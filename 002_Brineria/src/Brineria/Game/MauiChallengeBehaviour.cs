@@ -1,12 +1,42 @@
+using Brineria.Game.Quests;
+using Brineria.Game.Trades;
+
 namespace Brineria.Game
 {
 	/// <summary>
-	/// The Maui challenge's rules: Progress counts the current step's advances, and a step shows
-	/// its first reward.
+	/// The Maui challenge's rules: Progress counts the challenges collected in the current step,
+	/// which holds as many as its duration, and a step shows its first reward.
 	/// </summary>
-	public abstract class MauiChallengeBehaviour : ChallengeBehaviour
+	public class MauiChallengeBehaviour : ChallengeBehaviour
 	{
-		public int Progress { get; set; }
+		const string PROGRESS = "progress";
+
+		public int Progress
+		{
+			get { return Challenge.Extra[PROGRESS].AsInt32(0); }
+			set { Challenge.Extra[PROGRESS] = value; }
+		}
+
+		public override IChallangeTools Tools
+		{
+			get { return MauiChallengeTools.Mono; }
+		}
+
+		public override void StopChallengeHandler()
+		{
+			base.StopChallengeHandler();
+			Progress++;
+			if (Progress >= Challenge.StepConfig.duration)
+			{
+				Progress = 0;
+				Challenge.SetCurrentStep(Challenge.CurrentStep + 1);
+			}
+		}
+
+		public override PlayerProf GetAssignedProf(bool safe)
+		{
+			return ChallengeTools.Mono.GetProf(GameConstants.MAUI_PROF_ID, safe);
+		}
 
 		public static GameEntity GetRewardView(ChallengeStepConfig step)
 		{

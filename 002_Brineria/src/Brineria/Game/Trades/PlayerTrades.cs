@@ -157,7 +157,7 @@ namespace Brineria.Game.Trades
 
 		protected bool Owns(PlayerTrade trade)
 		{
-			if (trade.OnTrader) return true;
+			if (trade.OnTrader || trade.OnChallenge) return true;
 			if (villageTrades.Contains(trade)) return true;
 			for (int i = 0; i < worldTrades.size; i++)
 			{

@@ -1,4 +1,9 @@
+using BRARIMEX.Collections;
+using Brineria;
 using Brineria.Game;
+using Brineria.Game.Commands;
+using Brineria.Game.Quests;
+using Brineria.Game.Trades;
 
 namespace Project.Core.Objects
 {
@@ -7,16 +12,87 @@ namespace Project.Core.Objects
 	/// and possible chest, the token deal that opens a coconut, and collecting task and coconut
 	/// rewards. Collect calls return a negative number on failure.
 	/// </summary>
-	public abstract class KakamoraChallengeBehavior : ChallengeBehaviour
+	public class KakamoraChallengeBehavior : ChallengeBehaviour
 	{
-		public abstract ItemCollectionEntity GetRewardCollection();
+		public override IChallangeTools Tools
+		{
+			get { return KakamoraChallengeTools.Mono; }
+		}
 
-		public abstract ChestEntity GetPosibleReward();
+		public ItemCollectionEntity GetRewardCollection()
+		{
+			return KakamoraChallengeTools.Mono.GetRewardCollection(Challenge.StepConfig);
+		}
 
-		public abstract ICommerceAgent GetTokenExchangeDeal();
+		public ChestEntity GetPosibleReward()
+		{
+			return KakamoraChallengeTools.Mono.GetPosibleReward(Challenge.StepConfig);
+		}
 
-		public abstract void CollectQuestReward(PlayerChallengeTask task);
+		/// <summary>
+		/// One token opens the step's coconut; its prize is drawn when the deal is made.
+		/// </summary>
+		public ICommerceAgent GetTokenExchangeDeal()
+		{
+			var deal = Deal.PriceOnly(new GameEntityCount(GameEntity.Item(GameConstants.KAKAMORA_TOKEN_ID), 1));
+			var chest = GetPosibleReward();
+			if (chest != null)
+			{
+				using (var prize = DynamicArray<GameEntityTransfer>.Get())
+				{
+					ChestTools.Mono.GetOutcome(chest, Challenge.Player.Level, Challenge.Player, prize);
+					deal.Reward(prize);
+				}
+			}
+			return deal;
+		}
 
-		public abstract int CollectTokenExchangeReward(ICommerceAgent commerceAgent);
+		/// <summary>
+		/// Pays a finished task's reward and gives a new task in its place.
+		/// </summary>
+		public void CollectQuestReward(PlayerChallengeTask task)
+		{
+			if (!task.IsComplete)
+				return;
+			using (var rewards = DynamicArray<GameEntityTransfer>.Get())
+			{
+				rewards.AddRange(task.quest.CalculateReward(Challenge.Player));
+				for (int i = 0; i < rewards.size; i++)
+					GameService.ActivePlayerService.Deposit(rewards.array[i], GameTransferGenesis.Reward, false);
+				ChallengeTools.Mono.DispatchEarnItems(Challenge, rewards);
+			}
+			OnTaskCooldown(task);
+		}
+
+		public int CollectTokenExchangeReward(ICommerceAgent commerceAgent)
+		{
+			var player = Challenge.Player;
+			using (var price = DynamicArray<GameEntityCount>.Get())
+			using (var reward = DynamicArray<GameEntityTransfer>.Get())
+			{
+				commerceAgent.GetPrice(price);
+				commerceAgent.GetReward(reward);
+				for (int i = 0; i < price.size; i++)
+				{
+					if (!player.CanWithdraw(price.array[i]))
+						return -1;
+				}
+				for (int i = 0; i < reward.size; i++)
+				{
+					if (!player.CanDeposit(reward.array[i]))
+						return -2;
+				}
+				GameService.ActivePlayerService.Withdraw(price);
+				for (int i = 0; i < reward.size; i++)
+					GameService.ActivePlayerService.Deposit(reward.array[i], GameTransferGenesis.Reward, false);
+			}
+			ChallengeTools.Mono.DispatchTrade(Challenge, commerceAgent);
+			return 0;
+		}
+
+		public override PlayerProf GetAssignedProf(bool safe)
+		{
+			return ChallengeTools.Mono.GetProf(GameConstants.KAKAMORA_EVENT_PROF_ID, safe);
+		}
 	}
 }
