@@ -153,6 +153,13 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(-1, Collect(kakamora));
 			Assert.Equal(3, prof.Proficiency.OffsetXP);
+
+			// The event window's collect of a finished task pays it once too.
+			GameService.ActivePlayerService.Deposit(Wood, 3);
+			((KakamoraChallengeBehavior)kakamora.Behaviour).CollectQuestReward(kakamora.ActiveTasks.array[0]);
+			Assert.Equal(6, prof.Proficiency.OffsetXP);
+			Assert.Equal(-1, Collect(kakamora));
+			Assert.Equal(6, prof.Proficiency.OffsetXP);
 		}
 
 		[Fact]

@@ -4,6 +4,7 @@ using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.Game.Quests;
 using Brineria.Game.Trades;
+using Brineria.MVCS;
 
 namespace Project.Core.Objects
 {
@@ -48,7 +49,8 @@ namespace Project.Core.Objects
 		}
 
 		/// <summary>
-		/// Pays a finished task's reward and gives a new task in its place.
+		/// Pays a finished task's reward and gives a new task in its place; when no other task can
+		/// be given, the paid one is dropped.
 		/// </summary>
 		public void CollectQuestReward(PlayerChallengeTask task)
 		{
@@ -61,7 +63,15 @@ namespace Project.Core.Objects
 					GameService.ActivePlayerService.Deposit(rewards.array[i], GameTransferGenesis.Reward, false);
 				ChallengeTools.Mono.DispatchEarnItems(Challenge, rewards);
 			}
-			OnTaskCooldown(task);
+			if (ChallengeTools.Mono.RegenerateTask(Challenge, task, 20, false) == 0)
+			{
+				PlayerChallengeEvent.TASK_START.Emit(new PlayerChallengeEvent(Challenge, task));
+			}
+			else
+			{
+				Challenge.ActiveTasks.Remove(task);
+				ChallengeManager.Mono.Invalidate();
+			}
 		}
 
 		public int CollectTokenExchangeReward(ICommerceAgent commerceAgent)
