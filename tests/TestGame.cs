@@ -7,6 +7,7 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
+using Brineria.UI;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
 using Project.Game.Configuration;
@@ -27,6 +28,7 @@ namespace Brineria.Tests
 			EngineLoop.Reset();
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
+			Runtime.Submit(WindowSystem.Mono);
 			var data = SettingsTests.DataFolder();
 			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);

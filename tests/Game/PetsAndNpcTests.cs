@@ -2,12 +2,22 @@ using System;
 using Brineria.Game;
 using Brineria.MVCS;
 using BRARIMEX.Collections;
+using BRARIMEX.ServiceLocation;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.Trades;
+using Brineria.Game.Jobs;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
+using Brineria.Game.UI.uGUI.Windows.Dialogs;
+using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
+using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
@@ -71,6 +81,101 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(GameConstants.PET_FOOD));
 			Assert.Equal(23000, pet.GetBuilding(player).contractQueue.GetActiveContract().JobEntity.ID);
 			Assert.Same(pet, fed);
+		}
+
+		[Fact]
+		public void DialogTriggerOpensTheNpcDialogAndEachTapShowsTheNextSpeechUntilItCloses()
+		{
+			LoadCityWithNpcs();
+			Main.LoadLanguage(ConfigSourceType.Local);
+			var window = ArrangeDialog();
+			var closed = false;
+
+			// A quest's completion dialog: it goes before the offer window the city's load has queued.
+			Assert.Equal(0, TaskService.ProcessTrigger(new Brineria.Game.EventTrigger { action = EventTriggerAction.Dialog, type = TriggerType.OnComplete, refID = 423 }, () => closed = true));
+			EngineLoop.RunFrames(10);
+
+			Assert.True(window.Visible);
+			Assert.Equal("Maui", Text(window, "left-state/char-name/label"));
+			Assert.Equal("Hey, chief! Your island looks ready for a demigod.", Text(window, "left-state/dialog-text"));
+
+			Tap(window.gameObject);
+			Assert.Equal("Tui", Text(window, "right-state/char-name/label"));
+			Assert.Equal("Welcome, Maui. Help us build and you will be a guest at every feast.", Text(window, "right-state/dialog-text"));
+			Assert.False(closed);
+
+			Tap(window.gameObject);
+			EngineLoop.RunFrames(10);
+			Assert.False(window.Visible);
+			Assert.True(closed);
+		}
+
+		/// <summary>
+		/// The city scene with the NPC managers it holds, its loading run to the end.
+		/// </summary>
+		static void LoadCityWithNpcs()
+		{
+			Assert.True(LoadCity(out _));
+			Services.Unbind<BuildingDisplayer>();
+			var city = new GameObject("City-3");
+			city.AddComponent<Camera>();
+			city.AddComponent<CameraControl>();
+			city.AddComponent<ChallengeManager>();
+			city.AddComponent<TradeManager>();
+			city.AddComponent<SunComponent>();
+			city.AddComponent<NpcManager>();
+			city.AddComponent<NpcCityManager>();
+			city.AddComponent<NpcViewManager>();
+			city.AddComponent<NPCBehaviorManager>();
+			city.AddComponent<DecorManager>();
+			city.AddComponent<TradersManager>();
+			city.AddComponent<OffersManager>();
+			city.AddComponent<DiscountsManager>();
+			city.AddComponent<SoundManager>();
+			ArrangeGrid();
+			EngineLoop.RunFrames(200);
+		}
+
+		static string Text(DialogUI window, string path)
+		{
+			return window.transform.Find(path).GetComponent<Text>().text;
+		}
+
+		static void Tap(GameObject target)
+		{
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>
+		/// The dialog window as its prefab holds it: a speech state for each side, each with the
+		/// character view, texts, name plate and action buttons.
+		/// </summary>
+		static DialogUI ArrangeDialog()
+		{
+			// The speakers' portrait models, which carry their animator.
+			foreach (var outfit in new[] { 422, 423 })
+				Resources.Load<GameObject>(GameData.OutfitEntities.GetByID(outfit).uiModel).AddComponent<Animator>();
+			var root = new GameObject("dialog", typeof(RectTransform));
+			foreach (var side in new[] { "left-state", "right-state" })
+			{
+				var state = Child(root, side);
+				Child(state, "3d-view", typeof(RectView3D));
+				Child(state, "dialog-text", typeof(Text));
+				Child(state, "continue-text", typeof(Text));
+				Child(Child(state, "char-name"), "label", typeof(Text));
+				var buttons = Child(state, "buttons");
+				foreach (var name in new[] { "blue-action-button", "green-action-button" })
+				{
+					var button = Child(buttons, name);
+					Child(button, "label", typeof(Text));
+					button.AddComponent<ButtonViewState>();
+				}
+				buttons.AddComponent<ButtonsView>();
+				state.AddComponent<DialogViewState>();
+			}
+			var window = root.AddComponent<DialogUI>();
+			EngineLoop.RunFrame();
+			return window;
 		}
 
 		/// <summary>

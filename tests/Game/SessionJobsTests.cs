@@ -5,6 +5,7 @@ using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows.AgeVerify;
 using Brineria.MVCS;
+using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -114,6 +115,8 @@ namespace Brineria.Tests.Game
 		public void PausingSchedulesTheReturnRemindersForAnAdultOnly()
 		{
 			var player = TestGame.Load();
+			// The start loads the language after the content configs.
+			Main.LoadLanguage(ConfigSourceType.Local);
 			var device = new Device();
 			var controller = Context.app.GetObject<LocalNotificationsController>();
 			typeof(LocalNotificationsController).GetField("service", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, device);
@@ -128,6 +131,11 @@ namespace Brineria.Tests.Game
 			var actions = device.scheduled.ConvertAll(n => (string)n.extra["action"]);
 			Assert.Contains("PUSH_MESSAGE_RETURN_24_HOURS", actions);
 			Assert.Contains("PUSH_MESSAGE_RETURN_7_DAYS", actions);
+			// Each reminder shows its shipped text, not its key.
+			var day = device.scheduled.Find(n => (string)n.extra["action"] == "PUSH_MESSAGE_RETURN_24_HOURS");
+			Assert.Equal("Your villagers have been busy for a day. See what they made!", day.message);
+			Assert.All(device.scheduled, n => Assert.Equal("Brineria", n.title));
+			Assert.All(device.scheduled, n => Assert.DoesNotContain("PUSH_", n.message));
 			// Night-time reminders are moved to the next morning (to 9 o'clock, within a rounding).
 			Assert.All(device.scheduled, n => Assert.InRange(n.fireData.TimeOfDay.TotalHours, 8.99, 22));
 		}
