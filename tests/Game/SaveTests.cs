@@ -67,5 +67,40 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(2, save.Inventory.Count(Wood));
 		}
+
+		[Fact]
+		public void VersionThreeSaveOfANewPlayerLoadsAsVersionFourWithANewGame()
+		{
+			TestGame.Load();
+			var game = GameService.Active;
+			var save = new GameV3Migration().GetDefaultPlayerSave(3);
+			Assert.Equal(3, save.Version);
+
+			game.LoadGame(save, true);
+
+			Assert.Equal(4, GameService.ActivePlayerService.Save.Version);
+			Assert.True(GameService.ActivePlayer.Tutorial.IsPrimaryTutorial());
+		}
+
+		[Fact]
+		public void VersionThreeSavePastTheTutorialKeepsItsProgressAndHidesMauiWithoutHisChampion()
+		{
+			TestGame.Load();
+			var game = GameService.Active;
+			var save = GameSaveService.XmlToPlayerSave(
+				"<PlayerSave version=\"3\"><Player id=\"1\" level=\"2\" money=\"70\" coins=\"9\" offlineID=\"local-player\" />" +
+				"<Staff><Prof id=\"1\" profId=\"423\" locked=\"false\" qualified=\"true\" is_introduced=\"true\" /></Staff>" +
+				"<Tutorial complete=\"1\" /><City active=\"1\"><Scene name=\"City-3\" /></City></PlayerSave>");
+
+			game.LoadGame(save, true);
+
+			var player = GameService.ActivePlayer;
+			Assert.Equal(4, GameService.ActivePlayerService.Save.Version);
+			Assert.Equal(70, player.Money);
+			Assert.False(player.Tutorial.IsPrimaryTutorial());
+			var maui = player.Staff.GetProf(423);
+			Assert.False(maui.Introduced);
+			Assert.True(maui.BlockSpawn);
+		}
 	}
 }
