@@ -42,6 +42,21 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void PrimaryTutorialOfANewPlayerEndsOnlyAtTheLevelThatEndsIt()
+		{
+			var player = TestGame.Load((ContentConfigID.DynamicConfig2, TenXpALevel));
+			var service = GameService.ActivePlayerService;
+
+			QuestService.UpdatePlayerQuests();
+			Assert.True(player.Tutorial.IsPrimaryTutorial());
+
+			service.Deposit(GameEntity.XP, 10);
+
+			Assert.Equal(2, player.Level);
+			Assert.False(player.Tutorial.IsPrimaryTutorial());
+		}
+
+		[Fact]
 		public void XpBelowTheThresholdIsKeptAndTheSurplusCarriesOver()
 		{
 			var player = TestGame.Load((ContentConfigID.DynamicConfig2, TenXpALevel));
