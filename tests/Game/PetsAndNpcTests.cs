@@ -110,6 +110,33 @@ namespace Brineria.Tests.Game
 			Assert.True(closed);
 		}
 
+		[Fact]
+		public void MauiAndTuiTakeTheirFlowsBehaviourUntilIntroducedAndMauisChampionFlowsIntroduceHim()
+		{
+			LoadCityWithNpcs();
+			var player = GameService.ActivePlayer;
+			var maui = player.Staff.CreateProf(423);
+			maui.BlockSpawn = true;
+			player.Staff.CreateProf(422);
+			var npcs = NpcManager.Mono;
+			npcs.UpdateRuntimeFromModel();
+			foreach (var (prof, flow) in new[] { (423, 240), (422, 242) })
+			{
+				var behavior = NPCBehaviorManager.Mono.GenerateAutonomousDescription(npcs.GetProfessional(prof));
+				Assert.Equal(flow, Assert.IsAssignableFrom<IHaveFlowEntity>(behavior).FlowEntity.id);
+			}
+			var done = false;
+
+			// The flows ContractService chains once Maui's champion replaces the challenge building.
+			var flows = FlowManager.Mono;
+			flows.StartFlow(245, () => flows.StartFlow(246, () => flows.StartFlow(241, () => done = true)));
+			EngineLoop.RunFrames(10);
+
+			Assert.False(maui.BlockSpawn);
+			Assert.True(maui.Introduced);
+			Assert.True(done);
+		}
+
 		/// <summary>
 		/// The city scene with the NPC managers it holds, its loading run to the end.
 		/// </summary>
