@@ -24,10 +24,6 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class PetsAndNpcTests : IDisposable
 	{
-		const string PetSnack = "<Collections><MC_CollItem id=\"991\" type=\"0\" name=\"Pet Snack\" tags=\"\" /></Collections>";
-		const string PetHouse = "<Buildings><Building id=\"23000\" name=\"Pet House\" building_class=\"0\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" tags=\"\" cidrop=\"\" delivery_type=\"0\" job_ids=\"23000\" slots_price_on_level=\"0=0=0\" spawn_cars=\"0\" /></Buildings>";
-		const string SnackJob = "<Jobs><Job id=\"23000\" caption=\"FEED_PET\" duration=\"60\" tags=\"FEEDING\"><Price><Item entity=\"5\" objectid=\"991\" count=\"1\" /></Price><Reward exp=\"5\" /></Job></Jobs>";
-		const string Pet = "<Pets><Pet id=\"23000\" name=\"Pua\" building_id=\"23000\" /></Pets>";
 
 		public void Dispose()
 		{
@@ -68,7 +64,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void FeedingAPetBySnackTakesTheSnackAndStartsItsBuildingsFeedingJob()
 		{
-			var player = TestGame.Load((ContentConfigID.Collections, PetSnack), (ContentConfigID.Buildings, PetHouse), (ContentConfigID.Jobs, SnackJob), (ContentConfigID.Pets, Pet));
+			var player = TestGame.Load();
 			// The build service leaves the player's pet with its house once the house is placed.
 			var pet = player.Staff.CreatePet(GameData.Pets.Find(23000));
 			pet.buildingID = PlacePetHouse().ID;

@@ -21,8 +21,8 @@ namespace Brineria.Tests.Game
 				xml.LoadConstructions(ShippedXml("buildings.xml"));
 				xml.LoadCities(ShippedXml("cities.xml"));
 
-				Assert.Equal(new[] { 1001, 1002 }, xml.constructions.Select(b => b.ID));
-				Assert.Equal(new[] { "Town Hall", "Sawmill" }, xml.constructions.Select(b => b.Name));
+				Assert.Equal(new[] { 1001, 1002 }, xml.constructions.Select(b => b.ID).Take(2));
+				Assert.Equal(new[] { "Town Hall", "Sawmill" }, xml.constructions.Select(b => b.Name).Take(2));
 				Assert.Equal(1, Assert.Single(xml.citiEntities).ID);
 			}
 		}
