@@ -3,7 +3,9 @@ using System.IO;
 using Brineria.Game;
 using Brineria.Game.Config;
 using Brineria.Game.Network;
+using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI;
+using Brineria.Game.UI.uGUI.Windows.WorldMap;
 using Brineria.IO;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
@@ -64,6 +66,26 @@ namespace Brineria.Tests.Game
 			TestGame.Unload();
 
 			Assert.True(TestGame.LoadCity(out _));
+		}
+
+		[Fact]
+		public void WorldMapOffersTheNeighbourIslandFreeAndTakesThePlayerThere()
+		{
+			var player = EditCityTests.LoadCity();
+			// The city scene's traders manager.
+			new GameObject("Traders").AddComponent<TradersManager>();
+			var map = new WorldMapViewModel();
+			map.Update();
+			var neighbour = Assert.Single(map.mapParts.Values, part => !part.isOwnIsland);
+			Assert.True(neighbour.isAvailable);
+
+			Assert.Equal(WorldMapDialogType.Visit, map.ProcessClickReaction(neighbour));
+			map.GoToIsland(neighbour.city.ID);
+			RunFrames(10);
+
+			Assert.Equal(GameViewMode.CityVisit, GameService.Active.View.ViewMode);
+			Assert.Equal("City-4", player.City.Entity.SceneName);
+			Assert.Equal("City-4", SceneManager.GetActiveScene().name);
 		}
 
 		[Fact]

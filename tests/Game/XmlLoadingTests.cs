@@ -23,7 +23,7 @@ namespace Brineria.Tests.Game
 
 				Assert.Equal(new[] { 1001, 1002 }, xml.constructions.Select(b => b.ID).Take(2));
 				Assert.Equal(new[] { "Town Hall", "Sawmill" }, xml.constructions.Select(b => b.Name).Take(2));
-				Assert.Equal(1, Assert.Single(xml.citiEntities).ID);
+				Assert.Equal(1, xml.citiEntities[0].ID);
 			}
 		}
 
