@@ -133,6 +133,20 @@ namespace Brineria.Tests.Game
 			Assert.True(done);
 		}
 
+		[Fact]
+		public void SawmillsCarsAndProfessionalsTaxisComeFromTheShippedVehicles()
+		{
+			EditCityTests.LoadCity();
+			var spawner = Spawner.Mono;
+
+			var cart = spawner.InstantiateVehicle(GameData.GetBuildingSpawnVehicleCategory("Sawmill"));
+			var taxi = spawner.InstantiateVehicle(GameData.GetVehicleCategoryByName("Taxi"));
+
+			Assert.Equal("Vehicle", cart.tag);
+			Assert.Equal("cart(Clone)", cart.name);
+			Assert.Equal("taxi(Clone)", taxi.name);
+		}
+
 		/// <summary>
 		/// The city scene with the NPC managers it holds, its loading run to the end.
 		/// </summary>
