@@ -15,6 +15,7 @@ using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -27,6 +28,7 @@ namespace Brineria.Tests.Game
 
 		public void Dispose()
 		{
+			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
 			TestGame.Unload();
 		}
 
