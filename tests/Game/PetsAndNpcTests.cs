@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Brineria.Game.AI.Runtime;
 using Brineria.Game;
 using Brineria.MVCS;
 using BRARIMEX.Collections;
@@ -109,6 +111,21 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void PlayersWorkersAreTheCitysNpcsAndAHiredOneAppearsInIt()
+		{
+			LoadCityWithNpcs();
+			var npcs = NpcManager.Mono;
+			Assert.Equal(new[] { 1, 2 }, npcs.GetRuntimeWorkers().Select(npc => ((RuntimeWorker)npc).model.ID).OrderBy(id => id));
+
+			GameService.ActivePlayer.Staff.BuyWorker(3);
+			npcs.UpdateRuntimeFromModel();
+
+			var hired = npcs.GetWorker(3);
+			Assert.True(hired.TrySpawnView() >= 0);
+			Assert.True(hired.HasView);
+		}
+
+		[Fact]
 		public void MauiAndTuiTakeTheirFlowsBehaviourUntilIntroducedAndMauisChampionFlowsIntroduceHim()
 		{
 			LoadCityWithNpcs();
@@ -155,7 +172,9 @@ namespace Brineria.Tests.Game
 		static void LoadCityWithNpcs()
 		{
 			Assert.True(LoadCity(out _));
-			Services.Unbind<BuildingDisplayer>();
+			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			foreach (var type in new[] { typeof(BuildingDisplayer), typeof(NpcCityManager), typeof(NpcViewManager), typeof(NPCBehaviorManager), typeof(DecorManager), typeof(TradersManager), typeof(OffersManager), typeof(DiscountsManager) })
+				Services.Locator.Unbind(type);
 			var city = new GameObject("City-3");
 			city.AddComponent<Camera>();
 			city.AddComponent<CameraControl>();
