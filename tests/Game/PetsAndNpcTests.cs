@@ -1,19 +1,19 @@
 using System;
 using System.Linq;
-using Brineria.Game.AI.Runtime;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.AI.Runtime;
+using Brineria.Game.Jobs;
+using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows.Dialogs;
+using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
 using Brineria.MVCS;
+using Brineria.UI;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
-using Brineria.Game.AI.Managers;
-using Brineria.Game.Trades;
-using Brineria.Game.Jobs;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
-using Brineria.Game.UI.uGUI.Windows.Dialogs;
-using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
-using Brineria.UI;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,7 +27,6 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class PetsAndNpcTests : IDisposable
 	{
-
 		public void Dispose()
 		{
 			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
