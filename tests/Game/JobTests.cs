@@ -196,6 +196,7 @@ namespace Brineria.Tests.Game
 		{
 			var player = TestGame.Load();
 			// The city scene holds the traders manager; the city view initializes its traders.
+			SceneTraders.Forget();
 			new GameObject("Traders").AddComponent<TradersManager>();
 			TradersManager.Mono.Initialize();
 			TradersManager.Mono.InitializeTraders();
@@ -214,6 +215,18 @@ namespace Brineria.Tests.Game
 			Assert.True(slot.IsOnCooldown);
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.True(player.Money > money);
+		}
+
+		/// <summary>
+		/// The traders manager is kept in a static once found; an earlier test's is set aside.
+		/// </summary>
+		class SceneTraders : TradersManager
+		{
+			public static void Forget()
+			{
+				Services.Unbind<TradersManager>();
+				mono = null;
+			}
 		}
 
 		/// <summary>
