@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Assets.Project.Game.UI.uGUI.Windows.NotificationsWindow;
 using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.Events;
@@ -92,11 +93,30 @@ namespace Brineria.Tests.Game
 			EngineLoop.RunFrame();
 		}
 
+		/// <summary>
+		/// The notifications offer as its prefab holds it, hidden after its Start.
+		/// </summary>
+		private static NotificationsWindow ArrangeNotificationsOffer()
+		{
+			var root = new GameObject("notifications", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "title-label", typeof(Text));
+			Child(root, "banner-icon");
+			Child(Child(root, "promo-widget"), "label", typeof(Text));
+			foreach (var name in new[] { "x-button", "yes-button", "later-button" })
+				Child(Child(root, name), "label", typeof(Text));
+			var window = root.AddComponent<NotificationsWindow>();
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
 		[Fact]
 		public void AgeGateRefusesAnAgeUnderTheLimitAndPassesAnAllowedOne()
 		{
 			var player = TestGame.Load();
 			var window = ArrangeAgeGate();
+			var offer = ArrangeNotificationsOffer();
 			int verified = 0;
 			Context.Game.Tie(DateOfBirthEvent.VERIFY_SUCCESS, () => verified++);
 
@@ -112,13 +132,12 @@ namespace Brineria.Tests.Game
 			Press(window, "XX30O");
 			Assert.Equal(1, verified);
 			Assert.Equal(30, player.Profile.Years);
-			// The gate closes through its hiding animation; the notifications offer is queued after it.
+			// The gate closes through its hiding animation; the notifications offer follows it.
 			EngineLoop.RunFrames(30);
 			Assert.False(window.Visible);
-			var offered = false;
-			foreach (var entry in WindowSystem.Mono.Queue)
-				offered |= entry.Priority == -10000;
-			Assert.True(offered);
+			Assert.True(offer.Visible);
+			// Closed, it lets the next queued window come.
+			offer.Close(false);
 		}
 
 		/// <summary>

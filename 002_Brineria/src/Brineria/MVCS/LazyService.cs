@@ -23,6 +23,8 @@ namespace Brineria.MVCS
                 
                 /// lazy injection into `_service` from the given or current app context
                 (_context ?? Brineria.MVCS.Context.app).AutoWire(ref _service);
+                // A window is no context service: it registers with the window registry instead.
+                if (_service == null) _service = Brineria.UI.WindowRegistry.Mono.GetWindow(typeof(T)) as T;
                 return _service;
             }
         }
