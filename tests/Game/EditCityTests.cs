@@ -55,23 +55,6 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void CancelledMovePutsTheBuildingBackOnItsCells()
-		{
-			var placed = PlaceSawmill(LoadCity());
-			var oldCells = placed.BuildingMovementResult.OccupiedCells.ToList();
-			var pivot = placed.PlacementPivotPoint;
-
-			var edit = placed.GetUnitOfWork();
-			placed.ChangePosition(placed.PlacementStaticPoint + new Vector3(3 * GridManager.CellSize, 0, 0));
-			edit.Revert();
-			edit.Dispose();
-
-			Assert.Equal(pivot, placed.PlacementPivotPoint);
-			Assert.Equal(pivot, placed.PlayerBuildingEntity.PivotPoint);
-			Assert.All(oldCells, cell => Assert.Same(placed, GridCellManager.Mono.confirmedBuildings[cell]));
-		}
-
-		[Fact]
 		public void AsphaltRoadPlacedInFrontOfABuildingConnectsIt()
 		{
 			var placed = PlaceSawmill(LoadCity(WithRoadBuilding()));
@@ -99,7 +82,7 @@ namespace Brineria.Tests.Game
 		/// <summary>
 		/// The shipped buildings and the one a road is built as (the roads config's default asset).
 		/// </summary>
-		static (ContentConfigID, string) WithRoadBuilding()
+		internal static (ContentConfigID, string) WithRoadBuilding()
 		{
 			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
 			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Brineria.Game;
 using BRARIMEX.ServiceLocation;
@@ -7,7 +6,6 @@ using CityBuilder.Building.Editing;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
-using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -94,7 +92,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPlacedInRoadModeIsEditedUntilAccepted()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
 			var editor = Services.Get<INewSceneBuildingEditor>();
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
@@ -117,12 +115,6 @@ namespace Brineria.Tests.Game
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)
 		{
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
-		}
-
-		static (ContentConfigID, string) WithRoadBuilding()
-		{
-			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
-			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
 		}
 	}
 }

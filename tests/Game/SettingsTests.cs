@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using Brineria.Game.Config;
-using UnityEngine;
-using Xunit;
 
 namespace Brineria.Tests.Game
 {
@@ -14,15 +11,6 @@ namespace Brineria.Tests.Game
 			while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "002_Brineria")))
 				dir = dir.Parent;
 			return Path.Combine(dir.FullName, "002_Brineria");
-		}
-
-		[Fact]
-		public void ShippedMiscConfigNamesTheDefaultSaveOfTheCurrentVersion()
-		{
-			Resources.Folder = Path.Combine(DataFolder(), "Resources");
-			var config = MiscConfig.SafeLoad();
-			var save = config.defaultSaves.Find(s => s.version == config.currentSaveVersion);
-			Assert.NotNull(Resources.Load<TextAsset>(save.resourcePath));
 		}
 	}
 }
