@@ -9,6 +9,7 @@ using CityBuilder.Managers;
 using JetBrains.Annotations;
 using Brineria.Data;
 using Brineria.Game;
+using Newtonsoft.Json.Linq;
 using BRARIMEX;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;

@@ -15,6 +15,7 @@ using Brineria.Game.UI.Windows;
 using Brineria.MVCS;
 using Brineria.UI.uGUI;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Promises;
 using TMPro;
 using BRARIMEX;

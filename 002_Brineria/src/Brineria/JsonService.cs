@@ -1,8 +1,10 @@
 using Brineria.MVCS;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System;
 using System.ComponentModel;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Cytera.Manimal;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.Waypoints;

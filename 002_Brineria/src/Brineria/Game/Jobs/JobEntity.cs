@@ -3,6 +3,7 @@ namespace Brineria.Game.Jobs {
     using System.Collections.Generic;
     using CityBuilder.Buildings.Data;
     using Game.Config;
+    using ResourceSystem;
     using Brineria.ResourceSystem;
     using BRARIMEX;
     using BRARIMEX.Collections;

@@ -1,3 +1,4 @@
+using ICSharpCode.SharpZipLib.Zip;
 using Brineria.Game;
 using Brineria.Game.Automation;
 using Brineria.MVCS;

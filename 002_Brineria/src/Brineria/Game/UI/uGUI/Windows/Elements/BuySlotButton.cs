@@ -3,6 +3,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	using UnityEngine.UI;
 	using BRARIMEX.Utility;
 	using Brineria.UI;
+	using Brineria.Assertions;
 	using Brineria.Game;
 	using Brineria.Game.UI;
 	using Brineria.Game.UI.Symbols;

@@ -11,6 +11,7 @@ using Brineria.Game.AI;
 using Brineria.Game.Jobs;
 using Brineria.ResourceSystem;
 using Brineria.Game.Analytics;
+using Brineria.Serialization;
 using Brineria.Game.UI.Symbols;
 using Brineria.Game.UI.uGUI.Windows.Craft;
 using UnityEngine.EventSystems;

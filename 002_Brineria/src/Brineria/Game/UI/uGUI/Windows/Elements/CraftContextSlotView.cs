@@ -9,6 +9,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 	using BRARIMEX;
 	using BRARIMEX.Utility;
 	using Brineria.UI;
+	using Brineria.Assertions;
 	using Brineria.Game;
 	using Brineria.ResourceSystem;
 	using Brineria.UI.uGUI;

@@ -5,6 +5,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap
     using Brineria.Game.UI.uGUI.Windows.WorldMap.Elements;
     using ResourceSystem;
     using BRARIMEX.Utility;
+    using UI;
     using Brineria.UI;
     using UnityEngine;
 

@@ -5,6 +5,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap
     using Brineria.Game.UI.Symbols;
     using Brineria.Game.UI.uGUI.Windows.WorldMap.Elements;
     using ResourceSystem;
+    using UI;
     using Brineria.UI;
     using Brineria.ResourceSystem;
 

@@ -3,6 +3,7 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements
     using Brineria.Game.UI.Symbols;
     using ResourceSystem;
     using BRARIMEX.Utility;
+    using UI;
     using Brineria.UI;
     using UnityEngine.UI;
 

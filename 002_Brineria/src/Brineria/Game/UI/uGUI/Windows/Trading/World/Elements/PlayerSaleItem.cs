@@ -6,6 +6,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
     using Brineria.Game.UI.uGUI.UIComponents;
     using ResourceSystem;
     using BRARIMEX.Utility;
+    using UI;
     using Brineria.UI;
     using UI.uGUI;
     using UnityEngine;

@@ -3,6 +3,7 @@ using Brineria.Game.Trades;
 
 namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
 {
+    using UI;
     using Brineria.UI;
     using UnityEngine;
     using UnityEngine.EventSystems;
