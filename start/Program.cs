@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Brineria.Components;
 using UnityEngine;
 
 namespace Brineria.Start
@@ -8,13 +9,14 @@ namespace Brineria.Start
 	{
 		const int DefaultFrames = 600;
 
-		public static int Main(string[] args)
+		public static void Main(string[] args)
 		{
 			int frames = DefaultFrames;
 			if (args.Length > 0 && !int.TryParse(args[0], out frames))
 			{
 				Console.Error.WriteLine("usage: start [frames]");
-				return 2;
+				Environment.ExitCode = 2;
+				return;
 			}
 
 			string data = FindDataFolder();
@@ -24,16 +26,7 @@ namespace Brineria.Start
 			Resources.Folder = Path.Combine(data, "Resources");
 			Console.WriteLine("Brineria: data {0}, persistent {1}", data, persistent);
 
-			var game = typeof(Brineria.MVCS.Routing.PathTokenizer).Assembly;
-			var entryPoint = game.GetType("Brineria.Components.EntryPoint");
-			if (entryPoint == null)
-			{
-				Console.WriteLine("Brineria: EntryPoint is not in the build yet (see README.md, left-out files); stopping.");
-				return 0;
-			}
-
-			var root = new GameObject("EntryPoint");
-			root.AddComponent(entryPoint);
+			new GameObject("EntryPoint").AddComponent<EntryPoint>();
 
 			int frame = 0;
 			while (frame < frames && !EngineLoop.QuitRequested)
@@ -44,7 +37,6 @@ namespace Brineria.Start
 			Console.WriteLine("Brineria: {0} after {1} frames", EngineLoop.QuitRequested ? "quit" : "stopped", frame);
 			// The game's own worker threads (saves) would keep the process alive past the last frame.
 			Environment.Exit(0);
-			return 0;
 		}
 
 		static string FindDataFolder()
