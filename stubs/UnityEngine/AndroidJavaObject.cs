@@ -13,23 +13,8 @@ namespace UnityEngine
 		{
 		}
 
-		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-
-		public void CallStatic(string methodName, params object[] args)
-		{
-		}
-
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-		public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
 		public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
-
-		public void Set<FieldType>(string fieldName, FieldType val)
-		{
-		}
-
-		public void SetStatic<FieldType>(string fieldName, FieldType val)
-		{
-		}
 
 		public void Dispose()
 		{

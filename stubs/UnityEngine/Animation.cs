@@ -88,8 +88,6 @@ namespace UnityEngine
 
 		public bool playAutomatically { get; set; } = true;
 
-		public AnimationClip clip { get; set; }
-
 		public bool isPlaying
 		{
 			get { return m_States.Exists(s => s.m_Playing); }
@@ -116,11 +114,6 @@ namespace UnityEngine
 			return state != null && state.m_Playing;
 		}
 
-		public bool Play()
-		{
-			return clip != null && Play(clip.name);
-		}
-
 		public bool Play(string animation)
 		{
 			var state = this[animation];
@@ -133,11 +126,6 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength, PlayMode mode = PlayMode.StopSameLayer)
 		{
 			Play(animation);
 		}

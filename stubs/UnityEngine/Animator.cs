@@ -144,8 +144,6 @@ namespace UnityEngine
 
 		public void SetBool(int id, bool value) { m_Values[id] = value ? 1f : 0f; }
 
-		public bool GetBool(string name) { return Get(StringToHash(name)) != 0f; }
-
 		public bool GetBool(int id) { return Get(id) != 0f; }
 
 		public void SetInteger(string name, int value) { Set(name, value, AnimatorControllerParameterType.Int); }
@@ -156,13 +154,7 @@ namespace UnityEngine
 
 		public void SetFloat(int id, float value) { m_Values[id] = value; }
 
-		public float GetFloat(string name) { return Get(StringToHash(name)); }
-
-		public float GetFloat(int id) { return Get(id); }
-
 		public void SetTrigger(string name) { Set(name, 1f, AnimatorControllerParameterType.Trigger); }
-
-		public void SetTrigger(int id) { m_Values[id] = 1f; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{

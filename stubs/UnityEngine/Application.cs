@@ -37,19 +37,14 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static string unityVersion { get { return "5.6.0f3"; } }
 		public static string productName { get; set; } = "Brineria";
-		public static string version { get; set; } = "1.0";
 		public static string bundleIdentifier { get; set; } = "com.brineria.game";
 		// No network by default; only a test's own call reports one.
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
-		public static bool runInBackground { get; set; }
 
 		public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
-		public static int loadedLevel { get { return SceneManager.GetActiveScene().buildIndex; } }
 
 		public static void LoadLevel(string name) { SceneManager.LoadScene(name, LoadSceneMode.Single); }
-		public static void LoadLevel(int index) { SceneManager.LoadScene(index, LoadSceneMode.Single); }
 		public static void LoadLevelAdditive(string name) { SceneManager.LoadScene(name, LoadSceneMode.Additive); }
-		public static void LoadLevelAdditive(int index) { SceneManager.LoadScene(index, LoadSceneMode.Additive); }
 
 		public static void Quit()
 		{

@@ -15,12 +15,8 @@ namespace UnityEngine
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest(); }
 
 		public bool Contains(string name) { return false; }
-		public Object LoadAsset(string name) { return null; }
 		public Object LoadAsset(string name, Type type) { return null; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
-		public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest(); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(); }
-		public string[] GetAllAssetNames() { return new string[0]; }
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{
@@ -44,6 +40,5 @@ namespace UnityEngine
 		}
 
 		public Object asset { get { return null; } }
-		public Object[] allAssets { get { return new Object[0]; } }
 	}
 }

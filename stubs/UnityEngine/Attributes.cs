@@ -75,7 +75,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
 	public abstract class PropertyAttribute : Attribute
 	{
-		public int order { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
@@ -103,17 +102,6 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public sealed class HeaderAttribute : PropertyAttribute
-	{
-		public readonly string header;
-
-		public HeaderAttribute(string header)
-		{
-			this.header = header;
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 	public sealed class SpaceAttribute : PropertyAttribute
 	{
 		public readonly float height;
@@ -126,30 +114,6 @@ namespace UnityEngine
 		public SpaceAttribute(float height)
 		{
 			this.height = height;
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
-	public sealed class MultilineAttribute : PropertyAttribute
-	{
-		public MultilineAttribute()
-		{
-		}
-
-		public MultilineAttribute(int lines)
-		{
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
-	public sealed class TextAreaAttribute : PropertyAttribute
-	{
-		public TextAreaAttribute()
-		{
-		}
-
-		public TextAreaAttribute(int minLines, int maxLines)
-		{
 		}
 	}
 

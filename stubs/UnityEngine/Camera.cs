@@ -42,8 +42,6 @@ namespace UnityEngine
 
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
-		public Color backgroundColor { get; set; }
-
 		public RenderTexture targetTexture { get; set; }
 
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);

@@ -12,27 +12,17 @@ namespace UnityEngine
 		static readonly Logger s_Logger = new Logger();
 
 		public static ILogger logger { get { return s_Logger; } }
-		public static ILogger unityLogger { get { return s_Logger; } }
-		public static bool isDebugBuild { get { return true; } }
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { WriteException(exception); }
 		public static void LogException(Exception exception, Object context) { WriteException(exception); }
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color)
 		{
@@ -42,23 +32,11 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
 		{
 		}
 
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest)
 		{
 		}
 
@@ -98,11 +76,6 @@ namespace UnityEngine
 		void Log(LogType logType, object message);
 		void Log(LogType logType, string tag, object message);
 		void Log(LogType logType, string tag, object message, Object context);
-		void Log(object message);
-		void LogError(string tag, object message);
-		void LogWarning(string tag, object message);
-		void LogException(Exception exception);
-		void LogFormat(LogType logType, string format, params object[] args);
 	}
 
 	public class Logger : ILogger
@@ -128,20 +101,6 @@ namespace UnityEngine
 		public void Log(LogType logType, string tag, object message, Object context)
 		{
 			Log(logType, tag, message);
-		}
-
-		public void Log(object message) { Log(LogType.Log, message); }
-		public void LogError(string tag, object message) { Log(LogType.Error, tag, message); }
-		public void LogWarning(string tag, object message) { Log(LogType.Warning, tag, message); }
-
-		public void LogException(Exception exception)
-		{
-			if (logEnabled) Debug.LogException(exception);
-		}
-
-		public void LogFormat(LogType logType, string format, params object[] args)
-		{
-			if (Allowed(logType)) Debug.Write(logType, string.Format(format, args));
 		}
 	}
 }

@@ -8,14 +8,6 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		sealed class InvokeEntry
-		{
-			public MonoBehaviour owner;
-			public string methodName;
-			public float due;
-			public float rate;
-		}
-
 		sealed class DestroyEntry
 		{
 			public Object target;
@@ -25,7 +17,6 @@ namespace UnityEngine
 		static readonly List<GameObject> s_GameObjects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static readonly List<DestroyEntry> s_Destroys = new List<DestroyEntry>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static int s_Suspended;
@@ -58,7 +49,6 @@ namespace UnityEngine
 			{
 				if (b.m_Started && b.isActiveAndEnabled) SendLifecycle(b, "Update");
 			}
-			RunInvokes();
 			ResumeCoroutines(false);
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 			{
@@ -84,7 +74,6 @@ namespace UnityEngine
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
-			s_Invokes.Clear();
 			s_Destroys.Clear();
 			s_Suspended = 0;
 			QuitRequested = false;
@@ -133,7 +122,6 @@ namespace UnityEngine
 					c.m_Done = true;
 					return true;
 				});
-				s_Invokes.RemoveAll(i => i.owner == b);
 			}
 		}
 
@@ -334,35 +322,6 @@ namespace UnityEngine
 				else if (wait is AsyncOperation operation) ready = operation.isDone;
 				else ready = c.m_YieldFrame < Time.frameCount;
 				if (ready) Step(c);
-			}
-		}
-
-		internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float rate)
-		{
-			s_Invokes.Add(new InvokeEntry { owner = owner, methodName = methodName, due = Time.time + time, rate = rate });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-		{
-			s_Invokes.RemoveAll(i => i.owner == owner && (methodName == null || i.methodName == methodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			return s_Invokes.Exists(i => i.owner == owner && (methodName == null || i.methodName == methodName));
-		}
-
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry entry in s_Invokes.ToArray())
-			{
-				if (entry.due > Time.time || !s_Invokes.Contains(entry)) continue;
-				if (entry.rate > 0f) entry.due += entry.rate;
-				else s_Invokes.Remove(entry);
-				if (entry.owner == null) continue;
-				MethodInfo method = FindMethod(entry.owner.GetType(), entry.methodName, 0);
-				if (method != null) Call(entry.owner, method, null);
-				else Debug.LogError("Trying to Invoke method: " + entry.owner.GetType().Name + "." + entry.methodName + " couldn't be called.");
 			}
 		}
 

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine).
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -40,7 +39,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 		public bool isStatic { get; set; }
-		public Scene scene { get { return SceneManager.GetActiveScene(); } }
 
 		public string tag
 		{
@@ -125,27 +123,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-			{
-				if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-			}
-			return null;
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
-		public bool TryGetComponent(Type type, out Component component)
-		{
-			component = GetComponent(type);
-			return component != null;
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			var result = new List<Component>();
@@ -178,14 +155,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			Component[] all = GetComponentsInChildren(type, includeInactive);
-			return all.Length > 0 ? all[0] : null;
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -193,8 +162,6 @@ namespace UnityEngine
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
 		}
-
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
@@ -241,12 +208,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			Component[] all = GetComponentsInParent(type, false);
-			return all.Length > 0 ? all[0] : null;
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			T[] all = GetComponentsInParent<T>(false);
@@ -264,8 +225,6 @@ namespace UnityEngine
 			T[] all = GetComponentsInParent<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
 		}
-
-		public Component[] GetComponentsInParent(Type type) { return GetComponentsInParent(type, false); }
 
 		public Component[] GetComponentsInParent(Type type, bool includeInactive)
 		{
@@ -305,8 +264,6 @@ namespace UnityEngine
 			foreach (Component c in GetComponentsInParent(type, includeInactive)) results.Add((T)(object)c);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -317,8 +274,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
 
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
@@ -334,8 +289,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
@@ -377,27 +330,6 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineLoop.AllGameObjects())
-			{
-				if (go.m_Tag == tag && go.activeInHierarchy) return go;
-			}
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var result = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.AllGameObjects())
-			{
-				if (go.m_Tag == tag && go.activeInHierarchy) result.Add(go);
-			}
-			return result.ToArray();
 		}
 
 		internal override void DestroyNow()

@@ -52,11 +52,6 @@ namespace UnityEngine
 		public EventModifiers modifiers { get; set; }
 		public KeyCode keyCode { get; set; }
 		public int button { get; set; }
-		public Vector2 mousePosition { get; set; }
-		public char character { get; set; }
-		public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
-		public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
-		public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
 
 		public void Use()
 		{
@@ -67,8 +62,6 @@ namespace UnityEngine
 	[Serializable]
 	public sealed class GUIContent
 	{
-		public static GUIContent none { get { return new GUIContent(string.Empty); } }
-
 		public GUIContent()
 		{
 			text = string.Empty;
@@ -165,16 +158,10 @@ namespace UnityEngine
 		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
 		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
 		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
-		public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-		public GUIStyle textArea { get; set; } = new GUIStyle { name = "textarea" };
-		public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
-		public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
 		public GUIStyle horizontalScrollbar { get; set; } = new GUIStyle { name = "horizontalscrollbar" };
 		public GUIStyle horizontalScrollbarThumb { get; set; } = new GUIStyle { name = "horizontalscrollbarthumb" };
 		public GUIStyle verticalScrollbar { get; set; } = new GUIStyle { name = "verticalscrollbar" };
 		public GUIStyle verticalScrollbarThumb { get; set; } = new GUIStyle { name = "verticalscrollbarthumb" };
-		public GUIStyle horizontalSlider { get; set; } = new GUIStyle { name = "horizontalslider" };
-		public GUIStyle horizontalSliderThumb { get; set; } = new GUIStyle { name = "horizontalsliderthumb" };
 	}
 
 	public sealed class GUILayoutOption
@@ -203,30 +190,14 @@ namespace UnityEngine
 			set { s_Skin = value; }
 		}
 
-		public static Color color { get; set; } = Color.white;
 		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
-		public static int depth { get; set; }
-
-		public static void Label(Rect position, string text)
-		{
-		}
-
-		public static void Label(Rect position, string text, GUIStyle style)
-		{
-		}
-
-		public static void Box(Rect position, string text)
-		{
-		}
 
 		public static void Box(Rect position, string text, GUIStyle style)
 		{
 		}
 
-		public static bool Button(Rect position, string text) { return false; }
 		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
 	}
 
@@ -237,7 +208,6 @@ namespace UnityEngine
 		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption("MinWidth", minWidth); }
 		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption("MaxWidth", maxWidth); }
 		public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption("MinHeight", minHeight); }
-		public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption("MaxHeight", maxHeight); }
 		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("ExpandWidth", expand); }
 		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption("ExpandHeight", expand); }
 
@@ -249,34 +219,15 @@ namespace UnityEngine
 		{
 		}
 
-		public static void Label(GUIContent content, params GUILayoutOption[] options)
-		{
-		}
-
-		public static void Box(string text, params GUILayoutOption[] options)
-		{
-		}
-
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options)
-		{
-		}
-
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return false; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return value; }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 		public static float HorizontalScrollbar(float value, float size, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
-		public static float HorizontalScrollbar(float value, float size, float leftValue, float rightValue, GUIStyle style, params GUILayoutOption[] options) { return value; }
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return selected; }
-		public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) { return selected; }
 
 		public static void Space(float pixels)
 		{
@@ -322,9 +273,7 @@ namespace UnityEngine
 		{
 		}
 
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return scrollPosition; }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { return scrollPosition; }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) { return scrollPosition; }
 
 		public static void EndScrollView()

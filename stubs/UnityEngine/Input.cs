@@ -40,7 +40,6 @@ namespace UnityEngine
 		static readonly bool[] s_Buttons = new bool[3];
 		static readonly bool[] s_ButtonsDown = new bool[3];
 		static readonly bool[] s_ButtonsUp = new bool[3];
-		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static Vector2 mouseScrollDelta { get; private set; }
@@ -48,9 +47,6 @@ namespace UnityEngine
 		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static bool touchSupported { get { return true; } }
 		public static int touchCount { get { return s_Touches.Count; } }
-		public static Touch[] touches { get { return s_Touches.ToArray(); } }
-		public static bool anyKey { get { return s_Keys.Count > 0 || s_Buttons[0] || s_Buttons[1] || s_Buttons[2]; } }
-		public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_ButtonsDown[0] || s_ButtonsDown[1] || s_ButtonsDown[2]; } }
 
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
 
@@ -60,36 +56,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_Buttons[button]; }
 		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_ButtonsDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && s_ButtonsUp[button]; }
-
-		public static float GetAxis(string axisName)
-		{
-			return s_Axes.TryGetValue(axisName, out float value) ? value : 0f;
-		}
-
-		public static void SetTouches(params Touch[] touches)
-		{
-			s_Touches.Clear();
-			s_Touches.AddRange(touches);
-		}
-
-		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
-		public static void SetMouseScrollDelta(Vector2 delta) { mouseScrollDelta = delta; }
-		public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
-
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			if (s_Buttons[button] == pressed) return;
-			s_Buttons[button] = pressed;
-			if (pressed) s_ButtonsDown[button] = true;
-			else s_ButtonsUp[button] = true;
-		}
-
-		public static void SetKey(KeyCode key, bool pressed)
-		{
-			if (pressed ? !s_Keys.Add(key) : !s_Keys.Remove(key)) return;
-			if (pressed) s_KeysDown.Add(key);
-			else s_KeysUp.Add(key);
-		}
 
 		internal static void EndFrame()
 		{
@@ -104,7 +70,6 @@ namespace UnityEngine
 			EndFrame();
 			s_Touches.Clear();
 			s_Keys.Clear();
-			s_Axes.Clear();
 			for (int i = 0; i < 3; i++) s_Buttons[i] = false;
 			mousePosition = Vector3.zero;
 		}

@@ -102,14 +102,6 @@ namespace UnityEngine
 			return m_Floats.TryGetValue(nameID, out value) ? value : 0f;
 		}
 
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-
-		public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-
-		public int GetInt(string name) { return (int)GetFloat(name); }
-
-		public int GetInt(int nameID) { return (int)GetFloat(nameID); }
-
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 
 		public void SetColor(int nameID, Color value) { m_Colors[nameID] = value; }
@@ -126,14 +118,6 @@ namespace UnityEngine
 
 		public void SetVector(int nameID, Vector4 value) { m_Vectors[nameID] = value; }
 
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-
-		public Vector4 GetVector(int nameID)
-		{
-			Vector4 value;
-			return m_Vectors.TryGetValue(nameID, out value) ? value : Vector4.zero;
-		}
-
 		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
 
 		public void SetTexture(int nameID, Texture value) { m_Textures[nameID] = value; }
@@ -147,12 +131,6 @@ namespace UnityEngine
 		}
 
 		public void SetTextureOffset(string name, Vector2 value) { m_Offsets[Shader.PropertyToID(name)] = value; }
-
-		public Vector2 GetTextureOffset(string name)
-		{
-			Vector2 value;
-			return m_Offsets.TryGetValue(Shader.PropertyToID(name), out value) ? value : Vector2.zero;
-		}
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{

@@ -64,22 +64,13 @@ namespace UnityEngine
 		}
 
 		public Matrix4x4 inverse { get { return Inverse(this); } }
-		public Matrix4x4 transpose { get { return Transpose(this); } }
 
 		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
 
 		public void SetColumn(int index, Vector4 column)
 		{
 			this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
 		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
 		public Vector3 MultiplyPoint(Vector3 point)
 		{
@@ -107,9 +98,7 @@ namespace UnityEngine
 				m20 * vector.x + m21 * vector.y + m22 * vector.z);
 		}
 
-		public static Matrix4x4 Translate(Vector3 vector) { return TRS(vector, Quaternion.identity, Vector3.one); }
 		public static Matrix4x4 Scale(Vector3 vector) { return TRS(Vector3.zero, Quaternion.identity, vector); }
-		public static Matrix4x4 Rotate(Quaternion q) { return TRS(Vector3.zero, q, Vector3.one); }
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
@@ -123,15 +112,6 @@ namespace UnityEngine
 			m.m20 = (xz - wy) * s.x; m.m21 = (yz + wx) * s.y; m.m22 = (1f - (xx + yy)) * s.z; m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public static Matrix4x4 Transpose(Matrix4x4 m)
-		{
-			var r = new Matrix4x4();
-			for (int i = 0; i < 4; i++)
-				for (int j = 0; j < 4; j++)
-					r[i, j] = m[j, i];
-			return r;
 		}
 
 		public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -204,9 +184,6 @@ namespace UnityEngine
 				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
 				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		}
-
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
 		public bool Equals(Matrix4x4 other)
 		{

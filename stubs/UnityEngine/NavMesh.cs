@@ -12,11 +12,7 @@ namespace UnityEngine
 	{
 		public Vector3 position { get; set; }
 
-		public Vector3 normal { get; set; }
-
 		public float distance { get; set; }
-
-		public int mask { get; set; }
 	}
 
 	public sealed class NavMeshPath
@@ -125,12 +121,6 @@ namespace UnityEngine
 		public NavMeshPathStatus pathStatus
 		{
 			get { return NavMeshPathStatus.PathInvalid; }
-		}
-
-		public Vector3 destination
-		{
-			get { return m_Destination; }
-			set { SetDestination(value); }
 		}
 
 		public bool SetDestination(Vector3 target)

@@ -79,8 +79,6 @@ namespace UnityEngine
 
 	public class Collider2D : Component
 	{
-		public bool enabled { get; set; } = true;
-
 		public Bounds bounds
 		{
 			get { return new Bounds(transform.position, Vector3.zero); }
@@ -101,11 +99,6 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			return Raycast(ray, out hitInfo, Mathf.Infinity, -1);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(ray, out hitInfo, maxDistance, -1);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)

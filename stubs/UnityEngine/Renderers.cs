@@ -22,8 +22,6 @@ namespace UnityEngine
 
 		public bool receiveShadows { get; set; } = true;
 
-		public int sortingOrder { get; set; }
-
 		public bool isVisible
 		{
 			get { return false; }
@@ -186,8 +184,6 @@ namespace UnityEngine
 	public class LODGroup : Component
 	{
 		private LOD[] m_LODs = new LOD[0];
-
-		public bool enabled { get; set; } = true;
 
 		public void SetLODs(LOD[] lods)
 		{

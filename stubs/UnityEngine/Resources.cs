@@ -81,14 +81,6 @@ namespace UnityEngine
 
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = LoadAll(path, typeof(T));
-			var result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
-		}
-
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			var result = new List<Object>();
@@ -104,10 +96,6 @@ namespace UnityEngine
 			}
 			return result.ToArray();
 		}
-
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
@@ -143,14 +131,6 @@ namespace UnityEngine
 				}
 			}
 			return result.ToArray();
-		}
-
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object
-		{
-			Object[] all = FindObjectsOfTypeAll(typeof(T));
-			var result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
 		}
 	}
 

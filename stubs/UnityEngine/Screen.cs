@@ -48,14 +48,5 @@ namespace UnityEngine
 		public int renderingHeight { get { return Screen.height; } }
 		public int systemWidth { get { return Screen.width; } }
 		public int systemHeight { get { return Screen.height; } }
-		public bool active { get { return true; } }
-
-		public void Activate()
-		{
-		}
-
-		public void SetRenderingResolution(int w, int h)
-		{
-		}
 	}
 }

@@ -13,15 +13,6 @@ namespace UnityEngine
 			return instance;
 		}
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (Type type in typeof(ScriptableObject).Assembly.GetTypes())
-			{
-				if (type.Name == className && typeof(ScriptableObject).IsAssignableFrom(type)) return CreateInstance(type);
-			}
-			return null;
-		}
-
 		public static T CreateInstance<T>() where T : ScriptableObject
 		{
 			return (T)CreateInstance(typeof(T));

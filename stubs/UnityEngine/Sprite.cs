@@ -24,16 +24,6 @@ namespace UnityEngine
 
 		public Vector4 border { get; private set; }
 
-		public Bounds bounds
-		{
-			get
-			{
-				var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-				var center = new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f);
-				return new Bounds(center, size);
-			}
-		}
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default(Vector4))
 		{
 			return new Sprite

@@ -15,15 +15,12 @@ namespace UnityEngine
 	{
 		public static string deviceName { get { return Environment.MachineName; } }
 		public static string deviceModel { get { return "Headless"; } }
-		public static string deviceUniqueIdentifier { get { return "headless-" + Environment.MachineName; } }
 		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 		public static string processorType { get { return Environment.ProcessorCount + " x CPU"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static string graphicsDeviceName { get { return "Null Device"; } }
 		public static string graphicsDeviceVersion { get { return "NULL 1.0"; } }
-		public static int graphicsMemorySize { get { return 0; } }
 		public static UnityEngine.Rendering.GraphicsDeviceType graphicsDeviceType { get { return UnityEngine.Rendering.GraphicsDeviceType.Null; } }
 	}
 
@@ -34,7 +31,6 @@ namespace UnityEngine
 		public static float lodBias { get; set; } = 1f;
 		public static float shadowDistance { get; set; } = 40f;
 		public static int masterTextureLimit { get; set; }
-		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 
 		public static int GetQualityLevel() { return s_Level; }
 		public static void SetQualityLevel(int index) { s_Level = index; }
@@ -62,20 +58,6 @@ namespace UnityEngine
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			return false;
-		}
-
-		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
-		{
-			return false;
-		}
-
-		public static bool PlayFullScreenMovie(string path, Color bgColor)
-		{
-			return false;
-		}
-
-		public static void Vibrate()
-		{
 		}
 	}
 }

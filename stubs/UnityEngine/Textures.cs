@@ -30,12 +30,6 @@ namespace UnityEngine
 		sRGB = 2
 	}
 
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
 	public class Texture : Object
 	{
 		protected Color[] m_Pixels = new Color[0];
@@ -53,8 +47,6 @@ namespace UnityEngine
 			get { return m_Height; }
 			set { m_Height = value; }
 		}
-
-		public TextureWrapMode wrapMode { get; set; }
 
 		public int GetNativeTextureID()
 		{
@@ -99,8 +91,6 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		private static Texture2D s_WhiteTexture;
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
 		{
 		}
@@ -113,22 +103,47 @@ namespace UnityEngine
 
 		public TextureFormat format { get; private set; }
 
-		public static Texture2D whiteTexture
+		// A texture of the image's size (PNG or JPEG header); other data gives Unity's 8x8 stand-in.
+		internal static Texture2D FromImage(byte[] data)
 		{
-			get
-			{
-				if (s_WhiteTexture == null)
-				{
-					s_WhiteTexture = new Texture2D(4, 4);
-					s_WhiteTexture.Fill(Color.white);
-				}
-				return s_WhiteTexture;
-			}
+			int width, height;
+			if (!ImageSize(data, out width, out height)) return new Texture2D(8, 8);
+			return new Texture2D(width, height);
 		}
 
-		public Color GetPixel(int x, int y)
+		private static bool ImageSize(byte[] data, out int width, out int height)
 		{
-			return ReadPixel(x, y);
+			width = height = 0;
+			if (data == null || data.Length < 4) return false;
+			if (data.Length >= 24 && data[0] == 137 && data[1] == 80 && data[2] == 78 && data[3] == 71)
+			{
+				width = ReadBigEndian(data, 16, 4);
+				height = ReadBigEndian(data, 20, 4);
+				return width > 0 && height > 0;
+			}
+			if (data[0] != 0xFF || data[1] != 0xD8) return false;
+			for (var i = 2; i + 8 < data.Length; )
+			{
+				if (data[i] != 0xFF) return false;
+				int marker = data[i + 1];
+				if (marker == 0xFF) { i++; continue; }
+				if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+				{
+					height = ReadBigEndian(data, i + 5, 2);
+					width = ReadBigEndian(data, i + 7, 2);
+					return width > 0 && height > 0;
+				}
+				i += 2 + ReadBigEndian(data, i + 2, 2);
+			}
+			return false;
+		}
+
+		private static int ReadBigEndian(byte[] data, int offset, int count)
+		{
+			var value = 0;
+			for (var i = 0; i < count; i++)
+				value = value << 8 | data[offset + i];
+			return value;
 		}
 
 		public void SetPixel(int x, int y, Color color)
@@ -136,11 +151,6 @@ namespace UnityEngine
 			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
 				return;
 			m_Pixels[y * m_Width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])m_Pixels.Clone();
 		}
 
 		public void SetPixels(Color[] colors)

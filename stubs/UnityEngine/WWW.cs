@@ -70,8 +70,8 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_Bytes ?? new byte[0]; } }
 		public string text { get { return m_Bytes == null ? string.Empty : Encoding.UTF8.GetString(m_Bytes); } }
 		public AssetBundle assetBundle { get { return null; } }
-		public Texture2D texture { get { return new Texture2D(8, 8); } }
-		public Texture2D textureNonReadable { get { return new Texture2D(8, 8); } }
+		public Texture2D texture { get { return Texture2D.FromImage(m_Bytes); } }
+		public Texture2D textureNonReadable { get { return Texture2D.FromImage(m_Bytes); } }
 		public ThreadPriority threadPriority { get; set; }
 		public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
 

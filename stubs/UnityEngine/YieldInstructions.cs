@@ -23,10 +23,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -107,27 +103,5 @@ namespace UnityEngine
 
 		public bool isDone { get { return m_IsDone; } }
 		public float progress { get { return m_IsDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
-
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				if (m_IsDone) value(this);
-				else m_Completed += value;
-			}
-			remove { m_Completed -= value; }
-		}
-
-		Action<AsyncOperation> m_Completed;
-
-		internal void Complete()
-		{
-			m_IsDone = true;
-			Action<AsyncOperation> handler = m_Completed;
-			m_Completed = null;
-			if (handler != null) handler(this);
-		}
 	}
 }

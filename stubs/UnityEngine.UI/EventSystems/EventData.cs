@@ -1,5 +1,4 @@
 // Stand-in for Unity's UI package (UnityEngine.UI).
-using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine.EventSystems
@@ -149,20 +148,6 @@ namespace UnityEngine.EventSystems
 		public bool isValid
 		{
 			get { return module != null && gameObject != null; }
-		}
-
-		public void Clear()
-		{
-			gameObject = null;
-			module = null;
-			distance = 0;
-			index = 0;
-			depth = 0;
-			sortingLayer = 0;
-			sortingOrder = 0;
-			worldNormal = Vector3.up;
-			worldPosition = Vector3.zero;
-			screenPosition = Vector2.zero;
 		}
 
 		public override string ToString()

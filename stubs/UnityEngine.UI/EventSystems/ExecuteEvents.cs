@@ -257,16 +257,6 @@ namespace UnityEngine.EventSystems
 			return handlers.Count > 0;
 		}
 
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			for (var t = root == null ? null : root.transform; t != null; t = t.parent)
-			{
-				if (Execute(t.gameObject, eventData, callbackFunction))
-					return t.gameObject;
-			}
-			return null;
-		}
-
 		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
 		{
 			var handlers = new List<IEventSystemHandler>();

@@ -31,10 +31,6 @@ namespace UnityEngine.EventSystems
 			return new RaycastResult();
 		}
 
-		public virtual void ActivateModule()
-		{
-		}
-
 		public virtual void DeactivateModule()
 		{
 		}

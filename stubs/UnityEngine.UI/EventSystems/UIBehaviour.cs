@@ -40,23 +40,11 @@ namespace UnityEngine.EventSystems
 		{
 		}
 
-		protected virtual void OnBeforeTransformParentChanged()
-		{
-		}
-
 		protected virtual void OnTransformParentChanged()
 		{
 		}
 
-		protected virtual void OnDidApplyAnimationProperties()
-		{
-		}
-
 		protected virtual void OnCanvasGroupChanged()
-		{
-		}
-
-		protected virtual void OnCanvasHierarchyChanged()
 		{
 		}
 

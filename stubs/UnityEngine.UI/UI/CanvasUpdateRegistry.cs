@@ -9,16 +9,7 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public static void RegisterCanvasElementForGraphicRebuild(ICanvasElement element)
-		{
-		}
-
 		public static bool IsRebuildingLayout()
-		{
-			return false;
-		}
-
-		public static bool IsRebuildingGraphics()
 		{
 			return false;
 		}

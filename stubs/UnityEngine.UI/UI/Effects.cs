@@ -7,18 +7,6 @@ namespace UnityEngine.UI
 	[ExecuteInEditMode]
 	public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
 	{
-		private Graphic m_Graphic;
-
-		protected Graphic graphic
-		{
-			get
-			{
-				if (m_Graphic == null)
-					m_Graphic = GetComponent<Graphic>();
-				return m_Graphic;
-			}
-		}
-
 		public abstract void ModifyMesh(VertexHelper vh);
 	}
 
@@ -43,12 +31,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_EffectDistance; }
 			set { m_EffectDistance = value; }
-		}
-
-		public bool useGraphicAlpha
-		{
-			get { return m_UseGraphicAlpha; }
-			set { m_UseGraphicAlpha = value; }
 		}
 
 		protected List<UIVertex> ShadowOf(List<UIVertex> verts, Color32 color, float x, float y)
@@ -104,40 +86,12 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Mask : UIBehaviour
 	{
-		[SerializeField]
-		private bool m_ShowMaskGraphic = true;
-
-		public bool showMaskGraphic
-		{
-			get { return m_ShowMaskGraphic; }
-			set { m_ShowMaskGraphic = value; }
-		}
 	}
 
 	public class RawImage : Graphic
 	{
 		[SerializeField]
-		private Texture m_Texture;
-
-		[SerializeField]
 		private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-		public override Texture mainTexture
-		{
-			get { return m_Texture != null ? m_Texture : base.mainTexture; }
-		}
-
-		public Texture texture
-		{
-			get { return m_Texture; }
-			set
-			{
-				if (m_Texture == value)
-					return;
-				m_Texture = value;
-				SetMaterialDirty();
-			}
-		}
 
 		public Rect uvRect
 		{

@@ -9,12 +9,6 @@ namespace UnityEngine.UI
 	[ExecuteInEditMode]
 	public abstract class Graphic : UIBehaviour, ICanvasElement
 	{
-		protected static Material s_DefaultUI;
-		protected static Texture2D s_WhiteTexture;
-
-		[SerializeField]
-		protected Material m_Material;
-
 		[SerializeField]
 		private Color m_Color = Color.white;
 
@@ -24,11 +18,6 @@ namespace UnityEngine.UI
 		private RectTransform m_RectTransform;
 		private CanvasRenderer m_CanvasRenderer;
 		private Canvas m_Canvas;
-
-		public static Material defaultGraphicMaterial
-		{
-			get { return s_DefaultUI ?? (s_DefaultUI = new Material(Shader.Find("UI/Default"))); }
-		}
 
 		public virtual Color color
 		{
@@ -71,28 +60,6 @@ namespace UnityEngine.UI
 					m_CanvasRenderer = GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
 				return m_CanvasRenderer;
 			}
-		}
-
-		public virtual Material defaultMaterial
-		{
-			get { return defaultGraphicMaterial; }
-		}
-
-		public virtual Material material
-		{
-			get { return m_Material != null ? m_Material : defaultMaterial; }
-			set
-			{
-				if (m_Material == value)
-					return;
-				m_Material = value;
-				SetMaterialDirty();
-			}
-		}
-
-		public virtual Texture mainTexture
-		{
-			get { return s_WhiteTexture ?? (s_WhiteTexture = Texture2D.whiteTexture); }
 		}
 
 		public virtual void SetAllDirty()

@@ -109,16 +109,6 @@ namespace UnityEngine.UI
 			set { m_FillOrigin = value; }
 		}
 
-		public override Texture mainTexture
-		{
-			get
-			{
-				if (overrideSprite == null)
-					return m_Material != null && m_Material.mainTexture != null ? m_Material.mainTexture : base.mainTexture;
-				return overrideSprite.texture;
-			}
-		}
-
 		public float pixelsPerUnit
 		{
 			get

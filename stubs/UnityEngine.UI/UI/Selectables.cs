@@ -61,12 +61,6 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-		public ButtonClickedEvent onClick
-		{
-			get { return m_OnClick; }
-			set { m_OnClick = value; }
-		}
-
 		private void Press()
 		{
 			if (!IsActive() || !IsInteractable())
@@ -366,30 +360,12 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private RectTransform m_Content;
 
-		[SerializeField]
-		private bool m_Horizontal = true;
-
-		[SerializeField]
-		private bool m_Vertical = true;
-
 		private Vector2 m_NormalizedPosition;
 
 		public RectTransform content
 		{
 			get { return m_Content; }
 			set { m_Content = value; }
-		}
-
-		public bool horizontal
-		{
-			get { return m_Horizontal; }
-			set { m_Horizontal = value; }
-		}
-
-		public bool vertical
-		{
-			get { return m_Vertical; }
-			set { m_Vertical = value; }
 		}
 
 		public float horizontalNormalizedPosition

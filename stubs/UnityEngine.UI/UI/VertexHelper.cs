@@ -8,16 +8,6 @@ namespace UnityEngine.UI
 		private readonly List<UIVertex> m_Vertices = new List<UIVertex>();
 		private readonly List<int> m_Indices = new List<int>();
 
-		public int currentVertCount
-		{
-			get { return m_Vertices.Count; }
-		}
-
-		public int currentIndexCount
-		{
-			get { return m_Indices.Count; }
-		}
-
 		public void Clear()
 		{
 			m_Vertices.Clear();
@@ -30,11 +20,6 @@ namespace UnityEngine.UI
 			v.position = position;
 			v.color = color;
 			v.uv0 = uv0;
-			m_Vertices.Add(v);
-		}
-
-		public void AddVert(UIVertex v)
-		{
 			m_Vertices.Add(v);
 		}
 

@@ -16,10 +16,6 @@ namespace UnityEngine.SceneManagement
 		internal bool m_Loaded;
 
 		public string name { get { return m_Name; } }
-		public int buildIndex { get { return m_BuildIndex; } }
-		public bool isLoaded { get { return m_Loaded; } }
-		public string path { get { return m_Name; } }
-		public bool IsValid() { return m_Loaded; }
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -40,29 +36,9 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene> sceneUnloaded;
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-		public static int sceneCount { get { return 1; } }
-
 		public static Scene GetActiveScene() { return s_Active; }
 
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, -1, mode); }
-
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-		{
-			Load(sceneName, -1, mode);
-			return new AsyncOperation(true);
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
-			return new AsyncOperation(true);
-		}
 
 		static void Load(string name, int buildIndex, LoadSceneMode mode)
 		{
