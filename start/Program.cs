@@ -13,8 +13,12 @@ namespace Brineria.Start
 			int frames = DefaultFrames;
 			if (args.Length > 0 && !int.TryParse(args[0], out frames))
 			{
-				Console.Error.WriteLine("usage: start [frames]");
+				Console.Error.WriteLine("usage: start [frames] [server folder]");
 				return 2;
+			}
+			if (args.Length > 1)
+			{
+				WWW.ServerFolder = Path.GetFullPath(args[1]);
 			}
 
 			string data = FindDataFolder();

@@ -12,6 +12,12 @@ namespace UnityEngine
 		byte[] m_Bytes;
 		string m_Error;
 
+		/// <summary>
+		/// A folder on this machine that stands for the servers the game names: http://host/path reads
+		/// ServerFolder/host/path (the query left out). Null refuses every address that is not a local file.
+		/// </summary>
+		public static string ServerFolder;
+
 		public WWW(string url)
 		{
 			m_Url = url;
@@ -55,7 +61,13 @@ namespace UnityEngine
 			{
 				return Uri.UnescapeDataString(url.Substring("file://".Length));
 			}
-			if (url.Contains("://")) return null;
+			if (url.Contains("://"))
+			{
+				Uri uri;
+				if (ServerFolder == null || !Uri.TryCreate(url, UriKind.Absolute, out uri)) return null;
+				if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps) return null;
+				return Path.Combine(ServerFolder, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
+			}
 			return url;
 		}
 
