@@ -61,6 +61,8 @@ namespace Brineria
 
 		protected PaymentService paymentService;
 
+		protected UpdateGameContoller updateGameController;
+
 		//##############################################################################
 		// Getters and Setters
 
@@ -137,6 +139,7 @@ namespace Brineria
 			context.AutoWire(ref gameRoutesService);
 			context.AutoWire(ref loadingController);
 			context.AutoWire(ref paymentService);
+			context.AutoWire(ref updateGameController);
 		}
 
 		public void InjectEvents(IEventDispatcher dispatcher)
@@ -197,6 +200,10 @@ namespace Brineria
 			var packs = dlcService.FetchRemote();
 			while (Promise.IsPending(packs)) yield return null;
 			Debug.Log("Main::Initialize => DLC index " + (dlcService.LatestPacks != null ? "received" : "unavailable"));
+			if (!updateGameController.ShowForceUpdateGameWindow())
+			{
+				updateGameController.ShowSoftUpdateGameWindow();
+			}
 
 			var content = LoadXmlAsync2(ConfigSourceType.Default, true);
 			while (Promise.IsPending(content)) yield return null;

@@ -115,6 +115,7 @@ namespace Brineria.Game
 			// Singletons are created once for this context and shared by every consumer.
 			Bind(typeof(Brineria.MVCS.Routing.ITokenizationContext)).ToType(typeof(Brineria.Game.Routing.GameTokenizer)).AsSingleton();
 			Bind(typeof(Project.Game.Services.NewsHubService)).ToType(typeof(Project.Game.Services.NewsHubService)).AsSingleton();
+			Bind(typeof(UpdateGameContoller)).ToType(typeof(UpdateGameContoller)).AsSingleton();
 			Bind(typeof(global::Brineria.Game.UI.uGUI.Windows.Achievements.AchievementsViewModel)).ToType(typeof(global::Brineria.Game.UI.uGUI.Windows.Achievements.AchievementsViewModel)).AsSingleton();
 			Bind(typeof(global::Brineria.Game.UI.Windows.MauiChallenge.MauiChallengeViewModel)).ToType(typeof(global::Brineria.Game.UI.Windows.MauiChallenge.MauiChallengeViewModel)).AsSingleton();
 			Bind(typeof(global::Project.Game.UI.uGUI.Windows.Kakamora.KakamoraViewModel)).ToType(typeof(global::Project.Game.UI.uGUI.Windows.Kakamora.KakamoraViewModel)).AsSingleton();
@@ -155,6 +156,7 @@ namespace Brineria.Game
 			this.Injection<SaveController>();
 			this.Injection<PlayerController>();
 			this.Injection<SfxFabricController>();
+			this.Injection<DlcController>();
 			
 			(this as IEventContainer).Tie<Brineria.Game.UI.IView>(ViewEvent.INITIALIZE, SubscribeWindow);
 		}

@@ -8,6 +8,7 @@ using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Collections;
 using BRARIMEX.Collections;
+using BRARIMEX.ServiceLocation;
 using Brineria.Game.UI.Dlc;
 using Brineria.Game.UI.uGUI.Windows;
 using Project.Game.DLC;
@@ -21,7 +22,7 @@ namespace Brineria.Game.DLC {
 	/// Polls for new packs every UPDATE_INTERVAL from Tick, and again on resume once
 	/// UNPAUSE_INTERVAL has passed since the last check.
 	/// </summary>
-	public class DlcController : TinyDisposableObject, IApplicationContextAware, IExtension, IInitializingService, IProcess {
+	public class DlcController : TinyDisposableObject, IApplicationContextAware, IInjectable, IEventInjection, IInitializingService, IProcess, IService {
 		
 		protected static readonly long UPDATE_INTERVAL = TimeUnit.Ticks(2, TimeUnitType.Minutes);
 		protected static readonly long UNPAUSE_INTERVAL = TimeUnit.Ticks(1, TimeUnitType.Minutes);
@@ -62,10 +63,10 @@ namespace Brineria.Game.DLC {
 		#endregion
 
 
-		#region IExtension
+		#region IEventInjection
 
-		public void Extend(IContext context) {
-			context.Tie<DlcPacksFile>(DlcEvent.CONFIG_SAVED, OnCofigurationUpdated);
+		public void InjectEvents(IEventDispatcher dispatcher) {
+			dispatcher.Tie<DlcPacksFile>(DlcEvent.CONFIG_SAVED, OnCofigurationUpdated);
 			runtime.OnPause += OnApplicationPause;
 		}
 
@@ -88,8 +89,9 @@ namespace Brineria.Game.DLC {
 
 		public void Tick() {
 			// Compare returning >= 0 means at least two minutes have passed since the stopwatch
-			// was last restarted.
-			if (fromLastCheck.Compare(UPDATE_INTERVAL) >= 0) {
+			// was last restarted; before the first check it has not been started, and the first
+			// tick checks.
+			if (!fromLastCheck.Active || fromLastCheck.Compare(UPDATE_INTERVAL) >= 0) {
 				CheckForUpdates();
 			}
 		}

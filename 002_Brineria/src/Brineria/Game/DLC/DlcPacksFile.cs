@@ -163,6 +163,7 @@ namespace Brineria.Game.DLC
             PackUtils.Ref(info, "baseUrl", ref baseUrl);
             context.UnpackList(info["packs"], packs);
             context.UnpackDictionary(info["news"], news);
+            UpdateVersion = context.Unpack<DlcUpdateVersion>(info);
         }
 
         public void OnDeserialized(IPackReadOnly info, ISerializationContext context)

@@ -490,7 +490,7 @@ namespace Project.Game.Services
             }
 
             // update has new elements flag
-            var viewed          = viewedNews.Value;
+            var viewed          = viewedNews.GetValue(new HashSet<int>());
             // HasAnyNewItems is never reset here, so once true it stays true across reloads.
             for (int i = 0; !HasAnyNewItems && i < news.size; i++)
             {
