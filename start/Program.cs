@@ -14,9 +14,13 @@ namespace Brineria.Start
 			int frames = DefaultFrames;
 			if (args.Length > 0 && !int.TryParse(args[0], out frames))
 			{
-				Console.Error.WriteLine("usage: start [frames]");
+				Console.Error.WriteLine("usage: start [frames] [server folder]");
 				Environment.ExitCode = 2;
 				return;
+			}
+			if (args.Length > 1)
+			{
+				WWW.ServerFolder = Path.GetFullPath(args[1]);
 			}
 
 			string data = FindDataFolder();
