@@ -102,7 +102,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPlacedInRoadModeIsEditedUntilAccepted()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
 			var editor = Services.Get<INewSceneBuildingEditor>();
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
@@ -160,23 +160,13 @@ namespace Brineria.Tests.Game
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
 		}
 
-		static (ContentConfigID, string) WithRoadBuilding()
-		{
-			return WithBuilding("<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" />");
-		}
-
 		/// <summary>
 		/// A bakery: the first five cost 30 money each.
 		/// </summary>
 		static (ContentConfigID, string) WithBakery()
 		{
-			return WithBuilding("<Building id=\"21003\" name=\"Bakery\" building_class=\"2\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" count_price_on_level=\"1=5=30=0\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" />");
-		}
-
-		static (ContentConfigID, string) WithBuilding(string building)
-		{
 			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
-			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", building + "</Buildings>"));
+			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"21003\" name=\"Bakery\" building_class=\"2\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" count_price_on_level=\"1=5=30=0\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
 		}
 
 		private class CachedWindows : WindowService
