@@ -26,6 +26,8 @@ namespace Brineria.Tests
 		internal static Player Load(params (ContentConfigID id, string xml)[] configs)
 		{
 			EngineLoop.Reset();
+			// Every test rolls the same numbers, whatever ran before it.
+			UnityEngine.Random.InitState(1);
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);

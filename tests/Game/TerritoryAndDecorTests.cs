@@ -1,10 +1,14 @@
 using System;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
+using Brineria.Game.Jobs;
+using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
+using CityBuilder.Managers;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.UI;
 using Project.Game.Configuration;
@@ -83,6 +87,43 @@ namespace Brineria.Tests.Game
 
 			Assert.False(player.City.IsTerritoryUnlocked(Territory));
 			Assert.Equal(money, player.Money);
+		}
+
+		[Fact]
+		public void WorldDecorSpawnsInTheCityAndTappingItPaysItsWildlifeDropAndClearsIt()
+		{
+			Assert.True(LoadCity(out var player));
+			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			Services.Locator.Unbind(typeof(BuildingDisplayer));
+			Services.Locator.Unbind(typeof(DecorManager));
+			var city = new GameObject("City-3");
+			city.AddComponent<Camera>();
+			city.AddComponent<CameraControl>();
+			city.AddComponent<ChallengeManager>();
+			city.AddComponent<TradeManager>();
+			city.AddComponent<SunComponent>();
+			city.AddComponent<NpcManager>();
+			city.AddComponent<DecorManager>();
+			city.AddComponent<SoundManager>();
+			ArrangeGrid();
+			EngineLoop.RunFrames(200);
+
+			// The manager's ticker spawns the shipped world job's decor on a free cell of the city.
+			var job = DecorManager.Mono.GetRuntimeJob(GameData.Jobs.GetByID(1005));
+			Assert.NotNull(job);
+			var decor = job.decor;
+			Assert.Equal(1, decor.CurrentStateIndex);
+			Assert.NotNull(decor.AvaliableIcon);
+			Assert.Contains(job.playerJob, player.City.playerJobs);
+			var wood = player.Inventory.Count(GameEntity.Item(10001));
+
+			decor.ClickOnDecor(null);
+			EngineLoop.RunFrames(100);
+
+			Assert.Equal(wood + 3, player.Inventory.Count(GameEntity.Item(10001)));
+			Assert.Empty(player.City.playerJobs);
+			Assert.Null(DecorManager.Mono.GetRuntimeJob(job.playerJob));
+			Assert.True(decor.GameObject == null);
 		}
 	}
 }

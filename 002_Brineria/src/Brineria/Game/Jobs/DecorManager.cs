@@ -739,7 +739,7 @@ namespace Brineria.Game.Jobs
       Decor decor = runtimeJob.decor;
       if (decor.AvaliableIcon != null)
       {
-        decor.AvaliableIcon.Name = runtimeJob.playerJob.JobEntity.interactionRequired.action;
+        decor.AvaliableIcon.Name = runtimeJob.playerJob.JobEntity.Interaction.action;
       }
 
       GameObject go = Instantiate(runtimeJob.playerJob.JobEntity.actionIcon);

@@ -26,8 +26,7 @@ namespace Brineria.Game.Jobs {
         public int       interactionID;
         public int       duration;
         public ObjectWithTags    tags;
-        public InteractionEntity interactionRequired;
-        public GameObject actionIcon;
+        public GameObject actionIcon { get { return Resources.Load<GameObject>(iconPath.AsText(true, true, false)); } }
         public int       maxCount;
         public int       coinsSkipPrice;
         public int       professionalID;

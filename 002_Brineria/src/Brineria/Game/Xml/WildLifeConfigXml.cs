@@ -69,9 +69,7 @@ namespace Brineria.Game.Xml
                 }
                 retVal.items.Add(wildLifeItemConfig);
 
-                // The counter has already moved past this group's number, so the group read from
-                // item_1 gets ID 2.
-                wildLifeItemConfig.ID = wildLifeItemConfigCounter;
+                wildLifeItemConfig.ID = wildLifeItemConfigCounter - 1;
                 wildLifeItemConfig.items.TrimExcess();
             }
             retVal.items.TrimExcess();
