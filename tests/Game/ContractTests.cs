@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
@@ -6,6 +7,7 @@ using Brineria.Game.Components;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
@@ -136,6 +138,7 @@ namespace Brineria.Tests.Game
 		{
 			var player = LoadCity();
 			var building = PlaceBuilding(player, worldObject);
+			var placed = building.GetPlacingBuilding();
 			var job = GameData.Jobs.GetByID(worldObject);
 			Assert.True(job.IsDestroyJob);
 
@@ -143,10 +146,15 @@ namespace Brineria.Tests.Game
 			Launch(building, job.ID);
 			for (var i = 0; i < 10; i++)
 				EngineLoop.RunFrame();
+			// What a tap on the object does then: nothing is left to collect.
+			UIBuildingControl.ByEntity(building)?.OnUIClick();
 
 			Assert.Equal(2, player.Inventory.Count(GameEntity.Item(item)));
 			Assert.False(player.City.Entity.ContainsBuilding(building));
 			Assert.Null(Services.Get<IBuildingManager>().GetByEntity(building));
+			Assert.DoesNotContain(placed, GridCellManager.Mono.confirmedBuildings.Values);
+			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Critical);
+			Assert.DoesNotContain("ID=\"" + worldObject + "\"", File.ReadAllText(GameSaveService.DirectoryPath + "/save.xml"));
 		}
 
 		/// <summary>
@@ -192,7 +200,6 @@ namespace Brineria.Tests.Game
 			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
 			control.ViewMode = GameViewMode.Main;
 			control.Init(placed.PlacingWrapper);
-			placed.BuildingIconManager = control;
 		}
 
 		/// <summary>

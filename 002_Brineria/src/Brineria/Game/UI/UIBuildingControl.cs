@@ -370,6 +370,7 @@ namespace Brineria.Game.UI
         /// </summary>
         protected void DoInit()
         {
+            buildingObject.BuildingIconManager = this;
             if (roadService == null)
             {
                 roadService = Services.Get<SceneRoadBuilder>();
