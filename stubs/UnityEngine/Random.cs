@@ -5,6 +5,8 @@ namespace UnityEngine
 	{
 		static System.Random s_Random = new System.Random();
 
+		public static void InitState(int seed) { s_Random = new System.Random(seed); }
+
 		public static float value { get { return (float)s_Random.NextDouble(); } }
 
 		public static float Range(float min, float max) { return min + (max - min) * (float)s_Random.NextDouble(); }

@@ -123,10 +123,10 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void WorldDecorSpawnsInTheCityAndTappingItPaysItsWildlifeDropAndClearsIt()
 		{
-			Assert.True(LoadCity(out var player));
 			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			SceneDecors.Forget();
+			Assert.True(LoadCity(out var player));
 			Services.Locator.Unbind(typeof(BuildingDisplayer));
-			Services.Locator.Unbind(typeof(DecorManager));
 			var city = new GameObject("City-3");
 			city.AddComponent<Camera>();
 			city.AddComponent<CameraControl>();
@@ -155,6 +155,15 @@ namespace Brineria.Tests.Game
 			Assert.Empty(player.City.playerJobs);
 			Assert.Null(DecorManager.Mono.GetRuntimeJob(job.playerJob));
 			Assert.True(decor.GameObject == null);
+		}
+
+		class SceneDecors : DecorManager
+		{
+			public static void Forget()
+			{
+				Services.Unbind<DecorManager>();
+				mono = null;
+			}
 		}
 	}
 }
