@@ -6,6 +6,7 @@ using Brineria.Game.Components;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Motion;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
@@ -104,17 +105,22 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void SawmillBoughtFromTheStoreIsPlacedAndOpensInTheCity()
+		public void SawmillBoughtFromTheStoreIsPaidAndBuiltForItsTime()
 		{
 			var player = LoadCity();
-			// The city scene's building editor and camera look-through; an earlier test's editor is set aside.
+			// The city scene's building editor, camera look-through and HUD; an earlier test's editor is set aside.
 			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
 			Services.Locator.Unbind(typeof(ISceneBuildingEditor));
 			Services.Locator.Unbind(typeof(ISceneEditorSfAdaptor));
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
 			new GameObject("LookThrough").AddComponent<CameraLookThrough>();
+			var hud = new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
+			hud.transparencyMotion = hud.gameObject.AddComponent<uGUIFadeMotion>();
 			EngineLoop.RunFrame();
 			var sawmill = GameData.Buildings.GetByID(Sawmill);
+			var money = player.Money;
+			// The shipped build settings price the first sawmill at 50 money and build it in 60 seconds.
+			Assert.Equal(50, sawmill.GetPrice(player, CurrencyType.Money));
 
 			// The store's pick places a preview; buying it builds the construction there.
 			Assert.True(BuildService.TryBuild(sawmill, CurrencyType.Money));
@@ -125,8 +131,10 @@ namespace Brineria.Tests.Game
 
 			var building = placed.PlayerBuildingEntity;
 			Assert.True(player.City.Entity.ContainsBuilding(building));
-			Assert.True(building.IsOpen);
 			Assert.Same(placed, Services.Get<IBuildingManager>().GetByEntity(building));
+			Assert.Equal(money - 50, player.Money);
+			Assert.False(building.IsOpen);
+			Assert.InRange(building.Contract.TimeLeft, 59, 60);
 		}
 
 		[Theory]
