@@ -4,6 +4,7 @@ using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.Game.Trades;
 using Brineria.MVCS;
+using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
@@ -160,6 +161,10 @@ namespace Brineria.Tests.Game
 			var building = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot).PlayerBuildingEntity;
 			Assert.Equal(0, player.City.Build(building));
 			player.City.OpenBaseConstruction(building);
+			// A pooled buffer an earlier user left holding weights past the shipped tier.
+			var stale = DynamicArray<float>.Lazy.Get();
+			stale.AddRange(new[] { 0f, 1000f });
+			DynamicArray<float>.Lazy.Return(ref stale);
 
 			StartQuestTrade(player);
 			var order = Assert.Single(player.Trades.ActiveVillageTrades, trade => !trade.OnQuest);

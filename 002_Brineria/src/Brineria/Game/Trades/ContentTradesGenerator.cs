@@ -392,7 +392,7 @@ namespace Brineria.Game.Trades
             while (slotItems.size < uniqueItemsCount && tolerance-- > 0 && itemsBuffer.Count < filteredItems.size)
             {
               // slot item
-              var tier = GameBalanceTools.GetRandomIndex(weightBuffer.array);
+              var tier = GameBalanceTools.GetRandomIndex(weightBuffer.ToArray());
               var filteredItem = filteredItems.GetRandom(it => it.TradeItem.item.Tier == tier);
               var tradeItem = filteredItem.TradeItem;
               var item = tradeItem.item;
