@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
 using Brineria.Game.Trades;
 using Brineria.MVCS;
@@ -205,7 +206,7 @@ namespace Brineria.Tests.Game
 			new GameObject("Traders").AddComponent<TradersManager>();
 			TradersManager.Mono.Initialize();
 			TradersManager.Mono.InitializeTraders();
-			var trader = Assert.Single(player.Traders.Traders);
+			var trader = Assert.Single(player.Traders.Traders, t => t.Locations.array[0].LivesHere);
 			var home = Assert.Single(trader.Locations);
 			Assert.True(home.LivesHere);
 			var slot = Assert.Single(home.Trades);
@@ -220,6 +221,47 @@ namespace Brineria.Tests.Game
 			Assert.True(slot.IsOnCooldown);
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.True(player.Money > money);
+		}
+
+		[Fact]
+		public void VisitingTraderArrivesByItsCanoeAtTheTradingCanoeAndLeavesOnceItsTradeIsDone()
+		{
+			// The city scene holds the traders manager; the city view initializes its traders.
+			SceneTraders.Forget();
+			PetsAndNpcTests.LoadCityWithNpcs();
+			var player = GameService.ActivePlayer;
+			var trader = Assert.Single(player.Traders.Traders, t => !t.Locations.array[0].LivesHere);
+			var visit = Assert.Single(trader.Locations);
+			Assert.False(visit.PresentHereNow);
+			var tool = BuildingPlacementTool.Mono;
+			foreach (var id in new[] { 1002, 1005 })
+			{
+				var entity = GameData.Buildings.GetByID(id);
+				var building = tool.PlaceBuilding(id, tool.FindSpotForBuilding(entity, Vector3.zero).buildingSpot).PlayerBuildingEntity;
+				Assert.Equal(0, player.City.Build(building));
+				player.City.OpenBaseConstruction(building);
+			}
+
+			// The visitor is away for its cooldown first; its return time comes.
+			visit.CooldownTimer.CompleteByTime(GameTime.UnixTime());
+			EngineLoop.RunFrames(2);
+
+			Assert.True(visit.PresentHereNow);
+			Assert.Equal(1005, trader.CurrentPort.BuildingID);
+			Assert.NotNull(NpcManager.Mono.GetRuntimeTransport(canoe => canoe.model.TraderID == trader.EntityID));
+			var trade = Assert.Single(visit.Trades).PlayerTrade;
+			var price = Assert.Single(trade.Price);
+			Assert.Equal(Wood, price.entity);
+			GameService.ActivePlayerService.Deposit(Wood, price.count);
+			// The visit config's extra reward for a normal trade: coins.
+			Assert.Contains(GameEntity.Coins, trade.Reward.array.Take(trade.Reward.size).Select(reward => reward.item.entity));
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+			EngineLoop.RunFrame();
+
+			Assert.True(trade.IsComplete);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.False(visit.PresentHereNow);
 		}
 
 		/// <summary>

@@ -168,7 +168,7 @@ namespace Brineria.Tests.Game
 		/// <summary>
 		/// The city scene with the NPC managers it holds, its loading run to the end.
 		/// </summary>
-		static void LoadCityWithNpcs()
+		internal static void LoadCityWithNpcs()
 		{
 			Assert.True(LoadCity(out _));
 			// Services keep the first binding of a type: an earlier test's managers are set aside.
