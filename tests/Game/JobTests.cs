@@ -264,6 +264,18 @@ namespace Brineria.Tests.Game
 			Assert.False(visit.PresentHereNow);
 		}
 
+		[Fact]
+		public void ShippedJobsQuestsAndChallengesShowTheirEnglishTexts()
+		{
+			TestGame.Load();
+			Context.Game.Emit(new SwitchLanguageEvent { languageId = "en" });
+			var keys = GameData.Jobs.Select(job => job.caption)
+				.Concat(GameData.Quests.SelectMany(quest => new[] { quest.Name, quest.Description }))
+				.Concat(GameData.Challenges.Select(challenge => challenge.Name));
+			// A key without its text shows as the key itself.
+			Assert.All(keys, key => Assert.NotEqual(key, Lang.GetText(key)));
+		}
+
 		/// <summary>
 		/// The traders manager is kept in a static once found; an earlier test's is set aside.
 		/// </summary>
