@@ -249,6 +249,7 @@ namespace Brineria.Tests.Game
 			Assert.True(visit.PresentHereNow);
 			Assert.Equal(1005, trader.CurrentPort.BuildingID);
 			Assert.NotNull(NpcManager.Mono.GetRuntimeTransport(canoe => canoe.model.TraderID == trader.EntityID));
+			Assert.NotNull(NpcManager.Mono.GetProfessional(trader.Prof));
 			var trade = Assert.Single(visit.Trades).PlayerTrade;
 			var price = Assert.Single(trade.Price);
 			Assert.Equal(Wood, price.entity);
