@@ -167,6 +167,8 @@ namespace Brineria.Tests.Game
 			RunStart();
 
 			var news = Context.Game.Get<NewsHubService>();
+			// The feed is asked for some frames after the service is made, as the HUD's news button does.
+			EngineLoop.RunFrame();
 			var loaded = false;
 			news.LoadNews().Done(() => loaded = true);
 

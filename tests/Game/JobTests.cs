@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
 using Brineria.Game.Trades;
 using Brineria.MVCS;
+using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
@@ -160,6 +162,10 @@ namespace Brineria.Tests.Game
 			var building = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot).PlayerBuildingEntity;
 			Assert.Equal(0, player.City.Build(building));
 			player.City.OpenBaseConstruction(building);
+			// A pooled buffer an earlier user left holding weights past the shipped tier.
+			var stale = DynamicArray<float>.Lazy.Get();
+			stale.AddRange(new[] { 0f, 1000f });
+			DynamicArray<float>.Lazy.Return(ref stale);
 
 			StartQuestTrade(player);
 			var order = Assert.Single(player.Trades.ActiveVillageTrades, trade => !trade.OnQuest);
@@ -200,7 +206,7 @@ namespace Brineria.Tests.Game
 			new GameObject("Traders").AddComponent<TradersManager>();
 			TradersManager.Mono.Initialize();
 			TradersManager.Mono.InitializeTraders();
-			var trader = Assert.Single(player.Traders.Traders);
+			var trader = Assert.Single(player.Traders.Traders, t => t.Locations.array[0].LivesHere);
 			var home = Assert.Single(trader.Locations);
 			Assert.True(home.LivesHere);
 			var slot = Assert.Single(home.Trades);
@@ -215,6 +221,60 @@ namespace Brineria.Tests.Game
 			Assert.True(slot.IsOnCooldown);
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.True(player.Money > money);
+		}
+
+		[Fact]
+		public void VisitingTraderArrivesByItsCanoeAtTheTradingCanoeAndLeavesOnceItsTradeIsDone()
+		{
+			// The city scene holds the traders manager; the city view initializes its traders.
+			SceneTraders.Forget();
+			PetsAndNpcTests.LoadCityWithNpcs();
+			var player = GameService.ActivePlayer;
+			var trader = Assert.Single(player.Traders.Traders, t => !t.Locations.array[0].LivesHere);
+			var visit = Assert.Single(trader.Locations);
+			Assert.False(visit.PresentHereNow);
+			var tool = BuildingPlacementTool.Mono;
+			foreach (var id in new[] { 1002, 1005 })
+			{
+				var entity = GameData.Buildings.GetByID(id);
+				var building = tool.PlaceBuilding(id, tool.FindSpotForBuilding(entity, Vector3.zero).buildingSpot).PlayerBuildingEntity;
+				Assert.Equal(0, player.City.Build(building));
+				player.City.OpenBaseConstruction(building);
+			}
+
+			// The visitor is away for its cooldown first; its return time comes.
+			visit.CooldownTimer.CompleteByTime(GameTime.UnixTime());
+			EngineLoop.RunFrames(2);
+
+			Assert.True(visit.PresentHereNow);
+			Assert.Equal(1005, trader.CurrentPort.BuildingID);
+			Assert.NotNull(NpcManager.Mono.GetRuntimeTransport(canoe => canoe.model.TraderID == trader.EntityID));
+			Assert.NotNull(NpcManager.Mono.GetProfessional(trader.Prof));
+			var trade = Assert.Single(visit.Trades).PlayerTrade;
+			var price = Assert.Single(trade.Price);
+			Assert.Equal(Wood, price.entity);
+			GameService.ActivePlayerService.Deposit(Wood, price.count);
+			// The visit config's extra reward for a normal trade: coins.
+			Assert.Contains(GameEntity.Coins, trade.Reward.array.Take(trade.Reward.size).Select(reward => reward.item.entity));
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+			EngineLoop.RunFrame();
+
+			Assert.True(trade.IsComplete);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.False(visit.PresentHereNow);
+		}
+
+		[Fact]
+		public void ShippedJobsQuestsAndChallengesShowTheirEnglishTexts()
+		{
+			TestGame.Load();
+			Context.Game.Emit(new SwitchLanguageEvent { languageId = "en" });
+			var keys = GameData.Jobs.Select(job => job.caption)
+				.Concat(GameData.Quests.SelectMany(quest => new[] { quest.Name, quest.Description }))
+				.Concat(GameData.Challenges.Select(challenge => challenge.Name));
+			// A key without its text shows as the key itself.
+			Assert.All(keys, key => Assert.NotEqual(key, Lang.GetText(key)));
 		}
 
 		/// <summary>

@@ -205,11 +205,12 @@ namespace Brineria
 				Process.Main.NextTick(PlayerPref<T>.autoPreCache, this);
 				return;
 			}
-			// A failed read or parse is logged and leaves the cache unset, so GetValue retries
-			// against storage later.
+			// A failed read or parse, like an absent value, leaves the cache unset, so GetValue
+			// retries against storage later and yields its default meanwhile.
 			try
 			{
 				var prefVal = this.GetPrefsValue();
+				if (prefVal.IsEmpty) return;
 				this._cacheValue = this.Deserialize(prefVal);
 				this._hasCacheValue = true;
 			}
