@@ -5,6 +5,7 @@ using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
+using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
@@ -24,6 +25,8 @@ namespace Brineria.Tests
 		internal static Player Load(params (ContentConfigID id, string xml)[] configs)
 		{
 			EngineLoop.Reset();
+			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
+			Runtime.Submit(AssetSystem.Worker);
 			var data = SettingsTests.DataFolder();
 			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);

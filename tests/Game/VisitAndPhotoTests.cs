@@ -58,6 +58,15 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void CityOfALaterGameInTheSameProcessLoadsAfterAnEarlierGameWasLeft()
+		{
+			TestGame.Load();
+			TestGame.Unload();
+
+			Assert.True(TestGame.LoadCity(out _));
+		}
+
+		[Fact]
 		public void VisitOfAPlayerWithOurOwnIdIsRefused()
 		{
 			var player = EditCityTests.LoadCity();
