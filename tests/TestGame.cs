@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
@@ -86,6 +87,8 @@ namespace Brineria.Tests
 			grid.AddComponent<BuildingManager>();
 			grid.AddComponent<BuildingDisplayer>();
 			grid.AddComponent<BuildingPlacementTool>();
+			// The tool keeps the first one it was asked for, which an earlier test's scene held.
+			typeof(BuildingPlacementTool).GetField("mono", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			grid.AddComponent<SceneRoadBuilder>();
 			grid.AddComponent<RoadConnectionService>();
 			grid.SetActive(true);

@@ -4,6 +4,7 @@ using System.Linq;
 using Brineria.Game;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
+using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
@@ -112,6 +113,31 @@ namespace Brineria.Tests.Game
 			Assert.False(editor.InEditMode);
 			Assert.True(road.Persistent);
 			Assert.Contains(road, Services.Get<IBuildingManager>().PlacedBuildings);
+		}
+
+		/// <summary>
+		/// Destroy mode as the HUD's EditorLogic.SetMode(Destroy) starts it, then the road mover's
+		/// report of the road under the finger.
+		/// </summary>
+		[Fact]
+		public void RoadPressedInDestroyModeIsRemovedOnAcceptAndItsBuildingLosesTheRoad()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(WithRoadBuilding()));
+			var commands = Services.Get<ISceneEditorSfAdaptor>();
+			var builder = Services.Get<SceneRoadBuilder>();
+			var roads = builder.PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
+			var road = roads[0];
+			Assert.True(placed.NearRoad);
+
+			commands.StartEditing();
+			commands.Remove();
+			SceneRoadMover.PressedOnRoad(road);
+			commands.AcceptChanges();
+
+			Assert.DoesNotContain(road, Services.Get<IBuildingManager>().PlacedBuildings);
+			Assert.Equal(roads.Count - 1, builder.placingRoads.Count);
+			Assert.False(placed.NearRoad);
+			Assert.False(Services.Get<INewSceneBuildingEditor>().InEditMode);
 		}
 
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using Brineria.Game;
 using BRARIMEX.Reactive;
@@ -66,6 +67,12 @@ namespace CityBuilder.Building.Editing
 			Services.Bind<INewSceneBuildingEditor>().ToConstant(this);
 			Services.Bind<ISceneBuildingEditor>().ToConstant(this);
 			Services.Bind<ISceneEditorSfAdaptor>().ToConstant(this);
+			SceneRoadMover.PressedOnRoad += RemoveRoad;
+		}
+
+		private void OnDestroy()
+		{
+			SceneRoadMover.PressedOnRoad -= RemoveRoad;
 		}
 
 		public PublicReadonlyObservableCollection<IPlacingBuilding> ObservableEditedBuildings { get; private set; }
@@ -250,6 +257,17 @@ namespace CityBuilder.Building.Editing
 
 			placingBuilding.Remove();
 			AcceptBuilding(placingBuilding);
+		}
+
+		/// <summary>
+		/// A road pressed in destroy mode is removed in the open edit, which an accept commits; its
+		/// removal already unlinks it, so its disposal on commit does not again.
+		/// </summary>
+		private void RemoveRoad(IPlacingBuilding road)
+		{
+			StartEditing(road, noMover: true);
+			((IPlacingRoad)road).IsBeingDestroyed = true;
+			road.Remove();
 		}
 
 		/// <summary>
