@@ -8,6 +8,7 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
 using Project.Game.Configuration;
@@ -28,6 +29,10 @@ namespace Brineria.Tests
 			EngineLoop.Reset();
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
+			// The windows each test arranges anew; the service keeps the first it found for the process.
+			foreach (var field in typeof(WindowService).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+				if (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
+					field.SetValue(null, null);
 			var data = SettingsTests.DataFolder();
 			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);
@@ -87,10 +92,13 @@ namespace Brineria.Tests
 			grid.AddComponent<BuildingManager>();
 			grid.AddComponent<BuildingDisplayer>();
 			grid.AddComponent<BuildingPlacementTool>();
-			// The tool keeps the first one it was asked for, which an earlier test's scene held.
-			typeof(BuildingPlacementTool).GetField("mono", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			grid.AddComponent<SceneRoadBuilder>();
 			grid.AddComponent<RoadConnectionService>();
+			// Services and the tool keep the first they were given, which an earlier test's scene held.
+			foreach (var type in new[] { typeof(GridManager), typeof(GridCellManager), typeof(GridOperations), typeof(IBuildingManager),
+				typeof(PublicReadonlyObservableCollection<IPlacingBuilding>), typeof(BuildingDisplayer), typeof(BuildingPlacementTool), typeof(SceneRoadBuilder) })
+				Services.Locator.Unbind(type);
+			typeof(BuildingPlacementTool).GetField("mono", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			grid.SetActive(true);
 			return grid;
 		}
