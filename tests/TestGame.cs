@@ -4,6 +4,7 @@ using System.Reflection;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
+using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
@@ -33,6 +34,12 @@ namespace Brineria.Tests
 			foreach (var field in typeof(WindowService).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
 				if (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
 					field.SetValue(null, null);
+			// So are the commerce services the contract tools fetched once, from an earlier test's context.
+			foreach (var type in new[] { typeof(ContextWindow), typeof(ContractService) })
+			{
+				var lazy = type.GetField("lazyCommerce", BindingFlags.NonPublic | BindingFlags.Static);
+				lazy.SetValue(null, Activator.CreateInstance(lazy.FieldType));
+			}
 			var data = SettingsTests.DataFolder();
 			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);

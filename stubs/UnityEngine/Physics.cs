@@ -110,8 +110,9 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			var hits = RaycastAll(ray, maxDistance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
@@ -119,14 +120,32 @@ namespace UnityEngine
 			return RaycastAll(ray, maxDistance, -1);
 		}
 
+		/// <summary>
+		/// The enabled colliders of active objects on the mask's layers whose bounds the ray
+		/// enters, nearest first.
+		/// </summary>
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
-			return new RaycastHit[0];
+			var hits = new System.Collections.Generic.List<RaycastHit>();
+			foreach (GameObject go in EngineLoop.AllGameObjects())
+			{
+				if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+				foreach (Collider collider in go.GetComponents<Collider>())
+				{
+					if (collider.enabled && collider.bounds.IntersectRay(ray, out float distance) && distance <= maxDistance)
+						hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance) });
+				}
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits.ToArray();
 		}
 
 		public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask)
 		{
-			return 0;
+			var hits = RaycastAll(ray, maxDistance, layerMask);
+			var count = System.Math.Min(hits.Length, results.Length);
+			System.Array.Copy(hits, results, count);
+			return count;
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
@@ -7,6 +8,7 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
+using CityBuilder.Building.Editing;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
@@ -22,19 +24,23 @@ namespace Brineria.Tests.Game
 		const string StorageConfig =
 			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"50\" /></Storage></Storages>";
 
-		// A workshop with one free job slot, its two jobs making wood: one of a minute, one of a second.
+		// A workshop with one free job slot, its jobs making wood: one of a minute, one of a second, and one
+		// of a second that takes a wood for two (a crop: its seed is its product).
 		const string BuildingsConfig =
 			"<Buildings><Building id=\"21001\" name=\"Workshop\" building_class=\"2\" construction_type=\"1\" buildZoneX=\"2\" buildZoneY=\"2\" " +
-			"neer=\"false\" delivery_type=\"0\" slots_price_on_level=\"0=0=0\" job_ids=\"21001,21002\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>";
+			"neer=\"false\" delivery_type=\"0\" slots_price_on_level=\"0=0=0\" job_ids=\"21001,21002,21003\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>";
 
 		const string JobsConfig =
 			"<Jobs><Job id=\"21001\" caption=\"CRAFT_WOOD\" duration=\"60\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job>" +
-			"<Job id=\"21002\" caption=\"CRAFT_WOOD_FAST\" duration=\"1\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
+			"<Job id=\"21002\" caption=\"CRAFT_WOOD_FAST\" duration=\"1\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job>" +
+			"<Job id=\"21003\" caption=\"GROW_WOOD\" duration=\"1\"><Price><Item entity=\"5\" objectid=\"10001\" count=\"1\" /></Price>" +
+			"<Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
 
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 
 		public void Dispose()
 		{
+			DragToolManager.Mono.fakeTouchEvent = false;
 			TestGame.Unload();
 		}
 
@@ -105,7 +111,56 @@ namespace Brineria.Tests.Game
 			Assert.Equal((int)PlayerCommerce.Error.ContractQueueIsFull, ContextWindow.Mono.LaunchContract(building, second));
 
 			Assert.Equal(new[] { first }, building.contractQueue.Contracts);
-			Assert.DoesNotContain(second, player.Commerce.contracts);
+			// Contracts compare by value, and the refused one is the same job on the same building.
+			Assert.Same(first, Assert.Single(player.Commerce.contracts));
+		}
+
+		/// <summary>
+		/// The field tools as the craft window's items start them when dragged out, then swept over
+		/// the workshop (its view's collider, as its prefab holds it; the ray fed as the item view's
+		/// FinishDrag feeds it): planting starts the job there and pays its seed, harvesting collects
+		/// what it made.
+		/// </summary>
+		[Fact]
+		public void PlantToolSweptOverTheWorkshopStartsItsJobAndTheHarvestToolCollectsIt()
+		{
+			var player = LoadCity();
+			var building = PlaceWorkshop(player);
+			var job = GameData.Jobs.GetByID(21003);
+			var root = Services.Get<IBuildingManager>().PlacedBuildings.Single(placed => placed.PlayerBuildingEntity == building).PlacingWrapper.RootGameObject;
+			root.layer = GameLayers.UI_3D;
+			var field = root.AddComponent<BoxCollider>();
+			field.size = new Vector3(2 * GridManager.CellSize, 1, 2 * GridManager.CellSize);
+			var overField = new Ray(field.bounds.center + Vector3.up * 50, Vector3.down);
+			// The city scene's building editor and the HUD's context window, which the focus on the
+			// field asks for; an earlier test's editor is set aside.
+			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
+			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
+			var drag = DragToolManager.Mono;
+			drag.fakeTouchEvent = true;
+
+			GameService.ActivePlayerService.Deposit(Wood, 1);
+			Assert.True(FieldToolManager.Mono.PlantItem(job.GetIconView(), job, building));
+			drag.SetRay(overField);
+
+			Assert.False(FieldToolManager.Mono.IsActive);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			var contract = building.contractQueue.GetActiveContract();
+			Assert.Same(job, contract.JobEntity);
+
+			var end = DateTime.UtcNow.AddSeconds(3);
+			while (!contract.IsComplete() && DateTime.UtcNow < end)
+			{
+				Thread.Sleep(50);
+				EngineLoop.RunFrame();
+			}
+			Assert.True(FieldToolManager.Mono.HarvestItem(job.GetIconView(), job));
+			drag.SetRay(overField);
+
+			Assert.False(FieldToolManager.Mono.IsActive);
+			Assert.Equal(2, player.Inventory.Count(Wood));
+			Assert.True(building.contractQueue.IsEmpty);
 		}
 
 		/// <summary>
