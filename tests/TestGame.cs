@@ -9,6 +9,7 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
+using Brineria.UI;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
@@ -30,10 +31,13 @@ namespace Brineria.Tests
 			EngineLoop.Reset();
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
-			// The windows each test arranges anew; the service keeps the first it found for the process.
-			foreach (var field in typeof(WindowService).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-				if (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
-					field.SetValue(null, null);
+			Runtime.Submit(WindowSystem.Mono);
+			// The windows and the grid's objects each test arranges anew, which these keep from the first
+			// they found in the process.
+			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })
+				foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+					if (!field.IsInitOnly && (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)))
+						field.SetValue(null, null);
 			// So are the commerce services the contract tools fetched once, from an earlier test's context.
 			foreach (var type in new[] { typeof(ContextWindow), typeof(ContractService) })
 			{
@@ -101,11 +105,10 @@ namespace Brineria.Tests
 			grid.AddComponent<BuildingPlacementTool>();
 			grid.AddComponent<SceneRoadBuilder>();
 			grid.AddComponent<RoadConnectionService>();
-			// Services and the tool keep the first they were given, which an earlier test's scene held.
+			// Services keep the first they were given, which an earlier test's scene held.
 			foreach (var type in new[] { typeof(GridManager), typeof(GridCellManager), typeof(GridOperations), typeof(IBuildingManager),
 				typeof(PublicReadonlyObservableCollection<IPlacingBuilding>), typeof(BuildingDisplayer), typeof(BuildingPlacementTool), typeof(SceneRoadBuilder) })
 				Services.Locator.Unbind(type);
-			typeof(BuildingPlacementTool).GetField("mono", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			grid.SetActive(true);
 			return grid;
 		}

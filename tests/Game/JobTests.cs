@@ -7,7 +7,6 @@ using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
-using Project.Game.Configuration;
 using UnityEngine;
 using Xunit;
 
@@ -16,10 +15,6 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class JobTests : IDisposable
 	{
-		const string StorageConfig =
-			"<Storages><Storage id=\"1\" type=\"1\"><Level level=\"1\" capacity=\"5\" /><Level level=\"2\" capacity=\"8\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level>" +
-			"<Level level=\"3\" capacity=\"12\"><Item entity=\"255\" item_id=\"1002\" count=\"15\" /></Level></Storage></Storages>";
-
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 		static readonly GameEntity Ore = GameEntity.Item(10002);
 
@@ -31,7 +26,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void PlacedBuildingHoldsItsCellsAndASecondPlacementOnThemIsRefused()
 		{
-			TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			TestGame.Load();
 			TestGame.ArrangeGrid();
 			EngineLoop.RunFrame();
 			var manager = Services.Get<IBuildingManager>();
@@ -65,33 +60,34 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void StorageTakesItsCapacityFromTheConfigAndRefusesMore()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 
-			Assert.Equal(0, service.Deposit(Wood, 4));
-			Assert.True(service.Deposit(Ore, 2) < 0);
+			Assert.Equal(0, service.Deposit(Wood, 48));
+			Assert.True(service.Deposit(Ore, 3) < 0);
 
 			var storage = player.Inventory.GetStorage(Wood);
-			Assert.Equal(5, storage.Capacity);
-			Assert.Equal(4, player.Inventory.Count(Wood));
+			Assert.Equal(50, storage.Capacity);
+			Assert.Equal(48, player.Inventory.Count(Wood));
 			Assert.Equal(0, player.Inventory.Count(Ore));
 		}
 
 		[Fact]
 		public void StorageUpgradePaysTheNextLevelAndIsRefusedWhenThePlayerCannotPay()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 			service.Deposit(Wood, 1);
 			var storage = player.Inventory.GetStorage(Wood);
 			var coins = player.Coins;
 
 			Assert.Equal(0, service.ResizeStorage(storage.type));
-			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(75, storage.Capacity);
 			Assert.Equal(coins - 15, player.Coins);
 
+			// The third level asks 20 coins; 5 are left.
 			Assert.True(service.ResizeStorage(storage.type) < 0);
-			Assert.Equal(8, storage.Capacity);
+			Assert.Equal(75, storage.Capacity);
 			Assert.Equal(2, storage.Level);
 			Assert.Equal(coins - 15, player.Coins);
 		}
@@ -99,7 +95,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void QuestTaskAdvancesOnlyOnTheItemItWaitsForAndPaysOnCompletion()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 			QuestService.UpdatePlayerQuests();
 			var quest = player.Quests.GetPlayerQuest(player.Quests.FindActiveQuestEntity(q => q.ID == 2), false);
@@ -119,7 +115,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void CompletedQuestTradeTakesItsPriceFromStorageAndPaysItsReward()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var trade = StartQuestTrade(player);
 			GameService.ActivePlayerService.Deposit(Wood, 2);
 			GameService.ActivePlayerService.Deposit(Ore, 1);
@@ -139,7 +135,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void TradeWithoutTheAskedResourcesIsRefusedAndStaysOpen()
 		{
-			var player = TestGame.Load((ContentConfigID.Storages, StorageConfig));
+			var player = TestGame.Load();
 			var trade = StartQuestTrade(player);
 			GameService.ActivePlayerService.Deposit(Wood, 1);
 			var money = player.Money;
@@ -150,6 +146,87 @@ namespace Brineria.Tests.Game
 			Assert.Equal(money, player.Money);
 			Assert.Contains(trade, player.Trades.ActiveVillageTrades);
 			Assert.False(trade.IsComplete);
+		}
+
+		[Fact]
+		public void VillageOrderAsksForWhatTheCityProducesAndIsNotRepeatedWhileItIsOpen()
+		{
+			var player = TestGame.Load();
+			TestGame.ArrangeGrid();
+			EngineLoop.RunFrame();
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
+			var sawmill = GameData.Buildings.GetByID(1002);
+			var tool = BuildingPlacementTool.Mono;
+			var building = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot).PlayerBuildingEntity;
+			Assert.Equal(0, player.City.Build(building));
+			player.City.OpenBaseConstruction(building);
+
+			StartQuestTrade(player);
+			var order = Assert.Single(player.Trades.ActiveVillageTrades, trade => !trade.OnQuest);
+			Assert.Equal(PlayerTradeType.Normal, order.type);
+			Assert.Equal(Wood, Assert.Single(order.Price).entity);
+
+			// The level's one normal order is open, so the next update makes no other.
+			TradeManager.Mono.ForceValidateVillageTradesNowInstantNoAlloc();
+			Assert.Equal(new[] { order }, player.Trades.ActiveVillageTrades.Where(trade => !trade.OnQuest));
+		}
+
+		[Fact]
+		public void WorldMarketOffersTheShippedItemsAndBuyingOnePaysItsPrice()
+		{
+			var player = TestGame.Load();
+			TradeManager.Mono.Initialize();
+			TradeManager.Mono.InitializeTrades();
+			Assert.NotEmpty(player.Trades.WorldTrades);
+			var trade = player.Trades.WorldTrades.array[0].Trades.array[0];
+			var price = Assert.Single(trade.Price);
+			var reward = trade.Reward.array[0].item;
+			Assert.Equal(GameEntity.Money, price.entity);
+			var money = player.Money;
+
+			Context.Game.Emit(new DoCompleteWorldTradeEvent { trade = trade });
+
+			Assert.True(trade.IsComplete);
+			Assert.Equal(money - price.count, player.Money);
+			Assert.Equal(reward.count, player.Inventory.Count(reward.entity));
+		}
+
+		[Fact]
+		public void HomeTraderOffersItsTradeAndGoesOnCooldownOnceItIsDone()
+		{
+			var player = TestGame.Load();
+			// The city scene holds the traders manager; the city view initializes its traders.
+			SceneTraders.Forget();
+			new GameObject("Traders").AddComponent<TradersManager>();
+			TradersManager.Mono.Initialize();
+			TradersManager.Mono.InitializeTraders();
+			var trader = Assert.Single(player.Traders.Traders);
+			var home = Assert.Single(trader.Locations);
+			Assert.True(home.LivesHere);
+			var slot = Assert.Single(home.Trades);
+			var trade = slot.PlayerTrade;
+			Assert.Equal(new GameEntityCount(Wood, 2), Assert.Single(trade.Price));
+			GameService.ActivePlayerService.Deposit(Wood, 2);
+			var money = player.Money;
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+
+			Assert.True(trade.IsComplete);
+			Assert.True(slot.IsOnCooldown);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.True(player.Money > money);
+		}
+
+		/// <summary>
+		/// The traders manager is kept in a static once found; an earlier test's is set aside.
+		/// </summary>
+		class SceneTraders : TradersManager
+		{
+			public static void Forget()
+			{
+				Services.Unbind<TradersManager>();
+				mono = null;
+			}
 		}
 
 		/// <summary>

@@ -1,26 +1,35 @@
 using System;
+using System.Linq;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.AI.Runtime;
+using Brineria.Game.Jobs;
+using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows.Dialogs;
+using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
 using Brineria.MVCS;
+using Brineria.UI;
 using BRARIMEX.Collections;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
+using static Brineria.Tests.TestGame;
 
 namespace Brineria.Tests.Game
 {
 	[Collection("Engine")]
 	public class PetsAndNpcTests : IDisposable
 	{
-		const string PetSnack = "<Collections><MC_CollItem id=\"991\" type=\"0\" name=\"Pet Snack\" tags=\"\" /></Collections>";
-		const string PetHouse = "<Buildings><Building id=\"23000\" name=\"Pet House\" building_class=\"0\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" tags=\"\" cidrop=\"\" delivery_type=\"0\" job_ids=\"23000\" slots_price_on_level=\"0=0=0\" spawn_cars=\"0\" /></Buildings>";
-		const string SnackJob = "<Jobs><Job id=\"23000\" caption=\"FEED_PET\" duration=\"60\" tags=\"FEEDING\"><Price><Item entity=\"5\" objectid=\"991\" count=\"1\" /></Price><Reward exp=\"5\" /></Job></Jobs>";
-		const string Pet = "<Pets><Pet id=\"23000\" name=\"Pua\" building_id=\"23000\" /></Pets>";
-
 		public void Dispose()
 		{
+			SceneManager.sceneLoaded -= EditCityTests.ArrangeCityScene;
 			TestGame.Unload();
 		}
 
@@ -58,7 +67,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void FeedingAPetBySnackTakesTheSnackAndStartsItsBuildingsFeedingJob()
 		{
-			var player = TestGame.Load((ContentConfigID.Collections, PetSnack), (ContentConfigID.Buildings, PetHouse), (ContentConfigID.Jobs, SnackJob), (ContentConfigID.Pets, Pet));
+			var player = TestGame.Load();
 			// The build service leaves the player's pet with its house once the house is placed.
 			var pet = player.Staff.CreatePet(GameData.Pets.Find(23000));
 			pet.buildingID = PlacePetHouse().ID;
@@ -71,6 +80,159 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(GameConstants.PET_FOOD));
 			Assert.Equal(23000, pet.GetBuilding(player).contractQueue.GetActiveContract().JobEntity.ID);
 			Assert.Same(pet, fed);
+		}
+
+		[Fact]
+		public void DialogTriggerOpensTheNpcDialogAndEachTapShowsTheNextSpeechUntilItCloses()
+		{
+			LoadCityWithNpcs();
+			Main.LoadLanguage(ConfigSourceType.Local);
+			var window = ArrangeDialog();
+			var closed = false;
+
+			// A quest's completion dialog: it goes before the offer window the city's load has queued.
+			Assert.Equal(0, TaskService.ProcessTrigger(new Brineria.Game.EventTrigger { action = EventTriggerAction.Dialog, type = TriggerType.OnComplete, refID = 423 }, () => closed = true));
+			EngineLoop.RunFrames(10);
+
+			Assert.True(window.Visible);
+			Assert.Equal("Maui", Text(window, "left-state/char-name/label"));
+			Assert.Equal("Hey, chief! Your island looks ready for a demigod.", Text(window, "left-state/dialog-text"));
+
+			Tap(window.gameObject);
+			Assert.Equal("Tui", Text(window, "right-state/char-name/label"));
+			Assert.Equal("Welcome, Maui. Help us build and you will be a guest at every feast.", Text(window, "right-state/dialog-text"));
+			Assert.False(closed);
+
+			Tap(window.gameObject);
+			EngineLoop.RunFrames(10);
+			Assert.False(window.Visible);
+			Assert.True(closed);
+		}
+
+		[Fact]
+		public void PlayersWorkersAreTheCitysNpcsAndAHiredOneAppearsInIt()
+		{
+			LoadCityWithNpcs();
+			var npcs = NpcManager.Mono;
+			Assert.Equal(new[] { 1, 2 }, npcs.GetRuntimeWorkers().Select(npc => ((RuntimeWorker)npc).model.ID).OrderBy(id => id));
+
+			GameService.ActivePlayer.Staff.BuyWorker(3);
+			npcs.UpdateRuntimeFromModel();
+
+			var hired = npcs.GetWorker(3);
+			Assert.True(hired.TrySpawnView() >= 0);
+			Assert.True(hired.HasView);
+		}
+
+		[Fact]
+		public void MauiAndTuiTakeTheirFlowsBehaviourUntilIntroducedAndMauisChampionFlowsIntroduceHim()
+		{
+			LoadCityWithNpcs();
+			var player = GameService.ActivePlayer;
+			var maui = player.Staff.CreateProf(423);
+			maui.BlockSpawn = true;
+			player.Staff.CreateProf(422);
+			var npcs = NpcManager.Mono;
+			npcs.UpdateRuntimeFromModel();
+			foreach (var (prof, flow) in new[] { (423, 240), (422, 242) })
+			{
+				var behavior = NPCBehaviorManager.Mono.GenerateAutonomousDescription(npcs.GetProfessional(prof));
+				Assert.Equal(flow, Assert.IsAssignableFrom<IHaveFlowEntity>(behavior).FlowEntity.id);
+			}
+			var done = false;
+
+			// The flows ContractService chains once Maui's champion replaces the challenge building.
+			var flows = FlowManager.Mono;
+			flows.StartFlow(245, () => flows.StartFlow(246, () => flows.StartFlow(241, () => done = true)));
+			EngineLoop.RunFrames(10);
+
+			Assert.False(maui.BlockSpawn);
+			Assert.True(maui.Introduced);
+			Assert.True(done);
+		}
+
+		[Fact]
+		public void SawmillsCarsAndProfessionalsTaxisComeFromTheShippedVehicles()
+		{
+			EditCityTests.LoadCity();
+			var spawner = Spawner.Mono;
+
+			var cart = spawner.InstantiateVehicle(GameData.GetBuildingSpawnVehicleCategory("Sawmill"));
+			var taxi = spawner.InstantiateVehicle(GameData.GetVehicleCategoryByName("Taxi"));
+
+			Assert.Equal("Vehicle", cart.tag);
+			Assert.Equal("cart(Clone)", cart.name);
+			Assert.Equal("taxi(Clone)", taxi.name);
+		}
+
+		/// <summary>
+		/// The city scene with the NPC managers it holds, its loading run to the end.
+		/// </summary>
+		static void LoadCityWithNpcs()
+		{
+			Assert.True(LoadCity(out _));
+			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			foreach (var type in new[] { typeof(BuildingDisplayer), typeof(NpcCityManager), typeof(NpcViewManager), typeof(NPCBehaviorManager), typeof(DecorManager), typeof(TradersManager), typeof(OffersManager), typeof(DiscountsManager) })
+				Services.Locator.Unbind(type);
+			var city = new GameObject("City-3");
+			city.AddComponent<Camera>();
+			city.AddComponent<CameraControl>();
+			city.AddComponent<ChallengeManager>();
+			city.AddComponent<TradeManager>();
+			city.AddComponent<SunComponent>();
+			city.AddComponent<NpcManager>();
+			city.AddComponent<NpcCityManager>();
+			city.AddComponent<NpcViewManager>();
+			city.AddComponent<NPCBehaviorManager>();
+			city.AddComponent<DecorManager>();
+			city.AddComponent<TradersManager>();
+			city.AddComponent<OffersManager>();
+			city.AddComponent<DiscountsManager>();
+			city.AddComponent<SoundManager>();
+			ArrangeGrid();
+			EngineLoop.RunFrames(200);
+		}
+
+		static string Text(DialogUI window, string path)
+		{
+			return window.transform.Find(path).GetComponent<Text>().text;
+		}
+
+		static void Tap(GameObject target)
+		{
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>
+		/// The dialog window as its prefab holds it: a speech state for each side, each with the
+		/// character view, texts, name plate and action buttons.
+		/// </summary>
+		static DialogUI ArrangeDialog()
+		{
+			// The speakers' portrait models, which carry their animator.
+			foreach (var outfit in new[] { 422, 423 })
+				Resources.Load<GameObject>(GameData.OutfitEntities.GetByID(outfit).uiModel).AddComponent<Animator>();
+			var root = new GameObject("dialog", typeof(RectTransform));
+			foreach (var side in new[] { "left-state", "right-state" })
+			{
+				var state = Child(root, side);
+				Child(state, "3d-view", typeof(RectView3D));
+				Child(state, "dialog-text", typeof(Text));
+				Child(state, "continue-text", typeof(Text));
+				Child(Child(state, "char-name"), "label", typeof(Text));
+				var buttons = Child(state, "buttons");
+				foreach (var name in new[] { "blue-action-button", "green-action-button" })
+				{
+					var button = Child(buttons, name);
+					Child(button, "label", typeof(Text));
+					button.AddComponent<ButtonViewState>();
+				}
+				buttons.AddComponent<ButtonsView>();
+				state.AddComponent<DialogViewState>();
+			}
+			var window = root.AddComponent<DialogUI>();
+			EngineLoop.RunFrame();
+			return window;
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Brineria.Game;
 using BRARIMEX.ServiceLocation;
@@ -8,7 +7,6 @@ using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
-using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -95,7 +93,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPlacedInRoadModeIsEditedUntilAccepted()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
 			var editor = Services.Get<INewSceneBuildingEditor>();
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
@@ -122,7 +120,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPressedInDestroyModeIsRemovedOnAcceptAndItsBuildingLosesTheRoad()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
 			var roads = builder.PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
@@ -143,12 +141,6 @@ namespace Brineria.Tests.Game
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)
 		{
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
-		}
-
-		static (ContentConfigID, string) WithRoadBuilding()
-		{
-			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
-			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
 		}
 	}
 }
