@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
+using Brineria.Game.Jobs;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
@@ -29,15 +30,19 @@ namespace Brineria.Tests
 		internal static Player Load(params (ContentConfigID id, string xml)[] configs)
 		{
 			EngineLoop.Reset();
+			// Every test rolls the same numbers, whatever ran before it.
+			UnityEngine.Random.InitState(1);
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
 			// The windows and the grid's objects each test arranges anew, which these keep from the first
 			// they found in the process.
-			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })
+			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool), typeof(DecorManager) })
 				foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
 					if (!field.IsInitOnly && (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)))
 						field.SetValue(null, null);
+			// The city view initializes the decor manager bound when it loads, not one an earlier scene held.
+			Services.Locator.Unbind(typeof(DecorManager));
 			// So are the commerce services the contract tools fetched once, from an earlier test's context.
 			foreach (var type in new[] { typeof(ContextWindow), typeof(ContractService) })
 			{

@@ -67,7 +67,7 @@ namespace Brineria.Tests.Game
 			}
 		}
 
-		private class SceneOffers : OffersManager
+		internal class SceneOffers : OffersManager
 		{
 			public static void Forget()
 			{
@@ -77,7 +77,7 @@ namespace Brineria.Tests.Game
 			}
 		}
 
-		private class SceneDiscounts : DiscountsManager
+		internal class SceneDiscounts : DiscountsManager
 		{
 			public static void Forget()
 			{

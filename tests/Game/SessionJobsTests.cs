@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Assets.Project.Game.UI.uGUI.Windows.NotificationsWindow;
 using Brineria.Game;
 using Brineria.Game.Controllers;
+using Brineria.Game.Events;
+using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows.AgeVerify;
 using Brineria.MVCS;
+using Brineria.UI;
 using Project.Game.Configuration;
+using SwrveUnity;
+using SwrveUnity.ResourceManager;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -21,6 +27,7 @@ namespace Brineria.Tests.Game
 		{
 			TestGame.Unload();
 			CachedWindows.Forget();
+			ChestsAndOffersTests.SceneOffers.Forget();
 		}
 
 		private class CachedWindows : WindowService
@@ -86,11 +93,30 @@ namespace Brineria.Tests.Game
 			EngineLoop.RunFrame();
 		}
 
+		/// <summary>
+		/// The notifications offer as its prefab holds it, hidden after its Start.
+		/// </summary>
+		private static NotificationsWindow ArrangeNotificationsOffer()
+		{
+			var root = new GameObject("notifications", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "title-label", typeof(Text));
+			Child(root, "banner-icon");
+			Child(Child(root, "promo-widget"), "label", typeof(Text));
+			foreach (var name in new[] { "x-button", "yes-button", "later-button" })
+				Child(Child(root, name), "label", typeof(Text));
+			var window = root.AddComponent<NotificationsWindow>();
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
 		[Fact]
 		public void AgeGateRefusesAnAgeUnderTheLimitAndPassesAnAllowedOne()
 		{
 			var player = TestGame.Load();
 			var window = ArrangeAgeGate();
+			var offer = ArrangeNotificationsOffer();
 			int verified = 0;
 			Context.Game.Tie(DateOfBirthEvent.VERIFY_SUCCESS, () => verified++);
 
@@ -106,9 +132,36 @@ namespace Brineria.Tests.Game
 			Press(window, "XX30O");
 			Assert.Equal(1, verified);
 			Assert.Equal(30, player.Profile.Years);
-			// The gate closes through its hiding animation.
+			// The gate closes through its hiding animation; the notifications offer follows it.
 			EngineLoop.RunFrames(30);
 			Assert.False(window.Visible);
+			Assert.True(offer.Visible);
+			// Closed, it lets the next queued window come.
+			offer.Close(false);
+		}
+
+		/// <summary>
+		/// The Swrve SDK hands the user's resources to the game through its updated callback.
+		/// </summary>
+		[Fact]
+		public void SwrveResourcesReachTheABTests()
+		{
+			var player = TestGame.Load();
+			var sdk = GameObject.Find("[swrve]").GetComponent<SwrveComponent>().SDK;
+			ChestsAndOffersTests.SceneOffers.Forget();
+			new GameObject("Offers").AddComponent<OffersManager>();
+			EngineLoop.RunFrame();
+			int applied = 0;
+			Context.Game.Tie(ABTestingEvent.APPLY, pack => applied++);
+
+			sdk.ResourceManager.UserResources["offers"] = new SwrveResource(new Dictionary<string, string>
+			{
+				{ "uid", "offers-test" }, { "item_class", "test.offer.config" }, { "variation", "b" }, { "test", "1" }, { "message", "" },
+			});
+			sdk.ResourcesUpdatedCallback();
+
+			Assert.Equal(1, applied);
+			Assert.Contains(player.ABStats.Active, test => test.name == "offers-test" && !test.inControlGroup);
 		}
 
 		[Fact]

@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
+using Brineria.Game.Config;
 using Brineria.Game;
+using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
+using Brineria.Game.Jobs;
+using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Store;
@@ -11,6 +16,7 @@ using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.UI;
+using BRARIMEX.Utility;
 using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -90,6 +96,34 @@ namespace Brineria.Tests.Game
 			Assert.Same(player.City.Map.Territories[Territory].TerritoryEntity, window.data.territory);
 		}
 
+		/// <summary>
+		/// The debug window's city decor buttons; a world decor of the city (one of no building)
+		/// as DecorManager places it, two states: broken, then fixed.
+		/// </summary>
+		[Fact]
+		public void CityDecorCheatsBreakFixAndHighlightTheDecorsOfNoBuilding()
+		{
+			Load();
+			var entity = new DecorEntity { set = "city", states = new List<DecorStateEntity>
+			{
+				new DecorStateEntity { index = 0, views = new List<string> { "broken" } },
+				new DecorStateEntity { index = 1, views = new List<string> { "fixed" } },
+				new DecorStateEntity { index = 2, views = new List<string> { "fixed-flowers" } },
+			} };
+			var decor = Decor.Create(new GameObject("#WorldDecor#1"), new ModulePointEntity { type = ModulePointType.Decor, DecorEntity = entity, name = "fakeDecor#1" });
+			decor.SwitchState(1);
+
+			BuildingCheats.BreakCityDecors();
+			Assert.Equal(0, decor.CurrentStateIndex);
+
+			BuildingCheats.FixCityDecors();
+			Assert.Equal(2, decor.CurrentStateIndex);
+
+			// Highlighting puts the selection beam on the decor.
+			BuildingCheats.HighlightCityDecors();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ColorCylinderGfx>());
+		}
+
 		[Fact]
 		public void TerritoryWhoseLevelIsNotReachedStaysLockedAndCostsNothing()
 		{
@@ -104,6 +138,43 @@ namespace Brineria.Tests.Game
 
 			Assert.False(player.City.IsTerritoryUnlocked(Territory));
 			Assert.Equal(money, player.Money);
+		}
+
+		[Fact]
+		public void WorldDecorSpawnsInTheCityAndTappingItPaysItsWildlifeDropAndClearsIt()
+		{
+			Assert.True(LoadCity(out var player));
+			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			Services.Locator.Unbind(typeof(BuildingDisplayer));
+			Services.Locator.Unbind(typeof(DecorManager));
+			var city = new GameObject("City-3");
+			city.AddComponent<Camera>();
+			city.AddComponent<CameraControl>();
+			city.AddComponent<ChallengeManager>();
+			city.AddComponent<TradeManager>();
+			city.AddComponent<SunComponent>();
+			city.AddComponent<NpcManager>();
+			city.AddComponent<DecorManager>();
+			city.AddComponent<SoundManager>();
+			ArrangeGrid();
+			EngineLoop.RunFrames(200);
+
+			// The manager's ticker spawns the shipped world job's decor on a free cell of the city.
+			var job = DecorManager.Mono.GetRuntimeJob(GameData.Jobs.GetByID(1005));
+			Assert.NotNull(job);
+			var decor = job.decor;
+			Assert.Equal(1, decor.CurrentStateIndex);
+			Assert.NotNull(decor.AvaliableIcon);
+			Assert.Contains(job.playerJob, player.City.playerJobs);
+			var wood = player.Inventory.Count(GameEntity.Item(10001));
+
+			decor.ClickOnDecor(null);
+			EngineLoop.RunFrames(100);
+
+			Assert.Equal(wood + 3, player.Inventory.Count(GameEntity.Item(10001)));
+			Assert.Empty(player.City.playerJobs);
+			Assert.Null(DecorManager.Mono.GetRuntimeJob(job.playerJob));
+			Assert.True(decor.GameObject == null);
 		}
 
 		/// <summary>

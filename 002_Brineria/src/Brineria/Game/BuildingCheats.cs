@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
+using Brineria.Game.AI.Managers;
+using Brineria.Game.AI.Runtime;
 using Brineria.Game.UI;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
@@ -110,17 +112,29 @@ namespace Brineria.Game
 
 		public static void SpawnAllPersistentDecorations()
 		{
-			Unsupported("SpawnAllPersistentDecorations");
+			foreach (var placing in Services.Get<IBuildingManager>().PlacedBuildings)
+			{
+				if (placing is IPlacingRoad || placing.PlacingWrapper == null || placing.PlacingWrapper.complexBuilding == null)
+					continue;
+				placing.PlacingWrapper.complexBuilding.FillPersistentDecorSlots(true);
+			}
+		}
+
+		static IEnumerable<Decor> CityDecors()
+		{
+			return RemoteComponents.FindObjectsOfType<Decor>().Where(decor => decor.Building == null && decor.States.Count >= 2);
 		}
 
 		public static void BreakCityDecors()
 		{
-			Unsupported("BreakCityDecors");
+			foreach (var decor in CityDecors())
+				decor.SwitchState(0, -1, true);
 		}
 
 		public static void FixCityDecors()
 		{
-			Unsupported("FixCityDecors");
+			foreach (var decor in CityDecors())
+				decor.SwitchState(decor.States.Count - 1, -1, true);
 		}
 
 		public static void ToggleCityDecors()
@@ -135,8 +149,22 @@ namespace Brineria.Game
 
 		public static GameObject HighlightCityDecors()
 		{
-			Unsupported("HighlightCityDecors");
-			return new GameObject("HighlightedDecors");
+			var highlighted = new GameObject("HighlightedDecors").AddComponent<HighlightedDecors>();
+			highlighted.decors = CityDecors().ToList();
+			foreach (var decor in highlighted.decors)
+				decor.Highlight(true, Color.yellow, true);
+			return highlighted.gameObject;
+		}
+
+		class HighlightedDecors : MonoBehaviour
+		{
+			public List<Decor> decors;
+
+			void OnDestroy()
+			{
+				foreach (var decor in decors)
+					decor.Highlight(false);
+			}
 		}
 
 		public static void LaunchAllContracts()
@@ -162,14 +190,22 @@ namespace Brineria.Game
 			}
 		}
 
+		/// <summary>
+		/// The mayor or the professional of that name spawns and talks, playing its first-meeting
+		/// intro when the player has not met it yet.
+		/// </summary>
 		public static void MeetThe(string profession, string name = null)
 		{
-			Unsupported("MeetThe " + (name ?? profession));
-		}
-
-		static void Unsupported(string cheat)
-		{
-			Debug.LogWarning("BuildingCheats: " + cheat + " has no effect in this build");
+			var npcManager = Services.Get<NpcManager>();
+			if (npcManager == null)
+				return;
+			npcManager.UpdateRuntimeFromModel();
+			RuntimeNpc npc = profession == "Mayor"
+				? NpcTools.GetMayor()
+				: npcManager.GetProfessional(x => x.model != null && x.model.Entity != null && x.model.Entity.Name == profession);
+			if (npc == null || npc.TrySilentSpawnView() < 0)
+				return;
+			new NpcDialog(npc) { playIntro = true }.Start(name ?? profession);
 		}
 	}
 }
