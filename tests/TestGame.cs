@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
-using Brineria.Game.Jobs;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
@@ -37,12 +36,10 @@ namespace Brineria.Tests
 			Runtime.Submit(WindowSystem.Mono);
 			// The windows and the grid's objects each test arranges anew, which these keep from the first
 			// they found in the process.
-			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool), typeof(DecorManager) })
+			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })
 				foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
 					if (!field.IsInitOnly && (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)))
 						field.SetValue(null, null);
-			// The city view initializes the decor manager bound when it loads, not one an earlier scene held.
-			Services.Locator.Unbind(typeof(DecorManager));
 			// So are the commerce services the contract tools fetched once, from an earlier test's context.
 			foreach (var type in new[] { typeof(ContextWindow), typeof(ContractService) })
 			{

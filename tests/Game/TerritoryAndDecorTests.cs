@@ -143,10 +143,10 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void WorldDecorSpawnsInTheCityAndTappingItPaysItsWildlifeDropAndClearsIt()
 		{
-			Assert.True(LoadCity(out var player));
 			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			SceneDecors.Forget();
+			Assert.True(LoadCity(out var player));
 			Services.Locator.Unbind(typeof(BuildingDisplayer));
-			Services.Locator.Unbind(typeof(DecorManager));
 			var city = new GameObject("City-3");
 			city.AddComponent<Camera>();
 			city.AddComponent<CameraControl>();
@@ -196,6 +196,15 @@ namespace Brineria.Tests.Game
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
 			EngineLoop.RunFrame();
 			return window;
+		}
+
+		class SceneDecors : DecorManager
+		{
+			public static void Forget()
+			{
+				Services.Unbind<DecorManager>();
+				mono = null;
+			}
 		}
 	}
 }
