@@ -1,13 +1,16 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
+using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
 using Brineria.UI;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
 using Project.Game.Configuration;
@@ -31,6 +34,18 @@ namespace Brineria.Tests
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
+			// The windows and the grid's objects each test arranges anew, which these keep from the first
+			// they found in the process.
+			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })
+				foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+					if (!field.IsInitOnly && (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)))
+						field.SetValue(null, null);
+			// So are the commerce services the contract tools fetched once, from an earlier test's context.
+			foreach (var type in new[] { typeof(ContextWindow), typeof(ContractService) })
+			{
+				var lazy = type.GetField("lazyCommerce", BindingFlags.NonPublic | BindingFlags.Static);
+				lazy.SetValue(null, Activator.CreateInstance(lazy.FieldType));
+			}
 			var data = SettingsTests.DataFolder();
 			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);
@@ -92,6 +107,10 @@ namespace Brineria.Tests
 			grid.AddComponent<BuildingPlacementTool>();
 			grid.AddComponent<SceneRoadBuilder>();
 			grid.AddComponent<RoadConnectionService>();
+			// Services keep the first they were given, which an earlier test's scene held.
+			foreach (var type in new[] { typeof(GridManager), typeof(GridCellManager), typeof(GridOperations), typeof(IBuildingManager),
+				typeof(PublicReadonlyObservableCollection<IPlacingBuilding>), typeof(BuildingDisplayer), typeof(BuildingPlacementTool), typeof(SceneRoadBuilder) })
+				Services.Locator.Unbind(type);
 			grid.SetActive(true);
 			return grid;
 		}

@@ -29,10 +29,16 @@ namespace Brineria.Tests.Game
 		const string OneSecondJob =
 			"<Jobs><Job id=\"1002\" caption=\"CRAFT_WOOD\" duration=\"1\"><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
 
+		// The sawmill's job as a crop of a second: a wood planted gives two.
+		const string OneSecondCrop =
+			"<Jobs><Job id=\"1002\" caption=\"CRAFT_WOOD\" duration=\"1\"><Price><Item entity=\"5\" objectid=\"10001\" count=\"1\" /></Price>" +
+			"<Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Job></Jobs>";
+
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 
 		public void Dispose()
 		{
+			DragToolManager.Mono.fakeTouchEvent = false;
 			TestGame.Unload();
 		}
 
@@ -103,7 +109,8 @@ namespace Brineria.Tests.Game
 			Assert.Equal((int)PlayerCommerce.Error.ContractQueueIsFull, ContextWindow.Mono.LaunchContract(building, second));
 
 			Assert.Equal(new[] { first }, building.contractQueue.Contracts);
-			Assert.DoesNotContain(second, player.Commerce.contracts);
+			// Contracts compare by value, and the refused one is the same job on the same building.
+			Assert.Same(first, Assert.Single(player.Commerce.contracts));
 		}
 
 		[Fact]
@@ -163,6 +170,56 @@ namespace Brineria.Tests.Game
 			Assert.DoesNotContain(placed, GridCellManager.Mono.confirmedBuildings.Values);
 			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Critical);
 			Assert.DoesNotContain("ID=\"" + worldObject + "\"", File.ReadAllText(GameSaveService.DirectoryPath + "/save.xml"));
+		}
+
+		/// <summary>
+		/// The field tools as the craft window's items start them when dragged out, then swept over
+		/// the sawmill (its view's collider, as its prefab holds it; the ray fed as the item view's
+		/// FinishDrag feeds it): planting starts the crop there and pays its seed, harvesting
+		/// collects what it made.
+		/// </summary>
+		[Fact]
+		public void PlantToolSweptOverTheFieldStartsItsCropAndTheHarvestToolCollectsIt()
+		{
+			var player = LoadCity((ContentConfigID.Jobs, OneSecondCrop));
+			var building = PlaceBuilding(player, Sawmill);
+			var crop = GameData.Jobs.GetByID(SawmillJob);
+			var root = Services.Get<IBuildingManager>().GetByEntity(building).PlacingWrapper.RootGameObject;
+			root.layer = GameLayers.UI_3D;
+			var field = root.AddComponent<BoxCollider>();
+			field.size = new Vector3(2 * GridManager.CellSize, 1, 2 * GridManager.CellSize);
+			var overField = new Ray(field.bounds.center + Vector3.up * 50, Vector3.down);
+			// The city scene's building editor and the HUD's context window, which the focus on the
+			// field asks for; an earlier test's editor is set aside.
+			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
+			Services.Locator.Unbind(typeof(ISceneBuildingEditor));
+			Services.Locator.Unbind(typeof(ISceneEditorSfAdaptor));
+			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
+			var drag = DragToolManager.Mono;
+			drag.fakeTouchEvent = true;
+
+			GameService.ActivePlayerService.Deposit(Wood, 1);
+			Assert.True(FieldToolManager.Mono.PlantItem(crop.GetIconView(), crop, building));
+			drag.SetRay(overField);
+
+			Assert.False(FieldToolManager.Mono.IsActive);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			var contract = building.contractQueue.GetActiveContract();
+			Assert.Same(crop, contract.JobEntity);
+
+			var end = DateTime.UtcNow.AddSeconds(3);
+			while (!contract.IsComplete() && DateTime.UtcNow < end)
+			{
+				Thread.Sleep(50);
+				EngineLoop.RunFrame();
+			}
+			Assert.True(FieldToolManager.Mono.HarvestItem(crop.GetIconView(), crop));
+			drag.SetRay(overField);
+
+			Assert.False(FieldToolManager.Mono.IsActive);
+			Assert.Equal(2, player.Inventory.Count(Wood));
+			Assert.True(building.contractQueue.IsEmpty);
 		}
 
 		/// <summary>
