@@ -30,6 +30,7 @@ namespace Brineria.Start
 			Resources.Folder = Path.Combine(data, "Resources");
 			Console.WriteLine("Brineria: data {0}, persistent {1}", data, persistent);
 
+			EngineLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
 			new GameObject("EntryPoint").AddComponent<EntryPoint>();
 
 			int frame = 0;
