@@ -1,9 +1,7 @@
 using System;
 
-namespace BRARIMEX.ServiceLocation
-{
-	public interface IBinding
-	{
+namespace BRARIMEX.ServiceLocation {
+	public interface IBinding {
 		string Name { get; }
 
 		Type Type { get; }

@@ -1,6 +1,4 @@
-namespace BRARIMEX.ServiceLocation
-{
-	public interface IService
-	{
+namespace BRARIMEX.ServiceLocation {
+	public interface IService {
 	}
 }

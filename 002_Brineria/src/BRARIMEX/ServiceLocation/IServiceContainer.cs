@@ -1,9 +1,7 @@
 using System.Collections;
 
-namespace BRARIMEX.ServiceLocation
-{
-	public interface IServiceContainer
-	{
+namespace BRARIMEX.ServiceLocation {
+	public interface IServiceContainer {
 		bool Has(ServiceQuery query);
 
 		bool Get(ServiceQuery query, out object service);

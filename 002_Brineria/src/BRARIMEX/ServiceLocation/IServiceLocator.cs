@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 
-namespace BRARIMEX.ServiceLocation
-{
-	public interface IServiceLocator : IServiceProvider
-	{
+namespace BRARIMEX.ServiceLocation {
+	public interface IServiceLocator : IServiceProvider {
 		bool HasService(Type serviceType, string key);
 
 		object GetService(Type serviceType, string key);

@@ -2,11 +2,11 @@ using Brineria.Game.Trades;
 
 namespace Brineria.Game.Commands
 {
-	/// <summary>
-	/// Asks to complete a world market trade.
-	/// </summary>
-	public struct DoCompleteWorldTradeEvent
-	{
-		public PlayerTrade trade;
-	}
+    /// <summary>
+    /// Asks to complete a world market trade.
+    /// </summary>
+    public struct DoCompleteWorldTradeEvent
+    {
+        public PlayerTrade trade;
+    }
 }

@@ -1,9 +1,9 @@
 namespace Brineria.Game.Commands
 {
-	/// <summary>
-	/// Asks to hide the quest hint.
-	/// </summary>
-	public struct HideQuestHintEvent
-	{
-	}
+    /// <summary>
+    /// Asks to hide the quest hint.
+    /// </summary>
+    public struct HideQuestHintEvent
+    {
+    }
 }

@@ -1,10 +1,10 @@
 namespace Brineria.Game.Commands
 {
-	/// <summary>
-	/// Asks to switch the game to the locale named by languageId.
-	/// </summary>
-	public struct SwitchLanguageEvent
-	{
-		public string languageId;
-	}
+    /// <summary>
+    /// Asks to switch the game to the locale named by languageId.
+    /// </summary>
+    public struct SwitchLanguageEvent
+    {
+        public string languageId;
+    }
 }

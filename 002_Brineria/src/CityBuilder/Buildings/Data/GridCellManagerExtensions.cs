@@ -3,11 +3,11 @@ using BRARIMEX.Reactive;
 
 namespace CityBuilder.Buildings.Data
 {
-	public static class GridCellManagerExtensions
-	{
-		public static PropertyWatch ConflictingCells(this GridCellManager o, PropertyChangedEventHandler e, bool auto = false)
-		{
-			return o.WatchProperty(GridCellManager.ConflictingCellsProperty, e, auto);
-		}
-	}
+    public static class GridCellManagerExtensions
+    {
+        public static PropertyWatch ConflictingCells(this GridCellManager o, PropertyChangedEventHandler e, bool auto = false)
+        {
+            return o.WatchProperty(GridCellManager.ConflictingCellsProperty, e, auto);
+        }
+    }
 }
