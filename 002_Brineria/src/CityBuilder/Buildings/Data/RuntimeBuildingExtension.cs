@@ -189,8 +189,8 @@ namespace CityBuilder.Buildings.Data
         public static Vector3 StaticToCenterPoint(this BuildingEntity buildingEntity, Vector3 staticPivotPoint, PlacableRotation rotation)
         {
             bool swap = rotation == PlacableRotation.NorthEast || rotation == PlacableRotation.SouthWest;
-            float width = (swap ? buildingEntity.SizeY : buildingEntity.SizeX) * GridManager.cellSize;
-            float depth = (swap ? buildingEntity.SizeX : buildingEntity.SizeY) * GridManager.cellSize;
+            float width = (swap ? buildingEntity.SizeY : buildingEntity.SizeX) * GridManager.CellSize;
+            float depth = (swap ? buildingEntity.SizeX : buildingEntity.SizeY) * GridManager.CellSize;
             return new Vector3(staticPivotPoint.x + width / 2f, 0, staticPivotPoint.z + depth / 2f);
         }
 
