@@ -46,6 +46,7 @@ namespace Brineria.Tests.Game
 			var second = tool.PlaceBuilding(sawmill.ID, tool.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot);
 			Assert.Empty(second.BuildingMovementResult.OccupiedCells.Intersect(cells));
 
+			var placedCount = manager.PlacedBuildings.Count;
 			var onTop = manager.Build(new BuildingAddingParam(sawmill.ID)
 			{
 				testForPlacementConflicts = true,
@@ -56,7 +57,7 @@ namespace Brineria.Tests.Game
 				}
 			});
 			Assert.Null(onTop);
-			Assert.Equal(2, manager.PlacedBuildings.Count);
+			Assert.Equal(placedCount, manager.PlacedBuildings.Count);
 		}
 
 		[Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Brineria.Game.AI;
 using Brineria.Game.Config;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
@@ -12,7 +14,6 @@ using Brineria.Game.UI.uGUI.Windows.Store;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
-using CityBuilder.Grid;
 using CityBuilder.Managers;
 using Brineria.Game.UI.uGUI.Windows.Territory;
 using Brineria.UI;
@@ -42,6 +43,8 @@ namespace Brineria.Tests.Game
 			var player = ContractTests.LoadCity();
 			// The expand window is not offered during the primary tutorial; this player is past it.
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
+			ArrangeVeil(player);
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
 			Assert.False(player.City.IsTerritoryUnlocked(Territory));
 			var money = player.Money;
@@ -61,6 +64,9 @@ namespace Brineria.Tests.Game
 			Assert.True(player.City.IsTerritoryUnlocked(Territory));
 			Assert.Equal(money - 50, player.Money);
 			Assert.False(window.Visible);
+			// The opened territory's veil goes.
+			Assert.DoesNotContain(player.City.Entity.GetBuildings(), it => it.GetBuilding().IsTerritoryVeil);
+			Assert.Null(player.City.Map.Territories[Territory].GetTerritoryExpand());
 
 			Assert.True(WindowTools.territory.UnlockTerritory(territory) < 0);
 			Assert.Equal(money - 50, player.Money);
@@ -68,22 +74,17 @@ namespace Brineria.Tests.Game
 
 		/// <summary>
 		/// What the store's tile emits when a building is picked, for one a cell wider than the
-		/// open territory. The locked territory holds its veil (the building its save places there,
-		/// with the control its prefab carries), on which the offer focuses.
+		/// open territory. The offer focuses on the locked territory's veil, which the default save
+		/// places there.
 		/// </summary>
 		[Fact]
 		public void BuildingThatFitsNowhereOpenIsNotPlacedAndTheLockedTerritoryIsOffered()
 		{
-			var player = ContractTests.LoadCity((ContentConfigID.Buildings,
-				"<Buildings><Building id=\"21002\" name=\"Pier\" building_class=\"2\" buildZoneX=\"9\" buildZoneY=\"1\" neer=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" />" +
-				"<Building id=\"21003\" name=\"Veil\" building_class=\"2\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" tags=\"TERRITORY_VEIL\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
+			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
+			var player = ContractTests.LoadCity((ContentConfigID.Buildings, buildings.Replace("</Buildings>",
+				"<Building id=\"21002\" name=\"Pier\" building_class=\"2\" buildZoneX=\"9\" buildZoneY=\"1\" neer=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>")));
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
-			var veil = BuildingPlacementTool.Mono.PlaceBuilding(21003, new BuildingSpot { position = GridCell.Get(8, 2).Pivot, rotation = PlacableRotation.NorthWest });
-			veil.GetUnitOfWork().Dispose();
-			var control = veil.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
-			control.ViewMode = GameViewMode.Main;
-			control.Init(veil.PlacingWrapper);
-			veil.BuildingIconManager = control;
+			ArrangeVeil(player);
 			new GameObject("store").AddComponent<StoreUI>();
 			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var window = ArrangeLockedTerritoryWindow();
@@ -175,6 +176,20 @@ namespace Brineria.Tests.Game
 			Assert.Empty(player.City.playerJobs);
 			Assert.Null(DecorManager.Mono.GetRuntimeJob(job.playerJob));
 			Assert.True(decor.GameObject == null);
+		}
+
+		/// <summary>
+		/// The save's constructions loaded into the scene's grid, arranged after the load, and the
+		/// control the veil's prefab carries.
+		/// </summary>
+		static void ArrangeVeil(Player player)
+		{
+			GameService.Active.View.MainView.LoadConstuctions();
+			var veil = player.City.Map.Territories[Territory].GetTerritoryExpand();
+			var control = veil.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
+			control.ViewMode = GameViewMode.Main;
+			control.Init(veil.PlacingWrapper);
+			veil.BuildingIconManager = control;
 		}
 
 		/// <summary>

@@ -47,16 +47,18 @@ namespace Brineria.Tests.Game
 			Assert.Equal(GameViewMode.Visit, game.View.ViewMode);
 			Assert.Equal(other.player.ID, visited.ID);
 			Assert.Same(player, GameService.ActivePlayer);
-			var shown = Assert.Single(Services.Get<IBuildingManager>().PlacedBuildings);
-			Assert.True(visited.City.Entity.ContainsBuilding(shown.PlayerBuildingEntity));
+			var shown = Services.Get<IBuildingManager>().PlacedBuildings;
+			Assert.Equal(visited.City.Entity.buildings.Count, shown.Count);
+			Assert.All(shown, it => Assert.Same(visited.City.Entity.buildings[it.PlayerBuildingEntity.ID], it.PlayerBuildingEntity));
 
 			game.GoToMainCity();
 			RunFrames(10);
 
 			Assert.Equal(GameViewMode.Main, game.View.ViewMode);
 			Assert.Null(game.View.VisitView.Player);
-			shown = Assert.Single(Services.Get<IBuildingManager>().PlacedBuildings);
-			Assert.True(player.City.Entity.ContainsBuilding(shown.PlayerBuildingEntity));
+			shown = Services.Get<IBuildingManager>().PlacedBuildings;
+			Assert.Equal(player.City.Entity.buildings.Count, shown.Count);
+			Assert.All(shown, it => Assert.Same(player.City.Entity.buildings[it.PlayerBuildingEntity.ID], it.PlayerBuildingEntity));
 		}
 
 		[Fact]
