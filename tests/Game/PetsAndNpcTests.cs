@@ -4,8 +4,10 @@ using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Automation;
+using Brineria.Game.Components;
 using Brineria.Game.Jobs;
 using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Dialogs;
 using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
 using Brineria.MVCS;
@@ -124,6 +126,42 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void MeetTheProfessionalShowsHerTalkAndTheBotClosesIt()
+		{
+			LoadCityWithNpcs();
+			var root = new GameObject("people-dialog", typeof(RectTransform));
+			Child(root, "DIALOG_TEXT", typeof(Text));
+			Child(Child(root, "CONFIRM_BUTTON"), "label", typeof(Text));
+			var window = root.AddComponent<uGUIPeopleDialogWindow>();
+			// The city camera's look-through, which the talk adds the character to.
+			CameraControl.Mono.gameObject.AddComponent<CameraLookThrough>();
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			var unit = new ClosePeopleDialog();
+			Assert.Null(unit.Resolve(null));
+
+			GameService.ActivePlayer.Staff.CreateProf(422);
+
+			// Her first meeting plays its intro (up to five seconds) before she talks.
+			BuildingCheats.MeetThe("Tui", "Aloha!");
+			EngineLoop.RunFrames(200);
+
+			Assert.True(window.Visible);
+			Assert.Equal("Aloha!", root.transform.Find("DIALOG_TEXT").GetComponent<Text>().text);
+			var tui = NpcManager.Mono.GetProfessional(422);
+			Assert.IsType<FakeFlowBehaviorDescription>(tui.BehaviorController.CurrentBehavior);
+			Assert.False(tui.peopleView.CanBeRepulsed);
+
+			// The bot's close rejects the talk, which lets her go back to wandering.
+			unit.Resolve(null).Execute(null);
+			EngineLoop.RunFrames(90);
+			Assert.False(window.Visible);
+			Assert.Null(unit.Resolve(null));
+			Assert.True(tui.peopleView.CanBeRepulsed);
+			Assert.IsAssignableFrom<AutonomousBehaviorDescription>(tui.BehaviorController.NextBehavior);
+		}
+
+		[Fact]
 		public void PlayersWorkersAreTheCitysNpcsAndAHiredOneAppearsInIt()
 		{
 			LoadCityWithNpcs();
@@ -186,11 +224,16 @@ namespace Brineria.Tests.Game
 		{
 			Assert.True(LoadCity(out _));
 			// Services keep the first binding of a type: an earlier test's managers are set aside.
+			SceneNpcs.Forget();
 			foreach (var type in new[] { typeof(BuildingDisplayer), typeof(NpcCityManager), typeof(NpcViewManager), typeof(NPCBehaviorManager), typeof(DecorManager), typeof(TradersManager), typeof(OffersManager), typeof(DiscountsManager) })
 				Services.Locator.Unbind(type);
 			var city = new GameObject("City-3");
+			city.SetActive(false);
 			city.AddComponent<Camera>();
-			city.AddComponent<CameraControl>();
+			// The camera rig's offset camera, as its prefab holds it.
+			var offset = new GameObject("offset", typeof(UnboundsCamera));
+			offset.transform.SetParent(city.transform);
+			city.AddComponent<CameraControl>().offsetCameraTransform = offset.transform;
 			city.AddComponent<ChallengeManager>();
 			city.AddComponent<TradeManager>();
 			city.AddComponent<SunComponent>();
@@ -203,6 +246,7 @@ namespace Brineria.Tests.Game
 			city.AddComponent<OffersManager>();
 			city.AddComponent<DiscountsManager>();
 			city.AddComponent<SoundManager>();
+			city.SetActive(true);
 			ArrangeGrid();
 			EngineLoop.RunFrames(200);
 		}
