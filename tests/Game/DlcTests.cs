@@ -6,6 +6,7 @@ using Brineria.Components;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.DLC;
+using Brineria.Game.UI.Dlc;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using Project.Game.Services;
@@ -143,6 +144,47 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(50, RunStart().Inventory.RequireStorage(Wood).Capacity);
 			Assert.Equal(80, RunStart().Inventory.RequireStorage(Wood).Capacity);
+		}
+
+		[Fact]
+		public void PackDownloadShowsItsProgressInTheUpdatePopup()
+		{
+			ServeIndex("content-4.bin");
+			Serve("packs/content-4.bin", Pack("_XML_/storageConfig.xml", "<Storages />"));
+			WWW.ServerFolder = server;
+			DlcUpdatePopup popup = null;
+			var stderr = new StringWriter();
+			var console = Console.Error;
+			Console.SetError(stderr);
+			try
+			{
+				RunStart(() =>
+				{
+					// The popup as its prefab holds it.
+					var root = new GameObject("dlc-update", typeof(RectTransform));
+					UnityEngine.Object.DontDestroyOnLoad(root);
+					Child(root, "TITLE-TEXT", typeof(Text));
+					Child(Child(root, "CLOSE-BUTTON", typeof(Button)), "label", typeof(Text));
+					var progress = Child(root, "PROGRESS");
+					Child(progress, "VALUE-TEXT", typeof(Text));
+					Child(progress, "slider", typeof(Slider));
+					popup = root.AddComponent<DlcUpdatePopup>();
+				});
+			}
+			finally
+			{
+				Console.SetError(console);
+			}
+
+			// The folder's download ends at once, so the popup's turn in the window queue is over before
+			// it comes; what that turn does is done here.
+			Assert.DoesNotContain("Unhanded promise exception", stderr.ToString());
+			Assert.False(popup.Visible);
+			popup.Visible = true;
+			popup.ReportDownloadProgress(512 * 1024, 2048 * 1024);
+			EngineLoop.RunFrame();
+			Assert.Equal("25% (0.5/2.0 MB)", popup.transform.Find("PROGRESS/VALUE-TEXT").GetComponent<Text>().text);
+			Assert.Equal(0.25f, popup.transform.Find("PROGRESS/slider").GetComponent<Slider>().value);
 		}
 
 		[Fact]

@@ -22,9 +22,12 @@ namespace Brineria.MVCS
                 if (_service != null) return _service;
                 
                 /// lazy injection into `_service` from the given or current app context
-                (_context ?? Brineria.MVCS.Context.app).AutoWire(ref _service);
-                // A window is no context service: it registers with the window registry instead.
-                if (_service == null) _service = Brineria.UI.WindowRegistry.Mono.GetWindow(typeof(T)) as T;
+                var context = _context ?? Brineria.MVCS.Context.app;
+                context.AutoWire(ref _service);
+                // A window is no context service: it registers with the window registry instead,
+                // and takes its injections from the context that looks it up.
+                if (_service == null && (_service = Brineria.UI.WindowRegistry.Mono.GetWindow(typeof(T)) as T) is IInjectable)
+                    context.Activate(_service);
                 return _service;
             }
         }
