@@ -119,9 +119,12 @@ namespace Brineria.Tests.Game
 			BuildingCheats.FixCityDecors();
 			Assert.Equal(2, decor.CurrentStateIndex);
 
-			// Highlighting puts the selection beam on the decor.
-			BuildingCheats.HighlightCityDecors();
+			// Highlighting puts the selection beam on the decor; turning it off returns the beam to its pool.
+			var highlight = BuildingCheats.HighlightCityDecors();
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<ColorCylinderGfx>());
+			UnityEngine.Object.Destroy(highlight);
+			EngineLoop.RunFrame();
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<ColorCylinderGfx>());
 		}
 
 		[Fact]

@@ -508,7 +508,7 @@ namespace Brineria.Game
             // closure over the old target.
             instance.position.UseNone();
             instance.bounds.UseNone();
-            instance.TryRelease();
+            instance.gameObject.TryRelease();
             ColorCylinderTrace.Remove(key);
         }
         
@@ -523,7 +523,7 @@ namespace Brineria.Game
                     continue;
 
                 instance.position.UseNone();
-                instance.TryRelease();
+                instance.gameObject.TryRelease();
             }
             
             // The map is cleared after the loop, because Remove inside the foreach would break the
