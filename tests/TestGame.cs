@@ -17,6 +17,7 @@ using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Brineria.Tests
 {
@@ -56,13 +57,7 @@ namespace Brineria.Tests
 			foreach (var config in configs)
 				Main.LoadXmlConfig(config.id, config.xml);
 
-			var scene = new GameObject("City-3");
-			scene.AddComponent<Camera>();
-			scene.AddComponent<CameraControl>();
-			scene.AddComponent<ChallengeManager>();
-			scene.AddComponent<TradeManager>();
-			scene.AddComponent<SunComponent>();
-			scene.AddComponent<NpcManager>();
+			CityScene();
 			new GameObject("loading").AddComponent<uGUILoadingWindow>();
 
 			var game = GameService.Active;
@@ -113,6 +108,33 @@ namespace Brineria.Tests
 				Services.Locator.Unbind(type);
 			grid.SetActive(true);
 			return grid;
+		}
+
+		/// <summary>
+		/// The city scene's camera (with its offset camera) and managers, then the other components a test's job needs.
+		/// </summary>
+		internal static GameObject CityScene(params Type[] components)
+		{
+			var scene = new GameObject("City-3");
+			foreach (var type in new[] { typeof(Camera), typeof(UnboundsCamera), typeof(CameraControl), typeof(ChallengeManager), typeof(TradeManager), typeof(SunComponent), typeof(NpcManager) })
+				scene.AddComponent(type);
+			foreach (var type in components)
+				scene.AddComponent(type);
+			return scene;
+		}
+
+		/// <summary>
+		/// The info dialog as its prefab holds it, kept over scene loads as the UI is.
+		/// </summary>
+		internal static InfoDialogWindow InfoDialog()
+		{
+			var root = new GameObject("info-dialog", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "title-text", typeof(Text));
+			Child(root, "description-text", typeof(Text));
+			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
+				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
+			return root.AddComponent<InfoDialogWindow>();
 		}
 
 		/// <summary>

@@ -249,15 +249,7 @@ namespace Brineria.Tests.Game
 
 		static void AddSceneObjects()
 		{
-			var city = new GameObject("City-3");
-			city.AddComponent<Camera>();
-			city.AddComponent<UnboundsCamera>();
-			city.AddComponent<CameraControl>();
-			city.AddComponent<ChallengeManager>();
-			city.AddComponent<TradeManager>();
-			city.AddComponent<SunComponent>();
-			city.AddComponent<NpcManager>();
-			city.AddComponent<SoundManager>();
+			TestGame.CityScene(typeof(SoundManager));
 			TestGame.ArrangeGrid();
 		}
 

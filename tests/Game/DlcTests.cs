@@ -221,30 +221,19 @@ namespace Brineria.Tests.Game
 			Assert.True(news.HasAnyNewItems);
 		}
 
-		static InfoDialogWindow ArrangeDialog()
-		{
-			var root = new GameObject("info-dialog", typeof(RectTransform));
-			UnityEngine.Object.DontDestroyOnLoad(root);
-			Child(root, "title-text", typeof(Text));
-			Child(root, "description-text", typeof(Text));
-			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
-				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
-			return root.AddComponent<InfoDialogWindow>();
-		}
-
 		[Fact]
 		public void StartAsksForTheUpdateWhenTheIndexNamesAVersionAtOrAboveTheInstalledOneForcedFirst()
 		{
 			ServeIndex("content-2.bin", ",\"force_update\":\"0.9.0\",\"update\":\"1.0.0\"");
 			WWW.ServerFolder = server;
 			InfoDialogWindow dialog = null;
-			RunStart(() => dialog = ArrangeDialog());
+			RunStart(() => dialog = InfoDialog());
 
 			Assert.True(dialog.HasOwner(GameService.Active));
 			Assert.True(dialog.transform.Find("orange-button").gameObject.activeSelf);
 
 			ServeIndex("content-2.bin", ",\"force_update\":\"1.0.0\",\"update\":\"1.0.0\"");
-			RunStart(() => dialog = ArrangeDialog());
+			RunStart(() => dialog = InfoDialog());
 
 			Assert.True(dialog.HasOwner(GameService.Active));
 			Assert.False(dialog.transform.Find("orange-button").gameObject.activeSelf);

@@ -75,13 +75,8 @@ namespace Brineria.Tests.Game
 			// The audio manager and the UI outlive the city scene's load.
 			var audio = new GameObject("fabric").AddComponent<AudioScene>();
 			UnityEngine.Object.DontDestroyOnLoad(audio.gameObject);
-			var root = new GameObject("info-dialog", typeof(RectTransform));
-			UnityEngine.Object.DontDestroyOnLoad(root);
-			Child(root, "title-text", typeof(Text));
-			Child(root, "description-text", typeof(Text));
-			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
-				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
-			var dialog = root.AddComponent<InfoDialogWindow>();
+			var dialog = InfoDialog();
+			var root = dialog.gameObject;
 			EngineLoop.RunFrame();
 			// A scene window waits hidden after its Start, so that opening it repaints its buttons.
 			dialog.Visible = false;

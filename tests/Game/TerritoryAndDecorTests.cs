@@ -151,15 +151,7 @@ namespace Brineria.Tests.Game
 			SceneDecors.Forget();
 			Assert.True(LoadCity(out var player));
 			Services.Locator.Unbind(typeof(BuildingDisplayer));
-			var city = new GameObject("City-3");
-			city.AddComponent<Camera>();
-			city.AddComponent<CameraControl>();
-			city.AddComponent<ChallengeManager>();
-			city.AddComponent<TradeManager>();
-			city.AddComponent<SunComponent>();
-			city.AddComponent<NpcManager>();
-			city.AddComponent<DecorManager>();
-			city.AddComponent<SoundManager>();
+			CityScene(typeof(DecorManager), typeof(SoundManager));
 			ArrangeGrid();
 			EngineLoop.RunFrames(200);
 

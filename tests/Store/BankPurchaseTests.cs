@@ -45,7 +45,7 @@ namespace Brineria.Tests.Store
 			Context.Game.Tie(PaymentRewardEvent.SHOW_PAYMENT_REWARDS, () => rewardsShown++);
 
 			loading = Hidden(new GameObject("in-game-loading", typeof(RectTransform)).AddComponent<InGameLoading>());
-			dialog = Hidden(ArrangeDialog());
+			dialog = Hidden(TestGame.InfoDialog());
 			bank = Hidden(ArrangeBank());
 		}
 
@@ -110,16 +110,6 @@ namespace Brineria.Tests.Store
 			Item(Child(Child(root, "items-scroll"), "items"));
 			Item(Child(Child(root, "offers-scroll"), "offer-items"));
 			return root.AddComponent<BankWindow>();
-		}
-
-		private static InfoDialogWindow ArrangeDialog()
-		{
-			var root = new GameObject("info-dialog", typeof(RectTransform));
-			Child(root, "title-text", typeof(Text));
-			Child(root, "description-text", typeof(Text));
-			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
-				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
-			return root.AddComponent<InfoDialogWindow>();
 		}
 
 		private static void RunFramesUntil(Func<bool> done)
