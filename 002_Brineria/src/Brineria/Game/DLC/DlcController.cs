@@ -22,7 +22,7 @@ namespace Brineria.Game.DLC {
 	/// Polls for new packs every UPDATE_INTERVAL from Tick, and again on resume once
 	/// UNPAUSE_INTERVAL has passed since the last check.
 	/// </summary>
-	public class DlcController : TinyDisposableObject, IApplicationContextAware, IInjectable, IEventInjection, IInitializingService, IProcess, IService {
+	public class DlcController : TinyDisposableObject, IApplicationContextAware, IInjectable, IExtension, IInitializingService, IProcess, IService {
 		
 		protected static readonly long UPDATE_INTERVAL = TimeUnit.Ticks(2, TimeUnitType.Minutes);
 		protected static readonly long UNPAUSE_INTERVAL = TimeUnit.Ticks(1, TimeUnitType.Minutes);
@@ -63,10 +63,10 @@ namespace Brineria.Game.DLC {
 		#endregion
 
 
-		#region IEventInjection
+		#region IExtension
 
-		public void InjectEvents(IEventDispatcher dispatcher) {
-			dispatcher.Tie<DlcPacksFile>(DlcEvent.CONFIG_SAVED, OnCofigurationUpdated);
+		public void Extend(IContext context) {
+			context.Tie<DlcPacksFile>(DlcEvent.CONFIG_SAVED, OnCofigurationUpdated);
 			runtime.OnPause += OnApplicationPause;
 		}
 
