@@ -351,6 +351,8 @@ namespace Brineria.Game.Trades
         weightSum += val;
         weightBuffer.Add(val);
       }
+      // The roll reads only the filled weights, not what an earlier user left past them.
+      var tierWeights = weightBuffer.ToArray();
 
       var generatedCount = 0;
       // Each outer attempt may produce no trade, so attempts are capped at twice the number
@@ -392,7 +394,7 @@ namespace Brineria.Game.Trades
             while (slotItems.size < uniqueItemsCount && tolerance-- > 0 && itemsBuffer.Count < filteredItems.size)
             {
               // slot item
-              var tier = GameBalanceTools.GetRandomIndex(weightBuffer.ToArray());
+              var tier = GameBalanceTools.GetRandomIndex(tierWeights);
               var filteredItem = filteredItems.GetRandom(it => it.TradeItem.item.Tier == tier);
               var tradeItem = filteredItem.TradeItem;
               var item = tradeItem.item;
