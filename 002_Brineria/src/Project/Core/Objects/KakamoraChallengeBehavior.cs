@@ -76,22 +76,15 @@ namespace Project.Core.Objects
 
 		public int CollectTokenExchangeReward(ICommerceAgent commerceAgent)
 		{
-			var player = Challenge.Player;
+			if (commerceAgent.CanWithdraw(Challenge.Player) < 0)
+				return -1;
+			if (commerceAgent.CanDeposit(Challenge.Player, true) < 0)
+				return -2;
 			using (var price = DynamicArray<GameEntityCount>.Get())
 			using (var reward = DynamicArray<GameEntityTransfer>.Get())
 			{
 				commerceAgent.GetPrice(price);
 				commerceAgent.GetReward(reward);
-				for (int i = 0; i < price.size; i++)
-				{
-					if (!player.CanWithdraw(price.array[i]))
-						return -1;
-				}
-				for (int i = 0; i < reward.size; i++)
-				{
-					if (!player.CanDeposit(reward.array[i]))
-						return -2;
-				}
 				GameService.ActivePlayerService.Withdraw(price);
 				for (int i = 0; i < reward.size; i++)
 					GameService.ActivePlayerService.Deposit(reward.array[i], GameTransferGenesis.Reward, false);
