@@ -132,7 +132,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal(1, player.Inventory.Count(Ore));
 			Assert.Equal(money + reward.count, player.Money);
 			Assert.DoesNotContain(trade, player.Trades.ActiveVillageTrades);
-			Assert.True(player.Quests.GetPlayerQuest(trade.GetQuestData(), false).IsComplete);
+			Assert.True(player.Quests.HasDone(trade.GetQuestData()));
 		}
 
 		[Fact]

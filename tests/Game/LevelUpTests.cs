@@ -11,7 +11,6 @@ namespace Brineria.Tests.Game
 	[Collection("Engine")]
 	public class LevelUpTests : IDisposable
 	{
-		const string TenXpALevel = "<Settings><Setting key=\"levelXP\" value=\"10\" /></Settings>";
 		static readonly GameEntity Fisher = GameEntity.Item(20000);
 
 		public void Dispose()
@@ -27,7 +26,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void XpReachingTheNextLevelRaisesLevelUpAndPaysTheLevelReward()
 		{
-			var player = TestGame.Load((ContentConfigID.DynamicConfig2, TenXpALevel));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 			int levelUps = 0;
 			Context.Game.Tie<Player>(Player.LEVEL_UP, p => levelUps++);
@@ -44,7 +43,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void PrimaryTutorialOfANewPlayerEndsOnlyAtTheLevelThatEndsIt()
 		{
-			var player = TestGame.Load((ContentConfigID.DynamicConfig2, TenXpALevel));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 
 			QuestService.UpdatePlayerQuests();
@@ -59,7 +58,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void XpBelowTheThresholdIsKeptAndTheSurplusCarriesOver()
 		{
-			var player = TestGame.Load((ContentConfigID.DynamicConfig2, TenXpALevel));
+			var player = TestGame.Load();
 			var service = GameService.ActivePlayerService;
 
 			Assert.Equal(0, service.Deposit(GameEntity.XP, 4));
