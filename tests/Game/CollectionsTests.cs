@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows.Achievements;
+using Brineria.Game.UI.uGUI.Windows.Collections;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using UnityEngine;
@@ -39,6 +40,36 @@ namespace Brineria.Tests.Game
 			service.Deposit(Pearl, 1);
 			EngineLoop.RunFrame();
 			Assert.Single(ready);
+		}
+
+		[Fact]
+		public void ShippedCollectionIsListedAndItsExchangeTakesItsItemsAndPaysItsRewardOnce()
+		{
+			var player = TestGame.Load();
+			var service = GameService.ActivePlayerService;
+			// What the tui collections window's model does when it opens.
+			var collections = new CollectionViewModel();
+			var exchanged = new List<int>();
+			collections.onCollectionExchanged = collection => exchanged.Add(collection.ID);
+			collections.Initialize();
+			collections.UpdateData(CollectionType.Tui);
+			var beach = Assert.Single(collections.collections);
+			Assert.Equal(20000, beach.collection.ID);
+			Assert.False(beach.isReady);
+
+			service.Deposit(Shell, 2);
+			service.Deposit(Pearl, 1);
+			collections.UpdateData(CollectionType.Tui);
+			Assert.True(collections.collections[0].isReady);
+			var coins = player.Coins;
+			collections.ExchangeCollection(beach.collection);
+
+			Assert.Equal(new[] { 20000 }, exchanged);
+			Assert.Equal(coins + 5, player.Coins);
+			Assert.Equal(0, player.Inventory.Count(Shell));
+			Assert.Equal(0, player.Inventory.Count(Pearl));
+			collections.UpdateData(CollectionType.Tui);
+			Assert.False(collections.collections[0].isReady);
 		}
 
 		[Fact]
