@@ -226,11 +226,16 @@ namespace Brineria.Tests.Game
 		{
 			ServeIndex("content-2.bin", ",\"force_update\":\"0.9.0\",\"update\":\"1.0.0\"");
 			WWW.ServerFolder = server;
+			// A new process holds no texts before its start loads the language.
+			Language.Lang = new Language();
 			InfoDialogWindow dialog = null;
 			RunStart(() => dialog = InfoDialog());
 
 			Assert.True(dialog.HasOwner(GameService.Active));
 			Assert.True(dialog.transform.Find("orange-button").gameObject.activeSelf);
+			foreach (var (path, text) in new[] { ("title-text", "Update"), ("description-text", "A new version of the game is out. Update to keep building!"),
+				("blue-button/label", "Update"), ("orange-button/label", "Later") })
+				Assert.Equal(text, dialog.transform.Find(path).GetComponent<Text>().text);
 
 			ServeIndex("content-2.bin", ",\"force_update\":\"1.0.0\",\"update\":\"1.0.0\"");
 			RunStart(() => dialog = InfoDialog());

@@ -200,10 +200,6 @@ namespace Brineria
 			var packs = dlcService.FetchRemote();
 			while (Promise.IsPending(packs)) yield return null;
 			Debug.Log("Main::Initialize => DLC index " + (dlcService.LatestPacks != null ? "received" : "unavailable"));
-			if (!updateGameController.ShowForceUpdateGameWindow())
-			{
-				updateGameController.ShowSoftUpdateGameWindow();
-			}
 
 			var content = LoadXmlAsync2(ConfigSourceType.Default, true);
 			while (Promise.IsPending(content)) yield return null;
@@ -217,6 +213,10 @@ namespace Brineria
 			configService.FlushEvents();
 			sequence.Report(2, 1f);
 			Debug.Log("Main::Initialize => language " + languageService.Locale);
+			if (!updateGameController.ShowForceUpdateGameWindow())
+			{
+				updateGameController.ShowSoftUpdateGameWindow();
+			}
 
 			gameRoutesService.FetchRouter();
 			Debug.Log("Main::Initialize => routes");
