@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows;
@@ -11,7 +10,6 @@ using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
-using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -149,13 +147,52 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The store's pick (its ConstructionSelectedEvent) and the move window's confirm button,
-		/// with the store, move window and HUD the scene holds.
+		/// The store's pick (its ConstructionSelectedEvent) and the move window's confirm button:
+		/// the shipped sawmill is priced in money, the community fale in coins.
 		/// </summary>
-		[Fact]
-		public void BuildingPricedInMoneyTakesTheMoney()
+		[Theory]
+		[InlineData(1002, 50, 0)]
+		[InlineData(1010, 0, 10)]
+		public void BuildingBoughtInTheStoreIsPaidInTheCurrencyOfItsPrice(int id, int money, int coins)
 		{
-			var player = EditCityTests.LoadCity(WithBakery());
+			var player = EditCityTests.LoadCity();
+			var confirm = ArrangeStore();
+			var moneyBefore = player.Money;
+			var coinsBefore = player.Coins;
+
+			Buy(id, confirm);
+
+			Assert.Equal(moneyBefore - money, player.Money);
+			Assert.Equal(coinsBefore - coins, player.Coins);
+			Assert.Equal(1, player.City.ActiveBuildingsCount(id));
+		}
+
+		[Fact]
+		public void CoinPricedBuildingIsRefusedToAPlayerShortOfCoinsAndTheBankOpens()
+		{
+			var player = EditCityTests.LoadCity();
+			var confirm = ArrangeStore();
+			var bank = Store.BankPurchaseTests.Hidden(Store.BankPurchaseTests.ArrangeBank());
+			GameService.ActivePlayerService.Withdraw(new GameEntityCount(GameEntity.Coins, player.Coins - 9));
+
+			Buy(1010, confirm);
+
+			Assert.True(bank.Visible);
+			Assert.Equal(9, player.Coins);
+			Assert.Equal(0, player.City.ActiveBuildingsCount(1010));
+
+			// The player closes the bank: the purchase is dropped.
+			ExecuteEvents.Execute(bank.transform.Find("close-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			EngineLoop.RunFrames(60);
+			Assert.False(bank.Visible);
+			Assert.Equal(9, player.Coins);
+		}
+
+		/// <summary>
+		/// The store, move window and HUD the scene holds; the move window's confirm button.
+		/// </summary>
+		static GameObject ArrangeStore()
+		{
 			var store = new GameObject("store", typeof(RectTransform));
 			Child(store, "constructions", typeof(StoreItemsDataGroup));
 			Child(store, "categories", typeof(StoreCategoriesTabGroup));
@@ -167,32 +204,21 @@ namespace Brineria.Tests.Game
 			move.AddComponent<uGUIMoveContextWindow>();
 			new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
 			EngineLoop.RunFrame();
-			var money = player.Money;
-			var coins = player.Coins;
+			return move.transform.Find("CONFIRM-BTN").gameObject;
+		}
 
-			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(21003) });
+		static void Buy(int id, GameObject confirm)
+		{
+			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(id) });
 			EngineLoop.RunFrame();
-			ExecuteEvents.Execute(move.transform.Find("CONFIRM-BTN").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			ExecuteEvents.Execute(confirm, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 			for (var i = 0; i < 30; i++)
 				EngineLoop.RunFrame();
-
-			Assert.Equal(money - 30, player.Money);
-			Assert.Equal(coins, player.Coins);
-			Assert.Equal(1, player.City.ActiveBuildingsCount(21003));
 		}
 
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)
 		{
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
-		}
-
-		/// <summary>
-		/// A bakery: the first five cost 30 money each.
-		/// </summary>
-		static (ContentConfigID, string) WithBakery()
-		{
-			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
-			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"21003\" name=\"Bakery\" building_class=\"2\" buildZoneX=\"2\" buildZoneY=\"2\" neer=\"false\" count_price_on_level=\"1=5=30=0\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
 		}
 
 		private class CachedWindows : WindowService

@@ -35,6 +35,8 @@ namespace Brineria.Tests.Store
 
 		public BankPurchaseTests()
 		{
+			// The windows an earlier test's scene held are set aside.
+			CachedWindows.Forget();
 			EngineLoop.Reset();
 			Resources.Folder = Path.Combine(SettingsTests.DataFolder(), "Resources");
 			Domain.Run<GameContext>();
@@ -70,7 +72,7 @@ namespace Brineria.Tests.Store
 		/// <summary>
 		/// A scene window waits hidden after its Start, so that opening it raises its open event.
 		/// </summary>
-		private static T Hidden<T>(T window) where T : uGUIWindow
+		internal static T Hidden<T>(T window) where T : uGUIWindow
 		{
 			EngineLoop.RunFrame();
 			window.Visible = false;
@@ -90,7 +92,7 @@ namespace Brineria.Tests.Store
 			Child(item, "loading-button");
 		}
 
-		private static BankWindow ArrangeBank()
+		internal static BankWindow ArrangeBank()
 		{
 			var root = new GameObject("bank-window", typeof(RectTransform));
 			Child(root, "title-text", typeof(Text));
