@@ -35,6 +35,9 @@ namespace Brineria.Tests
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
+			// The windows an earlier test queued have no scene window left to close them, and the first holds the queue.
+			while (WindowSystem.Mono.Queue.Count > 0)
+				WindowSystem.Mono.Queue.Dequeue();
 			// The windows and the grid's objects each test arranges anew, which these keep from the first
 			// they found in the process.
 			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })

@@ -177,7 +177,7 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void MauiAndTuiTakeTheirFlowsBehaviourUntilIntroducedAndMauisChampionFlowsIntroduceHim()
+		public void MauiAndTuiTakeTheirFlowsBehaviourUntilIntroducedAndRestoringTheShrineRunsMauisChampionFlowsThatIntroduceHim()
 		{
 			LoadCityWithNpcs();
 			var player = GameService.ActivePlayer;
@@ -191,16 +191,19 @@ namespace Brineria.Tests.Game
 				var behavior = NPCBehaviorManager.Mono.GenerateAutonomousDescription(npcs.GetProfessional(prof));
 				Assert.Equal(flow, Assert.IsAssignableFrom<IHaveFlowEntity>(behavior).FlowEntity.id);
 			}
-			var done = false;
 
-			// The flows ContractService chains once Maui's champion replaces the challenge building.
-			var flows = FlowManager.Mono;
-			flows.StartFlow(245, () => flows.StartFlow(246, () => flows.StartFlow(241, () => done = true)));
+			// The shrine ruins' restoration turns them into Maui's challenge shrine, which starts his champion's flows.
+			var ruins = ContractTests.PlaceBuilding(player, 1011);
+			var queued = WindowSystem.Mono.Queue.Count;
+			ContractTests.Launch(ruins, 1011);
 			EngineLoop.RunFrames(10);
 
 			Assert.False(maui.BlockSpawn);
 			Assert.True(maui.Introduced);
-			Assert.True(done);
+			Assert.False(player.City.Entity.ContainsBuilding(ruins));
+			Assert.Equal(1, player.City.ActiveBuildingsCount(1012));
+			// The last flow's end frees the window queue that the shrine's arrival holds.
+			Assert.Equal(queued, WindowSystem.Mono.Queue.Count);
 		}
 
 		[Fact]
