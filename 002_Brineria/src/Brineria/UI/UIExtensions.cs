@@ -58,23 +58,18 @@ namespace Brineria.UI
 			return element != null && element.Visible;
 		}
 
-		public static bool Focus(this IUIElement element, bool force = false)
-		{
-			var focusable = element as uGUIElement;
-			return focusable != null && focusable.FocusObject.Focus(force);
-		}
-
 		/// <summary>
-		/// Opens the element first when asked, then focuses it.
+		/// Opens the element first unless asked not to, then focuses it.
 		/// </summary>
-		public static bool Focus(this IUIElement element, bool force, bool open)
+		public static bool Focus(this IUIElement element, bool force = false, bool open = true)
 		{
 			if (open)
 			{
 				element.Open();
 			}
 
-			return element.Focus(force);
+			var focusable = element as uGUIElement;
+			return focusable != null && focusable.FocusObject.Focus(force);
 		}
 
 		public static void SubscribeClick(this uGUIEventListener listener, Action<uGUIEventListener> action)
