@@ -138,6 +138,23 @@ namespace Brineria.Tests
 		}
 
 		/// <summary>
+		/// The quest-complete window as its prefab holds it: hidden after its Start.
+		/// </summary>
+		internal static uGUIQuestCompleteWindow QuestCompleteWindow()
+		{
+			var root = new GameObject("quest-complete", typeof(RectTransform));
+			foreach (var name in new[] { "title-text", "description-text", "gain-text" })
+				Child(root, name, typeof(Text));
+			Child(Child(root, "rewards"), "item");
+			foreach (var name in new[] { "ok-button", "x-button" })
+				Child(Child(root, name), "label", typeof(Text));
+			var window = root.AddComponent<uGUIQuestCompleteWindow>();
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
+		/// <summary>
 		/// A child under the name a window's links ask for, as its prefab holds it.
 		/// </summary>
 		internal static GameObject Child(GameObject parent, string name, params Type[] components)

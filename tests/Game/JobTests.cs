@@ -9,7 +9,10 @@ using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
+using Project.Game.Configuration;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -23,6 +26,8 @@ namespace Brineria.Tests.Game
 		public void Dispose()
 		{
 			TestGame.Unload();
+			// A level table a test loads would stay in the shared config.
+			GameData.DynamicConfig.Clear();
 		}
 
 		[Fact]
@@ -113,6 +118,49 @@ namespace Brineria.Tests.Game
 			service.Deposit(Wood, 1);
 			Assert.True(player.Quests.HasDone(2));
 			Assert.Equal(coins + 7, player.Coins);
+		}
+
+		/// <summary>
+		/// Quest 2 pays as it completes and its window holds the quest queue: quest 3, whose trade
+		/// is done meanwhile, completes once OK closes the window; X closes quest 3's. Ten XP a
+		/// level, so that the trade's and the quests' XP raise no level-up window.
+		/// </summary>
+		[Fact]
+		public void QuestsTwoAndThreeBothCompleteAndPayOnceTheQuestCompleteWindowCloses()
+		{
+			PetsAndNpcTests.LoadCityWithNpcs((ContentConfigID.DynamicConfig2, "<Settings><Setting key=\"levelXP\" value=\"10\" /></Settings>"));
+			Main.LoadLanguage(ConfigSourceType.Local);
+			var player = GameService.ActivePlayer;
+			var window = TestGame.QuestCompleteWindow();
+			var service = GameService.ActivePlayerService;
+			var trade = Assert.Single(player.Trades.ActiveVillageTrades, it => it.OnQuest && it.GetQuestData().ID == 3);
+			var coins = player.Coins;
+
+			service.Deposit(Wood, 3);
+			service.Deposit(Ore, 1);
+			EngineLoop.RunFrames(10);
+			Assert.True(player.Quests.HasDone(2));
+			Assert.Equal(coins + 7, player.Coins);
+			Assert.True(window.Visible);
+			Assert.Contains("Timber", window.transform.Find("description-text").GetComponent<Text>().text);
+
+			Context.Game.Emit(new DoCompleteTradeTaskEvent { trade = trade });
+			EngineLoop.RunFrames(10);
+			var xp = player.XP;
+			Assert.True(trade.IsComplete);
+			Assert.False(player.Quests.HasDone(3));
+
+			ExecuteEvents.Execute(window.transform.Find("ok-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			EngineLoop.RunFrames(30);
+			Assert.True(player.Quests.HasDone(3));
+			Assert.Equal(xp + 5, player.XP);
+			Assert.True(window.Visible);
+			Assert.Equal(3, window.Data.Quest.ID);
+
+			ExecuteEvents.Execute(window.transform.Find("x-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			EngineLoop.RunFrames(30);
+			Assert.False(window.Visible);
+			Assert.False(QuestService.LockQuests());
 		}
 
 		[Fact]

@@ -218,11 +218,12 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The city scene with the NPC managers it holds, its loading run to the end.
+		/// The city scene with the NPC managers it holds, its loading run to the end. The configs
+		/// given replace the shipped ones.
 		/// </summary>
-		internal static void LoadCityWithNpcs()
+		internal static void LoadCityWithNpcs(params (ContentConfigID id, string xml)[] configs)
 		{
-			Assert.True(LoadCity(out _));
+			Assert.True(LoadCity(out _, configs));
 			// Services keep the first binding of a type: an earlier test's managers are set aside.
 			SceneNpcs.Forget();
 			foreach (var type in new[] { typeof(BuildingDisplayer), typeof(NpcCityManager), typeof(NpcViewManager), typeof(NPCBehaviorManager), typeof(DecorManager), typeof(TradersManager), typeof(OffersManager), typeof(DiscountsManager) })
