@@ -155,6 +155,22 @@ namespace Brineria.Tests
 		}
 
 		/// <summary>
+		/// The next-tier window as its prefab holds it: hidden after its Start.
+		/// </summary>
+		internal static uGUINextTierWindow NextTierWindow()
+		{
+			var root = new GameObject("next-tier", typeof(RectTransform));
+			foreach (var name in new[] { "title-text", "now-text", "next-text" })
+				Child(root, name, typeof(Text));
+			foreach (var name in new[] { "confirm-button", "cancel-button" })
+				Child(Child(root, name), "label", typeof(Text));
+			var window = root.AddComponent<uGUINextTierWindow>();
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
+		/// <summary>
 		/// A child under the name a window's links ask for, as its prefab holds it.
 		/// </summary>
 		internal static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -16,6 +16,8 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -220,6 +222,41 @@ namespace Brineria.Tests.Game
 			Assert.False(FieldToolManager.Mono.IsActive);
 			Assert.Equal(2, player.Inventory.Count(Wood));
 			Assert.True(building.contractQueue.IsEmpty);
+		}
+
+		/// <summary>
+		/// The sawmill has one floor, its top: its upgrade opens the next-tier window, whose confirm
+		/// builds the shipped next tier in its place. A second confirm finds no placed sawmill.
+		/// </summary>
+		[Fact]
+		public void SawmillAtItsTopFloorBecomesItsNextTierThroughTheWindowsConfirm()
+		{
+			var player = LoadCity();
+			var sawmill = PlaceBuilding(player, Sawmill);
+			// The floor its construction contract's finish adds: the sawmill's one, its top.
+			sawmill.Floors = 1;
+			var cells = sawmill.GetPlacingBuilding().BuildingMovementResult.OccupiedCells;
+			var window = TestGame.NextTierWindow();
+			var manager = Services.Get<IBuildingManager>();
+
+			Assert.Equal(0, ContextWindow.Mono.LaunchUpgrade(sawmill));
+			EngineLoop.RunFrame();
+			Assert.True(window.Visible);
+			Assert.Equal("Lumber Mill", window.transform.Find("next-text").GetComponent<Text>().text);
+
+			ExecuteEvents.Execute(window.transform.Find("confirm-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			for (var i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+
+			Assert.False(window.Visible);
+			Assert.False(player.City.Entity.ContainsBuilding(sawmill));
+			Assert.Null(manager.GetByEntity(sawmill));
+			var mill = Assert.Single(player.City.Entity.GetBuildings(), it => it.GetBuilding().ID == 1007);
+			Assert.Equal(cells, manager.GetByEntity(mill).BuildingMovementResult.OccupiedCells);
+
+			var count = manager.PlacedBuildings.Count;
+			Assert.Equal(-3, NextTierWindow.Mono.Confirm(window));
+			Assert.Equal(count, manager.PlacedBuildings.Count);
 		}
 
 		/// <summary>
