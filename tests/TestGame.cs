@@ -6,14 +6,18 @@ using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Game.UI.uGUI.Windows.BankWindow;
+using Brineria.Game.UI.uGUI.Windows.Elements;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
 using Brineria.UI;
+using Brineria.UI.uGUI;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
 using CityBuilder.Buildings.Data;
 using Project.Game.Configuration;
+using Project.Game.UI.uGUI.Elements;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -35,12 +39,7 @@ namespace Brineria.Tests
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
-			// The windows and the grid's objects each test arranges anew, which these keep from the first
-			// they found in the process.
-			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })
-				foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
-					if (!field.IsInitOnly && (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)))
-						field.SetValue(null, null);
+			ForgetSceneObjects();
 			// So are the commerce services the contract tools fetched once, from an earlier test's context.
 			foreach (var type in new[] { typeof(ContextWindow), typeof(ContractService) })
 			{
@@ -138,6 +137,108 @@ namespace Brineria.Tests
 		}
 
 		/// <summary>
+		/// A scene window waits hidden after its Start, so that opening it raises its open event.
+		/// </summary>
+		internal static T Hidden<T>(T window) where T : uGUIWindow
+		{
+			EngineLoop.RunFrame();
+			window.Visible = false;
+			return window;
+		}
+
+		/// <summary>
+		/// The bank window as its prefab holds it (its tabs, promo badge and an item for each list),
+		/// kept over scene loads as the UI is.
+		/// </summary>
+		internal static BankWindow Bank()
+		{
+			var root = new GameObject("bank-window", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "title-text", typeof(Text));
+			Child(root, "close-button");
+			var tabs = Child(root, "tabs-container");
+			foreach (var name in new[] { "coin-tab", "money-tab", "offers-tab" })
+			{
+				var tab = Child(tabs, name);
+				Child(tab, "label", typeof(Text));
+				Child(tab, "enabled");
+				Child(tab, "disabled");
+				Child(tab, "badge");
+			}
+			var badge = Child(root, "promo-badge");
+			Child(badge, "label", typeof(Text));
+			Child(badge, "timer-text", typeof(Text));
+			BankItem(Child(Child(root, "items-scroll"), "items"));
+			BankItem(Child(Child(root, "offers-scroll"), "offer-items"));
+			return root.AddComponent<BankWindow>();
+		}
+
+		private static void BankItem(GameObject group)
+		{
+			var item = Child(group, "item");
+			foreach (var name in new[] { "label", "value", "amount-text", "title-text" })
+				Child(item, name, typeof(Text));
+			Child(item, "icon", typeof(Image));
+			Child(item, "hint-options").AddComponent<HintOptionElement>().follow = item;
+			var buy = Child(item, "buy-button");
+			Child(buy, "value", typeof(Text));
+			Child(buy, "icon", typeof(Image));
+			Child(item, "loading-button");
+		}
+
+		/// <summary>
+		/// The base-construction window as its prefab holds it: the template of a need (its worker's
+		/// name and count, hire and see-items buttons) under NEEDS, the open and close buttons; kept
+		/// over scene loads as the UI is.
+		/// </summary>
+		internal static uGUIBaseConstructionWindow BaseConstructionWindow()
+		{
+			var root = new GameObject("base-construction-window", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "TITLE_TEXT", typeof(Text));
+			Child(root, "DESCRIPTION_TEXT", typeof(Text));
+			var need = Child(Child(root, "NEEDS"), "need");
+			Child(need, "NAME_TEXT", typeof(Text));
+			Child(need, "COUNT_TEXT", typeof(Text));
+			foreach (var name in new[] { "HIRE_BUTTON", "SEE_ITEMS_BUTTON" })
+				Child(Child(need, name), "label", typeof(Text));
+			Child(Child(root, "OPEN_BUTTON"), "label", typeof(Text));
+			Child(root, "X_BUTTON");
+			return root.AddComponent<uGUIBaseConstructionWindow>();
+		}
+
+		/// <summary>
+		/// The professionals window as its prefab holds it: the workers list with its box template,
+		/// the worker items panel with its item template and hire button, each template inactive; kept
+		/// over scene loads as the UI is.
+		/// </summary>
+		internal static uGUIProfsWindow ProfsWindow()
+		{
+			var root = new GameObject("profs-window", typeof(RectTransform));
+			UnityEngine.Object.DontDestroyOnLoad(root);
+			Child(root, "TITLE_TEXT", typeof(Text));
+			Child(root, "X_BUTTON");
+			var worker = Child(Child(root, "WORKERS"), "worker");
+			worker.SetActive(false);
+			var box = worker.AddComponent<uGUIWorkersLayoutBoxEntry>();
+			box.txtName = Child(worker, "name", typeof(Text)).GetComponent<Text>();
+			box.txtCount = Child(worker, "count", typeof(Text)).GetComponent<Text>();
+			box.icon = Child(worker, "icon", typeof(Image)).GetComponent<Image>();
+			var items = Child(root, "WORKER_ITEMS");
+			Child(Child(items, "HIRE_BUTTON"), "label", typeof(Text));
+			var item = Child(Child(items, "ITEMS"), "item");
+			item.SetActive(false);
+			var itemBox = item.AddComponent<uGUIWorkerItemBox>();
+			itemBox.txtName = Child(item, "name", typeof(Text)).GetComponent<Text>();
+			itemBox.txtCount = Child(item, "count", typeof(Text)).GetComponent<Text>();
+			itemBox.txtFind = Child(item, "find", typeof(Text)).GetComponent<Text>();
+			itemBox.itemCost = Child(item, "cost", typeof(Text)).GetComponent<Text>();
+			itemBox.icon = Child(item, "icon", typeof(Image)).GetComponent<Image>();
+			itemBox.btnBuy = Child(item, "buy-button").AddComponent<uGUIElement>();
+			return root.AddComponent<uGUIProfsWindow>();
+		}
+
+		/// <summary>
 		/// A child under the name a window's links ask for, as its prefab holds it.
 		/// </summary>
 		internal static GameObject Child(GameObject parent, string name, params Type[] components)
@@ -153,6 +254,19 @@ namespace Brineria.Tests
 		{
 			Domain.Kill();
 			EngineLoop.Reset();
+			ForgetSceneObjects();
+		}
+
+		/// <summary>
+		/// The windows and the grid's objects each test arranges anew, which these keep from the first
+		/// they found in the process.
+		/// </summary>
+		private static void ForgetSceneObjects()
+		{
+			foreach (var holder in new[] { typeof(WindowService), typeof(BuildService), typeof(BuildingPlacementTool) })
+				foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+					if (!field.IsInitOnly && (field.FieldType.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)))
+						field.SetValue(null, null);
 		}
 	}
 }

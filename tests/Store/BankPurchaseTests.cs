@@ -8,12 +8,10 @@ using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.MVCS;
 using Brineria.Tests.Game;
-using Brineria.UI.uGUI;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
 using Project.Game.Commands;
 using Project.Game.Configuration;
-using Project.Game.UI.uGUI.Elements;
 using Project.Game.UI.uGUI.Windows;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -46,7 +44,7 @@ namespace Brineria.Tests.Store
 
 			loading = Hidden(new GameObject("in-game-loading", typeof(RectTransform)).AddComponent<InGameLoading>());
 			dialog = Hidden(TestGame.InfoDialog());
-			bank = Hidden(ArrangeBank());
+			bank = Hidden(TestGame.Bank());
 		}
 
 		public void Dispose()
@@ -65,51 +63,6 @@ namespace Brineria.Tests.Store
 				infoDialog = null;
 				inGameLoading = null;
 			}
-		}
-
-		/// <summary>
-		/// A scene window waits hidden after its Start, so that opening it raises its open event.
-		/// </summary>
-		private static T Hidden<T>(T window) where T : uGUIWindow
-		{
-			EngineLoop.RunFrame();
-			window.Visible = false;
-			return window;
-		}
-
-		private static void Item(GameObject group)
-		{
-			var item = Child(group, "item");
-			foreach (var name in new[] { "label", "value", "amount-text", "title-text" })
-				Child(item, name, typeof(Text));
-			Child(item, "icon", typeof(Image));
-			Child(item, "hint-options").AddComponent<HintOptionElement>().follow = item;
-			var buy = Child(item, "buy-button");
-			Child(buy, "value", typeof(Text));
-			Child(buy, "icon", typeof(Image));
-			Child(item, "loading-button");
-		}
-
-		private static BankWindow ArrangeBank()
-		{
-			var root = new GameObject("bank-window", typeof(RectTransform));
-			Child(root, "title-text", typeof(Text));
-			Child(root, "close-button");
-			var tabs = Child(root, "tabs-container");
-			foreach (var name in new[] { "coin-tab", "money-tab", "offers-tab" })
-			{
-				var tab = Child(tabs, name);
-				Child(tab, "label", typeof(Text));
-				Child(tab, "enabled");
-				Child(tab, "disabled");
-				Child(tab, "badge");
-			}
-			var badge = Child(root, "promo-badge");
-			Child(badge, "label", typeof(Text));
-			Child(badge, "timer-text", typeof(Text));
-			Item(Child(Child(root, "items-scroll"), "items"));
-			Item(Child(Child(root, "offers-scroll"), "offer-items"));
-			return root.AddComponent<BankWindow>();
 		}
 
 		private static void RunFramesUntil(Func<bool> done)

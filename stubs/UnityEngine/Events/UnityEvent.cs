@@ -16,12 +16,15 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
+		// Not serialized, so an instantiated copy starts without listeners.
 		[NonSerialized]
-		readonly List<UnityAction> m_Listeners = new List<UnityAction>();
+		List<UnityAction> m_Listeners;
+
+		List<UnityAction> Listeners => m_Listeners ?? (m_Listeners = new List<UnityAction>());
 
 		public void Invoke()
 		{
-			foreach (UnityAction listener in m_Listeners.ToArray()) listener();
+			foreach (UnityAction listener in Listeners.ToArray()) listener();
 		}
 	}
 
@@ -29,14 +32,16 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		[NonSerialized]
-		readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
+		List<UnityAction<T0>> m_Listeners;
 
-		public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
+		List<UnityAction<T0>> Listeners => m_Listeners ?? (m_Listeners = new List<UnityAction<T0>>());
+
+		public void AddListener(UnityAction<T0> call) { Listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { Listeners.Remove(call); }
 
 		public void Invoke(T0 arg0)
 		{
-			foreach (UnityAction<T0> listener in m_Listeners.ToArray()) listener(arg0);
+			foreach (UnityAction<T0> listener in Listeners.ToArray()) listener(arg0);
 		}
 	}
 }

@@ -424,9 +424,9 @@ namespace Brineria.Game
             {
                 ItemCount item = items[i];
 
-                // A true result from Withdraw is treated as a failure and throws after some items
-                // may already be spent; CanHire is checked first to avoid this.
-                if (PlayerService.Withdraw(item))
+                // A failed withdrawal throws after some items may already be spent; CanHire is
+                // checked first to avoid this.
+                if (!PlayerService.Withdraw(item))
                 {
                     throw new Exception("HIRE: PANIC");
                 }

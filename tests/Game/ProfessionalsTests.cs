@@ -1,0 +1,110 @@
+using System;
+using Brineria.Game;
+using Brineria.Game.UI;
+using Brineria.Game.UI.uGUI.Windows;
+using CityBuilder.Managers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static Brineria.Tests.TestGame;
+
+namespace Brineria.Tests.Game
+{
+	[Collection("Engine")]
+	public class ProfessionalsTests : IDisposable
+	{
+		const int TuisHut = 1007;
+
+		static readonly GameEntity Tui = GameEntity.Item(422);
+		static readonly GameEntity Wood = GameEntity.Item(10001);
+		static readonly GameEntity Ore = GameEntity.Item(10002);
+
+		public void Dispose()
+		{
+			TestGame.Unload();
+		}
+
+		static void Tap(Transform target)
+		{
+			ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		static string Text(Transform parent, string path)
+		{
+			return parent.Find(path).GetComponent<Text>().text;
+		}
+
+		/// <summary>
+		/// Tui's hut needs Tui to open its base; her collection asks two wood and an ore.
+		/// </summary>
+		[Fact]
+		public void TappingTuisHutUnderConstructionOpensItsWindowAndHireHiresHerWithHerItems()
+		{
+			var player = ContractTests.LoadCity();
+			var window = Hidden(BaseConstructionWindow());
+			var tool = BuildingPlacementTool.Mono;
+			var hut = GameData.Buildings.GetByID(TuisHut);
+			var placed = tool.PlaceBuilding(hut.ID, tool.FindSpotForBuilding(hut, Vector3.zero).buildingSpot);
+			Assert.Equal(0, player.City.Build(placed.PlayerBuildingEntity));
+			var service = GameService.ActivePlayerService;
+			service.Deposit(Wood, 2);
+			service.Deposit(Ore, 1);
+			var xp = player.XP;
+
+			UIBuildingControl.OpenBaseConstructionWindow(placed.PlayerBuildingEntity);
+			EngineLoop.RunFrames(5);
+
+			Assert.True(window.Visible);
+			var need = window.transform.Find("NEEDS").GetChild(1);
+			Assert.Equal("Tui", Text(need, "NAME_TEXT"));
+			Assert.Equal("0/1", Text(need, "COUNT_TEXT"));
+			Assert.False(window.transform.Find("OPEN_BUTTON").gameObject.activeSelf);
+
+			Tap(need.Find("HIRE_BUTTON"));
+			EngineLoop.RunFrames(5);
+
+			Assert.Equal(1, player.Inventory.Count(Tui));
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.Equal(0, player.Inventory.Count(Ore));
+			Assert.Equal(xp + 10, player.XP);
+			Assert.True(window.Visible);
+			Assert.Equal("1/1", Text(need, "COUNT_TEXT"));
+			Assert.False(need.Find("HIRE_BUTTON").gameObject.activeSelf);
+			Assert.True(window.transform.Find("OPEN_BUTTON").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ProfessionalsButtonListsTuiAndBuyingHerWoodWithTooFewCoinsIsRefused()
+		{
+			var player = TestGame.Load();
+			var bank = Hidden(Bank());
+			var window = Hidden(ProfsWindow());
+			GameService.ActivePlayerService.Withdraw(new GameEntityCount(GameEntity.Coins, player.Coins));
+
+			HUDWindow.Mono.OpenProfessionals();
+			EngineLoop.RunFrames(5);
+
+			Assert.True(window.Visible);
+			var tui = window.transform.Find("WORKERS").GetChild(1);
+			Assert.Equal("Tui", Text(tui, "name"));
+			Assert.Equal("x0", Text(tui, "count"));
+
+			Tap(tui);
+			EngineLoop.RunFrames(5);
+			Assert.False(window.transform.Find("WORKERS").gameObject.activeSelf);
+			var items = window.transform.Find("WORKER_ITEMS");
+			Assert.False(items.Find("HIRE_BUTTON").gameObject.activeSelf);
+			var wood = items.Find("ITEMS").GetChild(1);
+			Assert.Equal("0/2", Text(wood, "count"));
+
+			Tap(wood.Find("buy-button"));
+			EngineLoop.RunFrames(5);
+
+			Assert.True(bank.Visible);
+			Assert.Equal(0, player.Coins);
+			Assert.Equal(0, player.Inventory.Count(Wood));
+			Assert.Equal("0/2", Text(wood, "count"));
+		}
+	}
+}
