@@ -172,7 +172,7 @@ namespace Brineria.Tests.Game
 		{
 			var player = EditCityTests.LoadCity();
 			var confirm = ArrangeStore();
-			var bank = Store.BankPurchaseTests.Hidden(Store.BankPurchaseTests.ArrangeBank());
+			var bank = TestGame.Hidden(TestGame.Bank());
 			GameService.ActivePlayerService.Withdraw(new GameEntityCount(GameEntity.Coins, player.Coins - 9));
 
 			Buy(1010, confirm);

@@ -22,7 +22,7 @@ namespace Brineria.Tests.Store
 		public void BazaarSellsItsShippedItemForItsPriceAndSendsAPlayerShortOfCoinsToTheBank()
 		{
 			Assert.True(TestGame.LoadCity(out var player));
-			var bank = BankPurchaseTests.Hidden(BankPurchaseTests.ArrangeBank());
+			var bank = TestGame.Hidden(TestGame.Bank());
 			// What the bazaar window's model does when it opens and on a row's buy button.
 			var bazaar = new CommunityFaleViewModel();
 			var bought = new List<int>();
