@@ -1988,17 +1988,17 @@ public class BTAutomationT0 : Tree
 		case 3:	// sequence
 			__result__ = Tick4(sender);
 			break;
-		case 4:	// BTAutomationT12
-			__result__ = Tick7(sender);
-			break;
-		case 5:	// BTAutomationT13
+		case 4:	// BTAutomationT13
 			__result__ = Tick8(sender);
 			break;
-		case 6:	// BTAutomationT11
+		case 5:	// BTAutomationT11
 			__result__ = Tick9(sender);
 			break;
-		case 7:	// sequence
+		case 6:	// sequence
 			__result__ = Tick10(sender);
+			break;
+		case 7:	// BTAutomationT12
+			__result__ = Tick7(sender);
 			break;
 		case 8:	// sequence
 			__result__ = Tick14(sender);

@@ -225,7 +225,7 @@ namespace Brineria.Tests.Game
 		/// <summary>
 		/// What the craft window does when the job is dropped on the building.
 		/// </summary>
-		static PlayerContract Launch(PlayerBuilding building, int job = SawmillJob)
+		internal static PlayerContract Launch(PlayerBuilding building, int job = SawmillJob)
 		{
 			var contract = ContextWindow.Mono.CreateContract(building, building.ContractMaxLevel, GameData.Jobs.GetByID(job));
 			Assert.Equal(0, ContextWindow.Mono.LaunchContract(building, contract));
@@ -253,7 +253,7 @@ namespace Brineria.Tests.Game
 			TestGame.ArrangeGrid();
 		}
 
-		static void AddControl(IPlacingBuilding placed)
+		internal static void AddControl(IPlacingBuilding placed)
 		{
 			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
 			control.ViewMode = GameViewMode.Main;
@@ -264,7 +264,7 @@ namespace Brineria.Tests.Game
 		/// The building placed and given to the city open, as a finished construction, with the
 		/// control a building's view carries on its root (its prefab is not here).
 		/// </summary>
-		static PlayerBuilding PlaceBuilding(Player player, int id)
+		internal static PlayerBuilding PlaceBuilding(Player player, int id)
 		{
 			var entity = GameData.Buildings.GetByID(id);
 			var tool = BuildingPlacementTool.Mono;

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Brineria.Components;
+using Brineria.Game.Automation;
+using Brineria.Game.UI.Windows;
 using Brineria.MVCS;
 using Brineria.Tests.Game;
+using BRARIMEX.Collections;
 using UnityEngine;
 using Xunit;
 
@@ -77,8 +80,22 @@ namespace Brineria.Tests.Start
 			return copy;
 		}
 
+		/// <summary>
+		/// The debug window's Automation buttons, as its content makes them.
+		/// </summary>
+		class Content : DebugWindowContent
+		{
+			internal static DebugWindow.Button Button(string name)
+			{
+				var buttons = new DynamicArray<DebugWindow.Button>();
+				CreateAutomationButtons(buttons);
+				return Array.Find(buttons.ToArray(), b => b.Name == name);
+			}
+		}
+
 		public void Dispose()
 		{
+			PlayerAutomation.MainAutomationSetActive(false);
 			EngineLoop.Reset();
 			Domain.Kill();
 			Resources.Folder = resources;
@@ -115,6 +132,27 @@ namespace Brineria.Tests.Start
 			errors = RunStart(ResourcesWith("cities", "<Cities><city id=\"1\" name=\"City-3\">"));
 			Assert.Contains(errors, e => e.StartsWith("Error while loading configurations: System.Xml.XmlException"));
 			Assert.NotNull(GameService.ActivePlayer);
+		}
+
+		[Fact]
+		public void DebugWindowsSimulateAndStartStopSwitchTheClickBotTheStartMade()
+		{
+			// The click bot is made once a process: an earlier one is set aside to see the start make it.
+			typeof(PlayerAutomation).GetProperty(nameof(PlayerAutomation.MainAutomation)).SetValue(null, null);
+			RunStart(ShippedResources());
+
+			var simulate = Content.Button("Simulate");
+			Assert.True(simulate.Click());
+			Assert.True(PlayerAutomation.MainAutomationIsActive());
+			Assert.True(simulate.Click());
+			Assert.False(PlayerAutomation.MainAutomationIsActive());
+
+			Assert.True(Content.Button("START 2x").Click());
+			Assert.True(PlayerAutomation.MainAutomationIsActive());
+			Assert.Equal(2f, Time.timeScale);
+			Assert.True(Content.Button("STOP").Click());
+			Assert.False(PlayerAutomation.MainAutomationIsActive());
+			Assert.Equal(1f, Time.timeScale);
 		}
 	}
 }

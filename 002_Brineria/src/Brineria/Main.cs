@@ -169,6 +169,7 @@ namespace Brineria
 			Application.targetFrameRate = startup.Game.FrameRate;
 			Debug.Log("Main::Initialize => " + startup + "\nversion " + GameInfo.Version);
 			DumpDefines();
+			PlayerAutomation.Initialize();
 			DebugAutomation();
 
 			if (!startup.Game.NoIntro)

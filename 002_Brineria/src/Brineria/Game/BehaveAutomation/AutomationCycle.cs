@@ -40,6 +40,7 @@ namespace Brineria.Game.BehaveAutomation
 			waitActions = new DynamicArray<GameBehaviorActionInfo>();
 			buildActions = new DynamicArray<GameBehaviorActionInfo>();
 			openActions = new DynamicArray<GameBehaviorActionInfo>();
+			automationTools = new AutomationTools();
 		}
 
 		public void Reset()
