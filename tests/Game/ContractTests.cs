@@ -290,7 +290,7 @@ namespace Brineria.Tests.Game
 			TestGame.ArrangeGrid();
 		}
 
-		static void AddControl(IPlacingBuilding placed)
+		internal static void AddControl(IPlacingBuilding placed)
 		{
 			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
 			control.ViewMode = GameViewMode.Main;
