@@ -123,6 +123,19 @@ namespace Brineria.Tests.Game
 			EngineLoop.RunFrames(10);
 			Assert.False(window.Visible);
 			Assert.True(closed);
+
+			// Played again, the closed dialog shows again, and its close completes its queue item.
+			closed = false;
+			TaskService.ProcessTrigger(new Brineria.Game.EventTrigger { action = EventTriggerAction.Dialog, type = TriggerType.OnComplete, refID = 423 }, () => closed = true);
+			EngineLoop.RunFrames(10);
+			Assert.True(window.Visible);
+			Assert.Same(window, WindowSystem.Mono.Queue.Peek().Context);
+			Tap(window.gameObject);
+			Tap(window.gameObject);
+			EngineLoop.RunFrames(40);
+			Assert.False(window.Visible);
+			Assert.True(closed);
+			Assert.NotSame(window, WindowSystem.Mono.Queue.Count > 0 ? WindowSystem.Mono.Queue.Peek().Context : null);
 		}
 
 		[Fact]

@@ -54,12 +54,13 @@ namespace Brineria.Tests.Game
 			Context.Game.Emit(new ShowExpandTerritoryEvent { territory = territory });
 			for (var i = 0; i < 30; i++)
 				EngineLoop.RunFrame();
+			Assert.True(window.Visible);
 			Assert.Same(territory, window.data.territory);
 			Assert.Equal(new GameEntityCount(GameEntity.Money, 50), window.data.cost);
 
 			ExecuteEvents.Execute(window.transform.Find("buy-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			for (var i = 0; i < 30; i++)
-				EngineLoop.RunFrame();
+			// The open window fades out over a second (30 frames) before it hides.
+			EngineLoop.RunFrames(40);
 
 			Assert.True(player.City.IsTerritoryUnlocked(Territory));
 			Assert.Equal(money - 50, player.Money);
@@ -188,8 +189,8 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The locked-territory window as its prefab holds it, and the city scene's building editor
-		/// (an earlier test's is set aside).
+		/// The locked-territory window as its prefab holds it, hidden until opened, and the city
+		/// scene's building editor (an earlier test's is set aside).
 		/// </summary>
 		static LockedTerritoryWindow ArrangeLockedTerritoryWindow()
 		{
@@ -205,6 +206,7 @@ namespace Brineria.Tests.Game
 			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
 			EngineLoop.RunFrame();
+			window.Visible = false;
 			return window;
 		}
 
