@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows.Store;
@@ -57,7 +56,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void AsphaltRoadPlacedInFrontOfABuildingConnectsIt()
 		{
-			var placed = PlaceSawmill(LoadCity(WithRoadBuilding()));
+			var placed = PlaceSawmill(LoadCity());
 			Assert.False(placed.NearRoad);
 
 			Services.Get<SceneRoadBuilder>().PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
@@ -68,7 +67,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void DirtRoadInFrontOfABuildingDoesNotConnectIt()
 		{
-			var placed = PlaceSawmill(LoadCity(WithRoadBuilding()));
+			var placed = PlaceSawmill(LoadCity());
 
 			var builder = Services.Get<SceneRoadBuilder>();
 			var front = placed.BuildingMovementResult.FrontCells;
@@ -77,15 +76,6 @@ namespace Brineria.Tests.Game
 
 			Assert.All(front, cell => Assert.True(builder.placingRoads.ContainsKey(cell)));
 			Assert.False(placed.NearRoad);
-		}
-
-		/// <summary>
-		/// The shipped buildings and the one a road is built as (the roads config's default asset).
-		/// </summary>
-		internal static (ContentConfigID, string) WithRoadBuilding()
-		{
-			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
-			return (ContentConfigID.Buildings, buildings.Replace("</Buildings>", "<Building id=\"25000\" name=\"Road\" building_class=\"10\" buildZoneX=\"1\" buildZoneY=\"1\" neer=\"false\" buy=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>"));
 		}
 
 		/// <summary>

@@ -103,7 +103,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPlacedInRoadModeIsEditedUntilAccepted()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
 			var editor = Services.Get<INewSceneBuildingEditor>();
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
@@ -130,7 +130,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPressedInDestroyModeIsRemovedOnAcceptAndItsBuildingLosesTheRoad()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
 			var roads = builder.PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
