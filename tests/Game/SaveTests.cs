@@ -12,13 +12,13 @@ namespace Brineria.Tests.Game
 	{
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 
-		static string SaveFile(string name)
+		internal static string SaveFile(string name)
 		{
 			return GameSaveService.DirectoryPath + '/' + name;
 		}
 
 		// What GameSaveLegacy emits on pause or quit; the save worker writes it at once.
-		static void SaveNow()
+		internal static void SaveNow()
 		{
 			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Critical);
 		}

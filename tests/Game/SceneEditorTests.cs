@@ -149,6 +149,40 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
+		/// Two roads placed in road mode and accepted go into the save and come back on load; one
+		/// then removed in destroy mode and accepted does not.
+		/// </summary>
+		[Fact]
+		public void RoadsAcceptedInRoadModeAreSavedAndOneRemovedInDestroyModeIsNot()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
+			var commands = Services.Get<ISceneEditorSfAdaptor>();
+			var builder = Services.Get<SceneRoadBuilder>();
+			var cells = placed.BuildingMovementResult.FrontCells.Take(2).ToList();
+
+			commands.StartEditing();
+			commands.BuildRoad();
+			var roads = cells.Select(cell => builder.PlaceRoad(RoadType.Straight, RoadMaterialType.Asphalt, cell.Pivot, false)).ToList();
+			commands.AcceptChanges();
+			SaveTests.SaveNow();
+
+			var saved = File.ReadAllText(SaveTests.SaveFile("save.xml"));
+			Assert.All(cells, cell => Assert.Contains($"<Road x=\"{cell.X}\" y=\"{cell.Y}\" Material=\"{(int)RoadMaterialType.Asphalt}\" />", saved));
+
+			commands.StartEditing();
+			commands.Remove();
+			SceneRoadMover.PressedOnRoad(roads[0]);
+			commands.AcceptChanges();
+			SaveTests.SaveNow();
+
+			var game = GameService.Active;
+			var loaded = game.CreatePlayer(game.SaveService.GetRecentPlayerSave());
+			var road = Assert.Single(loaded.City.Entity.GetRoads());
+			Assert.Equal(cells[1], road.RoadCell);
+			Assert.Equal(RoadMaterialType.Asphalt, road.MaterialType);
+		}
+
+		/// <summary>
 		/// The store's pick (its ConstructionSelectedEvent) and the move window's confirm button,
 		/// with the store, move window and HUD the scene holds.
 		/// </summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Brineria;
 using Brineria.Game;
 using CityBuilder.Grid;
 using CityBuilder.Roads;
@@ -61,6 +62,24 @@ namespace CityBuilder.Buildings.Data
         public void RemoveConnection(IRoadNode roadNode)
         {
             Connections.Remove(roadNode);
+        }
+
+        /// <summary>
+        /// The city keeps the player's roads for the save: a committed road is added to it and a
+        /// removed one taken out. A building's own roads come with the building.
+        /// </summary>
+        protected override void Commit()
+        {
+            var cell = RoadPosition;
+            var removed = Hidden;
+            base.Commit();
+            if (IsPartOfBuilding) return;
+
+            var city = GameService.ActivePlayer.City.Entity;
+            if (removed)
+                city.RemoveRoad(cell);
+            else
+                city.AddRoad(new RoadEntity(cell) { MaterialType = RoadMaterialType });
         }
 
         /// <summary>
