@@ -87,7 +87,9 @@ public class CameraControl : MonoBehaviour {
     #region Constructors
     protected CameraControl() {
         touch = new CameraTouch(this);
-        motionPromise = Defer.Resolve();
+        // Its own promise: a motion resets and rejects it, which must not touch the shared resolved one.
+        motionPromise = new Deferred();
+        motionPromise.Resolve();
         rotatePivot = new LiveValueProxy<Vector3>();
         // The rotate pivot starts empty, so pivots come from follow or terrain until one is set.
         LiveValue.UseNone(rotatePivot);
