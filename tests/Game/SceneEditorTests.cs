@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Store;
 using Brineria.MVCS;
@@ -183,13 +184,59 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The store's pick (its ConstructionSelectedEvent) and the move window's confirm button,
-		/// with the store, move window and HUD the scene holds.
+		/// The store's pick and the move window's confirm button.
 		/// </summary>
 		[Fact]
 		public void BuildingPricedInMoneyTakesTheMoney()
 		{
 			var player = EditCityTests.LoadCity(WithBakery());
+			var move = ArrangeStoreAndMoveWindow();
+			var money = player.Money;
+			var coins = player.Coins;
+
+			Pick(21003);
+			Confirm(move);
+
+			Assert.Equal(money - 30, player.Money);
+			Assert.Equal(coins, player.Coins);
+			Assert.Equal(1, player.City.ActiveBuildingsCount(21003));
+		}
+
+		/// <summary>
+		/// A new player in the tutorial picks a building after the first is built: the first's
+		/// building focus turned the camera's redefine on and off before the second's focus.
+		/// </summary>
+		[Fact]
+		public void TutorialPlayerBuildsTheSawmillThenThePetHouse()
+		{
+			var player = EditCityTests.LoadCity();
+			Assert.True(player.Tutorial.IsPrimaryTutorial());
+			CityScene(typeof(SoundManager), typeof(Brineria.Game.Components.CameraLookThrough));
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
+			var move = ArrangeStoreAndMoveWindow();
+			// The building control each building's prefab carries.
+			Services.Get<IBuildingManager>().PlacedBuildings.OnCollectionChanged += (source, e) =>
+			{
+				foreach (IPlacingBuilding building in e.NewItems ?? new IPlacingBuilding[0])
+					building.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>().Init(building.PlacingWrapper);
+			};
+
+			foreach (var id in new[] { 1002, 23000 })
+			{
+				Pick(id);
+				// The tutorial drops the building from the sky before it can be confirmed.
+				EngineLoop.RunFrames(60);
+				Assert.Equal(id, move.GetComponent<uGUIMoveContextWindow>().Data.ConstructionObject.BuildingEntity.ID);
+				Confirm(move);
+				Assert.Equal(1, player.City.ActiveBuildingsCount(id));
+			}
+		}
+
+		/// <summary>
+		/// The store, move window and HUD the scene holds.
+		/// </summary>
+		static GameObject ArrangeStoreAndMoveWindow()
+		{
 			var store = new GameObject("store", typeof(RectTransform));
 			Child(store, "constructions", typeof(StoreItemsDataGroup));
 			Child(store, "categories", typeof(StoreCategoriesTabGroup));
@@ -201,18 +248,22 @@ namespace Brineria.Tests.Game
 			move.AddComponent<uGUIMoveContextWindow>();
 			new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
 			EngineLoop.RunFrame();
-			var money = player.Money;
-			var coins = player.Coins;
+			return move;
+		}
 
-			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(21003) });
+		/// <summary>
+		/// What the store emits when a building is picked.
+		/// </summary>
+		static void Pick(int building)
+		{
+			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(building) });
 			EngineLoop.RunFrame();
-			ExecuteEvents.Execute(move.transform.Find("CONFIRM-BTN").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			for (var i = 0; i < 30; i++)
-				EngineLoop.RunFrame();
+		}
 
-			Assert.Equal(money - 30, player.Money);
-			Assert.Equal(coins, player.Coins);
-			Assert.Equal(1, player.City.ActiveBuildingsCount(21003));
+		static void Confirm(GameObject move)
+		{
+			ExecuteEvents.Execute(move.transform.Find("CONFIRM-BTN").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			EngineLoop.RunFrames(30);
 		}
 
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)

@@ -72,9 +72,8 @@ namespace Brineria
 		{
 			get
 			{
-				// Reads the most recent redefine. Only a null stack is checked here, so an empty
-				// one is passed to Peek.
-				return stackOfRedefines != null ? stackOfRedefines.Peek() : null;
+				// Reads the most recent redefine, or null when there is none.
+				return HasRedefine ? stackOfRedefines.Peek() : null;
 			}
 		}
 
