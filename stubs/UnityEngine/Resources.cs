@@ -54,12 +54,6 @@ namespace UnityEngine
 				string file = FindFile(path);
 				if (file != null) return TextAsset.FromFile(file);
 			}
-			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
-			{
-				ScriptableObject instance = ScriptableObject.CreateInstance(type);
-				instance.name = Path.GetFileName(path);
-				return instance;
-			}
 			if (type == typeof(GameObject))
 			{
 				GameObject prefab = new GameObject(Path.GetFileName(path));

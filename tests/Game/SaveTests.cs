@@ -88,7 +88,8 @@ namespace Brineria.Tests.Game
 			TestGame.Load();
 			var game = GameService.Active;
 			var save = GameSaveService.XmlToPlayerSave(
-				"<PlayerSave version=\"3\"><Player id=\"1\" level=\"2\" money=\"70\" coins=\"9\" offlineID=\"local-player\" />" +
+				"<PlayerSave version=\"3\"><Player id=\"1\" level=\"5\" money=\"70\" coins=\"9\" offlineID=\"local-player\" />" +
+				"<Storage><Entity type=\"5\" ID=\"10001\" count=\"4\" /></Storage>" +
 				"<Staff><Prof id=\"1\" profId=\"423\" locked=\"false\" qualified=\"true\" is_introduced=\"true\" /></Staff>" +
 				"<Tutorial complete=\"1\" /><City active=\"1\"><Scene name=\"City-3\" /></City></PlayerSave>");
 
@@ -96,7 +97,12 @@ namespace Brineria.Tests.Game
 
 			var player = GameService.ActivePlayer;
 			Assert.Equal(4, GameService.ActivePlayerService.Save.Version);
+			Assert.Equal(5, player.Level);
 			Assert.Equal(70, player.Money);
+			Assert.Equal(9, player.Coins);
+			Assert.Equal(4, player.Inventory.Count(Wood));
+			// No version-3 map is shipped: the city takes the version-4 map and its build zone.
+			Assert.NotNull(player.City.Map.GetBuildingZone(0, 0));
 			Assert.False(player.Tutorial.IsPrimaryTutorial());
 			var maui = player.Staff.GetProf(423);
 			Assert.False(maui.Introduced);
