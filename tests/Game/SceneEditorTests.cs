@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Store;
 using Brineria.MVCS;
@@ -101,7 +103,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPlacedInRoadModeIsEditedUntilAccepted()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
 			var editor = Services.Get<INewSceneBuildingEditor>();
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
@@ -128,7 +130,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void RoadPressedInDestroyModeIsRemovedOnAcceptAndItsBuildingLosesTheRoad()
 		{
-			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity(EditCityTests.WithRoadBuilding()));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var builder = Services.Get<SceneRoadBuilder>();
 			var roads = builder.PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
@@ -147,6 +149,40 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
+		/// Two roads placed in road mode and accepted go into the save and come back on load; one
+		/// then removed in destroy mode and accepted does not.
+		/// </summary>
+		[Fact]
+		public void RoadsAcceptedInRoadModeAreSavedAndOneRemovedInDestroyModeIsNot()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
+			var commands = Services.Get<ISceneEditorSfAdaptor>();
+			var builder = Services.Get<SceneRoadBuilder>();
+			var cells = placed.BuildingMovementResult.FrontCells.Take(2).ToList();
+
+			commands.StartEditing();
+			commands.BuildRoad();
+			var roads = cells.Select(cell => builder.PlaceRoad(RoadType.Straight, RoadMaterialType.Asphalt, cell.Pivot, false)).ToList();
+			commands.AcceptChanges();
+			SaveTests.SaveNow();
+
+			var saved = File.ReadAllText(SaveTests.SaveFile("save.xml"));
+			Assert.All(cells, cell => Assert.Contains($"<Road x=\"{cell.X}\" y=\"{cell.Y}\" Material=\"{(int)RoadMaterialType.Asphalt}\" />", saved));
+
+			commands.StartEditing();
+			commands.Remove();
+			SceneRoadMover.PressedOnRoad(roads[0]);
+			commands.AcceptChanges();
+			SaveTests.SaveNow();
+
+			var game = GameService.Active;
+			var loaded = game.CreatePlayer(game.SaveService.GetRecentPlayerSave());
+			var road = Assert.Single(loaded.City.Entity.GetRoads());
+			Assert.Equal(cells[1], road.RoadCell);
+			Assert.Equal(RoadMaterialType.Asphalt, road.MaterialType);
+		}
+
+		/// <summary>
 		/// The store's pick (its ConstructionSelectedEvent) and the move window's confirm button:
 		/// the shipped sawmill is priced in money, the community fale in coins.
 		/// </summary>
@@ -156,11 +192,12 @@ namespace Brineria.Tests.Game
 		public void BuildingBoughtInTheStoreIsPaidInTheCurrencyOfItsPrice(int id, int money, int coins)
 		{
 			var player = EditCityTests.LoadCity();
-			var confirm = ArrangeStore();
+			var move = ArrangeStoreAndMoveWindow();
 			var moneyBefore = player.Money;
 			var coinsBefore = player.Coins;
 
-			Buy(id, confirm);
+			Pick(id);
+			Confirm(move);
 
 			Assert.Equal(moneyBefore - money, player.Money);
 			Assert.Equal(coinsBefore - coins, player.Coins);
@@ -171,11 +208,12 @@ namespace Brineria.Tests.Game
 		public void CoinPricedBuildingIsRefusedToAPlayerShortOfCoinsAndTheBankOpens()
 		{
 			var player = EditCityTests.LoadCity();
-			var confirm = ArrangeStore();
+			var move = ArrangeStoreAndMoveWindow();
 			var bank = TestGame.Hidden(TestGame.Bank());
 			GameService.ActivePlayerService.Withdraw(new GameEntityCount(GameEntity.Coins, player.Coins - 9));
 
-			Buy(1010, confirm);
+			Pick(1010);
+			Confirm(move);
 
 			Assert.True(bank.Visible);
 			Assert.Equal(9, player.Coins);
@@ -189,9 +227,39 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The store, move window and HUD the scene holds; the move window's confirm button.
+		/// A new player in the tutorial picks a building after the first is built: the first's
+		/// building focus turned the camera's redefine on and off before the second's focus.
 		/// </summary>
-		static GameObject ArrangeStore()
+		[Fact]
+		public void TutorialPlayerBuildsTheSawmillThenThePetHouse()
+		{
+			var player = EditCityTests.LoadCity();
+			Assert.True(player.Tutorial.IsPrimaryTutorial());
+			CityScene(typeof(SoundManager), typeof(Brineria.Game.Components.CameraLookThrough));
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
+			var move = ArrangeStoreAndMoveWindow();
+			// The building control each building's prefab carries.
+			Services.Get<IBuildingManager>().PlacedBuildings.OnCollectionChanged += (source, e) =>
+			{
+				foreach (IPlacingBuilding building in e.NewItems ?? new IPlacingBuilding[0])
+					building.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>().Init(building.PlacingWrapper);
+			};
+
+			foreach (var id in new[] { 1002, 23000 })
+			{
+				Pick(id);
+				// The tutorial drops the building from the sky before it can be confirmed.
+				EngineLoop.RunFrames(60);
+				Assert.Equal(id, move.GetComponent<uGUIMoveContextWindow>().Data.ConstructionObject.BuildingEntity.ID);
+				Confirm(move);
+				Assert.Equal(1, player.City.ActiveBuildingsCount(id));
+			}
+		}
+
+		/// <summary>
+		/// The store, move window and HUD the scene holds.
+		/// </summary>
+		static GameObject ArrangeStoreAndMoveWindow()
 		{
 			var store = new GameObject("store", typeof(RectTransform));
 			Child(store, "constructions", typeof(StoreItemsDataGroup));
@@ -204,16 +272,22 @@ namespace Brineria.Tests.Game
 			move.AddComponent<uGUIMoveContextWindow>();
 			new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
 			EngineLoop.RunFrame();
-			return move.transform.Find("CONFIRM-BTN").gameObject;
+			return move;
 		}
 
-		static void Buy(int id, GameObject confirm)
+		/// <summary>
+		/// What the store emits when a building is picked.
+		/// </summary>
+		static void Pick(int building)
 		{
-			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(id) });
+			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(building) });
 			EngineLoop.RunFrame();
-			ExecuteEvents.Execute(confirm, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			for (var i = 0; i < 30; i++)
-				EngineLoop.RunFrame();
+		}
+
+		static void Confirm(GameObject move)
+		{
+			ExecuteEvents.Execute(move.transform.Find("CONFIRM-BTN").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			EngineLoop.RunFrames(30);
 		}
 
 		static void ArrangeEditor(Scene scene, LoadSceneMode mode)
