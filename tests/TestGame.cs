@@ -55,6 +55,8 @@ namespace Brineria.Tests
 			Application.SetPaths(data, Path.Combine(data, "StreamingAssets"), persistent, Path.Combine(persistent, "cache"));
 			Resources.Folder = Path.Combine(data, "Resources");
 			Domain.Main<GameContext>();
+			// The grid an earlier test arranged went with the reset: the city's load places the save's buildings only in this test's grid.
+			Services.Locator.Unbind(typeof(IBuildingManager));
 			Main.LoadXml(ConfigSourceType.Local);
 			foreach (var config in configs)
 				Main.LoadXmlConfig(config.id, config.xml);

@@ -73,9 +73,7 @@ namespace Brineria.Tests.Behave
 
 			Assert.True(SimpleBehaveAutomation.Mono.AutomationActive);
 			Assert.True(PlayerAutomation.MainAutomationIsActive());
-			// The city's buildings carry their view's control; the tutorial holds back the contracts it does not drive.
-			foreach (var building in player.City.Entity.GetBuildings())
-				ContractTests.AddControl(building.GetPlacingBuilding());
+			// The tutorial holds back the contracts it does not drive.
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
 			var sawmill = ContractTests.PlaceBuilding(player, 1002);
 			ContractTests.Launch(sawmill);

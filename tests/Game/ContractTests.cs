@@ -137,7 +137,6 @@ namespace Brineria.Tests.Game
 			Assert.True(BuildService.TryBuild(sawmill, CurrencyType.Money));
 			var placed = BuildService.Active.Construction;
 			Assert.NotNull(placed.PlacingWrapper.complexBuilding);
-			AddControl(placed);
 			Assert.True(BuildService.Build(sawmill, CurrencyType.Money));
 
 			var building = placed.PlayerBuildingEntity;
@@ -290,23 +289,14 @@ namespace Brineria.Tests.Game
 			TestGame.ArrangeGrid();
 		}
 
-		internal static void AddControl(IPlacingBuilding placed)
-		{
-			var control = placed.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
-			control.ViewMode = GameViewMode.Main;
-			control.Init(placed.PlacingWrapper);
-		}
-
 		/// <summary>
-		/// The building placed and given to the city open, as a finished construction, with the
-		/// control a building's view carries on its root (its prefab is not here).
+		/// The building placed and given to the city open, as a finished construction.
 		/// </summary>
 		internal static PlayerBuilding PlaceBuilding(Player player, int id)
 		{
 			var entity = GameData.Buildings.GetByID(id);
 			var tool = BuildingPlacementTool.Mono;
 			var placed = tool.PlaceBuilding(entity.ID, tool.FindSpotForBuilding(entity, Vector3.zero).buildingSpot);
-			AddControl(placed);
 			var building = placed.PlayerBuildingEntity;
 			Assert.Equal(0, player.City.Build(building));
 			player.City.OpenBaseConstruction(building);

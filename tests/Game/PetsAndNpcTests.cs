@@ -331,8 +331,7 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The city scene's grid and building managers, and the pet house placed on it with the
-		/// building control its prefab carries.
+		/// The city scene's grid and building managers, and the pet house placed on it.
 		/// </summary>
 		static PlayerBuilding PlacePetHouse()
 		{
@@ -341,7 +340,6 @@ namespace Brineria.Tests.Game
 			var tool = BuildingPlacementTool.Mono;
 			var spot = tool.FindSpotForBuilding(GameData.Buildings.GetByID(23000), Vector3.zero).buildingSpot;
 			var placed = tool.PlaceBuilding(23000, spot);
-			new GameObject("Pet House").AddComponent<Brineria.Game.UI.UIBuildingControl>().Init(placed);
 			Assert.Equal(0, GameService.ActivePlayer.City.Build(placed.PlayerBuildingEntity));
 			return placed.PlayerBuildingEntity;
 		}

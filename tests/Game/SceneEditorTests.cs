@@ -235,21 +235,11 @@ namespace Brineria.Tests.Game
 		{
 			var player = EditCityTests.LoadCity();
 			Assert.True(player.Tutorial.IsPrimaryTutorial());
-			CityScene(typeof(SoundManager), typeof(Brineria.Game.Components.CameraLookThrough));
-			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var move = ArrangeStoreAndMoveWindow();
-			// The building control each building's prefab carries.
-			Services.Get<IBuildingManager>().PlacedBuildings.OnCollectionChanged += (source, e) =>
-			{
-				foreach (IPlacingBuilding building in e.NewItems ?? new IPlacingBuilding[0])
-					building.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>().Init(building.PlacingWrapper);
-			};
 
 			foreach (var id in new[] { 1002, 23000 })
 			{
 				Pick(id);
-				// The tutorial drops the building from the sky before it can be confirmed.
-				EngineLoop.RunFrames(60);
 				Assert.Equal(id, move.GetComponent<uGUIMoveContextWindow>().Data.ConstructionObject.BuildingEntity.ID);
 				Confirm(move);
 				Assert.Equal(1, player.City.ActiveBuildingsCount(id));
@@ -257,10 +247,13 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The store, move window and HUD the scene holds.
+		/// The store, move window, HUD and construction context the scene holds, and the sound and
+		/// camera look-through the store pick's drop flow uses.
 		/// </summary>
 		static GameObject ArrangeStoreAndMoveWindow()
 		{
+			CityScene(typeof(SoundManager), typeof(Brineria.Game.Components.CameraLookThrough));
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var store = new GameObject("store", typeof(RectTransform));
 			Child(store, "constructions", typeof(StoreItemsDataGroup));
 			Child(store, "categories", typeof(StoreCategoriesTabGroup));
@@ -276,12 +269,13 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// What the store emits when a building is picked.
+		/// What the store emits when a building is picked, and the frames in which the picked
+		/// building drops from the sky before it can be confirmed.
 		/// </summary>
 		static void Pick(int building)
 		{
 			Context.Game.Emit(new ConstructionSelectedEvent { item = GameData.Buildings.GetByID(building) });
-			EngineLoop.RunFrame();
+			EngineLoop.RunFrames(60);
 		}
 
 		static void Confirm(GameObject move)

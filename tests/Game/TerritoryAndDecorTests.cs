@@ -175,17 +175,13 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The save's constructions loaded into the scene's grid, arranged after the load, and the
-		/// control the veil's prefab carries.
+		/// The save's constructions loaded into the scene's grid, arranged after the load, unless
+		/// the city's load already found the grid.
 		/// </summary>
 		static void ArrangeVeil(Player player)
 		{
-			GameService.Active.View.MainView.LoadConstuctions();
-			var veil = player.City.Map.Territories[Territory].GetTerritoryExpand();
-			var control = veil.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
-			control.ViewMode = GameViewMode.Main;
-			control.Init(veil.PlacingWrapper);
-			veil.BuildingIconManager = control;
+			if (player.City.Map.Territories[Territory].GetTerritoryExpand() == null)
+				GameService.Active.View.MainView.LoadConstuctions();
 		}
 
 		/// <summary>

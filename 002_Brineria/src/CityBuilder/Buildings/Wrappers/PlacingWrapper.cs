@@ -5,6 +5,7 @@ using System.ComponentModel;
 using Brineria.Game;
 using Brineria.Game.AI;
 using Brineria.Game.Components;
+using Brineria.Game.UI;
 using BRARIMEX;
 using BRARIMEX.Reactive;
 using CityBuilder.Buildings.Data;
@@ -17,8 +18,8 @@ namespace CityBuilder.Buildings.Wrappers
 	/// <summary>
 	/// The scene view of one placed building: its root and model game objects, its assembled
 	/// floors and decor (complexBuilding), its construction site (constructionProcessor) and its
-	/// lighting. The root follows the building's placement, tweened unless movement is dragged or
-	/// blocked.
+	/// lighting, and on the root of any but a road the control a player taps (UIBuildingControl).
+	/// The root follows the building's placement, tweened unless movement is dragged or blocked.
 	/// </summary>
 	public class PlacingWrapper : ReactiveObject
 	{
@@ -89,6 +90,11 @@ namespace CityBuilder.Buildings.Wrappers
 			constructionProcessor = new ConstructionProcessor(root, placingBuilding);
 
 			placingBuilding.PropertyChanged += OnPlacingPropertyChanged;
+
+			if (placingBuilding is IPlacingRoad) return;
+			var control = root.AddComponent<UIBuildingControl>();
+			control.ViewMode = GameViewMode.Main;
+			control.Init(this);
 		}
 
 		public GameObject RootGameObject
