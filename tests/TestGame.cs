@@ -73,12 +73,25 @@ namespace Brineria.Tests
 		/// </summary>
 		internal static bool LoadCity(out Player player, params (ContentConfigID id, string xml)[] configs)
 		{
+			return LoadCity(out player, false, configs);
+		}
+
+		/// <summary>
+		/// LoadCity, with the city scene's grid arranged before the first frame and kept over the
+		/// scene's load, so the city view loads the save's constructions into it whenever it goes
+		/// on: a frame after the load, or in the load's own frame once the scene's asset is kept
+		/// from an earlier test, before a grid added after the load has started.
+		/// </summary>
+		internal static bool LoadCity(out Player player, bool grid, params (ContentConfigID id, string xml)[] configs)
+		{
 			var loaded = false;
 			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
 			SceneManager.sceneLoaded += onLoaded;
 			try
 			{
 				player = Load(configs);
+				if (grid)
+					UnityEngine.Object.DontDestroyOnLoad(ArrangeGrid());
 				for (int i = 0; i < 10 && !loaded; i++)
 					EngineLoop.RunFrame();
 				return loaded;

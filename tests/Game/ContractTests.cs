@@ -270,24 +270,16 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// Loads the game and its city scene, then adds the objects the City-3 scene holds (scenes
-		/// load empty here) and runs the rest of the city's loading.
+		/// Loads the game and its city scene on the City-3 scene's grid, then adds the scene's other
+		/// objects (scenes load empty here) and runs the rest of the city's loading.
 		/// </summary>
 		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
-			Assert.True(TestGame.LoadCity(out var player, configs));
-			// Services keep the first binding of a type; an earlier test's displayer is set aside.
-			Services.Unbind<BuildingDisplayer>();
-			AddSceneObjects();
+			Assert.True(TestGame.LoadCity(out var player, grid: true, configs));
+			TestGame.CityScene(typeof(SoundManager));
 			for (var i = 0; i < 200; i++)
 				EngineLoop.RunFrame();
 			return player;
-		}
-
-		static void AddSceneObjects()
-		{
-			TestGame.CityScene(typeof(SoundManager));
-			TestGame.ArrangeGrid();
 		}
 
 		internal static void AddControl(IPlacingBuilding placed)

@@ -175,12 +175,10 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// The save's constructions loaded into the scene's grid, arranged after the load, and the
-		/// control the veil's prefab carries.
+		/// The control the prefab of the veil carries, which the city loading placed in the grid.
 		/// </summary>
 		static void ArrangeVeil(Player player)
 		{
-			GameService.Active.View.MainView.LoadConstuctions();
 			var veil = player.City.Map.Territories[Territory].GetTerritoryExpand();
 			var control = veil.PlacingWrapper.RootGameObject.AddComponent<UIBuildingControl>();
 			control.ViewMode = GameViewMode.Main;
