@@ -39,7 +39,8 @@ namespace Brineria.Tests
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
-			// The windows an earlier test queued have no scene window left to close them, and the first holds the queue.
+			// What an earlier test queued never ends, and the first holds the queue: a window no scene
+			// window of this test closes, a city loading that stopped at a scene object its test did not arrange.
 			while (WindowSystem.Mono.Queue.Count > 0)
 				WindowSystem.Mono.Queue.Dequeue();
 			ForgetSceneObjects();

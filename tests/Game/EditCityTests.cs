@@ -93,7 +93,8 @@ namespace Brineria.Tests.Game
 
 		/// <summary>
 		/// Loads the game and runs until its city's scene is loaded; each loaded scene gets the
-		/// objects a Unity city scene holds (the grid managers, the road builder).
+		/// objects a Unity city scene holds (the camera, managers and sun of TestGame.CityScene, the
+		/// grid managers, the road builder).
 		/// </summary>
 		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
@@ -105,6 +106,7 @@ namespace Brineria.Tests.Game
 
 		internal static void ArrangeCityScene(Scene scene, LoadSceneMode mode)
 		{
+			TestGame.CityScene();
 			TestGame.ArrangeGrid();
 		}
 	}
