@@ -39,7 +39,8 @@ namespace Brineria.Tests
 			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
-			// The windows an earlier test queued have no scene window left to close them, and the first holds the queue.
+			// What an earlier test queued never ends, and the first holds the queue: a window no scene
+			// window of this test closes, a city loading that stopped at a scene object its test did not arrange.
 			while (WindowSystem.Mono.Queue.Count > 0)
 				WindowSystem.Mono.Queue.Dequeue();
 			ForgetSceneObjects();
@@ -75,12 +76,25 @@ namespace Brineria.Tests
 		/// </summary>
 		internal static bool LoadCity(out Player player, params (ContentConfigID id, string xml)[] configs)
 		{
+			return LoadCity(out player, false, configs);
+		}
+
+		/// <summary>
+		/// LoadCity, with the city scene's grid arranged before the first frame and kept over the
+		/// scene's load, so the city view loads the save's constructions into it whenever it goes
+		/// on: a frame after the load, or in the load's own frame once the scene's asset is kept
+		/// from an earlier test, before a grid added after the load has started.
+		/// </summary>
+		internal static bool LoadCity(out Player player, bool grid, params (ContentConfigID id, string xml)[] configs)
+		{
 			var loaded = false;
 			UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded = true;
 			SceneManager.sceneLoaded += onLoaded;
 			try
 			{
 				player = Load(configs);
+				if (grid)
+					UnityEngine.Object.DontDestroyOnLoad(ArrangeGrid());
 				for (int i = 0; i < 10 && !loaded; i++)
 					EngineLoop.RunFrame();
 				return loaded;

@@ -43,7 +43,6 @@ namespace Brineria.Tests.Game
 			var player = ContractTests.LoadCity();
 			// The expand window is not offered during the primary tutorial; this player is past it.
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
-			ArrangeVeil(player);
 			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
 			Assert.False(player.City.IsTerritoryUnlocked(Territory));
@@ -85,7 +84,6 @@ namespace Brineria.Tests.Game
 			var player = ContractTests.LoadCity((ContentConfigID.Buildings, buildings.Replace("</Buildings>",
 				"<Building id=\"21002\" name=\"Pier\" building_class=\"2\" buildZoneX=\"9\" buildZoneY=\"1\" neer=\"false\" tags=\"\" cidrop=\"\" spawn_cars=\"0\" /></Buildings>")));
 			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
-			ArrangeVeil(player);
 			new GameObject("store").AddComponent<StoreUI>();
 			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var window = ArrangeLockedTerritoryWindow();
@@ -172,16 +170,6 @@ namespace Brineria.Tests.Game
 			Assert.Empty(player.City.playerJobs);
 			Assert.Null(DecorManager.Mono.GetRuntimeJob(job.playerJob));
 			Assert.True(decor.GameObject == null);
-		}
-
-		/// <summary>
-		/// The save's constructions loaded into the scene's grid, arranged after the load, unless
-		/// the city's load already found the grid.
-		/// </summary>
-		static void ArrangeVeil(Player player)
-		{
-			if (player.City.Map.Territories[Territory].GetTerritoryExpand() == null)
-				GameService.Active.View.MainView.LoadConstuctions();
 		}
 
 		/// <summary>
