@@ -88,8 +88,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 
         protected NeedLinks AddNeed(int index)
         {
-            var template = _.Needs.transform.GetChild(0).gameObject;
-            var entry = Instantiate(template, template.transform.parent, false);
+            var entry = _.Needs.transform.GetChild(0).gameObject.CloneTo(_.Needs);
             entry.SetActive(true);
 
             var links = new NeedLinks();

@@ -146,8 +146,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 
         protected T AddEntry<T>(GameObject list) where T : Component
         {
-            var template = list.transform.GetChild(0).gameObject;
-            var entry = Instantiate(template, list.transform, false);
+            var entry = list.transform.GetChild(0).gameObject.CloneTo(list);
             entry.SetActive(true);
             return entry.RequireComponent<T>();
         }
