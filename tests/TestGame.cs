@@ -20,6 +20,7 @@ using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Elements;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -153,6 +154,14 @@ namespace Brineria.Tests
 			foreach (var name in new[] { "blue-button", "orange-button", "x-button" })
 				Child(Child(root, name, typeof(Button)), "label", typeof(Text));
 			return root.AddComponent<InfoDialogWindow>();
+		}
+
+		/// <summary>
+		/// A player's tap on the object, as the event system hands it on.
+		/// </summary>
+		internal static void Tap(GameObject target)
+		{
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
 		/// <summary>

@@ -16,7 +16,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -243,7 +242,7 @@ namespace Brineria.Tests.Game
 			Assert.True(window.Visible);
 			Assert.Equal("Lumber Mill", window.transform.Find("next-text").GetComponent<Text>().text);
 
-			ExecuteEvents.Execute(window.transform.Find("confirm-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(window.transform.Find("confirm-button").gameObject);
 			for (var i = 0; i < 30; i++)
 				EngineLoop.RunFrame();
 

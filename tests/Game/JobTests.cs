@@ -11,7 +11,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using Project.Game.Configuration;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -147,14 +146,14 @@ namespace Brineria.Tests.Game
 			Assert.True(trade.IsComplete);
 			Assert.False(player.Quests.HasDone(3));
 
-			ExecuteEvents.Execute(window.transform.Find("ok-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(window.transform.Find("ok-button").gameObject);
 			EngineLoop.RunFrames(30);
 			Assert.True(player.Quests.HasDone(3));
 			Assert.Equal(xp + 5, player.XP);
 			Assert.True(window.Visible);
 			Assert.Equal(3, window.Data.Quest.ID);
 
-			ExecuteEvents.Execute(window.transform.Find("x-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(window.transform.Find("x-button").gameObject);
 			EngineLoop.RunFrames(30);
 			Assert.False(window.Visible);
 			Assert.False(QuestService.LockQuests());

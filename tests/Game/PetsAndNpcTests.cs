@@ -19,7 +19,6 @@ using CityBuilder.Managers;
 using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Windows.PetInfo;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -114,12 +113,12 @@ namespace Brineria.Tests.Game
 			Assert.Equal("Maui", Text(window, "left-state/char-name/label"));
 			Assert.Equal("Hey, chief! Your island looks ready for a demigod.", Text(window, "left-state/dialog-text"));
 
-			Tap(window.gameObject);
+			TestGame.Tap(window.gameObject);
 			Assert.Equal("Tui", Text(window, "right-state/char-name/label"));
 			Assert.Equal("Welcome, Maui. Help us build and you will be a guest at every feast.", Text(window, "right-state/dialog-text"));
 			Assert.False(closed);
 
-			Tap(window.gameObject);
+			TestGame.Tap(window.gameObject);
 			EngineLoop.RunFrames(10);
 			Assert.False(window.Visible);
 			Assert.True(closed);
@@ -130,8 +129,8 @@ namespace Brineria.Tests.Game
 			EngineLoop.RunFrames(10);
 			Assert.True(window.Visible);
 			Assert.Same(window, WindowSystem.Mono.Queue.Peek().Context);
-			Tap(window.gameObject);
-			Tap(window.gameObject);
+			TestGame.Tap(window.gameObject);
+			TestGame.Tap(window.gameObject);
 			EngineLoop.RunFrames(40);
 			Assert.False(window.Visible);
 			Assert.True(closed);
@@ -270,11 +269,6 @@ namespace Brineria.Tests.Game
 		static string Text(DialogUI window, string path)
 		{
 			return window.transform.Find(path).GetComponent<Text>().text;
-		}
-
-		static void Tap(GameObject target)
-		{
-			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
 		/// <summary>

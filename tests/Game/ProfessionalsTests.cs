@@ -4,7 +4,6 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using CityBuilder.Managers;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -23,11 +22,6 @@ namespace Brineria.Tests.Game
 		public void Dispose()
 		{
 			TestGame.Unload();
-		}
-
-		static void Tap(Transform target)
-		{
-			ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
 		static string Text(Transform parent, string path)
@@ -61,7 +55,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal("0/1", Text(need, "COUNT_TEXT"));
 			Assert.False(window.transform.Find("OPEN_BUTTON").gameObject.activeSelf);
 
-			Tap(need.Find("HIRE_BUTTON"));
+			TestGame.Tap(need.Find("HIRE_BUTTON").gameObject);
 			EngineLoop.RunFrames(5);
 
 			Assert.Equal(1, player.Inventory.Count(Tui));
@@ -91,7 +85,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal("Tui", Text(tui, "name"));
 			Assert.Equal("x0", Text(tui, "count"));
 
-			Tap(tui);
+			TestGame.Tap(tui.gameObject);
 			EngineLoop.RunFrames(5);
 			Assert.False(window.transform.Find("WORKERS").gameObject.activeSelf);
 			var items = window.transform.Find("WORKER_ITEMS");
@@ -99,7 +93,7 @@ namespace Brineria.Tests.Game
 			var wood = items.Find("ITEMS").GetChild(1);
 			Assert.Equal("0/2", Text(wood, "count"));
 
-			Tap(wood.Find("buy-button"));
+			TestGame.Tap(wood.Find("buy-button").gameObject);
 			EngineLoop.RunFrames(5);
 
 			Assert.True(bank.Visible);

@@ -9,7 +9,6 @@ using Cytera.ELVOFENAnalytics;
 using Cytera.ELVOFENAnalytics.Framework;
 using Fabric;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -83,7 +82,7 @@ namespace Brineria.Tests.Game
 			Context.Game.Get<HardwareInputContoller>().CloseApp();
 			EngineLoop.RunFrame();
 
-			ExecuteEvents.Execute(root.transform.Find("x-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(root.transform.Find("x-button").gameObject);
 
 			Assert.Equal(new[] { ("ui/click", EventAction.PostEvent) }, audio.posted);
 		}

@@ -13,7 +13,6 @@ using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -220,7 +219,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.City.ActiveBuildingsCount(1010));
 
 			// The player closes the bank: the purchase is dropped.
-			ExecuteEvents.Execute(bank.transform.Find("close-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(bank.transform.Find("close-button").gameObject);
 			EngineLoop.RunFrames(60);
 			Assert.False(bank.Visible);
 			Assert.Equal(9, player.Coins);
@@ -280,7 +279,7 @@ namespace Brineria.Tests.Game
 
 		static void Confirm(GameObject move)
 		{
-			ExecuteEvents.Execute(move.transform.Find("CONFIRM-BTN").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(move.transform.Find("CONFIRM-BTN").gameObject);
 			EngineLoop.RunFrames(30);
 		}
 

@@ -13,7 +13,6 @@ using Project.Game.Configuration;
 using SwrveUnity;
 using SwrveUnity.ResourceManager;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -88,7 +87,7 @@ namespace Brineria.Tests.Game
 			foreach (var key in keys)
 			{
 				var view = Array.Find(window.GetComponentsInChildren<AgeVerifyKeyView>(true), v => v.Data == (AgeVerifyKey)key);
-				ExecuteEvents.Execute(view.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+				TestGame.Tap(view.gameObject);
 			}
 			EngineLoop.RunFrame();
 		}

@@ -20,7 +20,6 @@ using Brineria.UI;
 using BRARIMEX.Utility;
 using Project.Game.Configuration;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -57,7 +56,7 @@ namespace Brineria.Tests.Game
 			Assert.Same(territory, window.data.territory);
 			Assert.Equal(new GameEntityCount(GameEntity.Money, 50), window.data.cost);
 
-			ExecuteEvents.Execute(window.transform.Find("buy-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(window.transform.Find("buy-button").gameObject);
 			// The open window fades out over a second (30 frames) before it hides.
 			EngineLoop.RunFrames(40);
 

@@ -10,7 +10,6 @@ using Brineria.IO;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -126,12 +125,12 @@ namespace Brineria.Tests.Game
 			Assert.True(camera.orthographic);
 			Assert.Equal(40f, camera.orthographicSize);
 
-			Click(layout._.Capture.GameObject);
+			TestGame.Tap(layout._.Capture.GameObject);
 			RunFrames(3);
 			var shot = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "Screenshot_*.png"));
 			Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(shot)[..4]);
 
-			Click(layout._.Back.GameObject);
+			TestGame.Tap(layout._.Back.GameObject);
 			RunFrames(60);
 			Assert.False(GameService.Active.View.PhotoView.Active);
 			Assert.False(camera.orthographic);
@@ -141,11 +140,6 @@ namespace Brineria.Tests.Game
 		static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++) EngineLoop.RunFrame();
-		}
-
-		static void Click(GameObject target)
-		{
-			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
 		/// <summary>

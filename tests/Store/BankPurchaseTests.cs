@@ -14,7 +14,6 @@ using Project.Game.Commands;
 using Project.Game.Configuration;
 using Project.Game.UI.uGUI.Windows;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Brineria.Tests.TestGame;
@@ -92,7 +91,7 @@ namespace Brineria.Tests.Store
 			var buy = bank.transform.Find("items-scroll/items/item0/buy-button").gameObject;
 			RunFramesUntil(() => buy.activeInHierarchy);
 
-			ExecuteEvents.Execute(buy, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(buy);
 			// The store answers once its start-up delay has passed in real time.
 			RunFramesUntil(() => dialog.Visible && !loading.Visible);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Brineria.Game;
 using Brineria.Game.UI.uGUI.Windows.Bazaar;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Brineria.Tests.Store
@@ -46,7 +45,7 @@ namespace Brineria.Tests.Store
 			Assert.Equal(1, player.Inventory.Count(Corn));
 
 			// The player closes the bank: the purchase is dropped.
-			ExecuteEvents.Execute(bank.transform.Find("close-button").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(bank.transform.Find("close-button").gameObject);
 			EngineLoop.RunFrames(60);
 			Assert.False(bank.Visible);
 			Assert.Equal(4, player.Coins);

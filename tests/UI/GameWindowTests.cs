@@ -4,7 +4,6 @@ using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -72,7 +71,7 @@ namespace Brineria.Tests.UI
 			Assert.True(dialog._.xButton.GameObject.activeSelf);
 
 			var blue = dialog.transform.Find("blue-button").gameObject;
-			ExecuteEvents.Execute(blue, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			TestGame.Tap(blue);
 			for (int i = 0; i < 30; i++)
 				EngineLoop.RunFrame();
 
