@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Trades;
@@ -8,6 +9,7 @@ using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.BankWindow;
 using Brineria.Game.UI.uGUI.Windows.Elements;
+using Brineria.Motion;
 using Brineria.MVCS;
 using Brineria.ResourceSystem;
 using Brineria.Tests.Game;
@@ -28,18 +30,25 @@ namespace Brineria.Tests
 {
 	internal static class TestGame
 	{
+		static readonly Action GameClock = (Action)Delegate.CreateDelegate(typeof(Action),
+			typeof(GameTime).GetMethod("OnLateUpdate", BindingFlags.NonPublic | BindingFlags.Static));
+
 		/// <summary>
 		/// Loads the shipped configs and the default save the way the start does, with the scene
 		/// objects a Unity city scene would hold. The configs given replace the shipped ones.
 		/// </summary>
 		internal static Player Load(params (ContentConfigID id, string xml)[] configs)
 		{
+			// The game clock joins the runtime once a process, as its first use finds it.
+			RuntimeHelpers.RunClassConstructor(typeof(GameTime).TypeHandle);
 			EngineLoop.Reset();
 			// Every test rolls the same numbers, whatever ran before it.
 			UnityEngine.Random.InitState(1);
-			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker goes on with the new one.
+			// The reset destroys the runtime's object, which lives for the whole app run: the resource worker,
+			// the window system and the game clock go on with the new one.
 			Runtime.Submit(AssetSystem.Worker);
 			Runtime.Submit(WindowSystem.Mono);
+			Runtime.Main.OnLateUpdate += GameClock;
 			// What an earlier test queued never ends, and the first holds the queue: a window no scene
 			// window of this test closes, a city loading that stopped at a scene object its test did not arrange.
 			while (WindowSystem.Mono.Queue.Count > 0)
@@ -135,11 +144,28 @@ namespace Brineria.Tests
 		internal static GameObject CityScene(params Type[] components)
 		{
 			var scene = new GameObject("City-3");
-			foreach (var type in new[] { typeof(Camera), typeof(UnboundsCamera), typeof(CameraControl), typeof(ChallengeManager), typeof(TradeManager), typeof(SunComponent), typeof(NpcManager) })
+			scene.SetActive(false);
+			scene.AddComponent<Camera>();
+			// The camera rig's offset camera, which the scene sets on the camera control.
+			var offset = new GameObject("offset", typeof(UnboundsCamera));
+			offset.transform.SetParent(scene.transform);
+			scene.AddComponent<CameraControl>().offsetCameraTransform = offset.transform;
+			foreach (var type in new[] { typeof(ChallengeManager), typeof(TradeManager), typeof(SunComponent), typeof(NpcManager) })
 				scene.AddComponent(type);
 			foreach (var type in components)
 				scene.AddComponent(type);
+			scene.SetActive(true);
 			return scene;
+		}
+
+		/// <summary>
+		/// The HUD with the fade motion its visibility tickets drive, as its prefab holds it.
+		/// </summary>
+		internal static uGUIHUDWindow HUD()
+		{
+			var hud = new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
+			hud.transparencyMotion = hud.gameObject.AddComponent<uGUIFadeMotion>();
+			return hud;
 		}
 
 		/// <summary>

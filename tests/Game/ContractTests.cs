@@ -7,7 +7,6 @@ using Brineria.Game.Components;
 using Brineria.Game.Trades;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
-using Brineria.Motion;
 using Brineria.MVCS;
 using BRARIMEX;
 using BRARIMEX.ServiceLocation;
@@ -124,8 +123,7 @@ namespace Brineria.Tests.Game
 			Services.Locator.Unbind(typeof(ISceneEditorSfAdaptor));
 			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
 			new GameObject("LookThrough").AddComponent<CameraLookThrough>();
-			var hud = new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
-			hud.transparencyMotion = hud.gameObject.AddComponent<uGUIFadeMotion>();
+			TestGame.HUD();
 			EngineLoop.RunFrame();
 			var sawmill = GameData.Buildings.GetByID(Sawmill);
 			var money = player.Money;

@@ -262,7 +262,7 @@ namespace Brineria.Tests.Game
 			foreach (var name in new[] { "CONFIRM-BTN", "DESTROY-BTN", "ROTATE-BTN", "REJECT-BTN" })
 				Child(move, name);
 			move.AddComponent<uGUIMoveContextWindow>();
-			new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
+			HUD();
 			EngineLoop.RunFrame();
 			return move;
 		}
