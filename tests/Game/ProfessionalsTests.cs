@@ -30,30 +30,33 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// Tui's hut needs Tui to open its base; her collection asks two wood and an ore.
+		/// Tui's hut, its one floor built, needs Tui to open its base; her collection asks two wood and an ore.
 		/// </summary>
 		[Fact]
-		public void TappingTuisHutUnderConstructionOpensItsWindowAndHireHiresHerWithHerItems()
+		public void TuisHutsBaseConstructionWindowHiresHerWithHerItemsAndItsOpenButtonOpensTheHut()
 		{
 			var player = ContractTests.LoadCity();
 			var window = Hidden(BaseConstructionWindow());
 			var tool = BuildingPlacementTool.Mono;
 			var hut = GameData.Buildings.GetByID(TuisHut);
 			var placed = tool.PlaceBuilding(hut.ID, tool.FindSpotForBuilding(hut, Vector3.zero).buildingSpot);
-			Assert.Equal(0, player.City.Build(placed.PlayerBuildingEntity));
+			var building = placed.PlayerBuildingEntity;
+			Assert.Equal(0, player.City.Build(building));
+			building.Floors = 1;
 			var service = GameService.ActivePlayerService;
 			service.Deposit(Wood, 2);
 			service.Deposit(Ore, 1);
 			var level = player.Level;
 
-			UIBuildingControl.OpenBaseConstructionWindow(placed.PlayerBuildingEntity);
+			UIBuildingControl.OpenBaseConstructionWindow(building);
 			EngineLoop.RunFrames(5);
 
 			Assert.True(window.Visible);
 			var need = window.transform.Find("NEEDS").GetChild(1);
 			Assert.Equal("Tui", Text(need, "NAME_TEXT"));
 			Assert.Equal("0/1", Text(need, "COUNT_TEXT"));
-			Assert.False(window.transform.Find("OPEN_BUTTON").gameObject.activeSelf);
+			var open = window.transform.Find("OPEN_BUTTON").gameObject;
+			Assert.False(open.activeSelf);
 
 			TestGame.Tap(need.Find("HIRE_BUTTON").gameObject);
 			EngineLoop.RunFrames(5);
@@ -66,7 +69,17 @@ namespace Brineria.Tests.Game
 			Assert.True(window.Visible);
 			Assert.Equal("1/1", Text(need, "COUNT_TEXT"));
 			Assert.False(need.Find("HIRE_BUTTON").gameObject.activeSelf);
-			Assert.True(window.transform.Find("OPEN_BUTTON").gameObject.activeSelf);
+			Assert.True(open.activeSelf);
+
+			// The camera moves to the hut first; the base opens once its motion completes.
+			TestGame.Tap(open);
+			for (var i = 0; i < 100 && !building.IsOpen; i++)
+				EngineLoop.RunFrame();
+
+			Assert.False(window.Visible);
+			Assert.True(building.HasBase);
+			Assert.True(building.IsOpen);
+			Assert.Equal(0, player.Inventory.Count(Tui));
 		}
 
 		[Fact]
