@@ -242,26 +242,7 @@ namespace Brineria.Tests.Game
 			SceneNpcs.Forget();
 			foreach (var type in new[] { typeof(BuildingDisplayer), typeof(NpcCityManager), typeof(NpcViewManager), typeof(NPCBehaviorManager), typeof(DecorManager), typeof(TradersManager), typeof(OffersManager), typeof(DiscountsManager) })
 				Services.Locator.Unbind(type);
-			var city = new GameObject("City-3");
-			city.SetActive(false);
-			city.AddComponent<Camera>();
-			// The camera rig's offset camera, as its prefab holds it.
-			var offset = new GameObject("offset", typeof(UnboundsCamera));
-			offset.transform.SetParent(city.transform);
-			city.AddComponent<CameraControl>().offsetCameraTransform = offset.transform;
-			city.AddComponent<ChallengeManager>();
-			city.AddComponent<TradeManager>();
-			city.AddComponent<SunComponent>();
-			city.AddComponent<NpcManager>();
-			city.AddComponent<NpcCityManager>();
-			city.AddComponent<NpcViewManager>();
-			city.AddComponent<NPCBehaviorManager>();
-			city.AddComponent<DecorManager>();
-			city.AddComponent<TradersManager>();
-			city.AddComponent<OffersManager>();
-			city.AddComponent<DiscountsManager>();
-			city.AddComponent<SoundManager>();
-			city.SetActive(true);
+			CityScene(typeof(NpcCityManager), typeof(NpcViewManager), typeof(NPCBehaviorManager), typeof(DecorManager), typeof(TradersManager), typeof(OffersManager), typeof(DiscountsManager), typeof(SoundManager));
 			ArrangeGrid();
 			EngineLoop.RunFrames(200);
 		}

@@ -107,11 +107,9 @@ namespace Brineria.Tests.Game
 		public void PhotoModeSwitchesTheLensAndBackRestoresTheCity()
 		{
 			EditCityTests.LoadCity();
-			// The city scene's camera and sound manager.
-			var scene = new GameObject("Main Camera");
-			var camera = scene.AddComponent<Camera>();
-			scene.AddComponent<CameraControl>();
-			scene.AddComponent<SoundManager>();
+			var camera = CameraControl.Mono.camera;
+			// The city scene's sound manager.
+			new GameObject("Sound").AddComponent<SoundManager>();
 			AmplifyService.Initialize();
 			var layout = ArrangePhotoLayout();
 			EngineLoop.RunFrame();
