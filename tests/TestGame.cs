@@ -159,11 +159,12 @@ namespace Brineria.Tests
 		}
 
 		/// <summary>
-		/// The HUD with the fade motion its visibility tickets drive, as its prefab holds it.
+		/// The HUD with the fade motion and canvas group its visibility tickets drive, as its prefab
+		/// holds them: a ticket finalized undisposed drives them from the finalizer thread.
 		/// </summary>
 		internal static uGUIHUDWindow HUD()
 		{
-			var hud = new GameObject("hud", typeof(RectTransform)).AddComponent<uGUIHUDWindow>();
+			var hud = new GameObject("hud", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<uGUIHUDWindow>();
 			hud.transparencyMotion = hud.gameObject.AddComponent<uGUIFadeMotion>();
 			return hud;
 		}

@@ -64,6 +64,7 @@ namespace Brineria.Tests.Game
 		public void MovedBuildingIsPutBackOnCancelAndKeptOnAccept()
 		{
 			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
+			ArrangeMoveWindow();
 			var editor = Services.Get<INewSceneBuildingEditor>();
 			var commands = Services.Get<ISceneEditorSfAdaptor>();
 			var pivot = placed.PlacementPivotPoint;
@@ -252,18 +253,28 @@ namespace Brineria.Tests.Game
 		static GameObject ArrangeStoreAndMoveWindow()
 		{
 			CityScene(typeof(SoundManager), typeof(Brineria.Game.Components.CameraLookThrough));
-			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var store = new GameObject("store", typeof(RectTransform));
 			Child(store, "constructions", typeof(StoreItemsDataGroup));
 			Child(store, "categories", typeof(StoreCategoriesTabGroup));
 			Child(store, "close-button");
 			store.AddComponent<StoreUI>();
+			var move = ArrangeMoveWindow();
+			HUD();
+			EngineLoop.RunFrame();
+			return move;
+		}
+
+		/// <summary>
+		/// The construction context and the move window with its buttons, as the scene holds them:
+		/// a building selected in edit mode opens the move window and closes the context.
+		/// </summary>
+		static GameObject ArrangeMoveWindow()
+		{
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
 			var move = new GameObject("move-context", typeof(RectTransform));
 			foreach (var name in new[] { "CONFIRM-BTN", "DESTROY-BTN", "ROTATE-BTN", "REJECT-BTN" })
 				Child(move, name);
 			move.AddComponent<uGUIMoveContextWindow>();
-			HUD();
-			EngineLoop.RunFrame();
 			return move;
 		}
 
