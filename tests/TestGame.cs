@@ -332,10 +332,13 @@ namespace Brineria.Tests
 			return child;
 		}
 
+		/// <summary>
+		/// The scene goes before the game, so no window of it is left for a finalized ticket to reach with no game.
+		/// </summary>
 		internal static void Unload()
 		{
-			Domain.Kill();
 			EngineLoop.Reset();
+			Domain.Kill();
 			ForgetSceneObjects();
 		}
 
