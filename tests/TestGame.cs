@@ -192,6 +192,20 @@ namespace Brineria.Tests
 		}
 
 		/// <summary>
+		/// Runs frames until done or ten seconds of real time, for a job that waits on the real
+		/// clock (a job's duration, the store's start-up delay); a loaded machine takes longer.
+		/// </summary>
+		internal static void RunFramesUntil(Func<bool> done)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done() && clock.ElapsedMilliseconds < 10000)
+			{
+				System.Threading.Thread.Sleep(20);
+				EngineLoop.RunFrame();
+			}
+		}
+
+		/// <summary>
 		/// A scene window waits hidden after its Start, so that opening it raises its open event.
 		/// </summary>
 		internal static T Hidden<T>(T window) where T : uGUIWindow

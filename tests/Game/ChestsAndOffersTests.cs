@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using Brineria.Game;
 using Brineria.Game.Commands;
 using Brineria.Game.Controllers;
@@ -256,12 +254,7 @@ namespace Brineria.Tests.Game
 			OfferEvent.BUY_INVOKE.Emit(offer, Context.Game);
 			Assert.True(loading.Visible);
 			// The store answers once its start-up delay has passed in real time.
-			var clock = Stopwatch.StartNew();
-			while (loading.Visible && clock.ElapsedMilliseconds < 3000)
-			{
-				Thread.Sleep(20);
-				EngineLoop.RunFrame();
-			}
+			RunFramesUntil(() => !loading.Visible);
 
 			Assert.False(loading.Visible);
 			Assert.False(Context.Game.Get<IStoreService>().HasActiveTransaction);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Components;
@@ -54,12 +53,7 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.Same(contract, building.contractQueue.GetActiveContract());
 
-			var end = DateTime.UtcNow.AddSeconds(3);
-			while (!contract.IsComplete() && DateTime.UtcNow < end)
-			{
-				Thread.Sleep(50);
-				EngineLoop.RunFrame();
-			}
+			TestGame.RunFramesUntil(contract.IsComplete);
 			Assert.True(contract.IsComplete());
 			Assert.Equal(0, player.Inventory.Count(Wood));
 
@@ -206,12 +200,7 @@ namespace Brineria.Tests.Game
 			var contract = building.contractQueue.GetActiveContract();
 			Assert.Same(crop, contract.JobEntity);
 
-			var end = DateTime.UtcNow.AddSeconds(3);
-			while (!contract.IsComplete() && DateTime.UtcNow < end)
-			{
-				Thread.Sleep(50);
-				EngineLoop.RunFrame();
-			}
+			TestGame.RunFramesUntil(contract.IsComplete);
 			Assert.True(FieldToolManager.Mono.HarvestItem(crop.GetIconView(), crop));
 			drag.SetRay(overField);
 

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Brineria.Game;
 using Brineria.Game.IAP;
 using Brineria.Game.UI.uGUI.Windows;
@@ -68,14 +66,8 @@ namespace Brineria.Tests.Store
 
 		private static void RunFramesUntil(Func<bool> done)
 		{
-			var clock = Stopwatch.StartNew();
-			while (!done() && clock.ElapsedMilliseconds < 3000)
-			{
-				Thread.Sleep(20);
-				EngineLoop.RunFrame();
-			}
-			for (int i = 0; i < 5; i++)
-				EngineLoop.RunFrame();
+			TestGame.RunFramesUntil(done);
+			EngineLoop.RunFrames(5);
 		}
 
 		[Theory]
@@ -90,6 +82,7 @@ namespace Brineria.Tests.Store
 			// The buy button shows once the store has answered the product query.
 			var buy = bank.transform.Find("items-scroll/items/item0/buy-button").gameObject;
 			RunFramesUntil(() => buy.activeInHierarchy);
+			Assert.True(buy.activeInHierarchy);
 
 			TestGame.Tap(buy);
 			// The store answers once its start-up delay has passed in real time.
