@@ -257,9 +257,9 @@ public class BTAutomationT2 : Tree
 	{
 		rst1 = true;
 		SetActiveComponent(1);
-		// This sequence keeps no step index, so every tick starts again at PlantAction. Because
-		// PlantAction is reset on Success, each tick on which the sub-tree returns Running runs
-		// PlantAction again from its Init step first.
+		// rst2 stays set while the sub-tree is in progress, so a tick on which it was Running
+		// resumes the sub-tree without running PlantAction again.
+		if( !rst2 )
 		switch( Tick0(sender) )
 		{ 
 		case BehaveResult.Failure: Reset1(sender); return BehaveResult.Failure;

@@ -60,6 +60,23 @@ namespace Brineria.Tests.Behave
 				bot.ticked.GetRange(bot.ticked.Count - 2, 2));
 		}
 
+		[Fact]
+		public void StartContractPlantsOnceWhileItsSubTreeRuns()
+		{
+			var bot = new RecordingBot();
+			bot.results[BLAutomation.ActionType.Plant] = BehaveResult.Success;
+			bot.results[BLAutomation.ActionType.TestStartContract] = BehaveResult.Running;
+			var tree = BLAutomation.InstantiateTree(BLAutomation.TreeType.StartContract, bot);
+
+			Assert.Equal(BehaveResult.Running, tree.Tick());
+			bot.results[BLAutomation.ActionType.Plant] = BehaveResult.Failure;
+			bot.results[BLAutomation.ActionType.TestStartContract] = BehaveResult.Success;
+			bot.results[BLAutomation.ActionType.SelectVTStartContract] = BehaveResult.Success;
+
+			Assert.Equal(BehaveResult.Success, tree.Tick());
+			Assert.Single(bot.ticked, BLAutomation.ActionType.Plant);
+		}
+
 		class TerritoryAgent : IAgent
 		{
 			public readonly List<string> calls = new List<string>();
