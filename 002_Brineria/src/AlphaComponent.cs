@@ -381,6 +381,8 @@ public class AlphaComponent : RemoteComponent
         childrenChanged = false;
         shadersInitialized = false;
         colliders.Clear();
+        particles.Clear();
+        particleSystems.Clear();
         viewBlockers.Clear();
         clickers.Clear();
         renderers.Clear();
@@ -412,7 +414,7 @@ public class AlphaComponent : RemoteComponent
         if (parent != null)
         {
             parent.AddChild(this);
-            ParentAlpha = parent.Alpha;
+            ParentAlpha = parent.ParentAlpha * parent.Alpha;
         }
         else
         {
@@ -738,7 +740,7 @@ public class AlphaComponent : RemoteComponent
                 if (colorSaves.TryGetValue(m, out colorSave))
                 {
                     m.shader = colorSave.shader;
-                    m.color = colorSave.color;
+                    m.SetColor(colorSave.colorProperty, colorSave.color);
                 }
                 if (m.HasProperty(Shaders.Property.Alpha))
                 {
