@@ -169,9 +169,9 @@ public class AnimationEventItemOperation {
             if (pars.Length < 2) {
                 return null;
             }
-            // The item name is taken from the first part, which in spawnitemhidden is the bone
-            // name. The prefab is in the second part.
-            item.itemName = pars[0];
+            // The item name is taken from the second part, which holds the prefab. In
+            // spawnitemhidden the first part is the bone name.
+            item.itemName = pars[1];
             break;
         }
         return item;
