@@ -95,6 +95,10 @@ namespace Assets.Project.Game.UI.uGUI.Elements
         private void PointerDownHandler()
         {
             autoscrollEnebaled = false;
+            if (waitPromise != null) {
+                PromiseHelpers.RejectClear(waitPromise);
+                waitPromise = null;
+            }
         }
 
         /// <summary>
