@@ -266,7 +266,7 @@ public class AutonomousGenerator : CityGeneratorBase {
                 BuildingPositionSearchParameters searchParameters = new BuildingPositionSearchParameters() {
                     buildingEntity = building,
                     allowedCells = cellCollection,
-                    startPos = (cellCollection.MaxCell.Pivot - cellCollection.MinCell.Pivot) / 2,
+                    startPos = (cellCollection.MaxCell.Pivot + cellCollection.MinCell.Pivot) / 2,
                     test = (result) => result.OccupiedCells.All(item => !occupiedCells.Contains(item)) && (!building.RequireRoad || result.FrontCells.All(item => roadCells.Contains(item)))
                 };
 
@@ -311,19 +311,23 @@ public class AutonomousGenerator : CityGeneratorBase {
                 yield break;
             }
 
-            // Repeats until this filler has claimed as many cells as the area holds.
-            while (cellCollection.GridCells.Count > occupiedByThisFiller.Count) {
-                var building = cat.buildings.GetRandom();
+            // Repeats until this filler has claimed as many cells as the area holds, or until no
+            // building finds a spot; one that found none is not tried again.
+            var candidates = cat.buildings.ToList();
+            while (cellCollection.GridCells.Count > occupiedByThisFiller.Count && candidates.Count > 0) {
+                var building = candidates.GetRandom();
 
                 BuildingPositionSearchParameters searchParameters = new BuildingPositionSearchParameters() {
                     buildingEntity = building,
                     allowedCells = cellCollection,
-                    startPos = (cellCollection.MaxCell.Pivot - cellCollection.MinCell.Pivot) / 2,
+                    startPos = (cellCollection.MaxCell.Pivot + cellCollection.MinCell.Pivot) / 2,
                     test = (result) => result.OccupiedCells.All(item => !occupiedCells.Contains(item)) && (!building.RequireRoad || result.FrontCells.All(item => roadCells.Contains(item)))
                 };
 
+                bool placed = false;
                 yield return GridOperations.AsyncRadialSpotFinder(searchParameters, spot => {
                     if (spot != null) {
+                        placed = true;
                         var playerBuilding = new PlayerBuilding(building.ID);
                         playerBuilding.HasBase = true;
                         playerBuilding.IsOpen = true;
@@ -350,6 +354,9 @@ public class AutonomousGenerator : CityGeneratorBase {
                 });
                 Progress = (float)occupiedByThisFiller.Count / cellCollection.GridCells.Count;
 
+                if (!placed) {
+                    candidates.Remove(building);
+                }
             }
             yield break;
         }
