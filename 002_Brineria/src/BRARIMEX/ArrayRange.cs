@@ -34,7 +34,8 @@ namespace BRARIMEX {
 		}
 
 		public bool MoveNext() {
-			return ++offset < size;
+			offset++;
+			return --size > 0;
 		}
 
 		public static implicit operator ArrayRange<T>(T[] array) {
