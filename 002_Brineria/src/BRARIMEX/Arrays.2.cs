@@ -56,7 +56,7 @@ namespace BRARIMEX
             if (null == comparer) throw new ArgumentNullException("comparer");
             if (index < 0) throw new ArgumentOutOfRangeException("from", "Value is less than the lower bound of array.");
             if (length < 0) throw new ArgumentOutOfRangeException("to", "Value has to be >= 0.");
-            if (length < index) throw new ArgumentException("from and to do not specify a valid range in array.");
+            if (array.Length - index < length) throw new ArgumentException("from and to do not specify a valid range in array.");
 
             int lo = index;
             int hi = index + length - 1;
@@ -193,7 +193,7 @@ namespace BRARIMEX
             }
 
             var newArray = new T[capacity];
-            if (size >= capacity) size = capacity - 1;
+            if (size > capacity) size = capacity;
             if (size > 0) Array.Copy(array, 0, newArray, 0, size);
             array = newArray;
             return true;
