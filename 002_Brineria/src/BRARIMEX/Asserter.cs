@@ -148,6 +148,7 @@ namespace BRARIMEX {
 		[Conditional("DEBUG")]
 		public void AreEqualRef<T>(T value, T expect, string info = null) where T : class {
 			if (ReferenceEquality<T>.Default.Equals(value, expect)) return;
+			Fail(InfoText.EqualityError(value, expect, null, false), info);
 		}
 
 		[Conditional("DEBUG")]
@@ -210,12 +211,14 @@ namespace BRARIMEX {
 		public void IsInstanceOfTypeOrNull(object value, Type expect) {
 			if (value == null) return;
 			if (expect.IsInstanceOfType(value)) return;
+			Fail(InfoText.TypeError(value.GetType(), expect, null, false), null);
 		}
 
 		[Conditional("DEBUG")]
 		public void IsType<T>(object value, string info = null) {
 			if (value != null) {
 				if (value is T) return;
+				Fail(InfoText.TypeError(value.GetType(), typeof(T), null, false), info);
 			} else {
 				Fail(InfoText.NullError(true), info);
 			}
