@@ -234,6 +234,10 @@ namespace BRARIMEX.Collections
 			
 			array[index] = array[--size];
 			array[size] = default(T);
+			if (index == size)
+			{
+				return;
+			}
 			
 			ShiftUp(index);
 			ShiftDown(index);
