@@ -46,7 +46,7 @@ namespace BRARIMEX.Collections
                 }
                 else
                 {
-                    return (y == null) ? 1 : _comparison(x, y);
+                    return (y == null) ? -1 : _comparison(x, y);
                 }
             }
         }
