@@ -36,12 +36,12 @@ namespace BRARIMEX.Collections
                 get { return this.Current; }
             }
             /// <summary>
-            /// Yields the single slot once; it does not check hasElement, so an empty collection
-            /// still yields one default value.
+            /// Yields the single slot once when hasElement is set; an empty collection yields
+            /// nothing.
             /// </summary>
             public bool MoveNext()
             {
-                if (hasMove)
+                if (hasMove || !this.collection.hasElement)
                 {
                     return false;
                 }
@@ -155,12 +155,14 @@ namespace BRARIMEX.Collections
             return EqualityComparer<T>.Default.Equals(element, item);
         }
         /// <summary>
-        /// Copies the slot even when empty and ignores Count, so an empty collection writes a
-        /// default value.
+        /// Copies the slot only when it holds an element, so an empty collection writes nothing.
         /// </summary>
         public void CopyTo(T[] array, int arrayIndex)
         {
-            array[arrayIndex] = element;
+            if (hasElement)
+            {
+                array[arrayIndex] = element;
+            }
         }
         public bool Remove(T item)
         {
