@@ -99,9 +99,15 @@ namespace BRARIMEX.Collections
                     return;
                 }
 
-                // Keeps the offset within the page; the new index is not range checked against the
-                // count.
+                // Keeps the offset within the page; on a partial page the index is held at the last
+                // item.
                 activeIndex = (value * pageSize) + offset;
+                int count = this.GetCount();
+                if (activeIndex >= count && value * pageSize < count)
+                {
+                    activeIndex = count - 1;
+                    offset = activeIndex - (value * pageSize);
+                }
             }
         }
 
