@@ -19,10 +19,10 @@ namespace BRARIMEX.Collections
     }
 
     /// <summary>
-    /// A default dictionary enumerator stands in when there is no dictionary, so enumerating an
-    /// unused bag needs no allocation.
+    /// An enumerator of a shared empty dictionary stands in when there is no dictionary, so
+    /// enumerating an unused bag needs no new dictionary.
     /// </summary>
-    protected static readonly Dictionary<string, object>.Enumerator EmptyEnumerator = default(Dictionary<string, object>.Enumerator);
+    protected static readonly Dictionary<string, object>.Enumerator EmptyEnumerator = new Dictionary<string, object>().GetEnumerator();
 
     IEnumerator<KeyValuePair<string, object>> IEnumerable<KeyValuePair<string, object>>.GetEnumerator()
     {
@@ -255,7 +255,7 @@ namespace BRARIMEX.Collections
       }
 
       Type type = typeof(T);
-      return Enum.IsDefined(type, value) ? (T)value : unknownValue;
+      return Enum.IsDefined(type, value) ? (T)(value is string ? Enum.Parse(type, (string)value) : value) : unknownValue;
     }
 
     /// <summary>

@@ -366,8 +366,7 @@ namespace BRARIMEX.Collections
       public HashSetEnumerator(HashSet<T> collection)
       {
         this.collection = collection;
-        // For a null set the default enumerator stands in; calling MoveNext on it relies on
-        // HashSet's handling of an unstarted default enumerator.
+        // For a null set the default enumerator stands in; MoveNext does not call it.
         enumerator = collection != null ? collection.GetEnumerator() : default(HashSet<T>.Enumerator);
       }
 
@@ -391,7 +390,7 @@ namespace BRARIMEX.Collections
 
       public bool MoveNext()
       {
-        return enumerator.MoveNext();
+        return collection != null && enumerator.MoveNext();
       }
 
       public void Reset()
@@ -473,7 +472,7 @@ namespace BRARIMEX.Collections
 
       public bool MoveNext()
       {
-        return enumerator.MoveNext();
+        return collection != null && enumerator.MoveNext();
       }
 
       public void Reset()
