@@ -31,7 +31,7 @@ namespace BRARIMEX.Collections
 
       // Values not already of type T go through Enum.IsDefined; undefined ones fall back to
       // defaultValue.
-      return Enum.IsDefined(typeof(T), value) ? (T)value : defaultValue;
+      return Enum.IsDefined(typeof(T), value) ? (T)(value is string ? Enum.Parse(typeof(T), (string)value) : value) : defaultValue;
     }
 
     public static T GetValue<T>(this IPropertyCollection instance, string name, [Optional]T defaultValue) where T : struct
