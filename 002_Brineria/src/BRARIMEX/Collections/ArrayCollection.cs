@@ -19,12 +19,12 @@ namespace BRARIMEX.Collections
         
         IEnumerator<T> IEnumerable<T>.GetEnumerator()
         {
-            return new QuickEnumerators.ArrayEnumeratorGeneric<T>(array, offset, size);
+            return new QuickEnumerators.ArrayEnumeratorGeneric<T>(array, offset, offset + size);
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return new QuickEnumerators.ArrayEnumerator<T>(array, offset, size);
+            return new QuickEnumerators.ArrayEnumerator<T>(array, offset, offset + size);
         }
 
         public int Count
@@ -76,7 +76,7 @@ namespace BRARIMEX.Collections
         /// </summary>
         public QuickEnumerators.ArrayEnumerator<T> GetEnumerator()
         {
-            return new QuickEnumerators.ArrayEnumerator<T>(array, offset, size);
+            return new QuickEnumerators.ArrayEnumerator<T>(array, offset, offset + size);
         }
     }
 

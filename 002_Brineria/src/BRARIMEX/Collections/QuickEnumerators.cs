@@ -48,9 +48,7 @@ namespace BRARIMEX.Collections
 
       IEnumerator IEnumerable.GetEnumerator()
       {
-        // Always restarts over the whole array; the slice set by offset and count is not carried
-        // over.
-        return new ArrayEnumerator<T>(collection);
+        return new ArrayEnumerator<T>(collection, offset, count);
       }
 
       #endregion
@@ -113,8 +111,8 @@ namespace BRARIMEX.Collections
 
       IEnumerator IEnumerable.GetEnumerator()
       {
-        // The non-generic path returns the non-generic struct, boxed, over the whole array.
-        return new ArrayEnumerator<T>(collection);
+        // The non-generic path returns the non-generic struct, boxed, over the same slice.
+        return new ArrayEnumerator<T>(collection, offset, count);
       }
 
       #endregion
@@ -123,7 +121,7 @@ namespace BRARIMEX.Collections
 
       IEnumerator<T> IEnumerable<T>.GetEnumerator()
       {
-        return new ArrayEnumeratorGeneric<T>(collection);
+        return new ArrayEnumeratorGeneric<T>(collection, offset, count);
       }
 
       public ArrayEnumeratorGeneric<T> GetEnumerator()
