@@ -270,8 +270,12 @@ namespace BRARIMEX.Collections
 
 		public SinglyLinkArray( T[] source )
 		{
-			// An empty array makes tail -1, and the next line then throws on array[-1]; this
-			// constructor assumes at least one element.
+			// An empty array leaves the collection empty, as the parameterless constructor does.
+			if ( source.Length == 0 )
+			{
+				this.array = Arrays< Node >.Empty;
+				return;
+			}
 			size = capacity = source.Length;
 
 			tail = size - 1;
@@ -485,9 +489,9 @@ namespace BRARIMEX.Collections
 			var now = head;
 
 			var count = size;
-			// The loop compares against a size that shrinks as items are deleted, while index
+			// The loop compares against the size taken before any deletion, while index
 			// keeps counting visited nodes.
-			while ( index < size )
+			while ( index < count )
 			{
 				var node = array[ now ];
 				if ( predicate( node.value ) )
