@@ -81,7 +81,8 @@ namespace BRARIMEX.Collections {
 					queue.Enqueue(root);
 				}
 
-				if ((depth & TraverseDepth.IncludingChildren) != 0) {
+				if ((depth & TraverseDepth.IncludingChildren) != 0
+					&& ((depth & TraverseDepth.IncludingSelf) == 0 || (depth & TraverseDepth.BreadthFirst) == 0)) {
 					for (int i = 0, j = root.childCount; i < j; i++) {
 						queue.Enqueue(root.GetChild(i));
 					}
