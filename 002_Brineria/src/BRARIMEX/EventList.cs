@@ -45,7 +45,7 @@ namespace BRARIMEX
 		}
 
 		protected SinglyLinkArray<T> events;
-		protected Dictionary<int, EventList.EventTrack> tracks;
+		protected Dictionary<T, EventList.EventTrack> tracks;
 
 		public int Count { get { return events.Count; } }
 
@@ -65,12 +65,10 @@ namespace BRARIMEX
 
 			if(tracks == null)
 			{
-				tracks = new Dictionary<int, EventTrack>();
+				tracks = new Dictionary<T, EventTrack>();
 			}
 
-			// Tracks are keyed by the handler's hash code, so two handlers with equal hash codes
-			// share one track.
-			tracks[eventHandler.GetHashCode()] = new EventList.EventTrack(extra);
+			tracks[eventHandler] = new EventList.EventTrack(extra);
 		}
 
 		/// <summary>
@@ -83,18 +81,16 @@ namespace BRARIMEX
 				return;
 			}
 
-			var hashCode = eventHandler.GetHashCode();
-
 			EventTrack eventTrack;
 			if (tracks == null)
 			{
-				tracks = new Dictionary<int, EventTrack>();
-				tracks[hashCode] = new EventList.EventTrack(extra);
+				tracks = new Dictionary<T, EventTrack>();
+				tracks[eventHandler] = new EventList.EventTrack(extra);
 			}
-			else if (!tracks.TryGetValue(hashCode, out eventTrack))
+			else if (!tracks.TryGetValue(eventHandler, out eventTrack))
 			{
 				// no extra, and does not exist, so create it
-				tracks[hashCode] = new EventList.EventTrack(extra);
+				tracks[eventHandler] = new EventList.EventTrack(extra);
 			}
 			else
 			{
@@ -113,7 +109,7 @@ namespace BRARIMEX
 			{
 				// The track is dropped before the handler so a later re-add does not inherit an
 				// old execute count.
-				tracks.Remove(eventHandler.GetHashCode());
+				tracks.Remove(eventHandler);
 			}
 			return events.Remove(eventHandler);
 		}
@@ -204,7 +200,7 @@ namespace BRARIMEX
 					return true;
 
 				EventList.EventTrack track;
-				var key = current.GetHashCode();
+				var key = current;
 				if (!instance.tracks.TryGetValue(key, out track))
 					return true;
 
