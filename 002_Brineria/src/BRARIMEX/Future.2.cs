@@ -99,7 +99,8 @@ namespace BRARIMEX {
             switch ( state ) {
                 case PromiseState.Pending:
                     var promise = Promise.Create<T>();
-                    AddHandler( Handler.Then<T, T>( promise, function, true, true ) );
+                    AddHandler( Handler.Then<T, T>( promise, function, true, false ) );
+                    AddHandler( Handler.Reject( promise ) );
 
                     return promise;
 
