@@ -70,6 +70,27 @@ namespace Brineria.Tests.Foundation
 		}
 
 		[Fact]
+		public void ThenFollowsTheReturnedPromiseAndPassesARejectionOn()
+		{
+			var source = new Deferred();
+			var inner = new Deferred();
+			IPromise chained = source.Then(() => inner);
+
+			source.Resolve();
+			Assert.True(chained.IsPending());
+			inner.Reject("late");
+			Assert.True(chained.IsRejected());
+
+			var failing = new Deferred();
+			bool ran = false;
+			IPromise skipped = failing.Then(() => { ran = true; return null; });
+			failing.Reject("broken");
+
+			Assert.False(ran);
+			Assert.True(skipped.IsRejected());
+		}
+
+		[Fact]
 		public void SecondSettleIsRefused()
 		{
 			var source = new Future<int>();

@@ -83,8 +83,9 @@ namespace Promises
         #region - IPromise -
 
         /// <summary>
-        /// If pending, returns a new deferred that settles after next runs. If rejected, returns
-        /// this. If resolved, runs next now and turns a thrown exception into a rejection.
+        /// If pending, returns a new deferred that follows the promise next returns, or this
+        /// one's rejection. If rejected, returns this. If resolved, runs next now and turns a
+        /// thrown exception into a rejection.
         /// </summary>
         public virtual IPromise Then(System.Func<IPromise> next)
         {
@@ -96,6 +97,7 @@ namespace Promises
                 case PromiseState.Pending: {
                         var deferred = new Deferred();
                         AddHandler(Handler.Then(deferred, next));
+                        AddHandler(Handler.Reject(deferred));
                         return deferred;
                     }
                 case PromiseState.Rejected: return this;

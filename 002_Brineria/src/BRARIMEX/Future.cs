@@ -214,11 +214,12 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					// Rejection is not passed to the function; the new promise is rejected by the
-					// same handler, which also has the reject flag.
+					// Rejection is not passed to the function; the new promise is rejected by a
+					// second handler that forwards the rejection.
 					var pepe = Promise.Create();
 
 					AddHandler(Handler.Then<object>(pepe, function));
+					AddHandler(Handler.Reject(pepe));
 
 					return pepe;
 				case PromiseState.Rejected:
@@ -261,6 +262,7 @@ namespace BRARIMEX
 					var pepe = Promise.Create();
 
 					AddHandler(Handler.Then<IThenable>(pepe, function));
+					AddHandler(Handler.Reject(pepe));
 
 					return pepe;
 				case PromiseState.Rejected:
@@ -299,6 +301,7 @@ namespace BRARIMEX
 					var pepe = Promise.Create<T>();
 
 					AddHandler(Handler.Then(pepe, function));
+					AddHandler(Handler.Reject(pepe));
 
 					return pepe;
 				case PromiseState.Rejected:
@@ -330,6 +333,7 @@ namespace BRARIMEX
 					var pepe = Promise.Create<T>();
 
 					AddHandler(Handler.Then(pepe, thenable));
+					AddHandler(Handler.Reject(pepe));
 
 					return pepe;
 				case PromiseState.Rejected:
@@ -361,6 +365,7 @@ namespace BRARIMEX
 					var pepe = Promise.Create<T>();
 
 					AddHandler(Handler.Then(pepe, function));
+					AddHandler(Handler.Reject(pepe));
 
 					return pepe;
 				case PromiseState.Rejected:
@@ -939,17 +944,17 @@ namespace BRARIMEX
 
 			public static Handler Then<T>(IResolvable resolvable, Func<T> provider)
 			{
-				return new Handler(resolvable, State(true, true), HandlerType.TransformPromise, Then<object, T>(), provider);
+				return new Handler(resolvable, State(true, false), HandlerType.TransformPromise, Then<object, T>(), provider);
 			}
 
 			public static Handler Then<T>(IResolvable resolvable, IThenable<T> thenable)
 			{
-				return new Handler(resolvable, State(true, true), HandlerType.TransformPromise, Then<object, T>(), thenable);
+				return new Handler(resolvable, State(true, false), HandlerType.TransformPromise, Then<object, T>(), thenable);
 			}
 
 			public static Handler Then<T>(IResolvable resolvable, Func<IThenable<T>> thenableProvider)
 			{
-				return new Handler(resolvable, State(true, true), HandlerType.TransformPromise, Then<object, T>(), thenableProvider);
+				return new Handler(resolvable, State(true, false), HandlerType.TransformPromise, Then<object, T>(), thenableProvider);
 			}
 
 			public static Handler Then<T, TR>(IResolvable promise, Func<T, TR> transform, bool onResolve, bool onReject)
@@ -1152,6 +1157,11 @@ namespace BRARIMEX
 					if (callback is IResolvable<TR>)
 					{
 						(callback as IResolvable<TR>).Resolve(result);
+					}
+					else if (result is IThenable)
+					{
+						// An untyped promise adopts a returned thenable, as the settled paths do.
+						(result as IThenable).Then().Always(callback as IResolvable);
 					}
 					else if (callback is IResolvable)
 					{

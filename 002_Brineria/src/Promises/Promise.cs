@@ -54,6 +54,7 @@ namespace Promises
 					Deferred deferred = new Deferred();
 					
 					AddHandler( Handler.Then(deferred, next) );
+					AddHandler( Handler.Reject(deferred) );
 					
 					return deferred;
 					
