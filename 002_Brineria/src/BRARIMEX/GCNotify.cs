@@ -67,14 +67,15 @@ namespace BRARIMEX {
 
 			/// <summary>
 			/// Runs on the finalizer thread, so handlers do too. With generation 0, every run
-			/// notifies and then sets the list to null, so each subscription is notified once.
+			/// notifies and arms the next object; the list is set to null only once it is empty.
 			/// </summary>
 			~GCObject() {
 				_gcGeneration = GC.GetGeneration(this);
 
 				if (_gcGeneration >= _generation) {
 					_notify.gcDoneEvents.Execute(_gcGeneration);
-					_notify.gcDoneEvents= null;
+					if (_notify.gcDoneEvents.Count == 0)
+						_notify.gcDoneEvents= null;
 				}
 
 				bool flag = _notify != null && _notify.gcDoneEvents != null &&
