@@ -106,6 +106,8 @@ namespace BRARIMEX.IO
                     int rem = len - idx;
                     //  restriction
                     if (rem > byte_buffer_length) rem = byte_buffer_length;
+                    //  keep a surrogate pair together in one chunk
+                    if (rem < len - idx && char.IsHighSurrogate(input[idx + rem - 1])) rem--;
                     //  number of written bytes
                     int number = encoding.GetBytes(input, idx, rem, buffer, 0);
                     //  write bytes
@@ -150,6 +152,7 @@ namespace BRARIMEX.IO
                 {
                     int rem = len - idx; //  remains
                     if (rem > byte_buffer_length) rem = byte_buffer_length;     //  restriction
+                    if (rem < len - idx && char.IsHighSurrogate(input[idx + rem - 1])) rem--;     //  keep a surrogate pair together
 
                     //  number of written bytes
                     int number = encoding.GetBytes(input, idx, rem, buffer, 0);

@@ -276,11 +276,12 @@ namespace Brineria.ResourceSystem
                 var y = value.Length;
                 while (x < y)
                 {
-                    // Chunks cut at fixed char counts, so a surrogate pair split across two chunks
-                    // is encoded as two separate halves.
                     var z = y - x;
                     if (z > FileUtils.CHAR_BUFFER_CAPACITY)
                         z = FileUtils.CHAR_BUFFER_CAPACITY;
+                    // Keeps a surrogate pair together in one chunk.
+                    if (z < y - x && char.IsHighSurrogate(value[x + z - 1]))
+                        z--;
 
                     value.CopyTo(x, charBuffer, 0, z);
                     var size = System.Text.Encoding.UTF8.GetBytes(charBuffer, 0, z, byteBuffer, 0);
