@@ -29,6 +29,7 @@ namespace BRARIMEX.IO {
 		/// capacity, it will double.</param>
 		public MemoryWriter(int capacity) {
 			this.capacity = capacity; data = new char[capacity];
+			ToDefaults();
 		}
 		#region Get
 		static readonly Stack cache = new Stack();
