@@ -77,7 +77,7 @@ namespace BRARIMEX
 
 				if( start != 0 ) span += Stopwatch.GetTimestamp() - start;
 
-				return new TimeSpan( span );
+				return new TimeSpan( span / SECONDS_FREQ * TimeSpan.TicksPerSecond + span % SECONDS_FREQ * TimeSpan.TicksPerSecond / SECONDS_FREQ );
 			}
 		}
 

@@ -1205,8 +1205,8 @@ namespace Brineria.ResourceSystem
 
             private void WriteHeader()
             {
-                double stats_ms = TimeSpan.FromTicks(stopTime - startTime).TotalMilliseconds;
-                double milli_ms = TimeSpan.FromTicks(stopTime - TimeTracker.startOfFrame).TotalMilliseconds;
+                double stats_ms = (stopTime - startTime) * 1000.0 / Stopwatch.Frequency;
+                double milli_ms = (stopTime - TimeTracker.startOfFrame) * 1000.0 / Stopwatch.Frequency;
                 // Frame rate taken from the time since the frame started. For example, 16 ms gives
                 // (int)(1000 / 16) = 62.
                 int frameRate = (int)(1_000 / milli_ms);
