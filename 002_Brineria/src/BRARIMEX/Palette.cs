@@ -101,7 +101,7 @@ namespace BRARIMEX
         public static readonly Color    DarkSeaGreen    = Palette.ARGB(0xFF8FBC8F);
         public static readonly Color    DarkSlateBlue   = Palette.ARGB(0xFF483D8B);
         public static readonly Color    DarkSlateGray   = Palette.ARGB(0xFF2F4F4F);
-        public static readonly Color    DarkTurquoise   = Palette.ARGB(0xFF2F4F4F);
+        public static readonly Color    DarkTurquoise   = Palette.ARGB(0xFF00CED1);
         public static readonly Color    DarkViolet      = Palette.ARGB(0xFF9400D3);
         public static readonly Color    DeepPink        = Palette.ARGB(0xFFFF1493);
         public static readonly Color    DeepSkyBlue     = Palette.ARGB(0xFF00BFFF);
@@ -150,10 +150,10 @@ namespace BRARIMEX
         public static readonly Color    MediumBlue      = Palette.ARGB(0xFF0000CD);
         public static readonly Color    MediumOrchid    = Palette.ARGB(0xFFBA55D3);
         public static readonly Color    MediumPurple    = Palette.ARGB(0xFF9370DB);
-        public static readonly Color    MediumSeaGreen  = Palette.ARGB(0xFF9370DB);
+        public static readonly Color    MediumSeaGreen  = Palette.ARGB(0xFF3CB371);
         public static readonly Color    MediumSlateBlue = Palette.ARGB(0xFF7B68EE);
         public static readonly Color    MediumSpringGreen           = Palette.ARGB(0xFF00FA9A);
-        public static readonly Color    MediumTurquoise = Palette.ARGB(0xFF00FA9A);
+        public static readonly Color    MediumTurquoise = Palette.ARGB(0xFF48D1CC);
         public static readonly Color    MediumVioletRed = Palette.ARGB(0xFFC71585);
         public static readonly Color    MidnightBlue    = Palette.ARGB(0xFF191970);
         public static readonly Color    MintCream       = Palette.ARGB(0xFFF5FFFA);
