@@ -189,10 +189,10 @@ namespace BRARIMEX {
             public static Invoker Action() {
                 Invoker func;
                 Type type = typeof( Action );
-                if ( invocations.TryGetValue( type, out func ) ) return func;
+                lock ( invocations ) if ( invocations.TryGetValue( type, out func ) ) return func;
 
                 func = ( job, param ) => ((Action)job)();
-                invocations[type] = func;
+                lock ( invocations ) invocations[type] = func;
 
                 return func;
             }
@@ -200,7 +200,7 @@ namespace BRARIMEX {
             public static Invoker Action<T>() {
                 Invoker func;
                 Type type = typeof( Action<T> );
-                if ( invocations.TryGetValue( type, out func ) ) return func;
+                lock ( invocations ) if ( invocations.TryGetValue( type, out func ) ) return func;
 
                 func = ( job, param ) => {
                     var action = (Action<T>)job;
@@ -211,7 +211,7 @@ namespace BRARIMEX {
                         action( default( T ) );
                     }
                 };
-                invocations[type] = func;
+                lock ( invocations ) invocations[type] = func;
 
                 return func;
             }

@@ -95,7 +95,7 @@ namespace BRARIMEX
 			{
 				Invoker existing;
 				var type = typeof(IResolvable);
-				if (invocations.TryGetValue(type, out existing)) return existing;
+				lock (invocations) if (invocations.TryGetValue(type, out existing)) return existing;
 				existing = (instance, param) =>
 				{
 					var future = instance as IFuture;
@@ -105,7 +105,7 @@ namespace BRARIMEX
 					var resolvable = (IResolvable)instance;
 					resolvable.Resolve();
 				};
-				invocations[type] = existing;
+				lock (invocations) invocations[type] = existing;
 				return existing;
 			}
 
@@ -113,7 +113,7 @@ namespace BRARIMEX
 			{
 				Invoker existing;
 				var type = typeof(IResolvable<T>);
-				if (invocations.TryGetValue(type, out existing)) return existing;
+				lock (invocations) if (invocations.TryGetValue(type, out existing)) return existing;
 				existing = delegate(object instance, object param)
 				{
 					var future = instance as IFuture;
@@ -126,7 +126,7 @@ namespace BRARIMEX
 					else
 						resolvable.Resolve(default(T));
 				};
-				invocations[type] = existing;
+				lock (invocations) invocations[type] = existing;
 				return existing;
 			}
 		}
