@@ -31,9 +31,16 @@ namespace BRARIMEX.Reactive
 
             public static PropertyEventsMute Get(ReactiveObject instnace)
             {
-                // A pooled token is reused with a new owner through the factory argument; only a
-                // fresh token runs the constructor.
-                return pool.PopObject(factory, instnace);
+                // A pooled token is given its new owner here; only a fresh token runs the
+                // constructor.
+                PropertyEventsMute mute = pool.PopObject(factory, instnace);
+                if (mute._instance == null)
+                {
+                    mute._instance = instnace;
+                    mute._instance._mute++;
+                }
+
+                return mute;
             }
 
             public void Dispose()
