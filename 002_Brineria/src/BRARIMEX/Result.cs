@@ -77,13 +77,13 @@ namespace BRARIMEX {
         
         /// <inheritdoc />
         public bool TryGetValue(out T value, [Optional] T defaultValue) {
-            // The out value is always written, as the default of T, when there is no value.
+            // The out value is always written, as the supplied default value, when there is no value.
             if ( HasValue ) {
                 value = _value;
                 return true;
             }
             
-            value = default(T);
+            value = defaultValue;
             return false;
         }
         
