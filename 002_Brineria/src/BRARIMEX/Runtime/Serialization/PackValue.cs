@@ -694,8 +694,8 @@ namespace BRARIMEX.Runtime.Serialization
 		}
 
 		/// <summary>
-		/// Only the 64-bit kinds are read as DateTime. Their slot is treated as a ToBinary
-		/// encoding.
+		/// Only DateTime and the 64-bit kinds are read as DateTime. Their slot is treated as a
+		/// ToBinary encoding.
 		/// </summary>
 		public bool AsDateTime (out DateTime value)
 		{
@@ -705,6 +705,7 @@ namespace BRARIMEX.Runtime.Serialization
 					return false;
 				case PackValueType.Int64:
 				case PackValueType.UInt64:
+				case PackValueType.DateTime:
 					value = DateTime.FromBinary (int64);
 					return true;
 				case PackValueType.Object:
@@ -1540,9 +1541,9 @@ namespace BRARIMEX.Runtime.Serialization
 				case PackValueType.UInt32:
 					return (int)uint64;
 				case PackValueType.Int64:
-					return (int)int64 ^ (int)int64;
+					return (int)int64 ^ (int)(int64 >> 32);
 				case PackValueType.UInt64:
-					return (int)uint64 ^ (int)uint64;
+					return (int)uint64 ^ (int)(uint64 >> 32);
 				case PackValueType.Single:
 					return single.GetHashCode ();
 				case PackValueType.Double:
