@@ -90,7 +90,7 @@ namespace BRARIMEX.Serialization
 
 		public void Set(PackKey key, object value)
 		{
-			if (_proxy != null) _proxy.Write(key, value != null ? new PackValue(value) : default(PackValue), true);
+			LazyProxy.Write(key, value != null ? new PackValue(value) : default(PackValue), true);
 		}
 
 		#endregion
