@@ -61,7 +61,7 @@ namespace BRARIMEX.Serialization
 			using (IPackObject pack = PackFactory.Get())
 			{
 				PackUtils.Pack(instnace, pack);
-				return PackConverter.ToXml(pack, root, null);
+				return PackConverter.ToXml(pack, root, settings);
 			}
 		}
 		
