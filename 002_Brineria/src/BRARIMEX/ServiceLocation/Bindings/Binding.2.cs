@@ -26,13 +26,13 @@ namespace BRARIMEX.ServiceLocation.Bindings
 
 		public IBindingScopeSyntax ToFactory(Func<T> factory)
 		{
-			this.ToAnyFactory(factory);
+			this.ToAnyFactory(factory == null ? null : new Func<object>(() => factory()));
 			return this;
 		}
 
 		public IBindingScopeSyntax ToFactory(Func<IActivationContext, T> factory)
 		{
-			this.ToAnyFactory(factory);
+			this.ToAnyFactory(factory == null ? null : new Func<IActivationContext, object>(ctx => factory(ctx)));
 			return this;
 		}
 
