@@ -52,9 +52,8 @@ namespace BRARIMEX.ServiceLocation.Bindings
                 throw new ArgumentNullException("implementation");
             }
 
-            // This compares against a Type object, so it is true only for Type-like
-            // implementations. Ordinary mismatched types are not caught here.
-            if (implementation.IsInstanceOfType(this.serviceType))
+            // Rejects implementations that cannot be assigned to the service type.
+            if (!this.serviceType.IsAssignableFrom(implementation))
             {
                 throw new ArgumentException(String.Format("Type {0} does not implement {1}!", implementation, this.serviceType));
             }
@@ -80,7 +79,7 @@ namespace BRARIMEX.ServiceLocation.Bindings
                 throw new ArgumentNullException("value");
             }
 
-            if (value.GetType().IsInstanceOfType(this.serviceType))
+            if (!this.serviceType.IsInstanceOfType(value))
             {
                 throw new ArgumentException(String.Format("Value with type {0} does not implement type {1}!", value.GetType(), this.serviceType));
             }
