@@ -63,6 +63,12 @@ namespace BRARIMEX.ServiceLocation {
 				case QueryType.ByExactTypeWithName:
 					SelectByTypeWithName(query.type, query.name, buffer);
 					break;
+				case QueryType.ByBaseType:
+					SelectByBaseType(query.type, buffer);
+					break;
+				case QueryType.ByBaseTypeWithName:
+					SelectByBaseTypeWithName(query.type, query.name, buffer);
+					break;
 				
 				default:
 					throw new NotSupportedException("Can't parse query: " + query);
@@ -191,6 +197,30 @@ namespace BRARIMEX.ServiceLocation {
 				var service = services.array[i];
 				
 				if(service.type != type)
+					continue;
+				if(service.name != name)
+					continue;
+
+				service.ResolveTo(buffer);
+			}
+		}
+
+		protected void SelectByBaseType(Type type, IList buffer) {
+			for(var i = 0; i < services.size; i++) {
+				var service = services.array[i];
+				
+				if(!type.IsAssignableFrom(service.type))
+					continue;
+
+				service.ResolveTo(buffer);
+			}
+		}
+		
+		protected void SelectByBaseTypeWithName(Type type, string name, IList buffer) {
+			for(var i = 0; i < services.size; i++) {
+				var service = services.array[i];
+				
+				if(!type.IsAssignableFrom(service.type))
 					continue;
 				if(service.name != name)
 					continue;
