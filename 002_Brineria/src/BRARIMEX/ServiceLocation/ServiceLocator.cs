@@ -125,7 +125,7 @@ namespace BRARIMEX.ServiceLocation {
 				
 			// Appends without clearing buffer; the return value is the number appended.
 			for(var i = 0; i < services.size; i++) {
-				buffer.Add(services.array[i]);
+				buffer.Add(GetServiceOfBinding(services.array[i]));
 			}
 			
 			return services.size;
