@@ -160,7 +160,7 @@ namespace BRARIMEX {
 
             /// <inheritdoc />
             public bool Equals( TextKey x, TextKey y ) {
-                return x.key == y.key && String.CompareOrdinal( x.value, y.value ) == 0;
+                return x.key == y.key && String.Equals( x.value, y.value, StringComparison.OrdinalIgnoreCase );
             }
 
             /// <inheritdoc />
@@ -220,7 +220,7 @@ namespace BRARIMEX {
 
             /// <inheritdoc />
             public bool Equals( String x, String y ) {
-                return String.CompareOrdinal( x, y ) == 0;
+                return String.Equals( x, y, StringComparison.OrdinalIgnoreCase );
             }
 
             /// <inheritdoc />
