@@ -804,7 +804,7 @@ namespace BRARIMEX
                 return false;
             }
 
-            return text.IndexOf(value, index, value.Length) == 0;
+            return value.Length <= count && text.IndexOf(value, index, value.Length) == index;
         }
 
         public bool StartsWith(string value, StringComparison comparisonType)
@@ -814,7 +814,7 @@ namespace BRARIMEX
                 return false;
             }
 
-            return text.IndexOf(value, index, value.Length, comparisonType) == 0;
+            return value.Length <= count && text.IndexOf(value, index, value.Length, comparisonType) == index;
         }
 
         #region IndexOf
@@ -824,33 +824,29 @@ namespace BRARIMEX
 
             // Uses invariant-culture comparison. offset counts from the start of the piece, and a
             // found position is returned relative to it. Null text gives -1.
-            return text != null
-                ? (GetCompareInfo(StringComparison.InvariantCulture, out options).IndexOf(text, value, index + offset, count - offset, options) - index)
-                : -1;
+            var found = text != null ? GetCompareInfo(StringComparison.InvariantCulture, out options).IndexOf(text, value, index + offset, count - offset, options) : -1;
+            return found < 0 ? -1 : found - index;
         }
 
         public int IndexOf(string value, StringComparison comparisonType)
         {
             CompareOptions options;
 
-            return text != null
-                ? (GetCompareInfo(comparisonType, out options).IndexOf(text, value, index, count, options) - index)
-                : -1;
+            var found = text != null ? GetCompareInfo(comparisonType, out options).IndexOf(text, value, index, count, options) : -1;
+            return found < 0 ? -1 : found - index;
         }
 
         public int IndexOf(char value, int offset = 0)
         {
             // offset and the result are both relative to the piece start.
-            return text != null
-                ? (text.IndexOf(value, index + offset, count - offset) - index)
-                : -1;
+            var found = text != null ? text.IndexOf(value, index + offset, count - offset) : -1;
+            return found < 0 ? -1 : found - index;
         }
 
         public int IndexOfAny(char[] anyOf, int offset = 0)
         {
-            return text != null
-                ? (text.IndexOfAny(anyOf, index + offset, count - offset) - index)
-                : -1;
+            var found = text != null ? text.IndexOfAny(anyOf, index + offset, count - offset) : -1;
+            return found < 0 ? -1 : found - index;
         }
         #endregion
 
@@ -1006,7 +1002,8 @@ namespace BRARIMEX
 
             public int Compare(TextPiece x, TextPiece y)
             {
-                return String.Compare(x.text, x.index, y.text, y.index, x.count, comparisonType);
+                var result = String.Compare(x.text, x.index, y.text, y.index, Math.Min(x.count, y.count), comparisonType);
+                return result != 0 ? result : x.count.CompareTo(y.count);
             }
 
             public int GetHashCode(TextPiece x)
