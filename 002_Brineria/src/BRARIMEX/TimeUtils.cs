@@ -18,6 +18,7 @@ namespace BRARIMEX {
 	public static class TimeUnit {
 		public static TimeSpan Create(double value, TimeUnitType unitType) {
 			switch (unitType) {
+				case TimeUnitType.Ticks: return TimeSpan.FromTicks((long)value);
 				case TimeUnitType.MilliSeconds: return TimeSpan.FromMilliseconds(value);
 				case TimeUnitType.Seconds: return TimeSpan.FromSeconds(value);
 				case TimeUnitType.Minutes: return TimeSpan.FromMinutes(value);
@@ -38,6 +39,7 @@ namespace BRARIMEX {
 		/// </summary>
 		public static TimeSpan Create(float value, TimeUnitType unitType) {
 			switch (unitType) {
+				case TimeUnitType.Ticks: return TimeSpan.FromTicks((long)(double)value);
 				case TimeUnitType.MilliSeconds: return TimeSpan.FromMilliseconds(value);
 				case TimeUnitType.Seconds: return TimeSpan.FromSeconds(value);
 				case TimeUnitType.Minutes: return TimeSpan.FromMinutes(value);
