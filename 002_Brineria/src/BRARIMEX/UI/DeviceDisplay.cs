@@ -183,9 +183,8 @@ namespace BRARIMEX.UI
 
         protected void SetDirty()
         {
-            // Assumes events was created through Events; SetDirty runs before that would
-            // dereference a null table.
-            events.Execute(DEVICE_DISPLAY_DIRTY, this);
+            // Reading Events creates the table on first use.
+            Events.Execute(DEVICE_DISPLAY_DIRTY, this);
         }
 
         public static float GetPreviewScale()
