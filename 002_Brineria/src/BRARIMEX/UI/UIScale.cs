@@ -180,13 +180,13 @@ namespace BRARIMEX.UI
         /// </summary>
         public static float GetPixelSize(int manualHeight, int minHeight, int maxHeight, UIScaleType scaleType, int screenHeight)
         {
-            // FixedSize and FixedSizeOnMobiles take the same path here; any other type, including
-            // PixelPerfect, uses the clamped height.
+            // FixedSize, and FixedSizeOnMobiles on a mobile platform, use the fixed path; any other
+            // case, including PixelPerfect, uses the clamped height.
             if (scaleType == UIScaleType.FixedSize)
             {
                 return GetFixed(manualHeight, screenHeight);
             }
-            if (scaleType == UIScaleType.FixedSizeOnMobiles)
+            if (scaleType == UIScaleType.FixedSizeOnMobiles && Application.isMobilePlatform)
             {
                 return GetFixed(manualHeight, screenHeight);
             }
