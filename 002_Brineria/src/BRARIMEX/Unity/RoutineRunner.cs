@@ -51,7 +51,12 @@ namespace BRARIMEX.Unity
 			// Kept across scene loads so coroutines started here are not stopped by a scene
 			// change.
 			Object.DontDestroyOnLoad(runner);
-			return runner.GetComponent<MonoBehaviour>() ?? runner.AddComponent<MonoBehaviour>();
+			MonoBehaviour host = runner.GetComponent<RunnerHost>();
+			return host != null ? host : runner.AddComponent<RunnerHost>();
+		}
+
+		private class RunnerHost : MonoBehaviour
+		{
 		}
 
 		static MonoBehaviour _executer;
