@@ -30,9 +30,11 @@ namespace BRARIMEX
 
 		public virtual void OnDestroy()
 		{
-			// Clears the slot on any instance's destruction, including a logged duplicate, which
-			// leaves Single null while the first instance lives.
-			single = null;
+			// Clears the slot only when the instance that holds it is destroyed.
+			if ( single == this )
+			{
+				single = null;
+			}
 		}
 
 		protected static T single;
