@@ -52,7 +52,7 @@ namespace BRARIMEX.Utility
 		{
 			if (_traverse == null) return false;
 			_current = null;
-			while (_traverse.MoveNext() && _current == null)
+			while (_current == null && _traverse.MoveNext())
 			{
 				// Fills the pooled list instead of allocating a new array for each transform.
 				_traverse.Current.GetComponents(_type, _components);
