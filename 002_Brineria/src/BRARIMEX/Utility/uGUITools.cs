@@ -266,9 +266,6 @@ namespace BRARIMEX.Utility
 				{
 					case RenderMode.ScreenSpaceCamera:
 						camera = canvas.worldCamera;
-						// The point is taken into the camera's local space before projecting; here
-						// a null worldCamera throws, unlike the world-space branch.
-						position = camera.transform.InverseTransformPoint(position);
 						break;
 
 					case RenderMode.WorldSpace:
@@ -299,9 +296,6 @@ namespace BRARIMEX.Utility
 				{
 					case RenderMode.ScreenSpaceCamera:
 						camera = canvas.worldCamera;
-						var transform = camera.transform;
-						for (int i = 0; i < 4; i++)
-							fourCornersArray[i] = transform.InverseTransformPoint(fourCornersArray[i]);
 						break;
 
 					case RenderMode.WorldSpace:
@@ -485,9 +479,12 @@ namespace BRARIMEX.Utility
 				return;
 
 			// Turning self-driven on bakes in the whole chain including itself (offset 0); turning
-			// it off keeps only this group's share by starting from its parent (offset 1).
+			// it off divides out the parents' share, found by starting from its parent (offset 1).
 			if (saveTransparency)
-				instance.alpha = CalculateHierarchyAlpha(instance, selfDriven ? 0 : 1);
+			{
+				var parentAlpha = CalculateHierarchyAlpha(instance, 1);
+				instance.alpha = selfDriven ? CalculateHierarchyAlpha(instance, 0) : (parentAlpha > 0 ? Mathf.Clamp01(instance.alpha / parentAlpha) : instance.alpha);
+			}
 
 			instance.ignoreParentGroups = selfDriven;
 		}
@@ -811,9 +808,6 @@ namespace BRARIMEX.Utility
 
 			// Rect transform is scaled around pivot, but with origin being center. Gotta compensate.
 			var rect = rectTransform.rect;
-			// Adding sizeDelta back on top of rect.size is part of the pivot and anchor
-			// compensation described above; removing it changes the origin computed below.
-			rect.size += rectTransform.sizeDelta;
 			// Rect transform is nested inside an anchored area. Gotta compensate.
 			var pivot = rectTransform.pivot;
 			// The origin starts at offsetMin and shifts by the pivot's share of the size, so pivot
