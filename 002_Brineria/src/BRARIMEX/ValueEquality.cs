@@ -10,9 +10,8 @@ namespace BRARIMEX
 
 		public bool Equals( T x , T y )
 		{
-			// Hash equality stands in for value equality, so distinct values that collide compare
-			// equal, and null throws.
-			return x.GetHashCode() == y.GetHashCode();
+			// Values are compared by their own equality, and null arguments are compared safely.
+			return EqualityComparer< T >.Default.Equals( x , y );
 		}
 
 		public int GetHashCode( T x )
