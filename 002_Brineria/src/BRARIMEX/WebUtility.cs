@@ -55,6 +55,25 @@ namespace BRARIMEX
 					continue;
 				}
 
+				if (c >= '\u0100')
+				{
+					// Characters above the one-byte range are escaped as their UTF-8 bytes.
+					int n = (char.IsHighSurrogate(c) && i + 1 < size && char.IsLowSurrogate(array[i + 1])) ? 2 : 1;
+					byte[] bytes = System.Text.Encoding.UTF8.GetBytes(array, i, n);
+					Arrays.Insert(ref array, ref size, i + n, '\0', bytes.Length * 3 - n);
+
+					foreach (var b in bytes)
+					{
+						array[i] = '%';
+						array[++i] = HEX[b >> 4];
+						array[++i] = HEX[b & 0x0f];
+						++i;
+					}
+
+					--i;
+					continue;
+				}
+
 				Arrays.Insert(ref array, ref size, i + 1, '\0', 2);
 				array[i] = '%';
 				// The pre-increments move i past the inserted digits, so they are not scanned
