@@ -34,9 +34,9 @@ namespace Brineria.Analytics
 
 		//-------------------------------------------------------------------
 
-		public AnalyticEvent(string name)                   {this.name = name;}
+		public AnalyticEvent(string name)                   {this.name = name; this.attributes = null; this.systems = null;}
 
-		public AnalyticEvent(string name, int customKey)     {this.name = name;}
+		public AnalyticEvent(string name, int customKey)     {this.name = name; this.attributes = null; this.systems = null;}
 
 		/// <summary>
 		/// This is the only constructor that sets attributes.
