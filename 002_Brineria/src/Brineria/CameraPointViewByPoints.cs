@@ -85,10 +85,9 @@ namespace Brineria
 		/// </summary>
 		public bool UseZoneUI
 		{
-			// This getter reads only the ForceZoneUI bit, so the bit set by the setter does not
-			// change what it returns.
-			get { return ForceZoneUI ? true : false; }
-			set { state[7] = !value; }
+			// While ForceZoneUI is set this getter returns true, whatever the setter stored.
+			get { return ForceZoneUI ? true : state[7]; }
+			set { state[7] = value; }
 		}
 
 		/// <summary>
@@ -113,9 +112,9 @@ namespace Brineria
 		{
 			// While UI zone mode is on, the camera UI zone name replaces the stored one.
 			get { return this.UseZoneUI ? UIZoneType.Camera : this.zoneName; }
-			// Assigning a name turns forced UI zone mode off, so the name set here is the one
-			// used.
-			set { this.zoneName = value; ForceZoneUI = false; }
+			// Assigning a name turns normal UI zone mode off, so the name set here is the one
+			// used unless forced UI zone mode is on.
+			set { this.zoneName = value; UseZoneUI = false; }
 		}
 
 		public CameraPointViewByPoints SetMinSize(float size)
@@ -280,7 +279,7 @@ namespace Brineria
 
 						projectionSize = auxCamera.GetProjectionSize3D(points, out newPoint, out linearDistance);
 
-						projectionDistance = highestPoint;
+						projectionDistance = linearDistance;
 						highestPoint = linearDistance;
 					}
 					else
