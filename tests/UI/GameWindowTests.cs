@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Brineria.Collections;
 using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -89,6 +91,28 @@ namespace Brineria.Tests.UI
 			var error = Assert.Throws<KeyNotFoundException>(() => controller.CloseApp());
 
 			Assert.Contains("x-button", error.Message);
+			controller.Dispose();
+		}
+
+		[Fact]
+		public void QueuedWindowThatFailsToOpenDoesNotHoldBackTheNext()
+		{
+			ArrangeDialog("blue-button", "orange-button");
+			var controller = new HardwareInputContoller();
+			var queue = WindowSystem.Mono.Queue;
+			// What an earlier test queued never ends.
+			while (queue.Count > 0)
+				queue.Dequeue();
+			var opened = false;
+			queue.Enqueue(new GameQueueObject { Priority = 0, Func = x => controller.CloseApp() });
+			queue.Enqueue(new GameQueueObject { Priority = 1, Func = x => { opened = true; x.Complete(); } });
+
+			for (int i = 0; i < 4; i++)
+				WindowSystem.Mono.OnUpdate();
+
+			Assert.True(opened);
+			while (queue.Count > 0)
+				queue.Dequeue();
 			controller.Dispose();
 		}
 	}

@@ -122,6 +122,7 @@ namespace Brineria.Collections
             {
                 
                 Debug.LogException(e);
+                Complete();
             }
             finally
             {
