@@ -62,8 +62,8 @@ namespace Brineria.Components
             container.rotation = originRotation;
 
             a = GetRenderBounds(cacheRenderers);
-            // Moves the container by its offset from the content centre.
-            container.position += (container.position - a.center);
+            // Moves the container by the offset from the content centre to the box centre.
+            container.position += (b.center - a.center);
 
         }
 
