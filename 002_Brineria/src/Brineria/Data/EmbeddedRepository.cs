@@ -333,6 +333,10 @@ namespace Brineria.Data
 			
 			Arrays.Add(ref indexers.array, ref indexers.size, (object)embeddedIndex);
 			
+			var indexer = (IIndexer<TEntity>)(object)embeddedIndex;
+			foreach(var existing in entities.Values)
+				indexer.SaveIndexOf(existing);
+			
 			return embeddedIndex;
 		}
 
@@ -420,13 +424,13 @@ namespace Brineria.Data
 				
 				if(entities.TryGetValue(key, out found))
 				{
+					OnDelete(found);
 					entity = CopyTo(entity, found);
 					// passed is false when the stored instance was patched in place; then the
 					// dictionary slot already holds the right object.
 					passed = !ReferenceEquals(entity, found);
 					if(passed) LogUtils.Log(log, LogLevel.Warn, "Replacing reference of entity with type '{0}' by primary key '{1}'. Better copy values to existing entity!", typeof(TEntity), key);
 					
-					OnDelete(found);
 				}
 				
 				OnSave(entity);
