@@ -87,12 +87,13 @@ namespace Brineria.Data
         }
 
         /// <summary>
-        /// Uses the reference-identity hash, so two refs that are Equal can still hash differently
+        /// Hashes the resolved entity, so two refs that are Equal hash the same
         /// in hashed collections.
         /// </summary>
         public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			var entity = Entity;
+			return ReferenceEquals(entity, null) ? 0 : entity.GetHashCode();
 		}
 		
 		#endregion
