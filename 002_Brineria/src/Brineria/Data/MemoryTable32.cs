@@ -212,6 +212,7 @@ namespace Brineria.Data
 
             // The hook runs before removal, so it can still find the entity in the table. Returns
             // -1 when the key is absent.
+            DeleteSecondaryKey(o as TEntity);
             OnDeleteEntity(o as TEntity);
             this.entities.Remove(key);
             return 0;
