@@ -120,7 +120,7 @@ namespace Brineria
             var replaced = ReplaceAttachment(key, activeFocus, false);
             // Returns false whether or not the move succeeded; on success the active slot is
             // emptied without raising ActiveFocusProperty.
-            if (replaced) { return false; }
+            if (!replaced) { return false; }
 
             activeFocus = null;
             return false;
