@@ -1,4 +1,4 @@
-using System.Diagnostics;
+using System;
 using Brineria.Game.Events;
 using Brineria.MVCS;
 using Project.Game.Configuration;
@@ -101,9 +101,9 @@ namespace Brineria.Game
                 return;
 
             userGroupModified = true;
-            // This is a Stopwatch tick count, not a wall-clock time; it is stored and then used as
+            // This is the wall-clock creation time in Unix seconds; it is stored and then used as
             // the key for picking the cohort.
-            long creationTime = Stopwatch.GetTimestamp();
+            long creationTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             UserCreationTimePref.Value = creationTime;
 
             // Defensive check for editor tests

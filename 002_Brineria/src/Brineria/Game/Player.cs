@@ -3,7 +3,6 @@ namespace Brineria.Game
   using System;
   using System.Collections.Generic;
   using System.ComponentModel;
-  using System.Diagnostics;
 
   using BRARIMEX;
   using BRARIMEX.Reactive;
@@ -355,9 +354,8 @@ namespace Brineria.Game
 
       if (this.creationTime <= 0)
       {
-        // Stopwatch ticks, not wall-clock time, so the value is only comparable with other
-        // Stopwatch timestamps.
-        this.creationTime = Stopwatch.GetTimestamp();
+        // The wall-clock creation time in Unix seconds.
+        this.creationTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
       }
     }
 
