@@ -129,7 +129,8 @@ namespace Brineria.Game.AI.Flow {
 			if (BuildService.Active.PlayerPet != null) {
 				var spawnPoints =  placingWrapper.complexBuilding.modules.SelectMany(x => x.spawnPoints).ToList();
 				if (!spawnPoints.IsNullOrEmpty()) {
-					foreach (var spawnPoint in spawnPoints) {
+					// One pet, at the last spawn point, where BuildService.Build saves it.
+					foreach (var spawnPoint in spawnPoints.Skip(spawnPoints.Count - 1)) {
 						NpcViewManager NpcViewManager = Services.Get<NpcViewManager>();
 						CreatureEntity representing = BuildService.Active.PlayerPet.CreatureEntity;
 

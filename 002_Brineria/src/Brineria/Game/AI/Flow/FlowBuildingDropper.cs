@@ -148,11 +148,10 @@ namespace Brineria.Game.AI.Flow {
 
 			//! create pet if applicable
 			if (BuildService.Active.PlayerPet != null) {
-				// A new pet is created for every spawn point, and each one replaces the previous
-				// in BuildService.Active.RuntimePet, so only the last stays referenced.
+				// One pet, at the last spawn point, where BuildService.Build saves it.
 				var spawnPoints =  placingWrapper.complexBuilding.modules.SelectMany(x => x.spawnPoints).ToList();
 				if (!spawnPoints.IsNullOrEmpty()) {
-					foreach (var spawnPoint in spawnPoints) {
+					foreach (var spawnPoint in spawnPoints.Skip(spawnPoints.Count - 1)) {
 						NpcViewManager NpcViewManager = Services.Get<NpcViewManager>();
 						CreatureEntity representing = BuildService.Active.PlayerPet.CreatureEntity;
 
