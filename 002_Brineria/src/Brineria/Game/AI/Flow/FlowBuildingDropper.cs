@@ -170,10 +170,11 @@ namespace Brineria.Game.AI.Flow {
 				}
 			}
 
-			// A stop during loading puts the root back at its real position before leaving, so it
-			// is not left hidden.
+			// A stop during loading puts the root back at its real position and unblocks it before
+			// leaving, so it is not left hidden.
 			if (LogicStopped) {
 				placingWrapper.RootGameObject.transform.position = placingWrapper.RootGameObject.transform.position - hiddenLocation;
+				placingBuilding.InteractionsBlocked = false;
 				yield break;
 			}
 
@@ -223,6 +224,9 @@ namespace Brineria.Game.AI.Flow {
 			}
 
 			if (LogicStopped) {
+				placingWrapper.RootGameObject.transform.position = placingWrapper.RootGameObject.transform.position - hiddenLocation;
+				placingWrapper.RootGameObject.SetActive(true);
+				placingBuilding.InteractionsBlocked = false;
 				yield break;
 			}
 			progress = BuildingDropState.DroppingBuilding;
