@@ -160,6 +160,7 @@ namespace Brineria.Game.AI.Flow
             if (workerWaypoint == null)
             {
                 FailureReason = FAILED_WAYPOINT_INITIALIZATION;
+                yield break;
             }
 
             yield return BRARIMEX.Promise.Yield(placingBuilding.DefaultProfessionalPosition().Tap(x =>
@@ -170,6 +171,7 @@ namespace Brineria.Game.AI.Flow
             if (professionalWaypoint == null)
             {
                 FailureReason = FAILED_WAYPOINT_INITIALIZATION;
+                yield break;
             }
 
             initializationSuccess = true;
@@ -462,6 +464,14 @@ namespace Brineria.Game.AI.Flow
             // The list is emptied so that a later focus change does not refer to workers that have
             // already despawned.
             constructionWorkers.Clear();
+
+            if (speeduper != null && !BuildingOpeningFlowService.IsFlowBuilding(buildingEntity))
+            {
+                SetStatus(speeduper, OccupationStatus.Free);
+                AITools.SetHorizontalEulerRot(speeduper.humanoid,
+                    placingWrapper.RootGameObject.transform.eulerAngles);
+                AITools.HumanDisappears(speeduper.humanoid).Done(worker => worker.RuntimeNpc.TryDespawnView());
+            }
 
             RemoveBlockClocks();
             RemoveRepulsionArea();
