@@ -74,13 +74,22 @@ namespace Brineria.Game.AI
 			queueObject = new GameQueueObject { Context = this, Priority = -1000, Func = x => {} };
 			WindowSystem.Mono.Queue.Enqueue(queueObject);
 
-			FlowState = FlowState.Running;
+			try
+			{
+				FlowState = FlowState.Running;
 
-			yield return DoExecuteFlow();
+				// Stepped here rather than yielded, so an exception in a step leaves through the
+				// finally below; the coroutine runner drops a yielded enumerator that throws.
+				var steps = DoExecuteFlow();
+				while (steps.MoveNext())
+					yield return steps.Current;
 
-			FlowState = FlowState.Finished;
-
-			CompleteQueueObject();
+				FlowState = FlowState.Finished;
+			}
+			finally
+			{
+				CompleteQueueObject();
+			}
 			yield break;
 		}
 
