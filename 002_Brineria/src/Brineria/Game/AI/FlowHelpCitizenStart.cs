@@ -33,6 +33,7 @@ namespace Brineria.Game.AI
         Waypoint wayPoint;
         ICancelablePromise blinkDecor;
         Vector3 returnPosition;
+        float maxColDistance;
 
         public FlowHelpCitizenStart(PlayerBuilding playerBuilding) : base(playerBuilding)
         {
@@ -103,6 +104,13 @@ namespace Brineria.Game.AI
             this.FlowProcess = PromiseHelpers.AsCancelable(ExecuteFlow());
             this.FlowProcess.Always(() => {
 				AutomationSystem.RemoveUnit(this);
+				queueObject.TryComplete();
+				if (flowProgress == FlowProgress.WaitingForDrag || flowProgress == FlowProgress.Dragging)
+				{
+					NpcDragManager.MAX_COLLISION_DISTANCE = maxColDistance;
+					NpcDragManager.HIGHLIGHT_RADIUS = NpcDragManager.GetDefaultHightlightRadius();
+					CameraControl.Mono.Blocker.SetBlock(CameraBlockFlags.All, false);
+				}
 			});
         }
 
@@ -127,8 +135,10 @@ namespace Brineria.Game.AI
             runtimeNpc.Focuser.Attach("HUMAN");
             AITools.HorizontalLookAt(runtimeNpc.humanoid, () => CameraControl.Mono.transform.position, 0.3f);
             runtimeNpc.humanoid.canFixCameraBeforeDrag = false;
+            maxColDistance = NpcDragManager.MAX_COLLISION_DISTANCE;
             flowProgress = FlowHelpCitizenStart.FlowProgress.WaitingForDrag;
-            // The camera is locked during the guided drag and unlocked only after the hand-over.
+            // The camera is locked during the guided drag and unlocked after the hand-over or when
+            // the step ends early.
             CameraControl.Mono.Blocker.SetBlock(CameraBlockFlags.All, true);
 
             WaypointManager waypointService = Services.Get<WaypointManager>(null);
@@ -140,10 +150,9 @@ namespace Brineria.Game.AI
 
             FocusBuilding();
 
-            float maxColDistance = NpcDragManager.MAX_COLLISION_DISTANCE;
             // Tightens the drag snap distance so the citizen only lands when dropped close to a
-            // spot; the saved value is restored after the loop, so the step must reach that point
-            // to undo it.
+            // spot; the saved value is restored after the loop, or when the flow process ends
+            // early.
             NpcDragManager.MAX_COLLISION_DISTANCE = 1f;
             NpcDragManager.HIGHLIGHT_RADIUS = 1;
 
