@@ -184,7 +184,7 @@ namespace Brineria.Game.AI
 		protected IEnumerator ExecuteFlow()
 		{		
 			// Interactions with the building stay blocked until the professional has run off. An
-			// early Fail return leaves them blocked.
+			// early Fail return unblocks them first.
 			placingBuilding.InteractionsBlocked = true;
 			var items = flow.ItemCollectionEntity.Items.ToArray();
 			AITools.NeedItemBubble(professionalView, placingBuilding.PlayerBuildingEntity, items).Tap(
@@ -203,16 +203,19 @@ namespace Brineria.Game.AI
 			RuntimeWorker worker = null;
 			yield return BRARIMEX.Promise.Yield(getter.GetWorkerForBuilding(playerBuilding).Tap(x => worker = x));
 			if(worker == null) {
+				placingBuilding.InteractionsBlocked = false;
 				Fail(UNABLE_TO_GET_WORKER);
 				yield break;
 			}
 			worker.TrySpawnView();
 			if(!worker.HasView) {
+				placingBuilding.InteractionsBlocked = false;
 				Fail(UNABLE_TO_GET_WORKER);
 				yield break;
 			}
 			workerView = worker.humanoid;
 			if(workerView == null) {
+				placingBuilding.InteractionsBlocked = false;
 				Fail(UNABLE_TO_GET_WORKER);
 				yield break;
 			}
@@ -224,6 +227,11 @@ namespace Brineria.Game.AI
 			// The ribbon and scissors animations are forced now, and the items they use are warmed
 			// up without waiting. This way the props are loaded before the ribbon scene needs
 			// them.
+			if(professional == null) {
+				placingBuilding.InteractionsBlocked = false;
+				Fail(UNABLE_TO_GET_PROFESSIONAL);
+				yield break;
+			}
 			var spawnRibbonForce = professional.animationPlayer.ForceNext("spawn_ribbon");
 			var scisorsForce = professional.animationPlayer.ForceNext("scissors_open_building");
 			RuntimePeopleItemPool.Mono.WarmUpItems(new []{ spawnRibbonForce, scisorsForce }.ToList()).AsPromise();
@@ -233,6 +241,7 @@ namespace Brineria.Game.AI
 			flowLogicState = FlowLogicState.WorkerAppearing;
 
 			if(professionalView == null || professionalView.gameObject == null) {
+				placingBuilding.InteractionsBlocked = false;
 				Fail(UNABLE_TO_GET_PROFESSIONAL);
 				yield break;
 			}
@@ -246,6 +255,7 @@ namespace Brineria.Game.AI
 			DoGetFocus();
 			var workerPos = workerWaypoint.position;
 			if(workerView == null || workerView.gameObject == null) {
+				placingBuilding.InteractionsBlocked = false;
 				Fail(UNABLE_TO_GET_WORKER);
 				yield break;
 			}
