@@ -119,9 +119,18 @@ namespace Brineria.Game.AI
 
 
 			FlowState = FlowState.Running;
-			// FindSpawn's result is used without a null check here, although the delayed callback
-			// checks it.
+			// If FindSpawn returns null, the animators and the queue slot are restored before failing.
 			var spawnPoint = SpawnPointManager.Mono.FindSpawn(treeBuilding, treeSpawn);
+			if (spawnPoint == null)
+			{
+				foreach (var animator in animators)
+				{
+					animator.enabled = true;
+				}
+				CompleteQueueObject();
+				Fail("NO_spawnPoint_FOUND");
+				yield break;
+			}
 			spawnPoint.AssignCreature(heihei);
 			heihei.SetFlow(this);
 
