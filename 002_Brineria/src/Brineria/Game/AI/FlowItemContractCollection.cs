@@ -289,12 +289,12 @@ namespace Brineria.Game.AI
 			if (flowLogicFinished)
 			{
 				bool flag = false;
-				// The worker disappears and the flow is finished only when a follow-up hiring or
+				// The worker disappears and the flow is finished only when no follow-up hiring or
 				// offer flow is assigned to this construction. Otherwise the worker stays for the
 				// next flow.
 				flag |= uiConstructionFocus.AssignedOrInitializing("FlowHiringProfessional");
 				flag |= uiConstructionFocus.AssignedOrInitializing("FlowItemContractOffer");
-				if (flag)
+				if (!flag)
 				{
 					AITools.HumanDisappears(workerView).Done(delegate(NPCHumanoid x)
 					{
