@@ -66,7 +66,7 @@ namespace Brineria.Game.AI
 		}
 
 		/// <summary>
-		/// The worker waypoint is always required. The professional and spawn waypoints are only
+		/// The worker and professional waypoints are always required. The spawn waypoint is only
 		/// required when the professional walks in, not when it stands outside. A missing waypoint
 		/// marks the flow failed, and DoInitialize turns that into a rejected promise.
 		/// </summary>
@@ -78,7 +78,7 @@ namespace Brineria.Game.AI
 				AITools.ProfessionalInteractionWaypoint(playerBuilding)
 					.Then(waypoint => professionalWaypoint = waypoint);
 
-			if (workerWaypoint == null)
+			if (workerWaypoint == null || professionalWaypoint == null)
 			{
 				Fail(FAILED_WAYPOINT_INITIALIZATION);
 				yield break;
