@@ -114,12 +114,12 @@ namespace Brineria.Game.AI
             this.workerView.PlayAnimation("idle");
 
             this.professional = this.npcManager.GetProfessionalForBuilding(playerBuilding);
-            this.professional.TrySpawnView();
             if (this.professional == null)
             {
                 this.Fail(UNABLE_TO_GET_PROFESSIONAL);
                 yield break;
             }
+            this.professional.TrySpawnView();
             if (!this.professional.HasView)
             {
                 this.Fail(UNABLE_TO_GET_PROFESSIONAL);
@@ -196,7 +196,10 @@ namespace Brineria.Game.AI
                     }
                 }
 
-                AITools.SetHorizontalEulerRot(professionalView, this.professionalWaypoint.rotation.eulerAngles);
+                if (this.professionalWaypoint != null)
+                {
+                    AITools.SetHorizontalEulerRot(professionalView, this.professionalWaypoint.rotation.eulerAngles);
+                }
                 // Selects the outdoorwork clip whose tag equals this building's ID, so the next
                 // play uses the building-specific variant.
                 this.professional.animationPlayer
