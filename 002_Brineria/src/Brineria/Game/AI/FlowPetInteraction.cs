@@ -323,7 +323,7 @@ namespace Brineria.Game.AI
 					for(int i=0; i<interactions.size; i++)
 					{
 						var interaction = interactions [i];
-                        if(interaction.returnPoint != null && interaction.returnPoint != interaction.interactionPoint)
+                        if(interaction.interactionPoint.RuntimeNpc != interaction.runtimePet)
                         {
                             AlphaComponent.Begin(interaction.runtimePet.GameObject, 1, alphaTransition);
                             waitHideDelay = true;
