@@ -105,8 +105,8 @@ namespace Brineria.Game.AI
       }
 
       // Sorts ascending by the parsed index, so "taxipath_2" comes before "taxipath_10" where a
-      // plain string sort would reverse them. The list may be empty if nothing matched, and
-      // ExecuteFlow then fails on index 0.
+      // plain string sort would reverse them. The list may be empty if nothing matched, and the
+      // stop check below then fails the initialization.
       buildingWaypointSort.Sort((KeyValuePair<int, Waypoint> first, KeyValuePair<int, Waypoint> second) =>
       {
         if (first.Key > second.Key)
@@ -121,6 +121,11 @@ namespace Brineria.Game.AI
       });
 
       buildingWaypointList = buildingWaypointSort.Select(x => x.Value).ToList();
+
+      if (buildingWaypointList.FindIndex(x => x.HasTag((Tag) "taxipath_stop")) < 0) {
+        Fail(FAILED_WAYPOINT_INITIALIZATION);
+        return false;
+      }
 
 
       return true;
@@ -280,8 +285,8 @@ namespace Brineria.Game.AI
       var engine = instantiateVehicle.GetComponent<VehicleEngine>();
       var hasArrived = false;
 
-      // If no "taxipath_stop" exists, FindIndex returns -1. GetRange(0, 0) then gives an empty
-      // first leg, and the remaining leg becomes GetRange(-1, …), which throws.
+      // Initialization has already failed the flow if no "taxipath_stop" exists, so FindIndex
+      // finds the stop here.
       var stopAt = buildingWaypointList.FindIndex(x => x.HasTag((Tag) "taxipath_stop"));
       var untilStop = buildingWaypointList.GetRange(0, stopAt + 1);
 
