@@ -389,7 +389,7 @@ namespace Brineria.Game.AI {
                 if (travelsOnlyRoads) {
                     // For road-only wanderers, the nearest waypoint is accepted only if it is on a
                     // road within range; otherwise the NPC is teleported and null returned.
-                    if (nearest.Owner.Building is IPlacingRoad && (UnityEngine.Vector3.Distance(nearest.position, buildingCenter) <= maxDistanceFromBuilding)) {
+                    if (nearest.Owner != null && nearest.Owner.Building is IPlacingRoad && (UnityEngine.Vector3.Distance(nearest.position, buildingCenter) <= maxDistanceFromBuilding)) {
                         return nearest;
                     }
 
@@ -548,6 +548,7 @@ namespace Brineria.Game.AI {
                 this.Activity = act;
                 Engine.Go();
                 IsBusy = false;
+                Wander();
             });
         }
 
