@@ -236,7 +236,7 @@ namespace Brineria.Game.AI
             {
                 outfitter.RemoveAllItems(false);
             }
-            Deselect();
+            if (Circle && Circle.transform.parent == transform.root) Deselect();
         }
 
         protected virtual void Start()
@@ -486,6 +486,7 @@ namespace Brineria.Game.AI
             activeIconType = iconType;
 
             HideIcon();
+            SetIconDirty();
 
             if (iconType == CharacterIconType.None)
                 return;
@@ -860,6 +861,7 @@ namespace Brineria.Game.AI
             camerView.Unfollow(this);
 
             humanoid.enabled = true;
+            humanoid.IsBusy = false;
             engine.CurrentWaypoint = wp;
         }
 
