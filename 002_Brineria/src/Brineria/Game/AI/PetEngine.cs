@@ -106,6 +106,7 @@ namespace Brineria.Game.AI {
 
 		public void CancelPath() {
 			path.Clear();
+			order = null;
         }
 
         public void AppendPath(Waypoint point) {
@@ -116,6 +117,7 @@ namespace Brineria.Game.AI {
             this.onVisit = onVisit;
 			this.onArrive = onArrive;
 			path.Clear();
+			order = null;
 			for (int i = 0; i < points.Count; ++i) {
 				Waypoint wp = points[i];
                 AppendPath(wp);
@@ -126,6 +128,7 @@ namespace Brineria.Game.AI {
             this.onVisit = onVisit;
 			this.onArrive = onArrive;
 			path.Clear();
+			order = null;
 			AppendPath(point);
         }
 
