@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.AI;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Store;
@@ -31,7 +32,7 @@ namespace Brineria.Tests.Game
 			typeof(GridManager), typeof(GridCellManager), typeof(GridOperations), typeof(IBuildingManager),
 			typeof(PublicReadonlyObservableCollection<IPlacingBuilding>), typeof(BuildingDisplayer),
 			typeof(BuildingPlacementTool), typeof(SceneRoadBuilder), typeof(INewSceneBuildingEditor),
-			typeof(ISceneBuildingEditor), typeof(ISceneEditorSfAdaptor),
+			typeof(ISceneBuildingEditor), typeof(ISceneEditorSfAdaptor), typeof(TrafficControlService),
 		};
 
 		readonly (Type type, object service)[] earlier;
@@ -146,6 +147,30 @@ namespace Brineria.Tests.Game
 			Assert.Equal(roads.Count - 1, builder.placingRoads.Count);
 			Assert.False(placed.NearRoad);
 			Assert.False(Services.Get<INewSceneBuildingEditor>().InEditMode);
+		}
+
+		/// <summary>
+		/// A straight road removed in destroy mode and put back by cancelling is no crossing for the
+		/// traffic, which stops cars only at crossings.
+		/// </summary>
+		[Fact]
+		public void RoadRemovedInDestroyModeAndPutBackOnCancelIsNoCrossing()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
+			var traffic = new GameObject("traffic").AddComponent<TrafficControlService>();
+			var commands = Services.Get<ISceneEditorSfAdaptor>();
+			var roads = Services.Get<SceneRoadBuilder>().PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt);
+			EngineLoop.RunFrame();
+			var cell = ((IPlacingRoad)roads[0]).RoadPosition;
+			Assert.False(traffic.IsCrossing(cell));
+
+			commands.StartEditing();
+			commands.Remove();
+			SceneRoadMover.PressedOnRoad(roads[0]);
+			commands.CancelEditing();
+
+			Assert.False(roads[0].Hidden);
+			Assert.False(traffic.IsCrossing(cell));
 		}
 
 		/// <summary>

@@ -110,11 +110,17 @@ namespace Brineria.Game.AI {
             road.Hidden((o, e) => {
                 var pb = o as IPlacingBuilding;
                 GridCell cell = GridCell.FromPosition(pb.Position);
-                // Hiding removes the controller and unhiding adds it again; Add throws if the cell
-                // already has one.
+                // Hiding removes the controller and unhiding adds it again for an X or T junction
+                // cell that has none yet.
                 if (pb.Hidden) {
-                    controllers.Remove(cell);
-                    N--;
+                    if (controllers.Remove(cell)) {
+                        N--;
+                    }
+                    return;
+                }
+
+                RoadType type = roadConfig.GetRoadTypeByIndex(road.RoadIndex);
+                if (controllers.ContainsKey(cell) || (type != RoadType.Xroad && type != RoadType.Ttype)) {
                     return;
                 }
 
