@@ -165,6 +165,7 @@ namespace Brineria.Game.AI
 			{
 				person.SetDefaultWandering();
 				person.BehaviorController.ApplyNextBehavior();
+				driver = null;
 
 				return person.peopleView;
 			}
