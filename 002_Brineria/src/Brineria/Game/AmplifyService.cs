@@ -147,6 +147,7 @@ namespace Brineria.Game
             /// </summary>
             protected override void OnReferenceUpdate()
             {
+                if (amplify == null) return;
                 switch (status)
                 {
                     case ResourceStatus.Void:
