@@ -62,9 +62,9 @@ namespace Brineria.Game
                     if (value > 0)
                         onRemove += value;
 
-                    // Each withdrawal is checked alone against the stored amount, not against the
-                    // running sum for that item.
-                    if (value < 0 && alreadyPrepared < -value)
+                    // Each withdrawal is checked against the stored amount plus the running sum
+                    // for that item.
+                    if (value < 0 && alreadyPrepared + oldValue + value < 0)
                     {
                         error = "Stock doesn't have enough items!";
                         return ~index;
