@@ -238,14 +238,14 @@ namespace Brineria.Game.BehaveAutomation
 
 					// Between retries every planned step hands back its slot, and the buffer is
 					// emptied so the next pass starts from scratch. Steps that were short were
-					// already released above, so those are released a second time. The slot count
-					// is floored at zero.
-					if (tries > 0)
+					// already released above, so those are skipped here.
+					if (tries >= 0)
 					{
 						for (var i = 0; i < solutionBuffer.size; i++)
 						{
 							var s = solutionBuffer.array[i];
-							tools.UnregisterOperation(s);
+							if (s.type != GameBehaviorActionType.UnableToStartByResources)
+								tools.UnregisterOperation(s);
 						}
 
 						solutionBuffer.Clear();
