@@ -184,7 +184,7 @@ namespace Brineria.Game.BehaveAutomation
 			response.GetPlayerBuildings(playerBuildings);
 
 			// Only when the player owns none of the matching buildings is a new one planned, using
-			// the first candidate. The step that is short of resources gets no actionPurpose here.
+			// the first candidate. The step that is short of resources carries the requirement as its actionPurpose.
 			if (playerBuildings.size == 0 && buildings.size > 0)
 			{
 				var buildingEntity = buildings.array[0];
@@ -200,7 +200,9 @@ namespace Brineria.Game.BehaveAutomation
 					}
 					else
 					{
-						buffer.Add(GameBehaviorActionInfo.LackResources(buildingEntity, response.job, lackResource));
+						var lackInfo = GameBehaviorActionInfo.LackResources(buildingEntity, response.job, lackResource);
+						lackInfo.actionPurpose = gameEntityCount;
+						buffer.Add(lackInfo);
 					}
 				}
 			}
