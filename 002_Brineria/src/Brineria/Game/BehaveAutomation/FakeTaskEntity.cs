@@ -181,7 +181,7 @@ namespace Brineria.Game.BehaveAutomation
 
 	/// <summary>
 	/// Orders steps by timeLeft when both have a timer, and by type order otherwise. When only one
-	/// of them has a timer, they are compared by type.
+	/// of them has a timer, the one without a timer comes first, unless it lacks resources.
 	/// </summary>
 	public class GameBehaviorActionInfoComparer : IComparer<GameBehaviorActionInfo>
 	{
@@ -198,6 +198,11 @@ namespace Brineria.Game.BehaveAutomation
 
 				return -1;
 			}
+
+			if (x.timeLeft != 0)
+				return y.type == GameBehaviorActionType.UnableToStartByResources ? -1 : 1;
+			if (y.timeLeft != 0)
+				return x.type == GameBehaviorActionType.UnableToStartByResources ? 1 : -1;
 
 			if (x.type == y.type)
 				return 0;
