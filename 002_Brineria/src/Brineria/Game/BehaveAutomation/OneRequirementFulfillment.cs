@@ -77,11 +77,12 @@ namespace Brineria.Game.BehaveAutomation
 
 		public void OnReturn()
 		{
+			Clear();
 		}
 
 		
 		/// <summary>
-		/// Clear is not called from OnReturn, so a pooled instance keeps Solved and its arrays from
+		/// Clear is called from OnReturn, so a pooled instance does not keep Solved and its arrays from
 		/// its last use.
 		/// </summary>
 		protected void Clear()
