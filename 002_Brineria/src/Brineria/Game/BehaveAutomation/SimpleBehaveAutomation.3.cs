@@ -216,11 +216,6 @@ namespace Brineria.Game.BehaveAutomation
                         GameEntity gameEntity = jobObjective.Entity;
                         JobEntity jobEntity = gameEntity.AsJob();
 
-                        // Every quest whose job objective resolves to a job is excluded here, so
-                        // the switch below only runs with a null job entity.
-                        if (jobEntity != null)
-                            return false;
-
                         switch (jobObjective.Action)
                         {
                             case JobAction.Complete:
