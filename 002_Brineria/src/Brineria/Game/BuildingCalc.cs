@@ -555,6 +555,8 @@ namespace Brineria.Game
 			}
 			// сбрасываем то что было посчитано
 			this.Reset();
+			this.state.Set(PRICE);
+			this.state.Set(CONTACT);
 
 			if (this.Data == null)
 			{
