@@ -768,10 +768,9 @@ namespace Brineria.Game
                     ProbableRewardItem result = job.GetProductionItem();
                     if(result == null)
                         continue;
-                    // A production job whose delivery is not the player actor matches any item,
-                    // before its reward is checked.
+                    // A production job whose delivery is not the player actor is skipped.
                     if (!result.delivery.IsPlayerActor) {
-                        return job;
+                        continue;
                     }
                     GameEntityCount reward = result.Reward;
                     if (reward.entity.Equals(produce)) {
