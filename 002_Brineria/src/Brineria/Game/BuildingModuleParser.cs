@@ -54,6 +54,7 @@ namespace Brineria.Game
 						// calls GetByID again is answered immediately.
 						BuildingModuleParser.FillBuildingModules(ResourceExtensions.AsGameObject(reference), mEntity, delegate
 						{
+							asyncLoadingRequest.resource = mEntity;
 							asyncLoadingRequest.loaded = true;
 							EventSystemExtensions.Execute<BuildingEntity>(asyncLoadingRequest.callbacks, mEntity);
 						});
@@ -131,7 +132,7 @@ namespace Brineria.Game
 					// assigned.
 					buildingModule = buildingEntity.GetOverride(buildingModule);
 					BuildingModuleParser.AssignEntity(buildingModule, buildingEntity);
-					// A duplicate key is only logged; the following Add still throws on it.
+					// A duplicate key is logged and that child is skipped.
 					if (sortedDictionary.ContainsKey(child))
 					{
 						Debug.Log(string.Concat(new object[]
@@ -141,6 +142,7 @@ namespace Brineria.Game
 							" of model ",
 							gameObject
 						}));
+						continue;
 					}
 					sortedDictionary.Add(child, buildingModule);
 					LoadedObjectCache.CacheObject(buildingModule.AdjustedName(buildingEntity), child.gameObject);
