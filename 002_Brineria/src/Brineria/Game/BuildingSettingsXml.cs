@@ -45,6 +45,7 @@ namespace Brineria.Game
                 if (string.IsNullOrEmpty(entryString)) continue;
 
                 string[] entryPair = entryString.Split(FieldValueDelimiter);
+                if (entryPair.Length < 2) continue;
                 string key = entryPair[0];
                 string valueStr = entryPair[1];
                 ValueUnion value;
