@@ -96,8 +96,10 @@ namespace Brineria.Game
 					tBuffer = DynamicArray<GameEntityTransfer>.Lazy.Get();
 				}
 
-				// A failed roll can leave partial output in tBuffer, and it is reused for the next
-				// reward. A successful buffer is handed to the slot item and a fresh one is taken.
+				// A failed roll can leave partial output in tBuffer, so it is cleared before it is
+				// reused for the next reward. A successful buffer is handed to the slot item and a
+				// fresh one is taken.
+				tBuffer.Clear();
 				if (reward.GetOutcome(playerLevel, player, tBuffer))
 				{
 					ChestRewardItem item = new ChestRewardItem()
