@@ -142,6 +142,34 @@ namespace Brineria.Tests.Game
 			Assert.Equal(money, player.Money);
 		}
 
+		/// <summary>
+		/// An area asking for a quest ("task") shows that quest's lock until the quest is done,
+		/// and then its buy offer.
+		/// </summary>
+		[Fact]
+		public void TerritoryLockedByAQuestIsOfferedForSaleOnlyOnceTheQuestIsDone()
+		{
+			var player = ContractTests.LoadCity((ContentConfigID.Cities,
+				"<Cities><city id=\"1\" name=\"City-3\" string_id=\"CITY_HOME\" tags=\"\"><CameraBounds /><areas><area id=\"1\" />" +
+				"<area id=\"21001\" cost=\"50\" task=\"2\" /></areas></city></Cities>"));
+			player.Tutorial.SetTutorialComplete(PlayerTutorialID.Primary);
+			new GameObject("context", typeof(RectTransform)).AddComponent<uGUIConstructionContextController>();
+			var territory = player.City.Map.Territories[Territory].TerritoryEntity;
+			var window = ArrangeLockedTerritoryWindow();
+
+			Context.Game.Emit(new ShowExpandTerritoryEvent { territory = territory });
+			EngineLoop.RunFrames(30);
+			Assert.True(window.Visible);
+			Assert.False(window.data.hasButton);
+			Assert.Equal(TextService.ExpandTerritory.LockQuest(2), window.data.description);
+
+			player.Quests.DoneQuestIds.Add(2);
+			Context.Game.Emit(new ShowExpandTerritoryEvent { territory = territory });
+			EngineLoop.RunFrames(30);
+			Assert.True(window.data.hasButton);
+			Assert.Equal(new GameEntityCount(GameEntity.Money, 50), window.data.cost);
+		}
+
 		[Fact]
 		public void WorldDecorSpawnsInTheCityAndTappingItPaysItsWildlifeDropAndClearsIt()
 		{

@@ -85,7 +85,7 @@ namespace Brineria.Game.Commands
                     StaticQuestCondition questCond = condition as StaticQuestCondition;
                     if (questCond != null)
                         if (questCond.ConditionType == QuestConditionType.Complete)
-                            if (questCond.Satisfy(player))
+                            if (questCond.Satisfy(player) == false)
                                 if (questLock.IsVoid)
                                 {
                                     string message = TextService.ExpandTerritory.LockQuest(questCond.QuestEntityId);
