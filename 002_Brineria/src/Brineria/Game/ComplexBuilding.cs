@@ -446,13 +446,14 @@ namespace Brineria.Game
                 AddGroups(module, groups);
             }
 
+            List<IPromise> promises = new List<IPromise>();
             for (int i = 0; i < groups.Count; i++)
             {
                 RuntimeDecorGroup group = groups[i];
-                Clear(group, tween)
-                    .ThenPerformAction(() => AddRandom(group, tween));
+                promises.Add(Clear(group, tween)
+                    .ThenPerformAction(() => AddRandom(group, tween)));
             }
-            RuntimeDecorGroup.Lazy.ReturnAllNotNull(ref groups);
+            promises.WhenAll().ThenPerformAction(() => RuntimeDecorGroup.Lazy.ReturnAllNotNull(ref groups));
         }
         public IPromise FillDecorsSlotsRandomly(float percents, bool currentStays, bool tween = false)
         {
@@ -843,7 +844,8 @@ namespace Brineria.Game
                         if (holder == null) continue;
 
                         decor = Decor.Create(holder, point, placingWrapper.placingBuilding);
-                        module.contractDecors.Add(decor);
+                        if (decor != null)
+                            module.contractDecors.Add(decor);
                         isNew = true;
                     }
 
