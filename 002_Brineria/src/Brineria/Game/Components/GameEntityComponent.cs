@@ -40,9 +40,11 @@ namespace Brineria.Game.Components
 
 		protected void OnDestroy()
 		{
-			// The bag delete fills the gap with another element, which may leave that element's
-			// stored index stale.
+			// The bag delete fills the gap with another element, so that element's
+			// stored index is updated to its new slot.
 			Arrays.BagDeleteAt (cache.array, ref cache.size, index);
+			if(index < cache.size)
+				cache.array[index].index = index;
 			index = -1;
 		}
 
