@@ -47,30 +47,33 @@ namespace Brineria.Game.Config
 
         public WaypointGroupEntity GetViewWaypoint(int viewIndex, bool safe = false)
         {
-            // The cache is keyed by this state's index, not by viewIndex. Once filled, every
-            // viewIndex returns the same waypoint group.
-            if (cachedInteractions != null && cachedInteractions.Count > index)
+            // The cache is keyed by viewIndex, so each view keeps its own waypoint group.
+            if (viewIndex >= 0 && cachedInteractions != null && cachedInteractions.Count > viewIndex
+                && cachedInteractions.array[viewIndex] != null)
             {
-                return cachedInteractions.array[index];
+                return cachedInteractions.array[viewIndex];
             }
             var key = GetView(viewIndex, safe);
             if (key == null)
             {
                 return null;
             }
-            // A missing key is stored as null. Because the slot then exists, later calls return
-            // that cached null without looking up again.
+            // A missing key is stored as null, and a null slot is looked up again on the next call.
             var result = GameData.InteractionWaypoints.GetValue(key, null);
+            if (viewIndex < 0)
+            {
+                return result;
+            }
             if (cachedInteractions == null)
             {
                 cachedInteractions = new DynamicArray<WaypointGroupEntity>();
             }
-            // Pads the cache with nulls so the slot at index exists before it is assigned.
-            while (cachedInteractions.Count < index + 1)
+            // Pads the cache with nulls so the slot at viewIndex exists before it is assigned.
+            while (cachedInteractions.Count < viewIndex + 1)
             {
                 cachedInteractions.Add(null);
             }
-            cachedInteractions[index] = result;
+            cachedInteractions[viewIndex] = result;
             return result;
         }
     }
