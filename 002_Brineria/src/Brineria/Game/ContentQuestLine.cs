@@ -118,7 +118,7 @@ namespace Brineria.Game {
 							questEntity.LazyConditions.Add(ContentQuestCondition.Complete(prevQuest));
 							orderId++;
 						} else//reset order counter
-							orderId = 0; 
+							orderId = 1; 
 					} else orderId++;
 					questEntity.LazyReward.Add(ProbableRewardItem.Player(GameEntity.XP, fixedNextLevelXpDelta));
 					questEntities.Add(questEntity);
