@@ -111,9 +111,9 @@ namespace Brineria.Game
 				var contextWindow = ContextWindow.Mono;
 				var autoContract = contextWindow.CreateContract(entity, entity.ContractMaxLevel, job);
 				var launched = true;
-				launched &= autoContract != null;
-				launched &= contextWindow.CanLaunchContract(autoContract);
-				launched &= contextWindow.LaunchContract(entity, autoContract) >= 0;
+				launched = launched && autoContract != null;
+				launched = launched && contextWindow.CanLaunchContract(autoContract);
+				launched = launched && contextWindow.LaunchContract(entity, autoContract) >= 0;
 				if (launched)
 				{
 					var commerceService = lazyCommerce.Service;
@@ -1029,10 +1029,10 @@ namespace Brineria.Game
 				errMsg = "Can't launch upgrade without base!";
 			else if (entity.Floors >= settings.MaxFloors)
 				errMsg = "Building already has max upgrade!";
-			else if (BuildingEntity.Category == BuildingClass.None
-			         && BuildingEntity.Category == BuildingClass.Business
-			         && BuildingEntity.Category == BuildingClass.Factory
-			         && BuildingEntity.Category == BuildingClass.Material)
+			else if (BuildingEntity.Category != BuildingClass.None
+			         && BuildingEntity.Category != BuildingClass.Business
+			         && BuildingEntity.Category != BuildingClass.Factory
+			         && BuildingEntity.Category != BuildingClass.Material)
 				errMsg = "Cannot upgrade this category: " + BuildingEntity.Category;
 			else
 			{
