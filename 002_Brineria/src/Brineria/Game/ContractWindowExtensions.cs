@@ -99,7 +99,10 @@ namespace Brineria.Game
                 window.WhenExclusive(x =>
                 {
                     x.Data.SetConstruction(construction);
-                    x.MoveToConstruction(construction);
+                    if(construction != null)
+                        x.MoveToConstruction(construction);
+                    else
+                        x.Visible = true;
                     x.Focus();
                 });
             }
