@@ -40,6 +40,7 @@ namespace Brineria.Game.Controllers {
         return;
       }
 
+      flags[DIRTY_SWRVE_RESOURCES] = true;
       Validate();
     }
 
