@@ -37,9 +37,7 @@ namespace Brineria.Game.Controllers
                 case ActionType.IncludeByTag:
                 case ActionType.ExcludeByTag:
                 case ActionType.IncludeOnlyByTag:
-                    // IncludeOnlyByTag also disables every item without the tag, but this runs
-                    // once per tag. With tags A and B, the B pass disables items tagged only A, so
-                    // the last tag wins.
+                    // IncludeOnlyByTag also disables every item that has none of the listed tags.
                     bool include = actionType != ActionType.ExcludeByTag;
                     for (var i = 0; i < values.size; i++)
                     {
@@ -60,7 +58,7 @@ namespace Brineria.Game.Controllers
                             {
                                 SetActive(obj, include);
                             }
-                            else if (actionType == ActionType.IncludeOnlyByTag)
+                            else if (actionType == ActionType.IncludeOnlyByTag && !MatchByAnyTag(obj))
                             {
                                 SetActive(obj, !include);
                             }
@@ -125,6 +123,16 @@ namespace Brineria.Game.Controllers
             if (obj != null)
             {
                 return obj.ID == id;
+            }
+            return false;
+        }
+
+        private bool MatchByAnyTag(object obj)
+        {
+            for (var i = 0; i < values.size; i++)
+            {
+                string value = values.array[i];
+                if (!string.IsNullOrEmpty(value) && MatchByTag(obj, (Tag)value)) return true;
             }
             return false;
         }
