@@ -24,8 +24,9 @@ namespace Brineria.Game.Controllers
             case CollectionActionType.IncludeOnlyByTag:
                 // IncludeOnlyByTag enables matching entries and disables every other entry.
                 bool setActive = actionType != CollectionActionType.ExcludeByTag;
-                // With IncludeOnlyByTag, each tag pass disables what earlier tags enabled, so only
-                // entries that carry the last tag stay on.
+                // With IncludeOnlyByTag, only the first tag pass disables non-matching entries, so
+                // entries that carry any listed tag stay on.
+                bool firstTagPass = true;
                 for (int t = 0; t < values.size; t++)
                 {
                     var arrayValue = values.array[t];
@@ -41,11 +42,12 @@ namespace Brineria.Game.Controllers
                         var value = collectionEnumerator.Current;
                         if ( MatchByTag( value, tag ))
                             SetActive( value, setActive );
-                        else if(actionType == CollectionActionType.IncludeOnlyByTag)
+                        else if(actionType == CollectionActionType.IncludeOnlyByTag && firstTagPass)
                             SetActive( value, !setActive );
                     }
 
                     ReturnCollection( collection );
+                    firstTagPass = false;
                 }
                 break;
             case CollectionActionType.IncludeById:
