@@ -82,6 +82,32 @@ namespace Brineria.Tests.UI
 			controller.Dispose();
 		}
 
+		/// <summary>
+		/// The back key closes the dialog drawn on top: the later one in the canvas, here one level
+		/// deeper than the canvas's children.
+		/// </summary>
+		[Fact]
+		public void BackKeyClosesTheTopmostOfTwoOpenDialogs()
+		{
+			var canvas = new GameObject("canvas", typeof(RectTransform)).AddComponent<Canvas>();
+			var lower = ArrangeDialog("blue-button", "orange-button", "x-button");
+			var upper = ArrangeDialog("blue-button", "orange-button", "x-button");
+			lower.transform.SetParent(Child(canvas.gameObject, "layer-a").transform);
+			upper.transform.SetParent(Child(canvas.gameObject, "layer-b").transform);
+			foreach (var dialog in new[] { lower, upper })
+				dialog.SetButton(ButtonType.Close).Open();
+			EngineLoop.RunFrame();
+			var controller = new HardwareInputContoller();
+
+			Assert.True(controller.TryPopWindow());
+			for (int i = 0; i < 30; i++)
+				EngineLoop.RunFrame();
+
+			Assert.True(lower.Visible);
+			Assert.False(upper.Visible);
+			controller.Dispose();
+		}
+
 		[Fact]
 		public void DialogWithoutItsCloseButtonFailsToOpenNamingTheMissingLink()
 		{

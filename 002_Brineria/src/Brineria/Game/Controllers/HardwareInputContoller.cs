@@ -65,10 +65,12 @@ namespace Brineria.Game.Controllers
 				{
 					return false;
 				}
+				windowsSortRegistry.Clear();
 				UpdateWindowSortRegistry(uiRoot);
-				// After sorting, index 0 holds the window found first in the hierarchy walk.
+				// After sorting, the last index holds the window found last in the hierarchy walk,
+				// which is drawn on top.
 				openedWindows.Sort(this);
-				var targetWindow = openedWindows[0];
+				var targetWindow = openedWindows[openedWindows.Count - 1];
 				// A window that belongs to the visible construction context is closed by blurring
 				// focus instead of handling it directly.
 				if (!TryCloseByContext(targetWindow))
@@ -159,8 +161,6 @@ namespace Brineria.Game.Controllers
 		/// </summary>
 		private void UpdateWindowSortRegistry(GameObject root)
 		{
-			windowsSortRegistry.Clear();
-
 			for (int i = 0; i < root.transform.childCount; i++)
 			{
 				var child = root.transform.GetChild(i);
