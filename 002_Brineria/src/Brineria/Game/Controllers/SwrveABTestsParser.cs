@@ -81,9 +81,9 @@ namespace Brineria.Game.Controllers
                 }
 
                 int ignoreMe;
-                // A test is dropped here only when ignore_me parses and equals 0; a missing or
+                // A test is dropped here only when ignore_me parses and is non-zero; a missing or
                 // non-numeric ignore_me lets it through.
-                if (int.TryParse(resource.attributes.TryGet("ignore_me"), out ignoreMe) && ignoreMe == 0)
+                if (int.TryParse(resource.attributes.TryGet("ignore_me"), out ignoreMe) && ignoreMe != 0)
                 {
                     return false;
                 }
