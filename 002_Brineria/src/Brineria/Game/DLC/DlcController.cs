@@ -339,7 +339,7 @@ namespace Brineria.Game.DLC {
 
 			// Runs only on explicit disposal; process is null if AfterPropertiesSet returned early
 			// outside play mode.
-			process.DetachProcess(this);
+			if (process != null) { process.DetachProcess(this); }
 			process = null;
 		}
 	
