@@ -263,6 +263,9 @@ namespace Brineria.Game.DLC
             envs.Clear();
             cacheUri = default;
             rawVersionLimit = null;
+            platform = null;
+            order = 0;
+            versionLimit = default;
             ClearErrors();
         }
 
