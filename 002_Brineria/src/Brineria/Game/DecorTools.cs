@@ -43,7 +43,7 @@ namespace Brineria.Game
             {
                 if( building == null ) 
                 {
-                    break;
+                    continue;
                 }
 
                 // A rejected building skips all of its modules. A null buildingFilter accepts
@@ -99,7 +99,7 @@ namespace Brineria.Game
                 // one module can add both kinds of result.
                 if( ( ( filter.interactionFlags & InteractionFlags.OnDecor ) == InteractionFlags.OnDecor ) )
                 {
-                    for( int j = 0; j < module.Points.Count; j++ )
+                    for( int j = 0; module.Points != null && j < module.Points.Count; j++ )
                     {
                         var point = module.Points[j];
                         if( point == null ) continue;
