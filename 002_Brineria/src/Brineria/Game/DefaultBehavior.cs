@@ -120,9 +120,8 @@ namespace Brineria.Game
 
             public override BehaveResult TickStartIdleAction(Behave.Runtime.Tree sender)
             {
-                // This local hides the idleTime field, so the inspector value has no effect and
-                // the pause always lasts 5 seconds.
-                var idleTime = 5f;
+                // The pause lasts as long as the idleTime field set in the inspector.
+                var idleTime = this.idleTime;
 
                 timeCanWander = Time.time + idleTime;
 
