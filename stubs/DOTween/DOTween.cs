@@ -24,6 +24,23 @@ namespace DG.Tweening
 			return Add(new ValueTweener<float>(setter, startValue, endValue, duration, (a, b, t) => a + (b - a) * t));
 		}
 
+		/// <summary>
+		/// Kills every live tween whose target is the given object, without completing it.
+		/// </summary>
+		public static int Kill(object target)
+		{
+			int killed = 0;
+			foreach (var tween in tweens)
+			{
+				if (tween != null && tween.active && Equals(tween.target, target))
+				{
+					tween.active = false;
+					killed++;
+				}
+			}
+			return killed;
+		}
+
 		internal static Tweener Add(Tweener tween)
 		{
 			if (runner == null)

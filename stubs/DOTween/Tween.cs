@@ -15,6 +15,7 @@ namespace DG.Tweening
 		internal bool playing = true;
 		internal bool active = true;
 		internal TweenCallback onComplete;
+		internal object target;
 
 		internal abstract void Apply(float position);
 

@@ -37,6 +37,12 @@ namespace DG.Tweening
 			return tween;
 		}
 
+		public static T SetTarget<T>(this T tween, object target) where T : Tween
+		{
+			tween.target = target;
+			return tween;
+		}
+
 		public static T Play<T>(this T tween) where T : Tween
 		{
 			tween.playing = true;

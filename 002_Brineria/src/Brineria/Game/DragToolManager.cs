@@ -71,10 +71,11 @@ namespace Brineria.Game {
                    if (toolInstance == null)
                        return;
 
-                   toolInstance.icon.MainTexture = ResourceExtensions.AsTexture2D(x);
+                   var icon = toolInstance;
+                   icon.icon.MainTexture = ResourceExtensions.AsTexture2D(x);
                    DOTween.To(val => {
-                       toolInstance.Alpha = val;
-                   }, toolInstance.Alpha, 1f, 0.4f);
+                       icon.Alpha = val;
+                   }, icon.Alpha, 1f, 0.4f).SetTarget(icon);
                }
             );
 
@@ -171,6 +172,7 @@ namespace Brineria.Game {
             var cachedIconRef = iconRef;
             iconRef = null;
             toolInstance = null;
+            DOTween.Kill(cachedItem);
             DOTween.To(
                 val => {
                     cachedItem.Alpha = val;
