@@ -96,8 +96,11 @@ namespace Brineria.Game {
             bool isFocus = manager.IsFocused;
             if (isFocus)
                 manager.StartDrag(view, toolListener);
-            else
+            else {
                 IsActive = false;
+                gameQueueObject.Complete();
+                levelupListener.Dispose();
+            }
 
             return isFocus;
         }
