@@ -65,10 +65,10 @@ namespace Brineria.Game
 		public override BehaveResult TickFindSpotAction (Tree sender)
 		{
 			var bPos = npc.GameObject.transform.position;
-			// Picks a point within 40 units on the XZ plane. The y value becomes bPos.y + bPos.y,
-			// so the target height is twice the boat's height before it is sampled.
+			// Picks a point within 40 units on the XZ plane. The y value stays at the boat's
+			// height before it is sampled.
 			var nPos = UnityEngine.Random.insideUnitCircle*40;
-				destination = bPos + new Vector3(nPos.x,bPos.y,nPos.y);
+				destination = bPos + new Vector3(nPos.x,0,nPos.y);
 			NavMeshHit hit;
 			var success = NavMesh.SamplePosition(destination, out hit, 5, 1 << NavMesh.GetAreaFromName("Water"));
 
