@@ -218,6 +218,26 @@ namespace Brineria.Tests.Game
 			Assert.Equal(queued, WindowSystem.Mono.Queue.Count);
 		}
 
+		/// <summary>
+		/// A director cutscene whose prefab holds no cutscene ends at once: its completion runs and
+		/// the window queue it entered is free again.
+		/// </summary>
+		[Fact]
+		public void ADirectorCutsceneWithoutACutsceneInItsPrefabEndsAtOnceAndFreesTheWindowQueue()
+		{
+			LoadCityWithNpcs();
+			Main.LoadXmlConfig(ContentConfigID.Flow,
+				"<Flows><Flow data_id=\"900\" name=\"INTRO\" type=\"1\" action=\"FLOW_CUTSCENE\"><data key=\"CUTSCENE_PATH\" value=\"Cutscenes/intro\" /></Flow></Flows>");
+			var queued = WindowSystem.Mono.Queue.Count;
+			var completed = false;
+
+			FlowManager.Mono.StartFlow(900, () => completed = true);
+			EngineLoop.RunFrames(10);
+
+			Assert.True(completed);
+			Assert.Equal(queued, WindowSystem.Mono.Queue.Count);
+		}
+
 		[Fact]
 		public void SawmillsCarsAndProfessionalsTaxisComeFromTheShippedVehicles()
 		{

@@ -60,8 +60,13 @@ namespace Brineria.Game
 			};
 
 			// These handlers are attached after Active is set, so cutscene must already be
-			// assigned by OnReferenceUpdate at that point; if it is still null here, this line
-			// throws.
+			// assigned by OnReferenceUpdate at that point; if it is still null here, the flow
+			// finishes at once.
+			if (cutscene == null)
+			{
+				Finish();
+				return;
+			}
 			cutscene.CutsceneStarted += (sender, args) =>
 			{
 				IsPlaying = true;
@@ -97,7 +102,8 @@ namespace Brineria.Game
 					CameraControl.Mono.SetCameraFloatingActive(false);
 					// The camera rig is moved onto the named object before Reset, so the reset
 					// happens from the new spot.
-					CameraControl.Mono.xRotateTransform.transform.position = cameraBuilding.transform.position;
+					if (cameraBuilding != null)
+						CameraControl.Mono.xRotateTransform.transform.position = cameraBuilding.transform.position;
 					CameraControl.Mono.Reset();
 					CameraControl.Mono.ActivateUnboundCamera();
 				}

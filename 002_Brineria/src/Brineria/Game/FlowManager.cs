@@ -176,10 +176,10 @@ namespace Brineria.Game
                 {
                     flowCutscene.FlowEntity = flowEntity;
                     currentFlows.Add(flowCutscene);
-                    flowCutscene.Initialize();
                     flowCutscene.OnFinish += onComplete;
                     flowCutscene.OnFinish += () => { currentFlows.Remove(flowCutscene); };
                     flowCutscene.OnFinish += o.Complete; 
+                    flowCutscene.Initialize();
                 }
             };
             WindowSystem.Mono.Queue.Enqueue(queueObject);
