@@ -201,14 +201,14 @@ namespace Brineria.Game
             }
             else
             {
-                // Called without a null check, so this branch needs a non-null onComplete.
-                onComplete();
+                // onComplete may be null, so it is invoked only when set.
+                onComplete?.Invoke();
             }
         }
 
         /// <summary>
-        /// Never creates or spawns a professional. If none exists, or its view can't be spawned,
-        /// the flow completes at once.
+        /// Never creates a professional, but spawns the view of one that has none. If none exists,
+        /// or its view can't be spawned, the flow completes at once.
         /// </summary>
         private void OverridenSpawnBehavior(FlowEntity flowEntity, Action onComplete)
         {
@@ -217,7 +217,7 @@ namespace Brineria.Game
             var runtimeProfessional = GetRuntimeProfessional(flowEntity, createIfNone, spawnIfNone);
             if (runtimeProfessional == null)
             {
-                onComplete();
+                onComplete?.Invoke();
                 return;
             }
 
@@ -236,7 +236,7 @@ namespace Brineria.Game
             }
             else
             {
-                onComplete();
+                onComplete?.Invoke();
             }
         }
 
@@ -254,7 +254,7 @@ namespace Brineria.Game
             var runtimeProfessional = GetRuntimeProfessional(flowEntity);
             if (runtimeProfessional == null)
             {
-                onComplete();
+                onComplete?.Invoke();
                 return;
             }
             // The nav mesh agent is disabled before the event behavior starts, so the NPC is not
