@@ -187,7 +187,11 @@ namespace Brineria.Game
 						filteredChances.Add(gameEntityChance);
 					}
 
-					// If no chance survives filtering, the index is -1 before Get is called.
+					// If no chance survives filtering, there is nothing to pick from.
+					if(filteredChances.size <= 0)
+					{
+						return GameEntity.Void;
+					}
 					GameEntityChance randomChance = GameBalanceTools.GetRandomValue(filteredChances);
 					return randomChance.entity;	
 				}
