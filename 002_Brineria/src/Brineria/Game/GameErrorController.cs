@@ -150,7 +150,7 @@ namespace Brineria.Game {
             sendToSupport |= isSystem;
 
 
-            var sendAnalyticsEvent = isException || !sendToSupport;
+            var sendAnalyticsEvent = isException || isSystem || !sendToSupport;
 
             if (isSystem && saveErrorShown) {
                 sendAnalyticsEvent = false;
