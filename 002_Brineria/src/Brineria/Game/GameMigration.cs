@@ -555,7 +555,7 @@ namespace Brineria.Game
                 }
 
                 MapTerritory territory = NewPlayerCity.Map.GetTerritory(cell);
-                bool unlocked = this.NewPlayerCity.IsTerritoryUnlocked(territory);
+                bool unlocked = this.PlayerCity.IsTerritoryUnlocked(territory);
                 if (unlocked == false)
                 {
                     return false;
