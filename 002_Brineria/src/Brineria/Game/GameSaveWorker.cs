@@ -404,7 +404,10 @@ namespace Brineria.Game
                 // with it.
                 lock ( worker.syncRoot )
                 {
-                    while ( worker.AdvanceNextState() ) ;
+                    if ( worker.state >= WorkState.SerializeData )
+                    {
+                        while ( worker.AdvanceNextState() ) ;
+                    }
                 }
             }
 
