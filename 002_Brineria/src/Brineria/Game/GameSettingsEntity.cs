@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using Brineria.Game.Xml;
 using BRARIMEX;
@@ -32,7 +33,7 @@ namespace Brineria.Game
 
 			/// <summary>
 			/// Parses a raw value as int first, then float, and otherwise keeps the string. "5"
-			/// becomes an int and "5.5" a float. Float parsing follows the current culture.
+			/// becomes an int and "5.5" a float. Float parsing uses the invariant culture.
 			/// </summary>
 			public static object GetObject(string name, string value)
 			{
@@ -46,7 +47,7 @@ namespace Brineria.Game
 						{
 							return writer.Int32;
 						}
-						if(float.TryParse(value, out writer.Float))
+						if(float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out writer.Float))
 						{
 							return writer.Float;
 						}
