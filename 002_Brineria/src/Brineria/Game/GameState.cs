@@ -453,12 +453,13 @@ namespace Brineria.Game
                 WindowService.CollectionsWindow.Close();
 
                 // Reopen current construction collection
-                if (CameraService.MoveToConstruction(wantOpen.PlayerBuilding, true))
+                var openBuilding = wantOpen.PlayerBuilding;
+                if (CameraService.MoveToConstruction(openBuilding, true))
                 {
                     // The window opens only after the camera finishes moving to the building.
                     CameraControl.Mono.WaitForMotionComplete()
                         .Done(
-                        () => UService.StartCoroutine(OpenBaseConstructionWindow(wantOpen.PlayerBuilding))
+                        () => UService.StartCoroutine(OpenBaseConstructionWindow(openBuilding))
                     );
                 }
             }
