@@ -78,9 +78,13 @@ namespace Brineria.Tests.Behave
 			var sawmill = ContractTests.PlaceBuilding(player, 1002);
 			ContractTests.Launch(sawmill);
 
-			for (int i = 0; i < 100 && player.Inventory.Count(Wood) == 0; i++)
+			int frames = 0;
+			for (; frames < 300 && player.Inventory.Count(Wood) == 0; frames++)
 				EngineLoop.RunFrame();
 			Assert.Equal(2, player.Inventory.Count(Wood));
+			// At eight times the speed its 60 s job takes 7.5 s of frames, 225 of 1/30 s, less the real
+			// time the frames took.
+			Assert.True(frames > 150);
 			Assert.True(sawmill.contractQueue.IsEmpty);
 
 			// Its tree still ticks: a run config whose level is reached ends the run and the click bot.

@@ -103,7 +103,7 @@ namespace Brineria.Game
         static void OnLateUpdate()
         {
             var scale = UnityEngine.Time.timeScale;
-            var deltaTime = UnityEngine.Time.deltaTime;
+            var deltaTime = UnityEngine.Time.unscaledDeltaTime;
 
             // Example: scale 3 for 0.5 s of real delta adds 1 s, so game time runs 3 s per real
             // second.
