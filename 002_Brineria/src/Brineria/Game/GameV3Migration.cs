@@ -34,12 +34,15 @@ namespace Brineria.Game
         {
             PlayerCity playerCity = this.Player.country.GetDefaultCity();
             PlayerBuilding mauiChampion = playerCity.Entity.GetBuilding(x => x.BuildingID == 1126);
-            // This assumes prof 423 exists. If it doesn't, the assignments below throw.
+            // Prof 423 may be absent. If it is, its flags are left untouched.
             PlayerProf mauiProf = this.Player.Staff.GetProf(423);
             if (mauiChampion == null)
             {
-                mauiProf.Introduced = false;
-                mauiProf.BlockSpawn = true;
+                if (mauiProf != null)
+                {
+                    mauiProf.Introduced = false;
+                    mauiProf.BlockSpawn = true;
+                }
                 return;
             }
             var arr = new[] {189, 190, 191};
@@ -49,8 +52,11 @@ namespace Brineria.Game
                 this.Player.Quests.DoneQuestIds.Add(questID);
             }
             
-            mauiProf.Introduced = true;
-            mauiProf.BlockSpawn = false;
+            if (mauiProf != null)
+            {
+                mauiProf.Introduced = true;
+                mauiProf.BlockSpawn = false;
+            }
             
         }
 
