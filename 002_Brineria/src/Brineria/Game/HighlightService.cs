@@ -563,12 +563,12 @@ namespace Brineria.Game
                 if (instance == null)
                     return null;
 
+                // A new box starts with no steady highlight. An existing box keeps its
+                // DefaultColor, so a steady highlight set earlier survives a blink.
+                instance.DefaultColor = null;
                 ColorBoxTrace[key] = instance;
             }
 
-            // Clear is a non-null colour. A box fetched here therefore counts as steadily
-            // highlighted until Highlight(off) sets DefaultColor to null.
-            instance.DefaultColor = Color.clear;
             instance.TrySetActive(true);
             return instance;
         }
