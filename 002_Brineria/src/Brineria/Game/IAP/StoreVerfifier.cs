@@ -45,7 +45,7 @@ namespace Brineria.Game.IAP
 				// callback can arrive and dequeue it at any time after the request is sent.
 				var promice = RequirePromise(transaction.ID);
 				RunVerification(product, transaction);
-				return promice;
+				return promice ?? Promise.Reject<TransactionVerifyResult>(new ArgumentException("Transaction ID is empty"));
 			}
 			catch (Exception ex)
 			{
@@ -89,8 +89,7 @@ namespace Brineria.Game.IAP
 		}
 
 		/// <summary>
-		/// Returns null for a null or empty ID, which makes Verify return null without an
-		/// exception.
+		/// Returns null for a null or empty ID; Verify then returns a rejected future.
 		/// </summary>
 		protected Future<TransactionVerifyResult> RequirePromise(string transactionID)
 		{

@@ -36,10 +36,10 @@ namespace Brineria.Game.IAP
                 // rejected future.
                 prevTransaction = transaction;
                 // A repeat call for an ID still pending reuses its promise, but verification runs
-                // again; an empty ID gives a null result.
+                // again; an empty ID gives a rejected result.
                 var result = RequirePromise(transaction.ID);
                 RunVerification(product, transaction);
-                return result;
+                return result ?? Promise.Reject<TransactionVerifyResult>(new ArgumentException("Transaction ID is empty"));
             }
             catch (Exception error)
             {
@@ -72,7 +72,7 @@ namespace Brineria.Game.IAP
         }
 
         /// <summary>
-        /// Returns null for an empty ID, so Verify can hand back null for such transactions.
+        /// Returns null for an empty ID; Verify then hands back a rejected future.
         /// </summary>
         protected Future<TransactionVerifyResult> RequirePromise(string transactionID)
         {
