@@ -163,8 +163,10 @@ namespace Brineria.Game
         /// </summary>
         public static IEnumerable<ConstructionDrop> GetConstructionsWithItems(IEnumerable<BuildingEntity> buildings, int itemID, Func<BuildingEntity, DropEntity, bool> extra = null)
         {
+            var callerExtra = extra;
             foreach (var building in buildings)
             {
+                extra = callerExtra;
                 var drops = building.Drop;
                 DropEntity replacer = null;
                 List<DropEntity> empty = null;
@@ -182,7 +184,7 @@ namespace Brineria.Game
                     var chance = drop.Chance;
                     // A direct drop with no chance but a positive loot delta gets a copy whose
                     // chance is derived from the delta. After that the extra filter is disabled
-                    // for the rest of this building and for all later buildings.
+                    // for the rest of this building.
                     if (dropItemIdMatches && chance == 0 && lootInfo.hasLootInfoId && lootInfo.itemDelta > 0)
                     {
                         replacer = drop.Clone();
@@ -215,8 +217,10 @@ namespace Brineria.Game
         /// </summary>
         public static IEnumerable<CityConstructionDrop> GetCityConstructionsWithItem(IEnumerable<PlayerBuilding> cityBuildings, int itemID, Func<PlayerBuilding, BuildingEntity, DropEntity, bool> extra = null)
         {
+            var callerExtra = extra;
             foreach (var cityBuilding in cityBuildings)
             {
+                extra = callerExtra;
                 var building = cityBuilding.GetBuilding();
                 var drops = building.Drop;
                 DropEntity replacer = null;
