@@ -323,10 +323,10 @@ namespace Brineria.Game.Jobs {
                         }
                     }
 
-                    // Runs once per reward entry inside the loop, so buffs are applied to the
-                    // buffer that has built up so far.
-                    BuffsService.Mono.ApplyWildlifeRealtimeRewardBuffs(this, buffer);
                 }
+
+                // Runs once after the loop, so buffs are applied to the buffer that has been built.
+                BuffsService.Mono.ApplyWildlifeRealtimeRewardBuffs(this, buffer);
                 return rewardCount;
             }
 
@@ -436,6 +436,7 @@ namespace Brineria.Game.Jobs {
         /// there is none.
         /// </summary>
         public InventoryCondition GetReceptCondition() {
+            if (conditionEntities == null) return null;
             for (int i = 0; i < conditionEntities.Count; i++) {
                 var matCondition = conditionEntities[i] as InventoryCondition;
                 if (matCondition == null || matCondition.ConditionType != InventoryConditionType.HasItem)
