@@ -60,11 +60,11 @@ namespace Brineria.Game
 				return false;
 			}
 			
-			float key = LODService.GetRelativeHeight(transform.name);
+			float key;
 			
-			// Names with no valid LOD suffix get DefaultCull (0.01), so they are rejected here;
+			// Names with no valid LOD suffix, or with a key below 0.01, are rejected here;
 			// this overload takes only named levels.
-			if(key < 0.01f)
+			if(!LODService.TryGetRelativeHeight(transform.name, out key) || key < 0.01f)
 			{
 				return false;
 			}
