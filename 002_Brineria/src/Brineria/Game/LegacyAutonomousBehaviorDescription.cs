@@ -148,8 +148,8 @@ namespace Brineria.Game
 				runtimeNpc.npcComponent.isRunning = false;
 			}
 			travelingToNextWaypoint = true;
-			// Shifts the current target into travelingFrom, so GetNextWaypoint continues from the
-			// waypoint just reached.
+			// Shifts the current target into travelingFrom, so travelingFrom holds the waypoint
+			// being left.
 			travelingFrom = travelingTo;
 			travelingTo = wp;
 		}
@@ -214,7 +214,7 @@ namespace Brineria.Game
 
 			Waypoint wp = null;
 
-			Waypoint from = travelingFrom;
+			Waypoint from = travelingTo;
 
 			// With no previous waypoint, the NPC starts from the nearest allowed waypoint and
 			// skips the route tests.
