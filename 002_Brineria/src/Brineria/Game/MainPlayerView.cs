@@ -185,7 +185,10 @@ namespace Brineria.Game
                 }
 
                 var bounds = this.Player.City.Map.cityMapEntity.cameraBounds;
-                cameraControl.moveSettings.worldBounds = bounds;
+                if (cameraControl)
+                {
+                    cameraControl.moveSettings.worldBounds = bounds;
+                }
             }
 
             var sceneName = this.Player.City.Entity.SceneName;
