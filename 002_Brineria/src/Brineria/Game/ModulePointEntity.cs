@@ -164,11 +164,13 @@ namespace Brineria.Game {
             if (!y.GameObject)
                 return 1;
 
+            if (x.module.type == y.module.type && (x.module.type == BuildingModuleType.Roof || x.module.type == BuildingModuleType.Ground)) return 0;
             if (x.module.type == BuildingModuleType.Roof) return 1;
             if (y.module.type == BuildingModuleType.Roof) return -1;
             if (x.module.type == BuildingModuleType.Ground) return -1;
+            if (y.module.type == BuildingModuleType.Ground) return 1;
             if (x.module.type == BuildingModuleType.Module && y.module.type == BuildingModuleType.Module)
-                return x.module.index > y.module.index ? 1 : -1;
+                return x.module.index.CompareTo(y.module.index);
             if (Math.Abs(x.GameObject.transform.position.y - y.GameObject.transform.position.y) < 0.001f)
                 return 0;
             return x.GameObject.transform.position.y > y.GameObject.transform.position.y ? 1 : -1;
