@@ -464,12 +464,11 @@ namespace Brineria.Game
 					}
 					else
 					{
-						// For a non-wrapping window, a time at or before start that is also at or
-						// after end drops the config. With start < end that is only reachable when
-						// start equals end.
+						// For a non-wrapping window, a time before start or after end drops the
+						// config.
 						int ifMore = System.String.Compare( datetime, categoryConfig.start );
 						int ifLess = System.String.Compare( categoryConfig.end, datetime );
-						if (ifMore <= 0 && ifLess <= 0)
+						if (ifMore < 0 || ifLess < 0)
 						{
 							categoryConfig = null;
 						}
@@ -522,9 +521,9 @@ namespace Brineria.Game
 				return;
 
 			var json = Brineria.IO.ConfigFile<NpcOutfitConfig>.SafeLoad();
-			// TrimEnd strips any trailing characters from the set "(Clone)", not the exact suffix.
-			// So a name such as "Taxi(Clone)" becomes "Tax", because 'i' is in the set.
-			var carName = behaviorDescription.vehicleView.name.TrimEnd( "(Clone)".ToCharArray() );
+			// Only the exact "(Clone)" suffix is removed, so "Taxi(Clone)" becomes "Taxi".
+			var vehicleName = behaviorDescription.vehicleView.name;
+			var carName = vehicleName.EndsWith( "(Clone)" ) ? vehicleName.Substring( 0, vehicleName.Length - "(Clone)".Length ) : vehicleName;
 			var carObject = json.carEntries.FirstOrDefault(x=> x.name == carName); 
 				
 			RuntimeAnimatorController controller = null;
