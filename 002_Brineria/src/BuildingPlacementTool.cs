@@ -39,7 +39,7 @@ public class BuildingPlacementTool : MonoBehaviour
 	{
 		// Resolved lazily from the service locator, so this is only valid after Awake has bound an
 		// instance.
-		get { return mono ?? (mono = Services.Get<BuildingPlacementTool>()); }
+		get { if (mono == null) { mono = Services.Get<BuildingPlacementTool>(); } return mono; }
 	}
 
 	private void Awake()

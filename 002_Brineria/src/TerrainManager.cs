@@ -20,7 +20,7 @@ public class TerrainManager : MonoBehaviour
     {
         // Falls back to the service locator until Awake has bound an instance; the result is
         // cached in a static.
-        get { return mono ?? (mono = Services.Get<TerrainManager>()); }
+        get { if (mono == null) { mono = Services.Get<TerrainManager>(); } return mono; }
     }
 
     public static bool HasTerrain => true;

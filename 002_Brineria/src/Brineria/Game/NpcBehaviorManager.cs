@@ -24,7 +24,7 @@ namespace Brineria.Game
 
         public static NPCBehaviorManager Mono
         {
-            get { return mono ?? (mono = Services.Get<NPCBehaviorManager>()); }
+            get { if (mono == null) { mono = Services.Get<NPCBehaviorManager>(); } return mono; }
         }
 
         public List<RuntimeNpc> Agents;

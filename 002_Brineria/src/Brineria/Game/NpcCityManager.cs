@@ -45,7 +45,7 @@ namespace Brineria.Game
 		{
 			// Resolved lazily from the service locator and cached; this is null until Awake has
 			// bound an instance.
-			get { return mono ?? (mono = BRARIMEX.ServiceLocation.Services.Get<NpcCityManager>()); }
+			get { if (mono == null) { mono = BRARIMEX.ServiceLocation.Services.Get<NpcCityManager>(); } return mono; }
 		}
 
 		public static NpcShortcuts NpcShortcuts

@@ -15,7 +15,7 @@ namespace Brineria.Game
     {
         protected static PetPairingManager mono;
 
-        public static PetPairingManager Mono { get { return mono ?? (mono = Services.Get<PetPairingManager>()); } }
+        public static PetPairingManager Mono { get { if (mono == null) { mono = Services.Get<PetPairingManager>(); } return mono; } }
 
         void Awake()
         {

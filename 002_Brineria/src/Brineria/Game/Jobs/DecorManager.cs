@@ -52,7 +52,7 @@ namespace Brineria.Game.Jobs
       {
         // The lookup result is cached after the first successful resolve. Awake binds this
         // instance, so the lookup finds it.
-        return mono ?? (mono = Services.Get<DecorManager>());
+        if (mono == null) { mono = Services.Get<DecorManager>(); } return mono;
       }
     }
 

@@ -20,7 +20,7 @@ namespace Brineria.Game.Trades {
 		// Singleton instance
 		protected static ChallengeManager mono;
 
-		public static ChallengeManager Mono => mono ?? (mono = Services.Get<ChallengeManager>());
+		public static ChallengeManager Mono { get { if (mono == null) { mono = Services.Get<ChallengeManager>(); } return mono; } }
 
 		protected Bit8 flags;
 

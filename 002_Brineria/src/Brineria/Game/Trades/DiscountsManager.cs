@@ -32,7 +32,7 @@ namespace Brineria.Game.Trades
 		{
 			get
 			{
-				return mono ?? (mono = Services.Get<DiscountsManager>());
+				if (mono == null) { mono = Services.Get<DiscountsManager>(); } return mono;
 			}
 		}
 

@@ -75,7 +75,7 @@ namespace Brineria.Game.Trades
 		{
 			// Resolved through the service locator, which Awake binds, so it is only valid after
 			// Awake has run.
-			get { return mono ?? (mono = ServiceLocator.Get<OffersManager>()); }
+			get { if (mono == null) { mono = ServiceLocator.Get<OffersManager>(); } return mono; }
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace Brineria.Game.Trades
 
 		public static TradeManager Mono
 		{
-			get { return mono ?? (mono = BRARIMEX.ServiceLocation.Services.Get<TradeManager>()); }
+			get { if (mono == null) { mono = BRARIMEX.ServiceLocation.Services.Get<TradeManager>(); } return mono; }
 		}
 
 		public Player Player

@@ -19,7 +19,7 @@ namespace Brineria.Game.Trades
 		/// </summary>
 		public static TradersManager Mono
 		{
-			get { return mono ?? (mono = BRARIMEX.ServiceLocation.Services.Get<TradersManager>()); }
+			get { if (mono == null) { mono = BRARIMEX.ServiceLocation.Services.Get<TradersManager>(); } return mono; }
 		}
 
 		#region Player

@@ -29,7 +29,7 @@ namespace Brineria.Game.Waypoints
         /// <summary>
         /// Полуичть монобехавир
         /// </summary>
-        public static WaypointManager Mono { get { return mono ?? (mono = Services.Get<WaypointManager>()); } }
+        public static WaypointManager Mono { get { if (mono == null) { mono = Services.Get<WaypointManager>(); } return mono; } }
         /// <summary>
         /// Shared static scratch list; callers clear it before use, and its contents are invalid
         /// once another search runs.

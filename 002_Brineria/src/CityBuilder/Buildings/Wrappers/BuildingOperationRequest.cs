@@ -45,7 +45,7 @@ namespace CityBuilder.Buildings.Wrappers
         /// The displayer is looked up once and cached, but a null result is not cached, so each
         /// access retries the lookup until the service exists.
         /// </summary>
-        protected static BuildingDisplayer Displayer => _displayer ?? (_displayer = Services.Get<BuildingDisplayer>());
+        protected static BuildingDisplayer Displayer { get { if (_displayer == null) { _displayer = Services.Get<BuildingDisplayer>(); } return _displayer; } }
         protected static PlacingWrapper GetPlacingWrapper(BuildingOperationRequest request)
         {
             if (Displayer == null)

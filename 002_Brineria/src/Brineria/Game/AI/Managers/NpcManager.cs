@@ -38,7 +38,7 @@ namespace Brineria.Game.AI.Managers
                 // Resolved lazily from the service locator and cached. Before any instance has run
                 // Awake this asks Services for an unbound type, and the cache keeps whatever that
                 // returns.
-                return mono ?? (mono = Services.Get<NpcManager>());
+                if (mono == null) { mono = Services.Get<NpcManager>(); } return mono;
             }
         }
 

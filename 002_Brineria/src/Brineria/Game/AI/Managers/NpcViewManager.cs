@@ -28,7 +28,7 @@ namespace Brineria.Game.AI.Managers
         /// Resolved lazily from the service locator on first access and cached, so it only works
         /// after some instance has bound itself in Awake.
         /// </summary>
-        public static NpcViewManager Mono { get { return mono ?? (mono = Services.Get<NpcViewManager>()); } }
+        public static NpcViewManager Mono { get { if (mono == null) { mono = Services.Get<NpcViewManager>(); } return mono; } }
 
         void Awake()
         {
