@@ -48,8 +48,8 @@ namespace Brineria.Game
         {
             //if you don't want to change transform
             var key = FlowEntity.keyValuePairs.String("SPAWN_POINT_NAME");
-            // An empty SPAWN_POINT_NAME keeps spawnPosition at zero, and Flow still moves the NPC
-            // to that position.
+            // An empty SPAWN_POINT_NAME keeps spawnPosition at zero, and Flow leaves the NPC
+            // where it is.
             if (!TextUtils.IsNullOrEmpty(key))
             {
                 var spawn = GameObject.Find(key);
@@ -72,7 +72,8 @@ namespace Brineria.Game
 
         IEnumerator Flow()
         {
-            runtimeNpc.GameObject.transform.position    = spawnPosition;
+            if (!TextUtils.IsNullOrEmpty(FlowEntity.keyValuePairs.String("SPAWN_POINT_NAME")))
+                runtimeNpc.GameObject.transform.position    = spawnPosition;
             var outfitEntity = GameData.OutfitEntities.GetByID(runtimeNpc.creatureEntity.outfitEntityID);
             runtimeNpc.GameObject.transform.eulerAngles = outfitEntity.idleEuler;
           
