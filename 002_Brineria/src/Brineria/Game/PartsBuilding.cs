@@ -170,10 +170,13 @@ namespace Brineria.Game
                             {
                                 if (module != null)
                                 {
-                                    module.GameObject.transform.ChildTo(rootGameObject.transform);
-                                    module.GameObject.SetActive(false);
                                     request.addedModules.Add(module);
-                                    AddModule(module, true);
+                                    if (module.GameObject)
+                                    {
+                                        module.GameObject.transform.ChildTo(rootGameObject.transform);
+                                        module.GameObject.SetActive(false);
+                                        AddModule(module, true);
+                                    }
                                 }
 
                                 mTicket.Finished();
