@@ -151,7 +151,7 @@ namespace Brineria.Game.Pathfinding
             {
                 // The allowedWaypoints check runs before Add, so a rejected waypoint is not marked
                 // as visited.
-                current = current.adjancent.FirstOrDefault((x) => allowedWaypoints(x) && result.Add(x));
+                current = current.adjancent == null ? null : current.adjancent.FirstOrDefault((x) => allowedWaypoints(x) && result.Add(x));
                 if (current == pGoal)
                     break;
             } while (current != null && current != pGoal);
