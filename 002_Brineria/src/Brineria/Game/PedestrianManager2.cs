@@ -38,9 +38,12 @@ namespace Brineria.Game {
                 float totalProbabilityCount = 0;
                 for (int i = 0, count = entries.Count; i < count; ++i) {
                     var entry = entries[i];
+                    if (entry.probability == 0) {
+                        continue;
+                    }
                     totalProbabilityCount += entry.probability;
-                    // A zero-weight entry repeats the previous total and overwrites that key, so
-                    // it is never picked.
+                    // A zero-weight entry is skipped above and takes no key, so it is never
+                    // picked.
                     entryChances[totalProbabilityCount] = entry;
                 }
                 pedestrianTotalChance = totalProbabilityCount;
