@@ -133,14 +133,14 @@ namespace Brineria.Game
         #endregion
 
         /// <summary>
-        /// The id and status are not written, so a round trip through Deserialize fails, because it
-        /// requires id.
+        /// The status is not written.
         /// </summary>
         public XElement Serialize()
         {
             return
                 new XElement(XName,
                     new XAttribute(nameXName, name),
+                    new XAttribute(idXName, id),
                     new XAttribute(prefabXName, prefab),
                     new XAttribute(poseXName, pose),
                     new XAttribute(slotXName, slot),
