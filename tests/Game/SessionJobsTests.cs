@@ -164,6 +164,18 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void TheLoadedCityCountsOneSceneViewAndResumingTheGameAddsNone()
+		{
+			var player = ContractTests.LoadCity();
+			Assert.Equal(1, player.stats.SceneViews);
+
+			Runtime.Main.NotifyPause(true);
+			Runtime.Main.NotifyPause(false);
+
+			Assert.Equal(1, player.stats.SceneViews);
+		}
+
+		[Fact]
 		public void PausingSchedulesTheReturnRemindersForAnAdultOnly()
 		{
 			var player = TestGame.Load();

@@ -27,7 +27,7 @@ namespace Brineria.Game
 	{
 		protected bool paused;
 		/// <summary>
-		/// Set whenever the loading screen is asked to hide, so the request can be replayed after
+		/// Set when the loading screen is asked to hide while paused, so the request can be replayed after
 		/// the pause ends.
 		/// </summary>
 		protected bool hideLoadingOnUnpause;
@@ -259,7 +259,7 @@ namespace Brineria.Game
 		{
 			// Recorded before the paused check so a hide request made during a pause is replayed
 			// by OnApplicationPause.
-			hideLoadingOnUnpause = !enable;
+			hideLoadingOnUnpause = paused && !enable;
 
 			// While paused only the hide is held back; showing goes through at once.
 			if( paused && !enable )
