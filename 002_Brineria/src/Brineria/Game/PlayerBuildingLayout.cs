@@ -166,11 +166,11 @@ namespace Brineria.Game
                 return false;
             }
 
-            // A negative IndexID means "assign one": it becomes the current module count, for
-            // example 3 when three modules exist.
+            // A negative IndexID means "assign one": it becomes one more than the highest IndexID
+            // in use, for example 3 when the ids are 0, 1 and 2.
             if (value.IndexID < 0)
             {
-                value.IndexID = modules.TryCount();
+                value.IndexID = modules == null || modules.Count == 0 ? 0 : modules.Max(x => x.IndexID) + 1;
             }
             else if (modules.TryExists(x => x.IndexID == value.IndexID))
             {
