@@ -111,7 +111,7 @@ namespace Brineria.Game
                 for (int i = 0; i < activeTasks.size; i++)
                 {
                     PlayerChallengeTask activeTask = activeTasks.array[i];
-                    if (!activeTask.quest.IsComplete)
+                    if (!activeTask.IsComplete)
                         return ChallengeStatus.Active;
                 }
 
@@ -133,7 +133,8 @@ namespace Brineria.Game
                 for (int i = 0; i < activeTasks.size; i++)
                 {
                     PlayerChallengeTask activeTask = activeTasks.array[i];
-                    value += activeTask.quest.Progress;
+                    if (activeTask.quest != null)
+                        value += activeTask.quest.Progress;
                 }
                 // Average progress over all tasks; for example, quests at 1.0 and 0.5 give 0.75.
                 // The Disabled check runs first, so size is never zero here.
@@ -155,7 +156,7 @@ namespace Brineria.Game
                 for (int i = 0; i < activeTasks.size; i++)
                 {
                     PlayerChallengeTask activeTask = activeTasks.array[i];
-                    if (activeTask.quest.IsComplete)
+                    if (activeTask.IsComplete)
                         value ++;
                 }
                 return value;
