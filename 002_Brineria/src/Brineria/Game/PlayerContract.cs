@@ -214,9 +214,9 @@ namespace Brineria.Game
 
 		public int GetXP()
 		{
-			// These reward methods read the jobEntity field, not the property. A job known only by
-			// ID is priced as a building contract, and construction must not be null then.
-			if (jobEntity != null) return jobEntity.GetRewardCount(GameEntity.XP);
+			// These reward methods resolve the job through the property, so a job known only by
+			// ID is found. Otherwise construction must not be null.
+			if (JobEntity != null) return jobEntity.GetRewardCount(GameEntity.XP);
 			if (this.sale != null) return 0;
 
 			var building = construction.GetBuilding();
@@ -225,7 +225,7 @@ namespace Brineria.Game
 
 		public int GetMoney()
 		{
-			if (jobEntity != null) return jobEntity.GetRewardCount(GameEntity.Money);
+			if (JobEntity != null) return jobEntity.GetRewardCount(GameEntity.Money);
 			if (this.sale != null) return this.sale.GetMoneyTotal();
 
 			var building = construction.GetBuilding();
@@ -339,7 +339,7 @@ namespace Brineria.Game
 				return this.sale.GetContractDuration();
 
 			var t = Purpose;
-			var building = construction.GetBuilding();
+			var building = Construction.GetBuilding();
 			switch (t)
 			{
 				case ContractType.Build:  return BuildingCalc.GetFloorBuildTime(building, this.Player);
@@ -426,7 +426,8 @@ namespace Brineria.Game
 			this.constructionID = other.constructionID;
 			this.IsUpgradeContract = other.IsUpgradeContract;
 			this.level = other.level;
-			this.JobEntity = other.jobEntity;
+			this.jobEntity = other.jobEntity;
+			this.jobEntityId = other.jobEntityId;
 			this.sale = other.sale;
 		}
 
