@@ -94,9 +94,9 @@ public class PlayerContractQueue : ReactiveObject, IHavePlayer
 		// ready callback is live at a time.
 		this._isReadyWatch = TimeContractExtensions.IsReady(null, this.OnContractReady, false);
 		
-		// A fresh instance has capacity 0 here, so the starting slot count always comes from the
-		// building's free slots.
-		if (capacity == 0)
+		// A fresh instance has capacity 0 here, so the starting slot count comes from the
+		// building's free slots when a building is given.
+		if (capacity == 0 && construction != null)
 		{
 			this.capacity = construction.GetNumFreeSlots();
 		}
@@ -410,8 +410,7 @@ public class PlayerContractQueue : ReactiveObject, IHavePlayer
 		
 		public override PlayerContractQueue ToObject(XElement xml)
 		{
-			// The construction is null here, so the constructor would dereference it; contracts
-			// are not read from this element.
+			// The construction is null here; contracts are not read from this element.
 			var value = new PlayerContractQueue(null);
 			if (xml == null) return value;
 			
