@@ -28,9 +28,10 @@ namespace Brineria.Game
 
         public override bool Save()
         {
-            // An XDocument allows only one root element, so this Add throws
-            // InvalidOperationException if document already has a root.
+            // An XDocument allows only one root element, so any existing root
+            // is removed before the new one is added.
             if (document == null) document = new XDocument();
+            if (document.Root != null) document.Root.Remove();
             document.Add(PlayerContractsSaveXml.Default.ToXml(contents));
 
             return true;

@@ -26,9 +26,10 @@ namespace Brineria.Game.Xml
 
 		public override bool Save()
         {
-			// An XDocument accepts a single root element, so adding to a document that already has
-			// one throws InvalidOperationException.
+			// An XDocument accepts a single root element, so any existing root is removed before
+			// the new one is added.
 			if (document == null) document = new XDocument();
+			if (document.Root != null) document.Root.Remove();
 			document.Add(PlayerSaveXml.Default.ToXml(playerSave));
 
 			return true;
