@@ -112,7 +112,7 @@ namespace Brineria.Game
 
                 // Captured before subscribing. If storage is already low at creation, canTrigger
                 // is false and nothing fires until free slots first rise above minCapacity.
-                this.canTrigger = this.CanTrigger();
+                this.canTrigger = !this.CanTrigger();
                 this.actionRef = Context.Game.Tie<PlayerStorage>(PlayerStorage.ITEMS_UPDATE_EVENT,
                         this.OnStorageUpdate);
             }
