@@ -168,6 +168,7 @@ namespace Brineria.Game
         /// <param name="playerOffer">Offer to activated for player.</param>
         public void ActivateOffer(PlayerOffer playerOffer)
         {
+            PlayerGameContract previousTimer = playerOffer.CooldownTimer;
             PlayerGameContract playerGameContract =
                 Player.Commerce.CreateGameContract(GameTime.FromSeconds(playerOffer.Entity.duration));
             Player.Commerce.ValidateContract(playerGameContract);
@@ -185,13 +186,14 @@ namespace Brineria.Game
                 PlayerOffer offer = Offers.array[i];
                 if (offer.entityID == playerOffer.entityID)
                 {
-                    PlayerGameContract contract = offer.CooldownTimer;
+                    PlayerGameContract contract = offer == playerOffer ? previousTimer : offer.CooldownTimer;
                     if (contract != null)
                     {
                         Player.Commerce.DeleteContract(contract);
                     }
                     Offers.RemoveAt(i);
-                    offer.CooldownTimer = null;
+                    if (offer != playerOffer)
+                        offer.CooldownTimer = null;
                     break;
                 }
             }
