@@ -81,9 +81,10 @@ namespace Brineria.Game
         public int GetContractDuration()
         {
             int period = 0;
-            // Unlike the other totals, this one does not check for a null array or null entries.
-            foreach (var entry in entries)
-                period += entry.GetTime();
+            // Like the other totals, this one skips a null array and null entries.
+            if (entries != null)
+                foreach (var entry in entries)
+                    if (entry != null) period += entry.GetTime();
             return period;
         }
         
