@@ -157,12 +157,12 @@ namespace Brineria.Game
 
         /// <summary>
         /// A worker is locked when its ID is more than one past the highest owned ID: with IDs 1..3
-        /// owned, 4 is open and 5 is locked. Throws if workers is null or empty, because GetMax
-        /// then has nothing to return.
+        /// owned, 4 is open and 5 is locked. If workers is null or empty, the highest owned ID
+        /// is taken as 0.
         /// </summary>
         public bool IsWorkerLocked(int workerID)
         {
-            int biggestID = workers.GetMax(WorkerByID).ID;
+            int biggestID = workers == null || workers.Count == 0 ? 0 : workers.GetMax(WorkerByID).ID;
             return workerID > (biggestID + 1);
         }
 
@@ -506,12 +506,13 @@ namespace Brineria.Game
         #endregion
 
         /// <summary>
-        /// Unlike CreateTransport, this does not set PlayerStaff, so PlayerBuilding on the
-        /// resulting transport cannot resolve through it.
+        /// Like CreateTransport, this sets PlayerStaff, so PlayerBuilding on the resulting
+        /// transport can resolve through it.
         /// </summary>
         public void SaveTransport(CreatureEntity creatureEntity)
         {
             var transport = new BuildingTransport();
+            transport.PlayerStaff = this;
             transport.CreatureID = creatureEntity.ID;
             transport.Name = creatureEntity.name;
             LazyTransports.Add(transport);
