@@ -55,12 +55,14 @@ namespace Brineria.Game
 				if(inventory == null) return;
 
 				inventoryWatches = new WatchCollection(inventory.storages.Count);
-				inventory.RequireStorage(RAW_STORAGE_DIRTY).WatchAnyProperty(OnInventoryPropertyChanged);
-				inventory.RequireStorage(PRODUCT_STORAGE_DIRTY).WatchAnyProperty(OnInventoryPropertyChanged);
+				inventoryWatches.Add(inventory.RequireStorage(RAW_STORAGE_DIRTY).WatchAnyProperty(OnInventoryPropertyChanged));
+				inventoryWatches.Add(inventory.RequireStorage(PRODUCT_STORAGE_DIRTY).WatchAnyProperty(OnInventoryPropertyChanged));
 			}
 			else
 			{
-				inventoryWatches.SwitchSubject(inventory);
+				// Each watch follows its own storage of the new inventory.
+				inventoryWatches[0].Subject = inventory != null ? inventory.RequireStorage(RAW_STORAGE_DIRTY) : null;
+				inventoryWatches[1].Subject = inventory != null ? inventory.RequireStorage(PRODUCT_STORAGE_DIRTY) : null;
 			}
 		}
 
