@@ -106,9 +106,8 @@ namespace Brineria.Game
                 return -1;
 
             int requireXP = GetNextLevelOffsetXP();
-            // TryLevelup refuses while autolevel is set, so the GiveXP path that needs autolevel
-            // always gets -1 here.
-            if (offsetXP < requireXP || autolevel)
+            // TryLevelup refuses until enough XP toward the next level has been collected.
+            if (offsetXP < requireXP)
                 return -1;
 
             level++;
