@@ -148,7 +148,7 @@ namespace Brineria.Game {
 		private static void UnsubscribeQuest(IQuestEntity quest) {
 			// Walks backwards so RemoveAt does not skip the next watcher.
 			for (int i = questTriggers.Count - 1; i >= 0; i--) {
-				if (questTriggers[i].context == quest) { questTriggers.RemoveAt(i); }
+				if (questTriggers[i].context == quest) { questTriggers[i].Dispose(); questTriggers.RemoveAt(i); }
 			}
 		}
 
