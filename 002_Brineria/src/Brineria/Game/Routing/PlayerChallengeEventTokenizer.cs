@@ -39,8 +39,11 @@ namespace Brineria.Game.Routing
 	                {
                         // The step is shown one-based: CurrentStep 0 gives a key such as
                         // "<type>_1".
-                        tokens[GameTokens.CHALLENGE_TRADE_TYPE] = new PackValue(
-                            string.Format("{0}_{1}", GameTokens.GetChallengeType(challenge.Type), challenge.CurrentStep + 1));
+                        if (challenge != null)
+                        {
+                            tokens[GameTokens.CHALLENGE_TRADE_TYPE] = new PackValue(
+                                string.Format("{0}_{1}", GameTokens.GetChallengeType(challenge.Type), challenge.CurrentStep + 1));
+                        }
                         tokens[GameTokens.CHALLENGE_TRADE_ITEM_NAMES] = new PackValue(GameTokenFormat.NameOnly.FormatPrice(trade));
                         // The value has the form "difficulty|full price", with difficulty None
                         // written as Normal.
