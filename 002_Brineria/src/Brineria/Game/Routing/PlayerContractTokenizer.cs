@@ -121,8 +121,7 @@ namespace Brineria.Game.Routing
                         {
                             continue;
                         }
-                        // The writer is not reset inside the loop, so each key's text follows from
-                        // the earlier ones.
+                        writer.Clear();
                         writer.Write(entity.GetName());
                         writer.Write(".earn.by-level");
                         writer.ToLowerCase();
