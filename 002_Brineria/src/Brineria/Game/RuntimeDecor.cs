@@ -222,12 +222,6 @@ namespace Brineria.Game
             bool needsInit = false;
 
             clickAreaEnumerator = new TransformLevelByLevel(rootTransform, TraverseDepth.Depth7);
-            // Inverse of the root's world scale, so world extents can be brought back to
-            // root-local size; a zero scale axis yields infinity.
-            var localToParentScaleComp = rootTransform.lossyScale;
-            localToParentScaleComp.x = 1f / localToParentScaleComp.x;
-            localToParentScaleComp.y = 1f / localToParentScaleComp.y;
-            localToParentScaleComp.z = 1f / localToParentScaleComp.z;
             while (clickAreaEnumerator.MoveNext())
             {
                 Transform child = clickAreaEnumerator.Current;
@@ -276,8 +270,13 @@ namespace Brineria.Game
                 // World bounds are moved into root-local space to match the coordinate space of
                 // the root's BoxCollider.
                 childBounds.center = rootTransform.InverseTransformPoint(childBounds.center);
-                childBoundsExtents.Scale(localToParentScaleComp);
-                childBoundsExtents = rootTransform.InverseTransformDirection(childBoundsExtents);
+                Vector3 extentX = rootTransform.InverseTransformVector(childBoundsExtents.x, 0f, 0f);
+                Vector3 extentY = rootTransform.InverseTransformVector(0f, childBoundsExtents.y, 0f);
+                Vector3 extentZ = rootTransform.InverseTransformVector(0f, 0f, childBoundsExtents.z);
+                childBoundsExtents = new Vector3(
+                    Mathf.Abs(extentX.x) + Mathf.Abs(extentY.x) + Mathf.Abs(extentZ.x),
+                    Mathf.Abs(extentX.y) + Mathf.Abs(extentY.y) + Mathf.Abs(extentZ.y),
+                    Mathf.Abs(extentX.z) + Mathf.Abs(extentY.z) + Mathf.Abs(extentZ.z));
                 childBounds.extents = childBoundsExtents;
                 // The first bounds seed the box; starting from a default Bounds would always
                 // include the origin.
