@@ -47,7 +47,7 @@ namespace Brineria.Game
                 if (!ItemEntity.UseRuntimeFormulae)
                     return maxPrice;
 
-                if (Item.ResourceTypeID == ResourceType.Research)
+                if (Item == null || Item.ResourceTypeID == ResourceType.Research)
                     return maxPrice;
 
                 JobEntity produceJob = Item.ProduceJob;
@@ -94,7 +94,7 @@ namespace Brineria.Game
                 if (!ItemEntity.UseRuntimeFormulae)
                     return minPrice;
 
-                if (Item.ResourceTypeID == ResourceType.Research)
+                if (Item == null || Item.ResourceTypeID == ResourceType.Research)
                     return minPrice;
 
                 if (Item.ProduceJob == null)
@@ -119,7 +119,7 @@ namespace Brineria.Game
                 if (!ItemEntity.UseRuntimeFormulae)
                     return maxXP;
 
-                if (Item.ResourceTypeID == ResourceType.Research)
+                if (Item == null || Item.ResourceTypeID == ResourceType.Research)
                     return maxXP;
 
                 JobEntity produceJob = Item.ProduceJob;
@@ -169,7 +169,7 @@ namespace Brineria.Game
                 if (!ItemEntity.UseRuntimeFormulae)
                     return minXP;
 
-                if (Item.ResourceTypeID == ResourceType.Research)
+                if (Item == null || Item.ResourceTypeID == ResourceType.Research)
                     return minXP;
 
                 if (Item.ProduceJob == null)
