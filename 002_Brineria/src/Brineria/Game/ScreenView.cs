@@ -45,12 +45,13 @@ namespace Brineria.Game {
 		}
 
 		public Vector2 EnclosePoint(Vector2 point) {
-			return point + EnclosePointDelta(point);
+			return point - EnclosePointDelta(point);
 		}
 		
 		public Vector2 EncloseRect(Rect rect) {
 			var center = rect.center;
-			return center + EncloseRectDelta(rect);
+			var delta = EncloseRectDelta(rect);
+			return new Vector2(center.x + delta.x, center.y - delta.y);
 		}
 		
 		public Vector2 EnclosePointDelta(Vector2 point) {
@@ -88,12 +89,13 @@ namespace Brineria.Game {
 		
 		
 		public static Vector2 EnclosePoint(Rect area, Vector2 point) {
-			return point + EnclosePointDelta(area, point);
+			return point - EnclosePointDelta(area, point);
 		}
 		
 		public static Vector2 EncloseRect(Rect area, Rect rect) {
 			var center = rect.center;
-			return center + EncloseRectDelta(area, rect);
+			var delta = EncloseRectDelta(area, rect);
+			return new Vector2(center.x + delta.x, center.y - delta.y);
 		}
 		
 		/// <summary>
