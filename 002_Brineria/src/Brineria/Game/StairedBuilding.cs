@@ -123,9 +123,9 @@ namespace Brineria.Game
                 {
                     yield return entity.GetRandom(x => x.type == BuildingModuleType.Base);
                 }
-                // Floor 1 is the base, so generated floors start at index 1 and NeededModule
-                // receives 1..floors-1.
-                for (int i=1; i < request.floors; i++)
+                // Floor 1 is the base, so generated floors start at index 2 and NeededModule
+                // receives 2..floors.
+                for (int i=2; i <= request.floors; i++)
                 {
                     yield return NeededModule(i);
                 }
@@ -231,7 +231,7 @@ namespace Brineria.Game
                 {
 
                     var roof = request.buildingEntity.buildingModules.FirstOrDefault(item => item.type == BuildingModuleType.Roof);
-                    // If the entity defines no roof, the deferred is never settled on this path.
+                    // If the entity defines no roof, there is nothing to add and the change resolves.
                     if (roof != null)
                     {
                         RuntimeBuildingModulePool.Get(roof.name, roof, request.buildingEntity, (module) =>
@@ -256,11 +256,15 @@ namespace Brineria.Game
                             }
                         });
                     }
+                    else
+                    {
+                        deferred.Resolve();
+                    }
                 }
                 // Just set roof to right position
                 else
                 {
-                    var refMod = modules.LastOrDefault();
+                    var refMod = modules.LastOrDefault(item => item.module.type != BuildingModuleType.Roof);
                     Vector3 refPos = refMod != null ? refMod.GameObject.transform.localPosition : Vector3.zero;
                     var refHeight = refMod != null ? refMod.module.height - FLOORS_PENETRATION : 0f;
                     var newPos = refPos + Vector3.up * refHeight;
@@ -290,6 +294,12 @@ namespace Brineria.Game
                 {
                     CompositeEventTicket mTicket = mCompositeEvent.GetTicket();
                     var mNewModule = NeededModule(i);
+                    if (mNewModule == null)
+                    {
+                        Debug.Log("ERROR: Unable to get floor by index " + i + " for building " + request.buildingEntity.Name);
+                        mTicket.Finished();
+                        continue;
+                    }
                     // The height and index are copied per iteration so that each async callback
                     // sees its own values.
                     var mHeight = mAccumulatedHeight;
@@ -352,6 +362,10 @@ namespace Brineria.Game
                             }
                         });
                     }
+                    else
+                    {
+                        mTick.Finished();
+                    }
                 }
                 // Listening starts only after all tickets are taken, so the resolve cannot fire
                 // early.
@@ -385,7 +399,7 @@ namespace Brineria.Game
                 {
                     // The roof's target drops by the total height of the removed floors. That
                     // target is recorded and the roof is not moved here.
-                    var newAltitude = lList.GameObject.transform.localPosition.y - accumulatedHeight;
+                    var newAltitude = lList.GameObject.transform.position.y - accumulatedHeight;
                     request.movedPositions.Add(new Vector3(lList.GameObject.transform.position.x, newAltitude, lList.GameObject.transform.position.z));
                     request.movedModules.Add(lList);
                 }
