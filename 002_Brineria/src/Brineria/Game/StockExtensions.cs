@@ -69,12 +69,12 @@ namespace Brineria.Game
         }
 
         /// <summary>
-        /// This overload passes TransferOptions.DEFAULT, not the options argument.
+        /// This overload passes the options argument to the stock.
         /// </summary>
         public static bool Withdraw<T>(this IStockGateDirect<T> stock, T item, int quantity, TransferOptions options)
         {
             object error;
-            return Stock.IsWithdraw(quantity, out error) && stock.Transfer(item, -quantity, TransferOptions.DEFAULT, out error, false);
+            return Stock.IsWithdraw(quantity, out error) && stock.Transfer(item, -quantity, options, out error, false);
         }
 
         public static bool Withdraw<T>(this IStockGateDirect<T> stock, T item, int quantity, out object error)
@@ -147,12 +147,12 @@ namespace Brineria.Game
         }
 
         /// <summary>
-        /// This overload passes TransferOptions.DEFAULT, not the options argument.
+        /// This overload passes the options argument to the stock.
         /// </summary>
         public static bool Withdraw<T>(this IStockGate<T> stock, T item, TransferOptions options)
         {
             object error;
-            return stock.Transfer(item, TransferType.Withdraw, TransferOptions.DEFAULT, out error, false);
+            return stock.Transfer(item, TransferType.Withdraw, options, out error, false);
         }
 
         public static bool Withdraw<T>(this IStockGate<T> stock, T item, out object error)
