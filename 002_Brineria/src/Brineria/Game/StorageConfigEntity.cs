@@ -139,14 +139,15 @@ namespace Brineria.Game
                 }
             }
 
-            // With a null gap, the renumbering loop below would throw.
+            // A null gap is kept in place and skipped by the renumbering loop below.
             while (levels.Peek() == null)
                 levels.Pop();
 
             for (int n = 1; n < levels.size; n++)
             {
                 StorageLevelEntity value = levels.array[n];
-                value.level = n;
+                if (value != null)
+                    value.level = n;
             }
         }
     }
