@@ -754,6 +754,9 @@ namespace Brineria.Game {
                 return 1;
             }
             var buildingPlacing = BuildingManager.GetTradePort();
+            if (buildingPlacing == null) {
+                return result;
+            }
             // A finished contract is collected before the canoe window opens, so the port is free
             // for the new sale.
             if (buildingPlacing.PlayerBuildingEntity.HasContract()) {
