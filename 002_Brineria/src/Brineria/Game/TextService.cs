@@ -100,7 +100,7 @@ namespace Brineria.Game
                               text = lang.GetText("TASK_LAUNCHCONTRACT", "Launch contract: {0}");
                               return string.Format(text, lang.GetText(GameData.Buildings.GetByID(constructionObjective.Entity.ID).Name));
                           case ConstractionAction.CollectContractReward:
-                              text = lang.GetText("TASK_LAUNCHCONTRACT", "Speedup contract: {0}");
+                              text = lang.GetText("TASK_SPEEDUPCONTRACT", "Speedup contract: {0}");
                               return string.Format(text, lang.GetText(GameData.Buildings.GetByID(constructionObjective.Entity.ID).Name));
                           default:
                               throw new ArgumentOutOfRangeException();
