@@ -45,8 +45,9 @@ namespace Brineria.Game
         public override void Deinitialize()
         {
             base.Deinitialize();
-            // Deinitialize assumes the finger was found in Initialize; a null finger throws here.
-            finger.Close();
+            // The finger is only closed when it was found in Initialize.
+            if (finger != null)
+                finger.Close();
         }
         
         public override bool FocusOverriden()
