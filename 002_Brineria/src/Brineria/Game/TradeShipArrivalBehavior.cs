@@ -135,7 +135,7 @@ namespace Brineria.Game {
         public override void Tick() { }
 
         public override void Deinitialize() {
-            flowProcess.TryCancel();
+            flowProcess?.TryCancel();
         }
 
         public override bool FocusOverriden() {
