@@ -44,12 +44,13 @@ namespace Brineria.Game.Trades {
 
 		protected bool initialized;
 		public void Initialize() {
-			// Property.Set returns false when the value was already true, so a second call only
-			// ties the level-up handler and skips watcher and challenge setup.
+			// Property.Set returns false when the value was already true, so a second call
+			// skips the level-up handler, watcher and challenge setup.
 			if (!Property.Set(ref initialized, true)) {
-				Context.Game.Tie<Player>(Game.Player.LEVEL_UP, OnLevelUp);
 				return;
 			}
+
+			Context.Game.Tie<Player>(Game.Player.LEVEL_UP, OnLevelUp);
 
 			availabilityWatchers = availabilityWatchers ?? new DynamicArray<RuntimeTriggersWatcher>();
 			ClearWatchers(availabilityWatchers);
@@ -299,6 +300,11 @@ namespace Brineria.Game.Trades {
 			var challenge = watcher.context as PlayerChallenge;
 			if (challenge != null) {
 				StartChallenge(challenge);
+				// A start that did not happen keeps the watcher subscribed for a later trigger.
+				if (challenge.Status == ChallengeStatus.Disabled) {
+					activationWatchers.Add(watcher);
+					return;
+				}
 			}
 			watcher.Dispose();
 		}
