@@ -26,6 +26,9 @@ namespace Brineria.Tests.Game
 		const string CoinsDiscount =
 			"<Discounts><Discount id=\"22001\" type=\"1\" bonus=\"100\" enabled=\"true\" include_tags=\"DOUBLE\" exclude_tags=\"DEFAULT\">" +
 			"<Schedule startDate=\"0\" endDate=\"4102444800\" /><Reward><Item entity=\"5\" objectid=\"10001\" count=\"2\" strict=\"1\" /></Reward></Discount></Discounts>";
+		const string CoinsAndSlotsDiscounts =
+			"<Discounts><Discount id=\"22001\" type=\"1\" bonus=\"100\" enabled=\"true\" include_tags=\"DOUBLE\" exclude_tags=\"DEFAULT\"><Schedule startDate=\"0\" endDate=\"4102444800\" /></Discount>" +
+			"<Discount id=\"22003\" type=\"2\" bonus=\"1\" enabled=\"true\"><Schedule startDate=\"0\" endDate=\"4102444800\" /></Discount></Discounts>";
 
 		static readonly GameEntity Wood = GameEntity.Item(10001);
 		static readonly GameEntity WoodenChest = GameEntity.Item(22001);
@@ -39,7 +42,7 @@ namespace Brineria.Tests.Game
 		{
 			Application.internetReachability = NetworkReachability.NotReachable;
 			// A config a test gives is kept by the data after the test; the next load does not clear it.
-			GameData.Discounts.DeleteMany(discount => discount.ID == 22001);
+			GameData.Discounts.DeleteMany(discount => discount.ID == 22001 || discount.ID == 22003);
 			TestGame.Unload();
 			Forget();
 		}
@@ -323,6 +326,27 @@ namespace Brineria.Tests.Game
 			ArrangeDiscounts();
 
 			Assert.Same(Assert.Single(player.Discounts.ActiveDiscounts), shown);
+		}
+
+		[Fact]
+		public void TwoDiscountsWhoseDatesEndTogetherBothExpire()
+		{
+			var player = LoadCity((ContentConfigID.Discounts, CoinsAndSlotsDiscounts));
+			var expired = 0;
+			Context.Game.Tie(PlayerDiscount.EXPIRE, (PlayerDiscount d) => expired++);
+			ArrangeDiscounts();
+			Assert.Equal(2, player.Discounts.ActiveDiscounts.size);
+
+			// Both dates end now, and so do the discounts' timers.
+			foreach (var discount in player.Discounts.ActiveDiscounts)
+			{
+				discount.Date.endDate = GameTime.UnixTime();
+				discount.CooldownTimer.CompleteByTime(discount.Date.endDate);
+			}
+			EngineLoop.RunFrames(2);
+
+			Assert.Empty(player.Discounts.ActiveDiscounts);
+			Assert.Equal(2, expired);
 		}
 	}
 }

@@ -414,7 +414,7 @@ namespace Brineria.Game.Trades
 			flags[ACTIVE_DISCOUNTS_CHANGED] = false;
 
 			var activeDiscounts = Discounts.ActiveDiscounts;
-			for (int i = 0; i < activeDiscounts.size; i++)
+			for (int i = activeDiscounts.size - 1; i >= 0; i--)
 			{
 				var discount = activeDiscounts.array[i];
 				var cooldownTimer = discount.CooldownTimer;
