@@ -106,9 +106,11 @@ namespace Brineria.Game.Trades
 				return GameEntity.Void;
 
 			JobEntity trade = GetTrade( stepConfig );
+			if(trade == null)
+				return GameEntity.Void;
 
 			ProbableRewardItem ultimateReward = null;
-			// trade is not null-checked here, so a step whose job is missing throws.
+			// A step whose job is missing yields Void above.
 			for(int i=0; i<trade.reward.Count; i++)
 			{
 				var reward = trade.reward[i];
