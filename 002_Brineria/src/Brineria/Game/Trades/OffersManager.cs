@@ -306,9 +306,9 @@ namespace Brineria.Game.Trades
 					}
 				}
 
-				// Add throws if the same offer triggers twice before the next update clears the
-				// dictionary.
-				justTriggered.Add(targetOfferEntity, reason);
+				// If the same offer triggers twice before the next update clears the dictionary,
+				// the later reason replaces the earlier one.
+				justTriggered[targetOfferEntity] = reason;
 
 				Invalidate();
 			}
