@@ -49,18 +49,18 @@ namespace Brineria.Game.Trades
 				// buildings, job reward 3 gives 10/2/3 = 3.33, so each building is required 4
 				// times.
 				float divide = itemCount.count;
+				float total = divide;
 				itemCount.count = 1;
 				request.delivery.item = itemCount;
 				responses.Clear();
 				CollectionItemTools.Mono.LookupItem(request,responses);
-				// divide is not reset between responses, so each later response divides the value
-				// left by the one before.
+				// divide starts again from the reward count for each response.
 				for(int j=0;j<responses.size;j++)
 				{
 					ItemResponse itemResponse = responses.array[j];
 					buildings.Clear();
 					itemResponse.GetBuildings(buildings);
-					divide/=buildings.size;
+					divide = total/buildings.size;
 					JobEntity job = itemResponse.job;
 					if (job != null && job.reward.Count>0)
 					{
