@@ -187,7 +187,7 @@ public class ConstructionInfoLayout : INativePoolObject
             var missionBoard = baseBuilding.HasContractJobs();
             var canName = baseBuilding.IsProductStorage || baseBuilding.IsProductStorage || baseBuilding.IsTradingCanoe;
 
-            this.infoBox.Visible = false;
+            this.infoBox.Visible = true;
             this.infoBox.Name = true;                 // TOP NAME
             this.infoBox.Effect = cityEffect.HasValue; // BUILDING CITI EFFECT
             this.infoBox.Profit = !canBroken && canProfit && !missionBoard;
