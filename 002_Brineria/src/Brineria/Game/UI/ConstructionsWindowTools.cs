@@ -503,8 +503,8 @@ namespace Brineria.Game.UI
                     var xr = x.LevelOfNextAvailable();
                     var yr = y.LevelOfNextAvailable();
 
-                    if (xr == -1) return 1;
-                    if (yr == -1) return -1;
+                    if (xr == -1 && yr != -1) return 1;
+                    if (yr == -1 && xr != -1) return -1;
 
                     result = xr.CompareTo(yr);
                     if (result != 0)
@@ -687,7 +687,7 @@ namespace Brineria.Game.UI
 
         public void Build(BuildingEntity construction, CurrencyType currency)
         {
-            if (!BuildService.TryBuild(construction, CurrencyType.Money))
+            if (!BuildService.TryBuild(construction, currency))
             {
             }
         }
