@@ -595,6 +595,7 @@ namespace Brineria.Game.UI
                                 motions[ObjectID.LaunchUpgrade] = ButtonMotion.Blink;
                                 break;
                             case ConstractionAction.LaunchContract:
+                            case ConstractionAction.LaunchTradeContract:
                                 motions[ObjectID.LaunchContract] = ButtonMotion.Blink;
                                 break;
                             case ConstractionAction.CollectContractReward:
