@@ -333,7 +333,7 @@ namespace Brineria.Game.UI {
 
 			// The flow is attached last, after highlight, camera and drag-out are set up.
 			if (HasRunningFlow()) {
-				activeFlowTicket.IsActive = false;
+				activeFlowTicket.IsActive = true;
 				ReceiveFlowFocus(scope);
 			}
 		}
@@ -555,7 +555,7 @@ namespace Brineria.Game.UI {
 						currentFlowFocus.SoftFocusLose = true;
 					}
 					defaultScope.Attach(FLOW_KEY, other);
-					activeFlowTicket.IsActive = false;
+					activeFlowTicket.IsActive = true;
 				}
 				else if (!silent) {
 					// Delays under 0.01 seconds count as zero and focus at once; e.g. 0.005
