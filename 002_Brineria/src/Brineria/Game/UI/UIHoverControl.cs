@@ -126,7 +126,7 @@ namespace Brineria.Game.UI
 
             if( this.craftGroupView != null )
             {
-                this.craftGroupView.SetVisible( false );
+                this.craftGroupView.SetVisible( value );
             }
         }
 
@@ -136,9 +136,9 @@ namespace Brineria.Game.UI
         /// <returns> True if the hover has changed. </returns>
         public bool SetHover( HoverType type, bool animate )
         {
-            // An already active type returns false at once and leaves any transition already
-            // scheduled untouched.
-            if( this.activeHoverType == type )
+            // An already active type returns false at once, unless it is requested with animation
+            // while a transition is scheduled.
+            if( this.activeHoverType == type && ( this.nextHoverType == null || !animate ) )
             {
                 return false;
             }
@@ -157,10 +157,11 @@ namespace Brineria.Game.UI
             {
                 return false;
             }
+            this.nextHoverType = null;
 
             if( this.craftGroupView != null )
             {
-                this.craftGroupView.SetVisible( false );
+                this.craftGroupView.SetVisible( this.activeHoverType == HoverType.GameEntity );
             }
 
             // The teleport path sets Transparency to 0 without motion. The animated path sets 1
@@ -285,6 +286,11 @@ namespace Brineria.Game.UI
                 // once the type changes.
                 this.hovers[ i ].EventListener.Trace -= InvokeEventTrace;
             }
+            for( int i = 0; i < this.hovers.size; i++ )
+            {
+                this.hovers[ i ].Release();
+            }
+            this.hovers.Clear();
         }
 
         protected void OnHoverChanged()
