@@ -81,15 +81,18 @@ namespace Brineria.Game.UI {
 					break;
 			}
 
-			// Shift keys are also polled through Input, but only while a modifier is held.
-			if( e.modifiers != EventModifiers.None ) {
+			// Shift keys are also polled through Input, while a modifier is held or a Shift key is released.
+			if( e.modifiers != EventModifiers.None || Input.GetKeyUp( KeyCode.LeftShift ) || Input.GetKeyUp( KeyCode.RightShift ) ) {
 				ProcessKeys( e );
 			}
 		}
 		protected static KeyCode[] special = {
 			KeyCode.LeftShift,	KeyCode.RightShift,
 		};
+		private int lastProcessedFrame = -1;
 		protected void ProcessKeys( Event e ) {
+			if( lastProcessedFrame == Time.frameCount ) { return; }
+			lastProcessedFrame = Time.frameCount;
 			foreach( var key in special ) {
 				if( Input.GetKeyDown( key ) ) {
 					OnKeyDown( key );
