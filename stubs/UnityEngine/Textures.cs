@@ -48,11 +48,6 @@ namespace UnityEngine
 			set { m_Height = value; }
 		}
 
-		public int GetNativeTextureID()
-		{
-			return GetInstanceID();
-		}
-
 		protected void Allocate(int w, int h)
 		{
 			m_Width = w;

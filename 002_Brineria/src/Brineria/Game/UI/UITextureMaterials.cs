@@ -67,7 +67,7 @@ namespace Brineria.Game.UI
 			UG.Material result;
 			// A null or destroyed texture maps to Int32.MinValue, so all such calls share a single
 			// material.
-			var id = texture ? texture.GetNativeTextureID() : Int32.MinValue;
+			var id = texture ? texture.GetInstanceID() : Int32.MinValue;
 			if(!materials.TryGetValue(id, out result))
 			{
 				// Every cached material uses Sprites/Default, whatever the other shader properties
