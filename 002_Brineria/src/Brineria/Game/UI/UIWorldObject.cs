@@ -67,8 +67,9 @@ namespace Brineria.Game.UI
 				// The prefab goes under the first child if there is one, otherwise under this
 				// transform, and any old icon there is removed first.
 				var parent = transform.childCount > 0 ? transform.GetChild(0) : transform;
-				foreach(Transform child in parent) 
+				for(int i = parent.childCount - 1; i >= 0; i--) 
 				{
+					var child = parent.GetChild(i);
 					// Unparenting before destroying removes the child from the hierarchy at once,
 					// since the destroy itself is deferred.
 					child.parent = null;
