@@ -36,7 +36,11 @@ namespace Brineria.Game.UI.Views
 		protected void UpdatePosition()
 		{
 			// If the lookup fails, the last known position is reused.
-			LiveValue.TryGetValue(data.position3D, out position);
+			Vector3 livePosition;
+			if (LiveValue.TryGetValue(data.position3D, out livePosition))
+			{
+				position = livePosition;
+			}
 			transform.position = position;
 		}
 
