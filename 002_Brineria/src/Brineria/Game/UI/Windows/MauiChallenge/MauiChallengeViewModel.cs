@@ -374,7 +374,7 @@ namespace Brineria.Game.UI.Windows.MauiChallenge
         public bool CanCollectChallenge()
         {
             var challenge = Player.Challenges.MauiChallenge;
-            return challenge.Status == ChallengeStatus.ReadyToCollect;
+            return challenge != null && challenge.Status == ChallengeStatus.ReadyToCollect;
         }
 
         public bool CanExit()
