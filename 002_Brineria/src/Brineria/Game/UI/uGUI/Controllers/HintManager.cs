@@ -97,6 +97,7 @@ namespace Brineria.Game.UI.uGUI.Controllers
             if (hints.TryGetValue(target, out hintData))
             {
                 hints.Remove(target);
+                if (openedHints.Contains(hintData) == true) DoHideHint(hintData);
                 hintData.dispose.Dispose();
             }
         }
