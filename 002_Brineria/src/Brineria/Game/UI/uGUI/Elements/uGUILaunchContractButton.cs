@@ -72,8 +72,9 @@ namespace Brineria.Game.UI.uGUI.Elements
             this._.InitLinks();
             base.OnInitialize();
 
-            // iconPosition is never assigned in this class, so the raised position is taken from
-            // its current value, 30 units higher on y.
+            // iconPosition is taken from the icon's layout spot, and the raised position is taken
+            // from it, 30 units higher on y.
+            iconPosition = _.Icon.rectTransform.localPosition;
             iconTopPosition = iconPosition;
             iconTopPosition.y += 30.0f;
 
