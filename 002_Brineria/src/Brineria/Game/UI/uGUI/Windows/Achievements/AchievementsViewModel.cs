@@ -96,11 +96,12 @@ namespace Brineria.Game.UI.uGUI.Windows.Achievements
 
 		public int Compare(AchievementsData x, AchievementsData y)
 		{
-			// Within the same state the comparison is not consistent: two zero-progress items each
-			// sort after the other.
+			// Within the same state, zero-progress items sort after the others and tie with each
+			// other.
 			if(x.state == y.state)
 			{
 				// desambiguacion
+				if(x.progress.min == 0 && y.progress.min == 0) return 0;
 				if(x.progress.min == 0) return 1;
 				if(y.progress.min == 0) return -1;
 
