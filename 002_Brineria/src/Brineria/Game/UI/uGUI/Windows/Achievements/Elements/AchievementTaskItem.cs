@@ -63,8 +63,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Achievements.Elements
 			_.Reward.HintEnabled = false;
 			_.Reward.SetData(data.reward);
 
-			// In every case the Achieved branch's text and slider value are overwritten further
-			// down by the progress range.
+			// The Achieved branch's text and slider value are kept; the progress range further
+			// down is only shown for the other states.
 			_.StepsDataGroup.gameObject.SetActive(true);
 
 			switch(data.state)
@@ -88,9 +88,12 @@ namespace Brineria.Game.UI.uGUI.Windows.Achievements.Elements
 			// The reward is hidden once every level has been achieved.
 			_.Reward.gameObject.SetActive(data.state != ViewState.Achieved);
 
-			_.Progress.ValueText.text = TextService.Formatters.NPerM(data.progress.min, data.progress.max);
-			// A max of 0 gives NaN or infinity here, because the division is done in floats.
-			_.Progress.Slider.value = (float)data.progress.min / (float)data.progress.max;
+			if(data.state != ViewState.Achieved)
+			{
+				_.Progress.ValueText.text = TextService.Formatters.NPerM(data.progress.min, data.progress.max);
+				// A max of 0 gives NaN or infinity here, because the division is done in floats.
+				_.Progress.Slider.value = (float)data.progress.min / (float)data.progress.max;
+			}
 
 			var tempProgress = DynamicArray<bool>.Lazy.Get();
 			// One pip per level; the first steps.min pips are filled. For example, level 2 of 5
