@@ -125,11 +125,13 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
                 return;
             }
 
-            // Also stores the matched achievement in the field that the claim click later emits.
-            if (!quest.QuestEntity.IsAchievementQuest(out achievement))
+            // Stores the matched achievement in the field that the claim click later emits.
+            AchievementEntity matched;
+            if (!quest.QuestEntity.IsAchievementQuest(out matched))
             {
                 return;
             }
+            achievement = matched;
 
             UpdateData();
 

@@ -43,11 +43,13 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			bool flag = GameService.IsPrimaryTutorial();
 			if (!flag)
 			{
-				// Quests that are not achievement quests are ignored; the out parameter also
-				// stores the achievement shown and opened later.
-				bool flag2 = !quest.QuestEntity.IsAchievementQuest(out achievement);
+				// Quests that are not achievement quests are ignored and keep the achievement
+				// shown and opened later.
+				AchievementEntity matched;
+				bool flag2 = !quest.QuestEntity.IsAchievementQuest(out matched);
 				if (!flag2)
 				{
+					achievement = matched;
 					UpdateData();
 					NotifierEvents.REQUIRE.Emit<INotifier>(this, Dispatcher, null);
 				}
