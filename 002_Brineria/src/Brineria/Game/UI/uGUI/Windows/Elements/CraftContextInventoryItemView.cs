@@ -484,8 +484,14 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 			}
 
 			// Another entry already owns the finger, so this one waits until that entry releases
-			// it.
+			// it. The owner rechecks its contract slot and releases the finger once it is filled.
 			if (finger.owner != null) {
+				if (this.Equals(finger.owner) && (allBuildings == null || allBuildings.size <= 1)) {
+					PlayerContract ownedCon = pBuilding.contractQueue[index];
+					if (ownedCon != null && (ownedCon.IsComplete() == false || window.@_.SlotQueue.IsActive)) {
+						ReleaseTutorialFinger();
+					}
+				}
 				return;
 			}
 
