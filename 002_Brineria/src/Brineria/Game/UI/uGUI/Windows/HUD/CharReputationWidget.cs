@@ -182,8 +182,9 @@ namespace Brineria.Game.UI.uGUI.Windows.HUD
                 var quests = GameService.ActivePlayer.Quests.Active;
                 foreach (var quest in quests)
                 {
-                    foreach (StaticQuestTaskEntity task in quest.Tasks)
+                    foreach (var questTask in quest.Tasks)
                     {
+                        var task = questTask as StaticQuestTaskEntity;
                         if (task == null)
                         {
                             return false;
