@@ -128,19 +128,32 @@ namespace Brineria.Game.UI.uGUI.Windows.HUD
         private void Show()
         {
             // selectedOffer is kept from before the rebuild, so if the same offer comes back
-            // first, it is neither animated nor rescheduled.
+            // first, it is not animated again.
             var prevSelected = selectedOffer;
             selectedOffer = offersToShow[ currentIndex ];
             var hasPrev = prevSelected != null;
             var isSwitch = selectedOffer != prevSelected;
 
             // With no previous offer the widget plays its full show animation. A different offer
-            // plays hide first and then show. The same offer changes nothing.
+            // plays hide first and then show. The same offer only restarts the rotation timer.
             if ( hasPrev )
             {
                 if ( isSwitch )
                 {
                     SwitchOffer( );
+                }
+                else
+                {
+                    if ( switchPromise != null )
+                    {
+                        switchPromise.RejectClear();
+                    }
+
+                    if ( offersToShow.Count > 1 )
+                    {
+                        switchPromise = ( Promises.Deferred )Promises.PromiseHelpers.Delay( SwitchTime );
+                        switchPromise.Done( SwitchHandler );
+                    }
                 }
             }
             else
