@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using Brineria.Game;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Commands;
 using Brineria.Game.Trades;
+using Brineria.Game.UI.uGUI.Windows.IslandTrader.Elements;
 using Brineria.MVCS;
 using BRARIMEX.Collections;
 using BRARIMEX.ServiceLocation;
@@ -266,6 +268,45 @@ namespace Brineria.Tests.Game
 			Assert.True(slot.IsOnCooldown);
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.True(player.Money > money);
+		}
+
+		/// <summary>
+		/// The home trader's trade, its reward ore that unlocks at level 5, shows in the trader's list
+		/// as locked until that level.
+		/// </summary>
+		[Fact]
+		public void HomeTradeWhoseRewardUnlocksLaterShowsLockedInTheTradersList()
+		{
+			var collections = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "collections.xml"));
+			var player = TestGame.Load((ContentConfigID.Collections, collections.Replace("name=\"Ore\"", "name=\"Ore\" min_level=\"5\"")));
+			SceneTraders.Forget();
+			new GameObject("Traders").AddComponent<TradersManager>();
+			TradersManager.Mono.Initialize();
+			TradersManager.Mono.InitializeTraders();
+			var trader = Assert.Single(player.Traders.Traders, t => t.Locations.array[0].LivesHere);
+			var slot = Assert.Single(trader.Locations.array[0].Trades);
+			slot.PlayerTrade.Reward.array[0].item = new GameEntityCount(Ore, 1);
+			// The list as the trader window's prefab holds it: a row with its three states.
+			var list = new GameObject("items-data-group", typeof(RectTransform));
+			var row = TestGame.Child(list, "item");
+			var onSale = TestGame.Child(row, "default-state");
+			foreach (var name in new[] { "reject-button", "sell-button", "buy-button" })
+				TestGame.Child(TestGame.Child(onSale, name), "label", typeof(Text));
+			var cooldown = TestGame.Child(row, "speedup-state");
+			TestGame.Child(cooldown, "time-required-label", typeof(Text));
+			TestGame.Child(TestGame.Child(cooldown, "speedup-button"), "label", typeof(Text));
+			var locked = TestGame.Child(row, "locked-state");
+			TestGame.Child(TestGame.Child(locked, "reputation-widget"), "value", typeof(Text));
+			TestGame.Child(TestGame.Child(locked, "item-widget"), "icon", typeof(Image));
+			var description = TestGame.Child(locked, "lock-description-text", typeof(Text));
+			var group = list.AddComponent<IslandTraderDataGroup>();
+			group.Initialize();
+
+			group.SetData(new[] { slot });
+
+			Assert.True(locked.activeSelf);
+			Assert.False(onSale.activeSelf);
+			Assert.Equal("It's will be available at level 5", description.GetComponent<Text>().text);
 		}
 
 		[Fact]

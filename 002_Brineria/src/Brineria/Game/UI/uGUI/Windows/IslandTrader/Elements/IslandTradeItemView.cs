@@ -219,6 +219,12 @@ public class IslandTradeItemView : ItemRenderer<PlayerTraderTrade>
         {
         }
 
+        protected override void OnInitialize()
+        {
+            base.OnInitialize();
+            UILinks.InitLinks(_, gameObject);
+        }
+
         public override void UpdateState()
         {
             _.ReputationWidget.Value.SetText(TextService.Formatters.PlusNumber(Data.GetTraderReputationReward()));
