@@ -216,12 +216,20 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.Canoe
         {
             // Neither cancelling nor applying restores any values, because count and price were
             // already written to the sale as they were changed.
+            if (CurrentSlot != null) {
+                CurrentSlot.state = SlotState.Filled;
+            }
+
             CurrentSlot = null;
             onUpdateAllSlots();
         }
 
         public void ApplyEditing()
         {
+            if (CurrentSlot != null) {
+                CurrentSlot.state = SlotState.Filled;
+            }
+
             CurrentSlot = null;
             onUpdateAllSlots();
         }
