@@ -87,7 +87,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.Elements
 
             // Refreshing any cell during a drag puts the dragged icon back.
             if (touch != null)
-                ReleaseDrag();
+                touch.ReleaseDrag();
 
             tradeinigLinker.Price.Value.SetText(TextService.Formatters.Numeric(sale.price));
         }
