@@ -328,7 +328,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading
             unit = null;
             _assistentItem = GameEntity.Void;
 
-            finger.Close();
+            ReleaseTutorialFinger();
         }
 
         public void StartSetupSlot(GameEntity itemData, SlotItemView slot)
