@@ -38,6 +38,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
             // A void item only hides its active content; base.SetData is skipped because a void
             // item has no trade behind it.
             @_.Active.Activate(!data.isVoid);
+            _isVoid = data.isVoid;
 
             if (!data.isVoid)
             {
@@ -80,6 +81,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
             }
         }
 
-        private bool IsInteractable => Data.isVoid == false && !Data.isSoldOut && Data.isAvailable;
+        private bool _isVoid;
+
+        private bool IsInteractable => !_isVoid && Data.isVoid == false && !Data.isSoldOut && Data.isAvailable;
     }
 }
