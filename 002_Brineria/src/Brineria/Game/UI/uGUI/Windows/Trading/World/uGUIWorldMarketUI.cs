@@ -61,8 +61,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World
             view.SetupTime(model.NextUpdateTime);
             view.SetupPlayerSales(model.Sales);
 
-            // This assumes there is at least one player sale; an empty list would make index 0 out
-            // of range.
+            // With no player sales there is no tab to select.
+            if (model.Sales.Count == 0) return;
             var target = view._.PlayersDataGroup.itemViews[selectedPlayerSale];
             view._.PlayersDataGroup.tabGroup.SelectTab(target, true);
         }
