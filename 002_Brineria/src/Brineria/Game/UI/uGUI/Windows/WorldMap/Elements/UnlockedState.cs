@@ -144,6 +144,8 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap.Elements
             // special-visit visibility set above.
             if (!isPartBought)
             {
+                (@_.DescriptionText as UnityEngine.Component).TrySetActive(true);
+                @_.ItemsDataGroup.SetVisible(true);
                 @_.DescriptionText.SetText(TextService.WorldMapPopup.UnlockFor);
                 @_.ItemsDataGroup.SetData(partData.city.price);
                 @_.ItemsDataGroup.UpdateCountVisibility(true);
