@@ -9,6 +9,7 @@ using Brineria.Game.UI.uGUI.Windows.WorldMap;
 using Brineria.IO;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
+using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -87,6 +88,19 @@ namespace Brineria.Tests.Game
 			Assert.Equal(GameViewMode.CityVisit, GameService.Active.View.ViewMode);
 			Assert.Equal("City-4", player.City.Entity.SceneName);
 			Assert.Equal("City-4", SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void WorldMapShowsTheNeighboursTraderTheyHaveNotMetAtFriendshipLevelOne()
+		{
+			EditCityTests.LoadCity((ContentConfigID.Traders, "<Traders><Trader id=\"1\" prof_id=\"20003\"><Cities><City id=\"1\" city_id=\"2\" /></Cities></Trader></Traders>"));
+			new GameObject("Traders").AddComponent<TradersManager>();
+			var map = new WorldMapViewModel();
+
+			map.Update();
+
+			var neighbour = Assert.Single(map.mapParts.Values, part => !part.isOwnIsland);
+			Assert.Equal(1, neighbour.traderFriendshipLevel);
 		}
 
 		[Fact]

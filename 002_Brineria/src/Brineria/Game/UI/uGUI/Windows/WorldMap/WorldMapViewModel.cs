@@ -78,6 +78,8 @@ namespace Brineria.Game.UI.uGUI.Windows.WorldMap
 				return false;
 			
 			var profData = player.Staff.GetProf( profEntity );
+			if( profData == null )
+				return false;
 			var outfitId = profData.LastOutfitEntity;
 			return GetCircleIconByOutfit( outfitId, out uri );
 		}
