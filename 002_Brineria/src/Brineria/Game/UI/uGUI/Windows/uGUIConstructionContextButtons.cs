@@ -538,8 +538,8 @@ namespace Brineria.Game.UI.uGUI.Windows
 		private void UpdateDynamicValues()
 		{
 			PlayerBuilding construction = Data.Construction;
-			// This dereferences construction before the null check below, so a null construction
-			// throws here.
+			// Nothing to refresh while no construction is assigned.
+			if ( construction == null ) return;
 			BuildingEntity building = construction.GetBuilding();
 			BuildSettingsEntity settings = building.GetSettings();
 
