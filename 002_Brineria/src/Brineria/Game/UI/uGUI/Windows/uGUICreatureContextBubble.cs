@@ -115,7 +115,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 			{
 				uGUICollectionObject3D chVW = views.GetByIndex(0);
 				if(chVW) chVW.Construction = construction;
-				chVW.SetVisible(true);
+				if(chVW) chVW.SetVisible(true);
 
 				for(int i = 1, iEN = views.TryGetCount(); i < iEN; i++)
 					views[i].TrySetActive(false);
@@ -138,7 +138,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 						if(anyDone)
 						{
 							int playerCount = invenroty != null ? invenroty.Count(item) : 0;
-							view.IsDone = playerCount > item.Count;
+							view.IsDone = playerCount >= item.Count;
 						}
 					});
 			}
