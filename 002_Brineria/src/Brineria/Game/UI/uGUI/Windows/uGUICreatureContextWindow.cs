@@ -130,15 +130,15 @@ namespace Brineria.Game.UI.uGUI.Windows
 			isoNPCHumanoid creature = this.Data.Creature;
 			isoRuntimeNpc runtimeNpc = creature != null ? creature.RuntimeNpc : null;
 			isoMood mood = runtimeNpc != null ? runtimeNpc.Mood : isoMood.None;
-			// The mood text is only used when there is no runtime NPC; with one, the title shows
-			// the creature's name and the info text is blank.
+			// The info text shows the runtime NPC's mood when it has one; with a runtime NPC, the
+			// title shows the creature's name and the info text is blank when there is no mood.
 			string info = (mood != isoMood.None) ? mood.ToString() : null;
 
 			if(runtimeNpc != null)
 			{
 				string name = runtimeNpc.npcViewSettings.creatureEntity.name;
 
-				info = string.Empty;
+				if(info == null) info = string.Empty;
 				this._.Title.SetText(name);
 			}
 
