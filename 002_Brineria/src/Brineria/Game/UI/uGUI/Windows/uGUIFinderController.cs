@@ -310,7 +310,10 @@ namespace Brineria.Game.UI.uGUI.Windows
 			int i = 0;
 			for (int count = layoutObjects.Length; i < count; i++)
 			{
-				((IUIElement)layoutObjects[i]).Close(true);
+				if (!(layoutObjects[i] == null))
+				{
+					((IUIElement)layoutObjects[i]).Close(true);
+				}
 			}
 		}
 
