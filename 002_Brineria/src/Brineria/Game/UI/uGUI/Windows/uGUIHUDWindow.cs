@@ -738,6 +738,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
                 // In the primary tutorial, pointer events pass only on the build button or the
                 // finger. A click on the build button also passes the assist on to the store UI.
                 if(Data.Player.Tutorial.IsPrimaryTutorial()) {
+                    buildingClickBlock.TryDispose();
                     buildingClickBlock = ExecuteEventsHooks.CreateValidation();
                     buildingClickBlock.function = (x, EventType) => {
 
