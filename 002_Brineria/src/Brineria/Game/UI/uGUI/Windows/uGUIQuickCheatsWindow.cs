@@ -53,6 +53,10 @@ namespace Brineria.Game.UI.uGUI.Windows
             {
                 this.buttonX.GetEvents().Click += new Action<uGUIEventListener>(this.OnClose);
             }
+            if (this.buttonOpen)
+            {
+                this.buttonOpen.GetEvents().Click += new Action<uGUIEventListener>(this.OnOpen);
+            }
             // CreateCheats is lazy; each button is built and attached in the order yielded, which
             // fixes the order of the entries in content.
             foreach (Button current in this.CreateCheats())
