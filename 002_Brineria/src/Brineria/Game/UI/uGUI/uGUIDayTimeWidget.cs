@@ -55,11 +55,11 @@ namespace Brineria.Game.UI.uGUI
             var speed = _.Velocity.Slider;
             if (speed)
             {
-                // normalizedValue is set before the range becomes 0..10, so the speed is mapped
-                // into the slider's earlier range.
-                speed.normalizedValue = sun ? sun.timeSpeed : 0;
+                // The range becomes 0..10 before the speed is set, so the speed isn't clamped
+                // to the slider's earlier range.
                 speed.minValue = 0;
                 speed.maxValue = 10;
+                speed.value = sun ? sun.timeSpeed : 0;
             }
 
             _.Play.Label.SetText("Stop");
