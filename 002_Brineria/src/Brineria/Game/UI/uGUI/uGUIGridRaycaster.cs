@@ -140,11 +140,13 @@ namespace Brineria.Game.UI.uGUI
 		public int CanContinue(List<RaycastResult> hits)
 		{
 			if(hits.Count <= 0) return -1;
+
+			if(SceneEditor == null) return 0;
 			
 			if(UIBuildingControl.Selection != null)
 			{
-				// sceneEditor is read directly here, so this depends on CanExecuteCast having
-				// already filled it through SceneEditor.
+				// sceneEditor is read directly here; it has been filled through SceneEditor
+				// above.
 				switch (sceneEditor.BuildingEditingOperation)
 				{
 					case BuildingEditingOperation.Move:
