@@ -63,9 +63,9 @@ namespace Brineria.Game
                 Tickets tickets = hoverHideTickets[i];
                 if (tickets == null || !tickets.HasActive())
                 {
-                    // Slot i stands for flag bit i + 1, the reverse of the shift in
+                    // Slot i stands for flag bit i, the reverse of the shift in
                     // GetHideTicketIndex; a slot with no tickets or none active counts as visible.
-                    visibility |= (1 << ((i + 1)));
+                    visibility |= (1 << i);
                 }
             }
             return (GameHoverType)(byte)visibility;
