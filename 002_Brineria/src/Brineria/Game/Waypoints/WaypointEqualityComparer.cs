@@ -23,9 +23,9 @@ namespace Brineria.Game.Waypoints
 
         public int GetHashCode(Waypoint obj)
         {
-            // Hashes the exact coordinates, so two points that count as equal by distance but
-            // differ by a fraction get different hashes and may not match in a hash set.
-            return obj.position.x.GetHashCode() ^ obj.position.y.GetHashCode() ^ obj.position.z.GetHashCode() ^ obj.Name.GetHashCode();
+            // Hashes the name only, so two points that count as equal by distance but
+            // differ by a fraction still get the same hash and match in a hash set.
+            return obj.Name.GetHashCode();
         }
 
     }
