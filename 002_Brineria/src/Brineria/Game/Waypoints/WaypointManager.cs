@@ -59,9 +59,22 @@ namespace Brineria.Game.Waypoints
 
             PlacingWrapper.RoadOpened += OnOpened;
             // Only a load reporting true counts as an opening; a false load adds nothing.
-            PlacingWrapper.BuildingLoaded += (a, b) => { if (b == true) { OnOpened(a); } };
+            PlacingWrapper.BuildingLoaded += OnLoaded;
             PlacingWrapper.BuildingOpened += OnOpened;
             PlacingWrapper.BuildingClosed += OnClosed;
+        }
+
+        private void OnLoaded(PlacingWrapper a, bool b)
+        {
+            if (b == true) { OnOpened(a); }
+        }
+
+        private void OnDestroy()
+        {
+            PlacingWrapper.RoadOpened -= OnOpened;
+            PlacingWrapper.BuildingLoaded -= OnLoaded;
+            PlacingWrapper.BuildingOpened -= OnOpened;
+            PlacingWrapper.BuildingClosed -= OnClosed;
         }
 
         private void Start()
@@ -438,7 +451,8 @@ namespace Brineria.Game.Waypoints
             float closestDist = float.MaxValue;
             float prevDist = float.MaxValue;
 
-            // The buffer is not cleared before this fill.
+            // The buffer is cleared before this fill.
+            WaypointBuffer.Clear();
             ow.GetWaypoints(travelLayer, WaypointType.Entrance, WaypointBuffer);
             for (int i = 0, count = WaypointBuffer.Count; i < count; i++)
             {
