@@ -340,7 +340,7 @@ namespace Brineria.Game.Xml
                 new XAttribute(NameValue, value.Name),
                 new XAttribute(Tags, (TagUtility.Try(value.tags).ToCSV(TagDelimiter) ?? string.Empty)),
                 new XAttribute(ElitnessValue, value.EliteValue),
-                new XAttribute(Category, value.Category),
+                new XAttribute(Category, (int) value.Category),
                 new XAttribute(SizeX, value.SizeX),
                 new XAttribute(SizeY, value.SizeY),
                 new XAttribute(RequireRoad, value.RequireRoad),
