@@ -67,8 +67,9 @@ namespace Brineria.Game.Xml
 
 			cityMap.cameraPosition = cameraPositionConverter.ToObject(xml);
 			// CameraBoundsXml dereferences the element, so a city without a CameraBounds child
-			// fails here.
-			cityMap.cameraBounds = CameraBoundsXml.Default.ToObject(xml.Element("CameraBounds"));
+			// gets empty bounds instead.
+			var cameraBoundsXml = xml.Element("CameraBounds");
+			cityMap.cameraBounds = cameraBoundsXml != null ? CameraBoundsXml.Default.ToObject(cameraBoundsXml) : new Bounds();
 
 			var territoriesXml = xml.Element(AreasName);
 			if(territoriesXml != null)
