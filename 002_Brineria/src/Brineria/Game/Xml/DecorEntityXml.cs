@@ -37,7 +37,7 @@ namespace Brineria.Game.Xml
             DecorEntity entity;
             entity = new DecorEntity()
             {
-                ID = (int)xml.Attribute(xId),
+                ID = (int?)xml.Attribute(xId) ?? 0,
                 path = (string)xml.Attribute(xPath) ?? string.Empty,
                 set = (string)xml.Attribute(xSet) ?? string.Empty,
                 persistent = ((int?)xml.Attribute(xPersistent) ?? 0) != 0,
@@ -63,8 +63,8 @@ namespace Brineria.Game.Xml
                 new XAttribute(xSet, value.set ?? string.Empty));
 
 
-            // The id is written only when positive. An element written without it fails the plain
-            // cast in ToObject when read back.
+            // The id is written only when positive. An element written without it reads back
+            // with id 0 in ToObject.
             if (value.ID > 0)
             {
                 xml.Add(new XAttribute(xId, value.ID));
