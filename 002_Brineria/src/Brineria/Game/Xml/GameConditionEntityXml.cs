@@ -214,22 +214,24 @@ namespace Brineria.Game.Xml
                 }
             }
 
-            // Inventory conditions set an id and a count but never a code, so they always end up
-            // returning null.
+            // Inventory conditions write the item id, the count and the matching code.
             InventoryCondition ic = value as InventoryCondition;
             if (ic != null)
             {
                 switch (ic.ConditionType)
                 {
                     case InventoryConditionType.HasItem:
+                        typeHack = CMSConditionType.PlayerHasItem;
                         typeId = ic.Entity.ID;
                         intVal = ic.Count;
                         break;
                     case InventoryConditionType.LowCapacity:
+                        typeHack = CMSConditionType.StorageLowCapacity;
                         typeId = ic.Entity.ID;
                         intVal = ic.Count;
                         break;
                     case InventoryConditionType.HasSellingItem:
+                        typeHack = CMSConditionType.PlayerHasSellingItem;
                         typeId = ic.Entity.ID;
                         intVal = ic.Count;
                         break;
