@@ -120,9 +120,10 @@ namespace Brineria.Game.Xml
             (
                 XName,
                 new XAttribute(ID, value.ID),
-                new XAttribute(Name, value.Name),
-                new XAttribute(Tags, TagUtility.Try(value.Tags).ToCSV(' ')),
-                new XAttribute(SortID, value.SortIndex)
+                value.Name != null ? new XAttribute(Name, value.Name) : null,
+                new XAttribute(Tags, TagUtility.Try(value.Tags).ToCSV(' ') ?? string.Empty),
+                new XAttribute(SortID, value.SortIndex),
+                new XAttribute(xMaxExchangeCount, value.MaxExchangeCount)
             );
             itemCountXml.SerializeTo(xml, value.Items);
             awardXml.SerializeTo(xml, value.Award);
