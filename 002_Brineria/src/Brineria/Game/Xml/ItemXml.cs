@@ -235,8 +235,8 @@ namespace Brineria.Game.Xml
 
             // Tag Props
             char[] separator = new char[] { TagDelimiter };
-            // The tags attribute must exist or this throws; repeated spaces give empty tags.
-            string[] tags = ((string)xml.Attribute(Tags)).Split(separator);
+            // A missing tags attribute gives no tags; repeated spaces give empty tags.
+            string[] tags = ((string)xml.Attribute(Tags) ?? string.Empty).Split(separator);
 
             entity.Tags.AddRange(tags);
 
