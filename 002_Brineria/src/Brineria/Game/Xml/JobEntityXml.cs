@@ -285,10 +285,9 @@ namespace Brineria.Game.Xml
             if (value.allowedBuildingTypes != null)
             {
                 var joiner = new XmlFormat.Joiner(",");
-                // BuildingClass.ToString() gives the enum name, while ToObject only parses
-                // integers.
+                // Building types are written as integers, matching what ToObject parses.
                 foreach (BuildingClass bClass in value.allowedBuildingTypes)
-                    joiner.Write(bClass.ToString());
+                    joiner.Write(((int)bClass).ToString());
 
                 element.Add(new XAttribute(AllowedBuildingTypes, joiner.Flush()));
             }
@@ -302,15 +301,15 @@ namespace Brineria.Game.Xml
                 GameEntity entity = GameEntityCount.entity;
 
                 // Dollars, coins and exp delivered to the player go back into the compact
-                // attributes; any other player reward, and every reward to other actors, is
-                // written as a full item.
+                // attributes; a repeated one, any other player reward, and every reward to other
+                // actors, is written as a full item.
                 if (item.delivery.IsPlayerActor)
                 {
-                    if (entity.Equals(GameEntity.Money))
+                    if (entity.Equals(GameEntity.Money) && reward.Attribute(RewardMoney) == null)
                         reward.Add(new XAttribute(RewardMoney, GameEntityCount.count));
-                    else if (entity.Equals(GameEntity.Coins))
+                    else if (entity.Equals(GameEntity.Coins) && reward.Attribute(RewardCoins) == null)
                         reward.Add(new XAttribute(RewardCoins, GameEntityCount.count));
-                    else if (entity.Equals(GameEntity.XP))
+                    else if (entity.Equals(GameEntity.XP) && reward.Attribute(RewardExp) == null)
                         reward.Add(new XAttribute(RewardExp, GameEntityCount.count));
                     else
                         reward.Add(probableRewardItem.ToXml(item));
