@@ -42,7 +42,7 @@ namespace Brineria.Game.Xml
             }
 
             // The extra length for guid prefix...
-            int prefixLength = lang.Code.Length + 1;
+            int prefixLength = lang.Code == null ? 0 : lang.Code.Length + 1;
 
             foreach (XElement translation in root.Elements("t"))
             {
