@@ -89,11 +89,11 @@ namespace Brineria.Game.Xml
 			else
 			{
 				// DEPRECATED
-				string equipmentString_OLD = (string)xml.Attribute(XEquipment);
+				string equipmentString_OLD = (string)xml.Attribute(XEquipment) ?? string.Empty;
 				outfit.equipment = new CreatureEquipmentEntity();
 				// In the older format both sides are integers, and the attach ID is mapped to a
 				// name through PeopleItemPosition.FromInt. If neither attribute is present, the
-				// string is null here and Split throws.
+				// string is empty here and no items are added.
 				string[] equipmentEntries = equipmentString_OLD.Split(EquipmentEntityDelimiter, ',');
 				
 				if (equipmentEntries.Length > 0)
