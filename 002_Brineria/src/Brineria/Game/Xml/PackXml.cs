@@ -28,6 +28,7 @@ namespace Brineria.Game.Xml
             if (xml == null) return null;
 
             using (XmlReader reader = xml.CreateReader()) {
+                reader.MoveToContent();
                 return XmlUtils.PackConverter.ReadXml(reader, null, XmlUtils.XmlSerializer);
             }
         }
