@@ -40,9 +40,14 @@ namespace Brineria.Game.Xml {
 		/// </summary>
 		public override void WriteXml( XmlWriter writer, IPackObject value, IXmlSerialzier serialzier )
 		{
-			// Write properties of the PackObject...
+			// Write properties of the PackObject... attributes must precede child elements, so they
+			// are written in a first pass.
 			foreach( PackKey key in value.Keys )
-				WriteProperty( writer, key.name, value[ key ] );
+				if( !IsElementValue( value[key] ) )
+					WriteProperty( writer, key.name, value[key] );
+			foreach( PackKey key in value.Keys )
+				if( IsElementValue( value[key] ) )
+					WriteProperty( writer, key.name, value[key] );
 		}
 
 		/// <summary>
@@ -76,9 +81,15 @@ namespace Brineria.Game.Xml {
 		private void WriteObject( XmlWriter writer, string name, IPackObject value )
 		{
 			writer.WriteStartElement( EMPTY_PREFIX, name, EMPTY_NAMESPACE );
-			foreach( PackKey key in value.Keys )
-				WriteProperty( writer, key.name, value[key] );
+			WriteXml( writer, value, null );
 			writer.WriteEndElement();
+		}
+
+		private static bool IsElementValue( PackValue value )
+		{
+			object v = value.reference;
+			if( v is Box ) v = ( v as Box ).GetValue();
+			return v is IList<PackValue> || v is IPackObject;
 		}
 
 		private void WriteProperty( XmlWriter writer, string name, PackValue value )
@@ -335,7 +346,9 @@ namespace Brineria.Game.Xml {
 			IPackObject info = CreateObject();
 			if( reader.MoveToFirstAttribute() )
 				ParseAttributes( reader, info, serialzier, firstMoveNext: false );
-			ParseElements( reader, info, serialzier );
+			reader.MoveToElement();
+			if( !reader.IsEmptyElement )
+				ParseElements( reader, info, serialzier );
 
 			// A nested object with no content reads back as Empty, and ParseElements then discards
 			// it.
@@ -389,6 +402,7 @@ namespace Brineria.Game.Xml {
 									break;
 
 								case "object":
+								case "array":
 									// Parse the array element only...
 									item = ReadArrayElement( reader, serialzier, out isNextArrayElement );
 									results.Add( item );
@@ -427,9 +441,8 @@ namespace Brineria.Game.Xml {
 		}
 
 		/// <summary>
-		/// Reads one array object. After its attributes, if one Read lands back at the array's
-		/// depth, the next sibling has been reached (the element was self-closing), and the caller
-		/// is told so that it does not read again.
+		/// Reads one array object. After its attributes, if the element is self-closing, one Read
+		/// moves to the node after it, and the caller is told so that it does not read again.
 		/// </summary>
 		private PackValue ReadArrayElement( XmlReader reader, IXmlSerialzier serialzier, out bool isNextArrayElement )
 		{
@@ -447,9 +460,12 @@ namespace Brineria.Game.Xml {
 			if( reader.MoveToFirstAttribute() )
 				ParseAttributes( reader, info, serialzier, firstMoveNext: false );
 
-			reader.Read();
-			if( reader.Depth == arrayDepth )
+			reader.MoveToElement();
+			if( reader.IsEmptyElement )
+			{
+				reader.Read();
 				isNextArrayElement = true;
+			}
 			else
 				ParseElements( reader, info, serialzier );
 
