@@ -69,6 +69,21 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void TransportSavedWithoutANameIsSavedAgainAfterItsLoad()
+		{
+			TestGame.Load();
+			var game = GameService.Active;
+			game.LoadGame(GameSaveService.XmlToPlayerSave(
+				"<PlayerSave version=\"4\"><Player id=\"1\" level=\"1\" offlineID=\"local-player\" />" +
+				"<Staff><Transport id=\"1\" creatureID=\"6\" /></Staff><Tutorial /><City active=\"1\"><Scene name=\"City-3\" /></City></PlayerSave>"), true);
+
+			SaveNow();
+
+			var loaded = game.CreatePlayer(game.SaveService.GetRecentPlayerSave());
+			Assert.Equal(6, Assert.Single(loaded.Staff.LazyTransports).CreatureID);
+		}
+
+		[Fact]
 		public void VersionThreeSaveOfANewPlayerLoadsAsVersionFourWithANewGame()
 		{
 			TestGame.Load();

@@ -264,7 +264,7 @@ namespace Brineria.Game.Xml
         {
             XElement xml = new XElement(XName,
                 new XAttribute(xID, value.ID),
-                new XAttribute(xTransportName, value.Name),
+                value.Name != null ? new XAttribute(xTransportName, value.Name) : null,
                 new XAttribute(xCreatureID, value.CreatureID),
                 new XAttribute(xTraderID, value.TraderID),
                 new XAttribute(xOwner, value.playerBuildingID));
