@@ -60,6 +60,8 @@ namespace Brineria.Tests
 				var lazy = type.GetField("lazyCommerce", BindingFlags.NonPublic | BindingFlags.Static);
 				lazy.SetValue(null, Activator.CreateInstance(lazy.FieldType));
 			}
+			// And the player the balance prices speed-ups for, the first it was asked about.
+			GameBalance.Mono.Player = null;
 			var data = SettingsTests.DataFolder();
 			var persistent = Path.Combine(Path.GetTempPath(), "brineria-jobs", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);

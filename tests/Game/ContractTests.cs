@@ -110,15 +110,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void SawmillBoughtFromTheStoreIsPaidAndBuiltForItsTime()
 		{
-			var player = LoadCity();
-			// The city scene's building editor, camera look-through and HUD; an earlier test's editor is set aside.
-			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
-			Services.Locator.Unbind(typeof(ISceneBuildingEditor));
-			Services.Locator.Unbind(typeof(ISceneEditorSfAdaptor));
-			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
-			new GameObject("LookThrough").AddComponent<CameraLookThrough>();
-			TestGame.HUD();
-			EngineLoop.RunFrame();
+			var player = LoadCityWithStore();
 			var sawmill = GameData.Buildings.GetByID(Sawmill);
 			var money = player.Money;
 			// The shipped build settings price the first sawmill at 50 money and build it in 60 seconds.
@@ -136,6 +128,27 @@ namespace Brineria.Tests.Game
 			Assert.Equal(money - 50, player.Money);
 			Assert.False(building.IsOpen);
 			Assert.InRange(building.Contract.TimeLeft, 59, 60);
+		}
+
+		/// <summary>
+		/// A construction finished for coins keeps the currency on its contract, which the save writes
+		/// and the next load reads back.
+		/// </summary>
+		[Fact]
+		public void ConstructionBoostedWithCoinsLoadsBackFromTheSave()
+		{
+			LoadCityWithStore();
+			var sawmill = GameData.Buildings.GetByID(Sawmill);
+			Assert.True(BuildService.TryBuild(sawmill, CurrencyType.Money));
+			var placed = BuildService.Active.Construction;
+			Assert.True(BuildService.Build(sawmill, CurrencyType.Money));
+
+			Assert.Equal(0, ContextWindow.Mono.BoostConstruction(placed.PlayerBuildingEntity, CurrencyType.Coins));
+			GameSaveEvent.SAVE_INVOKE.Emit(GameSavePriority.Critical);
+
+			var game = GameService.Active;
+			var loaded = game.CreatePlayer(game.SaveService.GetRecentPlayerSave());
+			Assert.Equal(CurrencyType.Coins, Assert.Single(loaded.Commerce.contracts).ForceCurrencyType);
 		}
 
 		[Theory]
@@ -258,6 +271,22 @@ namespace Brineria.Tests.Game
 		/// Loads the game and its city scene on the City-3 scene's grid, then adds the scene's other
 		/// objects (scenes load empty here) and runs the rest of the city's loading.
 		/// </summary>
+		/// <summary>
+		/// The city with the scene's building editor, camera look-through and HUD; an earlier test's editor is set aside.
+		/// </summary>
+		static Player LoadCityWithStore()
+		{
+			var player = LoadCity();
+			Services.Locator.Unbind(typeof(INewSceneBuildingEditor));
+			Services.Locator.Unbind(typeof(ISceneBuildingEditor));
+			Services.Locator.Unbind(typeof(ISceneEditorSfAdaptor));
+			new GameObject("Editor").AddComponent<SceneBuildingEditor>();
+			new GameObject("LookThrough").AddComponent<CameraLookThrough>();
+			TestGame.HUD();
+			EngineLoop.RunFrame();
+			return player;
+		}
+
 		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
 			Assert.True(TestGame.LoadCity(out var player, grid: true, configs));

@@ -81,10 +81,10 @@ namespace Brineria.Game.Xml
 				xml.Add(new XAttribute(xIndex, value.index));
 			}
 
-			// The currency is written through the enum value, while the loader reads it as an int.
+			// The currency is written as an int, matching how the loader reads it.
 			if ((int)value.ForceCurrencyType > 0)
 			{
-				xml.Add(new XAttribute(xCurrency, value.ForceCurrencyType));
+				xml.Add(new XAttribute(xCurrency, (int)value.ForceCurrencyType));
 			}
 
 			if (value.sale != null)
