@@ -35,7 +35,7 @@ namespace Brineria.Game.Xml
 			var retVal = new PlayerGameContract(contractID);
 			retVal.CreatorID = creatorID;
 			// A missing executer falls back to the creator; ToXml leaves the executer out only
-			// when it is 0.
+			// when it equals the creator.
 			retVal.ExecuterID = (int?)xml.Attribute(xExecuter) ?? creatorID;
 			retVal.duration = GameTime.FromSeconds((int?)xml.Attribute(xDuration) ?? 0);
 			// The complete time is read as whole seconds. For example, completeTime="90" becomes
@@ -52,7 +52,7 @@ namespace Brineria.Game.Xml
 				new XAttribute(xCompleteTime, value.CompleteTime),
 				new XAttribute(xDuration, (int)value.GetDuration().TotalSeconds));
 			if (value.CreatorID != 0) xml.Add(new XAttribute(xCreator, value.CreatorID));
-			if (value.ExecuterID != 0) xml.Add(new XAttribute(xExecuter, value.ExecuterID));
+			if (value.ExecuterID != value.CreatorID) xml.Add(new XAttribute(xExecuter, value.ExecuterID));
 			if (value.Data.HasForceExpiration) xml.Add(new XAttribute(xForced, value.Data.HasForceExpiration ? 1 : 0));
 			return xml;
 		}
