@@ -117,6 +117,7 @@ namespace Brineria.Game.Xml
 			// The ids are joined with ';' to match the split in ToObject, e.g. quests 4 and 9 give
 			// "4;9".
 			xml.Add(new XAttribute(xTradeIds, (XmlFormat.ToCSV(questIdTrades, ';') ?? string.Empty)));
+			xml.Add(new XAttribute(xForcedTrades, (XmlFormat.ToCSV(value.forcedTradesDifficulty, ';') ?? string.Empty)));
 			DynamicArray<int>.Lazy.Return(ref questIdTrades);
             worldTradeXml.SerializeTo(tradesXml, value.ActiveWorldTrades);
 
