@@ -209,12 +209,16 @@ namespace Brineria.Game.Xml
 				content: new System.Object[]
 				{
 					new XLinq::XAttribute(xId, value.ID),
-					new XLinq::XAttribute(xName, value.Name),
-					new XLinq::XAttribute(xDescription, value.Description),
+					value.Name != null ? new XLinq::XAttribute(xName, value.Name) : null,
+					value.Description != null ? new XLinq::XAttribute(xDescription, value.Description) : null,
 					new XLinq::XAttribute(xIcon, value.IconPath),
 					new XLinq::XAttribute(xOrderId, value.OrderID),
-					new XLinq::XAttribute(xActive, "1"),
-					new XLinq::XAttribute(xSkipPrice, value.SkipPrice)
+					new XLinq::XAttribute(xActive, value.Active ? "1" : "0"),
+					new XLinq::XAttribute(xSkipPrice, value.SkipPrice),
+					string.IsNullOrEmpty(value.Hint) ? null : new XLinq::XAttribute(xHint, value.Hint),
+					new XLinq::XAttribute(xShowPrize, value.ShowPrize),
+					new XLinq::XAttribute(xDayTime, (value.timeOfDay & TimeOfDay.Day) != 0),
+					new XLinq::XAttribute(xNightTime, (value.timeOfDay & TimeOfDay.Night) != 0)
 				}
 			);
 
@@ -271,7 +275,12 @@ namespace Brineria.Game.Xml
 				}
 			}
 
-			element.Add(new XAttribute(xTags, TagUtility.Try(value.tags).ToCSV(' ')));
+			foreach (GameEntityCount price in value.LazyPrice)
+			{
+				element.Add(priceItemConverter.ToXml(price));
+			}
+
+			element.Add(new XAttribute(xTags, TagUtility.Try(value.tags).ToCSV(' ') ?? string.Empty));
 			element.Add(QuestAssistXml.Default.ToXml(value.Assist));
 
 			return element;
