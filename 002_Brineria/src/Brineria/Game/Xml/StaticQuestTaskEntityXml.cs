@@ -73,6 +73,7 @@ namespace Brineria.Game.Xml
 			// Renames the objective element so that it is written out under the task name.
 			element.Name = XName;
 
+			element.SetAttributeValue(xId, value.ID);
 			element.Add(new XAttribute(xMaxSteps, value.MaxSteps));
 			element.Add(new XAttribute(xSkipPrice, value.SkipPrice));
 
