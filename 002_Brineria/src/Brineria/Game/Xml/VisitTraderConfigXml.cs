@@ -61,7 +61,7 @@ namespace Brineria.Game.Xml
             retVal.startPatternsChance.TrimExcess();
 
             retVal.rewards = new DynamicArray<VisitTradeRewardConfig>();
-            var rewardXml = VisitTradeRewardItemConfigXml.Default.ToDynamicArray(xml);
+            var rewardXml = VisitTradeRewardItemConfigXml.Default.ToDynamicArray(xml) ?? new DynamicArray<VisitTradeRewardItemConfig>();
             // Rewards are bucketed so that the index in rewards equals the difficulty. A reward of
             // difficulty 2 first creates empty buckets 0, 1 and 2.
             for (int i = 0; i < rewardXml.size; i++)
