@@ -232,10 +232,9 @@ namespace Brineria.Game.Xml
                 if (value[i] != separator)
                     continue;
 
-                // The post-increment skips past the separator, so j becomes the start of the next
-                // segment.
-                result.Add(value.Substring(j, i++ - j));
-                j = i;
+                // j is set just past the separator, so it becomes the start of the next segment.
+                result.Add(value.Substring(j, i - j));
+                j = i + 1;
             }
 
             // Adds the final segment when text follows the last separator. For "a,b", this adds
@@ -266,9 +265,9 @@ namespace Brineria.Game.Xml
             for (j = 0, i = 0; i < length; i++)
                 if (value[i] == separator)
                 {
-                    if (tryConvert(value.Substring(j, i++ - j), out item))
+                    if (tryConvert(value.Substring(j, i - j), out item))
                         result.Add(item);
-                    j = i;
+                    j = i + 1;
                 }
 
             if (i > j && j < length && tryConvert(value.Substring(j, i - j), out item))
@@ -294,9 +293,9 @@ namespace Brineria.Game.Xml
             for (j = 0, i = 0; i < length; i++)
                 if (value[i] == separator)
                 {
-                    if (tryConvert(value.Substring(j, i++ - j), out item))
+                    if (tryConvert(value.Substring(j, i - j), out item))
                         buffer.Add(item);
-                    j = i;
+                    j = i + 1;
                 }
 
             if (i > j && j < length && tryConvert(value.Substring(j, i - j), out item))
@@ -315,8 +314,8 @@ namespace Brineria.Game.Xml
             for (j = 0, i = 0; i < length; i++)
                 if (value[i] == separator)
                 {
-                    buffer.Add(value.Substring(j, i++ - j));
-                    j = i;
+                    buffer.Add(value.Substring(j, i - j));
+                    j = i + 1;
                 }
 
             if (i > j && j < length)
@@ -341,9 +340,9 @@ namespace Brineria.Game.Xml
             for (j = 0, i = 0; i < length; i++)
                 if (value[i] == separator)
                 {
-                    if (tryConvert(value.Substring(j, i++ - j), out item))
+                    if (tryConvert(value.Substring(j, i - j), out item))
                         onNext(item);
-                    j = i;
+                    j = i + 1;
                 }
 
             if (i > j && j < length && tryConvert(value.Substring(j, i - j), out item))
