@@ -94,7 +94,7 @@ namespace Brineria
 
         public bool GoToCity(PlayerCity city)
         {
-            visitView.DisplayLoadingScreen(true);
+            visitCityView.DisplayLoadingScreen(true);
             UnloadAllViews();
 
             // The active city must be set before loading, since the city view loads from the main
