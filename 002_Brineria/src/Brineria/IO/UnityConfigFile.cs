@@ -98,9 +98,9 @@ namespace Brineria.IO
 
         protected static T CreateAsset<T>(string path, bool overwrite) where T : UnityConfigFile
         {
-            // For example "Config/Game" becomes "Assets/Config/Game.asset" under the data folder.
+            // For example "Config/Game" becomes "Assets/Config/Game.asset" under the project folder.
             var assetPath = System.IO.Path.ChangeExtension(EDITOR_ASSETS_PATH + path, ".asset");
-            var filePath = Application.dataPath + "/" + assetPath;
+            var filePath = System.IO.Path.GetDirectoryName(Application.dataPath) + "/" + assetPath;
             if (!overwrite && File.Exists(filePath)) {
                 Debug.LogError(string.Format("The configuration file creation have failed: file already exist by path: <{0}>!", filePath));
                 return null;
