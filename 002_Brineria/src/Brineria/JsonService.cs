@@ -69,9 +69,9 @@ namespace Brineria
 
             public override object ReadJson(JsonReader reader, Type objectType, object value, JsonSerializer serializer)
             {
-                // Consumes the token so the reader stays in step; the value passed in is returned
+                // Skips over the value so the reader stays in step; the value passed in is returned
                 // unchanged, which is null when there is no existing object.
-                reader.Read();
+                reader.Skip();
                 return value;
             }
         }
