@@ -29,7 +29,7 @@ namespace Brineria
 	
 	//Language
 	[System.Serializable]
-	public class Language : IEnumerable<KeyValuePair<string, string>>
+	public class Language : IEnumerable<KeyValuePair<string, string>>, ISerializationCallbackReceiver
 	{
 		[System.Serializable]
 		public struct LanguageKeyValue
