@@ -34,8 +34,6 @@ namespace Brineria.MVCS
 				throw new ArgumentNullException("services");
 			if (activator == null)
 				throw new ArgumentNullException("activator");
-			if (dispatcher == null)
-				throw new ArgumentNullException("dispatcher");
 
 			this.services = services;
 			this.activator = activator;
