@@ -74,14 +74,14 @@ namespace Brineria.MVCS
                 var type = provider.Type;
                 // An existing service of the provider's type is reused before the provider is
                 // asked for one.
-                if (type != null) subscriber = context.GetService(type);
+                subscriber = type != null ? context.GetService(type) : null;
                 if (subscriber == null)
                 {
                     subscriber = provider.Resolve(context);
                     if (subscriber == null) throw new InvalidProgramException("Provider returns null!");
                     // Binding the new instance as a constant makes later lookups of this type
                     // return it.
-                    context.Bind(type).ToConstant(subscriber);
+                    if (type != null) context.Bind(type).ToConstant(subscriber);
                 }
 
                 if (transform != null) subscriber = transform(subscriber);
