@@ -58,12 +58,12 @@ namespace Brineria.MVCS
 				return false;
 			}
 
-			if(x.type == y.type)
+			if(x.type != null && x.type == y.type)
 			{
 				return true;
 			}
 
-			if(x.name == y.name)
+			if(x.name != null && x.name == y.name)
 			{
 				return true;
 			}
