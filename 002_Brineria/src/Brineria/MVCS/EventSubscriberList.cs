@@ -64,7 +64,7 @@ namespace Brineria.MVCS {
                 Array.Copy(_subscribers, 0, copy.array, 0, _size);
                 copy.size = _size;
                 var array = copy.array;
-                for (var i = 0; i < _size; i++) {
+                for (var i = 0; i < copy.size; i++) {
                     try {
                         switch (array[i].type) {
                             case EventSubscriberType.Empty                                                 : break;
