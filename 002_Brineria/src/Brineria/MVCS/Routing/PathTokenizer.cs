@@ -42,7 +42,7 @@ namespace Brineria.MVCS.Routing
                     return this._count;
                 }
                 // A one-character path such as "/" counts as zero parts.
-                if (this._eof == 1)
+                if (this._eof == 1 && this._path[0] == '/')
                 {
                     this._count = 0;
                     return this._count;
@@ -138,7 +138,7 @@ namespace Brineria.MVCS.Routing
 
             public bool MoveNext()
             {
-                if (_index >= _eof) return false;
+                if (_index >= _eof || _eof == 0) return false;
                 if (_index == -1)
                 {
                     // The first step skips a leading '/'. A null path never gets here because eof
