@@ -123,7 +123,7 @@ namespace Brineria.MVCS.Routing
 
 							// Overwrite is false, so the first occurrence of a repeated parameter
 							// wins and existing tokens are kept.
-							store.Set(pair.array[0].AsText(), pair.array[1].AsText(), false);
+							store.Set(pair.array[0].AsText(), pair.size > 1 ? pair.array[1].AsText() : string.Empty, false);
 						}
 					}
 				}
