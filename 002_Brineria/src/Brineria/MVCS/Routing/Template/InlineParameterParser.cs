@@ -234,7 +234,7 @@ namespace Brineria.MVCS.Routing.Template
                                     }
                                     else
                                     {
-                                        index = close;
+                                        index = close - 1;
                                     }
                                 }
                                 break;
