@@ -223,7 +223,7 @@ namespace Brineria.MVCS.Routing.Template
             try
             {
                 template = Parse(route, options);
-                return true;
+                return template != null;
             }
             catch (Exception fail)
             {
@@ -281,6 +281,7 @@ namespace Brineria.MVCS.Routing.Template
             // SetTemplate runs before SetOptions; either order works, since SetTemplate does not
             // touch the character table.
             segments.Clear();
+            query.Clear();
             parser.SetTemplate(route);
             parser.SetOptions(options);
 
@@ -311,8 +312,8 @@ namespace Brineria.MVCS.Routing.Template
             templateSegments =  (segments.size > 0) ? segments.ToArray() : null;
             tokens           =  CreateTokenTemplate(query);
            
-            // The buffers are cleared only on success. When parsing throws, the next call still
-            // starts clean, because segments is cleared at the top and query is drained here.
+            // The buffers are drained here on success. When parsing throws, the next call still
+            // starts clean, because segments and query are cleared at the top.
             segments.Clear();
             query.Clear();
             parser.SetTemplate(null);
@@ -321,8 +322,8 @@ namespace Brineria.MVCS.Routing.Template
         }
 
         /// <summary>
-        /// Only parameter parts count. A part with a default value records that value, and the
-        /// continue skips its constraints entirely.
+        /// Only parameter parts count. A part with a default value records that value, and its
+        /// constraints are resolved as well.
         /// </summary>
         private static RouteTokenTemplate CreateTokenTemplate(BRARIMEX.Collections.DynamicArray<TemplatePart> buffer)
         {
@@ -341,7 +342,6 @@ namespace Brineria.MVCS.Routing.Template
                 {
                     if (values == null) { values = new RouteValuesList(); }
                     values.Set(part.nameOrText, part.defaultValue, false);
-                    continue;
                 }
 
                 if (part.HasConstraint)
