@@ -49,8 +49,8 @@ namespace Brineria.Maths {
             // The bookmark marks where the second pass starts, so its backtracking cannot cut into
             // the first chain except at the shared end.
             int bookmark = convex.size;
-            // Starts at size-3 because the last point is already the end of the first chain.
-            for (int i = points.size - 3; i >= 0; i--) {
+            // Starts at size-1 so the last point is doubled at the bookmark, which is removed below.
+            for (int i = points.size - 1; i >= 0; i--) {
                 convex.Add(points.array[i]);
                 while (convex.size > 2 && CrossProduct(convex.array[convex.size - 3], convex.array[convex.size - 2],
                                                         convex.array[convex.size - 1]) > 0) {
