@@ -206,8 +206,8 @@ namespace Brineria.Motion
 		{
 			// Pinning direction at the ends keeps a later continue moving away from the edge it
 			// was set to.
-			if (normalized <= 0f) timeline.IsForward = false;
-			else if (normalized >= 1f) timeline.IsForward = true;
+			if (normalized <= 0f) timeline.IsForward = true;
+			else if (normalized >= 1f) timeline.IsForward = false;
 			timeline.Normalized = normalized;
 
 			// Time is derived from the duration, e.g. duration 2 and normalized 0.25 evaluates at
