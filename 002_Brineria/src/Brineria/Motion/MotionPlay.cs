@@ -76,7 +76,7 @@ namespace Brineria.Motion
 			activeEvent = PlayMotionEventID.None;
 			var eventID = ConvertEvent(source.EventType);
 
-			if (!CanExecutePlayEvent(eventID)) return;
+			if (eventID == PlayMotionEventID.None || !CanExecutePlayEvent(eventID)) return;
 			var direction = GetDirection(eventID, source);
 
 			if (instance == null) instance = BRARIMEX.Utility.UnityTools.GetComponentQuick<MotionComponent>(this);
