@@ -220,9 +220,9 @@ namespace Brineria.Motion
                     {
                         cycle++;
                         state[IS_FORWARD_BIT] = true;
-                        // The remainder keeps the sign of currentTime, so -0.5 with duration 2
-                        // gives -0.5, which is still below 0.
-                        time = currentTime % -duration;
+                        // Reflects the overshoot. For example duration 2 and currentTime -0.5
+                        // gives time 0.5, now moving forward.
+                        time = -currentTime % duration;
                     }
                     else
                     {
