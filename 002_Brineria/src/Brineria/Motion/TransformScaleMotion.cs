@@ -31,8 +31,8 @@ namespace Brineria.Motion
 		public Transform target;
 		public Space coordinates = Space.Self;
 
-		public readonly LiveValueProxy<Vector3> from = new LiveValueProxy<Vector3>() { Constant = Vector3.one };
-		public readonly LiveValueProxy<Vector3> to = new LiveValueProxy<Vector3>() { Constant = Vector3.one };
+		public LiveValueProxy<Vector3> from = new LiveValueProxy<Vector3>() { Constant = Vector3.one };
+		public LiveValueProxy<Vector3> to = new LiveValueProxy<Vector3>() { Constant = Vector3.one };
 
 		#endregion
 
