@@ -193,13 +193,15 @@ namespace Brineria.Motion
 
 		public static float LerpAngle(float x, float y, float t)
 		{
-			// With t outside 0..1, the target is first moved linearly by the whole turns, and only
-			// the fractional part is then wrapped. Example: t 1.5 from 0 to 90 moves the target to
+			// With t outside 0..1, the start is first moved linearly by the whole turns, and only
+			// the fractional part is then wrapped. Example: t 1.5 from 0 to 90 moves the start to
 			// 90 and then adds 45.
 			if ( t < 0 || t > 1 )
 			{
 				int n = Mathf.FloorToInt ( t );
-				y = Lerp ( x, y, n );
+				float s = Lerp ( x, y, n );
+				y += s - x;
+				x = s;
 				t -= n;
 			}
 			// Wrapped into -180..180 so the blend takes the short way.
