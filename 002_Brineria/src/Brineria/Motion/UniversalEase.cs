@@ -43,8 +43,8 @@ namespace Brineria.Motion {
          }
 
         /// <summary>
-        /// Reads the options field directly, so Curve, Back and Bounce throw if Options has never
-        /// been read or set. EaseType.Linear and the Curve type ignore easeMode.
+        /// Reads through the Options property, so Curve, Back and Bounce use default options if
+        /// none were set. EaseType.Linear and the Curve type ignore easeMode.
         /// </summary>
         public float Ease(float normalizedTime) {
             switch ( this.easeType ) {
@@ -55,11 +55,11 @@ namespace Brineria.Motion {
                 case EaseType.Sine:
                     return EaseLibrary.Sine(normalizedTime, easeMode);
                 case EaseType.Curve:
-                    return EaseLibrary.Curve(normalizedTime, options.Curve);
+                    return EaseLibrary.Curve(normalizedTime, Options.Curve);
                 case EaseType.Back:
-                    return EaseLibrary.Back(normalizedTime, options.Amplitude, easeMode);
+                    return EaseLibrary.Back(normalizedTime, Options.Amplitude, easeMode);
                 case EaseType.Bounce:
-                    return EaseLibrary.Bounce(normalizedTime, options.Bounces, options.Bouncy, easeMode);
+                    return EaseLibrary.Bounce(normalizedTime, Options.Bounces, Options.Bouncy, easeMode);
                 default:
                     return normalizedTime;
             }
