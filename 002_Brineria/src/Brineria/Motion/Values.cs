@@ -94,7 +94,7 @@ namespace Brineria.Motion
         /// </summary>
         public T GetVelocity(float duration)
         {
-            return BRARIMEX.Calculator<T>.Default.Factor(BRARIMEX.Calculator<T>.Default.Diff((T)from, (T)to), 1f / duration);
+            return BRARIMEX.Calculator<T>.Default.Factor(BRARIMEX.Calculator<T>.Default.Diff((T)to, (T)from), 1f / duration);
         }
 
         public void Clear()
@@ -187,7 +187,7 @@ namespace Brineria.Motion
 
         public T GetVelocity(float duration)
         {
-            return BRARIMEX.Calculator<T>.Default.Factor(BRARIMEX.Calculator<T>.Default.Diff(from, to), 1f / duration);
+            return BRARIMEX.Calculator<T>.Default.Factor(BRARIMEX.Calculator<T>.Default.Diff(to, from), 1f / duration);
         }
 
         public T Evaluate(float t)
