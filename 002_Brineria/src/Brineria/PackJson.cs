@@ -368,9 +368,9 @@ namespace Brineria
                         }
                         else
                         {
-                            // A value that cannot be written is only logged, so no JSON value is
-                            // written for that property.
+                            // A value that cannot be written is logged and written as null.
                             Console.Error.WriteLine("Unknown type of value: " + value);
+                            writer.WriteNull();
                         }
                     }
                     else if (value.reference is IList<PackValue>)
@@ -391,6 +391,7 @@ namespace Brineria
                         else
                         {
                             System.Console.Error.WriteLine("Unknown type of value: " + value);
+                            writer.WriteNull();
                         }
                     }
 
