@@ -40,10 +40,10 @@ namespace Brineria
 			}
 			// The reused set removes duplicates before writing, e.g. {a,a,b} is stored as "a;b";
 			// the order follows set enumeration, not the input order.
-			if (this.cache != null) { this.cache.Clear(); }
+			if (this.cache != null) { if (!ReferenceEquals(items, this.cache)) { this.cache.Clear(); } }
 			else { this.cache = new HashSet<T>(); }
 
-			this.cache.UnionWith(items);
+			if (!ReferenceEquals(items, this.cache)) { this.cache.UnionWith(items); }
 			// This check follows the earlier count check and covers a collection that yields no
 			// items despite a non-zero count.
 			if(this.cache.Count < 1)
