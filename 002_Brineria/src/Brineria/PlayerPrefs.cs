@@ -278,8 +278,11 @@ namespace Brineria
         protected override void SetPrefsValue(System.Collections.Generic.IList<T> value)
         {
             // The cache is filled before writing, so the next GetValue returns it without parsing.
-            cache.Clear();
-            cache.AddRange(value);
+            if (!ReferenceEquals(value, cache))
+            {
+                cache.Clear();
+                cache.AddRange(value);
+            }
             initialized = true;
             // An empty list removes the key instead of storing an empty string. GetValue still
             // returns the empty cache while useCache holds.
@@ -361,8 +364,11 @@ namespace Brineria
         /// </summary>
         public void SetValue(System.Collections.Generic.ICollection<T> collection)
         {
-            cache.Clear();
-            cache.UnionWith(collection);
+            if (!ReferenceEquals(collection, cache))
+            {
+                cache.Clear();
+                cache.UnionWith(collection);
+            }
             initialized = true;
             if (cache.Count <= 0)
             {
