@@ -200,16 +200,16 @@ namespace Brineria.ResourceSystem
 		{
 			try
 			{
-				// Directory.Delete without recursion throws when the folder is not empty; any
+				// The folders are deleted with their contents; any
 				// exception ends the method and is logged, so later steps are skipped.
 				CacheFactory.DeleteAll();
 				if (Directory.Exists(ResourceUtility.DefaultAssetsCachePath))
 				{
-					Directory.Delete(ResourceUtility.DefaultAssetsCachePath);
+					Directory.Delete(ResourceUtility.DefaultAssetsCachePath, true);
 				}
 				if (Directory.Exists(ResourceUtility.DefaultPacksCachePath))
 				{
-					Directory.Delete(ResourceUtility.DefaultPacksCachePath);
+					Directory.Delete(ResourceUtility.DefaultPacksCachePath, true);
 				}
 			}
 			catch (Exception ex)
