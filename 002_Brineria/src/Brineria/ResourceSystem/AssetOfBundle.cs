@@ -42,8 +42,8 @@ namespace Brineria.ResourceSystem
 
         public override System.Type ResourceType
         {
-            // Returns null rather than options.systemType, unlike the other handles.
-            get { return null; }
+            // Returns options.systemType, like the other handles.
+            get { return options.systemType; }
         }
 
         public override IResourceProvider Provider
