@@ -519,24 +519,26 @@ namespace Brineria.ResourceSystem
                 // Walks each part from end to start with a multiply-by-31 then xor step. Equals
                 // and GetHashCode both use the ascii table, so equal values hash equally.
                 for (int i = x.directory.Length - 1; i >= 0; i--)
-                    hash = (hash * 31) ^ ascii[x.directory[i]];
+                    hash = (hash * 31) ^ Fold(x.directory[i]);
             }
             if (tryFile)
             {
                 if (tryDirectory)
                     hash = (hash * 31) ^ '/';
                 for (int i = x.filename.Length - 1; i >= 0; i--)
-                    hash = (hash * 31) ^ ascii[x.filename[i]];
+                    hash = (hash * 31) ^ Fold(x.filename[i]);
             }
             if (tryExtension)
             {
                 if (tryFile || tryDirectory)
                     hash = (hash * 31) ^ '.';
                 for (int i = x.extension.Length - 1; i >= 0; i--)
-                    hash = (hash * 31) ^ ascii[x.extension[i]];
+                    hash = (hash * 31) ^ Fold(x.extension[i]);
             }
             return hash;
         }
+
+        static char Fold(char c) => c < ascii.Length ? ascii[c] : c;
 
         static bool PathEquals(string x, string y)
         {
@@ -549,7 +551,7 @@ namespace Brineria.ResourceSystem
                 return false;
             for (int i = 0, l = x.Length; i < l; i++)
             {
-                if (ascii[x[i]] != ascii[y[i]])
+                if (Fold(x[i]) != Fold(y[i]))
                     return false;
             }
             return true;
@@ -585,20 +587,22 @@ namespace Brineria.ResourceSystem
             if (x.directory != null)
             {
                 for (int i = x.directory.Length - 1; i >= 0; i--)
-                    hash = (hash * 31) ^ ASCII.Lower[x.directory[i]];
+                    hash = (hash * 31) ^ Fold(x.directory[i]);
             }
             if (x.filename != null)
             {
                 for (int i = x.filename.Length - 1; i >= 0; i--)
-                    hash = (hash * 31) ^ ASCII.Lower[x.filename[i]];
+                    hash = (hash * 31) ^ Fold(x.filename[i]);
             }
             if (x.extension != null)
             {
                 for (int i = x.extension.Length - 1; i >= 0; i--)
-                    hash = (hash * 31) ^ ASCII.Lower[x.extension[i]];
+                    hash = (hash * 31) ^ Fold(x.extension[i]);
             }
             return hash;
         }
+
+        internal static char Fold(char c) => c < 128 ? ASCII.Lower[c] : char.ToUpperInvariant(c);
     }
 
     public class AssetUrlEquality : System.Collections.Generic.IEqualityComparer<AssetUrl>
@@ -646,7 +650,7 @@ namespace Brineria.ResourceSystem
                 if (source == null)
                     continue;
                 for (int j = source.Length - 1; j >= 0; j--)
-                    hash = hash * 31 ^ ASCII.Lower[source[j]];
+                    hash = hash * 31 ^ AssetUriEquality.Fold(source[j]);
             }
             return hash;
         }
@@ -977,7 +981,7 @@ namespace Brineria.ResourceSystem
         public bool HasDirectory() => this.directory != null && this.directory.Length > 0;
         public bool HasFilename() => this.filename != null && this.filename.Length > 0;
         public bool HasExtension() => this.extension != null && this.extension.Length > 0;
-        public bool IsASCII => ASCII.IsASCII(this.directory) || ASCII.IsASCII(this.filename) || ASCII.IsASCII(this.extension);
+        public bool IsASCII => ASCII.IsASCII(this.directory) && ASCII.IsASCII(this.filename) && ASCII.IsASCII(this.extension);
 
         public string AsText(bool tryDirectory = true, bool tryFile = true, bool tryExtension = true) => FileUtility.GetPath(tryDirectory ? this.directory : null, tryFile ? this.filename : null, tryExtension ? this.extension : null);
 
@@ -1122,7 +1126,7 @@ namespace Brineria.ResourceSystem
             this.host = uri.Host;
             this.fragment = uri.Fragment;
 
-            if (uri.Port != 80)
+            if (!uri.IsDefaultPort)
             {
                 this.host = this.host + ":" + uri.Port;
             }
@@ -1181,6 +1185,11 @@ namespace Brineria.ResourceSystem
                     TextPiece hostText = value.Take(index);
                     url.host = hostText.ToString();
                     value = value.Skip(index + 1);
+                }
+                else
+                {
+                    url.host = value.ToString();
+                    return url;
                 }
             }
 
