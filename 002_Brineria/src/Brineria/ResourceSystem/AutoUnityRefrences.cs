@@ -297,8 +297,8 @@ namespace Brineria.ResourceSystem
 					return promise;
 				}
 
-				// Any other status, such as still loading, leaves promise null here. Resolve
-				// settles it later only if a promise exists, so callers may see a null future.
+				// Any other status, such as still loading, creates a pending promise here, which
+				// Resolve settles later.
 				switch (resource.Status)
 				{
 					case ResourceStatus.Success:
@@ -307,6 +307,9 @@ namespace Brineria.ResourceSystem
 					case ResourceStatus.Error:
 					case ResourceStatus.Dispose:
 						promise = Promise.Reject<IResourceInfo>(resource.Error);
+						break;
+					default:
+						promise = new Future<IResourceInfo>();
 						break;
 				}
 
