@@ -76,6 +76,7 @@ namespace Brineria.ResourceSystem
 			var fact = fileCache.MoveFile(key, filePath, overwrite, out cachePath);
 			if (fact.Faulty)
 				return fact;
+			packs.Remove(key);
 			return SubmitPack(key, out pack);
 		}
 
