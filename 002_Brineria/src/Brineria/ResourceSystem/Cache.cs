@@ -500,8 +500,8 @@ namespace Brineria.ResourceSystem
 
 		#region ICacheWrite implementation
 
-		/// <summary>Save a value for the key to cache; existing content is kept.</summary>
-		public bool Save(TKey key, TValue value) { return (bool)Save(key, value, false); }
+		/// <summary>Save a value for the key to cache; overwrite existing content.</summary>
+		public bool Save(TKey key, TValue value) { return (bool)Save(key, value, true); }
 
 		/// <summary>Save a value for the key to cache; when overwrite is true.</summary>
 		/// <remarks>Setting an existing key to null will erase the existing entry.</remarks>
