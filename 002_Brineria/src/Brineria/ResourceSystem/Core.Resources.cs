@@ -140,7 +140,7 @@ namespace Brineria.ResourceSystem{
 				writer.Write(output);
 				char[] array = writer.data.array;
 				for(int i=writer.data.size-1; i>=0; --i){
-					array[i] = PathASCII[array[i]];
+					array[i] = array[i]<128 ? PathASCII[array[i]] : char.ToLowerInvariant(array[i]);
 				}
 				output = writer.AsText(true);
 			}
