@@ -82,6 +82,8 @@ namespace Brineria.ResourceSystem
                     : JobRetryType.Now;
 
                 ResourceAsyncState depState = RetryDependencies(retryType);
+                // A dependency that finished synchronously may already have resumed this handle.
+                if (promise == PROMISE_RETRY_NONE) return;
                 // A dependency is still loading. Notify resumes this handle through the stored
                 // promise when that dependency reports back.
                 if (depState == ResourceAsyncState.Active) return;
@@ -137,12 +139,25 @@ namespace Brineria.ResourceSystem
             if (error != null) return;
 
             error = ValidateDependencySuccess();
+            if (error == null && AllDependenciesDone() == false) return;
 
             switch (promise)
             {
                 case PROMISE_RETRY_SYNC: RetrySelf(false); break;
                 case PROMISE_RETRY_ASYNC: RetrySelf(true); break;
             }
+        }
+
+
+        private bool AllDependenciesDone()
+        {
+            dependencies.Reset();
+            while (dependencies.MoveNext())
+            {
+                IResourceHandle dependency = dependencies.now as IResourceHandle;
+                if (dependency.AsyncState != ResourceAsyncState.Done) return false;
+            }
+            return true;
         }
 
 
