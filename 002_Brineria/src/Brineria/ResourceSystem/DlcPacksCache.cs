@@ -220,6 +220,8 @@ namespace Brineria.ResourceSystem
                 // shipped in the build.
                 OnIndexUpdate();
             }
+
+            initialized = true;
         }
 
         protected void OnDeinitialize()
