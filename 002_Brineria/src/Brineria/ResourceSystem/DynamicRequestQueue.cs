@@ -723,6 +723,13 @@ namespace Brineria.ResourceSystem
 						return JobRetryResult.Done; // Is done.
 					}
 
+					case ResultOfActiveStep.Dispose:
+					{
+						entry.Release();
+						entry.Dispose();
+						return JobRetryResult.Unrealizable;
+					}
+
 					case ResultOfActiveStep.EoF:
 					{
 						// Dispose already releases the dummy reference through SetActive(null);
