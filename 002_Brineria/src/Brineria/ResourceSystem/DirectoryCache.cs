@@ -70,6 +70,7 @@ namespace Brineria.ResourceSystem
 		{
 			get
 			{
+				rootDirectory.Refresh();
 				if (!rootDirectory.Exists)
 					return 0;
 				var files = Directory.GetFiles(rootDirectoryPath, "*", SearchOption.AllDirectories);
@@ -80,6 +81,7 @@ namespace Brineria.ResourceSystem
 		public long TotalCacheSize()
 		{
 			var result = 0L;
+			rootDirectory.Refresh();
 			if (!rootDirectory.Exists)
 				return result;
 			var files = rootDirectory.GetFiles("*", SearchOption.AllDirectories);
@@ -161,6 +163,7 @@ namespace Brineria.ResourceSystem
 
 		public int GetPaths(IList<TKey> keys, IList<string> paths, string pattern = "*")
 		{
+			rootDirectory.Refresh();
 			if (!rootDirectory.Exists)
 				return 0;
 			var from = rootDirectoryPath.Length;
@@ -204,6 +207,7 @@ namespace Brineria.ResourceSystem
 
 		public virtual void DeleteAll()
 		{
+			rootDirectory.Refresh();
 			if (!rootDirectory.Exists)
 				return;
 			// Listeners are told before the recursive delete so that they can drop open handles on

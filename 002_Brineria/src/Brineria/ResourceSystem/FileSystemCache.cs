@@ -32,6 +32,7 @@ namespace Brineria.ResourceSystem
         {
             get
             {
+                rootDirectory.Refresh();
                 if (!rootDirectory.Exists) { return 0; }
                 var filePaths = Directory.GetFiles(this.rootDirectoryPath, "*", SearchOption.AllDirectories);
                 return filePaths == null ? 0 : filePaths.Length;
@@ -44,6 +45,7 @@ namespace Brineria.ResourceSystem
         public long GetCacheSize()
         {
             long size = 0;
+            rootDirectory.Refresh();
             if (!rootDirectory.Exists) { return size; }
             // It can't correct if using "*.assets" and "*.raws".
             var files = rootDirectory.GetFiles("*", SearchOption.AllDirectories);
@@ -90,6 +92,7 @@ namespace Brineria.ResourceSystem
         /// <returns>File counts.</returns>
         public int GetFiles(IList paths, IList<CacheUri> keys, string pattern = "*")
         {
+            rootDirectory.Refresh();
             if (!rootDirectory.Exists) { return 0; }
             // Strips the root from each path, then one leading separator. Root "/c" and file
             // "/c/a/b.x" give "/a/b.x", then "a/b.x".
@@ -201,6 +204,7 @@ namespace Brineria.ResourceSystem
 
         public virtual void Clear()
         {
+            rootDirectory.Refresh();
             if (!rootDirectory.Exists) { return; }
             // Deletes the root directory itself recursively. Later saves recreate directories
             // through CreateDirectory.
