@@ -202,9 +202,11 @@ namespace Brineria.ResourceSystem
 
             try
             {
-                // The result of this copy is not checked, so a failed write still goes on to close
-                // and move the temporary file.
-                CopyBytes(value, 0, value.Length, file.stream);
+                // A failed copy returns before the temporary file is moved, and finally then
+                // removes it.
+                cacheFact = CopyBytes(value, 0, value.Length, file.stream);
+                if (cacheFact.Faulty)
+                    return cacheFact;
                 file.Close();
                 return MoveFileSafely(file.path, path);
             }
@@ -330,7 +332,7 @@ namespace Brineria.ResourceSystem
                     File.Move(y, temporaryPath);
 
                     // If this move fails the old file is only in the backup, and the catch then
-                    // deletes that backup.
+                    // moves that backup back into place.
                     u = 2;
                     File.Move(x, y);
 
@@ -355,9 +357,21 @@ namespace Brineria.ResourceSystem
                 switch (u)
                 {
                     case 1:
-                    case 2:
                         if(temporaryPath!=null)
                             DeleteFile(temporaryPath);
+                        break;
+                    case 2:
+                        if (temporaryPath != null && File.Exists(temporaryPath) && !File.Exists(y))
+                        {
+                            try
+                            {
+                                File.Move(temporaryPath, y);
+                            }
+                            catch (Exception r)
+                            {
+                                ResourceLog.Exception(r);
+                            }
+                        }
                         break;
                 }
 
