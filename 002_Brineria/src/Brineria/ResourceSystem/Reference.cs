@@ -26,7 +26,11 @@ namespace Brineria.ResourceSystem
             protected override void OnReferenceUpdate()
             {
                 base.OnReferenceUpdate();
-                SetActive(null);
+                if (active != null)
+                {
+                    active.Unsubscribe(this);
+                    active = null;
+                }
             }
         }
 
