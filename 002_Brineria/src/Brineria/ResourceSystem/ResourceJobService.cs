@@ -689,6 +689,9 @@ namespace Brineria.ResourceSystem
                     // remove and the call reports failure.
                     return active && waitBuffer.RemoveObject(instance);
 
+                case QueueID.ResolveBuffer:
+                    return active && resolveBuffer.RemoveObject(instance);
+
                 case QueueID.ReleaseBuffer:
                     return active && releaseBuffer.RemoveObject(instance);
 
@@ -746,7 +749,7 @@ namespace Brineria.ResourceSystem
         }
 
         /// <summary>
-        /// The queue is left as it was. WaitProcess works out the source queue again from the
+        /// The queue is set to the wait buffer. WaitProcess works out the source queue again from the
         /// scheme when the dependencies are done. Untracked instances are not added.
         /// </summary>
         protected void ToWaitBuffer(IResourceHandle instance)
@@ -756,6 +759,7 @@ namespace Brineria.ResourceSystem
             if (jobs.TryGetValue(key, out job))
             {
                 waitBuffer.Add(instance);
+                job.queue = QueueID.WaitBuffer;
                 job.active = true;
                 jobs[key] = job;
             }
@@ -872,7 +876,7 @@ namespace Brineria.ResourceSystem
 
                         // Submitting without overflow can fail when the queue is full; the item
                         // then stays in the wait buffer for a later pass.
-                        if (asset.Submit(item, false) == false) return true;
+                        if (asset == null || asset.Submit(item, false) == false) return true;
 
                         Job job;
                         int job_key = RuntimeHelpers.GetHashCode(item);
@@ -1115,9 +1119,9 @@ namespace Brineria.ResourceSystem
                             return true;
                         }
 
-                        // Done leaves the record in place and adds nothing to any buffer.
+                        // Done adds nothing to any buffer, so the record is removed below.
                         case JobRetryResult.Done:
-                            return true;
+                            break;
 
                         case JobRetryResult.Unrealizable:
                             break;
