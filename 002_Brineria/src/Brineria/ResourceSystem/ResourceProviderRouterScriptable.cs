@@ -82,7 +82,7 @@ namespace Brineria.ResourceSystem
         }
 
         /// <summary>
-        /// Initialization runs once. Later calls get the same future, even while it is still
+        /// Initialization runs once per load of the router. Later calls get the same future, even while it is still
         /// pending.
         /// </summary>
         public IFuture InitializeProviders()
@@ -124,6 +124,7 @@ namespace Brineria.ResourceSystem
         {
             if (context == null) return;
             router.Clear();
+            initPromise = null;
             context.Deserialize(router);
         }
     }
