@@ -427,7 +427,7 @@ namespace Brineria.ResourceSystem{
 				if(proxy.Status==ResourceStatus.Void)
 					return false;
 				handle = proxy.GetHandle();
-				if(handle.Status==ResourceStatus.Void)
+				if(handle==null || handle.Status==ResourceStatus.Void)
 					return false;
 				if(handle.AsyncState!=ResourceAsyncState.Done)
 					return false;
