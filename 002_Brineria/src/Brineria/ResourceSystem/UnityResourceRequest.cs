@@ -102,6 +102,9 @@ namespace Brineria.ResourceSystem
         {
             if (request != null) {
                 resource = request.asset;
+                if (resource == null) {
+                    resource = LoadSymLink(LazyPath);
+                }
                 request = null;
             }
 
