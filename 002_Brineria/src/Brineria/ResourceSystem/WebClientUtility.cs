@@ -717,7 +717,10 @@ namespace Brineria.ResourceSystem
 			public void OnLateUpdate()
 			{
 				_buffer.size = 0;
-				_buffer.AddRange(_registry);
+				lock (_sync)
+				{
+					_buffer.AddRange(_registry);
+				}
 				for (int i = 0; i < _buffer.size; i++)
 				{
 					WebClientUtility ins = _buffer.array[i];
@@ -733,7 +736,7 @@ namespace Brineria.ResourceSystem
 					{
 						continue;
 					}
-					_registry.Remove(ins);
+					Remove(ins);
 					ins.Cancel("Request have not exited by timeout so it was canceled forcibly!");
 				}
 			}
