@@ -66,7 +66,8 @@ namespace Brineria.ResourceSystem
 			_buffer.size = 0;
 			
 			// queue
-			Arrays.AddRange(ref _buffer.array, ref _buffer.size, _registry);
+			lock(_sync)
+				Arrays.AddRange(ref _buffer.array, ref _buffer.size, _registry);
 
 			for(int i = 0; i < _buffer.size; i++)
 			{
@@ -88,8 +89,7 @@ namespace Brineria.ResourceSystem
 				if(delta.TotalMilliseconds < timeout)
 					continue; // no timeout
 				
-				// This removal runs without _sync, while Submit and Remove take it.
-				_registry.Remove(instance);
+				Remove(instance);
 				instance.Cancel("Request rejected by timeout!");
 
 			}
