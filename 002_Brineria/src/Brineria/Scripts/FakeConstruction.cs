@@ -62,8 +62,12 @@ namespace Brineria.Scripts
 
         public void LostFocus(FocusScope scope)
         {
-            // Unlike GotFocus, this has no null check on the contract window.
-            WindowService.ContractWindow.Close(true);
+            // Like GotFocus, this does nothing when no contract window is available.
+            var mAddContractContextWindow = WindowService.ContractWindow;
+            if (mAddContractContextWindow == null)
+                return;
+
+            mAddContractContextWindow.Close(true);
         }
 
         #endregion
