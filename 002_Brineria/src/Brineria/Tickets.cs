@@ -367,7 +367,7 @@ namespace Brineria
 			}
 
 			/// <summary>
-			/// On both paths the count drops by one, even if the ticket was already inactive;
+			/// On both paths the count drops by one only if the ticket was still active;
 			/// Activation only keeps it from going below zero. RemoveTicket runs only on explicit
 			/// disposal.
 			/// </summary>
@@ -380,7 +380,10 @@ namespace Brineria
 					return;
 				}
 
-				_source.Activation(false);
+				if(objectState[IS_ACTIVE_KEY] == true)
+				{
+					_source.Activation(false);
+				}
 				objectState[IS_ACTIVE_KEY] = false;
 
 				if(disposing == true)
