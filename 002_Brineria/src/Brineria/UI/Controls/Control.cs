@@ -117,8 +117,8 @@ namespace Brineria.UI.Controls {
 		
 		#region virtual
 		protected virtual void OnParentChanging(Control value) {		
-			if (value != null) {
-				value.controls.Remove (this);
+			if (parent != null) {
+				parent.controls.Remove (this);
 			}
 		}
 		
@@ -136,6 +136,9 @@ namespace Brineria.UI.Controls {
 		/// </summary>
 		protected virtual void OnControlsAdded(IEnumerable<Control> objects) {
 			foreach (var element in objects) {
+				if (element.parent != null && element.parent != this) {
+					element.parent.controls.Remove (element);
+				}
 				element.parent = this;
 			}
 		}
