@@ -67,7 +67,8 @@ namespace Brineria.UI.Controls {
 			else {
 				// Reacts only when the currently active control is the one that turned off.
 				if (this.active != source) { return; }
-				if (this.active != null) { return; }
+				// Another control that turned on switches this one off first; it keeps the selection.
+				if (this.controls.Exists(c => c != null && ((RadioControl)c).Active)) { return; }
 				
 				if (Default != null) {
 					Active = Default;
