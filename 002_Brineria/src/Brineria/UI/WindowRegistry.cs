@@ -108,10 +108,10 @@ namespace Brineria.UI
 
         public IUIWindow GetWindow(Type type)
         {
-            // The test runs from the window's type toward the argument, so it finds a window whose
-            // type is the given type or one of its base types.
+            // The test runs from the argument toward the window's type, so it finds a window whose
+            // type is the given type or derives from it.
             foreach (var window in this.windows.values)
-                if (window.GetType().IsAssignableFrom(type)) return window;
+                if (type.IsAssignableFrom(window.GetType())) return window;
 
             return null;
         }
