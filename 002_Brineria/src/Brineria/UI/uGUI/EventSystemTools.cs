@@ -117,7 +117,7 @@ namespace Brineria.UI.uGUI
             {
                 raycasts = new List<RaycastResult>();
             }
-            EventSystem.current.RaycastAll(pointer, raycasts);
+            instance.RaycastAll(pointer, raycasts);
 
             // If nothing is hit, Find returns a default result, so go is null.
             var go = SelectRaycast(raycasts).gameObject;
@@ -130,7 +130,7 @@ namespace Brineria.UI.uGUI
             {
                 raycasts = new List<RaycastResult>();
             }
-            EventSystem.current.RaycastAll(pointer, raycasts);
+            instance.RaycastAll(pointer, raycasts);
 
             var go = SelectRaycast(raycasts).gameObject;
             return ExecuteEventsTools.GetEventHandler(go, eventType);
