@@ -190,9 +190,9 @@ namespace Brineria.UI.uGUI
             return ExecuteEvents.Execute(target, eventData, beginDragHandler);
           case EventTriggerType.EndDrag:
             return ExecuteEvents.Execute(target, eventData, endDragHandler);
-          // Cancel, Submit and InitializePotentialDrag have no case here. A hook installed for
-          // InitializePotentialDrag throws here on every event, even when there is no catch-all
-          // object.
+          case EventTriggerType.InitializePotentialDrag:
+            return ExecuteEvents.Execute(target, eventData, initializePotentialDrag);
+          // Cancel and Submit have no case here.
           default: throw new NotImplementedException(string.Format("Execution of {0} event is not implemented yet!", eventID));
         }
       }
