@@ -5,7 +5,9 @@ using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.UI;
+using Brineria.UI.uGUI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -140,6 +142,28 @@ namespace Brineria.Tests.UI
 			while (queue.Count > 0)
 				queue.Dequeue();
 			controller.Dispose();
+		}
+
+		/// <summary>
+		/// A pan over a listener, as the event system hands it on: ten drags of five pixels, then
+		/// the release, and a tap only while the press is still eligible for one.
+		/// </summary>
+		[Fact]
+		public void PanOfFiftyPixelsOverAListenerIsNoTap()
+		{
+			var target = new GameObject("city-back", typeof(RectTransform));
+			var taps = 0;
+			uGUIEventListener.Get(target).AddEvent(EventTriggerType.PointerClick, x => taps++);
+			var pointer = new PointerEventData(EventSystem.current) { eligibleForClick = true, delta = new Vector2(5f, 0f) };
+
+			ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
+			for (int i = 0; i < 10; i++)
+				ExecuteEvents.Execute(target, pointer, ExecuteEvents.dragHandler);
+			ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
+			if (pointer.eligibleForClick)
+				ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
+
+			Assert.Equal(0, taps);
 		}
 	}
 }

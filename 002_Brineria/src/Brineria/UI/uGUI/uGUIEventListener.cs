@@ -26,7 +26,7 @@ namespace Brineria.UI.uGUI
     {
         /// <summary>
         /// Per-pointer record kept in the pointers dictionary, keyed by pointer id. eventID is the
-        /// event that first created the entry; later events only update isDown.
+        /// latest event seen for the pointer.
         /// </summary>
         public struct PointerState
         {

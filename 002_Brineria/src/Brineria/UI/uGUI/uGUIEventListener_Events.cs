@@ -208,9 +208,10 @@ namespace Brineria.UI.uGUI
 
         public override void OnDrag(PointerEventData eventData)
         {
-            // Adds the squared length of each frame's delta. This is not the squared length of the
-            // total movement, so a back-and-forth drag still builds up distance.
-            totalSqrDistance += eventData.delta.sqrMagnitude;
+            // Adds the length of each frame's delta and keeps the square of the travelled
+            // distance, so a back-and-forth drag still builds up distance.
+            var travelled = Sqrt(totalSqrDistance) + eventData.delta.magnitude;
+            totalSqrDistance = travelled * travelled;
 
             base.OnDrag(eventData);
 
@@ -529,12 +530,14 @@ namespace Brineria.UI.uGUI
                 return;
             }
 
-            // An existing entry keeps its original data and eventID. Only isDown is updated, so
-            // RequireRemove decides based on the first event seen for that pointer.
+            // An existing entry keeps its original data. Its eventID and isDown are updated, so
+            // RequireRemove decides based on the latest event seen for that pointer.
             if (!pointers.TryGetValue(PointerData.pointerId, out var state))
             {
                 state = new PointerState(PointerData, eventID);
             }
+
+            state.eventID = eventID;
 
             // Any event other than PointerDown marks the pointer as up, including Drag while the
             // pointer is held.
@@ -638,9 +641,9 @@ namespace Brineria.UI.uGUI
                     log.AppendLine("Press Raycast: " + GetHierarchy(pointer.pointerPressRaycast.gameObject));
                     log.AppendLine(pointer.ToString());
 
-                    // Assumes each tracked pointer currently has a raycast hit. If the current
-                    // raycast GameObject is null, this throws.
-                    for (var xform = pointer.pointerCurrentRaycast.gameObject.transform; xform != null; xform = xform.parent)
+                    // Walks up from the current raycast hit. If the current raycast GameObject is
+                    // null, nothing is listed.
+                    for (var xform = pointer.pointerCurrentRaycast.gameObject ? pointer.pointerCurrentRaycast.gameObject.transform : null; xform != null; xform = xform.parent)
                     {
                         var comp = xform.GetComponentQuick<IEventSystemHandler>();
 
@@ -776,9 +779,20 @@ namespace Brineria.UI.uGUI
 
             if (pointerID >= 0)
             {
-                // Treats touch ids as indices below the current touch count. An id at or above
-                // that count is taken to mean the touch has ended.
-                if (pointerID >= Input.touchCount)
+                // Touch ids are finger ids. If no active touch has this finger id, the touch has
+                // ended.
+                var active = false;
+
+                for (int i = 0; i < Input.touchCount; i++)
+                {
+                    if (Input.GetTouch(i).fingerId == pointerID)
+                    {
+                        active = true;
+                        break;
+                    }
+                }
+
+                if (!active)
                 {
                     return true;
                 }
