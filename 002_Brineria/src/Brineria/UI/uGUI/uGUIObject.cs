@@ -537,9 +537,8 @@ namespace Brineria.UI.uGUI
 
         public bool IsDisposed
         {
-            // Casting null gives null here, so reading this while notifyDispose is null throws
-            // unless the object is already destroyed.
-            get { return IsDestroyed() || ((ICancelable)notifyDispose).IsDisposed; }
+            // While notifyDispose is null only the destroyed state is reported.
+            get { return IsDestroyed() || (notifyDispose != null && ((ICancelable)notifyDispose).IsDisposed); }
         }
 
         /// <summary>
