@@ -185,9 +185,9 @@ namespace Brineria.UI.uGUI
             {
                 float a = other.xMin - rect.xMin;
                 float b = rect.xMax - other.xMax;
-                // On X the comparison is a < b, so the side kept is the smaller gap, the reverse
-                // of the Y rule above.
-                if (a < b)
+                // On X the comparison is a > b, so the side kept is the larger gap, the same
+                // as the Y rule above.
+                if (a > b)
                 {
                     rect.xMax = other.xMin;
                 }
