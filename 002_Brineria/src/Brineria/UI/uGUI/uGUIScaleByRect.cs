@@ -26,9 +26,8 @@ namespace Brineria.UI.uGUI
                 this.cacheTransform = this.transform;
             }
 
-            // The parent is looked up once and cached, so a later reparent keeps the old
-            // RectTransform until this field is cleared.
-            if (!this.rectTransform)
+            // The parent RectTransform is cached and looked up again whenever the parent changes.
+            if (!this.rectTransform || this.rectTransform != this.cacheTransform.parent)
             {
                 this.rectTransform = this.cacheTransform.parent as RectTransform;
             }
