@@ -113,9 +113,8 @@ namespace Brineria.UI
 			while (enumerator.MoveNext())
 			{
 				var uiObject = enumerator.Current;
-				// Matches when the object's own type is type or a base of it, not when the object
-				// derives from type.
-				if (uiObject.GetType().IsAssignableFrom(type))
+				// Matches when the object's own type is type or derives from it.
+				if (type != null && type.IsAssignableFrom(uiObject.GetType()))
 				{
 					return uiObject;
 				}
@@ -219,7 +218,7 @@ namespace Brineria.UI
 			while (enumerator.MoveNext())
 			{
 				var uiObject = enumerator.Current;
-				if (uiObject.GetType().IsAssignableFrom(type))
+				if (type.IsAssignableFrom(uiObject.GetType()))
 				{
 					objects.Add(uiObject);
 				}
@@ -252,7 +251,7 @@ namespace Brineria.UI
 				while (objectEnumerator.MoveNext())
 				{
 					var uiObject = objectEnumerator.Current;
-					if (uiObject.GetType().IsAssignableFrom(type))
+					if (type != null && type.IsAssignableFrom(uiObject.GetType()))
 					{
 						objects.Add(uiObject);
 					}
