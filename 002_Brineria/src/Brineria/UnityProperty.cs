@@ -53,7 +53,7 @@ namespace Brineria
 
 		public string GetText()
 		{
-			if(text != null)
+			if(text != null && type == UnityPropertyType.Text)
 			{
 				return text;
 			}
@@ -125,7 +125,8 @@ namespace Brineria
 					return GetInt32();
 				case UnityPropertyType.Float:
 					return GetFloat();
-				// Text is not handled here, so GetValue throws for a property set through SetText.
+				case UnityPropertyType.Text:
+					return GetText();
 				default:
 					throw new NotImplementedException();
 			}
@@ -156,7 +157,7 @@ namespace Brineria
 		}
 
 		/// <summary>
-		/// The cached text is not cleared, so GetText can still return an earlier string.
+		/// The cached text is not cleared, but GetText uses it only while the type is Text.
 		/// </summary>
 		public void Clear()
 		{
