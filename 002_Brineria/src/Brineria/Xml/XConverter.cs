@@ -434,9 +434,9 @@ namespace Brineria.Xml
         #region "Standard Objects --> Converters --> To Xml"
 
 
-        public static ObjectsToXml<T> ArrayToObjects<T>(this XConverter<T> converter, params XElement[] elements) where T : class
+        public static ObjectsToXml<T> ArrayToObjects<T>(this XConverter<T> converter, params T[] objects) where T : class
         {
-            return new ObjectsToXml<T>(converter, elements as IEnumerable<T>);
+            return new ObjectsToXml<T>(converter, objects);
         }
 
         #region "Iterators"
