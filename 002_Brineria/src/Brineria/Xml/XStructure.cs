@@ -26,7 +26,7 @@ namespace Brineria.Xml {
             // Copying root keeps the stored root unchanged, so each save starts from the same
             // empty element.
             XElement node = new XElement(root);
-            node.SetValue(elements);
+            node.Add(elements);
             return new XDocument(node);
         }
 
