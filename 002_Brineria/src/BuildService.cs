@@ -287,9 +287,8 @@ public class BuildService
                 {
                     intent.Building = entity;
                     intent.Currency = currency;
-                    // Active.Construction is dereferenced here before the null check below, so
-                    // this path expects a preview to exist.
-                    intent.PlayerBuilding = Active.Construction.PlayerBuildingEntity;
+                    // PlayerBuilding stays null when no preview exists.
+                    intent.PlayerBuilding = Active.Construction?.PlayerBuildingEntity;
                     if (Active.Construction != null)
                     {
                         intent.Rotation = Active.Construction.PlacableRotation;
