@@ -9,8 +9,8 @@ public static class BuildingHelper
     private static readonly Vector3? southEast = new Vector3(0, 180, 0);
     private static readonly Vector3? southWest = new Vector3(0, 270, 0);
     /// <summary>
-    /// 360 is used rather than 0, so FromWorld compares raw vector distance with no wrap-around; a
-    /// yaw of 0 maps to NorthEast (distance 90) and not NorthWest (360).
+    /// 360 is used rather than 0; FromWorld wraps yaws below 45 up by 360, so a yaw of 0 maps to
+    /// NorthWest and not NorthEast.
     /// </summary>
     private static readonly Vector3? northWest = new Vector3(0, 360, 0);
 
@@ -47,6 +47,9 @@ public static class BuildingHelper
         // The comparer is a shared singleton with mutable state, so concurrent callers would
         // overwrite each other's target.
         var comparer = Vector3ProximityComparer.Default;
+        rotation.y = Mathf.Repeat(rotation.y, 360f);
+        if (rotation.y < 45f)
+            rotation.y += 360f;
         comparer.comparingTo = rotation;
 
         // After sorting, the nearest of the four candidates comes first; Euclidean distance in

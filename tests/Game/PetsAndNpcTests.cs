@@ -10,6 +10,7 @@ using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Dialogs;
 using Brineria.Game.UI.uGUI.Windows.Dialogs.Elements;
+using Brineria.Game.Waypoints;
 using Brineria.MVCS;
 using Brineria.UI;
 using BRARIMEX.Collections;
@@ -236,6 +237,29 @@ namespace Brineria.Tests.Game
 
 			Assert.True(completed);
 			Assert.Equal(queued, WindowSystem.Mono.Queue.Count);
+		}
+
+		/// <summary>
+		/// A task building's flow places it at its scene marker, turned as the marker is.
+		/// </summary>
+		[Fact]
+		public void ATaskBuildingsFlowPlacesItFacingAsItsUnturnedMarker()
+		{
+			LoadCityWithNpcs();
+			Main.LoadXmlConfig(ContentConfigID.Flow,
+				"<Flows><Flow data_id=\"901\" name=\"TASK\" type=\"1\" action=\"SPAWN_TASK_BUILDING\"><data key=\"KEY_BUILDING_ID\" value=\"1002\" /><data key=\"KEY_PLACEMENT_TRANSFORM_NAME\" value=\"task-spot\" /></Flow></Flows>");
+			// The city scene's waypoint manager, which registers the placed building.
+			Services.Unbind<WaypointManager>();
+			new GameObject("waypoints").AddComponent<WaypointManager>();
+			var sawmill = GameData.Buildings.GetByID(1002);
+			new GameObject("task-spot").transform.position = BuildingPlacementTool.Mono.FindSpotForBuilding(sawmill, Vector3.zero).buildingSpot.position;
+			var completed = false;
+
+			FlowManager.Mono.StartFlow(901, () => completed = true);
+
+			Assert.True(completed);
+			var placed = Services.Get<IBuildingManager>().PlacedBuildings.Last(building => building.BuildingEntity == sawmill);
+			Assert.Equal(PlacableRotation.NorthWest, placed.PlacableRotation);
 		}
 
 		[Fact]
