@@ -206,11 +206,11 @@ public class BuildingPositioner : MonoBehaviour
         var ticket = new RandomRoutineTicket();
         var proxy = new RoutineProxy(ticket.Routine);
         proxy.Replay(true);
-        // On abort, every road tile laid so far is cancelled and hovering stays blocked, so a
+        // On abort, every road tile laid so far is cancelled and hovering is released, so a
         // cancelled move leaves no partial path behind.
         controller.Aborting += () =>
         {
-          BlockHover(placingBuilding, true);
+          BlockHover(placingBuilding, false);
           foreach (var toBeDestroyed in placedRoads)
           {
             if(toBeDestroyed == null)
