@@ -433,6 +433,7 @@ public class CameraControl : MonoBehaviour {
             // instead of cutting straight across.
             if (hasAll) {
                 Vector3 toPoint = wanted.point - cameraPosition;
+                next.distance = Vector3.Distance(next.point, wanted.point);
                 Vector3 from = new Ray(wanted.point, toPoint).GetPoint(-next.distance);
                 next.point = new Ray(from, next.direction).GetPoint(next.distance);
             }
@@ -474,7 +475,7 @@ public class CameraControl : MonoBehaviour {
         if (!ApplyMinDistanceLimit(ref limited))
             return false;
 
-        moveTransform.position = BRARIMEXMath.SmoothDamp(limited, position, ref velocity, 0.5f, float.PositiveInfinity);
+        moveTransform.position = BRARIMEXMath.SmoothDamp(position, limited, ref velocity, 0.5f, float.PositiveInfinity);
         return true;
     }
 
@@ -577,7 +578,7 @@ public class CameraControl : MonoBehaviour {
             return false;
 
         // The result is set 5 units short of the terrain hit along this ray.
-        var ray = new Ray(position - Vector3.up * 1000, Vector3.down);
+        var ray = new Ray(position + Vector3.up * 1000, Vector3.down);
         RaycastHit hit;
         if (!CameraService.RaycastTerrainOnly(ray, out hit, Mathf.Infinity))
             return false;
@@ -635,6 +636,9 @@ public class CameraControl : MonoBehaviour {
             return;
         }
 
+        activeMove = defaultMove;
+        LiveValue.UseConstant(defaultMove.from, moveTransform.position);
+        LiveValue.UseConstant(defaultMove.to, moveTransform.position + d);
         var op = tweenSettings.uiMoveOptions;
         op.duration = 1f;
         moveTimeline.LazyPlayback.Copy(op);
