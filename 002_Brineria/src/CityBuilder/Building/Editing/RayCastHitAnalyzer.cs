@@ -29,9 +29,10 @@ namespace CityBuilder.Building.Editing
             Ray ray = Camera.main.ScreenPointToRay(mousePosition);
 
             RaycastHit[] hits = Physics.RaycastAll(ray, 9000f);
+            System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
-            // RaycastAll does not sort hits by distance, so "last" and "first" follow array order,
-            // not nearness.
+            // RaycastAll does not sort hits by distance, so they are sorted above and "last" and
+            // "first" follow nearness.
             foreach (RaycastHit hit in hits)
             {
                 if (hit.collider.gameObject.layer == gridLayer)
