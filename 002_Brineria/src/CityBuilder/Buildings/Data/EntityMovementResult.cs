@@ -419,8 +419,8 @@ namespace CityBuilder.Buildings.Data
 
 
         /// <summary>
-        /// Turns a grid offset for a facing. NorthEast maps (2,1) to (-1,2), SouthWest maps (2,1)
-        /// to (-1,2) as well, SouthEast only negates y, and None leaves the offset as it is.
+        /// Turns a grid offset for a facing. NorthEast maps (2,1) to (1,-2), SouthWest maps (2,1)
+        /// to (-1,2), SouthEast negates both x and y, and None leaves the offset as it is.
         /// </summary>
         public static void Rotate(PlacableRotation rotation, ref int x, ref int y)
         {
@@ -431,10 +431,11 @@ namespace CityBuilder.Buildings.Data
                     break;
                 case PlacableRotation.NorthEast:
                     int tmp = y;
-                    y = x;
-                    x = -tmp;
+                    y = -x;
+                    x = tmp;
                     break;
                 case PlacableRotation.SouthEast:
+                    x = -x;
                     y = -y;
                     break;
                 case PlacableRotation.SouthWest:
