@@ -1,7 +1,10 @@
 using System;
 using Brineria.Game;
+using Brineria.Game.AI;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Game.Waypoints;
+using BRARIMEX.ServiceLocation;
 using CityBuilder.Managers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -113,6 +116,25 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Coins);
 			Assert.Equal(0, player.Inventory.Count(Wood));
 			Assert.Equal("0/2", Text(wood, "count"));
+		}
+
+		/// <summary>
+		/// The spot a hut's professional is put on, in front of it (the city scene's waypoint manager
+		/// gives it), faces the hut.
+		/// </summary>
+		[Fact]
+		public void ProfessionalsSpotAtHerHutFacesTheHut()
+		{
+			var player = ContractTests.LoadCity();
+			// Services keep the first binding of a type: an earlier test's manager is set aside.
+			Services.Locator.Unbind(typeof(WaypointManager));
+			CityScene(typeof(WaypointManager));
+			var hut = ContractTests.PlaceBuilding(player, TuisHut);
+			var front = hut.GetPlacingBuilding().PlacingWrapper.RootGameObject.transform.forward;
+
+			var spot = AITools.ProfessionalInteractionWaypoint(hut).Result;
+
+			Assert.True(Vector3.Dot(spot.rotation * Vector3.forward, -front) > 0.99f);
 		}
 	}
 }

@@ -708,7 +708,7 @@ namespace CityBuilder.Buildings.Data
                 rightPoint2.y = upperHeight2;
             }
 
-            Quaternion backwardsRotation2 = Quaternion.Euler(tBuilding.forward);
+            Quaternion backwardsRotation2 = Quaternion.LookRotation(-tBuilding.forward);
 
             var manager = Services.Get<WaypointManager>();
             deferred.Resolve(new Waypoint(manager.GetBuildingWaypoints(building), rightPoint2, backwardsRotation2));
@@ -733,7 +733,7 @@ namespace CityBuilder.Buildings.Data
             float sideOffset2 = buildingWidth / 2 - GridManager.CellSize / 2 + sideOffset;
             Vector3 pointAheadOfBuilding3 = tBuilding.position + tBuilding.forward * building.BuildingEntity.SizeY * GridManager.CellSize + tBuilding.forward * frontOffset;
             Vector3 rightPoint2 = pointAheadOfBuilding3 + tBuilding.right * sideOffset2;
-            Quaternion backwardsRotation2 = Quaternion.Euler(tBuilding.forward);
+            Quaternion backwardsRotation2 = Quaternion.LookRotation(-tBuilding.forward);
 
             var manager = Services.Get<WaypointManager>();
             deferred.Resolve(new Waypoint(manager.GetBuildingWaypoints(building), rightPoint2, backwardsRotation2));
