@@ -188,6 +188,8 @@ namespace CityBuilder.Buildings.Wrappers
                 // Not wrapped with AsProxy like the two calls above, so this nested routine is
                 // yielded as a plain enumerator.
                 yield return AddConstructionElement(element);
+                if (element.elementReference.Status == ResourceStatus.Error)
+                    yield break;
             }
 
             #endregion //add floor parts || add module parts
@@ -248,9 +250,9 @@ namespace CityBuilder.Buildings.Wrappers
 
                 var errorStatus = next.elementReference.Status == ResourceStatus.Error;
 
-                // A ground piece that failed to load stops the whole pass, because nothing can be
+                // A piece that failed to load stops the whole pass, because nothing can be
                 // stacked without it.
-                if (next.constructionElementSetup.type == ConstructionElementType.Ground && errorStatus)
+                if (errorStatus)
                     yield break;
 
                 // On the final pass outside an upgrade, the contract-ready markers are shown after
