@@ -51,9 +51,9 @@ namespace CityBuilder.Buildings.Wrappers
                     type += 1;
                 var element = new ConstructionElementSetup { index = index, type = type };
                 if (IsSetupValid(element, buildingEntity)) return element;
-                // If not even floor 1 exists, the sequence ends here without trying types after
+                // A missing floor index ends the sequence here without trying types after
                 // Floor.
-                if (type == ConstructionElementType.Floor && index == 1) return new ConstructionElementSetup { empty = true };
+                if (type == ConstructionElementType.Floor) return new ConstructionElementSetup { empty = true };
                 index = 1;
             }
             return new ConstructionElementSetup { empty = true};
