@@ -1978,20 +1978,22 @@ namespace Brineria.Game.AI
         public static IDisposable DisableRenderers(GameObject gameObject)
 	    {
             var renderers = gameObject.GetComponentsInChildren<Renderer>();
+            var states = new bool[renderers.Length];
             for (int i = 0; i < renderers.Length; i++)
             {
+                states[i] = renderers[i].enabled;
                 renderers[i].enabled = false;
             }
 
             var ticket = new DisposableObject();
             ticket.Disposing += (source, disposing) =>
             {
-                // Renderers destroyed while hidden are skipped when re-enabling.
+                // Renderers destroyed while hidden are skipped when restoring.
                 if (disposing && renderers != null && renderers.Length > 0)
                 {
                     for (int i = 0; i < renderers.Length; i++)
                     {
-                        if(renderers[i] != null) renderers[i].enabled = true;
+                        if(renderers[i] != null) renderers[i].enabled = states[i];
                     }
                 }
             };

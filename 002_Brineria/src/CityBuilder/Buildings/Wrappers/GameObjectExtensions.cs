@@ -26,8 +26,8 @@ namespace CityBuilder.Buildings.Wrappers
             }
 
             for (int index1 = 0; index1 < smks.Length; index1++) {
-                // The second pass records true, not the earlier state.
-                states[index] = true;
+                // The second pass records the state captured by the first pass.
+                states[index] = states[Array.IndexOf(meshRenderers, smks[index1])];
                 smks[index1].enabled = false;
                 index++;
             }
