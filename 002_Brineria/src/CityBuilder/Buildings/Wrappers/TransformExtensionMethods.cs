@@ -208,6 +208,7 @@ namespace CityBuilder.Buildings.Wrappers
         //smooth linear rotation
         public static Promises.ICancelablePromise LinearSmoothRotateAround(this Transform transform, Vector3 point, float deg, float time, IEasing ease = null)
         {
+            float? origin_deg = null;
 
             var timeline = new Timeline
             {
@@ -243,8 +244,10 @@ namespace CityBuilder.Buildings.Wrappers
                 // Each frame re-reads the current yaw and rotates only by the difference, so deg
                 // is an absolute target yaw and the point stays the pivot; e.g. yaw 0, deg 90,
                 // eased 0.5 turns to about 45.
+                if (!origin_deg.HasValue)
+                    origin_deg = transform.eulerAngles.y;
                 var start_deg = transform.eulerAngles.y;
-                var lerped_deg = Mathf.LerpAngle(start_deg, deg, ease_rotation);
+                var lerped_deg = Mathf.LerpAngle(origin_deg.Value, deg, ease_rotation);
                 var diff = lerped_deg - start_deg;
 
                 transform.RotateAround(point, Vector3.up, diff);
@@ -289,7 +292,12 @@ namespace CityBuilder.Buildings.Wrappers
             var promise = new CancelableDeferred();
             PromiseHelpers.WhenFunc(() =>
             {
-                // There is no null transform check here, unlike the other overloads.
+                // A destroyed transform ends polling, as in the other overloads.
+                if (transform == null)
+                {
+                    return true;
+                }
+
                 if (promise.IsCanceled)
                 {
                     return true;
@@ -304,8 +312,11 @@ namespace CityBuilder.Buildings.Wrappers
                 return !goOn;
             }).Done(() =>
             {
-                // This resolves even after cancellation.
-                promise.Resolve();
+                // A cancelled promise must not also be resolved.
+                if (!promise.IsCanceled)
+                {
+                    promise.Resolve();
+                }
             });
 
             return promise;
