@@ -27,7 +27,7 @@ namespace CityBuilder.Managers
         }
 
         /// <summary>
-        /// Yields count+1 lines each way, each count*length cells long; crossing cells are yielded
+        /// Yields count+1 lines each way, each count*length+1 cells long; crossing cells are yielded
         /// twice, once per direction.
         /// </summary>
         public IEnumerable<GridCell> RoadCells(GridCell offset, int length, int count)
@@ -35,14 +35,14 @@ namespace CityBuilder.Managers
             for (var z = 0; z < count + 1; ++z)
             {
                 var cz = offset.Y + z * length;
-                for (var x = 0; x < count * length; ++x)
+                for (var x = 0; x <= count * length; ++x)
                     yield return GridCell.Get(offset.X + x, cz);
             }
 
             for (var x = 0; x < count + 1; ++x)
             {
                 var cx = offset.X + x * length;
-                for (var z = 0; z < count * length; ++z)
+                for (var z = 0; z <= count * length; ++z)
                     yield return GridCell.Get(cx, offset.Y + z);
             }
         }
