@@ -590,9 +590,9 @@ public partial class CityGenerator : MonoBehaviour
 
         // The loop runs until the cells covered by placed buildings exceed fillRate times the
         // allowed count. With 200 cells and a rate of 0.3 it stops after more than 60 cells are
-        // covered. A rate of zero still places until at least one cell is covered. The loop has no
-        // exit when placement keeps failing.
-        while ((mOccupied.Count <= mAllowedCells.Count * fillRate))
+        // covered. A rate of zero still places until at least one cell is covered. A building that
+        // finds no spot is dropped from the picks, and the loop ends when no picks are left.
+        while ((mOccupied.Count <= mAllowedCells.Count * fillRate) && mAllowedBuildings.Count > 0)
         {
             // Each try starts the spot search from a random allowed cell, so buildings spread
             // across the area instead of packing from one corner.
@@ -604,6 +604,8 @@ public partial class CityGenerator : MonoBehaviour
 
             if (mPlacing != null)
                 mOccupied.AddRange(mPlacing.BuildingMovementResult.OccupiedCells);
+            else
+                mAllowedBuildings.Remove(mRandom);
 
             yield return null;
         }
