@@ -21,16 +21,20 @@ namespace Common.Logging.Unity {
 
 	    public ILog GetLogger(Type type) {
 			ILog log;
-			if(!_cacheLoggers.TryGetValue(type, out log))
-				log = CreateLogger(type, NameByType(type));
+			lock(_sync) {
+				if(!_cacheLoggers.TryGetValue(type, out log))
+					log = CreateLogger(type, NameByType(type));
+			}
 
 			return log;
 		}
 
 		public ILog GetLogger(string key) {
 			ILog log;
-			if(!_cacheLoggers.TryGetValue(key, out log))
-				log = CreateLogger(key, key);
+			lock(_sync) {
+				if(!_cacheLoggers.TryGetValue(key, out log))
+					log = CreateLogger(key, key);
+			}
 
 			return log;
 		}
@@ -60,7 +64,8 @@ namespace Common.Logging.Unity {
                 return name;
 
             using(var writer = MemoryWriter.Get()) {
-                writer.Write(name, 0, name.IndexOf('`'));
+                var tick = name.IndexOf('`');
+                writer.Write(name, 0, tick < 0 ? name.Length : tick);
                 writer.Write('<');
 
                 var types = type.GetGenericArguments();
