@@ -75,18 +75,26 @@ namespace UnityEngine
 
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			return Array.ConvertAll(LoadAll(path, typeof(T)), asset => (T)asset);
+		}
+
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			var result = new List<Object>();
 			string folder = Path.Combine(Folder, path);
-			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(folder)) return result.ToArray();
+			bool settings = typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance);
+			if (!settings && !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(folder)) return result.ToArray();
 			var files = new List<string>(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
 			files.Sort(StringComparer.Ordinal);
 			foreach (string file in files)
 			{
-				if (Array.IndexOf(s_Extensions, Path.GetExtension(file).ToLowerInvariant()) < 0) continue;
+				string extension = Path.GetExtension(file).ToLowerInvariant();
+				if (settings ? extension != ".asset" : Array.IndexOf(s_Extensions, extension) < 0) continue;
 				string relative = Path.GetRelativePath(Folder, file).Replace('\\', '/');
-				result.Add(Load(relative.Substring(0, relative.Length - Path.GetExtension(relative).Length), systemTypeInstance));
+				Object asset = Load(relative.Substring(0, relative.Length - extension.Length), systemTypeInstance);
+				if (asset != null) result.Add(asset);
 			}
 			return result.ToArray();
 		}

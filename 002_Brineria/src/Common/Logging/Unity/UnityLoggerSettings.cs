@@ -31,7 +31,8 @@ namespace Common.Logging.Unity {
             if(adapter != null)
                 return;
 
-            var settings = CreateInstance<UnityLoggerSettings>();
+            var found = Resources.LoadAll<UnityLoggerSettings>("");
+            var settings = found.Length > 0 ? found[0] : CreateInstance<UnityLoggerSettings>();
 
             // Follows the overrides chain to its last element, which supplies every setting.
             while(settings.overrides != null)
