@@ -56,9 +56,8 @@ namespace CutScenePlayer
 			}
 
 			// Replay below ends in Play, which sets enabled from the actor alone.
-			enabled = startPlaying;
-			
 			Replay();
+			enabled = enabled && startPlaying;
 		}
 
 		public void Replay() 
