@@ -44,6 +44,9 @@ namespace Cytera.DI.IAPFramework {
         }
        
         private static ReceiptVerificationCompletionHandler verificationCompletionHandler;
+
+        // Holds the delegate passed to native code so it stays alive until the reply arrives.
+        private static ManagedVerificationCompletionHandler nativeVerificationHandler;
         
         public static void verifyPurchaseWithAction(byte[] receipt, string productID, string transactionID, string urlEnvironment, ReceiptVerificationCompletionHandler completionHandler){            
             // A single static handler is kept, so a second verification started before the first
@@ -51,6 +54,7 @@ namespace Cytera.DI.IAPFramework {
             verificationCompletionHandler = completionHandler;
             
             ManagedVerificationCompletionHandler verificationHandler = VerificationCallback;
+            nativeVerificationHandler = verificationHandler;
             
             // A null receipt throws here. The buffer is freed as soon as the native call returns,
             // so the native side must copy the bytes if it keeps them.
