@@ -40,7 +40,7 @@ namespace Cytera.DI.IAPFramework
 		/// The array lengths come from the parameters at index 2 and 4, so nProducts and
 		/// nInvalidProducts must match what native code actually passes.
 		/// </summary>
-		protected delegate void ManagedProductsRequestCompletionHandler(bool success,
+		protected delegate void ManagedProductsRequestCompletionHandler([MarshalAs(UnmanagedType.U1)] bool success,
 		                                                                [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2, SizeConst= 0)] ReturnProduct [] products,
                                                                         ulong nProducts,
 		                                                                [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4, SizeConst= 0)] string [] invalidProducts,
