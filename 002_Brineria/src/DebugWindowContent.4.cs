@@ -69,7 +69,7 @@ public partial class DebugWindowContent : MonoBehaviour
         buffer.Add(new Button
         {
             Name = "All Buildings(w/ upgrades)",
-            onClick = x => { cityGenerator.GenerateAllCategories(); }
+            onClick = x => { cityGenerator.GenerateWithUpgrades(GameData.Buildings.Where(entity => !TagUtility.HasTag(entity, GameTags.OLD))).AsProxy().Replay(true); }
         });        
         
         buffer.Add(new Button
