@@ -356,8 +356,9 @@ public class FlowAnimationEvents : MonoBehaviour {
         RuntimePeopleItem existingItem = savedItems.TryGet(animationEvent.stringParameter);
         if (existingItem != null) {
             float destroyTime = animationEvent.floatParameter;
-            // The saved entry is not removed from savedItems, so its name keeps pointing at an
-            // item that has already gone back to the pool.
+            // The saved entry is removed from savedItems at once, so its name no longer points at
+            // an item that is going back to the pool.
+            savedItems.Remove(animationEvent.stringParameter);
             AlphaComponent.Fade(existingItem.GameObject, 1f, 0f, destroyTime);
             PromiseHelpers.Delay(destroyTime).Done(() => {
                 ReturnGameObject(existingItem);
