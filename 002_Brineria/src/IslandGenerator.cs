@@ -210,7 +210,7 @@ public class IslandGenerator : CityGeneratorBase
 
                     var startPos = startcell.Pivot;
 
-                    GridOperations.AsyncRadialSpotFinder(
+                    yield return GridOperations.AsyncRadialSpotFinder(
                         new BuildingPositionSearchParameters
                         {
                             buildingEntity = mBuildingEntity,
