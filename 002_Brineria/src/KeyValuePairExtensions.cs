@@ -7,7 +7,7 @@ public static class KeyValuePairExtensions
 {
     public static T GetCumulativeRandom<T>(this IEnumerable<KeyValuePair<T,float>> pPair)
     {
-        var rnd = new Random();
+        var rnd = BRARIMEXMath.Random;
         // Duplicate keys throw here; entry order in the dictionary decides which key owns each
         // weight band.
         var elementDict = pPair.ToDictionary(pair => pair.Key, pair => pair.Value);
@@ -31,7 +31,7 @@ public static class KeyValuePairExtensions
         var elementDict = pPair.ToDictionary(pair => pair.Key, pair => pair.Value);
         
         var totalWeight = elementDict.GetSum(item => item.Value);
-        var rnd = new Random();
+        var rnd = BRARIMEXMath.Random;
         // Next with a zero total returns 0 and a negative total throws.
         var randomWeightValue = rnd.Next(totalWeight);
         var curvalue = 0;

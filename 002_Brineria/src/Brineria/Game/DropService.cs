@@ -96,7 +96,7 @@ namespace Brineria.Game
 
             // The roll lies in [0, chanceTotal); slots are (start, tracker], so a roll of 0 never
             // hits a slot.
-            var chanceRandom = new System.Random().Next(0, chanceTotal);
+            var chanceRandom = BRARIMEX.BRARIMEXMath.Random.Next(0, chanceTotal);
             for (var i = 0; i < entities.Count; ++i)
             {
                 var entity = entities[i];
