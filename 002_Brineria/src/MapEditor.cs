@@ -283,8 +283,10 @@ public class MapEditor : MonoBehaviour
         currentZoneEditor = null;
         if (state)
         {
-            // Replaces the ticket list without disposing the old one, so switching on while
-            // already shown leaves the earlier tickets undisposed.
+            if (mTickets != null)
+            {
+                mTickets.ForEach(item => item.Dispose());
+            }
             mTickets = new List<GridHighlightTicket>();
             for (int i = 0; i < currentMapEntity.BuildZones.Count; i++)
             {
@@ -327,6 +329,10 @@ public class MapEditor : MonoBehaviour
         currentZoneEditor = null;
         if (state)
         {
+            if (mTickets != null)
+            {
+                mTickets.ForEach(item => item.Dispose());
+            }
             mTickets = new List<GridHighlightTicket>();
             for (int i = 0; i < currentMapEntity.Territories.Count; i++)
             {
