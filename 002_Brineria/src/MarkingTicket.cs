@@ -51,7 +51,7 @@ public class MarkingTicket : AsyncTicket
 		if (mTicket == null)
 		{
 			mTicket = new GridHighlightTicket();
-			mTicket.AddCells(area.GridCells, cell => GridOperations.TestCell(cell) ? GridHighlightType.CanSet : GridHighlightType.CantSet);
+			mTicket.AddCells(area.GridCells, highlightColor ?? (cell => GridOperations.TestCell(cell) ? GridHighlightType.CanSet : GridHighlightType.CantSet));
 		}
 		else
 		{
@@ -68,7 +68,7 @@ public class MarkingTicket : AsyncTicket
 
 			mTicket.RemoveCells(toDelete);
 			area.GridCells.ExceptWith(mTicket.highlighters.Keys);
-			mTicket.AddCells(area.GridCells, cell => GridOperations.TestCell(cell) ? GridHighlightType.CanSet : GridHighlightType.CantSet);
+			mTicket.AddCells(area.GridCells, highlightColor ?? (cell => GridOperations.TestCell(cell) ? GridHighlightType.CanSet : GridHighlightType.CantSet));
 		}
 
 		mLastEndCell = endCell;
