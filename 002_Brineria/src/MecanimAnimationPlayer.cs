@@ -297,6 +297,8 @@ public class MecanimAnimationPlayer : MonoBehaviour {
 					yield return tracker.WaitForTransitionStart(mecanimPlaybackParams.waitFor);
 				}
 			}
+
+			history.Add(nextPlaybackInfo);
 		}
 	}
 	
@@ -347,9 +349,8 @@ public class MecanimAnimationPlayer : MonoBehaviour {
 			yield break;
 		}
 
-		yield return BRARIMEX.Promise.Finally(currentPlaybackPromise, () => {
-			Play(mecanimPlayback).AsPromise();
-		});
+		yield return currentPlaybackPromise;
+		yield return Play(mecanimPlayback).AsPromise();
 	}
 	
 	/// <summary>
@@ -367,6 +368,8 @@ public class MecanimAnimationPlayer : MonoBehaviour {
 		}
 
 		var animationTracker = AnimatorStateTracker.Get(this.gameObject);
+		if(tracker == null)
+			tracker = animationTracker;
 		
 		var forcedStates = new List<AnimationPlaybackInfo>();
 		// All states are resolved before any parameter changes, so an action with no state aborts
