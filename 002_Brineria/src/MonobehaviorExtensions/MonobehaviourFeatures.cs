@@ -75,11 +75,14 @@ namespace MonobehaviorExtensions
                 if (action != null)
                 {
                     // Values run from startValue up to one step short of endValue; endValue itself
-                    // is never passed, and a duration shorter than one frame calls nothing.
+                    // is passed once after the loop, even for a duration shorter than one frame.
                     action((startValue + ((endValue - startValue)/ mFrameAmount) * i));
                     yield return new WaitForEndOfFrame();
                 }
             }
+
+            if (action != null)
+                action(endValue);
         }
 
         public static Bounds GetTotalBounds(this MonoBehaviour behaviour, GameObject g = null)
