@@ -42,6 +42,11 @@ public class GridRaycaster : MonoBehaviour
         _gridLayer = LayerMask.NameToLayer(GridLayerName);
     }
 
+    void OnDestroy()
+    {
+        uGUIGridRaycaster.EventListener.Trace -= OnTrace;
+    }
+
     /// <summary>
     /// Only left-mouse events with exactly one active pointer count. At most one event fires for
     /// each trace, with press taking priority over click and click over drag.

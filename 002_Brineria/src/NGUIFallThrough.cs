@@ -23,9 +23,14 @@ public class NGUIFallThrough : MonoBehaviour
 
     protected void Start()
     {
-        // The handler is added in Start and never removed in this component, so each instance adds
-        // one more subscription.
+        // The handler is added in Start and removed in OnDestroy, so each instance holds
+        // one subscription while it exists.
         uGUIBackRaycaster.EventListener.Trace += UIGenericEvents.ProcessEvent;
+    }
+
+    protected void OnDestroy()
+    {
+        uGUIBackRaycaster.EventListener.Trace -= UIGenericEvents.ProcessEvent;
     }
 
     /// <summary>
