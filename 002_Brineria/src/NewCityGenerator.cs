@@ -61,10 +61,10 @@ public class NewCityGenerator
 
     public IPromise<PlayerSave> GenerateSave(CityGeneratorBase generator)
     {
-        IPromise<PlayerSave> retVal = null;
-        return generator.Complete
-            .Then(() => retVal = GeneratePlayerSaveAsync(generator))
-            .Transform(retVal == null ? null : retVal.Result);
+        var retVal = new Deferred<PlayerSave>();
+        generator.Complete
+            .Then(() => GeneratePlayerSaveAsync(generator).Tap(save => retVal.Resolve(save)));
+        return retVal;
     }
 
     /// <summary>
