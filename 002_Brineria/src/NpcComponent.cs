@@ -244,9 +244,9 @@ public class NpcComponent : MonoBehaviour
         if (runtimeNpc.navMeshAgent == null)
             return;
 
-        // The agent is tuned only on the switch into root motion. Switching back is never applied,
-        // so the flag stays false and the agent settings stay as set.
-        if (hasRootMotion != _hasRootMotion && hasRootMotion)
+        // The agent is tuned on the switch into root motion. On the switch back, the agent moves
+        // the object again.
+        if (hasRootMotion != _hasRootMotion)
         {
             if (hasRootMotion)
             {
@@ -258,6 +258,10 @@ public class NpcComponent : MonoBehaviour
                 // object.
                 runtimeNpc.navMeshAgent.updatePosition = false;
                 runtimeNpc.navMeshAgent.autoBraking = false;
+            }
+            else
+            {
+                runtimeNpc.navMeshAgent.updatePosition = true;
             }
 
             _hasRootMotion = hasRootMotion;
