@@ -78,23 +78,28 @@ public class NpcDialog
 
 	private IEnumerator DialogRoutine(string text)
 	{
-		// Returning early here leaves completePromise pending forever, so callers never see it
-		// settle.
+		// Returning early here rejects completePromise, so callers still see it settle.
 		if (humanoid == null || humanoid.Engine == null)
+		{
+			completePromise.TryReject();
 			yield break;
+		}
 
         var dialogWindow = WindowService.PeopleTalkWindow;
         if (dialogWindow == null)
+        {
+            completePromise.TryReject();
             yield break;
+        }
 
 		Preparing();
 
 		var focusPromise = FocusForDialog();
-		// If the camera move already failed, the camera is restored before the state is undone and
-		// wandering resumes. Only then is the dialog rejected.
+		// If the camera move already failed, the camera restore settles, either way, before the state
+		// is undone and wandering resumes. Only then is the dialog rejected.
 		if (focusPromise.IsRejected())
 		{
-			RestoreCameraPosition().Done(() =>
+			RestoreCameraPosition().Always(() =>
 			{
 				Reset();
 				runtimeNpc.SetDefaultWandering();

@@ -175,6 +175,33 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void TalkWhileTheHeldCamerasLastFlyWasCutShortEndsAndLetsHerGoBackToWandering()
+		{
+			LoadCityWithNpcs();
+			new GameObject("people-dialog", typeof(RectTransform)).AddComponent<uGUIPeopleDialogWindow>();
+			var camera = CameraControl.Mono;
+			camera.gameObject.AddComponent<CameraLookThrough>();
+			GameService.ActivePlayer.Staff.CreateProf(422);
+			NpcManager.Mono.UpdateRuntimeFromModel();
+			var tui = NpcManager.Mono.GetProfessional(422);
+			Assert.True(tui.TrySilentSpawnView() >= 0);
+			EngineLoop.RunFrame();
+
+			// A fly that was cut short, then the camera held still.
+			camera.Move(camera.transform.position + Vector3.forward * 10, true);
+			camera.WaitForMotionComplete();
+			camera.StopTween();
+			camera.Blocker.MainBlock = CameraBlockFlags.All;
+
+			var talk = NpcDialog.Talk(tui, "Aloha!");
+			EngineLoop.RunFrames(10);
+
+			Assert.Equal(BRARIMEX.PromiseState.Rejected, talk.State);
+			Assert.True(tui.peopleView.CanBeRepulsed);
+			Assert.IsAssignableFrom<AutonomousBehaviorDescription>(tui.BehaviorController.CurrentBehavior);
+		}
+
+		[Fact]
 		public void PlayersWorkersAreTheCitysNpcsAndAHiredOneAppearsInIt()
 		{
 			LoadCityWithNpcs();
