@@ -361,7 +361,7 @@ namespace Project.Game.Configuration
             // Searches at most 2 characters ending at length-3, so only a dash placed three or two
             // characters from the end counts. For "Decors-en" (length 9) it checks indexes 6 and 5
             // and finds the dash at 6. Any other dash means no culture.
-            lastDash = uri.filename.LastIndexOf('-', length - 3, 2);
+            if (length > 3) { lastDash = uri.filename.LastIndexOf('-', length - 3, 2); }
             if (lastDash > 0)
             {
                 // The second dash is searched anywhere before the first. This gives "Decors-en-US"
