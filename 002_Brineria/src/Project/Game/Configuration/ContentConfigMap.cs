@@ -43,9 +43,18 @@ namespace Project.Game.Configuration
         {
             foreach (var kp in dictionary)
             {
+                if (string.Equals(kp.Value.filename, filename, StringComparison.OrdinalIgnoreCase))
+                {
+                    info = kp.Value;
+                    return true;
+                }
+            }
+
+            foreach (var kp in dictionary)
+            {
                 info = kp.Value;
-                // Prefix match in dictionary enumeration order, so the first entry whose filename
-                // begins with the given name wins. "Decor" would match "Decors".
+                // With no exact match, prefix match in dictionary enumeration order, so the first entry
+                // whose filename begins with the given name wins. "Decor" would match "Decors".
                 if (info.filename.StartsWith(filename, StringComparison.OrdinalIgnoreCase))
                     return true;
             }
