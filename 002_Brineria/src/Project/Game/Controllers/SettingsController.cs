@@ -65,6 +65,7 @@ namespace Project.Game.Controllers {
 				NotificationsWindow win = lazyNotifications.Service;
 				if (win == null) {
 					log.Error("Unable to find NotificationsWindow!");
+					obj.Complete();
 					return;
 				}
 
