@@ -222,6 +222,21 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void NewsFeedThatIsNotXmlFailsTheLoad()
+		{
+			ServeIndex("content-2.bin");
+			Serve("packs/news_new/news-en.xml", Encoding.UTF8.GetBytes("503 Service Unavailable"));
+			WWW.ServerFolder = server;
+			RunStart();
+
+			EngineLoop.RunFrame();
+			var failed = false;
+			Context.Game.Get<NewsHubService>().LoadNews().Fail(_ => failed = true);
+
+			Assert.True(failed);
+		}
+
+		[Fact]
 		public void StartAsksForTheUpdateWhenTheIndexNamesAVersionAtOrAboveTheInstalledOneForcedFirst()
 		{
 			ServeIndex("content-2.bin", ",\"force_update\":\"0.9.0\",\"update\":\"1.0.0\"");

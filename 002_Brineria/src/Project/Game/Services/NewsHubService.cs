@@ -285,7 +285,7 @@ namespace Project.Game.Services
         {
             // Replaces the stored viewed set with the ids currently shown; older ids are dropped
             // from it.
-            var idList  = DynamicArray<int>.Lazy.Get();
+            var idList  = new DynamicArray<int>();
 
             for (int i = 0; i < news.size; i++)
             {
@@ -293,8 +293,6 @@ namespace Project.Game.Services
             }
 
             viewedNews.SetValue(idList);
-
-            DynamicArray<int>.Lazy.Return(ref idList);
         }
 
         private void StartLoadNews()
@@ -388,7 +386,16 @@ namespace Project.Game.Services
         {
             Debug.Log("raw news: " + data);
 
-            var doc                             = XDocument.Parse(data);
+            XDocument doc;
+            try
+            {
+                doc                             = XDocument.Parse(data);
+            }
+            catch (Exception e)
+            {
+                TryRejectLoad(e);
+                return;
+            }
 
             var languageSrv                     = Context.Game.Get<LanguageService>();
             // "en" becomes "en_EN" and dashes become underscores, e.g. "pt-BR" becomes "pt_BR", to
@@ -491,7 +498,8 @@ namespace Project.Game.Services
 
             // update has new elements flag
             var viewed          = viewedNews.GetValue(new HashSet<int>());
-            // HasAnyNewItems is never reset here, so once true it stays true across reloads.
+            // HasAnyNewItems is recomputed on each load.
+            HasAnyNewItems      = false;
             for (int i = 0; !HasAnyNewItems && i < news.size; i++)
             {
                 var item        = news.array[i];
