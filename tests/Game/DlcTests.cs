@@ -237,6 +237,23 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void NewsForAPlatformTheGameDoesNotKnowIsLeftOut()
+		{
+			ServeIndex("content-2.bin");
+			Serve("packs/news_new/news-en.xml", Encoding.UTF8.GetBytes("<feed><news>" +
+				"<new id=\"7\" title=\"Harbour festival\" is_active=\"true\" date=\"0\" />" +
+				"<new id=\"8\" title=\"Console launch\" is_active=\"true\" date=\"0\" platform_ids=\"99\" /></news></feed>"));
+			WWW.ServerFolder = server;
+			RunStart();
+
+			var news = Context.Game.Get<NewsHubService>();
+			EngineLoop.RunFrame();
+			news.LoadNews();
+
+			Assert.Equal(7, Assert.Single(news.news).id);
+		}
+
+		[Fact]
 		public void StartAsksForTheUpdateWhenTheIndexNamesAVersionAtOrAboveTheInstalledOneForcedFirst()
 		{
 			ServeIndex("content-2.bin", ",\"force_update\":\"0.9.0\",\"update\":\"1.0.0\"");

@@ -235,7 +235,7 @@ namespace Project.Game.Services
 					var currentPlatform = Application.platform;
 					return currentPlatform == RuntimePlatform.SamsungTVPlayer;
 			}
-			throw new ArgumentOutOfRangeException("platform", platform, null);
+			return false;
 		}
 	}
 }
