@@ -100,11 +100,11 @@ namespace Brineria.Game.UI.uGUI.Windows
                 ShowBank( CurrencyType.Coins );
             } );
 
-            GameTickets.NotVisibleAllHUDs.PropertyChanged += ( a, b ) => {
+            LazyDisposables.Add( GameTickets.NotVisibleAllHUDs.HasActiveWatch( ( a, b ) => {
                 // With any NotVisibleAllHUDs ticket active, everything is hidden. Otherwise
                 // everything except ResourceBar is enabled.
                 UpdateEnabledElements( GameTickets.NotVisibleAllHUDs.HasActive()  ? 0 : ( HudElements.All & ~HudElements.ResourceBar ) );
-            };
+            } ) );
         }
 
         private void ShowBank( CurrencyType currency )

@@ -58,14 +58,14 @@ namespace Project.Game.UI.uGUI.Windows.HUD
 
             // Each visibility change recomputes from the ticket set instead of toggling, so
             // overlapping requests from different sources do not cancel each other.
-            NotVisibleLeftWidgets.PropertyChanged += (a, b) => view.links.EventWidgetsList.SetVisible(!NotVisibleLeftWidgets.HasActive());
-            NotVisibleCharWidgets.PropertyChanged += OnVisibleCharWidgetsOnPropertyChanged;
-            NotVisibleOrder.PropertyChanged += OnNotVisibleOrderOnPropertyChanged;
-            NotVisibleAll.PropertyChanged += (a, b) => ChangeVisibilityForAll();
+            LazyDisposables.Add(NotVisibleLeftWidgets.HasActiveWatch((a, b) => view.links.EventWidgetsList.SetVisible(!NotVisibleLeftWidgets.HasActive())));
+            LazyDisposables.Add(NotVisibleCharWidgets.HasActiveWatch(OnVisibleCharWidgetsOnPropertyChanged));
+            LazyDisposables.Add(NotVisibleOrder.HasActiveWatch(OnNotVisibleOrderOnPropertyChanged));
+            LazyDisposables.Add(NotVisibleAll.HasActiveWatch((a, b) => ChangeVisibilityForAll()));
 
             // The HUD is hidden while either its own set or the game-wide HUD set holds an active
             // ticket.
-            GameTickets.NotVisibleAllHUDs.PropertyChanged += (a, b) => ChangeVisibilityForAll();
+            LazyDisposables.Add(GameTickets.NotVisibleAllHUDs.HasActiveWatch((a, b) => ChangeVisibilityForAll()));
 
             Context.Game.Tie<CompleteTutorialEvent>(evt => UpdateVidgetsVisibility());
             UpdateVidgetsVisibility();
