@@ -19,6 +19,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 	{
 		public Queue<INotifier> queue = new Queue<INotifier>();
 
+		private bool isShowing;
+
 		public INotifier AchievementsNotificator
 		{
 			get
@@ -47,8 +49,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		{
 			get
 			{
-				// Resolved as AchievementsNotifier, not KakamoraNotifier.
-				return RequireView<AchievementsNotifier>("kakamora-notificator", null);
+				return RequireView<KakamoraNotifier>("kakamora-notificator", null);
 			}
 		}
 
@@ -74,6 +75,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		{
 			// After one notice finishes, the next waiting one is shown; an empty queue leaves the
 			// strip idle.
+			isShowing = false;
 			bool flag = queue.Count > 0;
 			if (flag)
 			{
@@ -90,9 +92,9 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			{
 				queue.Enqueue(notifier);
 			}
-			// Shows at once only when this request is the sole entry; otherwise it waits for a
+			// Shows at once only when no notice is on screen; otherwise it waits for a
 			// completion.
-			bool flag2 = queue.Count == 1;
+			bool flag2 = !isShowing;
 			if (flag2)
 			{
 				ProcessQueue();
@@ -110,6 +112,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		{
 			// Dequeued before Show, so the queue holds only notices still waiting.
 			INotifier notifier = queue.Dequeue();
+			isShowing = true;
 			notifier.Show();
 		}
 	}
