@@ -81,8 +81,8 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 
 		/// <summary>
 		/// Items still missing from the reward collection, summed over all entries. For example, if
-		/// 3 items are required and 1 is owned, the result is 2. An entry with more owned than
-		/// required lowers the total, so it can go negative.
+		/// 3 items are required and 1 is owned, the result is 2. Owned copies beyond an entry's
+		/// requirement are not counted.
 		/// </summary>
 		public int GetCollectionItemsLasts()
 		{
@@ -95,7 +95,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 			foreach (var needItem in needItemsToComplete)
 			{
 				itemsRequired += needItem.count;
-				itemsAvaible += needItem.entity.HaveCount();
+				itemsAvaible += System.Math.Min(needItem.entity.HaveCount(), needItem.count);
 			}
 
 			DynamicArray<GameEntityCount>.Lazy.Return(ref needItemsToComplete);
