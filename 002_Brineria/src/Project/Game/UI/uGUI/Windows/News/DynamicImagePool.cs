@@ -57,6 +57,7 @@ namespace Project.Game.UI.uGUI.Windows.News
 
         protected readonly Dictionary<Brineria.ResourceSystem.AutoUnityRefrences.Key, WWW> cache = new Dictionary<AutoUnityRefrences.Key, WWW>();
         protected readonly Dictionary<AutoUnityRefrences.Key, LoaderStub> loaders = new Dictionary<AutoUnityRefrences.Key, LoaderStub>();
+        private readonly Dictionary<AutoUnityRefrences.Key, string> cachedUris = new Dictionary<AutoUnityRefrences.Key, string>();
 
         public bool Next(
                 UnityEngine.Object instance,
@@ -76,13 +77,19 @@ namespace Project.Game.UI.uGUI.Windows.News
                 return RemoveByKey(key);
             }
 
-            // A cache hit is applied at once and returns true, whatever URI was asked for this
-            // time.
+            // A cache hit for the same URI is applied at once and returns true; a different URI
+            // drops the cached download and loads again.
             if (cache.ContainsKey(key))
             {
-                var asset = cache[key];
-                modifyImageOverrideSprite(instance, asset);
-                return true;
+                string cachedUri;
+                if (cachedUris.TryGetValue(key, out cachedUri) && cachedUri == uri)
+                {
+                    var asset = cache[key];
+                    modifyImageOverrideSprite(instance, asset);
+                    return true;
+                }
+                cache.Remove(key);
+                cachedUris.Remove(key);
             }
 
             LoaderStub stub;
@@ -116,8 +123,8 @@ namespace Project.Game.UI.uGUI.Windows.News
                 .Load(uri)
                 .Tap(www =>
                 {
-                    // Add throws if the key is already cached, so each slot is filled only once.
                     cache.Add(key, www);
+                    cachedUris[key] = uri;
                     modifyImageOverrideSprite(instance, www);
                 }).Always(() =>
                 {
