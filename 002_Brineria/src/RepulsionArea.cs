@@ -125,6 +125,7 @@ public class RepulsionArea : MonoBehaviour, IDisposable {
 
 	public Predicate<Collider> targetSelector = TargetNPC;
 	protected List<GameObject> affectedObjects = new List<GameObject>();
+	private HashSet<Collider> affectedColliders = new HashSet<Collider>();
 
 	public static bool TargetNPC(Collider other) {
 		var go = other.transform.root.gameObject;
@@ -146,11 +147,14 @@ public class RepulsionArea : MonoBehaviour, IDisposable {
 	}
 
 	void OnTriggerEnter(Collider other) {
-		if (!targetSelector(other)) {
+		if (!targetSelector(other) || !affectedColliders.Add(other)) {
 			return;
 		}
 		// Tracked by root object, since one character can own several colliders.
 		var key = other.transform.root.gameObject; //get the object!
+		if (affectedObjects.Contains(key)) {
+			return;
+		}
 		affectedObjects.Add(key);
 
 		var targetNPC = key.GetComponent(typeof(IRepulsionAlphaClient)) as IRepulsionAlphaClient;
@@ -166,8 +170,13 @@ public class RepulsionArea : MonoBehaviour, IDisposable {
 	void OnTriggerExit(Collider other) {
 		var key = other.transform.root.gameObject; //get the object!
 		// Exits of objects never let in by the selector are ignored.
-		if (!affectedObjects.Contains(key)) {
+		if (!affectedColliders.Remove(other) || !affectedObjects.Contains(key)) {
 			return;
+		}
+		foreach (var remaining in affectedColliders) {
+			if (remaining && remaining.transform.root.gameObject == key) {
+				return;
+			}
 		}
 		affectedObjects.Remove(key);
 
