@@ -188,8 +188,8 @@ public class RoadEdgeService : MonoBehaviour
     }
 
     /// <summary>
-    /// Registers the entity under each cell around its road; disposing unregisters it using the
-    /// road's CellsAround at that time.
+    /// Registers the entity under each cell around its road; disposing unregisters it from the
+    /// cells registered here.
     /// </summary>
     protected IDisposable TracePerimeterCells(RoadEdgeEntity roadEdgeEntity)
     {
@@ -199,6 +199,8 @@ public class RoadEdgeService : MonoBehaviour
         {
             return new DisposableObject();
         }
+
+        List<GridCell> tracedCells = new List<GridCell>(roadEdgeEntity.placingRoad.BuildingMovementResult.CellsAround);
 
         for (int i = 0; i < roadEdgeEntity.placingRoad.BuildingMovementResult.CellsAround.Count; i++)
         {
@@ -219,9 +221,9 @@ public class RoadEdgeService : MonoBehaviour
             if (!disposing)
                 return;
 
-            for (int i = 0; i < roadEdgeEntity.placingRoad.BuildingMovementResult.CellsAround.Count; i++)
+            for (int i = 0; i < tracedCells.Count; i++)
             {
-                GridCell cell = roadEdgeEntity.placingRoad.BuildingMovementResult.CellsAround[i];
+                GridCell cell = tracedCells[i];
                 if (perimeterCells.ContainsKey(cell))
                 {
                     perimeterCells[cell].Remove(roadEdgeEntity);
