@@ -41,7 +41,10 @@ public class SceneWaypoint : MonoBehaviour
                 ModuleEntrance = ModuleEntrance,
                 ModuleExit = ModuleExit,
                 Roof = Roof,
-                Front = Front
+                Front = Front,
+                WorkerInteraction = WorkerInteraction,
+                ProfessionalInteraction = ProfessionalInteraction,
+                MainBuildingEntrance = MainBuildingEntrance
             };
         }
     }
