@@ -13,6 +13,7 @@ using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
+using Project.Game.Configuration;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -96,6 +97,24 @@ namespace Brineria.Tests.Game
 			Assert.Equal(placed.PlacementPivotPoint, placed.PlayerBuildingEntity.PivotPoint);
 			Assert.Equal(EditCancelingReason.Accept, editor.EditCancelingReason);
 			Assert.All(placed.BuildingMovementResult.OccupiedCells, cell => Assert.Same(placed, GridCellManager.Mono.confirmedBuildings[cell]));
+		}
+
+		/// <summary>
+		/// A beach building in a city whose map holds only the city zone: the mover lets it stand
+		/// anywhere open.
+		/// </summary>
+		[Fact]
+		public void BuildingOfAZoneTheMapLacksCanBeMoved()
+		{
+			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity((ContentConfigID.Buildings,
+				buildings.Replace("tags=\"\" cidrop=\"0,10001,100\"", "tags=\"BEACH\" cidrop=\"0,10001,100\""))));
+			var editor = Services.Get<INewSceneBuildingEditor>();
+
+			editor.StartEditing(placed, false);
+
+			Assert.NotNull(editor.BuildingMover);
+			Assert.False(editor.BuildingMover.HasPlacementConflicts);
 		}
 
 		/// <summary>

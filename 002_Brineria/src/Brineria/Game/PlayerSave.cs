@@ -492,9 +492,8 @@ public class PlayerSaveValidator
                 BuildingEntity buildingEntity = playerBuilding.GetBuilding();
                 BuildingType buildingType = GetBuildingType(buildingEntity);
 
-                // The zone is read for every building, including types that skip the check, and
-                // its Area is used for every cell, so the map must return a zone for each building
-                // in the city.
+                // The zone is read for every building, including types that skip the check; a
+                // building whose map has no zone for it may stand anywhere.
                 MapBuildZone mapBuildZone = playerCity.Map.GetBuildingZone(buildingEntity);
 
                 EntityMovementResult entityMovementResult = EntityMovementResult.ObjectPool.Get();
@@ -509,7 +508,7 @@ public class PlayerSaveValidator
                 {
                     GridCell gridCell = entityMovementResult.OccupiedCells[i];
 
-                    bool isCorrectZone = mapBuildZone.Area.Contains(gridCell);
+                    bool isCorrectZone = mapBuildZone == null || mapBuildZone.Area.Contains(gridCell);
 
                     switch (buildingType)
                     {

@@ -43,6 +43,8 @@ namespace Scripts.Buildings.Editing
 
         private bool _dragging;
 
+        private bool _moveButtonsDetached;
+
         private GridCell prevPos;
 
         protected Tickets.Ticket.Lazy notVisibleHUD;
@@ -251,6 +253,10 @@ namespace Scripts.Buildings.Editing
                     result.UnionWith(territory.Value.Area);
                 }
             }
+            if (zone == null)
+            {
+                return result;
+            }
             if (buildingEntity.HasTag(GameTags.NO_TERRITORY_CHECK))
             {
                 result = zone.Area;
@@ -284,6 +290,20 @@ namespace Scripts.Buildings.Editing
 
             if(_dragRoutine != null)
             {
+                if (Dragging)
+                {
+                    PlacingBuilding.BuildingIconManager.BlockHover = false;
+                    ConstructionsWindowTools.Follow.Enabled = true;
+                }
+                if (_moveButtonsDetached)
+                {
+                    WindowService.MoveContextWindow.FocusObject.Attach(FocusService.ContextWindowKey);
+                    _moveButtonsDetached = false;
+                }
+                if (PlacingWrapper.navMeshObstacleGameObject != null)
+                {
+                    PlacingWrapper.navMeshObstacleGameObject.SetActive(true);
+                }
                 Dragging = false;
                 _dragRoutine.Stop();
                 _dragRoutine = null;
@@ -419,6 +439,7 @@ namespace Scripts.Buildings.Editing
             if (moveButtonsVisible)
             {
                 WindowService.MoveContextWindow.FocusObject.Detach();
+                _moveButtonsDetached = true;
             }
 
             var yOffset = Vector3.up * 5f;
@@ -454,6 +475,7 @@ namespace Scripts.Buildings.Editing
             if (moveButtonsVisible)
             {
                 WindowService.MoveContextWindow.FocusObject.Attach(FocusService.ContextWindowKey);
+                _moveButtonsDetached = false;
             }
 
             var savedPosition = rootGameObject.transform.position;
