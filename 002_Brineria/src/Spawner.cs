@@ -163,9 +163,8 @@ public class Spawner {
             return;
         }
 
-        // Calls StartCitizenSpawning, the same call StartSpawning makes; only the launched flag
-        // differs between the two methods.
-        Services.Get<NpcCityManager>().StartCitizenSpawning();
+        // Stops the citizen spawning that StartSpawning started.
+        Services.Get<NpcCityManager>().StopCitizenSpawning();
 
         launched = false;
     }

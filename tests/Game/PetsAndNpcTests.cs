@@ -303,6 +303,17 @@ namespace Brineria.Tests.Game
 			Assert.Equal("taxi(Clone)", taxi.name);
 		}
 
+		[Fact]
+		public void StoppingTheSpawnerHaltsTheCitizenSpawning()
+		{
+			LoadCityWithNpcs();
+			Spawner.Mono.StartSpawning();
+
+			Spawner.Mono.StopSpawning();
+
+			Assert.False(Services.Get<NpcCityManager>().CitizenSpawningAlive);
+		}
+
 		/// <summary>
 		/// The city scene with the NPC managers it holds, its loading run to the end.
 		/// </summary>
