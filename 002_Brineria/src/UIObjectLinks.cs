@@ -20,7 +20,7 @@ public class UIObjectLinks : MonoBehaviour, IDictionary<string, GameObject> {
     }
 
     void IDictionary<string, GameObject>.Add(string key, GameObject value) {
-        Set(key, value);
+        Set(key, value, StringComparison.Ordinal);
     }
 
     bool IDictionary<string, GameObject>.ContainsKey(string key) {
@@ -49,7 +49,7 @@ public class UIObjectLinks : MonoBehaviour, IDictionary<string, GameObject> {
     #region ICollection<KeyValuePair<string,GameObject>> implementation
 
     void ICollection<KeyValuePair<string, GameObject>>.Add(KeyValuePair<string, GameObject> item) {
-        Set(item.Key, item.Value);
+        Set(item.Key, item.Value, StringComparison.Ordinal);
     }
 
     void ICollection<KeyValuePair<string, GameObject>>.Clear() {
