@@ -77,9 +77,9 @@ namespace UnityEngine.UI
 
 				var value		= 1 << c.gameObject.layer;
 				
-				// Matches only when the mask is exactly the camera's one layer bit. Example: a
-				// mask holding layers 5 and 8 never equals 1<<5, so no camera matches.
-				if((layer & value) == layer)
+				// Matches when the mask includes the camera's layer bit. Example: a mask
+				// holding layers 5 and 8 matches a camera on layer 5.
+				if((layer & value) != 0)
 					return c;
 			}
 
