@@ -57,6 +57,11 @@ namespace UnityEngine
 			EngineLoop.ScheduleDestroy(obj, t);
 		}
 
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+		{
+			if (!IsNull(obj)) obj.DestroyNow();
+		}
+
 		internal virtual void DestroyNow()
 		{
 			m_Destroyed = true;

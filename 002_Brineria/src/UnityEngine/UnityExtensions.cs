@@ -42,9 +42,16 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			// Object.Destroy is deferred until the end of the current frame; the object still
-			// exists until then.
-			Object.Destroy(value);
+			// In play mode Object.Destroy is deferred until the end of the current frame; the object
+			// still exists until then. Outside play mode the object is destroyed immediately.
+			if ( Application.isPlaying )
+			{
+				Object.Destroy(value);
+			}
+			else
+			{
+				Object.DestroyImmediate(value, canDestroyAsset);
+			}
 			return true;
 		}
 
