@@ -131,8 +131,8 @@ public class uGUIRectLayout : UIBehaviour, ICanvasElement
 
     protected static float GetOffset(float dimension, float scale)
     {
-        // Scale 0.5 on width 200 gives an offset of 100 per side; scale 2 gives 200/2 = 100.
-        return Mathf.Approximately(scale, 1) ? 0 : scale < 1 ? dimension*scale : dimension/scale;
+        // Scale 0.5 on width 200 gives an offset of 100 per side; scale 2 gives -50 per side.
+        return Mathf.Approximately(scale, 1) || Mathf.Approximately(scale, 0) ? 0 : (dimension/scale - dimension)/2;
     }
 
     #endregion
