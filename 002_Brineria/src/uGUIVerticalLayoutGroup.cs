@@ -123,9 +123,11 @@ public class uGUIVerticalLayoutGroup : VerticalLayoutGroup
             float start_offset = this.GetStartOffset(axis, this.GetTotalPreferredSize(axis) - combined_padding);
 
 
-            // When preferred equals min the denominator is zero; Clamp01 turns the resulting NaN
-            // into 0 and infinity into 1, so children get their min size.
+            // When preferred equals min the denominator is zero; a resulting NaN is replaced by 0
+            // and Clamp01 turns infinity into 1, so children get their min size.
             float t_x = Mathf.Clamp01((size - this.GetTotalMinSize(axis)) / (this.GetTotalPreferredSize(axis) - this.GetTotalMinSize(axis)));
+            if (float.IsNaN(t_x))
+                t_x = 0;
 
             float total_weight = 0;
 
