@@ -268,10 +268,6 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// Loads the game and its city scene on the City-3 scene's grid, then adds the scene's other
-		/// objects (scenes load empty here) and runs the rest of the city's loading.
-		/// </summary>
-		/// <summary>
 		/// The city with the scene's building editor, camera look-through and HUD; an earlier test's editor is set aside.
 		/// </summary>
 		static Player LoadCityWithStore()
@@ -287,6 +283,10 @@ namespace Brineria.Tests.Game
 			return player;
 		}
 
+		/// <summary>
+		/// Loads the game and its city scene on the City-3 scene's grid, then adds the scene's other
+		/// objects (scenes load empty here) and runs the rest of the city's loading.
+		/// </summary>
 		internal static Player LoadCity(params (ContentConfigID id, string xml)[] configs)
 		{
 			Assert.True(TestGame.LoadCity(out var player, grid: true, configs));
