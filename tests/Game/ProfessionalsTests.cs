@@ -126,9 +126,10 @@ namespace Brineria.Tests.Game
 		public void ProfessionalsSpotAtHerHutFacesTheHut()
 		{
 			var player = ContractTests.LoadCity();
-			// Services keep the first binding of a type: an earlier test's manager is set aside.
-			Services.Locator.Unbind(typeof(WaypointManager));
-			CityScene(typeof(WaypointManager));
+			// The city scene's waypoint manager; Services keep the first binding of a type, so an
+			// earlier test's manager is set aside.
+			Services.Unbind<WaypointManager>();
+			new GameObject("waypoints").AddComponent<WaypointManager>();
 			var hut = ContractTests.PlaceBuilding(player, TuisHut);
 			var front = hut.GetPlacingBuilding().PlacingWrapper.RootGameObject.transform.forward;
 
