@@ -216,12 +216,12 @@ namespace BRARIMEX
 				case PromiseState.Pending:
 					// Rejection is not passed to the function; the new promise is rejected by a
 					// second handler that forwards the rejection.
-					var pepe = Promise.Create();
+					var promise = Promise.Create();
 
-					AddHandler(Handler.Then<object>(pepe, function));
-					AddHandler(Handler.Reject(pepe));
+					AddHandler(Handler.Then<object>(promise, function));
+					AddHandler(Handler.Reject(promise));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					// The rejected promise itself is returned, so its reason passes along the
 					// chain unchanged.
@@ -259,12 +259,12 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					var pepe = Promise.Create();
+					var promise = Promise.Create();
 
-					AddHandler(Handler.Then<IThenable>(pepe, function));
-					AddHandler(Handler.Reject(pepe));
+					AddHandler(Handler.Then<IThenable>(promise, function));
+					AddHandler(Handler.Reject(promise));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					return this;
 				case PromiseState.Resolved:
@@ -298,12 +298,12 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					var pepe = Promise.Create<T>();
+					var promise = Promise.Create<T>();
 
-					AddHandler(Handler.Then(pepe, function));
-					AddHandler(Handler.Reject(pepe));
+					AddHandler(Handler.Then(promise, function));
+					AddHandler(Handler.Reject(promise));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					return Promise.Reject<T>(error);
 				case PromiseState.Resolved:
@@ -330,12 +330,12 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					var pepe = Promise.Create<T>();
+					var promise = Promise.Create<T>();
 
-					AddHandler(Handler.Then(pepe, thenable));
-					AddHandler(Handler.Reject(pepe));
+					AddHandler(Handler.Then(promise, thenable));
+					AddHandler(Handler.Reject(promise));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					return Promise.Reject<T>(error);
 				case PromiseState.Resolved:
@@ -362,12 +362,12 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					var pepe = Promise.Create<T>();
+					var promise = Promise.Create<T>();
 
-					AddHandler(Handler.Then(pepe, function));
-					AddHandler(Handler.Reject(pepe));
+					AddHandler(Handler.Then(promise, function));
+					AddHandler(Handler.Reject(promise));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					return Promise.Reject<T>(error);
 				case PromiseState.Resolved:
@@ -398,14 +398,14 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					var pepe = Promise.Create();
+					var promise = Promise.Create();
 
 					// Two handlers with disjoint flags: the first forwards resolution unchanged,
 					// the second runs the function only on rejection.
-					AddHandler(Handler.Resolve(pepe));
-					AddHandler(Handler.Then(pepe, (Func<object, IFuture>) function, false, true));
+					AddHandler(Handler.Resolve(promise));
+					AddHandler(Handler.Then(promise, (Func<object, IFuture>) function, false, true));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					try
 					{
@@ -434,14 +434,14 @@ namespace BRARIMEX
 			switch (state)
 			{
 				case PromiseState.Pending:
-					var pepe = Promise.Create<T>();
+					var promise = Promise.Create<T>();
 
 					// The value resolves the new promise; the second handler forwards a rejection
 					// of this promise to it.
-					AddHandler(Handler.Return(pepe, value));
-					AddHandler(Handler.Reject(pepe));
+					AddHandler(Handler.Return(promise, value));
+					AddHandler(Handler.Reject(promise));
 
-					return pepe;
+					return promise;
 				case PromiseState.Rejected:
 					return Promise.Reject<T>(error);
 				case PromiseState.Resolved:
