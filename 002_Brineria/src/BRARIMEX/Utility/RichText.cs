@@ -25,7 +25,7 @@ namespace BRARIMEX.Utility
 			// Null or empty text is returned unchanged, unlike the single-style helpers below,
 			// which throw on null.
 			if (string.IsNullOrEmpty(text)) return text;
-			var text2 = StringBuilderPool.Lazy.Get();
+			var builder = StringBuilderPool.Lazy.Get();
 			var xtra = 0;
 			switch (style)
 			{
@@ -36,86 +36,86 @@ namespace BRARIMEX.Utility
 			if (size.HasValue) xtra += SizeOffset;
 			if (color.HasValue) xtra += ColorOffset;
 			// Clears anything the pooled builder may still hold before writing.
-			text2.Length = 0;
-			text2.EnsureCapacity(text.Length + xtra);
+			builder.Length = 0;
+			builder.EnsureCapacity(text.Length + xtra);
 			if (size.HasValue)
 			{
-				text2.Append("<size=");
-				text2.Append(size);
-				text2.Append(">");
+				builder.Append("<size=");
+				builder.Append(size);
+				builder.Append(">");
 			}
 			if (color.HasValue)
 			{
-				text2.Append("<color=");
-				UnityTools.ToHex(color.Value, text2);
-				text2.Append(">");
+				builder.Append("<color=");
+				UnityTools.ToHex(color.Value, builder);
+				builder.Append(">");
 			}
 			switch (style)
 			{
-				case FontStyle.Bold:		text2.Append("<b>");	break;
-				case FontStyle.Italic:		text2.Append("<i>");	break;
-				case FontStyle.BoldAndItalic:	text2.Append("<b><i>");	break;
+				case FontStyle.Bold:		builder.Append("<b>");	break;
+				case FontStyle.Italic:		builder.Append("<i>");	break;
+				case FontStyle.BoldAndItalic:	builder.Append("<b><i>");	break;
 			}
-			text2.Append(text);
+			builder.Append(text);
 			switch (style)
 			{
-				case FontStyle.Bold:		text2.Append("</b>");		break;
-				case FontStyle.Italic:		text2.Append("</i>");		break;
+				case FontStyle.Bold:		builder.Append("</b>");		break;
+				case FontStyle.Italic:		builder.Append("</i>");		break;
 				// Italic closes before bold to mirror the opening order.
-				case FontStyle.BoldAndItalic:	text2.Append("</i></b>");	break;
+				case FontStyle.BoldAndItalic:	builder.Append("</i></b>");	break;
 			}
-			if (color.HasValue) text2.Append("</color>");
-			if (size.HasValue) text2.Append("</size>");
-			return text2.LazyTextReturn();
+			if (color.HasValue) builder.Append("</color>");
+			if (size.HasValue) builder.Append("</size>");
+			return builder.LazyTextReturn();
 		}
 
 		public static string Bold(string text)
 		{
 			if (text == null) throw new ArgumentNullException("text");
-			var text2 = StringBuilderPool.Lazy.Get();
-			text2.EnsureCapacity(text.Length + BoldOffset);
-			text2.Append("<b>");
-			text2.Append(text);
-			text2.Append("</b>");
-			return text2.LazyTextReturn();
+			var builder = StringBuilderPool.Lazy.Get();
+			builder.EnsureCapacity(text.Length + BoldOffset);
+			builder.Append("<b>");
+			builder.Append(text);
+			builder.Append("</b>");
+			return builder.LazyTextReturn();
 		}
 
 		public static string Italic(string text)
 		{
 			if (text == null) throw new ArgumentNullException("text");
-			var text2 = StringBuilderPool.Lazy.Get();
-			text2.EnsureCapacity(text.Length + ItalicOffset);
-			text2.Append("<i>");
-			text2.Append(text);
-			text2.Append("</i>");
-			return text2.LazyTextReturn();
+			var builder = StringBuilderPool.Lazy.Get();
+			builder.EnsureCapacity(text.Length + ItalicOffset);
+			builder.Append("<i>");
+			builder.Append(text);
+			builder.Append("</i>");
+			return builder.LazyTextReturn();
 		}
 
 		public static string Size(string text, int size)
 		{
 			if (text == null) throw new ArgumentNullException("text");
-			var text2 = StringBuilderPool.Lazy.Get();
-			text2.EnsureCapacity(text.Length + SizeOffset);
-			text2.Append("<size=");
-			text2.Append(size);
-			text2.Append(">");
-			text2.Append(text);
-			text2.Append("</size>");
-			return text2.LazyTextReturn();
+			var builder = StringBuilderPool.Lazy.Get();
+			builder.EnsureCapacity(text.Length + SizeOffset);
+			builder.Append("<size=");
+			builder.Append(size);
+			builder.Append(">");
+			builder.Append(text);
+			builder.Append("</size>");
+			return builder.LazyTextReturn();
 		}
 
 		public static string Color(this string text, Color color)
 		{
 			if (text == null) throw new ArgumentNullException("text");
-			var text2 = StringBuilderPool.Lazy.Get();
-			text2.Length = 0;
-			text2.EnsureCapacity(text.Length + ColorOffset);
-			text2.Append("<color=");
-			UnityTools.ToHex(color, text2);
-			text2.Append(">");
-			text2.Append(text);
-			text2.Append("</color>");
-			return text2.LazyTextReturn();
+			var builder = StringBuilderPool.Lazy.Get();
+			builder.Length = 0;
+			builder.EnsureCapacity(text.Length + ColorOffset);
+			builder.Append("<color=");
+			UnityTools.ToHex(color, builder);
+			builder.Append(">");
+			builder.Append(text);
+			builder.Append("</color>");
+			return builder.LazyTextReturn();
 		}
 
 		public static string MaybeColor(string text, Color color, bool maybe)
