@@ -162,32 +162,32 @@ namespace BRARIMEX.Collections
             }
 
             System.Collections.Generic.Comparer<T> comparer = System.Collections.Generic.Comparer<T>.Default;
-            int num = index;
-            int num2 = index + count - 1;
-            while (num <= num2)
+            int low = index;
+            int high = index + count - 1;
+            while (low <= high)
             {
-                // Takes the midpoint without computing num + num2, which could overflow. '-' binds
-                // tighter than '>>', so this is num + (num2 - num) / 2.
-                index = num + (num2 - num >> 1);
-                int num3 = comparer.Compare(value, collection[index]);
-                if (num3 == 0)
+                // Takes the midpoint without computing low + high, which could overflow. '-' binds
+                // tighter than '>>', so this is low + (high - low) / 2.
+                index = low + (high - low >> 1);
+                int order = comparer.Compare(value, collection[index]);
+                if (order == 0)
                 {
                     return index;
                 }
 
-                if (num3 > 0)
+                if (order > 0)
                 {
-                    num = index + 1;
+                    low = index + 1;
                 }
                 else
                 {
-                    num2 = index - 1;
+                    high = index - 1;
                 }
             }
 
-            // ~num is negative. For example, a value belonging at position 3 returns -4, and
+            // ~low is negative. For example, a value belonging at position 3 returns -4, and
             // ~result recovers 3.
-            return ~num;
+            return ~low;
         }
 
         /// <summary>
@@ -220,28 +220,28 @@ namespace BRARIMEX.Collections
                 throw new System.ArgumentException("index and count do not specify a valid range in array.");
             }
 
-            int num = index;
-            int num2 = index + count - 1;
-            while (num <= num2)
+            int low = index;
+            int high = index + count - 1;
+            while (low <= high)
             {
-                index = num + (num2 - num >> 1);
-                int num3 = comparer(value, collection[index]);
-                if (num3 == 0)
+                index = low + (high - low >> 1);
+                int order = comparer(value, collection[index]);
+                if (order == 0)
                 {
                     return index;
                 }
 
-                if (num3 > 0)
+                if (order > 0)
                 {
-                    num = index + 1;
+                    low = index + 1;
                 }
                 else
                 {
-                    num2 = index - 1;
+                    high = index - 1;
                 }
             }
 
-            return ~num;
+            return ~low;
         }
         
         /// <summary>
@@ -274,28 +274,28 @@ namespace BRARIMEX.Collections
                 throw new System.ArgumentException("index and count do not specify a valid range in array.");
             }
 
-            int num = index;
-            int num2 = index + count - 1;
-            while (num <= num2)
+            int low = index;
+            int high = index + count - 1;
+            while (low <= high)
             {
-                index = num + (num2 - num >> 1);
-                int num3 = comparer(value, array[index]);
-                if (num3 == 0)
+                index = low + (high - low >> 1);
+                int order = comparer(value, array[index]);
+                if (order == 0)
                 {
                     return index;
                 }
 
-                if (num3 > 0)
+                if (order > 0)
                 {
-                    num = index + 1;
+                    low = index + 1;
                 }
                 else
                 {
-                    num2 = index - 1;
+                    high = index - 1;
                 }
             }
 
-            return ~num;
+            return ~low;
         }
 
         /// <summary>
@@ -329,28 +329,28 @@ namespace BRARIMEX.Collections
                 throw new System.ArgumentException("index and count do not specify a valid range in array.");
             }
 
-            int num = index;
-            int num2 = index + count - 1;
-            while (num <= num2)
+            int low = index;
+            int high = index + count - 1;
+            while (low <= high)
             {
-                index = num + (num2 - num >> 1);
-                int num3 = comparer.Compare(key, array[index].Key);
-                if (num3 == 0)
+                index = low + (high - low >> 1);
+                int order = comparer.Compare(key, array[index].Key);
+                if (order == 0)
                 {
                     return index;
                 }
 
-                if (num3 > 0)
+                if (order > 0)
                 {
-                    num = index + 1;
+                    low = index + 1;
                 }
                 else
                 {
-                    num2 = index - 1;
+                    high = index - 1;
                 }
             }
 
-            return ~num;
+            return ~low;
         }
         #endregion
     
