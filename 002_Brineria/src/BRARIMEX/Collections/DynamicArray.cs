@@ -1040,16 +1040,16 @@ namespace BRARIMEX.Collections
             if(c >= this.size)
                 return 0;
 
-            int num = c + 1;
+            int read = c + 1;
 
-            while(num < this.size) {
-                for(; num < this.size && this.array[num] == null; num++) {
+            while(read < this.size) {
+                for(; read < this.size && this.array[read] == null; read++) {
                 }
                 
-                if(num < this.size) {
-                    // Compacts in one pass, keeping order: c is the write position and num the
+                if(read < this.size) {
+                    // Compacts in one pass, keeping order: c is the write position and read the
                     // read position.
-                    this.array[c++] = this.array[num++];
+                    this.array[c++] = this.array[read++];
                 }
             }
 
@@ -1071,30 +1071,30 @@ namespace BRARIMEX.Collections
             if(comparer == null)
                 return 0;
 
-            int num = 0;
+            int write = 0;
             // Same stable one-pass compaction as RemoveNulls, but the test is equality with
             // default(T) under the comparer.
-            while(num < this.size && !comparer.Equals( default(T), this.array[num] )) {
-                ++num;
+            while(write < this.size && !comparer.Equals( default(T), this.array[write] )) {
+                ++write;
             }
 
-            if(num >= this.size)
+            if(write >= this.size)
                 return 0;
             
-            var num2 = num + 1;
-            while(num2 < this.size) {
-                while(num2 < this.size && comparer.Equals( default(T), this.array[num2] )) {
-                    ++num2;
+            var read = write + 1;
+            while(read < this.size) {
+                while(read < this.size && comparer.Equals( default(T), this.array[read] )) {
+                    ++read;
                 }
 
-                if(num2 < this.size) {
-                    this.array[num++] = this.array[num2++];
+                if(read < this.size) {
+                    this.array[write++] = this.array[read++];
                 }
             }
 
-            Array.Clear( this.array, num, this.size - num );
-            var result = this.size - num;
-            this.size  = num;
+            Array.Clear( this.array, write, this.size - write );
+            var result = this.size - write;
+            this.size  = write;
             
             return result;
         }
@@ -1109,28 +1109,28 @@ namespace BRARIMEX.Collections
             if(comparer == null)
                 return 0;
 
-            int num = 0;
-            while(num < this.size && !comparer.Equals( item, this.array[num] )) {
-                ++num;
+            int write = 0;
+            while(write < this.size && !comparer.Equals( item, this.array[write] )) {
+                ++write;
             }
 
-            if(num >= this.size)
+            if(write >= this.size)
                 return 0;
             
-            var num2 = num + 1;
-            while(num2 < this.size) {
-                while(num2 < this.size && comparer.Equals( item, this.array[num2] )) {
-                    ++num2;
+            var read = write + 1;
+            while(read < this.size) {
+                while(read < this.size && comparer.Equals( item, this.array[read] )) {
+                    ++read;
                 }
 
-                if(num2 < this.size) {
-                    this.array[num++] = this.array[num2++];
+                if(read < this.size) {
+                    this.array[write++] = this.array[read++];
                 }
             }
 
-            Array.Clear( this.array, num, this.size - num );
-            var result = this.size - num;
-            this.size  = num;
+            Array.Clear( this.array, write, this.size - write );
+            var result = this.size - write;
+            this.size  = write;
             
             return result;
         }
@@ -1140,28 +1140,28 @@ namespace BRARIMEX.Collections
             if(match == null)
                 return 0;
 
-            int num = 0;
-            while(num < this.size && !match( this.array[num] )) {
-                ++num;
+            int write = 0;
+            while(write < this.size && !match( this.array[write] )) {
+                ++write;
             }
 
-            if(num >= this.size)
+            if(write >= this.size)
                 return 0;
             
-            var num2 = num + 1;
-            while(num2 < this.size) {
-                while(num2 < this.size && match( this.array[num2] )) {
-                    ++num2;
+            var read = write + 1;
+            while(read < this.size) {
+                while(read < this.size && match( this.array[read] )) {
+                    ++read;
                 }
 
-                if(num2 < this.size) {
-                    this.array[num++] = this.array[num2++];
+                if(read < this.size) {
+                    this.array[write++] = this.array[read++];
                 }
             }
 
-            Array.Clear( this.array, num, this.size - num );
-            var result = this.size - num;
-            this.size  = num;
+            Array.Clear( this.array, write, this.size - write );
+            var result = this.size - write;
+            this.size  = write;
             
             return result;
         }
@@ -1175,32 +1175,32 @@ namespace BRARIMEX.Collections
             if(match == null)
                 return 0;
 
-            int num = 0;
-            while(num < this.size && !match( this.array[num] )) {
-                ++num;
+            int write = 0;
+            while(write < this.size && !match( this.array[write] )) {
+                ++write;
             }
 
-            if(num >= this.size)
+            if(write >= this.size)
                 return 0;
             
-            var num2 = num + 1;
-            while(num2 < this.size) {
-                while(num2 < this.size && match( this.array[num2] )) {
-                    ++num2;
+            var read = write + 1;
+            while(read < this.size) {
+                while(read < this.size && match( this.array[read] )) {
+                    ++read;
                 }
 
-                if(num2 < this.size) {
-                    var from = num2;
-                    var to = num;
-                    var value = this.array[num2];
-                    this.array[num++] = this.array[num2++];
+                if(read < this.size) {
+                    var from = read;
+                    var to = write;
+                    var value = this.array[read];
+                    this.array[write++] = this.array[read++];
                     move( value, from, to );
                 }
             }
 
-            Array.Clear( this.array, num, this.size - num );
-            var result = this.size - num;
-            this.size  = num;
+            Array.Clear( this.array, write, this.size - write );
+            var result = this.size - write;
+            this.size  = write;
             
             return result;
         }
