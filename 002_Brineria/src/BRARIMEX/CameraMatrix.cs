@@ -197,18 +197,18 @@ namespace BRARIMEX
 			int count = points.Length;
 			// This weight turns the running sum into the mean view depth. For example, depths 2
 			// and 4 give 3. An empty array makes this infinite and then throws on points[0].
-			float z2 = 1f / count;
+			float weight = 1f / count;
 			Project(points[0], out x, out y, out z);
 			xMin = xMax = x;
 			yMin = yMax = y;
-			distance = z * z2;
+			distance = z * weight;
 			for (int i = 1; i < count; i++) {
 				Project(points[i], out x, out y, out z);
 				if (x < xMin) { xMin = x; }
 				if (x > xMax) { xMax = x; }
 				if (y < yMin) { yMin = y; }
 				if (y > yMax) { yMax = y; }
-				distance += z * z2;
+				distance += z * weight;
 			}
 		}
 
