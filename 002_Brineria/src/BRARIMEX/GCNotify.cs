@@ -78,11 +78,11 @@ namespace BRARIMEX {
 						_notify.gcDoneEvents= null;
 				}
 
-				bool flag = _notify != null && _notify.gcDoneEvents != null &&
+				bool rearm = _notify != null && _notify.gcDoneEvents != null &&
 				            _notify.gcDoneEvents.Count >= 0 && !AppDomain.CurrentDomain.IsFinalizingForUnload() &&
 				            !Environment.HasShutdownStarted;
 
-				if(!flag)
+				if(!rearm)
 					return;
 
 				if (_generation == 0) {
