@@ -403,7 +403,7 @@ namespace BRARIMEX
 					// Two handlers with disjoint flags: the first forwards resolution unchanged,
 					// the second runs the function only on rejection.
 					AddHandler(Handler.Resolve(promise));
-					AddHandler(Handler.Then(promise, (Func<object, IFuture>) function, false, true));
+					AddHandler(Handler.Then(promise, function, false, true));
 
 					return promise;
 				case PromiseState.Rejected:
