@@ -309,7 +309,7 @@ namespace BRARIMEX.Serialization
             if (instance == null) throw new ArgumentNullException("instance");
             var deserable = instance as IDeserializable;
             if (deserable == null) throw new SerializationException("Object have to implement " + (typeof(ISerializeable)) + " interface!");
-            Deserialize((IPackReadOnly)info, deserable);
+            Deserialize(info, deserable);
         }
 
         public int ToInt32(bool value)
