@@ -194,14 +194,14 @@ namespace Common.Logging.Unity {
                     case LogLevel.Trace:
                     case LogLevel.Debug:
                     case LogLevel.Info:
-                        logger.Log(LogType.Log, (object) str);
+                        logger.Log(LogType.Log, str);
                         break;
                     case LogLevel.Warn:
-                        logger.Log(LogType.Log, (object) str);
+                        logger.Log(LogType.Log, str);
                         break;
                     case LogLevel.Error:
                     case LogLevel.Fatal:
-                        logger.Log(LogType.Error, (object) str);
+                        logger.Log(LogType.Error, str);
                         break;
                     default: throw new ArgumentOutOfRangeException("level", logLevel, null);
                 }
