@@ -87,8 +87,8 @@ namespace BRARIMEX.IO {
 				if(size > 0) Array.Copy(this.data, 0, buffer, 0, size);
 				this.data = buffer;
 			}
-			int num = this.size + count;
-			while(this.size < num)
+			int end = this.size + count;
+			while(this.size < end)
 				this.data[this.size++] = value;
 			return count;
 		}
