@@ -10,8 +10,8 @@ namespace Gravarat
     /// <example>
     /// <code>
     /// string url = (new GravatarUrlBuilder() { Size = 180, DefaultOption = GravatarDefaultUrlOptions.MonsterID }).GetURL(GravatarUrlBuilder.CreateHash("someone@example.com"));
-    /// DefaultWebTextureReciever recater = new DefaultWebTextureReciever();
-    /// ... = recater.GetTexture2d(url);
+    /// DefaultWebTextureReciever receiver = new DefaultWebTextureReciever();
+    /// ... = receiver.GetTexture2d(url);
     /// </code>
     /// </example>
     public class GravatarUrlBuilder
