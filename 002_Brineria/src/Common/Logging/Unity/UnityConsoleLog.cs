@@ -18,10 +18,10 @@ namespace Common.Logging.Unity {
 
             // Standard output becomes ordinary console entries; standard error becomes error
             // entries.
-            var redirectErrorOut = new Logger(LogType.Log);
+            var redirectOut = new Logger(LogType.Log);
             var redirectError = new Logger(LogType.Error);
 
-            Console.SetOut(redirectErrorOut);
+            Console.SetOut(redirectOut);
             Console.SetError(redirectError);
             _initialized = true;
         }
