@@ -45,8 +45,7 @@ namespace BRARIMEX
 			_terrainPhysicsTransform.localScale = xform.lossyScale;
 			
 			// The overload without a distance casts with unlimited range.
-			var hit = physics.Raycast(ray, out hitInfo, float.PositiveInfinity);
-			return hit;
+			return physics.Raycast(ray, out hitInfo, float.PositiveInfinity);
 		}
 
 		public static bool Raycast(this Terrain terrain, Ray ray, out RaycastHit hitInfo, float distance)
@@ -66,8 +65,7 @@ namespace BRARIMEX
 			_terrainPhysicsTransform.rotation = xform.rotation;
 			_terrainPhysicsTransform.localScale = xform.lossyScale;
 
-			var hit = physics.Raycast(ray, out hitInfo, distance);
-			return hit;
+			return physics.Raycast(ray, out hitInfo, distance);
 		}
 		
 		private static TerrainCollider LazyTerrainPhysics()
