@@ -231,8 +231,7 @@ namespace BRARIMEX.UI
 
         protected static float GetScaleFactor()
         {
-            var scaleFactor = 1.0f;
-            return scaleFactor;
+            return 1.0f;
         }
 
         /// <summary>
