@@ -399,14 +399,14 @@ namespace BRARIMEX.Collections
             // OnDestroy.
             try
             {
-                IPoolObject value_IPO = value as IPoolObject;
-                if ( value_IPO != null)
-                    value_IPO.OnReturn();
+                IPoolObject poolObject = value as IPoolObject;
+                if ( poolObject != null)
+                    poolObject.OnReturn();
 
                 OnReturn( value);
 
-                if ( value_IPO != null)
-                    value_IPO.OnDestroy();
+                if ( poolObject != null)
+                    poolObject.OnDestroy();
 
                 OnDestroy( value);
             }
