@@ -55,11 +55,11 @@ namespace BRARIMEX.Runtime.Serialization
         public static readonly PackValue[] EmptyValues = new PackValue[0];
 
         /// <summary>
-        /// cache holds disposed pooled lists. cache2 is scratch space while GetWithCapacity sorts
+        /// cache holds disposed pooled lists. parkedCache is scratch space while GetWithCapacity sorts
         /// through them.
         /// </summary>
         private static readonly Stack cache  = new Stack();
-        private static readonly Stack cache2 = new Stack();
+        private static readonly Stack parkedCache = new Stack();
         
         #region IEnumerator
 
@@ -458,7 +458,7 @@ namespace BRARIMEX.Runtime.Serialization
         
         /// <summary>
         /// Prefers a pooled list whose capacity equals the request, otherwise the smallest larger
-        /// one. Smaller ones are parked in cache2 and pushed back by OptimzeCache. Returns null if
+        /// one. Smaller ones are parked in parkedCache and pushed back by OptimzeCache. Returns null if
         /// none fits.
         /// </summary>
         private static PackListOfCache GetWithCapacity( int capacity )
@@ -469,7 +469,7 @@ namespace BRARIMEX.Runtime.Serialization
                 var e = (PackListOfCache)cache.Pop();
                 if ( e.capacity < capacity )
                 {
-                    cache2.Push( e );
+                    parkedCache.Push( e );
                 }
                 else if ( e.capacity == capacity )
                 {
@@ -482,7 +482,7 @@ namespace BRARIMEX.Runtime.Serialization
                 }
                 else if ( e.capacity < pack.capacity )
                 {
-                    cache2.Push( pack );
+                    parkedCache.Push( pack );
                     pack = e;
                 }                
             }
@@ -493,9 +493,9 @@ namespace BRARIMEX.Runtime.Serialization
         
         private static void OptimzeCache()
         {
-            for ( int i = cache2.Count; i > 0; --i )
+            for ( int i = parkedCache.Count; i > 0; --i )
             {
-                cache.Push( cache2.Pop() );
+                cache.Push( parkedCache.Pop() );
             }
         }
 
