@@ -496,8 +496,7 @@ namespace BRARIMEX
 
             // Blocks the current process until the handle is signalled. It returns false if
             // msTimeout elapses first; -1 means no limit.
-            bool wait = Process.Current.Wait(promise.WaitHandle, msTimeout);
-            return wait;
+            return Process.Current.Wait(promise.WaitHandle, msTimeout);
         }
 
         public static bool Wait(this IFuture promise, int msTimeout = -1)
@@ -508,8 +507,7 @@ namespace BRARIMEX
             if (promise.State != PromiseState.Pending)
                 return true;
 
-            bool wait = Process.Current.Wait(promise.WaitHandle, msTimeout);
-            return wait;
+            return Process.Current.Wait(promise.WaitHandle, msTimeout);
         }
 
         /// <summary>
