@@ -737,8 +737,7 @@ namespace BRARIMEX.Runtime.Serialization
 
 		public static PackValue Object (object value)
 		{
-			PackValue packValue = new PackValue (value);
-			return packValue;
+			return new PackValue (value);
 		}
 
 		/// <summary>
