@@ -103,23 +103,23 @@ namespace Brineria.Game {
 		/// negative before the min, zero inside.
 		/// </summary>
 		public static Vector2 EnclosePointDelta(Rect area, Vector2 point) {
-			Vector2 foo = Vector2.zero;
+			Vector2 delta = Vector2.zero;
 			
 			if (point.x < area.xMin) {
-				foo.x = point.x - area.xMin;
+				delta.x = point.x - area.xMin;
 			}
 			else if (point.x > area.xMax) {
-				foo.x = point.x - area.xMax;
+				delta.x = point.x - area.xMax;
 			}
 			
 			if (point.y < area.yMin) {
-				foo.y = point.y - area.yMin;
+				delta.y = point.y - area.yMin;
 			}
 			else if (point.y > area.yMax) {
-				foo.y = point.y - area.yMax;
+				delta.y = point.y - area.yMax;
 			}
 			
-			return foo;
+			return delta;
 		}
 		
 		/// <summary>
@@ -127,23 +127,23 @@ namespace Brineria.Game {
 		/// -10. On y the overshoot is returned with the opposite sign.
 		/// </summary>
 		public static Vector2 EncloseRectDelta(Rect area, Rect rect) {
-			Vector2 foo = new Vector2 ();
+			Vector2 delta = new Vector2 ();
 			
 			if (rect.xMin < area.xMin) {
-				foo.x = area.xMin - rect.xMin;
+				delta.x = area.xMin - rect.xMin;
 			}
 			else if (rect.xMax > area.xMax) {
-				foo.x = area.xMax - rect.xMax;
+				delta.x = area.xMax - rect.xMax;
 			}
 			
 			if (rect.yMin < area.yMin) {
-				foo.y = rect.yMin - area.yMin;
+				delta.y = rect.yMin - area.yMin;
 			}
 			else if (rect.yMax > area.yMax) {
-				foo.y = rect.yMax - area.yMax;
+				delta.y = rect.yMax - area.yMax;
 			}
 			
-			return foo;
+			return delta;
 		}
 	}
 }
