@@ -158,7 +158,7 @@ namespace Brineria.Game
             {
                 // Holding a ticket while placing means mainEvent cannot fire before StartListening
                 // is reached.
-                var t2 = mainEvent.GetTicket();
+                var ticket = mainEvent.GetTicket();
                 float accumulatedHeight = 0;
                 foreach (var mReqPart in mParts)
                 {
@@ -175,7 +175,7 @@ namespace Brineria.Game
                         AddModule(mReqPart.runtimeModule, true);
                     }
                 }
-                t2.Finished();
+                ticket.Finished();
                 mainEvent.StartListening();
             });
             var modulesNeeded = NeededModules(request).ToList();
@@ -221,13 +221,13 @@ namespace Brineria.Game
             var floorDifference = request.floors - selectedFloors;
 
             // This is the existing roof, or null when the building has none.
-            var lList = modules.FirstOrDefault(item=> item.module.type==BuildingModuleType.Roof);
+            var existingRoof = modules.FirstOrDefault(item=> item.module.type==BuildingModuleType.Roof);
             // Work with equal floors
             if (floorDifference == 0)
             {
                 request.addedModules = new List<RuntimeBuildingModule>();
                 // Create new Roof
-                if (lList == null)
+                if (existingRoof == null)
                 {
 
                     var roof = request.buildingEntity.buildingModules.FirstOrDefault(item => item.type == BuildingModuleType.Roof);
@@ -268,8 +268,8 @@ namespace Brineria.Game
                     Vector3 refPos = refMod != null ? refMod.GameObject.transform.localPosition : Vector3.zero;
                     var refHeight = refMod != null ? refMod.module.height - FLOORS_PENETRATION : 0f;
                     var newPos = refPos + Vector3.up * refHeight;
-                    lList.GameObject.transform.ChildTo(rootGameObject, newPos);
-                    request.addedModules.Add(lList);
+                    existingRoof.GameObject.transform.ChildTo(rootGameObject, newPos);
+                    request.addedModules.Add(existingRoof);
                     deferred.Resolve();
                 }
                 return deferred;
@@ -330,12 +330,12 @@ namespace Brineria.Game
                 }
                 // The existing roof is moved above the new top floor. Its world position is
                 // recorded in movedPositions.
-                if (lList != null)
+                if (existingRoof != null)
                 {
-                    var pos = lList.module.offset + Vector3.up*mAccumulatedHeight;
-                    lList.GameObject.transform.ChildTo(rootGameObject, pos);
-                    request.movedPositions.Add(lList.GameObject.transform.position);
-                    request.movedModules.Add(lList);
+                    var pos = existingRoof.module.offset + Vector3.up*mAccumulatedHeight;
+                    existingRoof.GameObject.transform.ChildTo(rootGameObject, pos);
+                    request.movedPositions.Add(existingRoof.GameObject.transform.position);
+                    request.movedModules.Add(existingRoof);
                 }
                 else
                 {
@@ -395,13 +395,13 @@ namespace Brineria.Game
                     }
                 }
 
-                if (lList != null)
+                if (existingRoof != null)
                 {
                     // The roof's target drops by the total height of the removed floors. That
                     // target is recorded and the roof is not moved here.
-                    var newAltitude = lList.GameObject.transform.position.y - accumulatedHeight;
-                    request.movedPositions.Add(new Vector3(lList.GameObject.transform.position.x, newAltitude, lList.GameObject.transform.position.z));
-                    request.movedModules.Add(lList);
+                    var newAltitude = existingRoof.GameObject.transform.position.y - accumulatedHeight;
+                    request.movedPositions.Add(new Vector3(existingRoof.GameObject.transform.position.x, newAltitude, existingRoof.GameObject.transform.position.z));
+                    request.movedModules.Add(existingRoof);
                 }
                 deferred.Resolve();
             }
