@@ -1228,12 +1228,12 @@ namespace Brineria.Game {
                 return 0;
             }
             for (int i = 0; i < count; i++) {
-                Decor decor1;
-                if (decorManager.SpawnWorldBasedJob(job, out decor1, force) < 0) {
+                Decor spawnedDecor;
+                if (decorManager.SpawnWorldBasedJob(job, out spawnedDecor, force) < 0) {
                     continue;
                 }
-                if (decor1 != null && decor == null) {
-                    decor = decor1;
+                if (spawnedDecor != null && decor == null) {
+                    decor = spawnedDecor;
                     break;
                 }
             }
@@ -1653,13 +1653,13 @@ namespace Brineria.Game {
             if (uiBuildingControl == null) {
                 return -2;
             }
-            IPlacingBuilding building1 = uiBuildingControl.BuildingObject;
-            if (building1 == null) {
+            IPlacingBuilding building = uiBuildingControl.BuildingObject;
+            if (building == null) {
                 return -3;
             }
-            building1.PlacingWrapper.constructionProcessor.UpdateColliders();
-            building1.BuildingIconManager.UpdateHover();
-            building1.BuildingIconManager.UpdateHoverPoint();
+            building.PlacingWrapper.constructionProcessor.UpdateColliders();
+            building.BuildingIconManager.UpdateHover();
+            building.BuildingIconManager.UpdateHoverPoint();
 
             PlayerBuilding pBuildingEntity = uiBuildingControl.PlayerBuilding;
             if (!pBuildingEntity.IsOpen && pBuildingEntity.HasContract() 
@@ -1669,13 +1669,13 @@ namespace Brineria.Game {
                 // through the assist flow. Otherwise only its icon is focused.
                 if (pBuildingEntity.Contract.view.IsReadyView
                     || pBuildingEntity.Contract.GetContractDuration() <= 1) {
-                    return AssistBuildingFocus(building1);
+                    return AssistBuildingFocus(building);
                 }
-                var focuser1 = building1.BuildingIconManager.Focuser;
-                focuser1.Focus(true);
+                var focuser = building.BuildingIconManager.Focuser;
+                focuser.Focus(true);
                 return 0;
             }
-            AssistBuildingFocus(building1);
+            AssistBuildingFocus(building);
             return 0;
         }
 
@@ -1755,9 +1755,9 @@ namespace Brineria.Game {
         }
 
         private static int FocusWorldTradeBuilding() {
-            var misInstead = WindowService.WorldMarket;
-            misInstead.model.Initialize();
-            return FocusOrOpenWindow(BuildingManager.GetWorldTrade(), misInstead);
+            var worldMarket = WindowService.WorldMarket;
+            worldMarket.model.Initialize();
+            return FocusOrOpenWindow(BuildingManager.GetWorldTrade(), worldMarket);
         }
         public static int FocusMauiChallengeBuilding() {
             var placing = BuildingManager.GetMauiChallengeBuildings();
