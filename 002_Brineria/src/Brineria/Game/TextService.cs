@@ -297,10 +297,10 @@ namespace Brineria.Game
                   for (int i = 0; i < 100; i++)
                   {
                       var key = string.Format("ABOUT_UI_CONTENT_{0}", i);
-                      var text2 = GetText(key);
-                      if (text2 != key)
+                      var paragraph = GetText(key);
+                      if (paragraph != key)
                       {
-                          arg += text2;
+                          arg += paragraph;
                       }
                   }
 
