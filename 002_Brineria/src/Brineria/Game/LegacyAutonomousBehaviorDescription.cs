@@ -331,9 +331,9 @@ namespace Brineria.Game
 			return IntersectTest(a.position, b.position, a.Building, b.Building);
 		}
 
-		public bool WaypointTest(Waypoint waypoint, RuntimeNpc runtimeNpc1)
+		public bool WaypointTest(Waypoint waypoint, RuntimeNpc runtimeNpc)
 		{
-			if (waypoint == runtimeNpc1.engine.CurrentWaypoint)
+			if (waypoint == runtimeNpc.engine.CurrentWaypoint)
 			{
 				return false;
 			}
@@ -343,12 +343,12 @@ namespace Brineria.Game
 			}
 
 			// A true result means the path is clear; hitting a building rejects the candidate.
-			bool intersectsBuilding = IntersectTest(waypoint, runtimeNpc1.engine.CurrentWaypoint);
+			bool intersectsBuilding = IntersectTest(waypoint, runtimeNpc.engine.CurrentWaypoint);
 			if (!intersectsBuilding)
 			{
 				return false;
 			}
-			bool passFirstTest = PassThroughFirstTest(waypoint, runtimeNpc1);
+			bool passFirstTest = PassThroughFirstTest(waypoint, runtimeNpc);
 			if (!passFirstTest)
 			{
 				return false;
@@ -360,9 +360,9 @@ namespace Brineria.Game
 			}
 			return true;
 		}
-		public bool PassThroughFirstTest(Waypoint b, RuntimeNpc runtimeNpc1)
+		public bool PassThroughFirstTest(Waypoint b, RuntimeNpc runtimeNpc)
 		{
-			Waypoint a = runtimeNpc1.engine.CurrentWaypoint;
+			Waypoint a = runtimeNpc.engine.CurrentWaypoint;
 
 
 			IPlacingBuilding building = a.Building;
