@@ -51,12 +51,12 @@ namespace Brineria.Game
                     {
                         continue;
                     }
-                    Brineria.Game.BuildingEntity building1 = building.GetBuilding();
-                    if (building1 == null)
+                    Brineria.Game.BuildingEntity buildingEntity = building.GetBuilding();
+                    if (buildingEntity == null)
                     {
                         continue;
                     }
-                    if (!building1.IsTerritoryVeil)
+                    if (!buildingEntity.IsTerritoryVeil)
                     {
                         continue;
                     }
