@@ -360,16 +360,16 @@ namespace Brineria.Game
             SetForward(chosenForward, left.GameObject.transform).AsPromise();
             SetForward(chosenForward, right.GameObject.transform).AsPromise();
 
-            var center2 = (center + rightPosition) / 2;
+            var midpoint = (center + rightPosition) / 2;
 
-            var nextPoint = center2 + chosenForward;
+            var nextPoint = midpoint + chosenForward;
 
             // These are signed sides of each pet relative to the line along chosenForward through
             // the midpoint. Their comparison picks which pet gets the true setting.
-            var leftSide = (center.x - center2.x) * (nextPoint.z - center2.z) -
-                           (center.z - center2.z) * (nextPoint.x - center2.x);
-            var rightSide = (rightPosition.x - center2.x) * (nextPoint.z - center2.z) -
-                            (rightPosition.z - center2.z) * (nextPoint.x - center2.x);
+            var leftSide = (center.x - midpoint.x) * (nextPoint.z - midpoint.z) -
+                           (center.z - midpoint.z) * (nextPoint.x - midpoint.x);
+            var rightSide = (rightPosition.x - midpoint.x) * (nextPoint.z - midpoint.z) -
+                            (rightPosition.z - midpoint.z) * (nextPoint.x - midpoint.x);
 
             RuntimeNpc rightNpc = null;
 
@@ -395,13 +395,13 @@ namespace Brineria.Game
         /// Works out the target rotation by setting forward, restores the original rotation, and
         /// then turns horizontally toward the target.
         /// </summary>
-        public static IEnumerator SetForward(Vector3 forwardVector, Transform transform1)
+        public static IEnumerator SetForward(Vector3 forwardVector, Transform transform)
         {
-            var savedRotation = transform1.eulerAngles;
-            transform1.forward = forwardVector;
-            var targetRotation = transform1.eulerAngles;
-            transform1.eulerAngles = savedRotation;
-            yield return transform1.SetHorizontalEuler(targetRotation);
+            var savedRotation = transform.eulerAngles;
+            transform.forward = forwardVector;
+            var targetRotation = transform.eulerAngles;
+            transform.eulerAngles = savedRotation;
+            yield return transform.SetHorizontalEuler(targetRotation);
         }
 
         public void UnpairPets(BRARIMEX.Collections.DynamicArray<RuntimeNpc> pets)
