@@ -75,26 +75,26 @@ namespace Brineria.Game
                 promises.Add(promise);
                 // Each module resolves its promise even if it is null or has no GameObject, so
                 // WhenAll cannot stall on one missing module.
-                RuntimeBuildingModulePool.Get(module.name, module, entity, module0 =>
+                RuntimeBuildingModulePool.Get(module.name, module, entity, runtimeModule =>
                 {
-                    if (module0 == null)
+                    if (runtimeModule == null)
                     {
                         promise.Resolve();
                         return;
                     }
 
-                    module0.IndexID = playerConstructionModule.IndexID;
-                    retVal.Add(module0);
-                    request.addedModules.Add(module0);
-                    if (module0.GameObject == null)
+                    runtimeModule.IndexID = playerConstructionModule.IndexID;
+                    retVal.Add(runtimeModule);
+                    request.addedModules.Add(runtimeModule);
+                    if (runtimeModule.GameObject == null)
                     {
                         promise.Resolve();
                         return;
                     }
                     // Modules are kept inactive here, and LoadModule decides what becomes visible.
-                    module0.GameObject.SetActive(false);
-                    module0.GameObject.transform.ChildTo(rootGameObject.transform);
-                    LoadModule(module0);
+                    runtimeModule.GameObject.SetActive(false);
+                    runtimeModule.GameObject.transform.ChildTo(rootGameObject.transform);
+                    LoadModule(runtimeModule);
                     promise.Resolve();
                 });
             }
