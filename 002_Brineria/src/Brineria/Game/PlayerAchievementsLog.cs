@@ -80,9 +80,9 @@ namespace Brineria.Game
             Boolean changed = false;
             // Only quests gathered by the last CollectAvailableQuests are advanced, so that list
             // must be refreshed before new quests can progress.
-            for (Int32 index_0 = 0; index_0 < availableQuests.size; index_0++)
+            for (Int32 questIndex = 0; questIndex < availableQuests.size; questIndex++)
             {
-                IQuestEntity questEntity = availableQuests.array[index_0];
+                IQuestEntity questEntity = availableQuests.array[questIndex];
                 // RequireQuest creates and stores the quest on first touch, so advancing is also
                 // what first puts a quest into questDict.
                 QuestData quest = RequireQuest(questEntity);
