@@ -149,10 +149,10 @@ namespace Brineria.Game
 
                 float used = Mathf.Sqrt(usedTimeInMinutes) / Mathf.Pow(Mathf.Sqrt(usedTimeInMinutes), root);
                 float del = Mathf.Sqrt(defaultTimeInMinutes) / Mathf.Pow(Mathf.Sqrt(defaultTimeInMinutes), root);
-                float value2 = Mathf.Round(used + del);
+                float xp = Mathf.Round(used + del);
                 // Each tier adds 20%, e.g. tier 2 multiplies by 1.4.
-                value2 *= 1 + Item.Tier * 0.2f;
-                return (value2 < 1) ? 1 : Mathf.CeilToInt(value2);
+                xp *= 1 + Item.Tier * 0.2f;
+                return (xp < 1) ? 1 : Mathf.CeilToInt(xp);
             }
 
             set
