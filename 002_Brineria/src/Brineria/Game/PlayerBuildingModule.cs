@@ -101,7 +101,7 @@ namespace Brineria.Game
                 // it stays 0.
                 return moduleType != BuildingModuleType.None ?
                     moduleType :
-                    (BuildingModuleType)(moduleType = (BuildingModuleType)(
+                    (moduleType = (
                         ModuleEntity == null ?
                         0 :
                         ModuleEntity.type));
