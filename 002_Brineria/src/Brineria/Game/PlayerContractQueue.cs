@@ -135,7 +135,7 @@ public class PlayerContractQueue : ReactiveObject, IHavePlayer
 		// reschedules the rest of the queue.
 		if (contract.view.DataState == ContractState.Ready)
 		{
-			OnContractReady((GameContract)contract.view);
+			OnContractReady(contract.view);
 		}
 		else
 		{
@@ -259,7 +259,7 @@ public class PlayerContractQueue : ReactiveObject, IHavePlayer
 			{
 				// Ready contracts found at load time fire their ready handling once each before
 				// the full reschedule.
-				OnContractReady((GameContract)this.contracts[i].view);
+				OnContractReady(this.contracts[i].view);
 			}
 		}
 		
