@@ -89,7 +89,7 @@ namespace Brineria.Game
         {
             base.OnAcquire();
 
-            if (AlphaComponent.ConstructionAlpha && (bool) this.GameObject)
+            if (AlphaComponent.ConstructionAlpha && this.GameObject)
             {
                 AlphaComponent.Require(this.GameObject).Reset();
             }
@@ -308,7 +308,7 @@ namespace Brineria.Game
                 }
                 else
                 {
-                    AlphaComponent.Begin(child.gameObject, 0f, 0.3f, (Action) (() => { child.gameObject.SetActive(false); }), false);
+                    AlphaComponent.Begin(child.gameObject, 0f, 0.3f, () => { child.gameObject.SetActive(false); }, false);
                 }
 
                 traversal.Leave();
