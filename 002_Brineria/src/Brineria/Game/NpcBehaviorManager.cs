@@ -193,8 +193,7 @@ namespace Brineria.Game
                 else
                 {
                     var flowEntity = GameData.Flows.GetByID(242);
-                    var behavior = FlowManager.Mono.GetByFlowEntity(flowEntity, runtimeNpc);
-                    return behavior;
+                    return FlowManager.Mono.GetByFlowEntity(flowEntity, runtimeNpc);
                 }
             }
             else if (runtimeNpc.IsMaui())
@@ -228,8 +227,7 @@ namespace Brineria.Game
                 else
                 {
                     var flowEntity = GameData.Flows.GetByID(240);
-                    var behavior = FlowManager.Mono.GetByFlowEntity(flowEntity, runtimeNpc);
-                    return behavior;
+                    return FlowManager.Mono.GetByFlowEntity(flowEntity, runtimeNpc);
                 }
             }
             else if (runtimeNpc.IsBoat())
