@@ -236,8 +236,7 @@ namespace Brineria.Game
         protected static PackKey GetByLevelKey(GameEntity item, bool earn)
         {
             string postfix = earn ? "inc" : "dec";
-            PackKey pack = GetEntityKey(ByLevelTransfersPrefix, item, postfix);
-            return pack;
+            return GetEntityKey(ByLevelTransfersPrefix, item, postfix);
         }
 
         /// <summary>
