@@ -128,8 +128,7 @@ namespace Brineria.Game
 			}
 
 			tradeType = item.type;
-			PlayerTrade tr = new PlayerTrade{entity = item.trade, Player = Player, owner = this, time = item.tradeTime, IsNew = true};
-			return tr;
+			return new PlayerTrade{entity = item.trade, Player = Player, owner = this, time = item.tradeTime, IsNew = true};
 		}
 
 		public PlayerGameContract CooldownTimer
