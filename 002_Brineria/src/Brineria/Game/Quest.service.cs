@@ -511,8 +511,7 @@ namespace Brineria.Game {
 			}
 
 			((BRARIMEX.IFuture) Promises.PromiseHelpers.WhenFunc(() => {
-				bool result = !LockQuests();
-				return result;
+				return !LockQuests();
 			}))
 			.Done(() => {
 				if (recalculateCompleteQuests) RecalculateCompleteQuests();
