@@ -153,8 +153,7 @@ namespace Brineria.Game
         private static RuntimeBuildingModulePool PoolFactory(
         BRARIMEX.Collections.PoolDictionary<string, RuntimeBuildingModulePool, RuntimeBuildingModule> creator, string key)
         {
-            RuntimeBuildingModulePool pool = new RuntimeBuildingModulePool {modulePath = key};
-            return pool;
+            return new RuntimeBuildingModulePool {modulePath = key};
         }
 
         //create a game object of the building part and compute its data.
