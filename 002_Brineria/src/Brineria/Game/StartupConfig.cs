@@ -63,8 +63,7 @@ namespace Brineria.Game
             var obj = data[name].AsObject();
             if (obj == null) return new LazyPack();
 
-            var pack = new LazyPack(obj as IPackObject);
-            return pack;
+            return new LazyPack(obj as IPackObject);
         }
 
         public override string ToString()
