@@ -34,8 +34,7 @@ namespace Brineria.Game
         {
             // Tasks from another quest's entity yield null rather than a task.
             if (taskEntity.QuestEntity != QuestEntity) return null;
-            StaticPlayerQuestTask task = new StaticPlayerQuestTask(this, taskEntity.ID);
-            return task;
+            return new StaticPlayerQuestTask(this, taskEntity.ID);
         }
     }
 }
