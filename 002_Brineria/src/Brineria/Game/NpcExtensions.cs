@@ -317,7 +317,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 421;
+			return model.ProfId == GameConstants.HEROINE_PROF_ID;
         }
 
 		public static bool IsTui( this RuntimeNpc runtimeNpc )
@@ -327,7 +327,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 422;
+			return model.ProfId == GameConstants.TUI_PROF_ID;
         }
 
 		public static bool IsMaui( this RuntimeNpc runtimeNpc )
@@ -337,7 +337,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 423;
+			return model.ProfId == GameConstants.MAUI_PROF_ID;
         }
 
 		public static bool IsHeiHei( this RuntimeNpc runtimeNpc )
@@ -347,7 +347,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 546;
+			return model.ProfId == GameConstants.HEIHEI_PROF_ID;
         }
 
 		public static bool IsHungryGuy( this RuntimeNpc runtimeNpc )
@@ -357,7 +357,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 798;
+			return model.ProfId == GameConstants.HUNGRY_GUY_PROF_ID;
         }
 
 		public static bool IsTamatoa( this RuntimeNpc runtimeNpc )
@@ -367,7 +367,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 721;
+			return model.ProfId == GameConstants.TAMATOA_PROF_ID;
         }
 
 		public static bool IsSina( this RuntimeNpc runtimeNpc )
@@ -377,7 +377,7 @@ namespace Brineria.Game
 				return false;
             }
 			var model = professional.model;
-			return model.ProfId == 726;
+			return model.ProfId == GameConstants.SINA_PROF_ID;
         }
 
 		public static IEnumerable<RuntimeNpc> GetConstructionWorkers( this IPlacingBuilding placingBuilding )
