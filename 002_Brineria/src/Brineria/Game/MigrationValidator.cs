@@ -80,7 +80,7 @@ namespace Brineria.Game
             {
                 return;
             }
-            PlayerProf playerProf = save.PlayerStaff.GetProf(423);
+            PlayerProf playerProf = save.PlayerStaff.GetProf(GameConstants.MAUI_PROF_ID);
             if (playerProf == null || playerProf.Introduced)
             {
                 return;
@@ -180,7 +180,7 @@ namespace Brineria.Game
             {
                 return;
             }
-            PlayerProf playerProf = save.PlayerStaff.GetProf(423);
+            PlayerProf playerProf = save.PlayerStaff.GetProf(GameConstants.MAUI_PROF_ID);
             // Skipped when there is no Maui prof or its spawn is blocked.
             if (playerProf == null || playerProf.BlockSpawn)
             {
