@@ -163,7 +163,7 @@ namespace Brineria.Game
                         continue;
                     }
                     var job = jobObjective.Entity.AsJob();
-                    if (job != null && job.ID != 268)
+                    if (job != null && job.ID != GameConstants.JOB_ID_SAVE_HEIHEI)
                     {
                         continue;
                     }

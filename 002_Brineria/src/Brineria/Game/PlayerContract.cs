@@ -517,7 +517,7 @@ namespace Brineria.Game
 
 				if (jobEntity != null)
 				{
-					if (jobEntity.ID == 268) return false;
+					if (jobEntity.ID == GameConstants.JOB_ID_SAVE_HEIHEI) return false;
 
 					if (jobEntity.IsDestroyJob)
 						return false;
