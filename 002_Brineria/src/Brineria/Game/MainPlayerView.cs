@@ -431,7 +431,7 @@ namespace Brineria.Game
                             condition &= !x.PlayerBuildingEntity.IsOpen;
                             condition &= !(x is IPlacingRoad);
                             condition &= x.BuildingEntity.ID != 955;
-                            condition &= x.BuildingEntity.ID != 884;
+                            condition &= x.BuildingEntity.ID != GameConstants.TRAIN_STATION_ID;
 
                             return condition;
                         })

@@ -1684,7 +1684,7 @@ namespace Brineria.Game {
         /// professionals do too, as does ID 703 while FlowProfTrainArrive is active.
         /// </summary>
         public static bool AdvancedOpeningLogic(BuildingEntity buildingEntity) {
-            if (buildingEntity.ID == 884)
+            if (buildingEntity.ID == GameConstants.TRAIN_STATION_ID)
             {
                 return true;
             }
