@@ -392,14 +392,14 @@ namespace Brineria.Game
                 {
                     return null;
                 }
-                XElement xmp = new XElement(XName);
+                XElement xml = new XElement(XName);
 
                 if (value.doneQuests != null)
                 {
                     XElement xDone = new XElement(xDoneQuests);
                     // The separator must match the one ParseCSV uses when loading.
                     xDone.Value = XmlFormat.ToCSV(value.doneQuests, ';') ?? string.Empty;
-                    xmp.Add(xDone);
+                    xml.Add(xDone);
                 }
                 if (value.questDict != null)
                 {
@@ -408,9 +408,9 @@ namespace Brineria.Game
                     value.GetQuestsToSave(buffer);
                     questXml.SerializeTo(xQuests, buffer);
                     DynamicArray<QuestData>.Lazy.Return(ref buffer);
-                    xmp.Add(xQuests);
+                    xml.Add(xQuests);
                 }
-                return xmp;
+                return xml;
             }
 
             #endregion
