@@ -257,14 +257,14 @@ namespace Brineria.Game
       // save with missing modules still loads.
       if (save == null) throw new ArgumentNullException("save");
 
-      var px = save.PlayerStaff;
+      var playerStaff = save.PlayerStaff;
       if (save.PlayerStaff == null)
       {
-        px = new PlayerStaff(this);
-        px.InitializeFreeWorkers(2);
+        playerStaff = new PlayerStaff(this);
+        playerStaff.InitializeFreeWorkers(2);
       }
 
-      this.staff = px;
+      this.staff = playerStaff;
 
       this.country = new PlayerCountry(this);
       this.profile = save.profile ?? new PlayerProfile(this);
