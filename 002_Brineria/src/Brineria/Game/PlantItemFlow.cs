@@ -57,10 +57,10 @@ namespace Brineria.Game
 		
 		void FocusOnPlot()
 		{
-		    var rbi = relatedBuilding.GetPlacingBuilding();
-		    if( rbi != null )
+		    var placingBuilding = relatedBuilding.GetPlacingBuilding();
+		    if( placingBuilding != null )
 		    {
-		        var focuser = rbi.Focuser();
+		        var focuser = placingBuilding.Focuser();
 		        if( focuser != null )
 		        {
 		            focuser.Focus();
