@@ -255,7 +255,7 @@ namespace Brineria.Game {
 
 			// A static quest with a handled OnComplete trigger, or with no prize to show, is
 			// rewarded here without opening the completion window.
-			if ((quest as StaticQuestEntity) is StaticQuestEntity questStatic) {
+			if (quest is StaticQuestEntity questStatic) {
 				if (questStatic.AllowPostQuestTriggers) {
 					EventTrigger eventTrigger = questStatic.GetEventTrigger(TriggerType.OnComplete);
 					if (eventTrigger != null) {
@@ -299,7 +299,7 @@ namespace Brineria.Game {
 					Func = queueObject => {
 						// The queue item only finishes when the window closes; until then
 						// LockQuests keeps quest processing blocked.
-						if ((queueObject.Context as IQuestCompleteWindow) is IQuestCompleteWindow target) {
+						if (queueObject.Context is IQuestCompleteWindow target) {
 							Tickets.Ticket hasFlow = null;
 							target.Data.Quest = quest;
 							target.Focus(true);
@@ -346,7 +346,7 @@ namespace Brineria.Game {
 			// Among static quests, only trade quest line quests mark NPCs; any non-static quest
 			// with an assist is marked too.
 			foreach (IQuestEntity it in Player.Quests.Active) {
-				if ((it as StaticQuestEntity) is StaticQuestEntity st) {
+				if (it is StaticQuestEntity st) {
 					if (!st.IsTradeQuestLine) { continue; }
 				}
 
@@ -570,7 +570,7 @@ namespace Brineria.Game {
 			StaticQuestEntity quest = null;
 
 			foreach (IQuestEntity questEntity in GameData.Quests) {
-				if (!((questEntity as StaticQuestEntity) is StaticQuestEntity static_quest)) { continue; }
+				if (!(questEntity is StaticQuestEntity static_quest)) { continue; }
 				if (!static_quest.HasTag(GameTags.TUTORIAL_END)) { continue; }
 				quest = static_quest;
 				break;
