@@ -548,7 +548,7 @@ namespace Brineria.Game
 			if (otherplayerContracts.IsNullOrEmpty()) return count <= limit;
 
 			int PlayerId = this.player.ID;
-			int Pexid = executer.ID;
+			int executerId = executer.ID;
 			var ownPlayerContracts = DynamicArray<object>.Lazy.Get();
 			for (int i = 0; i < otherplayerContracts.size; ++i)
 			{
@@ -557,7 +557,7 @@ namespace Brineria.Game
 				if (c.CreatorID != PlayerId) continue;
 
 				// Not to us
-				if (c.ExecuterID != Pexid) continue;
+				if (c.ExecuterID != executerId) continue;
 				ownPlayerContracts.Add(c);
 			}
 
