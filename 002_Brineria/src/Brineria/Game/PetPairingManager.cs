@@ -177,29 +177,29 @@ namespace Brineria.Game
                     var placingBuildingCells = placingBuilding.BuildingMovementResult.CellsOnSides;
                     for (int j = 0; j < placingBuildingCells.Count; j++)
                     {
-                        var placingBuilding2 = GridCellManager.Mono.confirmedBuildings.TryGet(placingBuildingCells[j]);
-                        if (placingBuilding2 == null)
+                        var neighbour = GridCellManager.Mono.confirmedBuildings.TryGet(placingBuildingCells[j]);
+                        if (neighbour == null)
                             continue;
                         
-                        if (usedPlacingBuildings.Contains(placingBuilding2))
+                        if (usedPlacingBuildings.Contains(neighbour))
                             continue;
 
-                        if (!pet_buildings.Contains(placingBuilding2))
+                        if (!pet_buildings.Contains(neighbour))
                             continue;
 
                         // A side cell of one building must be occupied by the other. For example,
                         // building A at cells (0,0)-(1,1) pairs with B if a side cell of B, such
                         // as (2,0), is among A's occupied cells.
-                        if (NearAndAlligned(placingBuilding2, placingBuilding))
+                        if (NearAndAlligned(neighbour, placingBuilding))
                         {
                             DynamicArray<IPlacingBuilding> pairBuilding = new DynamicArray<IPlacingBuilding>()
                             {
                                 placingBuilding, 
-                                placingBuilding2
+                                neighbour
                             };
                             petGroupBuildings.Add(pairBuilding);
                             usedPlacingBuildings.Add(placingBuilding);
-                            usedPlacingBuildings.Add(placingBuilding2);
+                            usedPlacingBuildings.Add(neighbour);
                             // Only the first matching neighbour is taken, so each building joins
                             // at most one pair.
                             break;
