@@ -345,9 +345,9 @@ namespace Brineria.Game
 		
 		public static float GetRelativeHeight(string name)
 		{
-			float num;
+			float relativeHeight;
 			
-			return TryGetRelativeHeight(name, out num) ? num : DefaultCull;
+			return TryGetRelativeHeight(name, out relativeHeight) ? relativeHeight : DefaultCull;
 		}
 		
 		/// <summary>
