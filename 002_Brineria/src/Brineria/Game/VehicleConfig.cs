@@ -185,9 +185,7 @@ namespace Brineria.Game
         {
             // Combines the base path and the entry's prefab, for example "Vehicles" plus the
             // prefab URI.
-            AssetUri tempPath = basePrefabPath + prefab;
-
-            return tempPath;
+            return basePrefabPath + prefab;
         }
 
         public void WriteResourceTree(ResourceNode node)
