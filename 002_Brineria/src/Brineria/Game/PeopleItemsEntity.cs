@@ -37,9 +37,7 @@ namespace Brineria.Game
             // items has to be loaded first. No null guard here, unlike GetItemPose.
             var itemsList = items.FindAll(i => i.slot == position && i.HasTag(GameTags.RANDOM_PEOPLE_ITEM) && i.HasTag(genderTag));
 
-            var item = itemsList.GetRandom();
-
-            return item;
+            return itemsList.GetRandom();
         }
 
         public XDocument Serialize()
