@@ -1005,7 +1005,7 @@ namespace Brineria.Game.UI
                     this.LaunchEffect(effectType);
                     this.PlayFireworkSound();
                 }),
-                (Func<object>) (() => (object) new WaitForSeconds(2f)),
+                (Func<object>) (() => new WaitForSeconds(2f)),
                 (Action) (() =>
                 {
                     ticket1.TryDispose();
@@ -1017,7 +1017,7 @@ namespace Brineria.Game.UI
                 WindowService.HUDWindow.Open();
                 this.effectQueueObject.Complete();
             });
-            this.effectQueueObject.Func = (Action<GameQueueObject>)(x => (x.Context as Routine).Replay());
+            this.effectQueueObject.Func = x => (x.Context as Routine).Replay();
             WindowSystem.Mono.Queue.Enqueue(this.effectQueueObject);
         }
 
@@ -1278,7 +1278,7 @@ namespace Brineria.Game.UI
                     // The help blink repeats until stopped (int.MaxValue). The 7 second wait keeps
                     // the routine alive so StopHint or another building's help can end it.
                     HighlightService.Blink(this.gameObject, Color.cyan, 1, int.MaxValue);
-                    return (object) new WaitForSeconds(7f);
+                    return new WaitForSeconds(7f);
                 })
             };
             clickRoutine = OnClickRoutine().AsProxy();
