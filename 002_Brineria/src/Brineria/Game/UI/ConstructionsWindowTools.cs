@@ -281,9 +281,9 @@ namespace Brineria.Game.UI
         {
             UnlockCameraView();
 
-            if (BuildService.Active.Construction != null && ((IRuntimeBuilding)BuildService.Active.Construction).BuildingIconManager != null)
+            if (BuildService.Active.Construction != null && BuildService.Active.Construction.BuildingIconManager != null)
             {
-                LODService.ForceBestLOD(((IRuntimeBuilding)BuildService.Active.Construction).BuildingIconManager.transform, false);
+                LODService.ForceBestLOD(BuildService.Active.Construction.BuildingIconManager.transform, false);
             }
             if (BuildService.Active != null && NpcCityManager.Mono != null)
             {
@@ -414,7 +414,7 @@ namespace Brineria.Game.UI
                 return;
             }
 
-            var buildingEntity = ((IRuntimeBuilding)placingBuilding).BuildingEntity;
+            var buildingEntity = placingBuilding.BuildingEntity;
             var settings = buildingEntity.Settings;
 
             var minFloors = settings.MinFloors;

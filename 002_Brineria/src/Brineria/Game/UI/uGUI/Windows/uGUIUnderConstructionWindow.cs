@@ -393,7 +393,7 @@ namespace Brineria.Game.UI.uGUI.Windows
 				return;
 			}
 
-			UIBuildingControl buildingIconManager = ((IRuntimeBuilding)target).BuildingIconManager;
+			UIBuildingControl buildingIconManager = target.BuildingIconManager;
 			if (buildingIconManager != null)
 			{
 				buildingIconManager.OnOpenClick();
