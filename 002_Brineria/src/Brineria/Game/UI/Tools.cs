@@ -400,7 +400,7 @@ namespace Brineria.Game.UI {
                     // player was guided to is the one on screen.
                     if (CanHire(window.ActiveCollection) &&
                         intent.Collection == window.ActiveCollection) {
-                        motions[ObjectID.HireWorker] = (MotionObject)ButtonMotion.Blink;
+                        motions[ObjectID.HireWorker] = ButtonMotion.Blink;
                     }
                     break;
             }
