@@ -85,6 +85,6 @@ namespace Brineria.Game.UI.uGUI.Elements
         }
         public System.Action<int> FinishCallback { get; private set; }
         public ILiveValue<Vector3> DestenationPoint { get; private set; }
-        public RectTransform DestenationTransform { get { return (RectTransform)this._.Icon.rectTransform; } }
+        public RectTransform DestenationTransform { get { return this._.Icon.rectTransform; } }
     }
 }

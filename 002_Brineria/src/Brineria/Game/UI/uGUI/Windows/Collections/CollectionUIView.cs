@@ -56,7 +56,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
             {
                 if(item.Data.collection == collection)
                 {
-                    centerPoint = ((RectTransform)item._.MainReward.Icon.rectTransform).CenterPoint();
+                    centerPoint = item._.MainReward.Icon.rectTransform.CenterPoint();
                     break;
                 }
             }
