@@ -34,10 +34,10 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar
       // Item events bubble up to parents such as the scroll rect.
       @_.ItemsDataGroup.EventListener.EventRoute = EventRouting.Bubble;
       
-      @_.Categories.onSelected += (System.Action<int>) (categoryId => this.onCategorySelected(categoryId));
+      @_.Categories.onSelected += categoryId => this.onCategorySelected(categoryId);
       // Buy handlers are attached when each item view is registered, so views created later are
       // wired too.
-      @_.ItemsDataGroup.RegisterItemViewHandler += (System.Action<CommunityFaleItem>) (item => item.onSelected += (System.Action<ItemEntity>) (itemData => this.onItemBuyClick(itemData)));
+      @_.ItemsDataGroup.RegisterItemViewHandler += item => item.onSelected += itemData => this.onItemBuyClick(itemData);
       @_.CloseButton.SubscribeClick(new System.Action(this.NotifyClose));
     }
 
@@ -88,11 +88,11 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar
       // An item that is not shown gets no animation.
       if (viewBy == null)
         return;
-      Vector3 from = ((Graphic) @_.ObsidianWidget.Icon).rectTransform.CenterPoint();
-      FlyDestenationPoint destPoint = new FlyDestenationPoint(((Graphic) viewBy.@_.BuyButton.Icon).rectTransform);
-      WindowService.FlyResources.Burst(new GameEntityCount(GameConstants.OBSIDIAN_STONE, 1), from, (IFlyResourceDestenation) destPoint);
+      Vector3 from = @_.ObsidianWidget.Icon.rectTransform.CenterPoint();
+      FlyDestenationPoint destPoint = new FlyDestenationPoint(viewBy.@_.BuyButton.Icon.rectTransform);
+      WindowService.FlyResources.Burst(new GameEntityCount(GameConstants.OBSIDIAN_STONE, 1), from, destPoint);
       // The 1 second delay lets the flying stone arrive before the collect animation plays.
-      Promises.PromiseHelpers.Delay(1f).Done((System.Action) (() => viewBy.ShowCollectAnimation(item)));
+      Promises.PromiseHelpers.Delay(1f).Done(() => viewBy.ShowCollectAnimation(item));
     }
 
     public class Links : UILinksStore
@@ -103,13 +103,13 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar
 
       public AnimatedButton CloseButton => RequireLinks<AnimatedButton>("close-button", null);
 
-      public CommunityFaleDataGroup ItemsDataGroup => this.RequireView<CommunityFaleDataGroup>("items-data-group", (System.Action<CommunityFaleDataGroup>) null);
+      public CommunityFaleDataGroup ItemsDataGroup => this.RequireView<CommunityFaleDataGroup>("items-data-group", null);
 
-      public CommunityFaleTabContainer Categories => this.RequireView<CommunityFaleTabContainer>("categories", (System.Action<CommunityFaleTabContainer>) null);
+      public CommunityFaleTabContainer Categories => this.RequireView<CommunityFaleTabContainer>("categories", null);
 
-      public ButtonLinks ObsidianWidget => this.RequireLinks<ButtonLinks>("obsidian-widget", (System.Action<ButtonLinks>) null);
+      public ButtonLinks ObsidianWidget => this.RequireLinks<ButtonLinks>("obsidian-widget", null);
 
-      public ScrollRect ItemsScroll => this.RequireComponentByObject<ScrollRect>("items-scroll", (System.Action<ScrollRect>) null);
+      public ScrollRect ItemsScroll => this.RequireComponentByObject<ScrollRect>("items-scroll", null);
     }
   }
 }
