@@ -181,7 +181,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Chests.Open
                 return;
             }
 
-            GameObject viewObject = MonoBehaviour.Instantiate(nextAsset) as GameObject;
+            GameObject viewObject = MonoBehaviour.Instantiate(nextAsset);
             chestLinks = new ChestLinker();
             chestLinks.InitLinks(viewObject);
             view.SetNextView(viewObject);
