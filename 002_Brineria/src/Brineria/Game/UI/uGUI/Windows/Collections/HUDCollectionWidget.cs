@@ -26,7 +26,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
     protected override void OnInitialize()
     {
       base.OnInitialize();
-      UILinks.InitLinks((IUILinks) @_, this.gameObject);
+      UILinks.InitLinks(@_, this.gameObject);
       EventListener.AddEvent(UnityEngine.EventSystems.EventTriggerType.PointerClick, (System.Action<uGUIEventListener>) (source => this.WidgetClickHandler()));
       // The position at initialize is taken as the hidden place; showing only moves y to 0 and
       // keeps x.
@@ -64,7 +64,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
       // The cast assumes Delay returns a Deferred.
       if (showPromice != null)
         ((Promises.Deferred) this.showPromice).Clear();
-      showPromice = (Promises.IPromise) null;
+      showPromice = null;
     }
 
     private void UpdateData()
@@ -105,9 +105,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
       {
         CollectionItems collectionItem = enumerator.Current;
         if (!(collectionItem == null) && collectionItem.Data.entity == item)
-          return (IFlyResourceDestenation) new FlyDestenationPoint(collectionItem.RectTransform);
+          return new FlyDestenationPoint(collectionItem.RectTransform);
       }
-      return (IFlyResourceDestenation) null;
+      return null;
     }
 
     /// <summary>
@@ -120,7 +120,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
     {
       public IUIText TitileText => this.RequireCacheByObject<IUIText>("titile-text", UIFactory.GetTextFunc);
 
-      public CollectionItemsDataGroup ItemsDataGroup => this.RequireComponentByObject<CollectionItemsDataGroup>("items-data-group", (System.Action<CollectionItemsDataGroup>) null);
+      public CollectionItemsDataGroup ItemsDataGroup => this.RequireComponentByObject<CollectionItemsDataGroup>("items-data-group", null);
     }
   }
 }

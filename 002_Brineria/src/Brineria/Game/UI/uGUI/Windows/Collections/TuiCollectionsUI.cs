@@ -101,7 +101,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
       // list.
       if (this.collectionType == CollectionType.None)
       {
-        Debug.LogError((object) "Collections window not initialized by collection type");
+        Debug.LogError("Collections window not initialized by collection type");
         this.CloseHandler();
       }
       else
@@ -123,12 +123,12 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
         GameObject gameObject = this.view.@_.CloseButton.GameObject;
         ConcreteButtonClick concreteButtonClick = this.windowUnit.concreteButtonClick.UseButton(gameObject);
         concreteButtonClick.Execute(actor);
-        return (IUnitAction) concreteButtonClick;
+        return concreteButtonClick;
       }
       GameObject gameObject1 = this.view.@_.ItemsDataGroup.GetViewBy(collection).@_.ChangeEnabledButton.GameObject;
       ConcreteButtonClick concreteButtonClick1 = this.windowUnit.concreteButtonClick.UseButton(gameObject1);
       concreteButtonClick1.Execute(actor);
-      return (IUnitAction) concreteButtonClick1;
+      return concreteButtonClick1;
     }
 
     public void OnBackTouched() => this.CloseHandler();

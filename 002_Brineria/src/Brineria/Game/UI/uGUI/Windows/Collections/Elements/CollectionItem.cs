@@ -28,7 +28,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
     protected override void OnInitialize()
     {
       base.OnInitialize();
-      UILinks.InitLinks((IUILinks) this.@_, this.gameObject);
+      UILinks.InitLinks(this.@_, this.gameObject);
       
       // The click forwards the current Data, so the row can be reused for other collections;
       // onExchangeClick must be assigned before the first click or Invoke throws.
@@ -38,7 +38,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
       this.@_.ChangeEnabledButton.RequireImageEffect = true;
       // Events from this row are passed on to the enclosing scroll rect, so dragging on a row
       // still scrolls the list.
-      EventListener.Trace += (Action<uGUIEventListener>) (e => uGUIEventListener.RouteScrollRectEvent((uGUIEventListener) e));
+      EventListener.Trace += e => uGUIEventListener.RouteScrollRectEvent(e);
     }
 
     public void RenderStatic()
@@ -85,7 +85,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
     private void CheckAssist()
     {
       PlayerQuestLog quests = GameService.ActivePlayer.Quests;
-      assistTask = quests.FindIntentTaskData((Predicate<TaskData>) (it =>
+      assistTask = quests.FindIntentTaskData(it =>
       {
         InventoryObjective objective = it.TaskEntity.Objective as InventoryObjective;
         if (objective != null)
@@ -96,7 +96,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
             return true;
         }
         return false;
-      }));
+      });
     }
 
     /// <summary>
@@ -162,24 +162,24 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
     {
       public IUIText TitleText => this.RequireCacheByObject<IUIText>("title-text", UIFactory.GetTextFunc);
 
-      public ButtonLinks ReadyBadge => this.RequireLinks<ButtonLinks>("ready-badge", (Action<ButtonLinks>) null);
+      public ButtonLinks ReadyBadge => this.RequireLinks<ButtonLinks>("ready-badge", null);
 
-      public RequirementsDataGroup RequiredItemsDataGroup => this.RequireView<RequirementsDataGroup>("required-items-data-group", (Action<RequirementsDataGroup>) null);
+      public RequirementsDataGroup RequiredItemsDataGroup => this.RequireView<RequirementsDataGroup>("required-items-data-group", null);
 
-      public GameEntityCountConstDataGroup AdditionalRewards => this.RequireView<GameEntityCountConstDataGroup>("additional-rewards", (Action<GameEntityCountConstDataGroup>) null);
+      public GameEntityCountConstDataGroup AdditionalRewards => this.RequireView<GameEntityCountConstDataGroup>("additional-rewards", null);
 
       /// <summary>
       /// The reward uses CollectionMainRewardLinls, which adds the gold and normal backs.
       /// </summary>
-      public CollectionItem.CollectionMainRewardLinls MainReward => this.RequireLinks<CollectionItem.CollectionMainRewardLinls>("main-reward", (Action<CollectionItem.CollectionMainRewardLinls>) null);
+      public CollectionItem.CollectionMainRewardLinls MainReward => this.RequireLinks<CollectionItem.CollectionMainRewardLinls>("main-reward", null);
 
-      public RequirementsDataGroup ChargeItemsDataGroup => this.RequireView<RequirementsDataGroup>("charge-items-data-group", (Action<RequirementsDataGroup>) null);
+      public RequirementsDataGroup ChargeItemsDataGroup => this.RequireView<RequirementsDataGroup>("charge-items-data-group", null);
 
-      public AnimatedButton ChangeEnabledButton => this.RequireLinks<AnimatedButton>("change-enabled-button", (Action<AnimatedButton>) null);
+      public AnimatedButton ChangeEnabledButton => this.RequireLinks<AnimatedButton>("change-enabled-button", null);
 
-      public ButtonLinks ChangeDisabledButton => this.RequireLinks<ButtonLinks>("change-disabled-button", (Action<ButtonLinks>) null);
+      public ButtonLinks ChangeDisabledButton => this.RequireLinks<ButtonLinks>("change-disabled-button", null);
 
-      public ButtonLinks CountWidget => this.RequireLinks<ButtonLinks>("count-widget", (Action<ButtonLinks>) null);
+      public ButtonLinks CountWidget => this.RequireLinks<ButtonLinks>("count-widget", null);
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
     protected override void OnInitialize()
     {
       base.OnInitialize();
-      UILinks.InitLinks((IUILinks) @_, this.gameObject);
+      UILinks.InitLinks(@_, this.gameObject);
       // Set before any SetData, so the owned count is shown next to the needed one.
       @_.EnabledState.showHaveCount = true;
     }
@@ -38,14 +38,14 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
 
     public class Links : UILinksStore
     {
-      public GameEntityCountItemView EnabledState => this.RequireView<GameEntityCountItemView>("enabled-state", (System.Action<GameEntityCountItemView>) null);
+      public GameEntityCountItemView EnabledState => this.RequireView<GameEntityCountItemView>("enabled-state", null);
 
       /// <summary>
       /// Both links point at the "enabled-state" object, so the backs live inside the enabled view.
       /// </summary>
-      public CollectionItem.CollectionMainRewardLinls Backs => this.RequireLinks<CollectionItem.CollectionMainRewardLinls>("enabled-state", (System.Action<CollectionItem.CollectionMainRewardLinls>) null);
+      public CollectionItem.CollectionMainRewardLinls Backs => this.RequireLinks<CollectionItem.CollectionMainRewardLinls>("enabled-state", null);
 
-      public View DisabledState => this.RequireView<View>("disabled-state", (System.Action<View>) null);
+      public View DisabledState => this.RequireView<View>("disabled-state", null);
     }
   }
 }
