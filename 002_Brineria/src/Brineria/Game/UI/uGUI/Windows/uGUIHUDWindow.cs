@@ -617,7 +617,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
 
             var mapWindow = UIWindow.GetWindow("WorldMapWindow");
             if(mapWindow != null) {
-                ((IUIElement)mapWindow).Visible = Layout == HUDWindow.Layout.WorldMap;
+                mapWindow.Visible = Layout == HUDWindow.Layout.WorldMap;
             }
 
             UpdateTutorialAssist(mode);
