@@ -62,11 +62,11 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
         this.@_.AdditionalRewards.SetData(data.AdditionalRewards);
       // Exchange is offered only when the collection is both unlocked and ready; a ready but
       // locked collection shows the disabled button and the normal back.
-      bool flag1 = data.isUnlocked && data.isReady;
-      this.@_.ChangeEnabledButton.SetVisible(flag1);
-      this.@_.ChangeDisabledButton.SetVisible(!flag1);
-      UnityTools.Activate(this.@_.MainReward.GoldBack, flag1);
-      UnityTools.Activate(this.@_.MainReward.NormalBack, !flag1);
+      bool canExchange = data.isUnlocked && data.isReady;
+      this.@_.ChangeEnabledButton.SetVisible(canExchange);
+      this.@_.ChangeDisabledButton.SetVisible(!canExchange);
+      UnityTools.Activate(this.@_.MainReward.GoldBack, canExchange);
+      UnityTools.Activate(this.@_.MainReward.NormalBack, !canExchange);
       this.@_.CountWidget.GameObject.SetActive(data.IsCountedCollection);
       // The count text is only set for counted collections; for others the widget is hidden and
       // keeps its old text.
