@@ -25,7 +25,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
       base.SetData(data);
       @_.EnabledState.SetData(data);
       // Gold when owned is at least needed; for example needing 3 and owning 3 counts as met.
-      bool hasEnough = (int) data.count <= data.entity.HaveCount();
+      bool hasEnough = data.count <= data.entity.HaveCount();
       BRARIMEX.Utility.UnityTools.Activate(@_.Backs.GoldBack, hasEnough);
       BRARIMEX.Utility.UnityTools.Activate(@_.Backs.NormalBack, !hasEnough);
     }
