@@ -157,28 +157,28 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
         private void UpdateDynamicValues()
         {
             // With no contract these stay zero: empty bar, zero time left and a price of 0.
-            int num = 0;
-            float num2 = 0f;
-            int num3 = 0;
+            int secondsLeft = 0;
+            float progress = 0f;
+            int completeNowPrice = 0;
             PlayerBuilding construction = window.Data.Construction;
             PlayerContract playerContract = construction?.Contract;
             if (playerContract != null)
             {
-                num = (int)playerContract.view.ViewTimeLeft().TotalSeconds;
-                num2 = playerContract.GetProgress();
+                secondsLeft = (int)playerContract.view.ViewTimeLeft().TotalSeconds;
+                progress = playerContract.GetProgress();
                 // Once the job reads as ready, the whole window is marked for repaint to switch to
                 // its finished state.
                 if (playerContract.view.IsReadyView)
                 {
                     window.SetDirty();
                 }
-                num3 = playerContract.GetCoinsPriceToForce();
+                completeNowPrice = playerContract.GetCoinsPriceToForce();
             }
-            this.@_.CompleteNow.SetCoinsCost(num3);
-            this.@_.Progress.fillAmount = num2;
-            this.@_.ProgressText.SetText(TextService.Formatters.GetTimeLeft(num, true));
+            this.@_.CompleteNow.SetCoinsCost(completeNowPrice);
+            this.@_.Progress.fillAmount = progress;
+            this.@_.ProgressText.SetText(TextService.Formatters.GetTimeLeft(secondsLeft, true));
             // "N0" groups thousands, e.g. 12500 shows as 12,500 under an en-US culture.
-            this.@_.CompleteNow.Value.SetText(num3.ToString("N0"));
+            this.@_.CompleteNow.Value.SetText(completeNowPrice.ToString("N0"));
             this.@_.CompleteNow.Style.SetState(this.@_.CompleteNow.onClick.CanExecuteOrNull() ? ColorState.NORMAL : ColorState.DISABLED);
         }
 
