@@ -120,15 +120,15 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
       CollectionItemData collection = this.model.collections.FirstOrDefault<CollectionItemData>((Func<CollectionItemData, bool>) (x => x.isUnlocked && x.isReady));
       if (this.view.@_.ItemsDataGroup.GetViewBy(collection) == null)
       {
-        GameObject gameObject = this.view.@_.CloseButton.GameObject;
-        ConcreteButtonClick concreteButtonClick = this.windowUnit.concreteButtonClick.UseButton(gameObject);
-        concreteButtonClick.Execute(actor);
-        return concreteButtonClick;
+        GameObject closeButton = this.view.@_.CloseButton.GameObject;
+        ConcreteButtonClick closeClick = this.windowUnit.concreteButtonClick.UseButton(closeButton);
+        closeClick.Execute(actor);
+        return closeClick;
       }
-      GameObject gameObject1 = this.view.@_.ItemsDataGroup.GetViewBy(collection).@_.ChangeEnabledButton.GameObject;
-      ConcreteButtonClick concreteButtonClick1 = this.windowUnit.concreteButtonClick.UseButton(gameObject1);
-      concreteButtonClick1.Execute(actor);
-      return concreteButtonClick1;
+      GameObject exchangeButton = this.view.@_.ItemsDataGroup.GetViewBy(collection).@_.ChangeEnabledButton.GameObject;
+      ConcreteButtonClick exchangeClick = this.windowUnit.concreteButtonClick.UseButton(exchangeButton);
+      exchangeClick.Execute(actor);
+      return exchangeClick;
     }
 
     public void OnBackTouched() => this.CloseHandler();
