@@ -895,10 +895,10 @@ namespace Brineria.Game.UI
                         return true;
                     }
                     PlayerCommerceService service = lazyCommerce.Service;
-                    PlayerContract contract2 = service.CreateContract(this.PlayerBuilding, 1);
-                    if (service.CanLaunchContract(contract2) >= 0)
+                    PlayerContract commerceContract = service.CreateContract(this.PlayerBuilding, 1);
+                    if (service.CanLaunchContract(commerceContract) >= 0)
                     {
-                        service.LaunchContract(contract2);
+                        service.LaunchContract(commerceContract);
                     }
                 }
             }
@@ -1699,9 +1699,9 @@ namespace Brineria.Game.UI
                                  && BuildingEntity.CanHaveContract();
             if (this.ViewMode == GameViewMode.Visit)
             {
-                Player player1 = GameService.Active.Player;
-                Player player2 = GameService.Active.View.ActiveView.Player;
-                contractHover &= player1.Commerce.CanHaveMoreContractsWith(player2, 1);
+                Player player = GameService.Active.Player;
+                Player visitedPlayer = GameService.Active.View.ActiveView.Player;
+                contractHover &= player.Commerce.CanHaveMoreContractsWith(visitedPlayer, 1);
             }
             return contractHover;
         }
@@ -2017,19 +2017,19 @@ namespace Brineria.Game.UI
         /// </summary>
         public bool CanCollectContractOnClick()
         {
-            PlayerContract contract1 = this.PlayerBuilding.Contract;
-            if (contract1 == null)
+            PlayerContract contract = this.PlayerBuilding.Contract;
+            if (contract == null)
                 return false;
-            if (contract1.Purpose == ContractType.Build)
+            if (contract.Purpose == ContractType.Build)
                 return false;
-            bool comp = contract1.IsComplete();
+            bool comp = contract.IsComplete();
             if (!comp)
                 return false;
-            if (contract1.Construction.GetBuilding().IsAutocontractBuilding())
+            if (contract.Construction.GetBuilding().IsAutocontractBuilding())
                 return false;
-            if (contract1.JobEntity == null)
+            if (contract.JobEntity == null)
                 return true;
-            if (contract1.JobEntity.IsReproducible())
+            if (contract.JobEntity.IsReproducible())
             {
                 return false;
             }
@@ -2311,16 +2311,16 @@ namespace Brineria.Game.UI
 
             SetDirtyHover();
 
-            PlayerContract contract1 = source != null ? playerBuilding.Contract : null;
+            PlayerContract contract = source != null ? playerBuilding.Contract : null;
             // The ready watch is moved to the new contract's view, or detached when there is none,
             // so OnContractReady follows the current contract only.
-            this.contractReadyWatch.Subject = contract1 != null ? contract1.view : null;
-            this.hasContractJob = contract1 != null && contract1.JobEntity != null;
-            this.hasSaleContract = contract1 != null && contract1.sale != null;
+            this.contractReadyWatch.Subject = contract != null ? contract.view : null;
+            this.hasContractJob = contract != null && contract.JobEntity != null;
+            this.hasSaleContract = contract != null && contract.sale != null;
 
             // A sale contract under 10% progress counts as just started and gets the barter start
             // flow.
-            if (hasSaleContract && contract1 != null && contract1.GetProgress() < 0.1f)
+            if (hasSaleContract && contract != null && contract.GetProgress() < 0.1f)
             {
                 FlowBarterContractStart barterContractStart = new FlowBarterContractStart(playerBuilding);
                 barterContractStart.AssignToBuilding(false);
@@ -2328,7 +2328,7 @@ namespace Brineria.Game.UI
 
             if (hasContractJob)
             {
-                InitializeJobContract(contract1);
+                InitializeJobContract(contract);
             }
             else
             {
@@ -2337,9 +2337,9 @@ namespace Brineria.Game.UI
 
             // The contract animation plays only while time is left and the contract was not
             // boosted to the end.
-            if (contract1 != null
-                && contract1.TimeLeft != 0
-                && !contract1.FinishedByBoosting)
+            if (contract != null
+                && contract.TimeLeft != 0
+                && !contract.FinishedByBoosting)
             {
                 BuildingWrapper.PlayContractAnimation();
             }
