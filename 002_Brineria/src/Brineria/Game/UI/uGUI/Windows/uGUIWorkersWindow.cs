@@ -213,8 +213,8 @@ namespace Brineria.Game.UI.uGUI.Windows
                     }
                     else
                     {
-                        var building1 = building.GetPlacingBuilding();
-                        var focuser = building1.BuildingIconManager.Focuser;
+                        var placingBuilding = building.GetPlacingBuilding();
+                        var focuser = placingBuilding.BuildingIconManager.Focuser;
                         focuser.Focus();
                     }
                 }

@@ -78,8 +78,8 @@ public class IslandTraderUIView : View, IStaticRenderer, IFlyResourcesReceiver
                 Burst(fromPoint, resourceData);
             }
 
-            var link2 = buySellLinks.ReputationWidget;
-            fromPoint = UnityTools.CenterPoint(UnityTools.TryRectTransform(link2.Icon));
+            var reputationLink = buySellLinks.ReputationWidget;
+            fromPoint = UnityTools.CenterPoint(UnityTools.TryRectTransform(reputationLink.Icon));
 
             var reward = trade.GetTraderData().GetTraderReputationReward();
             resourceData = new GameEntityCount(GameEntity.Reputation, reward);
