@@ -413,8 +413,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
             if (!isAllowedAction)
                 return false;
 
-            var buildingId1 = constructionObj.Entity.ID;
-            buildingId = buildingId1;
+            buildingId = constructionObj.Entity.ID;
             return true;
         }
 
