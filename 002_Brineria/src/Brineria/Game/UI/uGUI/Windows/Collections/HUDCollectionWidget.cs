@@ -72,12 +72,12 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections
       @_.TitileText.SetText(collection.Localize());
       // A pooled array is used and returned after SetData, so the data group must not keep the
       // array itself.
-      DynamicArray<GameEntityCount> dynamicArray = DynamicArray<GameEntityCount>.Lazy.Get();
+      DynamicArray<GameEntityCount> items = DynamicArray<GameEntityCount>.Lazy.Get();
       for (int index = 0; index < collection.Items.Count; ++index)
-        dynamicArray.Add((GameEntityCount) collection.Items[index]);
-      dynamicArray.Sort((IComparer<GameEntityCount>) this);
-      @_.ItemsDataGroup.SetData(dynamicArray);
-      DynamicArray<GameEntityCount>.Lazy.Return(dynamicArray);
+        items.Add((GameEntityCount) collection.Items[index]);
+      items.Sort((IComparer<GameEntityCount>) this);
+      @_.ItemsDataGroup.SetData(items);
+      DynamicArray<GameEntityCount>.Lazy.Return(items);
     }
 
     /// <summary>

@@ -108,8 +108,8 @@ namespace Brineria.Game.UI.uGUI.Windows.Store
             model.Initialize(Data);
 
             var list = WindowTools.constructions.categories;
-            DynamicArray<ConstructionsWindowTools.Category> dynamicArray = new DynamicArray<ConstructionsWindowTools.Category>(list);
-            view.SetCategories(dynamicArray);
+            DynamicArray<ConstructionsWindowTools.Category> categories = new DynamicArray<ConstructionsWindowTools.Category>(list);
+            view.SetCategories(categories);
             // Preinit fills the constructions group with placeholder entries before any category
             // is chosen.
             view.Preinit();
