@@ -84,15 +84,15 @@ namespace Brineria.Game.UI.uGUI.Windows.Bazaar
     /// </summary>
     public void ShowExchangeObsidianAnimation(ItemEntity item)
     {
-      CommunityFaleItem viewBy = @_.ItemsDataGroup.GetViewBy(item);
+      CommunityFaleItem itemView = @_.ItemsDataGroup.GetViewBy(item);
       // An item that is not shown gets no animation.
-      if (viewBy == null)
+      if (itemView == null)
         return;
       Vector3 from = @_.ObsidianWidget.Icon.rectTransform.CenterPoint();
-      FlyDestenationPoint destPoint = new FlyDestenationPoint(viewBy.@_.BuyButton.Icon.rectTransform);
+      FlyDestenationPoint destPoint = new FlyDestenationPoint(itemView.@_.BuyButton.Icon.rectTransform);
       WindowService.FlyResources.Burst(new GameEntityCount(GameConstants.OBSIDIAN_STONE, 1), from, destPoint);
       // The 1 second delay lets the flying stone arrive before the collect animation plays.
-      Promises.PromiseHelpers.Delay(1f).Done(() => viewBy.ShowCollectAnimation(item));
+      Promises.PromiseHelpers.Delay(1f).Done(() => itemView.ShowCollectAnimation(item));
     }
 
     public class Links : UILinksStore
