@@ -119,8 +119,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Collections.Elements
     private void UpdateAssist()
     {
       // A task that is already complete drops the hint, the same as having no task.
-      bool flag = this.assistTask != null && !this.assistTask.IsComplete;
-      if (flag)
+      if (this.assistTask != null && !this.assistTask.IsComplete)
         StartAssist();
       else
         ReleaseAssist();
