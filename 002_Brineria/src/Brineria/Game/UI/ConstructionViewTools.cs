@@ -9,8 +9,7 @@ namespace Brineria.Game.UI
 		{
 			if (construction == null) return null;
 
-			var displayName = construction.Localize();
-			return displayName;
+			return construction.Localize();
 		}
 
 		public string GetDisplayName(PlayerBuilding construction)
