@@ -43,8 +43,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 				indexRef = LiveValue.Create(0),
 				queueRef = LiveValue.Create(() => {
 					var building = window.Data.Construction;
-					var w = building != null ? building.contractQueue : null;
-					return w;
+					return building != null ? building.contractQueue : null;
 				})
             };
             // Repaint when the command's executability changes so the finger and button state
@@ -138,8 +137,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 			// The position is a function so the finger follows the button if layout moves after
 			// this repaint.
 			iconPositionRef = new FunctionValue<Vector2>(() => {
-				var result = @_.CompleteNow.GameObject.RectTransform().GetScreenRect().center;
-				return result;
+				return @_.CompleteNow.GameObject.RectTransform().GetScreenRect().center;
 			});
 
 			@_.CompleteNow.SetBlinking(true);

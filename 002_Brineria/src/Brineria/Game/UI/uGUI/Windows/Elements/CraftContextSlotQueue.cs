@@ -251,8 +251,7 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 				return;
 
 			iconPositionRef = new FunctionValue<Vector2>(() => {
-				var result = @_.CompleteNow.GameObject.TryRectTransform().GetScreenRect().center;
-				return result;
+				return @_.CompleteNow.GameObject.TryRectTransform().GetScreenRect().center;
 			});
 
 			
