@@ -806,8 +806,7 @@ namespace Brineria.Game.UI.uGUI.Windows {
                         // left corner.
                         fingerTo = new FunctionValue<Vector2>(() => {
                             var rect = visitLayout.buttonGoHome.GameObject.TryRectTransform();
-                            var resultTransform = (Vector2)rect.position + rect.sizeDelta * 0.5f;
-                            return resultTransform;
+                            return (Vector2)rect.position + rect.sizeDelta * 0.5f;
                         });
 
                         tutorialFinger.SetFinger(FingerType.Pulse);
