@@ -46,12 +46,12 @@ namespace Brineria.Game.UI.uGUI.Windows
             {
                 // Storage 1 is the resources widget and storage 2 is the products widget. The same
                 // mapping is used throughout this class.
-                if ( itemEntity.StorageID == 1 )
+                if ( itemEntity.StorageID == GameConstants.RAW_STORAGE_TYPE )
                 {
                     _.Resources._.Animation.Play();
                 }
                 else
-                if ( itemEntity.StorageID == 2 )
+                if ( itemEntity.StorageID == GameConstants.PRODUCT_STORAGE_TYPE )
                 {
                     _.Products._.Animation.Play();
                 }
@@ -89,8 +89,8 @@ namespace Brineria.Game.UI.uGUI.Windows
 
             Context.Game.Tie<Player>( PlayerEvents.SWITCH, playerWatches.SwitchSubject );
 
-            _.Resources.storageType = 1;
-            _.Products.storageType = 2;
+            _.Resources.storageType = GameConstants.RAW_STORAGE_TYPE;
+            _.Products.storageType = GameConstants.PRODUCT_STORAGE_TYPE;
 
             _.Money.SubscribeClick( () => {
                 ShowBank( CurrencyType.Money );
@@ -162,9 +162,9 @@ namespace Brineria.Game.UI.uGUI.Windows
         public void ShowStorageWidget( int storageType )
         {
             switch ( storageType ) {
-                case 1: _.Resources.Show( );
+                case GameConstants.RAW_STORAGE_TYPE: _.Resources.Show( );
                     break;
-                case 2: _.Products.Show( );
+                case GameConstants.PRODUCT_STORAGE_TYPE: _.Products.Show( );
                     break;
             }
         }
@@ -195,8 +195,8 @@ namespace Brineria.Game.UI.uGUI.Windows
             _.Money.Label.SetText( player.Money.ToString("N0" ) );
             _.Coins.Label.SetText( player.Coins.ToString( "N0" ) );
 
-            UpdateResourceWidget( _.Resources, 1 );
-            UpdateResourceWidget( _.Products, 2 );
+            UpdateResourceWidget( _.Resources, GameConstants.RAW_STORAGE_TYPE );
+            UpdateResourceWidget( _.Products, GameConstants.PRODUCT_STORAGE_TYPE );
         }
 
         private void UpdateResourceWidget( HUDResourceWidget widget, int storageType )
@@ -224,13 +224,13 @@ namespace Brineria.Game.UI.uGUI.Windows
             switch ( item.type ) {
                 // Type 5 items go to their storage widget, which is also shown so that the landing
                 // point is visible. Other storage IDs fall through to the default.
-                case 5: {
+                case GameEntity.ITEM: {
                     switch (item.AsItem().StorageID ) {
-                        case 1: {
+                        case GameConstants.RAW_STORAGE_TYPE: {
                              _.Resources.Show( );
                              return _.Resources;
                         }
-                        case 2: {
+                        case GameConstants.PRODUCT_STORAGE_TYPE: {
                             _.Products.Show();
                             return _.Products;
                         }
@@ -238,17 +238,17 @@ namespace Brineria.Game.UI.uGUI.Windows
                     break;
                 }
                 // Type 255 entities are matched by ID to the currency and XP widgets.
-                case 255: {
+                case GameEntity.GENERIC: {
                     switch ( item.ID ) {
-                        case 1002: {
+                        case GameEntity.COINS_ID: {
                             return _.Coins;
                         }
 
-                        case 1001: {
+                        case GameEntity.MONEY_ID: {
                             return _.Money;
                         }
 
-                        case 1003: {
+                        case GameEntity.XP_ID: {
                             return _.Exp;
                         }
                     }
