@@ -264,8 +264,8 @@ public class ConstructionInfoLayout : INativePoolObject
         if(baseConstruction.IsInventory)
         {
             var type = baseConstruction.GetStorageType();
-            if(type == 1) { return LayoutType.RawStorage; }
-            if(type == 2) { return LayoutType.ProductStorage; }
+            if(type == GameConstants.RAW_STORAGE_TYPE) { return LayoutType.RawStorage; }
+            if(type == GameConstants.PRODUCT_STORAGE_TYPE) { return LayoutType.ProductStorage; }
         }
         if(baseConstruction.IsWorldTrade)              { return LayoutType.WorldTrade; }
         if(baseConstruction.IsVillageTrade)            { return LayoutType.VillageTrade; }
