@@ -74,13 +74,13 @@ namespace Brineria.Game.UI.uGUI.Windows.Expand.Storage
 
       switch (entityType)
       {
-        case 255:
+        case GameEntity.GENERIC:
           var entityId = entity.ID;
 
           switch (entityId)
           {
-            case 1001: return true;
-            case 1002: return true;
+            case GameEntity.MONEY_ID: return true;
+            case GameEntity.COINS_ID: return true;
           }
 
           break;
