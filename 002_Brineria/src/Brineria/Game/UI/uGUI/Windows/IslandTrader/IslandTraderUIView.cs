@@ -171,7 +171,7 @@ public class IslandTraderUIView : View, IStaticRenderer, IFlyResourcesReceiver
     /// </summary>
     public IFlyResourceDestenation GetDestenationPoint(GameEntity item)
     {
-        if (item.ID == 1007) return _.CharSlot;
+        if (item.ID == GameEntity.REPUTATION_ID) return _.CharSlot;
         return null;
     }
 

@@ -187,7 +187,7 @@ namespace Brineria.Game.UI.uGUI.Windows.TradingTasks
         /// </summary>
         public IFlyResourceDestenation GetDestenationPoint(GameEntity item)
         {
-            var result = item.ID == 1007
+            var result = item.ID == GameEntity.REPUTATION_ID
                 ? _.Message._.Reputation
                 : null as IFlyResourceDestenation;
 
