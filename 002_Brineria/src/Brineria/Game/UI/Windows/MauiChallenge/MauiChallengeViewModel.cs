@@ -52,7 +52,7 @@ namespace Brineria.Game.UI.Windows.MauiChallenge
                     {
                         // for player challenge
                         // hack to display correctly on StaticQuestEntity
-                        if (reward.delivery.actor.ID == 963)
+                        if (reward.delivery.actor.ID == GameConstants.KAKAMORA_EVENT_PROF_ID)
                         {
                             if (reward.Reward.entity == GameEntity.XP)
                             {
