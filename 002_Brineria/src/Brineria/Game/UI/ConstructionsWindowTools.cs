@@ -726,7 +726,7 @@ namespace Brineria.Game.UI
             switch (construction.storeTabID)
             {
                 case 0: break;
-                case 111:
+                case GameConstants.ART_TAB_ID:
                     return Category.Art;
                 default:
                     return (Category)(byte)construction.storeTabID;
