@@ -29,7 +29,7 @@ namespace Brineria.Game.UI.Windows.MauiChallenge
 
         void Init3DChar()
         {
-            @_.Hero.SetupProfAnimation( 423, "calm_pose");
+            @_.Hero.SetupProfAnimation( GameConstants.MAUI_PROF_ID, "calm_pose");
         }
 
         /// <summary>
