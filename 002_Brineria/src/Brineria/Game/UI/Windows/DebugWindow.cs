@@ -381,9 +381,9 @@ namespace Brineria.Game.UI.Windows
 
             // An empty sequence gives (0, 0). DisplayCategory then raises this to the minimum
             // button size.
-            foreach (var cntt in contents)
+            foreach (var content in contents)
             {
-                var size = style.CalcSize(cntt);
+                var size = style.CalcSize(content);
 
                 // Indexes 0 and 1 are x and y. Each axis keeps its own maximum.
                 for (int i = 0; i < 2; ++i)
