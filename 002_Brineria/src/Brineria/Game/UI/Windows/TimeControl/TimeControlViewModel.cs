@@ -22,12 +22,12 @@ namespace Brineria.Game.UI.Windows.TimeControl
 
         public void UpdateTimeOfSun()
         {
-            SunComponent sunin = SunComponent.Instance;
+            SunComponent sun = SunComponent.Instance;
             // Without a sun component the previous time is kept, so the first read can stay at
             // zero.
-            if (sunin)
+            if (sun)
             {
-                timeOfSun = sunin.NowTime;
+                timeOfSun = sun.NowTime;
             }
         }
 
