@@ -291,11 +291,11 @@ namespace Brineria.Game.UI
             }
             BuildService.Active.Dispose();
 
-            var cltservice = Services.Get<GridCellManager>();
+            var cellManager = Services.Get<GridCellManager>();
 
-            if(cltservice)
+            if(cellManager)
             {
-                cltservice.ConflictUpdate();
+                cellManager.ConflictUpdate();
             }
         }
 
