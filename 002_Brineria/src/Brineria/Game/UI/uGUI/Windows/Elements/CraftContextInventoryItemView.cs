@@ -301,9 +301,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements {
 
 			// detect item for blink
 			hasQuestForItem = ContextWindow.Mono.HasQuestForEntity(item);
-			var qleft = ContextWindow.Mono.GetQuestForEntity(item);
-			if (qleft != null) {
-				int max = qleft.MaxSteps;
+			var quest = ContextWindow.Mono.GetQuestForEntity(item);
+			if (quest != null) {
+				int max = quest.MaxSteps;
 				int matches = 0;
 
 				var slots = window.@_.SlotQueue.slotViews;
