@@ -345,9 +345,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 			{
 				int questStepMax = quest.MaxSteps;
 				int questStep = 0;
-				for (int iii = 0; iii < window.@_.Queue.slotViews.size; ++iii)
+				for (int i = 0; i < window.@_.Queue.slotViews.size; ++i)
 				{
-					uGUICraftContextSlotView qt = window.@_.Queue.slotViews.array[iii];
+					uGUICraftContextSlotView qt = window.@_.Queue.slotViews.array[i];
 					if(qt.queue == null) continue;
 					PlayerContract peek = qt.queue.PeekContact;
 					if (peek == null) continue;

@@ -189,18 +189,18 @@ namespace Brineria.Game.UI.uGUI.Windows.Elements
 				Debug.LogError("Can't instantiate slot view");
 			}
 
-			for (int vvv = 0; vvv < size; ++vvv)
+			for (int i = 0; i < size; ++i)
 			{
-				uGUICraftContextSlotView view = slotViews.array[vvv];
+				uGUICraftContextSlotView view = slotViews.array[i];
 				view.queue = queue;
 				view.SetDirty();
 				view.SetActive(true);
 			}
 
 
-			for (int iii = size; iii < slotViews.size; ++iii)
+			for (int i = size; i < slotViews.size; ++i)
 			{
-				uGUICraftContextSlotView view = slotViews.array[iii];
+				uGUICraftContextSlotView view = slotViews.array[i];
 				view.SetActive(false);
             }
         }
