@@ -40,14 +40,14 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		private void ResolveState(QuestData quest)
 		{
 			// No notices are raised during the primary tutorial.
-			bool flag = GameService.IsPrimaryTutorial();
-			if (!flag)
+			bool isPrimaryTutorial = GameService.IsPrimaryTutorial();
+			if (!isPrimaryTutorial)
 			{
 				// Quests that are not achievement quests are ignored and keep the achievement
 				// shown and opened later.
 				AchievementEntity matched;
-				bool flag2 = !quest.QuestEntity.IsAchievementQuest(out matched);
-				if (!flag2)
+				bool notAchievementQuest = !quest.QuestEntity.IsAchievementQuest(out matched);
+				if (!notAchievementQuest)
 				{
 					achievement = matched;
 					UpdateData();
@@ -63,8 +63,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			// achievement is in progress.
 			UnityTools.Activate(@_.Ready, achievementsData.state == ViewState.Ready);
 			@_.Progress.SetVisible(achievementsData.state == ViewState.InProgress);
-			bool flag = achievementsData.state == ViewState.InProgress;
-			if (flag)
+			bool inProgress = achievementsData.state == ViewState.InProgress;
+			if (inProgress)
 			{
 				@_.Progress.SetProgress(achievementsData.progress.min, achievementsData.progress.max);
 			}
@@ -76,8 +76,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		protected override void OpenRelatedWindow()
 		{
 			// The achievement is cleared after the notice completes, so a late tap opens nothing.
-			bool flag = achievement == null;
-			if (!flag)
+			bool noAchievement = achievement == null;
+			if (!noAchievement)
 			{
 				AchievementsNotifierEvent.OPEN_ACHIEVEMENT.Emit(achievement, null);
 			}

@@ -127,8 +127,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 
 		private void DesrtoyPromice()
 		{
-			bool flag = showPromice != null;
-			if (flag)
+			bool hasPromise = showPromice != null;
+			if (hasPromise)
 			{
 				// Rejects the pending delay so its Done handler never runs and a stale timer
 				// cannot hide a newer showing.

@@ -32,12 +32,12 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 
 		private void ResolveState(PlayerChallengeEvent evt)
 		{
-			bool flag = GameService.IsPrimaryTutorial();
-			if (!flag)
+			bool isPrimaryTutorial = GameService.IsPrimaryTutorial();
+			if (!isPrimaryTutorial)
 			{
 				// Only challenges of OceanFest type raise this notice.
-				bool flag2 = evt.challenge.Type != ChallengeType.OceanFest;
-				if (!flag2)
+				bool notOceanFest = evt.challenge.Type != ChallengeType.OceanFest;
+				if (!notOceanFest)
 				{
 					challenge = evt.challenge;
 					UpdateData();
@@ -51,18 +51,18 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			JobEntity currentTrade = challenge.GetCurrentTrade();
 			// Only the first price entry of the current trade is shown and tracked.
 			GameEntityCount gameEntityCount = currentTrade.price[0];
-			string text = TextService.GetText(currentTrade.caption);
-			string text2 = string.Format(text, gameEntityCount.entity.Localize());
-			@_.ObjectiveText.SetText(text2);
+			string captionFormat = TextService.GetText(currentTrade.caption);
+			string objective = string.Format(captionFormat, gameEntityCount.entity.Localize());
+			@_.ObjectiveText.SetText(objective);
 			ItemEntity assignedProfEntity = challenge.Behaviour.GetAssignedProfEntity();
 			@_.Icon.NextOverrideSprite(assignedProfEntity.GetProfCircleIcon());
-			int num = gameEntityCount.entity.HaveCount();
+			int haveCount = gameEntityCount.entity.HaveCount();
 			// Ready once the owned count reaches the price: 4 owned of 4 required shows the ready
 			// marker and hides the bar.
-			bool flag = num >= gameEntityCount.count;
-			@_.Progress.SetProgress(num, gameEntityCount.count);
-			@_.Progress.SetVisible(!flag);
-			UnityTools.Activate(@_.Ready, flag);
+			bool isReady = haveCount >= gameEntityCount.count;
+			@_.Progress.SetProgress(haveCount, gameEntityCount.count);
+			@_.Progress.SetVisible(!isReady);
+			UnityTools.Activate(@_.Ready, isReady);
 		}
 
 		protected override void CompleteHandler()

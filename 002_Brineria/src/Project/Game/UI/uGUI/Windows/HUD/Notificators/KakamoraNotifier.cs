@@ -36,25 +36,25 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 
 		private void ResolveState(QuestData quest)
 		{
-			bool flag = GameService.IsPrimaryTutorial();
-			if (!flag)
+			bool isPrimaryTutorial = GameService.IsPrimaryTutorial();
+			if (!isPrimaryTutorial)
 			{
 				// Stored before the checks, so it stays set even when the quest does not belong to
 				// the challenge.
 				challenge = GameService.ActivePlayer.Challenges.Kakamora;
-				bool flag2 = challenge == null;
-				if (!flag2)
+				bool noChallenge = challenge == null;
+				if (!noChallenge)
 				{
-					bool flag3 = !challenge.IsActiveQuest(quest);
-					if (!flag3)
+					bool notActiveQuest = !challenge.IsActiveQuest(quest);
+					if (!notActiveQuest)
 					{
 						// Fills the view from the task matching this quest; without a match the
 						// view keeps its previous content.
 						for (int i = 0; i < challenge.ActiveTasks.Count; i++)
 						{
 							PlayerChallengeTask playerChallengeTask = challenge.ActiveTasks[i];
-							bool flag4 = playerChallengeTask.quest == quest;
-							if (flag4)
+							bool isQuestTask = playerChallengeTask.quest == quest;
+							if (isQuestTask)
 							{
 								MauiChallengeTaskData mauiChallengeTaskData = new MauiChallengeTaskData();
 								challenge.FillTaskView(i, mauiChallengeTaskData);
@@ -77,9 +77,9 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			@_.ObjectiveText.SetText(taskData.objective);
 			// Ready when current progress meets the requirement: 10 of 10 shows ready and hides
 			// the bar.
-			bool flag = taskData.requirement.now >= taskData.requirement.require.count;
-			UnityTools.Activate(@_.Ready, flag);
-			@_.Progress.SetVisible(!flag);
+			bool isReady = taskData.requirement.now >= taskData.requirement.require.count;
+			UnityTools.Activate(@_.Ready, isReady);
+			@_.Progress.SetVisible(!isReady);
 		}
 
 		protected override void OpenRelatedWindow()

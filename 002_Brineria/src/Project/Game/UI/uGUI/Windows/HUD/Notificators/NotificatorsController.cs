@@ -76,8 +76,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			// After one notice finishes, the next waiting one is shown; an empty queue leaves the
 			// strip idle.
 			isShowing = false;
-			bool flag = queue.Count > 0;
-			if (flag)
+			bool hasQueued = queue.Count > 0;
+			if (hasQueued)
 			{
 				ProcessQueue();
 			}
@@ -87,15 +87,15 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		{
 			// The notice being shown has already been dequeued, so it can queue again while still
 			// visible.
-			bool flag = !queue.Contains(notifier);
-			if (flag)
+			bool notQueued = !queue.Contains(notifier);
+			if (notQueued)
 			{
 				queue.Enqueue(notifier);
 			}
 			// Shows at once only when no notice is on screen; otherwise it waits for a
 			// completion.
-			bool flag2 = !isShowing;
-			if (flag2)
+			bool notShowing = !isShowing;
+			if (notShowing)
 			{
 				ProcessQueue();
 			}
