@@ -288,13 +288,13 @@ namespace Brineria.Game.AI
 			}
 			if (flowLogicFinished)
 			{
-				bool flag = false;
+				bool followUpAssigned = false;
 				// The worker disappears and the flow is finished only when no follow-up hiring or
 				// offer flow is assigned to this construction. Otherwise the worker stays for the
 				// next flow.
-				flag |= uiConstructionFocus.AssignedOrInitializing("FlowHiringProfessional");
-				flag |= uiConstructionFocus.AssignedOrInitializing("FlowItemContractOffer");
-				if (!flag)
+				followUpAssigned |= uiConstructionFocus.AssignedOrInitializing("FlowHiringProfessional");
+				followUpAssigned |= uiConstructionFocus.AssignedOrInitializing("FlowItemContractOffer");
+				if (!followUpAssigned)
 				{
 					AITools.HumanDisappears(workerView).Done(delegate(NPCHumanoid x)
 					{

@@ -164,15 +164,15 @@ namespace Brineria.Game.AI
 
             this.runtimeTaxiDriver.SetFlow(this);
 
-            var view2 = this.instantiateVehicle.GetComponent<VehicleViewMecanim>();
+            var taxiView = this.instantiateVehicle.GetComponent<VehicleViewMecanim>();
 
             // A driver behaviour needs a spawned humanoid view; without one the taxi would have no
             // driver, so the flow fails instead.
             if (this.runtimeTaxiDriver.humanoid.view != null)
             {
-                var behaviour2 = new DriverBehaviorDescription {vehicleView = view2};
+                var driverBehaviour = new DriverBehaviorDescription {vehicleView = taxiView};
 
-                this.runtimeTaxiDriver.BehaviorController.SetNextBehavior(behaviour2);
+                this.runtimeTaxiDriver.BehaviorController.SetNextBehavior(driverBehaviour);
 
                 this.runtimeTaxiDriver.BehaviorController.ApplyNextBehavior();
             }

@@ -215,7 +215,7 @@ namespace Brineria.Game.AI {
             }
 
             KeyValue<PlayerProf, IList<RuntimeSearchResult>> randomKV = profModels.GetRandom();
-            PlayerProf prof2 = randomKV.key;
+            PlayerProf chosenProf = randomKV.key;
             RuntimeSearchResult decorSearch = randomKV.value.GetRandom();
             Decor decor = decorSearch.decor;
 
@@ -225,7 +225,7 @@ namespace Brineria.Game.AI {
             Waypoints.Waypoint waypoint = decor.currentWaypoints.FirstOrDefault(delegate (Waypoints.Waypoint it) {
                 return it.Entity == decorSearch.waypointEntity;
             });
-            Runtime.RuntimeProfessional runtimeProfessional = Managers.NpcManager.Mono.GetProfessional(prof2);
+            Runtime.RuntimeProfessional runtimeProfessional = Managers.NpcManager.Mono.GetProfessional(chosenProf);
             if (waypoint == null) {
                 return false;
             }
@@ -233,12 +233,12 @@ namespace Brineria.Game.AI {
             if (job == null) {
                 return false;
             }
-            if (prof2 != null) {
+            if (chosenProf != null) {
                 var flow = new FakeFlowBehaviorDescription();
                 RuntimeNpc.BehaviorController.SetNextBehavior(flow);
                 NpcDialog npcDialog = new NpcDialog(RuntimeNpc);
-                string text = uGUIProfContextWindow.GetJobInfoText(decorSearch.building.PlayerBuilding, uGUIProfContextWindow.ViewFamily(decorSearch.decor));
-                npcDialog.Start(text).Tap(delegate {
+                string jobInfo = uGUIProfContextWindow.GetJobInfoText(decorSearch.building.PlayerBuilding, uGUIProfContextWindow.ViewFamily(decorSearch.decor));
+                npcDialog.Start(jobInfo).Tap(delegate {
                     // The professional is assigned only when the dialog resolves; the focus is
                     // released whether or not it does.
                     var action = new FlowUseProfessional(runtimeProfessional.model, job);
@@ -461,9 +461,9 @@ namespace Brineria.Game.AI {
                 return false;
             }
 
-            bool flag = RuntimeNpc != null;
-            flag = flag && (RuntimeNpc.BehaviorController.CurrentBehavior == null || RuntimeNpc.BehaviorController.CurrentBehavior.State == NpcBehaviorState.Autonomous);
-		    if(!flag) {
+            bool canAct = RuntimeNpc != null;
+            canAct = canAct && (RuntimeNpc.BehaviorController.CurrentBehavior == null || RuntimeNpc.BehaviorController.CurrentBehavior.State == NpcBehaviorState.Autonomous);
+		    if(!canAct) {
 		        forceDoAction = false;
 		        return false;
 		    }

@@ -370,11 +370,11 @@ namespace Brineria.Game.AI
             int pose = 0;
             if (!isDriving)
             {
-                RuntimePeopleItem runtimePeopleItem2 = outfitter.GetItem(position);
-                string text = (runtimePeopleItem2 != null) ? runtimePeopleItem2.PeopleItemEntity.prefab : null;
-                if (!string.IsNullOrEmpty(text))
+                RuntimePeopleItem heldItem = outfitter.GetItem(position);
+                string prefab = (heldItem != null) ? heldItem.PeopleItemEntity.prefab : null;
+                if (!string.IsNullOrEmpty(prefab))
                 {
-                    pose = GameData.PeopleItems.GetItemPose(text);
+                    pose = GameData.PeopleItems.GetItemPose(prefab);
                 }
             }
             animator.SetInteger(LeftHandPoseParam, pose);
