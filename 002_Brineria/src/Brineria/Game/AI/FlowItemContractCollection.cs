@@ -169,8 +169,7 @@ namespace Brineria.Game.AI
 				// fades in over one second while running to the interaction point.
 				yield return AITools.HardTeleport(professionalView, spawnWaypoint ?? entranceWaypoint, delegate
 				{
-					Vector3 position2 = camera.transform.position;
-					return position2;
+					return camera.transform.position;
 				});
 				professionalView.PlayAnimation("run");
 				AlphaComponent.Fade(professionalView.TryGameObject(), 0f, 1f, 1f);
