@@ -1678,8 +1678,7 @@ namespace Brineria.Game.AI
 		public static IDisposable CreatureWorldClockHide()
 		{
 			UIService uiManager = ServiceLocation.Services.Get<UIService>();
-			IDisposable ticket = uiManager.CreateHideTicket(GameHoverType.CreatureWorkClock);
-			return ticket;
+			return uiManager.CreateHideTicket(GameHoverType.CreatureWorkClock);
 		}
 
 		public static RepulsionArea BuildingRepulsionArea( PlayerBuilding playerBuildingEntity ) =>

@@ -265,8 +265,7 @@ namespace Brineria.Game.AI {
             if (road == null) return null;
             var buildingWPs = waypointManager.GetBuildingWaypoints(road);
             if (buildingWPs == null) return null;
-            Waypoints.Waypoint randomWaypoint = buildingWPs.GetWaypoints(WaypointsLayerCode.Pedestrian).GetRandom();
-            return randomWaypoint;
+            return buildingWPs.GetWaypoints(WaypointsLayerCode.Pedestrian).GetRandom();
         }
 
         /// <summary>
@@ -484,8 +483,7 @@ namespace Brineria.Game.AI {
                 }
                 // Probability is 1, so any NPC allowed to interact always does.
                 float probability = 1.0f;
-                bool result = UnityEngine.Random.value <= probability;
-                return result;
+                return UnityEngine.Random.value <= probability;
             }
         }
 

@@ -47,8 +47,7 @@ namespace Brineria.Game.Xml
             if (value == null)
                 return null;
 
-            var xml = new XElement(XName);
-            return  xml;
+            return new XElement(XName);
         }
     }
 }

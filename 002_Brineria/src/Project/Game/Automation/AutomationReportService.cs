@@ -135,8 +135,7 @@ namespace Project.Game.Automation
 				 exactMatchCount = 1,
 				 validateOrder = true,
 			};
-			var report = GenerateReportBySection(section, options);
-			return report;
+			return GenerateReportBySection(section, options);
 		}
 		
 		#endregion

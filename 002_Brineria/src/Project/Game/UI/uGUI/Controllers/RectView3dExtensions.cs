@@ -43,8 +43,7 @@ namespace Project.Game.UI.uGUI.Controllers
             var profData = player.Staff.GetProf(prof);
             if (profData == null) return null;
             var outfitEntityId = profData.LastOutfitEntity;
-            var currentOutfit = GameData.OutfitEntities.GetByID(outfitEntityId);
-            return currentOutfit;
+            return GameData.OutfitEntities.GetByID(outfitEntityId);
         }
 
         /// <summary>
