@@ -32,27 +32,27 @@ namespace Brineria.Game.Xml
 		
 		public override OutfitTextureEntity ToObject(XElement xml)
 		{
-			var text = new OutfitTextureEntity();	
+			var entity = new OutfitTextureEntity();	
 			// Missing id, textureID or textureType fall back to -1, -1 and 0, and a missing
 			// randomize becomes false.
-			text.uniqueID = (int?)xml.Attribute(XID) ?? -1;
-			text.path = (string) xml.Attribute(XPath);
-			text.textureID = (int?)xml.Attribute(XTextureID) ?? -1;
-			text.type = (OutfitTextureType) ((int?)xml.Attribute(XType) ?? 0);
-			text.randomizable = (bool?)xml.Attribute(XRandomize) ?? false;
+			entity.uniqueID = (int?)xml.Attribute(XID) ?? -1;
+			entity.path = (string) xml.Attribute(XPath);
+			entity.textureID = (int?)xml.Attribute(XTextureID) ?? -1;
+			entity.type = (OutfitTextureType) ((int?)xml.Attribute(XType) ?? 0);
+			entity.randomizable = (bool?)xml.Attribute(XRandomize) ?? false;
 
             string tagsString = (string)xml.Attribute(XTags);
             // HACK: Faster than resaving the files. If this is changed, make sure this is checked.
-            if (text.uniqueID == 99 || text.uniqueID == 100 || text.uniqueID == 59 || text.uniqueID == 60)
+            if (entity.uniqueID == 99 || entity.uniqueID == 100 || entity.uniqueID == 59 || entity.uniqueID == 60)
             {
                 tagsString = "SUMMER";
             }
-            text.attributes = ObjectWithTags.Parse(tagsString, this.TagDelimiter);
+            entity.attributes = ObjectWithTags.Parse(tagsString, this.TagDelimiter);
 
 			// "model_id" holds a space-separated list of integers. Tokens that fail int.TryParse
 			// are passed to the split helper together with the parse result.
-			text.outfitBases = XmlFormat.Split<int>((string)xml.Attribute(XOutfitBases) ?? string.Empty, this.TagDelimiter, int.TryParse);
-			return text;
+			entity.outfitBases = XmlFormat.Split<int>((string)xml.Attribute(XOutfitBases) ?? string.Empty, this.TagDelimiter, int.TryParse);
+			return entity;
 		}
 
         public override XElement ToXml(OutfitTextureEntity value)
