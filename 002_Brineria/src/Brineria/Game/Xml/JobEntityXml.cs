@@ -155,9 +155,9 @@ namespace Brineria.Game.Xml
                 probableRewardItem.ToObjects(reward, j.reward);
             }
 
-            j.moneyRewardProbability = (float)(xml.Attribute("reward_dollars_probability").AsFloat() ?? default(float));
-            j.rewardExpMax = (int)(xml.Attribute("reward_exp_max").AsInt() ?? default(int));
-            j.rewardDollarsMax = (int)(xml.Attribute("reward_dollars_max").AsInt() ?? default(int));
+            j.moneyRewardProbability = xml.Attribute("reward_dollars_probability").AsFloat() ?? default(float);
+            j.rewardExpMax = xml.Attribute("reward_exp_max").AsInt() ?? default(int);
+            j.rewardDollarsMax = xml.Attribute("reward_dollars_max").AsInt() ?? default(int);
 
 
             XElement priceElement = xml.Element(xPriceName);

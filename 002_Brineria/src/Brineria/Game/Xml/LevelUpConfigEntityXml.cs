@@ -40,8 +40,8 @@ namespace Brineria.Game.Xml
 		{
 			var cfg = new LevelUpConfigEntity
 			{
-				ID = (int) (xml.Attribute(xID).AsInt() ?? default(int)),
-				level = (int) (xml.Attribute(xLevel).AsInt() ?? default(int)),
+				ID = xml.Attribute(xID).AsInt() ?? default(int),
+				level = xml.Attribute(xLevel).AsInt() ?? default(int),
 				reward = probableRewardItemXml.ToDynamicArray(xml)
 			};
 

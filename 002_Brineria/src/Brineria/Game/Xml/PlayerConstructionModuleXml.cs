@@ -60,7 +60,7 @@ namespace Brineria.Game.Xml
 
             var xElement = new XElement(XName);
 
-            xElement.Add(new XAttribute(xName, (string)value.Name));
+            xElement.Add(new XAttribute(xName, value.Name));
             xElement.Add(new XAttribute(xType, (int)value.ModuleType));
             xElement.Add(new XAttribute(xIndex, value.IndexID));
             xElement.Add(new XAttribute(xModuleIndex, value.ModuleIndex));
