@@ -2110,7 +2110,7 @@ namespace Brineria.Game.AI
                 }
 
                 var be = value.BuildingEntity;
-                if (be == null || ((IObjectWithTags) be).HasTag(GameTags.TERRITORY_VEIL) == false)
+                if (be == null || be.HasTag(GameTags.TERRITORY_VEIL) == false)
                 {
                     continue;
                 }

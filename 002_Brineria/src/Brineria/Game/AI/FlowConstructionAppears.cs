@@ -154,7 +154,7 @@ namespace Brineria.Game.AI {
             this.placingBuilding.InteractionsBlocked = false;
             // The window is not reopened if it is already visible or visuals were stopped, so it
             // does not replace another construction's data.
-            if (!this.isLoading && !((IUIElement)WindowService.ContractWindow).Visible && !this.VisualsStopped) {
+            if (!this.isLoading && !WindowService.ContractWindow.Visible && !this.VisualsStopped) {
                 WindowService.ContractWindow.Data.Construction = this.playerBuilding;
                 UIExtensions.Open(WindowService.ContractWindow, true);
             }
@@ -208,7 +208,7 @@ namespace Brineria.Game.AI {
             this.uiConstructionFocus.blockConstructionContext = false;
             this.placingBuilding.InteractionsBlocked = false;
             // Unlike the normal arrival, this ignores isLoading.
-            if (!((IUIElement)WindowService.ContractWindow).Visible && !this.VisualsStopped) {
+            if (!WindowService.ContractWindow.Visible && !this.VisualsStopped) {
                 WindowService.ContractWindow.Data.Construction = this.playerBuilding;
                 UIExtensions.Open(WindowService.ContractWindow, true);
             }
@@ -229,7 +229,7 @@ namespace Brineria.Game.AI {
                 Tickets.Ticket zoneTicket = Brineria.UI.uGUI.RectZoneExtensions.TryZoneUI(WindowService.UnderConstructionWindow).TryForceActivation().TryCreate(this);
                 CameraPointViewByLivePoints liveBounds = CameraPointViewByLivePoints.Get(this.NeedFollow);
                 Brineria.Game.AI.AITools.FocusBuildingAndWorkerPointView(liveBounds, this.placingBuilding, 10f, 0f, 1f, 1f).AsPromise().Done(delegate {
-                    this.ViewTo((ICameraPointView)liveBounds).Done(delegate {
+                    this.ViewTo(liveBounds).Done(delegate {
                         this.CreateBlockClocks();
                         zoneTicket.TryDispose();
                     });
@@ -261,7 +261,7 @@ namespace Brineria.Game.AI {
         }
         
         protected IEnumerator FirstWorkerAppearance(NPCHumanoid human, Func<Vector3> position, Func<Vector3?> lookAtTarget) {
-            human.Bubble.Close(true, (Action<uGUIObject>)delegate(uGUIObject x) {
+            human.Bubble.Close(true, delegate(uGUIObject x) {
                 x.TryDispose();
             });
             // Starts fully transparent at the waypoint; the "first_appear" animation is expected

@@ -380,7 +380,7 @@ namespace Brineria.Game.AI
 			// A negative code from CameraService means the view could not be set up.
 			if (code < 0) return Defer.Reject();
 			
-			return ViewTo((ICameraPointView)viewTo);
+			return ViewTo(viewTo);
 		}
 
 		protected virtual void Unfollow(bool force = false)
@@ -396,7 +396,7 @@ namespace Brineria.Game.AI
 			var viewTo = CameraPointViewByLivePoints.Get(NeedFollow);
 			yield return AITools.FocusBuildingWaypointsPointView(viewTo, playerBuildingEntity).AsPromise();
 
-			yield return ViewTo((ICameraPointView)viewTo);
+			yield return ViewTo(viewTo);
 		}
 
 		protected void LockFollow(float maxDeltaEulerY = 45f)

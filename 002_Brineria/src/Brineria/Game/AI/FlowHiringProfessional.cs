@@ -335,7 +335,7 @@ namespace Brineria.Game.AI
 			yield return parallel.GroupRunner();
 			parallel.Clear();
 
-			parallel.Add((IEnumerator)professionalView.PlayAnimation("yeah", "idle"));
+			parallel.Add(professionalView.PlayAnimation("yeah", "idle"));
 			yield return parallel.GroupRunner();
 			parallel.Clear();
 

@@ -246,7 +246,7 @@ namespace Brineria.Game.AI
 			// The contract is removed from the queue even when no next item is found or the
 			// opening flow has no building.
 			playerBuilding.contractQueue.Dequeue();
-			UIBuildingControl control = ((IRuntimeBuilding)placingBuilding).BuildingIconManager;
+			UIBuildingControl control = placingBuilding.BuildingIconManager;
 			if (control != null)
 			{
 				control.SetDirtyHover();
