@@ -140,7 +140,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		private void CreatePromice()
 		{
 			showPromice = PromiseHelpers.Delay(5f);
-			((IFuture)showPromice).Done(new Action(HideWidgetHandler));
+			showPromice.Done(new Action(HideWidgetHandler));
 		}
 
 		private void HideWidgetHandler()
@@ -149,7 +149,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 			// The hide timer is dropped; the 0.2 second delay gives the hide animation time before
 			// completion is reported.
 			DesrtoyPromice();
-			((IFuture)PromiseHelpers.Delay(0.200f)).Done(new Action(CompleteHandler));
+			PromiseHelpers.Delay(0.200f).Done(new Action(CompleteHandler));
 		}
 
 		protected virtual void CompleteHandler()

@@ -104,8 +104,8 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		private void RegisterNotifier(INotifier notifier)
 		{
 			notifier.Initialize();
-			((IView)notifier).Dispatcher.Tie(NotifierEvents.REQUIRE, RequireShowHandler);
-			((IView)notifier).Dispatcher.Tie(NotifierEvents.COMPLETE, CompleteHandler);
+			notifier.Dispatcher.Tie(NotifierEvents.REQUIRE, RequireShowHandler);
+			notifier.Dispatcher.Tie(NotifierEvents.COMPLETE, CompleteHandler);
 		}
 
 		private void ProcessQueue()

@@ -54,7 +54,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD.Notificators
 		private void UpdateData()
 		{
 			@_.ObjectiveText.SetText(GameLang.HINT_STRING_TASK102);
-			GameResources.NextOverrideSprite(@_.Icon, (IHaveIcon)pet);
+			GameResources.NextOverrideSprite(@_.Icon, pet);
 			@_.TitleText.SetText(pet.Localize());
 
 			CarvingsProgress.UpateData(collection);
