@@ -99,7 +99,7 @@ namespace Project.Game.UI.uGUI.Windows.HUD
             var o = task.Objective as UIObjective;
             var openWindow = UIAction.OpenWindow;
 
-            var openAchievements = 14;
+            var openAchievements = (int)Brineria.Game.UI.ConstructionInfoLayout.LayoutType.Achievements;
 
         
             bool check0 = (o != null)
