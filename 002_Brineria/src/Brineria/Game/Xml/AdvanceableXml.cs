@@ -111,7 +111,7 @@ namespace Brineria.Game.Xml
 				// Trade jobs are keyed 10000 above the table id, so table id 5 becomes job 10005.
 				// An id of 0 is left as 0, and ResolveCMSTaskType subtracts 10000 again.
 				case CMSTaskType.DoTrade:
-					id += (id > 0) ? 10000 : 0;
+					id += (id > 0) ? Jobs.JobEntity.TRADE_JOBS_OFFSET : 0;
 					return JobObjective.CompleteTrade(GameEntity.Job(id));
 
 				case CMSTaskType.LaunchChest:
@@ -161,7 +161,7 @@ namespace Brineria.Game.Xml
 				case CMSTaskType.CompleteVillageTrade:
 					// Same 10000 offset as DoTrade; ResolveCMSTaskType must subtract it, or the id
 					// keeps growing with each round trip.
-					id += (id > 0) ? 10000 : 0;
+					id += (id > 0) ? Jobs.JobEntity.TRADE_JOBS_OFFSET : 0;
 					return JobObjective.CompleteVillageTrade(GameEntity.Job(id));
 
 				case CMSTaskType.ProduceCrop:
@@ -175,7 +175,7 @@ namespace Brineria.Game.Xml
 
 				case CMSTaskType.CompleteWorldTrade:
 					// Same 10000 offset as DoTrade.
-					id += (id > 0) ? 10000 : 0;
+					id += (id > 0) ? Jobs.JobEntity.TRADE_JOBS_OFFSET : 0;
 					return JobObjective.CompleteWorldTrade(GameEntity.Job(id));
 
 				case CMSTaskType.CollectWorldTradeItem:
@@ -434,17 +434,17 @@ namespace Brineria.Game.Xml
 					case JobAction.CompleteTrade:
 						// Removes the 10000 job offset added in ToObject, so job 10005 is written
 						// as 5. A job id of 0 becomes -10000, which ToObject does not reverse.
-						id -= 10000;
+						id -= Jobs.JobEntity.TRADE_JOBS_OFFSET;
 						return CMSTaskType.DoTrade;
 					case JobAction.CompleteVisitTradeAtHome:
 						return CMSTaskType.TradeAtHome;
 					case JobAction.CompleteWorldDecor:
 						return CMSTaskType.CollectWorldDecor;
 					case JobAction.CompleteVillageTrade:
-						id -= 10000;
+						id -= Jobs.JobEntity.TRADE_JOBS_OFFSET;
 						return CMSTaskType.CompleteVillageTrade;
 					case JobAction.CompleteWorldTrade:
-						id -= 10000;
+						id -= Jobs.JobEntity.TRADE_JOBS_OFFSET;
 						return CMSTaskType.CompleteWorldTrade;
 					case JobAction.CollectItemFromTree:
 						return CMSTaskType.CollectItemFromTree;
