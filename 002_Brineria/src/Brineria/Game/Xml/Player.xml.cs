@@ -137,7 +137,7 @@ namespace Brineria.Game.Xml
 
         public override PlayerProf ToObject(XElement xml)
         {
-            PlayerProf value = new PlayerProf((PlayerStaff)null);
+            PlayerProf value = new PlayerProf(null);
             // These explicit casts throw if the attribute is missing, so id, profId, locked and
             // qualified must be present in every saved prof.
             value.ID = (int)xml.Attribute(xId);
