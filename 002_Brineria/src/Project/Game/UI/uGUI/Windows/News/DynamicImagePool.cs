@@ -21,7 +21,7 @@ namespace Project.Game.UI.uGUI.Windows.News
         public static readonly DynamicImagePool.LoadCompleteHandler ModifyImageOverrideSprite =
             (System.Object target, WWW data) =>
             {
-                Texture2D loadedTexture = (data as WWW).texture;
+                Texture2D loadedTexture = data.texture;
                 Rect rect = new Rect(0, 0, loadedTexture.width, loadedTexture.height);
                 Sprite loadedSprite = Sprite.Create(loadedTexture, rect, new Vector2(0.5f, 0.5f), 100f);
                 (target as UnityEngine.UI.Image).sprite = loadedSprite;
