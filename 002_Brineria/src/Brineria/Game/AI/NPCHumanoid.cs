@@ -323,12 +323,12 @@ namespace Brineria.Game.AI
 			}
 		}
 
-		private bool Raycast(Vector3 vector3, out RaycastHit hit)
+		private bool Raycast(Vector3 offset, out RaycastHit hit)
 		{
 			DraggingBehaviorDescription draggingBehaviorDescription = RuntimeNpc.BehaviorController.CurrentBehavior as DraggingBehaviorDescription;
 			return draggingBehaviorDescription.raycastOnlyTerrain ? 
-				ClickRaycastTerrain(vector3, out hit) 
-				: ClickRaycastIngameObjects(vector3, out hit);
+				ClickRaycastTerrain(offset, out hit) 
+				: ClickRaycastIngameObjects(offset, out hit);
 		}
 
 		/// <summary>
