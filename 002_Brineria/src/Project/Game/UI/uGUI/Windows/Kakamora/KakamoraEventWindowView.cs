@@ -100,7 +100,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 				return @_.Progress;
 			}
 
-			if (item.ID == 964)
+			if (item.ID == GameConstants.KAKAMORA_TOKEN_ID)
 			{
 				return tokenDestination;
 			}
