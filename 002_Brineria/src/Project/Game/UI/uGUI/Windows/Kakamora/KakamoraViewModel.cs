@@ -47,7 +47,7 @@ namespace Project.Game.UI.uGUI.Windows.Kakamora
 			reward.visibleReward.Map(additionalRewards, count => count.entity);
 		}
 		
-		public PlayerProf KakamoraProf => Player.Staff.GetProf(963);
+		public PlayerProf KakamoraProf => Player.Staff.GetProf(GameConstants.KAKAMORA_EVENT_PROF_ID);
 
 		public GameEntityCount GetOpenCoconatPrice()
 		{
