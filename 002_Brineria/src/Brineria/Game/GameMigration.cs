@@ -266,7 +266,7 @@ namespace Brineria.Game
         /// </summary>
         private void RemoveDecorJobs()
         {
-            //3538 decor job remove 
+            // decor job remove 
             foreach (KeyValuePair<int, PlayerCity> keyValuePair in this.Player.country.Cities)
             {
                 keyValuePair.Value.playerJobs.Clear();
@@ -455,7 +455,7 @@ namespace Brineria.Game
                 // the replacement's position.
                 if (pb1.GetBuilding().ID == 1170 && Player.Level >= 2)
                 {
-                    //7281 it is the supper and it must have an uncompleted base
+                    // it is the supper and it must have an uncompleted base
                     PlayerCity.Entity.RemoveBuilding(pb1);
                     int uid = Player.ConstructionUID.Next();
                     // Writes the replacement back into the list so later code sees the new
