@@ -113,11 +113,11 @@ namespace Brineria.Game
         public PlayerCityEntity CityEntity;
         private BuildingPositionSearchParameters _buildingPositionSearchParameters;
         private PlayerCity NewPlayerCity;
-        private DynamicArray<PlayerBuilding> oldB1;
-        private DynamicArray<PlayerBuilding> oldB2;
-        private DynamicArray<PlayerBuilding> oldB3;
-        private DynamicArray<PlayerBuilding> oldB4;
-        private DynamicArray<PlayerBuilding> oldB5;
+        private DynamicArray<PlayerBuilding> oldSystemBuildings;
+        private DynamicArray<PlayerBuilding> oldTrashBuildings;
+        private DynamicArray<PlayerBuilding> oldPlayerSetBuildings;
+        private DynamicArray<PlayerBuilding> oldTerritoryVeils;
+        private DynamicArray<PlayerBuilding> oldSpaceFillers;
 
         /// <summary>
         /// Only the building migration runs. MigrateTerritories is never called.
@@ -326,7 +326,7 @@ namespace Brineria.Game
         {
             // They are removed first so their old cells don't count as occupied when the search
             // runs.
-            foreach (PlayerBuilding playerBuilding in oldB3)
+            foreach (PlayerBuilding playerBuilding in oldPlayerSetBuildings)
             {
                 CityEntity.RemoveBuilding(playerBuilding);
             }
@@ -360,7 +360,7 @@ namespace Brineria.Game
             // outside the building's zone.
             _buildingPositionSearchParameters.test = OnTest;
 
-            foreach (PlayerBuilding playerBuilding in oldB3)
+            foreach (PlayerBuilding playerBuilding in oldPlayerSetBuildings)
             {
 #pragma warning disable
                 Brineria.Game.BuildingEntity building = playerBuilding.GetBuilding();
@@ -446,9 +446,9 @@ namespace Brineria.Game
         /// </summary>
         private void MoveSystemBuildingsAccordingToNewSave(List<PlayerBuilding> playerBuildings)
         {
-            for (int i = 0; i < oldB1.size; i++)
+            for (int i = 0; i < oldSystemBuildings.size; i++)
             {
-                PlayerBuilding pb1 = oldB1.array[i];
+                PlayerBuilding pb1 = oldSystemBuildings.array[i];
                 PlayerBuilding pb2 = FindSameOrAncestor(pb1, playerBuildings);
                 // For players at level 2 or above, building 1170 is replaced with a fresh 1122
                 // whose base construction is opened. The match found before the swap still sets
@@ -460,7 +460,7 @@ namespace Brineria.Game
                     int uid = Player.ConstructionUID.Next();
                     // Writes the replacement back into the list so later code sees the new
                     // building.
-                    pb1 = oldB1.array[i] =  new PlayerBuilding(uid,1122);
+                    pb1 = oldSystemBuildings.array[i] =  new PlayerBuilding(uid,1122);
                     PlayerCity.Build(pb1);
                     PlayerCity.OpenBaseConstruction(pb1);
                     IslandGenerator.FixBuilding(pb1);
@@ -476,37 +476,37 @@ namespace Brineria.Game
 
         private void RemoveTrashBuildings()
         {
-            for (int i = 0; i < oldB2.size; i++)
+            for (int i = 0; i < oldTrashBuildings.size; i++)
             {
-                PlayerBuilding pb = oldB2.array[i];
+                PlayerBuilding pb = oldTrashBuildings.array[i];
                 CityEntity.RemoveBuilding(pb);
             }
 
-            for (int i = 0; i < oldB4.size; i++)
+            for (int i = 0; i < oldTerritoryVeils.size; i++)
             {
-                PlayerBuilding pb = oldB4.array[i];
+                PlayerBuilding pb = oldTerritoryVeils.array[i];
                 CityEntity.RemoveBuilding(pb);
             }
 
-            for (int i = 0; i < oldB5.size; i++)
+            for (int i = 0; i < oldSpaceFillers.size; i++)
             {
-                PlayerBuilding pb = oldB5.array[i];
+                PlayerBuilding pb = oldSpaceFillers.array[i];
                 CityEntity.RemoveBuilding(pb);
             }
             
         }
         /// <summary>
-        /// Sorts the player's current buildings into five lists: system (B1), trash (B2),
-        /// player-set (B3), territory veil (B4) and space filler (B5). An unknown type throws and
+        /// Sorts the player's current buildings into five lists: system, trash,
+        /// player-set, territory veil and space filler. An unknown type throws and
         /// aborts the whole migration.
         /// </summary>
         private void FillOldBuildings()
         {
-            oldB1 = new DynamicArray<PlayerBuilding>();
-            oldB2 = new DynamicArray<PlayerBuilding>();
-            oldB3 = new DynamicArray<PlayerBuilding>();
-            oldB4 = new DynamicArray<PlayerBuilding>();
-            oldB5 = new DynamicArray<PlayerBuilding>();
+            oldSystemBuildings = new DynamicArray<PlayerBuilding>();
+            oldTrashBuildings = new DynamicArray<PlayerBuilding>();
+            oldPlayerSetBuildings = new DynamicArray<PlayerBuilding>();
+            oldTerritoryVeils = new DynamicArray<PlayerBuilding>();
+            oldSpaceFillers = new DynamicArray<PlayerBuilding>();
             // Reads Save.player.City, while other steps use the country's default city. Both are
             // expected to refer to the same city.
             List<PlayerBuilding> list = this.Save.player.City.Entity.GetBuildings().ToList();
@@ -520,19 +520,19 @@ namespace Brineria.Game
                         Debug.LogError("No building type for building " + b);
                         break;
                     case BuildingType.System:
-                        oldB1.Add(playerBuilding);
+                        oldSystemBuildings.Add(playerBuilding);
                         break;
                     case BuildingType.Trash:
-                        oldB2.Add(playerBuilding);
+                        oldTrashBuildings.Add(playerBuilding);
                         break;
                     case BuildingType.PlayerSetBuilding:
-                        oldB3.Add(playerBuilding);
+                        oldPlayerSetBuildings.Add(playerBuilding);
                         break;
                     case BuildingType.TerritoryVeil:
-                        oldB4.Add(playerBuilding);
+                        oldTerritoryVeils.Add(playerBuilding);
                         break;
                     case BuildingType.SpaceFiller:
-                        oldB5.Add(playerBuilding);
+                        oldSpaceFillers.Add(playerBuilding);
                         break;
                     default:
                         throw new System.ArgumentOutOfRangeException();
