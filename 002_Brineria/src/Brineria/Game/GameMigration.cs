@@ -405,26 +405,26 @@ namespace Brineria.Game
         {
             foreach (PlayerBuilding playerBuilding in newDefaultSaveBuildings)
             {
-                Brineria.Game.BuildingEntity oldB = playerBuilding.GetBuilding();
-                BuildingType t21 = PlayerSaveValidator.GetBuildingType(oldB);
+                Brineria.Game.BuildingEntity building = playerBuilding.GetBuilding();
+                BuildingType buildingType = PlayerSaveValidator.GetBuildingType(building);
                 EntityMovementResult entityMovementResult = EntityMovementResult.ObjectPool.Get();
                 var rotation = playerBuilding.Rotation;
                 var pivotPoint = playerBuilding.PivotPoint;
                 // The footprint is measured from the static point, which is derived from the saved
                 // pivot and rotation.
-                Vector3 pos = oldB.PivotToStaticPoint(pivotPoint, rotation);
-                entityMovementResult.SetBuilding(oldB, rotation, pos);
-                switch (t21)
+                Vector3 pos = building.PivotToStaticPoint(pivotPoint, rotation);
+                entityMovementResult.SetBuilding(building, rotation, pos);
+                switch (buildingType)
                 {
                     case BuildingType.Trash:
                     case BuildingType.TerritoryVeil:
                         // Territory is checked at the building's center cell only.
                         GridCell centerCell = GridCell.FromPosition(entityMovementResult.CenterPoint);
-                        MapTerritory b2 = NewPlayerCity.Map.GetTerritory(centerCell.X, centerCell.Y);
+                        MapTerritory territory = NewPlayerCity.Map.GetTerritory(centerCell.X, centerCell.Y);
                         // Territory is looked up in the new map, but whether it is unlocked is
                         // checked against the player's city.
-                        bool t24 = PlayerCity.IsTerritoryUnlocked(b2);
-                        if (b2 == null || !t24)
+                        bool unlocked = PlayerCity.IsTerritoryUnlocked(territory);
+                        if (territory == null || !unlocked)
                         {
                             CityEntity.AddBuilding(playerBuilding);
                         }
@@ -448,28 +448,28 @@ namespace Brineria.Game
         {
             for (int i = 0; i < oldSystemBuildings.size; i++)
             {
-                PlayerBuilding pb1 = oldSystemBuildings.array[i];
-                PlayerBuilding pb2 = FindSameOrAncestor(pb1, playerBuildings);
+                PlayerBuilding systemBuilding = oldSystemBuildings.array[i];
+                PlayerBuilding newSaveMatch = FindSameOrAncestor(systemBuilding, playerBuildings);
                 // For players at level 2 or above, building 1170 is replaced with a fresh 1122
                 // whose base construction is opened. The match found before the swap still sets
                 // the replacement's position.
-                if (pb1.GetBuilding().ID == 1170 && Player.Level >= 2)
+                if (systemBuilding.GetBuilding().ID == 1170 && Player.Level >= 2)
                 {
                     // it is the supper and it must have an uncompleted base
-                    PlayerCity.Entity.RemoveBuilding(pb1);
+                    PlayerCity.Entity.RemoveBuilding(systemBuilding);
                     int uid = Player.ConstructionUID.Next();
                     // Writes the replacement back into the list so later code sees the new
                     // building.
-                    pb1 = oldSystemBuildings.array[i] =  new PlayerBuilding(uid,1122);
-                    PlayerCity.Build(pb1);
-                    PlayerCity.OpenBaseConstruction(pb1);
-                    IslandGenerator.FixBuilding(pb1);
+                    systemBuilding = oldSystemBuildings.array[i] =  new PlayerBuilding(uid,1122);
+                    PlayerCity.Build(systemBuilding);
+                    PlayerCity.OpenBaseConstruction(systemBuilding);
+                    IslandGenerator.FixBuilding(systemBuilding);
                 }
 
-                if (pb2 != null)
+                if (newSaveMatch != null)
                 {
-                    pb1.PivotPoint = pb2.PivotPoint;
-                    pb1.Rotation = pb2.Rotation;
+                    systemBuilding.PivotPoint = newSaveMatch.PivotPoint;
+                    systemBuilding.Rotation = newSaveMatch.Rotation;
                 }
             }
         }
@@ -561,11 +561,11 @@ namespace Brineria.Game
                     return false;
                 }
 
-                MapBuildZone b1 = NewPlayerCity.Map.GetBuildingZone(cell.X, cell.Y);
+                MapBuildZone cellZone = NewPlayerCity.Map.GetBuildingZone(cell.X, cell.Y);
                 // The zone for the building type is the same for every cell, so it could be looked
                 // up once per call.
-                MapBuildZone b2 = NewPlayerCity.Map.GetBuildingZone(this._buildingPositionSearchParameters.buildingEntity);
-                if (b1 != b2)
+                MapBuildZone buildingZone = NewPlayerCity.Map.GetBuildingZone(this._buildingPositionSearchParameters.buildingEntity);
+                if (cellZone != buildingZone)
                 {
                     return false;
                 }
@@ -583,28 +583,28 @@ namespace Brineria.Game
             BuildingEntity loking = playerBuilding.GetBuilding();
             for (int i = 0; i < input.Count; i++)
             {
-                PlayerBuilding input1 = input[i];
-                BuildingEntity playerInput = input1.GetBuilding();
+                PlayerBuilding candidate = input[i];
+                BuildingEntity playerInput = candidate.GetBuilding();
                 if (playerInput == loking)
                 {
-                    return input1;
+                    return candidate;
                 }
 
                 for (int j = 0; j < playerInput.jobs.size; j++)
                 {
                     int jobID = playerInput.jobs.array[j];
-                    JobEntity byID = GameData.Jobs.GetByID(jobID);
-                    if (byID == null)
+                    JobEntity job = GameData.Jobs.GetByID(jobID);
+                    if (job == null)
                     {
                         continue;
                     }
-                    if (byID.reward == null)
+                    if (job.reward == null)
                     {
                         continue;
                     }
-                    for (int k = 0; k < byID.reward.Count; k++)
+                    for (int k = 0; k < job.reward.Count; k++)
                     {
-                        ProbableRewardItem reward = byID.reward[k];
+                        ProbableRewardItem reward = job.reward[k];
                         GameEntityCount rewardGiven = reward.Reward;
                         Brineria.Game.BuildingEntity c;
                         if (!rewardGiven.entity.AsConstruction(out c))
@@ -613,7 +613,7 @@ namespace Brineria.Game
                         }
                         if (c == loking)
                         {
-                            return input1;
+                            return candidate;
                         }
                     }
                 }
@@ -621,28 +621,28 @@ namespace Brineria.Game
             for (int j = 0; j < loking.jobs.Count; j++)
             {
                 int jobID = loking.jobs[j];
-                JobEntity byID = GameData.Jobs.GetByID(jobID);
-                if (byID == null)
+                JobEntity job = GameData.Jobs.GetByID(jobID);
+                if (job == null)
                 {
                     continue;
                 }
-                if (byID.reward == null)
+                if (job.reward == null)
                 {
                     continue;
                 }
-                for (int k = 0; k < byID.reward.Count; k++)
+                for (int k = 0; k < job.reward.Count; k++)
                 {
-                    ProbableRewardItem reward = byID.reward[k];
+                    ProbableRewardItem reward = job.reward[k];
                     GameEntityCount rewardGiven = reward.Reward;
                     Brineria.Game.BuildingEntity c;
                     if (rewardGiven.entity.AsConstruction(out c))
                     {
                         for (int l = 0; l < input.Count; l++)
                         {
-                            PlayerBuilding storeItem = input[l];
-                            if (storeItem.GetBuilding() == c)
+                            PlayerBuilding candidate = input[l];
+                            if (candidate.GetBuilding() == c)
                             {
-                                return storeItem;
+                                return candidate;
                             }
                         }
                     }
