@@ -125,8 +125,7 @@ namespace Brineria.Game
         public override int Migrate()
 
         {
-            int a = MigrateBuildings();
-            return a;
+            return MigrateBuildings();
         }
 
         private int MigrateTerritories()
@@ -311,8 +310,7 @@ namespace Brineria.Game
                 {
                     // Each copied building gets a new unique ID so it can't clash with IDs already
                     // in the player's city.
-                    int id = PlayerBuilding.UID.Next();
-                    building.ID = id;
+                    building.ID = PlayerBuilding.UID.Next();
                     this.PlayerCity.AddBuilding(building);
                 }
             }
