@@ -72,7 +72,7 @@ namespace Brineria.Game
 			{
 				seconds = 0;
 			}
-			float num;
+			float cost;
 			// Prices per started minute. Past time0 the cost is reduced by sqrt(minutes*coef).
 			// Example: 600 s is 10 min, and with time0 >= 10 the cost is sqrt(10)≈3.16, which
 			// rounds up to 4.
@@ -80,22 +80,22 @@ namespace Brineria.Game
 			float squareRootSpeedupTime = Mathf.Sqrt((float)ceilMin);
 			if (ceilMin <= this.Config.speedupFormula.time0)
 			{
-				num = squareRootSpeedupTime;
+				cost = squareRootSpeedupTime;
 			}
 			else if (ceilMin <= this.Config.speedupFormula.time1)
 			{
-				num = squareRootSpeedupTime - Mathf.Sqrt((float)ceilMin * this.Config.speedupFormula.coef1);
+				cost = squareRootSpeedupTime - Mathf.Sqrt((float)ceilMin * this.Config.speedupFormula.coef1);
 			}
 			else
 			{
-				num = squareRootSpeedupTime - Mathf.Sqrt((float)ceilMin * this.Config.speedupFormula.coef2);
+				cost = squareRootSpeedupTime - Mathf.Sqrt((float)ceilMin * this.Config.speedupFormula.coef2);
 			}
 			// Any speed-up that is not free costs at least one coin.
-			if (num < 1f)
+			if (cost < 1f)
 			{
 				return 1;
 			}
-			return Mathf.CeilToInt(num);
+			return Mathf.CeilToInt(cost);
 		}
 
 		public int GetTimeMoneyPrice(int seconds)
@@ -113,18 +113,18 @@ namespace Brineria.Game
 			float a = this.Config.exchange.coef1;
 			float b = this.Config.exchange.coef2;
 			int d = this.Config.exchange.roundTo;
-			int num = this.Player.Level;
-			float squareRootPlayerLevel = Mathf.Sqrt((float)num);
+			int playerLevel = this.Player.Level;
+			float squareRootPlayerLevel = Mathf.Sqrt((float)playerLevel);
 			// The rate grows with player level: sqrt(level+coef1) +
 			// sqrt(level)^(coef2*sqrt(level)). The result is rounded to a multiple of roundTo.
-			float num2 = Mathf.Sqrt((float)num + a) + Mathf.Pow(squareRootPlayerLevel, b * squareRootPlayerLevel);
-			int num3 = Mathf.RoundToInt(BRARIMEXMath.Round((float)coins * num2 / (float)d) * (float)d);
+			float rate = Mathf.Sqrt((float)playerLevel + a) + Mathf.Pow(squareRootPlayerLevel, b * squareRootPlayerLevel);
+			int money = Mathf.RoundToInt(BRARIMEXMath.Round((float)coins * rate / (float)d) * (float)d);
 			// Rounding never drives a positive coin amount down to zero money.
-			if (num3 < 1)
+			if (money < 1)
 			{
-				num3 = 1;
+				money = 1;
 			}
-			return num3;
+			return money;
 		}
 
 		public int ExhangeMoneyToCoins(int money)
