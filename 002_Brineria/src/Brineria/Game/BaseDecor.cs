@@ -86,13 +86,13 @@ namespace Brineria.Game
 		{
 			this.ClearViewBlockers();
 			BoxCollider[] componentsInChildren = base.GameObject.GetComponentsInChildren<BoxCollider>();
-			int num = 0;
-			int num2 = componentsInChildren.Length;
-			while (num < num2)
+			int i = 0;
+			int count = componentsInChildren.Length;
+			while (i < count)
 			{
-				BoxCollider item = componentsInChildren[num];
+				BoxCollider item = componentsInChildren[i];
 				this.vbColliders.Add(item);
-				num++;
+				i++;
 			}
 		}
 		protected void ClearUiColliders()
@@ -135,27 +135,27 @@ namespace Brineria.Game
 		/// </summary>
 		public Vector3 GetClosestPoint(Vector3 point)
 		{
-			Vector3 zero = Vector3.zero;
+			Vector3 closest = Vector3.zero;
 			if (this.uiColliders == null)
 			{
-				return zero;
+				return closest;
 			}
-			float num = 3.40282347E+38f;
+			float minSqrDistance = 3.40282347E+38f;
 			for (int i = 0; i < this.uiColliders.Count; i++)
 			{
 				BoxCollider boxCollider = this.uiColliders[i];
 				if (!(boxCollider == null))
 				{
-					Vector3 vector = boxCollider.bounds.ClosestPoint(point);
-					float num2 = Vector3.SqrMagnitude(vector - point);
-					if (num2 < num)
+					Vector3 closestOnCollider = boxCollider.bounds.ClosestPoint(point);
+					float sqrDistance = Vector3.SqrMagnitude(closestOnCollider - point);
+					if (sqrDistance < minSqrDistance)
 					{
-						num = num2;
-						zero = vector;
+						minSqrDistance = sqrDistance;
+						closest = closestOnCollider;
 					}
 				}
 			}
-			return zero;
+			return closest;
 		}
 		/// <summary>
 		/// The copy keeps the source's world position and rotation but uses unit scale, so center
@@ -166,11 +166,11 @@ namespace Brineria.Game
 			Transform transform = viewCollider.transform;
 			GameObject gameObject = new GameObject(viewCollider.name + "_collider");
 			gameObject.layer = (int)Layers.UI;
-			Transform transform2 = gameObject.transform;
-			transform2.parent = parent;
-			transform2.position = transform.position;
-			transform2.rotation = transform.rotation;
-			transform2.localScale = Vector3.one;
+			Transform colliderTransform = gameObject.transform;
+			colliderTransform.parent = parent;
+			colliderTransform.position = transform.position;
+			colliderTransform.rotation = transform.rotation;
+			colliderTransform.localScale = Vector3.one;
 			BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
 			boxCollider.center = viewCollider.center;
 			boxCollider.size = viewCollider.size;
@@ -183,8 +183,8 @@ namespace Brineria.Game
 			{
 				// Hover highlighting is suppressed while a blocking ticket is active unless force
 				// is set.
-				bool flag = force || !GameTickets.BlockConstructionHoverHighlight.HasActive();
-				if (!flag)
+				bool allowed = force || !GameTickets.BlockConstructionHoverHighlight.HasActive();
+				if (!allowed)
 				{
 					return;
 				}
@@ -223,14 +223,14 @@ namespace Brineria.Game
 						renderBounds.center += Vector3.up * 4.5f;
 					}
 					Vector3 position = renderBounds.BottomCenter();
-					Vector3 value2 = renderBounds.size;
+					Vector3 cylinderSize = renderBounds.size;
 					if (cylinderScale.HasValue)
 					{
 						// cylinderScale stretches only the height, e.g. size.y 6 with scale 1.5
 						// gives 9.
-						value2.y *= cylinderScale.Value;
+						cylinderSize.y *= cylinderScale.Value;
 					}
-					LiveValue.UseConstant<Vector3>(colorCylinder.bounds, value2, false);
+					LiveValue.UseConstant<Vector3>(colorCylinder.bounds, cylinderSize, false);
 					LiveValue.UseConstant<Vector3>(colorCylinder.position, position, false);
 					return;
 				}
