@@ -63,7 +63,7 @@ namespace Brineria.Game
 			MeshRenderer component = base.gameObject.GetComponent<MeshRenderer>();
 			// A renderer whose bounds are below 0.01 squared size is treated as empty geometry; it
 			// and its MeshFilter are removed so they don't affect bounds or raycasts.
-			if (component == null || component.bounds.size.sqrMagnitude < 0.01f)
+			if (component == null || component.bounds.size.sqrMagnitude < MinSize)
 			{
 				UnityExtensions.Destroy(component, true);
 				UnityExtensions.Destroy(base.gameObject.GetComponent<MeshFilter>(), true);
@@ -140,7 +140,7 @@ namespace Brineria.Game
 			{
 				return closest;
 			}
-			float minSqrDistance = 3.40282347E+38f;
+			float minSqrDistance = float.MaxValue;
 			for (int i = 0; i < this.uiColliders.Count; i++)
 			{
 				BoxCollider boxCollider = this.uiColliders[i];
@@ -214,7 +214,7 @@ namespace Brineria.Game
 					{
 						renderBounds.center = this.GameObject.transform.position;
 					}
-					if (renderBounds.size.sqrMagnitude < 0.01f)
+					if (renderBounds.size.sqrMagnitude < MinSize)
 					{
 						// Empty bounds fall back to a 9-unit cube raised by half its height, so
 						// its bottom sits at the center: e.g. center (0,0,0) gives bottom-center
