@@ -112,19 +112,19 @@ namespace Brineria.Game
 			}
 			// Children are ordered by height so that each module follows the one beneath it.
 			SortedDictionary<Transform, BuildingModule> sortedDictionary = new SortedDictionary<Transform, BuildingModule>(new TransformPositionYComparer());
-			string name = gameObject.name;
+			string modelName = gameObject.name;
 			Transform transform = gameObject.transform;
 			ComplexConstructionType buildingConstructionType = buildingEntity.buildingConstructionType;
 			for (int k = 0; k < transform.childCount; k++)
 			{
 				Transform child = transform.GetChild(k);
-				string name2 = child.name;
+				string childName = child.name;
 				ConstructionUnitTextInfo constructionUnitTextInfo;
-				if (ConstructionUnitTextInfo.TryParse(name2, buildingConstructionType, out constructionUnitTextInfo))
+				if (ConstructionUnitTextInfo.TryParse(childName, buildingConstructionType, out constructionUnitTextInfo))
 				{
 					BuildingModule buildingModule = new BuildingModule
 					{
-						name = name + "." + name2,
+						name = modelName + "." + childName,
 						index = constructionUnitTextInfo.index,
 						type = constructionUnitTextInfo.type
 					};
@@ -148,7 +148,7 @@ namespace Brineria.Game
 					LoadedObjectCache.CacheObject(buildingModule.AdjustedName(buildingEntity), child.gameObject);
 				}
 			}
-			KeyValuePair<Transform, BuildingModule> keyValuePair = new KeyValuePair<Transform, BuildingModule>(null, null);
+			KeyValuePair<Transform, BuildingModule> previous = new KeyValuePair<Transform, BuildingModule>(null, null);
 			using (SortedDictionary<Transform, BuildingModule>.Enumerator enumerator = sortedDictionary.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -167,11 +167,11 @@ namespace Brineria.Game
 					// For storey buildings a module's height is the world Y gap to the next higher
 					// module, e.g. storeys at Y 0 and 3.2 give the lower one 3.2; the topmost
 					// keeps its own height.
-					if (buildingEntity.buildingConstructionType == ComplexConstructionType.Storey && keyValuePair.Key != null && !keyValuePair.Value.HasOverride(BuidingModuleValue.Height))
+					if (buildingEntity.buildingConstructionType == ComplexConstructionType.Storey && previous.Key != null && !previous.Value.HasOverride(BuidingModuleValue.Height))
 					{
-						keyValuePair.Value.height = current.Key.position.y - keyValuePair.Key.position.y;
+						previous.Value.height = current.Key.position.y - previous.Key.position.y;
 					}
-					keyValuePair = current;
+					previous = current;
 				}
 			}
 			if (callback != null)
