@@ -35,7 +35,7 @@ namespace Brineria.Game
             PlayerCity playerCity = this.Player.country.GetDefaultCity();
             PlayerBuilding mauiChampion = playerCity.Entity.GetBuilding(x => x.BuildingID == 1126);
             // Prof 423 may be absent. If it is, its flags are left untouched.
-            PlayerProf mauiProf = this.Player.Staff.GetProf(423);
+            PlayerProf mauiProf = this.Player.Staff.GetProf(GameConstants.MAUI_PROF_ID);
             if (mauiChampion == null)
             {
                 if (mauiProf != null)
@@ -76,7 +76,7 @@ namespace Brineria.Game
 
         private void MigrateTuiIntroduced()
         {
-            PlayerProf tuiProf = this.Player.Staff.GetProf(422);
+            PlayerProf tuiProf = this.Player.Staff.GetProf(GameConstants.TUI_PROF_ID);
             PlayerCity playerCity = this.Player.country.GetDefaultCity();
             // Matches on the building instance ID 175, not on the building type.
             PlayerBuilding playerBuilding = playerCity.Entity.GetBuilding(x => x.ID == 175);
