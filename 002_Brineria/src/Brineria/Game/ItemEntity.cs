@@ -281,7 +281,7 @@ namespace Brineria.Game
         {
             get
             {
-                return StorageID == 3;
+                return StorageID == GameConstants.CHEST_STORAGE_TYPE;
             }
         }
 
@@ -289,7 +289,7 @@ namespace Brineria.Game
         {
             get
             {
-                return ResourceTypeID == 7;
+                return ResourceTypeID == GameConstants.RECEPT_RESOURCE_TYPE;
             }
         }
 
