@@ -112,7 +112,7 @@ namespace Brineria.Game
 
 			// Entity type 5 is checked against the item's minimum level, so items above the
 			// player's level are not granted.
-			if (entry.item.entity.type == 5)
+			if (entry.item.entity.type == GameEntity.ITEM)
 			{
 				ItemEntity itemEntity = entry.item.entity.AsItem();
 				if (itemEntity != null && itemEntity.MinLevel > playerLevel)

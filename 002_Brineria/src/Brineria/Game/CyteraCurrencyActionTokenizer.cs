@@ -117,11 +117,11 @@ namespace Brineria.Game
                     case GameEntityType.Currency:
                         switch (entity.ID)
                         {
-                            case 1001:
+                            case GameEntity.MONEY_ID:
                                 return "coins";
-                            case 1002:
+                            case GameEntity.COINS_ID:
                                 return "Pearls";
-                            case 1003:
+                            case GameEntity.XP_ID:
                                 return "exp";
                         }
                         break;

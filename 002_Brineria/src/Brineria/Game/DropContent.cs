@@ -151,21 +151,21 @@ namespace Brineria.Game
                     // Undefined entities with these IDs stand for money (1001), coins (1002) and
                     // XP (1003). Any other ID gives null.
                     switch (entity.entity.ID) {
-                        case 1001:
+                        case GameEntity.MONEY_ID:
                             return new DropContent {
                                 Count = entity.count,
                                 ItemID = entity.entity.ID,
                                 Type = DropType.Money,
                                 Receiver = delivery.actor
                             };
-                        case 1002:
+                        case GameEntity.COINS_ID:
                             return new DropContent {
                                 Count = entity.count,
                                 ItemID = entity.entity.ID,
                                 Type = DropType.Coins,
                                 Receiver = delivery.actor
                             };
-                        case 1003:
+                        case GameEntity.XP_ID:
                             return new DropContent {
                                 Count = entity.count,
                                 ItemID = entity.entity.ID,

@@ -30,15 +30,15 @@ namespace Brineria.Game
 
         public static GameEntityTransfer Player(GameEntityCount item)
         {
-            return new GameEntityTransfer { item = item, actor = new GameEntity(7, 0) };
+            return new GameEntityTransfer { item = item, actor = new GameEntity(GameEntity.PLAYER, 0) };
         }
 
         public static GameEntityTransfer Player(GameEntity entity, int count)
         {
-            return new GameEntityTransfer { item = new GameEntityCount(entity, count), actor = new GameEntity(7, 0) };
+            return new GameEntityTransfer { item = new GameEntityCount(entity, count), actor = new GameEntity(GameEntity.PLAYER, 0) };
         }
 
-        public bool IsPlayerActor => actor.type == 7 && actor.ID == 0;
+        public bool IsPlayerActor => actor.type == GameEntity.PLAYER && actor.ID == 0;
 
         public override string ToString()
         {
