@@ -42,7 +42,7 @@ namespace Brineria.Game
             }
 
             int index, alreadyPrepared;
-            int onAdd = 0, onRemove = 0;
+            int netChange = 0, added = 0;
 
             var delta = GetQueueBuffer();
             var options = transfer.Options;
@@ -60,7 +60,7 @@ namespace Brineria.Game
 
                     // Counts deposits only; the capacity check applies when any entry adds items.
                     if (value > 0)
-                        onRemove += value;
+                        added += value;
 
                     // Each withdrawal is checked against the stored amount plus the running sum
                     // for that item.
@@ -70,7 +70,7 @@ namespace Brineria.Game
                         return ~index;
                     }
 
-                    onAdd += value;
+                    netChange += value;
                     delta[item] = oldValue + value;
 
                     ++index;
@@ -85,7 +85,7 @@ namespace Brineria.Game
 
             // Capacity is checked on the net change of the whole batch, e.g. total 90, capacity
             // 100, +20 and -15 gives 95 and passes.
-            int newTotalCount = this.totalCount + onAdd;
+            int newTotalCount = this.totalCount + netChange;
 
             if (newTotalCount < 0)
             {
@@ -94,7 +94,7 @@ namespace Brineria.Game
             }
 
             // A negative capacity means unlimited.
-            if (onRemove > 0 && !options.overflow && newTotalCount > this.totalCapacity && totalCapacity >= 0)
+            if (added > 0 && !options.overflow && newTotalCount > this.totalCapacity && totalCapacity >= 0)
             {
                 error = "Transfer produce overflow!";
                 return ~index;
