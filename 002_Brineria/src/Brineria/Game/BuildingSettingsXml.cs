@@ -35,12 +35,12 @@ namespace Brineria.Game
         {
             BuildSettingsEntity entity = new BuildSettingsEntity();
             string text = (string)xml.Attribute(Value) ?? string.Empty;
-            string[] array = text.Split(FieldDelimiter);
-            int n = array.Length;
+            string[] entries = text.Split(FieldDelimiter);
+            int n = entries.Length;
 
             for (int i = 0; i < n; i++)
             {
-                string entryString = array[i];
+                string entryString = entries[i];
 
                 if (string.IsNullOrEmpty(entryString)) continue;
 
