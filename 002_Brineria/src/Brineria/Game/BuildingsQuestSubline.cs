@@ -43,8 +43,8 @@ namespace Brineria.Game {
 
 		public override void GetNextQuests(System.Collections.Generic.List<QuestEntityHolder> buffer) {
 			var constructions = Buildings;
-			for (int i = constructions.Count, it = 0; it < i; it++) {
-				var construction = constructions[it];
+			for (int count = constructions.Count, i = 0; i < count; i++) {
+				var construction = constructions[i];
 				if (construction == null)
 					continue;
 				var questEntity = ConstructionQuestEntity(construction);
@@ -52,7 +52,7 @@ namespace Brineria.Game {
 					continue;
 				// Keeps the sorted building position as a tie-break for the holder comparer; the
 				// line later overwrites OrderID.
-				questEntity.OrderID = it; //Build order
+				questEntity.OrderID = i; //Build order
 				buffer.Add(new QuestEntityHolder {
 					questEntity = questEntity,
 					orderPriority = 0
@@ -77,8 +77,8 @@ namespace Brineria.Game {
 				// When no more can be placed, an open quest still makes sense only if an unopened
 				// copy of the building already stands in the city.
 				if (!city.CanPlaceMore(buildingEntity, 1)) {
-					var building = buildingEntity.ID;
-					var targetBuilding = city.Entity.GetBuilding(it => it != null && !it.IsOpen && it.BuildingID == building);
+					var buildingID = buildingEntity.ID;
+					var targetBuilding = city.Entity.GetBuilding(it => it != null && !it.IsOpen && it.BuildingID == buildingID);
 					if (targetBuilding == null)
 						return null;
 				} else {
