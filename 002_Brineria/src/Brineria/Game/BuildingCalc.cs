@@ -684,8 +684,7 @@ namespace Brineria.Game
 					ContractEntity contract = GameData.Contracts.GetByID(this.building.ContractID);
 					if (contract != null)
 					{
-						int moneyRecieve = contract.Missions[level - 1].MoneyEarn;
-						return moneyRecieve;
+						return contract.Missions[level - 1].MoneyEarn;
 					}
 
 					Debug.LogWarning(String.Format("Cant find contract with ID {0} for building {1}", this.building.ContractID, this.building.Name));
@@ -720,8 +719,7 @@ namespace Brineria.Game
 				case BuildingClass.Living:
 				case BuildingClass.Business:
 
-					int xp = (int) (this.building.Settings.CollectXP * GameData.Settings.GetContractXPMult(level, false) * this.GetBaseScale());
-					return xp;
+					return (int) (this.building.Settings.CollectXP * GameData.Settings.GetContractXPMult(level, false) * this.GetBaseScale());
 
 				case BuildingClass.Factory:
 					ContractEntity contract = GameData.Contracts.GetByID(this.building.ContractID);

@@ -311,8 +311,7 @@ namespace Brineria.Game
                     return false;
 
                 // Is the same.
-                var r = b.runtimeJob.playerJob.Building.GetPlacingBuilding() == building;
-                return r;
+                return b.runtimeJob.playerJob.Building.GetPlacingBuilding() == building;
             }
 
 

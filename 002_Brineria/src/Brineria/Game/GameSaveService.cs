@@ -323,8 +323,7 @@ namespace Brineria.Game
 
 		private PlayerSave CreateDefaultPlayerSave()
 		{
-			var save = GetDefaultSaveOfConfig() ?? CreateBarePlayerSave();
-			return save;
+			return GetDefaultSaveOfConfig() ?? CreateBarePlayerSave();
 		}
 
 		private PlayerSave GetDefaultSaveOfConfig()
@@ -345,8 +344,7 @@ namespace Brineria.Game
 				return null;
 			}
 
-			var save = XmlToPlayerSave( BytesToText( bytes ) );
-			return save;
+			return XmlToPlayerSave( BytesToText( bytes ) );
 		}
 
 		public PlayerSave CreateBarePlayerSave()
