@@ -24,13 +24,13 @@ namespace Brineria.Game
 			}
 
 			// Every chest yields at least one slot, even when slotsCount is empty or 0.
-			int reward0Count = chestEntity.slotsCount.Lerp(UnityEngine.Random.value);
-			if (reward0Count < 1)
+			int slotCount = chestEntity.slotsCount.Lerp(UnityEngine.Random.value);
+			if (slotCount < 1)
 			{
-				reward0Count = 1;
+				slotCount = 1;
 			}
 
-			DynamicArray<GameEntityTransfer> buffer0 = DynamicArray<GameEntityTransfer>.Lazy.Get();
+			DynamicArray<GameEntityTransfer> strictOutcomes = DynamicArray<GameEntityTransfer>.Lazy.Get();
 
 			for (int i = 0; i < chestEntity.reward.size; i++)
 			{
@@ -45,23 +45,23 @@ namespace Brineria.Game
 					continue;
 				}
 				
-				buffer0.Clear();
+				strictOutcomes.Clear();
 
-				if (reward.GetOutcome(playerLevel, player, buffer0) && buffer0.size > 0)
+				if (reward.GetOutcome(playerLevel, player, strictOutcomes) && strictOutcomes.size > 0)
 				{
 					// Only one transfer from each strict reward is kept, even if it produced
 					// several.
-					buffer.Add(buffer0.GetRandom());
+					buffer.Add(strictOutcomes.GetRandom());
 				}
 			}
 			
-			DynamicArray<GameEntityTransfer>.Lazy.Return(ref buffer0);
+			DynamicArray<GameEntityTransfer>.Lazy.Return(ref strictOutcomes);
 
 			// Strict rewards can go over the slot count, so they are trimmed before deciding
 			// whether random groups are needed.
-			FixBufferSize(buffer, reward0Count);
+			FixBufferSize(buffer, slotCount);
 
-			if (buffer.size >= reward0Count)
+			if (buffer.size >= slotCount)
 			{
 				return;
 			}
@@ -117,7 +117,7 @@ namespace Brineria.Game
 				DynamicArray<GameEntityTransfer>.Lazy.Return(ref tBuffer);
 			}
 
-			while (buffer.size < reward0Count && randomSlots.Count > 0)
+			while (buffer.size < slotCount && randomSlots.Count > 0)
 			{
 				// Each group can fill at most one draw, because it is removed as soon as it is
 				// picked.
@@ -161,7 +161,7 @@ namespace Brineria.Game
 
 			// A single drawn group can add several transfers, which can push the total past the
 			// slot count.
-			FixBufferSize(buffer, reward0Count);
+			FixBufferSize(buffer, slotCount);
 		}
 
 		/// <summary>
