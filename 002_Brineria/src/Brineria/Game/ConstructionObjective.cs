@@ -105,14 +105,14 @@ namespace Brineria.Game
 				case ConstractionAction.BuildingsCount:
 				{
 					var city = player.City;
-					var cityEntity = Entity;
+					var construction = Entity;
 					// Total counts buildings placed in the city plus those held in storage, minus
 					// progress already counted; for example, 3 placed + 1 stored with currentStep
 					// 2 gives 2.
-					int count = city.Entity.GetBuildingCount( cityEntity.ID );
+					int count = city.Entity.GetBuildingCount( construction.ID );
 					PlayerInventory inv = player.Inventory;
-					PlayerStorage storage = inv.GetStorage( cityEntity );
-					count += storage.Count( cityEntity );
+					PlayerStorage storage = inv.GetStorage( construction );
+					count += storage.Count( construction );
 					return count - currentStep;
 				}
 				default:
