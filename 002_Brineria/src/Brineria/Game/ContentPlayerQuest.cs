@@ -30,8 +30,8 @@ namespace Brineria.Game {
 			if (ReferenceEquals(QuestEntity, entity)) {
 				return true;
 			}
-			var entity2 = entity as ContentQuestEntity;
-			return entity2 != null && entity2.ContentId.Equals(QuestEntityId);
+			var contentEntity = entity as ContentQuestEntity;
+			return contentEntity != null && contentEntity.ContentId.Equals(QuestEntityId);
 		}
 
 		protected override TaskData CreateTask(IQuestTaskEntity taskEntity) {
