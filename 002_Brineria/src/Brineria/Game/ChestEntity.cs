@@ -44,7 +44,7 @@ namespace Brineria.Game
 				GameEntityCount entry = visibleReward.array[i];
 				// Resource type 12 marks an entry as a pet; every other item resource type falls
 				// in the non-pet group.
-				if (entry.entity.AsItem(out ItemEntity itemEntity) && pet == (itemEntity.ResourceTypeID == 12))
+				if (entry.entity.AsItem(out ItemEntity itemEntity) && pet == (itemEntity.ResourceTypeID == GameConstants.PET_CARVINGS_RESOURCE_TYPE))
 				{
 					selection.Add(entry);
 				}

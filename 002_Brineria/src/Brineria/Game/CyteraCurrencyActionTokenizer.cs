@@ -135,15 +135,15 @@ namespace Brineria.Game
                         }
                         switch (asItem != null ? asItem.ResourceTypeID : -1)
                         {
-                            case 4:
+                            case GameConstants.TOOL_RESOURCE_TYPE:
                                 // Resource type 4 uses the item's own lowercased name as the
                                 // currency.
                                 return asItem.Name.ToLower();
-                            case 9:
+                            case GameConstants.WORLD_MAP_RESOURCE_TYPE:
                                 return "map_pieces";
-                            case 12:
+                            case GameConstants.PET_CARVINGS_RESOURCE_TYPE:
                                 return "stickers";
-                            case 8:
+                            case GameConstants.WAREHOUSE_UPGRADE_RESOURCE_TYPE:
                                 return "inventory_upgrade";
                             default:
                                 return null;
