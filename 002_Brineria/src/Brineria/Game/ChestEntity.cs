@@ -201,16 +201,16 @@ namespace Brineria.Game
 			// evenly.
 			switch (resourceTypeId)
 			{
-				case 4:
+				case GameConstants.TOOL_RESOURCE_TYPE:
 					rewardItem = GameBalanceTools.GetRandomItemByChance(items, GameData.ChestsConfig.toolsRewardChance);
 					break;
-				case 8:
+				case GameConstants.WAREHOUSE_UPGRADE_RESOURCE_TYPE:
 					rewardItem = GameBalanceTools.GetRandomItemByChance(items, GameData.ChestsConfig.expansionsRewardChance);
 					break;
-				case 10:
+				case GameConstants.COLLECTIONS_RESOURCE_TYPE:
 					rewardItem = GameBalanceTools.GetRandomItemByChance(items, GameData.ChestsConfig.collectionItemsChance);
 					break;
-				case 11:
+				case GameConstants.CHARGER_ITEMS_RESOURCE_TYPE:
 					rewardItem = GameBalanceTools.GetRandomItemByChance(items, GameData.ChestsConfig.collectionChargeItemsChance);
 					break;
 				default:
