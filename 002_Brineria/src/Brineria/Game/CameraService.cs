@@ -184,9 +184,9 @@ namespace Brineria.Game
 		{
 			// Drag is opposite to how far the point sits outside ViewArea and is scaled by frame
 			// time, so the correction is spread over several frames instead of happening at once.
-			var k1 = ViewArea.EnclosePointDelta(screenPoint) * 5.0f * -1.0f * Time.deltaTime * 2.0f;
+			var dragDelta = ViewArea.EnclosePointDelta(screenPoint) * 5.0f * -1.0f * Time.deltaTime * 2.0f;
 
-			camera.Touch.Drag(-1, k1);
+			camera.Touch.Drag(-1, dragDelta);
 
 			return true;
 		}
@@ -452,7 +452,7 @@ namespace Brineria.Game
 				return false;
 
 			List<TerrainPhysicsLayer> layers = c.TerrainPhysicsLayers;
-			for (int i = 0, c2 = layers.Count; i < c2; ++i)
+			for (int i = 0, count = layers.Count; i < count; ++i)
 			{
 				TerrainPhysicsLayer layer = layers[i];
 				if (layer == null)
