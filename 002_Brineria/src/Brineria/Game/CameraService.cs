@@ -204,9 +204,7 @@ namespace Brineria.Game
 		{
 			// Difference between the rect's centre and its enclosed position, negated and scaled
 			// by frame time, the same way FitScreenPoint works.
-			var delta = (screenRect.center - ScreenView.Default.EncloseRect(screenRect)) * 1.0f * -1.0f * Time.deltaTime * 2.0f;
-
-			return delta;
+			return (screenRect.center - ScreenView.Default.EncloseRect(screenRect)) * 1.0f * -1.0f * Time.deltaTime * 2.0f;
 		}
 
 		#endregion

@@ -504,9 +504,7 @@ namespace Brineria.Game
                 return null;
             }
 
-            var gameObject = GameObject.Find(name);
-
-            return gameObject;
+            return GameObject.Find(name);
         }
     }
 }
