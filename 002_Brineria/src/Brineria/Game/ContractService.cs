@@ -787,11 +787,11 @@ namespace Brineria.Game
 				// Only buildings of category None get an automatic income contract when they open.
 				if (category == BuildingClass.None)
 				{
-					var tempQualifier = lazyCommerce.Service;
-					var playerContract = tempQualifier.CreateContract(playerBuilding, 1);
-					if (tempQualifier.CanLaunchContract(playerContract) >= 0)
+					var commerceService = lazyCommerce.Service;
+					var playerContract = commerceService.CreateContract(playerBuilding, 1);
+					if (commerceService.CanLaunchContract(playerContract) >= 0)
 					{
-						tempQualifier.LaunchContract(playerContract);
+						commerceService.LaunchContract(playerContract);
 					}
 				}
 				// END BUILDING CREATE INCOME CONTRACT
@@ -946,11 +946,11 @@ namespace Brineria.Game
 
 			// ##############################################
 			// PLAYER LEVEL is used just ONLY here - only one place
-			var price = BuildingCalc.GetFloorBuildTime(playerBuilding.GetBuilding(), Player);
+			var buildTime = BuildingCalc.GetFloorBuildTime(playerBuilding.GetBuilding(), Player);
 
 			// ##############################################
 
-			var contractFloor = ContractServiceSys.CreateContract(playerBuilding.ID, 0, price);
+			var contractFloor = ContractServiceSys.CreateContract(playerBuilding.ID, 0, buildTime);
 			// Launch results of zero or more count as success, which matches the return-code
 			// convention used across this service.
 			var result = playerBuilding.Player.Commerce.LaunchContract(contractFloor);
@@ -1019,8 +1019,8 @@ namespace Brineria.Game
 
 		public static bool CanLaunchUpgrade(PlayerBuilding entity, bool errorLog = false)
 		{
-			var BuildingEntity = entity.GetBuilding();
-			var settings = BuildingEntity.GetSettings();
+			var buildingEntity = entity.GetBuilding();
+			var settings = buildingEntity.GetSettings();
 			string errMsg;
 
 			if (!entity.IsOpen)
@@ -1029,11 +1029,11 @@ namespace Brineria.Game
 				errMsg = "Can't launch upgrade without base!";
 			else if (entity.Floors >= settings.MaxFloors)
 				errMsg = "Building already has max upgrade!";
-			else if (BuildingEntity.Category != BuildingClass.None
-			         && BuildingEntity.Category != BuildingClass.Business
-			         && BuildingEntity.Category != BuildingClass.Factory
-			         && BuildingEntity.Category != BuildingClass.Material)
-				errMsg = "Cannot upgrade this category: " + BuildingEntity.Category;
+			else if (buildingEntity.Category != BuildingClass.None
+			         && buildingEntity.Category != BuildingClass.Business
+			         && buildingEntity.Category != BuildingClass.Factory
+			         && buildingEntity.Category != BuildingClass.Material)
+				errMsg = "Cannot upgrade this category: " + buildingEntity.Category;
 			else
 			{
 				return true;
@@ -1050,8 +1050,8 @@ namespace Brineria.Game
 			if (entity == null)
 				return false;
 
-			var BuildingEntity = entity.GetBuilding();
-			var requirement = BuildingEntity.RequireItems;
+			var buildingEntity = entity.GetBuilding();
+			var requirement = buildingEntity.RequireItems;
 			// A null requirement list means there is nothing to check.
 			if (requirement == null)
 				return true;
