@@ -1144,11 +1144,11 @@ namespace Brineria.Game
                 // A saved module is matched by module name, taking the first unclaimed match in
                 // saved order. alreadyTaken stops two modules with the same name from claiming one
                 // saved entry.
-                PlayerBuildingModule newIndexE = construction.Layout.Modules.FirstOrDefault(x => x.Name == module.module.name && !alreadyTaken.Contains(x));
-                if (newIndexE != null)
+                PlayerBuildingModule dataModule = construction.Layout.Modules.FirstOrDefault(x => x.Name == module.module.name && !alreadyTaken.Contains(x));
+                if (dataModule != null)
                 {
-                    alreadyTaken.Add(newIndexE);
-                    newIndexE.IndexID = i;
+                    alreadyTaken.Add(dataModule);
+                    dataModule.IndexID = i;
                 }
             }
 
