@@ -114,7 +114,7 @@ namespace Brineria.Game
                     }
                 }
 
-                var isIntent = (item != null && item.ItemID == (int)entity.ItemID);
+                var isIntent = (item != null && item.ItemID == entity.ItemID);
                 // && binds tighter than ||, so a guaranteed or intent item hits regardless of the
                 // roll.
                 var hit = (entity.Chance >= 100) || isIntent || (startValue < chanceRandom) && chanceTracker >= chanceRandom;
@@ -131,7 +131,7 @@ namespace Brineria.Game
 
                 var content = new DropContent
                 {
-                    ItemID = (int)entity.ItemID,
+                    ItemID = entity.ItemID,
                     Count = 1,
                     Type = DropType.Item
                 };
