@@ -236,11 +236,9 @@ namespace Brineria.Game
                     }
 
                         
-                    var np = rdm;
-
                     // Snaps to within 0.5 units of the navmesh, on area mask 1 (the first area
                     // only).
-                    sPoint = NavMesh.SamplePosition(np, out tNavHit, 0.5f, 1);
+                    sPoint = NavMesh.SamplePosition(rdm, out tNavHit, 0.5f, 1);
 
 
                 }

@@ -246,9 +246,7 @@ namespace Brineria.Game
                 ++iter;
                 var rdm = possibleDestinations.Random();
 
-                var np = rdm;
-
-                sPoint = NavMesh.SamplePosition(np, out tNavHit, 0.5f, 1);
+                sPoint = NavMesh.SamplePosition(rdm, out tNavHit, 0.5f, 1);
 
                 if (sPoint)
                 {
