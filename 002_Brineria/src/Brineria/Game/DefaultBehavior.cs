@@ -202,7 +202,7 @@ namespace Brineria.Game
 
             public override BehaveResult TickPathfindingAction(Behave.Runtime.Tree sender)
             {
-                bool sPoint = false;
+                bool found = false;
 
                 // Pooled list; it goes back to the pool at the end of the method whatever the
                 // result.
@@ -224,21 +224,21 @@ namespace Brineria.Game
                 var iter = 0;
                 // Up to 31 random tries, since iter runs from 0 to 30 inclusive. An empty
                 // candidate list just uses up the tries.
-                while (!sPoint && iter <= 30)
+                while (!found && iter <= 30)
                 {
                     ++iter;
-                    var rdm = possibleDestinations.Random();
+                    var candidate = possibleDestinations.Random();
 
-                    if (!rdm.IsValid())
+                    if (!candidate.IsValid())
                     {
-                        sPoint = false;
+                        found = false;
                         continue;
                     }
 
                         
                     // Snaps to within 0.5 units of the navmesh, on area mask 1 (the first area
                     // only).
-                    sPoint = NavMesh.SamplePosition(rdm, out tNavHit, 0.5f, 1);
+                    found = NavMesh.SamplePosition(candidate, out tNavHit, 0.5f, 1);
 
 
                 }
@@ -246,7 +246,7 @@ namespace Brineria.Game
                 DynamicArray<Vector3>.Lazy.Return(ref possibleDestinations);
 
 
-                if (sPoint)
+                if (found)
                 {
                     // The destination is stored even when the agent is off the navmesh, but no
                     // path is requested in that case.

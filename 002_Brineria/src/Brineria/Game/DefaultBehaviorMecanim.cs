@@ -216,7 +216,7 @@ namespace Brineria.Game
         {
 
 
-            bool sPoint = false;
+            bool found = false;
 
             var navMeshTraversal = runtimeNpc.navMeshAgent.areaMask;
 
@@ -241,14 +241,14 @@ namespace Brineria.Game
 
             // Up to 31 tries. Once CalculatePath succeeds the loop stops, and if it fails a new
             // target is tried.
-            while (!sPoint && iter <= MAX_DISTANCE_PER_ITERATION)
+            while (!found && iter <= MAX_DISTANCE_PER_ITERATION)
             {
                 ++iter;
-                var rdm = possibleDestinations.Random();
+                var candidate = possibleDestinations.Random();
 
-                sPoint = NavMesh.SamplePosition(rdm, out tNavHit, 0.5f, 1);
+                found = NavMesh.SamplePosition(candidate, out tNavHit, 0.5f, 1);
 
-                if (sPoint)
+                if (found)
                 {
                     nextDestination = tNavHit.position;
                 
@@ -259,7 +259,7 @@ namespace Brineria.Game
 
                    // Starts from the agent's simulated position, not the transform, so that it
                    // matches where the agent will move from.
-                   sPoint = NavMesh.CalculatePath(runtimeNpc.navMeshAgent.nextPosition, nextDestination.Value, navMeshTraversal, nextPath);
+                   found = NavMesh.CalculatePath(runtimeNpc.navMeshAgent.nextPosition, nextDestination.Value, navMeshTraversal, nextPath);
                         
 
                                      
@@ -268,7 +268,7 @@ namespace Brineria.Game
             }
             DynamicArray<Vector3>.Lazy.Return(ref possibleDestinations);
             // Returns Active instead of Failure, so the search simply repeats on the next tick.
-            return sPoint ? BehaveResult.Success : BehaveResult.Active;
+            return found ? BehaveResult.Success : BehaveResult.Active;
         }
 
         bool CanUseDestination(Vector3 x)
