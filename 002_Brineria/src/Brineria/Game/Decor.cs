@@ -803,19 +803,19 @@ namespace Brineria.Game
             var scale = transform.localScale;
 
             var meshBounds = transform.GetSharedMeshBounds();
-            var extentsif = meshBounds.extents;
+            var extents = meshBounds.extents;
             var pivot = transform.position - transform.GetColliderBounds().center;
             // Takes the per-axis absolute value of the pivot offset.
             pivot = Vector3.Max(pivot, -pivot);
-            if ((extentsif.x < 5f && pivot.x < 5f))
+            if ((extents.x < 5f && pivot.x < 5f))
             {
                 scale.x = 0.01f;
             }
-            if ((extentsif.y < 5f && pivot.y < 5f))
+            if ((extents.y < 5f && pivot.y < 5f))
             {
                 scale.y = 0.01f;
             }
-            if ((extentsif.z < 5f && pivot.z < 5f))
+            if ((extents.z < 5f && pivot.z < 5f))
             {
                 scale.z = 0.01f;
             }
