@@ -246,14 +246,14 @@ namespace Brineria.Game {
                 contract.GetStrictOutcome(nonPayedContractArray);
 
                 for (int j = 0; j < nonPayedContractArray.size; j++) {
-                    var tmp = nonPayedContractArray.array[j];
-                    if (!tmp.IsPlayerActor)
+                    var outcome = nonPayedContractArray.array[j];
+                    if (!outcome.IsPlayerActor)
                         continue;
 
-                    if (!tmp.item.entity.Equals(price.entity))
+                    if (!outcome.item.entity.Equals(price.entity))
                         continue;
 
-                    freeItems += tmp.item.count;
+                    freeItems += outcome.item.count;
 
                     if (freeItems >= price.count) {
                         DynamicArray<GameEntityTransfer>.Lazy.Return(ref nonPayedContractArray);
