@@ -16,7 +16,7 @@ namespace Brineria.Game
         /// This field is not readonly, so it can be reassigned.
         /// </summary>
         public static GameEntityTransfer Void = Player(GameEntityCount.Void);
-        public static readonly GameEntity MainPlayer = new GameEntity(7, 0);
+        public static readonly GameEntity MainPlayer = new GameEntity(GameEntity.PLAYER, 0);
 
         public static GameEntityTransfer Actor(GameEntityCount item, GameEntity actor)
         {
