@@ -15,8 +15,8 @@ namespace Brineria.Game
         {
             // A player still in the primary tutorial gets a fresh new-game save instead of a
             // migration. The remaining steps are skipped.
-            bool tutNotInProgress = MigrateTutorialNotCompleted();
-            if (tutNotInProgress)
+            bool tutorialNotCompleted = MigrateTutorialNotCompleted();
+            if (tutorialNotCompleted)
             {
                 return 0;
             }
@@ -45,10 +45,10 @@ namespace Brineria.Game
                 }
                 return;
             }
-            var arr = new[] {189, 190, 191};
-            for (int i = 0; i < arr.Length; i++)
+            var questIDs = new[] {189, 190, 191};
+            for (int i = 0; i < questIDs.Length; i++)
             {
-                int questID = arr[i];
+                int questID = questIDs[i];
                 this.Player.Quests.DoneQuestIds.Add(questID);
             }
             
