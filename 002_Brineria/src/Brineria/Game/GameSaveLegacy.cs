@@ -56,9 +56,9 @@ namespace Brineria.Game
 
             // Runs after the save request whatever the flag is, calling Collect(false) on every
             // registered building control.
-            foreach (var player in UIBuildingControl.Registry)
+            foreach (var uiControl in UIBuildingControl.Registry)
             {
-                player.Collect(false);
+                uiControl.Collect(false);
             }
         }
 
