@@ -20,7 +20,7 @@ namespace Brineria.Game
         /// One second below TimeSpan.MaxValue (10,000,000 ticks), so adding the current time cannot
         /// overflow.
         /// </summary>
-        public static readonly TimeSpan UnixMaxTime = new TimeSpan(TimeSpan.MaxValue.Ticks - 10000000L);
+        public static readonly TimeSpan UnixMaxTime = new TimeSpan(TimeSpan.MaxValue.Ticks - TICKS_IN_SECOND);
 
         /// <summary>
         /// Accumulated shift of game time against the real clock; grows with time scale above 1 and
