@@ -467,19 +467,19 @@ public static class GameData
         // not listed here makes both return null.
         tablesByType = new Dictionary<int, ITable<int>>(Int32Comparer.Default)
         {
-            { 1,   AsTable(Buildings) },
-            { 8,   AsTable(Decors) },
-            { 2,   AsTable(CreatureEntities) },
-            { 5,   AsTable(Items) },
-            { 4,   AsTable(Jobs) },
-            { 3,   AsTable(Quests) },
-            { 10,  AsTable(Tools) },
-            { 12,  Pets = new MemoryTable32<PetEntity>() },
-            { 11,  AsTable(Cities) },
-            { 13,  AsTable(Collections) },
-            { 14,  Achievements = new MemoryTable32<AchievementEntity>() },
-            { 255, Generics = new MemoryTable32<GenericEntity>() },
-            { 15,  Buffs = new MemoryTable32<BuffEntity>() },
+            { GameEntity.CONSTRUCTION, AsTable(Buildings) },
+            { GameEntity.DECOR, AsTable(Decors) },
+            { GameEntity.CREATURE, AsTable(CreatureEntities) },
+            { GameEntity.ITEM, AsTable(Items) },
+            { GameEntity.JOB, AsTable(Jobs) },
+            { GameEntity.QUEST, AsTable(Quests) },
+            { GameEntity.TOOL, AsTable(Tools) },
+            { GameEntity.PET, Pets = new MemoryTable32<PetEntity>() },
+            { GameEntity.CITY, AsTable(Cities) },
+            { GameEntity.COLLECTION, AsTable(Collections) },
+            { GameEntity.ACHIEVEMENT, Achievements = new MemoryTable32<AchievementEntity>() },
+            { GameEntity.GENERIC, Generics = new MemoryTable32<GenericEntity>() },
+            { GameEntity.BUFF, Buffs = new MemoryTable32<BuffEntity>() },
         };
     }
 
