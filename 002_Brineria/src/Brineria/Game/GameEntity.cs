@@ -74,7 +74,7 @@ namespace Brineria.Game {
         /// <summary>
         /// Equal to default(GameEntity): type 0, ID 0.
         /// </summary>
-        public static readonly GameEntity Undefined = new GameEntity( 0, 0 );
+        public static readonly GameEntity Undefined = new GameEntity( UNDEFINED, 0 );
         public static readonly GameEntity Void = new GameEntity( VOID, 0 );
 
         public int type;
@@ -485,7 +485,7 @@ namespace Brineria.Game {
         /// </summary>
         public static GameEntity Index( int index )
         {
-            return new GameEntity( -1, index );
+            return new GameEntity( INDEX, index );
         }
 
         public int AsIndex() {
