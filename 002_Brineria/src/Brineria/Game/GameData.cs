@@ -567,7 +567,7 @@ public static class GameData
                     continue;
                 if (!item.HasTag(GameTags.MAIN_ITEM))
                     continue;
-                if (item.ID == 963)
+                if (item.ID == GameConstants.KAKAMORA_EVENT_PROF_ID)
                     continue;
                 buffer.Add(item);
             }
