@@ -188,7 +188,7 @@ namespace Brineria.Game
 					return FILE_SERIALIZATION_EXCEPTION;
 				}
 
-				var watch2 = NativeStopwatch.StartNew();
+				var writeWatch = NativeStopwatch.StartNew();
 
 				var saveFileInfo = GetFileInfoXml( contents.Version );
 				// Saves of a visited player are serialized but never written; the call still
@@ -205,7 +205,7 @@ namespace Brineria.Game
 					}
 				}
 
-				Debug.Log( "Save write to file time: " + watch2.Milliseconds + "ms" );
+				Debug.Log( "Save write to file time: " + writeWatch.Milliseconds + "ms" );
 			}
 			lastSaveTime = DateTime.Now;
 			saveDuration = stopwatch.Elapsed;
@@ -677,15 +677,15 @@ namespace Brineria.Game
 			}
 			// Move the temp to main file
 			fullPath = directory + '/' + info.GetTemporary();
-			string destFile1 = directory + '/' + info.GetPersistent();
+			string persistentFile = directory + '/' + info.GetPersistent();
 			try
 			{
-				FileMoveOrReplace( fullPath, destFile1 );
+				FileMoveOrReplace( fullPath, persistentFile );
 			}
 			catch ( Exception e )
 			{
 				Debug.LogException( e );
-				PrintError( string.Format( "Unable to rename new save: {0} -> {1}", fullPath, destFile1 ) );
+				PrintError( string.Format( "Unable to rename new save: {0} -> {1}", fullPath, persistentFile ) );
 				return FILE_MOVE_ERROR;
 			}
 			// Success is the number of bytes written, not FILE_SUCCESS.
