@@ -184,10 +184,10 @@ namespace Brineria.Game
             // queue, and play the "rope" animation before removal.
             if (building.BuildingEntity.ID == 1158)
             {
-                var hh = NpcManager.Mono.GetProfessional(x => x.IsHeiHei());
-                if (hh != null)
+                var heihei = NpcManager.Mono.GetProfessional(x => x.IsHeiHei());
+                if (heihei != null)
                 {
-                    hh.model.BlockSpawn = false;
+                    heihei.model.BlockSpawn = false;
                 }
 
                 // An empty queue entry at priority -1000 keeps queued windows waiting until
@@ -215,9 +215,9 @@ namespace Brineria.Game
 
                 queueObject.Complete();
 
-                if (hh != null)
+                if (heihei != null)
                 {
-                    hh.TrySilentSpawnView();
+                    heihei.TrySilentSpawnView();
                 }
             }
             // Remove, then wait for the hiding animation, then Dispose; disposing earlier would
