@@ -53,8 +53,7 @@ namespace Brineria.Game
 					return null;
 				}
 				// A failed lookup leaves the cache null, so it is searched again on the next read.
-				var it = GameData.Items.Find(it1 => it1.ID == professionalID);
-				return prof = it;
+				return prof = GameData.Items.Find(it => it.ID == professionalID);
 			}
 		}
 
