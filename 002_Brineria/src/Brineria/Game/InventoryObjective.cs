@@ -27,10 +27,10 @@ namespace Brineria.Game
         /// Entity selects the item counted; an Entity with ID 0 or below matches any item for most
         /// actions (see Advance).
         /// </summary>
-        public InventoryObjective(GameEntity entity, InventoryAction cityAction)
+        public InventoryObjective(GameEntity entity, InventoryAction action)
         {
             Entity = entity;
-            Action = cityAction;
+            Action = action;
         }
 
         public InventoryAction Action { get; protected set; }
