@@ -137,10 +137,10 @@ namespace Brineria.Game {
                         if (task != null) {
                             var quest = task.QuestEntity;
                             for (int i = 0; !isContractOk && i < quest.Tasks.Count; i++) {
-                                var objectivesCase = quest.Tasks[i] as IQuestTaskEntity;
-                                if (objectivesCase == null)
+                                var taskEntity = quest.Tasks[i] as IQuestTaskEntity;
+                                if (taskEntity == null)
                                     continue;
-                                var jobObjective = objectivesCase.Objective as JobObjective;
+                                var jobObjective = taskEntity.Objective as JobObjective;
                                 if (jobObjective == null)
                                     continue;
 
