@@ -270,8 +270,8 @@ namespace Brineria.Game
         public static BestCityConstructionWithItem GetBestCityConstructionWithItem(IEnumerable<PlayerBuilding> cityBuildings, int itemID)
         {
             BuildSettingsEntity settings = null;
-            BestCityConstructionWithItem building, collect, finish, final = null;
-            building = collect = finish = null;
+            BestCityConstructionWithItem finish, collect, upgrade, final = null;
+            finish = collect = upgrade = null;
 
 
             foreach (var cityConstruction in GetCityConstructionsWithItem(cityBuildings, itemID))
@@ -301,33 +301,33 @@ namespace Brineria.Game
                             break;
 
                         case DropEvent.Finish:
-                            if (building != null) break;
+                            if (finish != null) break;
                             if (cityConstruction.playerBuilding.IsOpen) break;
                             if (cityConstruction.playerBuilding.HasMinFloors()) break;
 
                             if (cityConstruction.playerBuilding.HasReadyContract())
                             {
-                                return building = Replace(building, cityConstruction, pair.Value);
+                                return finish = Replace(finish, cityConstruction, pair.Value);
                             }
-
-                            isBetter = building == null;
-                            if (isBetter)
-                            {
-                                building = Replace(building, cityConstruction, pair.Value);
-                            }
-                            break;
-
-                        case DropEvent.Upgrade:
-                            if (finish != null) break;
-                            if (!cityConstruction.playerBuilding.IsOpen) break;
-
-                            if (settings == null) settings = cityConstruction.building.GetSettings();
-                            if (cityConstruction.playerBuilding.Floors >= settings.MaxFloors) break;
 
                             isBetter = finish == null;
                             if (isBetter)
                             {
                                 finish = Replace(finish, cityConstruction, pair.Value);
+                            }
+                            break;
+
+                        case DropEvent.Upgrade:
+                            if (upgrade != null) break;
+                            if (!cityConstruction.playerBuilding.IsOpen) break;
+
+                            if (settings == null) settings = cityConstruction.building.GetSettings();
+                            if (cityConstruction.playerBuilding.Floors >= settings.MaxFloors) break;
+
+                            isBetter = upgrade == null;
+                            if (isBetter)
+                            {
+                                upgrade = Replace(upgrade, cityConstruction, pair.Value);
                             }
 
                             break;
@@ -348,7 +348,7 @@ namespace Brineria.Game
                 settings = null;
             }
 
-            return final ?? building ?? collect ?? finish;
+            return final ?? finish ?? collect ?? upgrade;
         }
 
         protected static BestCityConstructionWithItem Replace(BestCityConstructionWithItem field, CityConstructionDrop value, IList<DropEntity> entity)
