@@ -152,8 +152,8 @@ namespace Brineria.Game
             var components = ListPool<Component>.Lazy.Get();
             gameObject.GetComponents(typeof(IHaveTags), components);
 
-            var num = components.Count;
-            for (var i = 0; i < num; i++)
+            var count = components.Count;
+            for (var i = 0; i < count; i++)
             {
                 if (!TagUtility.HasTag(components[i] as IHaveTags, HIGHLIGHT_OCCLUDER))
                     continue;
@@ -632,9 +632,9 @@ namespace Brineria.Game
 
             // Placed buildings get a box that follows their grid footprint every frame. Other
             // objects get a box fixed at the collider bounds taken now.
-            var mono = gameObject.GetComponentQuick<UIBuildingControl>();
-            var placing = mono != null ? mono.BuildingObject : null;
-            var wrapper = mono != null ? mono.BuildingWrapper : null;
+            var uiControl = gameObject.GetComponentQuick<UIBuildingControl>();
+            var placing = uiControl != null ? uiControl.BuildingObject : null;
+            var wrapper = uiControl != null ? uiControl.BuildingWrapper : null;
             if (placing != null && wrapper != null)
             {
                 var cellSize = GridManager.CellSize;
