@@ -76,19 +76,19 @@ namespace Brineria.Game
 			// Prices per started minute. Past time0 the cost is reduced by sqrt(minutes*coef).
 			// Example: 600 s is 10 min, and with time0 >= 10 the cost is sqrt(10)≈3.16, which
 			// rounds up to 4.
-			int ceilMin = Mathf.CeilToInt((float)seconds / 60f);
-			float squareRootSpeedupTime = Mathf.Sqrt((float)ceilMin);
+			int ceilMin = Mathf.CeilToInt(seconds / 60f);
+			float squareRootSpeedupTime = Mathf.Sqrt(ceilMin);
 			if (ceilMin <= this.Config.speedupFormula.time0)
 			{
 				cost = squareRootSpeedupTime;
 			}
 			else if (ceilMin <= this.Config.speedupFormula.time1)
 			{
-				cost = squareRootSpeedupTime - Mathf.Sqrt((float)ceilMin * this.Config.speedupFormula.coef1);
+				cost = squareRootSpeedupTime - Mathf.Sqrt(ceilMin * this.Config.speedupFormula.coef1);
 			}
 			else
 			{
-				cost = squareRootSpeedupTime - Mathf.Sqrt((float)ceilMin * this.Config.speedupFormula.coef2);
+				cost = squareRootSpeedupTime - Mathf.Sqrt(ceilMin * this.Config.speedupFormula.coef2);
 			}
 			// Any speed-up that is not free costs at least one coin.
 			if (cost < 1f)
@@ -114,11 +114,11 @@ namespace Brineria.Game
 			float b = this.Config.exchange.coef2;
 			int d = this.Config.exchange.roundTo;
 			int playerLevel = this.Player.Level;
-			float squareRootPlayerLevel = Mathf.Sqrt((float)playerLevel);
+			float squareRootPlayerLevel = Mathf.Sqrt(playerLevel);
 			// The rate grows with player level: sqrt(level+coef1) +
 			// sqrt(level)^(coef2*sqrt(level)). The result is rounded to a multiple of roundTo.
-			float rate = Mathf.Sqrt((float)playerLevel + a) + Mathf.Pow(squareRootPlayerLevel, b * squareRootPlayerLevel);
-			int money = Mathf.RoundToInt(BRARIMEXMath.Round((float)coins * rate / (float)d) * (float)d);
+			float rate = Mathf.Sqrt(playerLevel + a) + Mathf.Pow(squareRootPlayerLevel, b * squareRootPlayerLevel);
+			int money = Mathf.RoundToInt(BRARIMEXMath.Round(coins * rate / d) * d);
 			// Rounding never drives a positive coin amount down to zero money.
 			if (money < 1)
 			{
