@@ -180,14 +180,13 @@ public static class GameData
         // Worker IDs are one-based, while the price uses the zero-based index. So worker 1 costs 5
         // and worker 5 costs 80.
         var workerID = index + 1;
-        var worker = new WorkerEntity
+        return new WorkerEntity
         {
             ID = workerID,
             CoinsPrice = CalculateWorkerPrice(index),
             FaceIcon = GetWorkerFaceIconPath(workerID),
             WindowIcon = GetWorkerWindowIconPath(workerID)
         };
-        return worker;
     }
 
     /// <summary>

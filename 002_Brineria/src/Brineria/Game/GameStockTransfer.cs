@@ -212,8 +212,7 @@ namespace Brineria.Game
         {
             if (item.count < 0)
             {
-                var error = System.Console.Error;
-                error.WriteLine("Price of item is negative!" + item);
+                System.Console.Error.WriteLine("Price of item is negative!" + item);
                 return this;
             }
             LazyItems.Add(GameTransferLink.Create(GameEntityTransfer.MainPlayer, new GameEntityCount(item.entity, -item.count), GameTransferGenesis.Game));
