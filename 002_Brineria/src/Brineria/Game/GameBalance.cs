@@ -147,8 +147,7 @@ namespace Brineria.Game
 					ItemEntity itemEntity = entity.AsItem();
 					return itemEntity == null ? 0 : resource.count * itemEntity.CoinsPrice;
 				case GenericEntityType:
-					GameEntity id = resource.entity;
-					switch(id.ID)
+					switch(entity.ID)
 					{
 						case CoinsID:
 							return resource.count;
