@@ -44,8 +44,8 @@ namespace Brineria.Game
             var from = construction.BuildingMovementResult.CenterPoint;
             // WorldToScreenPoint returns a Vector3 whose z is depth; the implicit cast to Vector2
             // drops it.
-            var to3D = Camera.main.WorldToScreenPoint(from);
-            return window.MoveToPoint(to3D);
+            var screenPoint = Camera.main.WorldToScreenPoint(from);
+            return window.MoveToPoint(screenPoint);
         }
 
         public static IConstructionContextWindow MoveToPoint(this IConstructionContextWindow window, Vector2 point)
