@@ -510,12 +510,12 @@ namespace Brineria.Game
             List<PlayerBuilding> list = this.Save.player.City.Entity.GetBuildings().ToList();
             foreach (PlayerBuilding playerBuilding in list)
             {
-                Brineria.Game.BuildingEntity b = playerBuilding.GetBuilding();
-                BuildingType t = PlayerSaveValidator.GetBuildingType(b);
-                switch (t)
+                Brineria.Game.BuildingEntity building = playerBuilding.GetBuilding();
+                BuildingType buildingType = PlayerSaveValidator.GetBuildingType(building);
+                switch (buildingType)
                 {
                     case BuildingType.None:
-                        Debug.LogError("No building type for building " + b);
+                        Debug.LogError("No building type for building " + building);
                         break;
                     case BuildingType.System:
                         oldSystemBuildings.Add(playerBuilding);
