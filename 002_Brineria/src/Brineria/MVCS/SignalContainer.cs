@@ -130,8 +130,7 @@ namespace Brineria.MVCS
         {
             // Plain Actions are recognised here first, so GetCustomActionType never receives them.
             if (action is System.Action) { return ACTION_TYPE; }
-            var type = GetCustomActionType(action);
-            return type;
+            return GetCustomActionType(action);
         }
 
         /// <summary>
