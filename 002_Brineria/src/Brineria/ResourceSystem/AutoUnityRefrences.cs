@@ -38,8 +38,7 @@ namespace Brineria.ResourceSystem
 				return false;
 
 			var ga = GameResources.RequireAsset(new ResourceOptions(uri, systemType));
-			var result = unityRef.Next(ga);
-			return result;
+			return unityRef.Next(ga);
 		}
 
 		/// <summary>
@@ -77,8 +76,7 @@ namespace Brineria.ResourceSystem
 				return false;
 
 			var ga = GameResources.RequireAsset(options);
-			var result = unityRef.Next(ga);
-			return result;
+			return unityRef.Next(ga);
 		}
 
 		/// <summary>
@@ -92,8 +90,7 @@ namespace Brineria.ResourceSystem
 				return RemoveByKey(key);
 
 			var unityRef = RequireRef(key, instance, action);
-			var result = unityRef.Next(resource);
-			return result;
+			return unityRef.Next(resource);
 		}
 
 		protected UnityRef RequireRef(Key key, UnityEngine.Object instance, Action<UnityEngine.Object, IResourceInfo> action)
