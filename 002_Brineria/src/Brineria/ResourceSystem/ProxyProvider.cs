@@ -22,8 +22,7 @@ namespace Brineria.ResourceSystem
 			{
 				if( provider != null )
 				{
-					var manifest = provider.Manifest;
-					return manifest;
+					return provider.Manifest;
 				}
 
 				return null;
@@ -34,8 +33,7 @@ namespace Brineria.ResourceSystem
 		{
 			if( provider != null )
 			{
-				var r = provider.Initialize();
-				return r;
+				return provider.Initialize();
 			}
 
 			// Without a target provider, initialization fails at once instead of hanging.
@@ -46,8 +44,7 @@ namespace Brineria.ResourceSystem
 		{
 			if( provider != null )
 			{
-				var v = provider.Get( options );
-				return v;
+				return provider.Get( options );
 			}
 
 			return null;

@@ -87,8 +87,7 @@ namespace Brineria.ResourceSystem
 		protected IResourceHandle CreateResourceRequest( ResourceOptions options )
 		{
 			var url = new AssetUrl( "res", null, (string) GetUri( ref options ) );
-			var request = AssetCacheSystem.GetOrCreate<UnityResourceRequest>( this, url, options );
-			return request;
+			return AssetCacheSystem.GetOrCreate<UnityResourceRequest>( this, url, options );
 		}
 
 		protected IResourceHandle CreateFileRequest( ResourceOptions options )

@@ -31,8 +31,7 @@ namespace Brineria.ResourceSystem{
 
 		public IResourceProvider GetProvider(ResourceOptions options, int index){
 			if(resourceProfile!=null){
-				IResourceProvider resource = resourceProfile.GetProvider(options, index);
-				return resource;
+				return resourceProfile.GetProvider(options, index);
 			}
 			return null;
 		}

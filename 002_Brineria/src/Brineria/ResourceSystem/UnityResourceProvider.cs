@@ -25,8 +25,7 @@ namespace Brineria.ResourceSystem
 		public IResourceHandle Get( ResourceOptions options )
 		{
 			var url = new AssetUrl( "res", null, (string) options.uri );
-			var request = AssetCacheSystem.GetOrCreate<UnityResourceRequest>( this, url, options );
-			return request;
+			return AssetCacheSystem.GetOrCreate<UnityResourceRequest>( this, url, options );
 		}
 
 		public ResourceExistence Exists( ResourceOptions options )
