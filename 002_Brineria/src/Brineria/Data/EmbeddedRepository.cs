@@ -244,7 +244,7 @@ namespace Brineria.Data
 			
 			// Fallback path; each element is cast, so an element of another type throws
 			// InvalidCastException.
-			LogUtils.Log(log, LogLevel.Trace, (object)"Saving items of unknown type as enumerable!");
+			LogUtils.Log(log, LogLevel.Trace, "Saving items of unknown type as enumerable!");
 			
 			foreach(var item in (items as IEnumerable))
 				Save((TEntity)item);
@@ -463,7 +463,7 @@ namespace Brineria.Data
 					return other;
 				}
 			} catch (Exception e) {
-				LogUtils.Log(log, LogLevel.Error, e, (object)"Exception while copying from source entity!");
+				LogUtils.Log(log, LogLevel.Error, e, "Exception while copying from source entity!");
 			}
 			
 			return source;
