@@ -68,7 +68,7 @@ namespace Brineria.Data
 				enumerator.MoveNext();
 			}
 
-			key = (TKey)enumerator.Current.Key;
+			key = enumerator.Current.Key;
 			return true;
 		}
 	}
@@ -278,7 +278,7 @@ namespace Brineria.Data
 				enumerator.MoveNext();
 			}
 
-			key = (int)enumerator.Current.Key;
+			key = enumerator.Current.Key;
 			return true;
 		}
 
