@@ -5,13 +5,13 @@ namespace Brineria.MVCS
 		/// <summary>Emit the event with empty data object in the application domain.</summary>
 		public static void Emit(this EventID identity)
 		{
-			((IEventDispatcher)Domain.App).Dispatch(identity, null, DispatchPolicy.Hierarchy);
+			Domain.App.Dispatch(identity, null, DispatchPolicy.Hierarchy);
 		}
 
 		/// <summary>Emit the event with data object in the application domain.</summary>
 		public static void EmitData(this EventID identity, object eventData)
 		{
-			((IEventDispatcher)Domain.App).Dispatch(identity, eventData, DispatchPolicy.Hierarchy);
+			Domain.App.Dispatch(identity, eventData, DispatchPolicy.Hierarchy);
 		}
 
 		/// <summary>Emit the event with empty data object in the dispatcher.</summary>

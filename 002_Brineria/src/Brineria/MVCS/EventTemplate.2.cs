@@ -14,7 +14,7 @@ namespace Brineria.MVCS
 
 			// The name comes from the event itself, and the event object is the payload.
 			EventID eventID = new EventID(e.GetType(), e.Name);
-			((IEventDispatcher)Domain.App).Dispatch(eventID, e, DispatchPolicy.Hierarchy);
+			Domain.App.Dispatch(eventID, e, DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit(this IFluentEvent e, IEventDispatcher dispatcher)
@@ -34,7 +34,7 @@ namespace Brineria.MVCS
 			// The struct is boxed through Box<TEvent> so that Unbox<TEvent> can read it back.
 			EventID eventID = new EventID(typeof(TEvent), e.Name);
 			object state = Box<TEvent>.Get(e);
-			((IEventDispatcher)Domain.App).Dispatch(eventID, state, DispatchPolicy.Hierarchy);
+			Domain.App.Dispatch(eventID, state, DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit<TEvent>(TEvent e, IEventDispatcher dispatcher)

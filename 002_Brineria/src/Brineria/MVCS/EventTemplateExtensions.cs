@@ -22,7 +22,7 @@ namespace Brineria.MVCS
 		{
 			var domain = Domain.App;
 			if (domain == null) return;
-			((IEventDispatcher)domain).Dispatch(template.key, null, DispatchPolicy.Hierarchy);
+			domain.Dispatch(template.key, null, DispatchPolicy.Hierarchy);
 		}
 
 		// Single arg
@@ -30,14 +30,14 @@ namespace Brineria.MVCS
 		{
 			var domain = Domain.App;
 			if (domain == null) return;
-			((IEventDispatcher)domain).Dispatch(template.key, null, DispatchPolicy.Hierarchy);
+			domain.Dispatch(template.key, null, DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit<T>(this EventTemplate<T> template, T x)
 		{
 			var domain = Domain.App;
 			if (domain == null) return;
-            ((IEventDispatcher)domain).Dispatch(template.key, Box<T>.Get(x), DispatchPolicy.Hierarchy);
+            domain.Dispatch(template.key, Box<T>.Get(x), DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit<T>(this EventTemplate<T> template, IEventDispatcher dispatcher)
@@ -63,7 +63,7 @@ namespace Brineria.MVCS
 		{
 			var domain = Domain.App;
 			if (domain == null) return;
-			((IEventDispatcher)domain).Dispatch(template.key, null, DispatchPolicy.Hierarchy);
+			domain.Dispatch(template.key, null, DispatchPolicy.Hierarchy);
 		}
 
 		public static void Emit<T1, T2>(this EventTemplate<T1, T2> template, T1 v1)
@@ -76,7 +76,7 @@ namespace Brineria.MVCS
 			{
 				// Only V1 is set, so a handler that reads V2 finds no value.
 				dict[EventVariant.V1] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T1>(v1);
-				((IEventDispatcher)domain).Dispatch(template.key, dict, DispatchPolicy.Hierarchy);
+				domain.Dispatch(template.key, dict, DispatchPolicy.Hierarchy);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Brineria.MVCS
 			{
 				dict[EventVariant.V1] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T1>(v1);
 				dict[EventVariant.V2] = BRARIMEX.Runtime.Serialization.PackValue.Generic<T2>(v2);
-				((IEventDispatcher)domain).Dispatch(template.key, dict, DispatchPolicy.Hierarchy);
+				domain.Dispatch(template.key, dict, DispatchPolicy.Hierarchy);
 			}
 		}
 
