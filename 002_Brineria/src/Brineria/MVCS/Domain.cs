@@ -20,7 +20,7 @@ namespace Brineria.MVCS {
         /// <summary>
         /// Returns the existing context if there is one, otherwise creates and registers a T.
         /// </summary>
-        public static IApplicationContext Main<T>() where T:IApplicationContext { return _application != null ? (IApplicationContext)_application: Run<T>(); }
+        public static IApplicationContext Main<T>() where T:IApplicationContext { return _application != null ? _application: Run<T>(); }
         /// <summary>
         /// Always creates and starts a new instance, but only the first becomes App. Later ones are
         /// returned unregistered.
