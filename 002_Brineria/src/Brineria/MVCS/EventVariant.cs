@@ -115,9 +115,9 @@ namespace Brineria.MVCS
 				var evt = e.Data as IPackObject;
 				if (evt != null)
 				{
-					if (((IPackReadOnly)evt).TryGetValue(V1, out pack))
+					if (evt.TryGetValue(V1, out pack))
 						pack.As(out arg1);
-					if (((IPackReadOnly)evt).TryGetValue(V2, out pack))
+					if (evt.TryGetValue(V2, out pack))
 						pack.As(out arg2);
 				}
 
