@@ -71,7 +71,7 @@ namespace Brineria.MVCS.Routing
                     {
                         if (_enumerator.MoveNext())
                             return true;
-                        ((System.IDisposable)_enumerator).Dispose();
+                        _enumerator.Dispose();
                         _enumerator = null;
                         _enumerable = null;
                     }
