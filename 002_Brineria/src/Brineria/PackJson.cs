@@ -54,7 +54,7 @@ namespace Brineria
                 // The pack is filled before anything is written, so a failure while packing leaves
                 // the writer empty.
                 PackUtils.Pack(serializeable, pack);
-                ((JsonConverter) Transient).WriteJson(jsw, pack, null);
+                Transient.WriteJson(jsw, pack, null);
                 return sw.ToString();
             }
         }
@@ -69,7 +69,7 @@ namespace Brineria
             using (var pack = PackFactory.Get())
             {
                 jsonReader.Read();
-                ((JsonConverter) Transient).ReadJson(jsonReader, null, pack, null);
+                Transient.ReadJson(jsonReader, null, pack, null);
                 // The transform must not keep the pack, because the pack is disposed when this
                 // method returns.
                 return transform(pack);
@@ -83,7 +83,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(stringReader))
             {
                 jsonReader.Read();
-                ((JsonConverter) Transient).ReadJson(jsonReader, null, pack, null);
+                Transient.ReadJson(jsonReader, null, pack, null);
                 return PackUtils.Unpack<T>(pack);
             }
         }
@@ -95,7 +95,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(stringReader))
             {
                 jsonReader.Read();
-                ((JsonConverter) Transient).ReadJson(jsonReader, null, pack, null);
+                Transient.ReadJson(jsonReader, null, pack, null);
                 return PackUtils.Unpack(pack, systemType);
             }
         }
@@ -108,7 +108,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(streamReader))
             {
                 jsonReader.Read();
-                ((JsonConverter) Transient).ReadJson(jsonReader, null, pack, null);
+                Transient.ReadJson(jsonReader, null, pack, null);
                 return PackUtils.Unpack(pack, systemType);
             }
         }
@@ -120,7 +120,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(stringReader))
             {
                 jsonReader.Read();
-                ((JsonConverter) Transient).ReadJson(jsonReader, null, pack, null);
+                Transient.ReadJson(jsonReader, null, pack, null);
                 PackUtils.Unpack(pack, instance);
             }
         }
@@ -132,7 +132,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(streamReader))
             {
                 jsonReader.Read();
-                ((JsonConverter) Transient).ReadJson(jsonReader, null, pack, null);
+                Transient.ReadJson(jsonReader, null, pack, null);
                 PackUtils.Unpack(pack, instance);
             }
         }
