@@ -114,7 +114,7 @@ namespace Brineria.ResourceSystem
 		[Conditional("UNITY_ASSERTIONS")]
 		public static void AssertReject(this IResourceHandle instance)
 		{
-			ResourceStatus status = (instance as IResourceInfo).Status;
+			ResourceStatus status = instance.Status;
 			ResourceAsyncState state = instance.AsyncState;
 			switch (status)
 			{
@@ -130,7 +130,7 @@ namespace Brineria.ResourceSystem
 		[Conditional("UNITY_ASSERTIONS")]
 		private static void AssertNotUnknownStatus(this IResourceHandle instance)
 		{
-			switch ((instance as IResourceInfo).Status)
+			switch (instance.Status)
 			{
 				case ResourceStatus.Void:
 				case ResourceStatus.Success:
