@@ -829,7 +829,7 @@ namespace Brineria.ResourceSystem
 
             public WaitProcess(ResourceJobService service, DynamicArray<IResourceHandle> buffer)
             {
-                this.buffer = buffer as DynamicArray<IResourceHandle>;
+                this.buffer = buffer;
                 this.service = service;
             }
 
@@ -921,7 +921,7 @@ namespace Brineria.ResourceSystem
 
             public ResolveProcess(ResourceJobService service, DynamicArray<IResourceHandle> buffer)
             {
-                this.buffer = buffer as DynamicArray<IResourceHandle>;
+                this.buffer = buffer;
                 this.service = service;
             }
 
@@ -983,7 +983,7 @@ namespace Brineria.ResourceSystem
             public ReleaseProcess(ResourceJobService service, DynamicArray<IResourceHandle> buffer)
             {
                 this.service = service;
-                this.buffer = buffer as DynamicArray<IResourceHandle>;
+                this.buffer = buffer;
             }
 
             public void Warmup()
@@ -1021,7 +1021,7 @@ namespace Brineria.ResourceSystem
 
             public DisposeProcess(ResourceJobService service, DynamicArray<IDisposable> buffer)
             {
-                this.buffer = buffer as DynamicArray<IDisposable>;
+                this.buffer = buffer;
                 this.service = service;
             }
 
