@@ -139,7 +139,7 @@ namespace Brineria.UI.uGUI
             {
                 if (!this.Visible)
                 {
-                    EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_OPENING, (IView)this);
+                    EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_OPENING, this);
                 }
             }
             else
@@ -149,7 +149,7 @@ namespace Brineria.UI.uGUI
                 if(!this.animateToVisible.HasValue && !this.closing)
                 {
                     this.closing = true;
-                    EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_CLOSING, (IView)this);
+                    EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_CLOSING, this);
                 }
             }
 
@@ -254,7 +254,7 @@ namespace Brineria.UI.uGUI
 
             this.ProcessFocusOnEnable();
 
-            EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_OPEN, (IView)this);
+            EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_OPEN, this);
         }
 
         protected override void OnDisable()
@@ -263,7 +263,7 @@ namespace Brineria.UI.uGUI
             // always see closing before close.
             if(!this.closing)
             {
-                EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_CLOSING, (IView)this);
+                EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_CLOSING, this);
             }
 
             this.closing = false;
@@ -275,7 +275,7 @@ namespace Brineria.UI.uGUI
 
             this.FocusObject.Blur(true);
 
-            EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_CLOSE, (IView)this);
+            EventTemplateExtensions.Emit<IView>(ViewEvent.WINDOW_CLOSE, this);
         }
 
         protected override void OnDestroy()
