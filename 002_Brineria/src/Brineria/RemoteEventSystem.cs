@@ -229,10 +229,10 @@ namespace Brineria
             // Removes this component's entries from every event ID of the object. Emptied queues
             // and the object's entry stay in place.
             System.Predicate<EventInfo> compare = (x => x.componentID == componentID);
-            var array = levelONEDictionary.GetEnumerator();
-            while (array.MoveNext())
+            var enumerator = levelONEDictionary.GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                var queue = array.Current.Value;
+                var queue = enumerator.Current.Value;
                 if (queue != null)
                 {
                     queue.RemoveAll(compare);
@@ -316,12 +316,12 @@ namespace Brineria
                 return;
             }
 
-            var array = levelTWOQueue.GetEnumerator();
-            while (array.MoveNext())
+            var enumerator = levelTWOQueue.GetEnumerator();
+            while (enumerator.MoveNext())
             {
                 // Handlers run in queue order, all with the same argument values held by the
                 // executer.
-                executer.ExecuteEvent(array.current.action);
+                executer.ExecuteEvent(enumerator.current.action);
             }
 
             // The executer goes back to its pool only after every handler has run, since all of
