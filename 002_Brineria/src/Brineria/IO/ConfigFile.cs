@@ -11,7 +11,7 @@ namespace Brineria.IO
 		where T : ConfigFile<T>
 	{
 		protected static T instance;
-		protected static bool errorYOLO;
+		protected static bool loadFailed;
 		protected static IList<string> defaultPaths;
 
 
@@ -43,12 +43,12 @@ namespace Brineria.IO
 			if (instance) { return instance; }
 			// After one failed load, further accesses return null without retrying or logging
 			// again.
-			if (errorYOLO) { return null; }
+			if (loadFailed) { return null; }
 
 			instance = SafeLoad();
 			if (instance) { return instance; }
 			Debug.LogError("Fail to load configuration file of type: " + typeof(T));
-			errorYOLO = true;
+			loadFailed = true;
 			return null;
 		} set {
 			instance = value;
