@@ -144,12 +144,12 @@ namespace Brineria
 
 			switch (buttonID)
 			{
-				case -3:
-				case -1:
+				case MIDDLE_MOUSE:
+				case LEFT_MOUSE:
 				case 0: MoveBy(delta); break;
 				// A right-drag rotates at a quarter of the drag: vertical drag changes pitch and
 				// horizontal drag changes yaw.
-				case -2: RotateBy(new Vector3(-delta.y * 0.25f, delta.x * 0.25f, 0)); break;
+				case RIGHT_MOUSE: RotateBy(new Vector3(-delta.y * 0.25f, delta.x * 0.25f, 0)); break;
 			}
         }
 

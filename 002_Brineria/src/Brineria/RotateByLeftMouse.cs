@@ -34,13 +34,13 @@ namespace Brineria
 		{
 			switch(buttonID)
 			{
-				case -1:
+				case LEFT_MOUSE:
 				case 0:
-					base.Drag(-2, delta);
+					base.Drag(RIGHT_MOUSE, delta);
 					break;
 				
-				case -2:
-					base.Drag(-1, delta);
+				case RIGHT_MOUSE:
+					base.Drag(LEFT_MOUSE, delta);
 					break;
 
 				default:
