@@ -405,9 +405,7 @@ namespace Brineria.UI.uGUI
 
         public static IRectZone TryZoneUI(this IHaveZoneUI instance)
         {
-            var ui = instance == null ? null : instance.ZoneUI;
-
-            return ui;
+            return instance == null ? null : instance.ZoneUI;
         }
     }
 }
