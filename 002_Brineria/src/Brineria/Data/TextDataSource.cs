@@ -275,9 +275,7 @@ namespace Brineria.Data
 
         protected object WebTimeoutError()
         {
-            var error = "WWW request timeout: " + GetUrl();
-
-            return error;
+            return "WWW request timeout: " + GetUrl();
         }
     }
 }
