@@ -160,12 +160,12 @@ namespace Brineria.ResourceSystem
 			if( fileOptions.SaveToCache )
 				bundleOptions.SaveToCache = false;
 
-			var bundle2 = AssetCacheSystem.GetOrCreate<AssetBundleFileRequest>( this, url, bundleOptions );
+			var bundleRequest = AssetCacheSystem.GetOrCreate<AssetBundleFileRequest>( this, url, bundleOptions );
 			// The download is attached only once, because GetOrCreate may return a bundle request
 			// that already has its dependency.
-			if( bundle2.DependencyCount < 1 )
-				bundle2.UseFileDependency( file );
-			return new AssetOfBundle( this, options ) { Parent = bundle2 };
+			if( bundleRequest.DependencyCount < 1 )
+				bundleRequest.UseFileDependency( file );
+			return new AssetOfBundle( this, options ) { Parent = bundleRequest };
 		}
 
 		protected AssetUri GetUri( ref ResourceOptions options )
