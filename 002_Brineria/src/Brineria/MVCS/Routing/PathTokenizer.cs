@@ -73,16 +73,16 @@ namespace Brineria.MVCS.Routing
                 var start = 0;
                 // A leading '/' is skipped, so index 0 of "/a/b" is "a".
                 var split = this._path[0] == '/' ? 1 : 0;
-                var index2 = split;
+                var slashIndex = split;
 
-                while ((index2 = this._path.IndexOf('/', index2, this._eof-index2)) != -1)
+                while ((slashIndex = this._path.IndexOf('/', slashIndex, this._eof-slashIndex)) != -1)
                 {
                     if (start++ == index)
                     {
-                        return new RoutePartKey(this._path, split, index2 - split);
+                        return new RoutePartKey(this._path, split, slashIndex - split);
                     }
-                    split = index2 + 1;
-                    index2++;
+                    split = slashIndex + 1;
+                    slashIndex++;
                 }
 
                 // Once no '/' is left, the last part runs up to the '?' or to the end of the path.
