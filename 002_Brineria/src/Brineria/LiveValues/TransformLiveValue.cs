@@ -34,9 +34,9 @@ namespace Brineria.LiveValues
 		{
 			get
 			{
-				Vector3? vector3 = GetVector3(property);
+				Vector3? vector = GetVector3(property);
 				// A missing transform or None property reads as Vector3.zero through this view.
-				return vector3 == null ? new Vector3() : (Vector3)vector3;
+				return vector == null ? new Vector3() : (Vector3)vector;
 			}
 		}
 
