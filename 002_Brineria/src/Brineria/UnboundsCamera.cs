@@ -98,8 +98,8 @@ namespace Brineria
 			if(wrapper == null || wrapper.placingBuilding is IPlacingRoad) return;
 			// Colliders outside the wrapper's building colliders count as decor and only count
 			// when flyOnDecors is set.
-			bool bl_test1 = !IsBuildingChild(wrapper, secondCollider.gameObject);
-			if (bl_test1 && !GameData.CameraSettings.unboundCamera.flyOnDecors) return;
+			bool bl_IsDecor = !IsBuildingChild(wrapper, secondCollider.gameObject);
+			if (bl_IsDecor && !GameData.CameraSettings.unboundCamera.flyOnDecors) return;
 
 			Bounds buildingColliderBounds = buildingControl.GetBounds();
 			Vector3 halfBuildingSize = buildingColliderBounds.extents;
@@ -115,7 +115,7 @@ namespace Brineria
 			// A roof piece is a decor collider whose top is below the building centre and which is
 			// narrower than half the building in x or z. For example, with a building top of 20, a
 			// non-roof decor topping at 12 gives 28, and one topping at 25 gives 24.
-			bool bl_IsRoof = bl_test1;
+			bool bl_IsRoof = bl_IsDecor;
 			bl_IsRoof &= topCheck < bcbCenter.y && (colliderSize.x < halfBuildingSize.x || colliderSize.z < halfBuildingSize.z);
 			bool bl_IsAbove = !bl_IsRoof && topBuilding > topCheck;
 			if(bl_IsAbove) {
