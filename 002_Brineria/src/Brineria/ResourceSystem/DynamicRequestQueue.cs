@@ -634,14 +634,14 @@ namespace Brineria.ResourceSystem
 		public void Schedule(ResourceOptions options, IDynamicResource receiver,
 			IResourceProviderSequence sequence, bool async)
 		{
-			var queue = new QueueEntry(options, receiver, sequence,
+			var entry = new QueueEntry(options, receiver, sequence,
 				async ? JobRetryType.Schedule : JobRetryType.ScheduleAsync);
 
 			// Reuses a cleared heap slot by direct assignment, without sifting, so the order is
 			// restored only at the next Heapify in QueueProcess.
 			int i = IndexOfQueue(null);
-			if (i < 0) { this.queue.Enqueue(queue); }
-			else { this.queue[i] = queue; }
+			if (i < 0) { this.queue.Enqueue(entry); }
+			else { this.queue[i] = entry; }
 		}
 
 		/// <summary>
