@@ -872,11 +872,11 @@ namespace Brineria.ResourceSystem
                         if (item.WaitsDependencies) return true;
 
                         var queue = service.GetQueueType(item);
-                        var asset = service.GetQueue(queue);
+                        var requestQueue = service.GetQueue(queue);
 
                         // Submitting without overflow can fail when the queue is full; the item
                         // then stays in the wait buffer for a later pass.
-                        if (asset == null || asset.Submit(item, false) == false) return true;
+                        if (requestQueue == null || requestQueue.Submit(item, false) == false) return true;
 
                         Job job;
                         int job_key = RuntimeHelpers.GetHashCode(item);
