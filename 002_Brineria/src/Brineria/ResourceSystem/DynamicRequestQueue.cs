@@ -384,16 +384,16 @@ namespace Brineria.ResourceSystem
 			{
 				var writer = TextArrayWriter.Create();
 				writer.Write("receiver: ");
-				writer.Write((object)receiver);
+				writer.Write(receiver);
 				writer.WriteLine();
 				writer.Write("active: ");
-				writer.Write((object)active);
+				writer.Write(active);
 				writer.WriteLine();
 				writer.Write("retry: ");
 				writer.Write(retry);
 				writer.WriteLine();
 				writer.Write("async: ");
-				writer.Write((object)jobType);
+				writer.Write(jobType);
 				return writer.AsText();
 			}
 		}
