@@ -162,7 +162,7 @@ namespace Brineria.ResourceSystem
 			textArrayWriter.Write("URI: ");
 			textArrayWriter.Write((string)uri);
 			textArrayWriter.Write(" Type: ");
-			textArrayWriter.Write((object)systemType);
+			textArrayWriter.Write(systemType);
 			return textArrayWriter.AsText(true);
 		}
 
