@@ -504,7 +504,7 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
         {
             var roadNode = placingRoad.Connections[i] as IRoadNode;
 
-            //#6357 [Critical] Cannot start building editing, just before it, there was another editing started that didn't 
+            // Cannot start building editing, just before it, there was another editing started that didn't 
             //    finish
             _sceneBuildingEditor.StartEditing(roadNode as IPlacingBuilding);
 
