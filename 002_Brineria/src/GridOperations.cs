@@ -444,8 +444,8 @@ public class GridOperations : MonoBehaviour
         // inside the loops.
         using(var entry = EntityMovementResult.ObjectPool.GetEntry())
         {
-            var monstro = entry.Value;
-            monstro.SetBuilding(parameters.buildingEntity, PlacableRotation.NorthWest, parameters.startPos);
+            var movementResult = entry.Value;
+            movementResult.SetBuilding(parameters.buildingEntity, PlacableRotation.NorthWest, parameters.startPos);
 
             for (int i = 0; i < MaxRadialSearchLayer; ++i)
             {
@@ -455,9 +455,9 @@ public class GridOperations : MonoBehaviour
                     
                     for (int j = 1; j < 5; ++j)
                     {
-                        monstro.Move(mCell.Pivot, rotation);
+                        movementResult.Move(mCell.Pivot, rotation);
 
-                        if (parameters.test(monstro))
+                        if (parameters.test(movementResult))
                         {
                             return new BuildingSpot()
                             {
@@ -492,10 +492,10 @@ public class GridOperations : MonoBehaviour
 
         using(var entry = EntityMovementResult.ObjectPool.GetEntry())
         {
-            var monstro = entry.Value;
-            monstro.SetBuilding(parameters.buildingEntity, parameters.preserveRoation, parameters.startPos);
+            var movementResult = entry.Value;
+            movementResult.SetBuilding(parameters.buildingEntity, parameters.preserveRoation, parameters.startPos);
 
-            if (parameters.test(monstro))
+            if (parameters.test(movementResult))
             {
                 return new BuildingSpot()
                 {
