@@ -14,9 +14,9 @@ namespace CityBuilder.Buildings.Wrappers
             var meshRenderers = gameObject.GetComponentsInChildren<Renderer>(true);
             // SkinnedMeshRenderers are also Renderers, so they appear in both arrays; states is
             // sized for both and indexed in the same order.
-            var smks = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+            var skinnedMeshRenderers = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
 
-            var states = new bool[meshRenderers.Length + smks.Length];
+            var states = new bool[meshRenderers.Length + skinnedMeshRenderers.Length];
             var index = 0;
 
             for (int index1 = 0; index1 < meshRenderers.Length; index1++) {
@@ -25,10 +25,10 @@ namespace CityBuilder.Buildings.Wrappers
                 index++;
             }
 
-            for (int index1 = 0; index1 < smks.Length; index1++) {
+            for (int index1 = 0; index1 < skinnedMeshRenderers.Length; index1++) {
                 // The second pass records the state captured by the first pass.
-                states[index] = states[Array.IndexOf(meshRenderers, smks[index1])];
-                smks[index1].enabled = false;
+                states[index] = states[Array.IndexOf(meshRenderers, skinnedMeshRenderers[index1])];
+                skinnedMeshRenderers[index1].enabled = false;
                 index++;
             }
 
@@ -47,9 +47,9 @@ namespace CityBuilder.Buildings.Wrappers
                         localIndex++;
                     }
 
-                    for (var i = 0; i < smks.Length; i++) {
-                        if (smks[i] != null)
-                            smks[i].enabled = states[localIndex];
+                    for (var i = 0; i < skinnedMeshRenderers.Length; i++) {
+                        if (skinnedMeshRenderers[i] != null)
+                            skinnedMeshRenderers[i].enabled = states[localIndex];
 
                         localIndex++;
                     }
