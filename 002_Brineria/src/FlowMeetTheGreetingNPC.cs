@@ -354,11 +354,11 @@ public class FlowMeetTheGreetingNPC : FlowFocusObject
         humanoidAction = ListPool<IEnumerator>.Lazy.Get();
         for (var i = 0; i < citizens.Count; i++)
         {
-            var runTimeNokman = citizens[i];
-            if (runTimeNokman == null)
+            var citizen = citizens[i];
+            if (citizen == null)
                 continue;
 
-            humanoidAction.Add(FreeCitizen(runTimeNokman, walkWaypoints));
+            humanoidAction.Add(FreeCitizen(citizen, walkWaypoints));
         }
 
         yield return humanoidAction.WaitForAll();
