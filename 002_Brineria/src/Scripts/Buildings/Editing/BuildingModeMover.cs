@@ -781,8 +781,8 @@ namespace Scripts.Buildings.Editing
             var isInZone = localNoBuildZoneCheck || this.zone == null
                 || result.OccupiedCells.All(item => this.zone.Area.Contains(item));
 
-            var yo = GameService.ActivePlayer.City;
-            isInZone &= yo.Map.IsTerritoryUnlocked(result);
+            var city = GameService.ActivePlayer.City;
+            isInZone &= city.Map.IsTerritoryUnlocked(result);
 
             return isInZone;
         }
