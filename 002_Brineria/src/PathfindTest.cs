@@ -115,7 +115,7 @@ public class PathfindTest : MonoBehaviour
         {
             // Offsets each mark by half a cell on X and Z: with a cellSize of 4, that is (2, 0,
             // 2).
-            var markPosition = s.Position + new Vector3(0.5f, 0, 0.5f) * (float)gm.cellSize;
+            var markPosition = s.Position + new Vector3(0.5f, 0, 0.5f) * gm.cellSize;
             Debug.DrawLine(markPosition, markPosition + Vector3.up * 10, color, 3f);
         }
     }
