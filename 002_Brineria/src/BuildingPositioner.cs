@@ -239,7 +239,7 @@ public class BuildingPositioner : MonoBehaviour
               var trans = wrapper.RootGameObject.transform;
               // Each tile starts higher the later it comes in the path, spreading start heights
               // from 0 up to just under 30, e.g. with 10 tiles the fourth (i = 3) starts at 9.
-              trans.transform.position = new Vector3(trans.position.x, duration / (float)newRoads.Count * (float) i,
+              trans.transform.position = new Vector3(trans.position.x, duration / newRoads.Count * i,
                 trans.position.z);
               ticket.Add(trans.TweenHeight(TerrainManager.StaticHeight(trans.position)));
             }
