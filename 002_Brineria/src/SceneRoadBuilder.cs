@@ -423,15 +423,15 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
 
             // check if the road can be connected with another
             if (!futureRoad.CanConnectWith(placingRoad)) continue;
-            if (!placingRoad.CanConnectWith((IPlacingRoad)futureRoad)) continue;
+            if (!placingRoad.CanConnectWith(futureRoad)) continue;
 
             // start editing
             _sceneBuildingEditor.StartEditing(futureRoad);
 
-            ((IRoadNode)futureRoad).Connect(placingRoad);
-            ((IRoadNode)futureRoad).Recalculate();
+            futureRoad.Connect(placingRoad);
+            futureRoad.Recalculate();
 
-            placingRoad.Connect((IRoadNode)futureRoad);
+            placingRoad.Connect(futureRoad);
         }
     }
 
@@ -479,10 +479,10 @@ public class SceneRoadBuilder : MonoBehaviour, INotifyPropertyChanged
                     continue;
 
                 if (!placingRoad.CanConnectWith(neighbour)) continue;
-                if (!((IPlacingRoad)neighbour).CanConnectWith(placingRoad)) continue;
+                if (!neighbour.CanConnectWith(placingRoad)) continue;
 
-                ((IRoadNode)placingRoad).Connect((IRoadNode)neighbour);
-                ((IRoadNode)neighbour).Connect((IRoadNode)placingRoad);
+                placingRoad.Connect(neighbour);
+                neighbour.Connect(placingRoad);
             }
         }
 
