@@ -353,7 +353,7 @@ namespace CityBuilder.Buildings.Wrappers
 
                         element.occupiedByWorkers = true;
 
-                        ((NPCHumanoid)worker).OccupiedBuilding = placingBuilding;
+                        worker.OccupiedBuilding = placingBuilding;
                     }).Then(worker => AITools.SpawnConstructionWorker(worker, element, localPoint, placingBuilding).AsPromise().Transform(worker));
 
                 humanoid.Tap(worker => workerlessPositions.Add(worker.transform.position + Vector3.up * 5f));
