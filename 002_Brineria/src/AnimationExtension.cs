@@ -20,8 +20,7 @@ public static class AnimationExtension
             }
         }
         // The result from an empty match list depends on GetRandom.
-        var randAnim = pattern.GetRandom();
-        return randAnim;
+        return pattern.GetRandom();
     }
 
     /// <summary>
@@ -37,8 +36,7 @@ public static class AnimationExtension
                 pattern.Add(state.name);
             }
         }
-        var randAnim = pattern.GetRandom();
-        return randAnim;
+        return pattern.GetRandom();
     }
 
     public static IEnumerable<string> AnimationsContaining(this Animation pAnimation, string pString)
