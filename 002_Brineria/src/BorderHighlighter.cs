@@ -180,8 +180,7 @@ public class BorderHighlighter : DisposableObject
         var resource = Resources.Load<GameObject>("Border");
         // Records the prefab's scale so the show animation has a full-size target to grow towards.
         defaultScale = resource.transform.localScale;
-        var gameObject = GameObject.Instantiate(resource);
-        return gameObject;
+        return GameObject.Instantiate(resource);
     }
 
     private void ReturnBorder(GameObject gameObject)
