@@ -1104,8 +1104,7 @@ public class CameraControl : MonoBehaviour {
         normal.y = 0;
         var axis = Vector3.Cross(normal, Vector3.up);
         var fixedNormal = Quaternion.AngleAxis(angle, axis) * normal;
-        var result = center + fixedNormal * distance;
-        return result;
+        return center + fixedNormal * distance;
     }
 
     public Vector3 CalculateDeltaMove(Vector2 screenDelta) {
