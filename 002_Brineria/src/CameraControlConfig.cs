@@ -42,8 +42,7 @@ public class CameraControlConfig : ConfigFile<CameraControlConfig>
 	public CameraControl.Preset GetPreset(int index)
 	{
 		// Out-of-range indexes give null instead of throwing; a negative index still throws.
-		var cp = presets != null && presets.Count > index ? presets[index] : null;
-		return cp;
+		return presets != null && presets.Count > index ? presets[index] : null;
 	}
 
 	public CameraControl.Preset Next()
