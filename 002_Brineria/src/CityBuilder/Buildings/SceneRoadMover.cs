@@ -162,8 +162,7 @@ namespace CityBuilder.Buildings {
             // Cast a ray out and see if we hit the 3d ui layer and a building. 
             if (Physics.Raycast (ray, out hit, 9001f, 1 << mBuildingLayer)) {
                 // Gets the IPlacingBuilding building out of the registry service.
-                var mPlac = Services.Get<IBuildingManager> ().GetByGameObject (hit.collider.gameObject);
-                return mPlac;                
+                return Services.Get<IBuildingManager> ().GetByGameObject (hit.collider.gameObject);
             }
 
             return null;
