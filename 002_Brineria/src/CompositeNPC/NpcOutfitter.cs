@@ -273,8 +273,7 @@ namespace CompositeNPC
             if (!head)
                 return null;
 
-            Material material = head.material;
-            return material;
+            return head.material;
         }
 
         protected Material GetBodyMaterial()
@@ -282,8 +281,7 @@ namespace CompositeNPC
             if (!body)
                 return null;
 
-            Material material = body.material;
-            return material;
+            return body.material;
         }
 
         /// <summary>
