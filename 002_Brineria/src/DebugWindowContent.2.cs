@@ -168,8 +168,7 @@ public partial class DebugWindowContent : MonoBehaviour {
         if (bytesRead >= 0)
         {
             var gameSaveService = Domain.App.GetObject<GameSaveService>();
-            var playerSave = gameSaveService.XmlBytesToPlayerSave(fileData);
-            return playerSave;
+            return gameSaveService.XmlBytesToPlayerSave(fileData);
         }
         Debug.LogError("Unable to load file " + fileName);
         return null;
