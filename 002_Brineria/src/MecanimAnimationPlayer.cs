@@ -39,8 +39,7 @@ public class MecanimAnimationPlayer : MonoBehaviour {
 		if(animator == null)
 			return null;
 
-		var component = animator.gameObject.AddComponent<MecanimAnimationPlayer>();
-		return component;
+		return animator.gameObject.AddComponent<MecanimAnimationPlayer>();
 	}
 	
 	public static Promises.IPromise TryPlay(GameObject gameObject, string groupName)
