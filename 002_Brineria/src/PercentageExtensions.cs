@@ -7,14 +7,12 @@ public static class PercentageExtensions
     /// </summary>
     public static float IncreasedByPercentage(this float pValue, int pPercentage)
     {
-        float mResult = (pValue * (1 + (pPercentage / 100.0f)));
-        return mResult;
+        return (pValue * (1 + (pPercentage / 100.0f)));
     }
 
     public static float DecreasedByPercentage(this float pValue, int pPercentage)
     {
         // 10 with 20 percent gives 8; above 100 percent the result changes sign.
-        float mResult = (pValue * (1 - (pPercentage / 100.0f)));
-        return mResult;
+        return (pValue * (1 - (pPercentage / 100.0f)));
     }
 }
