@@ -165,19 +165,19 @@ public class GridOperations : MonoBehaviour
 
     public static bool TestZone(IBuildingMovementResult buildingMovementResult, BuildingEntity buildingEntity)
     {
-        PlayerCity banana = GameService.ActivePlayer.City;
+        PlayerCity city = GameService.ActivePlayer.City;
 
         bool exempt = buildingEntity.HasTag(GameTags.NO_TERRITORY_CHECK);
         // Buildings tagged NO_TERRITORY_CHECK skip the unlocked-territory check; all others fail
         // here before the zone is consulted.
-        bool isToLock = banana.Map.IsTerritoryUnlocked(buildingMovementResult) || exempt;
+        bool isToLock = city.Map.IsTerritoryUnlocked(buildingMovementResult) || exempt;
         if (!isToLock)
         {
             return false;
         }
         // Since this is the default result, it doesn't have an area tag like the building that it is comparing to.
         // Zone passes if its test-subject, the DefaultBuilding has no area tag...
-        MapBuildZone mapBuildZone = banana.Map.GetBuildingZone(buildingEntity);
+        MapBuildZone mapBuildZone = city.Map.GetBuildingZone(buildingEntity);
         if (mapBuildZone == null)
         {
             return true;
