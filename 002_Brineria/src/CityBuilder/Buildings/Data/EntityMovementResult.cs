@@ -375,10 +375,10 @@ namespace CityBuilder.Buildings.Data
 
             GridCell staticGridCell = GridCell.FromPosition(staticPoint);
 
-            foreach (RoadSettingConfig.RoadCell infectionStringPart in internalRoadsCells)
+            foreach (RoadSettingConfig.RoadCell internalRoadCell in internalRoadsCells)
             {
-                int offsetX = infectionStringPart.x;
-                int offsetY = infectionStringPart.y;
+                int offsetX = internalRoadCell.x;
+                int offsetY = internalRoadCell.y;
                 // Offsets are rotated before being added to the static cell, so one config entry
                 // serves all facings.
                 Rotate(rotation, ref offsetX, ref offsetY);
@@ -386,7 +386,7 @@ namespace CityBuilder.Buildings.Data
                 int y = staticGridCell.Y + offsetY;
                 GridCell roadCell = GridCell.Get(x, y);
 
-                List<RoadSettingConfig.RoadCell> canConnectToCells = infectionStringPart.connectsTo.GetCells();
+                List<RoadSettingConfig.RoadCell> canConnectToCells = internalRoadCell.connectsTo.GetCells();
                 List<GridCell> canConnectToGridCells = new List<GridCell>();
 
                 foreach (RoadSettingConfig.RoadCell canConnectToCell in canConnectToCells)
@@ -401,7 +401,7 @@ namespace CityBuilder.Buildings.Data
 
                 var placingRoad = new InternalBuildingRoad(BuildingEntity)
                 {
-                    RoadMaterialType = infectionStringPart.type,
+                    RoadMaterialType = internalRoadCell.type,
                     canConnectTo = canConnectToGridCells
                 };
 
