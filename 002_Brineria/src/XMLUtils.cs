@@ -38,21 +38,21 @@ public static class XMLUtils
     {
         var diff = new Microsoft.XmlDiffPatch.XmlDiff();
         System.IO.StringWriter writer = new System.IO.StringWriter();
-        XmlWriter writer2 = new XmlTextWriter(writer);
+        XmlWriter xmlWriter = new XmlTextWriter(writer);
         // Writes the diffgram into writer. It is reloaded as a document below, so it must be
         // well-formed XML.
-        diff.Compare(oldXml, newXml, writer2);
+        diff.Compare(oldXml, newXml, xmlWriter);
 
         // HtmlWriteToPane is static, so this setting also affects any other XmlDiffView in the
         // process until it is set again.
         Microsoft.XmlDiffPatch.XmlDiffView.HtmlWriteToPane[0, 0] = showAll;
         Microsoft.XmlDiffPatch.XmlDiffView.HtmlWriteToPane[0, 1] = showAll;
         var v = new Microsoft.XmlDiffPatch.XmlDiffView();
-        var doc3 = new XmlDocument();
-        doc3.LoadXml(writer.ToString());
+        var diffgramDocument = new XmlDocument();
+        diffgramDocument.LoadXml(writer.ToString());
         // The view needs the original document together with the diffgram; passing newXml here
         // instead of oldXml would misalign the panes.
-        v.Load(new XmlNodeReader(oldXml), new XmlNodeReader(doc3));
+        v.Load(new XmlNodeReader(oldXml), new XmlNodeReader(diffgramDocument));
 
         var sw = new System.IO.StringWriter();
         sw.Write("<html><body><table>");
