@@ -79,8 +79,8 @@ public class CameraCollisionDetector : RemoteComponent, IDisposable, IComponent,
 		}
 		// TriggerStay arrives every physics step while inside; three update frames without one end
 		// the collision, covering frames with no physics step.
-		int num = --this.framesBeforeExit;
-		if (num < 1)
+		int framesLeft = --this.framesBeforeExit;
+		if (framesLeft < 1)
 		{
 			this.cameraCollision = false;
 			if (this.AlphaObject != null)
@@ -103,8 +103,8 @@ public class CameraCollisionDetector : RemoteComponent, IDisposable, IComponent,
 			return;
 		}
 		// When the camera is offset from its pivot, only the offset camera's own collider counts.
-		bool flag = mono != null && mono.offsetCameraTransform.localPosition.sqrMagnitude > 0.01f;
-		if (flag && other != mono.unboundCamera.offsetCameraCollider)
+		bool cameraIsOffset = mono != null && mono.offsetCameraTransform.localPosition.sqrMagnitude > 0.01f;
+		if (cameraIsOffset && other != mono.unboundCamera.offsetCameraCollider)
 		{
 			return;
 		}
