@@ -242,8 +242,8 @@ namespace CityBuilder.Buildings.Data
                 }
             }
 
-            var test = ConfigService.RoadsConfig.roadConnectionSettings.TryFind(x => x.HasSameOffsets(mOffsets));
-            if (test != null) return test;
+            var setting = ConfigService.RoadsConfig.roadConnectionSettings.TryFind(x => x.HasSameOffsets(mOffsets));
+            if (setting != null) return setting;
 
             return new RoadConnectionSetting
             {
