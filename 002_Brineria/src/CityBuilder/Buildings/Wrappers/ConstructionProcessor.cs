@@ -104,10 +104,7 @@ namespace CityBuilder.Buildings.Wrappers
                 .Where(item => item != null && (includeRoof || item.type != BuildingModuleType.Roof))
                 .ToList();
             
-            var num = GetModulesHeight(modules);
-
-
-            return num;
+            return GetModulesHeight(modules);
         }
 
         protected float GetModulesHeight(List<BuildingModule> modules)
