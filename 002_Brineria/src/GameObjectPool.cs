@@ -41,9 +41,7 @@ public class GameObjectPool : Pool<GameObject>
 
     static GameObjectPool PoolFactory(PoolDictionary<string, GameObjectPool, GameObject> creator, string key)
     {
-        var item = new GameObjectPool { key = key, };
-
-        return item;
+        return new GameObjectPool { key = key, };
     }
 
     public override GameObject Create()
