@@ -390,9 +390,7 @@ namespace CityBuilder.Buildings.Wrappers
 
             var constructionResource = GameResources.RequireByPath(constructionPart);
 
-            var newItem = new ConstructionElement(nextVariant, constructionResource);
-
-            return newItem;
+            return new ConstructionElement(nextVariant, constructionResource);
         }
 
         protected ConstructionElement GetNext()
