@@ -256,7 +256,7 @@ public class FlowMeetTheBoundProfessional : FlowFocusObject
 
         questGiver.humanoid.Activity = Activity.Okay;
         questGiver.humanoid.Engine.RunToWaypoint(professionalWaypoint, true, false);
-        ((IRuntimeBuilding)placingBuilding).BuildingIconManager.FlyResources(((IRuntimeBuilding)placingBuilding).PlayerBuildingEntity.CalculateCityEffect());
+        placingBuilding.BuildingIconManager.FlyResources(placingBuilding.PlayerBuildingEntity.CalculateCityEffect());
 
         var fadeTime = 0.3f;
         AlphaComponent.Fade(questGiver.humanoid.gameObject, 1f, 0f, fadeTime);
