@@ -52,7 +52,7 @@ public class PathfindTest : MonoBehaviour
 
         Debug.DrawLine(nodeOrigin, nodeOrigin + Vector3.up * 10f, color, 30);
         
-        foreach (var i in ((INode)node).Adjancent)
+        foreach (var i in node.Adjancent)
         {
             Debug.DrawLine(nodeOrigin + Vector3.up * 5f, i.Position + Vector3.up * randomOffset, color, 10f);
         }
