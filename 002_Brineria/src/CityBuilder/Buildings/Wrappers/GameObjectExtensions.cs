@@ -11,23 +11,23 @@ namespace CityBuilder.Buildings.Wrappers
         /// </summary>
         public static IDisposable DisableRenderers(this GameObject gameObject)
         {
-            var meshRenderers = gameObject.GetComponentsInChildren<Renderer>(true);
+            var renderers = gameObject.GetComponentsInChildren<Renderer>(true);
             // SkinnedMeshRenderers are also Renderers, so they appear in both arrays; states is
             // sized for both and indexed in the same order.
             var skinnedMeshRenderers = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
 
-            var states = new bool[meshRenderers.Length + skinnedMeshRenderers.Length];
+            var states = new bool[renderers.Length + skinnedMeshRenderers.Length];
             var index = 0;
 
-            for (int index1 = 0; index1 < meshRenderers.Length; index1++) {
-                states[index] = meshRenderers[index1].enabled;
-                meshRenderers[index1].enabled = false;
+            for (int index1 = 0; index1 < renderers.Length; index1++) {
+                states[index] = renderers[index1].enabled;
+                renderers[index1].enabled = false;
                 index++;
             }
 
             for (int index1 = 0; index1 < skinnedMeshRenderers.Length; index1++) {
                 // The second pass records the state captured by the first pass.
-                states[index] = states[Array.IndexOf(meshRenderers, skinnedMeshRenderers[index1])];
+                states[index] = states[Array.IndexOf(renderers, skinnedMeshRenderers[index1])];
                 skinnedMeshRenderers[index1].enabled = false;
                 index++;
             }
@@ -40,9 +40,9 @@ namespace CityBuilder.Buildings.Wrappers
                     if (!disposing)
                         return;
                     var localIndex = 0;
-                    for (var i = 0; i < meshRenderers.Length; i++) {
-                        if (meshRenderers[i] != null)
-                            meshRenderers[i].enabled = states[localIndex];
+                    for (var i = 0; i < renderers.Length; i++) {
+                        if (renderers[i] != null)
+                            renderers[i].enabled = states[localIndex];
 
                         localIndex++;
                     }
