@@ -23,8 +23,7 @@ public class BubbleIconTest:MonoBehaviour
 	public int startingIndex;
 	void Start ()
 	{
-		var newF = GameData.Items.Where(item => Resources.Load<GameObject>(item.Name) != null);
-		availableItems = newF.ToList();
+		availableItems = GameData.Items.Where(item => Resources.Load<GameObject>(item.Name) != null).ToList();
 	}
 
 }
