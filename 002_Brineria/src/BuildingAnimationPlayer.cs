@@ -51,12 +51,12 @@ public class BuildingAnimationPlayer : MonoBehaviour
             // component has no clips.
             if (count >= 0)
             {
-                var cli = animationComponent.GetEnumerator();
-                if (cli.MoveNext())
+                var enumerator = animationComponent.GetEnumerator();
+                if (enumerator.MoveNext())
                 {
                     // Only the first clip is remembered, and it is the clip the legacy contract,
                     // drop, ready and stop paths refer to.
-                    state = (cli.Current as AnimationState);
+                    state = (enumerator.Current as AnimationState);
                 }
             }
         }
