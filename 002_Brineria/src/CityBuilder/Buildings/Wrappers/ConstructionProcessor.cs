@@ -59,8 +59,7 @@ namespace CityBuilder.Buildings.Wrappers
             placingBuilding = placing;
             // Each processor gets its own root, so clearing or moving the scaffolding never
             // touches the building's own children.
-            var rootGo1 = new GameObject("ConstructionRoot");
-            constructionRoot = rootGo1;
+            constructionRoot = new GameObject("ConstructionRoot");
             constructionRoot.transform.ChildTo(buildingRoot);
         }
 
