@@ -74,8 +74,7 @@ public class ShowcaseManager : Reference
 		for (int i = 0; i < manager.placedWrappers.Count; i++)
 		{
 			var item = manager.placedWrappers[i];
-			var manager1 = item.placingBuilding.BuildingIconManager;
-			manager1.hoverControl.SetVisible(true);
+			item.placingBuilding.BuildingIconManager.hoverControl.SetVisible(true);
 			AlphaComponent.Begin(item.RootGameObject, 1, 0.5f);
 			if (i % SkipEvery == 0)
 			{
@@ -114,8 +113,7 @@ public class ShowcaseManager : Reference
 		for (int i = 0; i < manager.placedWrappers.Count; i++)
 		{
 			var item = manager.placedWrappers[i];
-			var manager1 = item.placingBuilding.BuildingIconManager;
-			manager1.hoverControl.SetVisible(false);
+			item.placingBuilding.BuildingIconManager.hoverControl.SetVisible(false);
 			AlphaComponent.Begin(item.RootGameObject, 0, 0.5f);
 			if (i % SkipEvery == 0)
 			{
