@@ -261,7 +261,7 @@ public class LevelUpManager : MonoBehaviour {
             new DropContent {
                 Count = 1,
                 Type = DropType.Material,
-                ItemID = 10004
+                ItemID = GameEntity.CORN_ID
             }
         };
         return retVal;
