@@ -19,16 +19,16 @@ namespace CityBuilder.Buildings.Wrappers
             var states = new bool[renderers.Length + skinnedMeshRenderers.Length];
             var index = 0;
 
-            for (int index1 = 0; index1 < renderers.Length; index1++) {
-                states[index] = renderers[index1].enabled;
-                renderers[index1].enabled = false;
+            for (int i = 0; i < renderers.Length; i++) {
+                states[index] = renderers[i].enabled;
+                renderers[i].enabled = false;
                 index++;
             }
 
-            for (int index1 = 0; index1 < skinnedMeshRenderers.Length; index1++) {
+            for (int i = 0; i < skinnedMeshRenderers.Length; i++) {
                 // The second pass records the state captured by the first pass.
-                states[index] = states[Array.IndexOf(renderers, skinnedMeshRenderers[index1])];
-                skinnedMeshRenderers[index1].enabled = false;
+                states[index] = states[Array.IndexOf(renderers, skinnedMeshRenderers[i])];
+                skinnedMeshRenderers[i].enabled = false;
                 index++;
             }
 
