@@ -50,18 +50,18 @@ public class BorderHighlighter : DisposableObject
         {
             for (int j = minY; j < maxY; j++)
             {
-                var item1 = GridCell.Get(i, j);
-                var item2 = GridCell.Get(i + 1, j);
-                var item3 = GridCell.Get(i, j + 1);
+                var cell = GridCell.Get(i, j);
+                var rightNeighbour = GridCell.Get(i + 1, j);
+                var topNeighbour = GridCell.Get(i, j + 1);
 
-                if (AreDifferent(item1, item2))
+                if (AreDifferent(cell, rightNeighbour))
                 {
-                    rightCells.Add(item1);
+                    rightCells.Add(cell);
                 }
 
-                if (AreDifferent(item1, item3))
+                if (AreDifferent(cell, topNeighbour))
                 {
-                    topCells.Add(item1);
+                    topCells.Add(cell);
                 }
             }
         }
