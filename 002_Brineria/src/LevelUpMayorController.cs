@@ -23,10 +23,10 @@ public class LevelUpMayorController : MonoBehaviour {
 	}
 
 	void OnEnable() {
-    var player = GameService.Active != null && GameService.Active.Player != null && GameService.Active.Player != null ? GameService.Active.Player.Level : 0;
+    var level = GameService.Active != null && GameService.Active.Player != null && GameService.Active.Player != null ? GameService.Active.Player.Level : 0;
     // Level 2 always plays animation 1; otherwise a random value from 1 to animationCount, or 1
     // when the count is zero or less.
-    int index = player == 2 ? 1 : (animationCount > 0 ? (int)(UnityEngine.Random.value * animationCount) + 1 : 1);
+    int index = level == 2 ? 1 : (animationCount > 0 ? (int)(UnityEngine.Random.value * animationCount) + 1 : 1);
 
 		animator.SetInteger("animation", index);
 	}
