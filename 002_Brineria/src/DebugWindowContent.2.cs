@@ -23,7 +23,7 @@ public partial class DebugWindowContent : MonoBehaviour {
     /// Each call advances dialogDebugNumber to the next id that has a dialog, so successive clicks
     /// walk through the dialogs in id order.
     /// </summary>
-    private static void OnDialogClick(DebugWindow.Button х)
+    private static void OnDialogClick(DebugWindow.Button x)
     {
         DialogEntity dialog = null;
         int i = 0;
@@ -43,13 +43,13 @@ public partial class DebugWindowContent : MonoBehaviour {
         buffer.Add(new DebugWindow.Button
         {
             Name = "ValidateSaves",
-            onClick = Х => ValidateSaves()
+            onClick = x => ValidateSaves()
         });
 
         buffer.Add(new DebugWindow.Button
         {
             Name = "New game",
-            onClick = Х => GameService.Active.NewGame()
+            onClick = x => GameService.Active.NewGame()
         });
 
         // The names are collected once so both loops use the same list; GetTestFileNames is lazy
@@ -182,7 +182,7 @@ public partial class DebugWindowContent : MonoBehaviour {
         buffer.Add(new DebugWindow.Button
         {
             Name = "Start",
-            onClick = х => auto.SetActive(!auto.isActive),
+            onClick = x => auto.SetActive(!auto.isActive),
             HotKey = KeyCode.F8,
         });
     }
@@ -193,7 +193,7 @@ public partial class DebugWindowContent : MonoBehaviour {
         buffer.Add(new DebugWindow.Button
         {
             Name = "Start",
-            onClick = х => SimpleBehaveAutomation.Mono.SetActive(!SimpleBehaveAutomation.Mono.AutomationActive),
+            onClick = x => SimpleBehaveAutomation.Mono.SetActive(!SimpleBehaveAutomation.Mono.AutomationActive),
             HotKey = KeyCode.F12,
         });
     }
@@ -293,7 +293,7 @@ public partial class DebugWindowContent : MonoBehaviour {
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Level Up",
-                onClick = х => { GameService.ActivePlayerService.GiveNextLevel(GameTransferGenesis.Cheats); DebugWindow.Close(); },
+                onClick = x => { GameService.ActivePlayerService.GiveNextLevel(GameTransferGenesis.Cheats); DebugWindow.Close(); },
             });
             // The real player and the mock player are each raised only if present. The other level
             // buttons change only Player.
@@ -305,12 +305,12 @@ public partial class DebugWindowContent : MonoBehaviour {
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Level--",
-                onClick = х => Player.Level -= 1,
+                onClick = x => Player.Level -= 1,
             });
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Level = 30",
-                onClick = х => Player.Level = 30,
+                onClick = x => Player.Level = 30,
             });
             {
                 var xps = new[] { 10, 100, 1000 };
@@ -327,27 +327,27 @@ public partial class DebugWindowContent : MonoBehaviour {
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Reset NPCs met",
-                onClick = х => GameService.ActivePlayer.Intro.ClearNpcsMet()
+                onClick = x => GameService.ActivePlayer.Intro.ClearNpcsMet()
             });
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Reset Scenes Played",
-                onClick = х => GameService.ActivePlayer.Intro.ClearScenesPlayed()
+                onClick = x => GameService.ActivePlayer.Intro.ClearScenesPlayed()
             });
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Reset quests",
-                onClick = х => ResetPlayerQuests()
+                onClick = x => ResetPlayerQuests()
             });
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Next quest assist",
-                onClick = х => { QuestService.NextQuestAssist(); DebugWindow.Close(); }
+                onClick = x => { QuestService.NextQuestAssist(); DebugWindow.Close(); }
             });
             buffer.Add(new DebugWindow.Button
             {
                 Name = "Next task assist",
-                onClick = х => { QuestService.NextTaskAssist(true); DebugWindow.Close(); },
+                onClick = x => { QuestService.NextTaskAssist(true); DebugWindow.Close(); },
                 HotKey = KeyCode.Y,
                 Modifier = EventModifiers.Shift
             });
