@@ -311,7 +311,7 @@ public class BuildingPlacementTool : MonoBehaviour
 					int maxCoincidences = -1;
 					if (building != null)
 					{
-						var halfSizeShift = building.PlacementStaticPoint;
+						var buildingStaticPoint = building.PlacementStaticPoint;
 						var spot = new BuildingSpot
 						{
 							rotation = building.PlacableRotation
@@ -327,7 +327,7 @@ public class BuildingPlacementTool : MonoBehaviour
 								if (BRARIMEXMath.Abs(i) == BRARIMEXMath.Abs(j)) continue;
 								var offset = Vector3.left * _gridManager.cellSize * i * buildingEntity.SizeX +
 											 Vector3.forward * _gridManager.cellSize * j * buildingEntity.SizeY;
-								spot.position = offset + halfSizeShift;
+								spot.position = offset + buildingStaticPoint;
 								spot.rotation = building.PlacableRotation;
 
 							
