@@ -40,15 +40,15 @@ public partial class DebugWindowContent : MonoBehaviour
             Name = "Unload unused assets", onClick = x => { Resources.UnloadUnusedAssets(); }
         });
         {
-            Brineria.Game.UI.Windows.DebugWindow.Toggle buffer0 = new Brineria.Game.UI.Windows.DebugWindow.Toggle();
-            buffer0.Name = "Runtime GUI only";
-            buffer0.Active = false;
-            buffer0.onClick = x =>
+            Brineria.Game.UI.Windows.DebugWindow.Toggle guiOnlyToggle = new Brineria.Game.UI.Windows.DebugWindow.Toggle();
+            guiOnlyToggle.Name = "Runtime GUI only";
+            guiOnlyToggle.Active = false;
+            guiOnlyToggle.onClick = x =>
             {
                 var toggle = x as Brineria.Game.UI.Windows.DebugWindow.Toggle;
                 Brineria.Runtime.Main.onlyGUI = toggle.Active;
             };
-            buffer.Add(buffer0);;
+            buffer.Add(guiOnlyToggle);;
         }
         buffer.Add(new Brineria.Game.UI.Windows.DebugWindow.Toggle
         {
