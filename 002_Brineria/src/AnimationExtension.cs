@@ -41,9 +41,9 @@ public static class AnimationExtension
 
     public static IEnumerable<string> AnimationsContaining(this Animation pAnimation, string pString)
     {
-        var enumerator = pAnimation.Cast<AnimationState>();
+        var states = pAnimation.Cast<AnimationState>();
         // Lazily evaluated, so the states are read each time the result is enumerated.
-        return enumerator.Where(mAnim => mAnim.name.ToLower().Contains(pString.ToLower())).Select(mAnim => mAnim.name);
+        return states.Where(mAnim => mAnim.name.ToLower().Contains(pString.ToLower())).Select(mAnim => mAnim.name);
     }
 
     public static IEnumerable<AnimationState> CurrentlyPlayedAnimations(this Animation pAnimation)
