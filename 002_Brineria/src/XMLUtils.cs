@@ -15,12 +15,12 @@ public static class XMLUtils
         return doc;
     }
 
-    public static string ToXmlString(this XmlDocument oldXml)
+    public static string ToXmlString(this XmlDocument document)
     {
         var stringWriter = new System.IO.StringWriter();
         // The XmlTextWriter is never flushed, so buffered output may be missing from the returned
         // string.
-        oldXml.WriteTo(new XmlTextWriter(stringWriter));
+        document.WriteTo(new XmlTextWriter(stringWriter));
         return stringWriter.ToString();
     }
 
