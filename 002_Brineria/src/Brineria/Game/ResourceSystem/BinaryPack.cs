@@ -108,16 +108,16 @@ namespace Brineria.Game.ResourceSystem
 
 			public override int Read(byte[] buffer, int offset, int count)
 			{
-				int num = _offset + _size;
+				int end = _offset + _size;
 				long position = _stream.Position;
-				if (position >= num)
+				if (position >= end)
 				{
 					return 0;
 				}
-				long num2 = position + count;
-				if (num2 > num)
+				long readEnd = position + count;
+				if (readEnd > end)
 				{
-					count = (int)(num - position);
+					count = (int)(end - position);
 				}
 				return _stream.Read(buffer, offset, count);
 			}
@@ -251,10 +251,10 @@ namespace Brineria.Game.ResourceSystem
 						{
 							continue;
 						}
-						string text = uri.AsText(true, false, false);
-						if (!Directory.Exists(text))
+						string directory = uri.AsText(true, false, false);
+						if (!Directory.Exists(directory))
 						{
-							Directory.CreateDirectory(text);
+							Directory.CreateDirectory(directory);
 						}
 						dynamicArray.size = 0;
 						GetFile(key, dynamicArray);
@@ -400,8 +400,8 @@ namespace Brineria.Game.ResourceSystem
 
 		protected void ParseHeaders()
 		{
-			int int2 = GetInt32();
-			for (int i = 0; i < int2; i++)
+			int count = GetInt32();
+			for (int i = 0; i < count; i++)
 			{
 				Header header = default(Header);
 				header.filename = GetText();
@@ -419,40 +419,40 @@ namespace Brineria.Game.ResourceSystem
 		protected int GetInt32()
 		{
 			int result = 0;
-			for (int num = PushBytes(4) - 1; num >= 0; num--)
+			for (int i = PushBytes(4) - 1; i >= 0; i--)
 			{
-				result |= bytes.array[--bytes.size] << (num * 8 & 0x1F);
+				result |= bytes.array[--bytes.size] << (i * 8 & 0x1F);
 			}
 			return result;
 		}
 
 		protected string GetText()
 		{
-			int int2 = GetInt32();
-			if (int2 == 0)
+			int length = GetInt32();
+			if (length == 0)
 			{
 				return null;
 			}
-			PushBytes(int2);
+			PushBytes(length);
 			using (DynamicArray<char> dynamicArray = DynamicArray<char>.Get())
 			{
-				ArrayTools.GrowPow2(ref dynamicArray.array, dynamicArray.size, int2);
+				ArrayTools.GrowPow2(ref dynamicArray.array, dynamicArray.size, length);
 				byte[] array = bytes.array;
-				char[] array2 = dynamicArray.array;
-				for (int num = int2 - 1; num >= 0; num--)
+				char[] chars = dynamicArray.array;
+				for (int i = length - 1; i >= 0; i--)
 				{
-					array2[num] = (char)array[--bytes.size];
+					chars[i] = (char)array[--bytes.size];
 				}
-				return new string(dynamicArray.array, 0, int2);
+				return new string(dynamicArray.array, 0, length);
 			}
 		}
 
 		protected int PushBytes(int size)
 		{
 			ArrayTools.GrowPow2(ref bytes.array, bytes.size, bytes.size + size);
-			int num = stream.Read(bytes.array, 0, size);
-			bytes.size += num;
-			return num;
+			int read = stream.Read(bytes.array, 0, size);
+			bytes.size += read;
+			return read;
 		}
 
 		public void WriteCSV(string output, string separator = ";")
