@@ -81,11 +81,11 @@ namespace Brineria.Game.Controllers
                         IEnumerator enumerator = collection.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
-                            object value2 = enumerator.Current;
+                            object item = enumerator.Current;
 
-                            if (MatchById(value2, value))
+                            if (MatchById(item, value))
                             {
-                                SetActive(value2, activated);
+                                SetActive(item, activated);
                                 // Only the first item with this id is changed; later duplicates
                                 // keep their state.
                                 break;
@@ -109,10 +109,10 @@ namespace Brineria.Game.Controllers
             {
                 return TagUtility.HasTag(obj, tag);
             }
-            IObjectWithTags obj2 = value as IObjectWithTags;
-            if (obj2 != null)
+            IObjectWithTags objectWithTags = value as IObjectWithTags;
+            if (objectWithTags != null)
             {
-                return TagUtility.HasTag(obj2, tag);
+                return TagUtility.HasTag(objectWithTags, tag);
             }
             return false;
         }
