@@ -407,12 +407,10 @@ namespace Brineria.Game.ResourceSystem
 				header.filename = GetText();
 				header.size = GetInt32();
 				header.offset = GetInt32();
-				Header header2 = header;
 				Entry value = default(Entry);
-				value.size = header2.size;
-				value.offset = header2.offset;
-				Entry value2 = value;
-				files[AssetUri.Parse(header2.filename)] = value2;
+				value.size = header.size;
+				value.offset = header.offset;
+				files[AssetUri.Parse(header.filename)] = value;
 			}
 		}
 
