@@ -74,7 +74,7 @@ namespace Brineria.Game.Routing {
                         GameEntityTools.Minify(items, true);
                     }
                     TransformSort(items, buffer);
-                    return Format((IList<NameQuantity>)buffer);
+                    return Format(buffer);
                 }
             }
         }
@@ -87,7 +87,7 @@ namespace Brineria.Game.Routing {
                         GameEntityTools.Minify(items, true);
                     }
                     TransformSort(items, buffer);
-                    return Format((IList<NameQuantity>)buffer);
+                    return Format(buffer);
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace Brineria.Game.Routing {
                     GameEntityTools.Minify(items);
                 }
                 TransformSort(items, buffer);
-                return Format((IList<NameQuantity>)buffer);
+                return Format(buffer);
             }
         }
 
