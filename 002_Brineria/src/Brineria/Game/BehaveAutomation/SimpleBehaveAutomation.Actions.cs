@@ -507,7 +507,7 @@ namespace Brineria.Game.BehaveAutomation
         /// </summary>
         public override BehaveResult TickCalculateTimeToSpeedupAction(Tree sender)
         {
-            this.waitTime = this.automationCycle.waitActions.GetMax(x => (int)x.timeLeft);
+            this.waitTime = this.automationCycle.waitActions.GetMax(x => x.timeLeft);
             this.automationCycle.waitActions.Clear();
 
             if (this.waitTime <= 0)
