@@ -256,7 +256,7 @@ namespace Brineria.Game.Waypoints
                     }
                     WaypointBuffer.Clear();
                     bw.GetWaypoints(layerCode, WaypointType.Entrance, WaypointBuffer);
-                    for (int j = 0, count2 = WaypointBuffer.Count; j < count2; j++)
+                    for (int j = 0, entranceCount = WaypointBuffer.Count; j < entranceCount; j++)
                     {
                         Waypoint point = WaypointBuffer[j];
                         float px = Mathf.Abs(Mathf.Floor(point.position.x * m) - x);
@@ -318,10 +318,10 @@ namespace Brineria.Game.Waypoints
         public Waypoint FindNearestWaypoint(IPlacingBuilding placingBuilding, Vector3 pos, WaypointsLayerCode layerCode, WaypointType mask, WaypointType prohibitedMask, Predicate<Waypoint> test = null)
         {
             if (placingBuilding == null) return null;
-            BuildingWaypoints buildingWaypoints1 = buildingWaypoints.TryGet(placingBuilding);
-            if (buildingWaypoints1 == null) return null;
+            BuildingWaypoints waypointsOfBuilding = buildingWaypoints.TryGet(placingBuilding);
+            if (waypointsOfBuilding == null) return null;
 
-            List<Waypoint> waypoints = buildingWaypoints1.GetWaypoints(layerCode);
+            List<Waypoint> waypoints = waypointsOfBuilding.GetWaypoints(layerCode);
             Waypoint closest = null;
             float closestDist = float.MaxValue;
             for (int i = 0, count = waypoints.Count; i < count; i++)
@@ -359,9 +359,9 @@ namespace Brineria.Game.Waypoints
             IPlacingBuilding build = buildman.GetByPosition(position);
             if (build != null)
             {
-                BuildingWaypoints buildingWaypoints1;
-                this.buildingWaypoints.TryGetValue(build, out buildingWaypoints1);
-                bool canTravelTo = CanTravelTo(buildingWaypoints1, layerCode, mask, prohibitedMask);
+                BuildingWaypoints waypointsOfBuilding;
+                this.buildingWaypoints.TryGetValue(build, out waypointsOfBuilding);
+                bool canTravelTo = CanTravelTo(waypointsOfBuilding, layerCode, mask, prohibitedMask);
                 if (!canTravelTo)
                 {
                     build = null;
@@ -372,9 +372,9 @@ namespace Brineria.Game.Waypoints
             {
                 build = buildman.FindNearestByCell(position, (CityBuilder.Buildings.Data.IPlacingBuilding building) =>
                 {
-                    BuildingWaypoints buildingWaypoints2;
-                    this.buildingWaypoints.TryGetValue(building, out buildingWaypoints2);
-                    return CanTravelTo(buildingWaypoints2, layerCode, mask, prohibitedMask);
+                    BuildingWaypoints waypointsOfBuilding;
+                    this.buildingWaypoints.TryGetValue(building, out waypointsOfBuilding);
+                    return CanTravelTo(waypointsOfBuilding, layerCode, mask, prohibitedMask);
                 });
             }
 
@@ -382,11 +382,11 @@ namespace Brineria.Game.Waypoints
         }
 
 
-        private static bool CanTravelTo(BuildingWaypoints buildingWaypoints1, WaypointsLayerCode layerCode, WaypointType mask, WaypointType prohibitedMask)
+        private static bool CanTravelTo(BuildingWaypoints waypointsOfBuilding, WaypointsLayerCode layerCode, WaypointType mask, WaypointType prohibitedMask)
         {
-            if (buildingWaypoints1 == null) return false;
-            if (!buildingWaypoints1.CanBeWandered) return false;
-            List<Waypoint> waypoints = buildingWaypoints1.GetWaypoints(layerCode);
+            if (waypointsOfBuilding == null) return false;
+            if (!waypointsOfBuilding.CanBeWandered) return false;
+            List<Waypoint> waypoints = waypointsOfBuilding.GetWaypoints(layerCode);
             if (waypoints.IsNullOrEmpty()) return false;
             if (waypoints.Any(x => WaypointTest(x, mask, prohibitedMask)) == false) return false;
             return true;
