@@ -31,12 +31,12 @@ namespace Brineria.Game.Controllers
         /// </summary>
         public override bool Union(ABTestAction action)
         {
-            TimersABTestAction action2 = action as TimersABTestAction;
-            if (action2 != null && action2.type == type && action2.actionType == actionType)
+            TimersABTestAction other = action as TimersABTestAction;
+            if (other != null && other.type == type && other.actionType == actionType)
             {
                 if (action.order > order)
                 {
-                    value = action2.value;
+                    value = other.value;
                 }
                 return true;
             }
