@@ -20,8 +20,7 @@ namespace Brineria.Game.Automation
 			}
 		}
 		public static bool MainAutomationIsActive() {
-			var isActive = MainAutomation != null && MainAutomation.IsActive();
-			return isActive;
+			return MainAutomation != null && MainAutomation.IsActive();
 		}
 		public static void MainAutomationSetActive(bool active) {
 			if (MainAutomation != null) {
