@@ -1122,8 +1122,7 @@ namespace Brineria.Game.BehaveAutomation
 
         protected bool HasActions()
         {
-            bool result = automationCycle.solutions.Count > 0;
-            return result;
+            return automationCycle.solutions.Count > 0;
         }
 
         /// <summary>
