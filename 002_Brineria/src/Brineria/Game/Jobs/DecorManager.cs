@@ -493,8 +493,7 @@ namespace Brineria.Game.Jobs
       PlayerCity city = GameService.ActivePlayer.City;
       var cityId = city.ID;
 
-      bool satisfy = jobEntity.cities.TryContains(cityId);
-      return satisfy;
+      return jobEntity.cities.TryContains(cityId);
     }
 
     public int SpawnBuildingDecorJob(JobEntity jobEntity, bool force)
