@@ -484,8 +484,7 @@ namespace Brineria.Game.LocalNotifications
             if (contract == null) return null;
             int second = contract.TimeLeft;
             if (second < 60)second = 60;
-            LocalNotificationVO vo = CreateNotification(message, DateTime.Now.AddSeconds(second));
-            return vo;
+            return CreateNotification(message, DateTime.Now.AddSeconds(second));
         }
 
         /// <summary>
