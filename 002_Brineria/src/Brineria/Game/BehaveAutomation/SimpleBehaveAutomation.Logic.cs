@@ -188,8 +188,8 @@ namespace Brineria.Game.BehaveAutomation
                 if (staticQuestEntity.LazyStaticQuestTasks.IsNullOrEmpty() && !GameService.ActivePlayer.Tutorial.IsPrimaryTutorial())
                     return false;
 
-                var ss = staticQuestEntity.IsAdditionalQuest;
-                if (ss)
+                var isAdditional = staticQuestEntity.IsAdditionalQuest;
+                if (isAdditional)
                     return false;
 
                 var challengeObjectiveEntity = staticQuestEntity.LazyStaticQuestTasks.FirstOrDefault(x => x.Objective is ChallengeObjective);
@@ -414,8 +414,8 @@ namespace Brineria.Game.BehaveAutomation
             foreach (var building in BuildingManagerReference.PlacedBuildings)
             {
                 var runtime = building as CityBuilder.Buildings.Data.PlacingBuilding;
-                var flag = building.HasRunningFlow() && building.FlowFocusObject is FlowFocusToBuildingAssist;
-                if (flag && runtime != null)
+                var isFocused = building.HasRunningFlow() && building.FlowFocusObject is FlowFocusToBuildingAssist;
+                if (isFocused && runtime != null)
                 {
                     runtime.Resolve(PlayerAutomation.MainAutomation);
                     return BehaveResult.Success;
