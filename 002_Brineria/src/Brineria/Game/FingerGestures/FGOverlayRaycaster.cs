@@ -44,11 +44,11 @@ namespace Brineria.Game.FingerGestures {
 		#region public
 		public override bool Raycast (Vector2 screenPos, out ScreenRaycastData hit) {
 			hit = new ScreenRaycastData ();
-			FakeRaycastHit foo = new FakeRaycastHit ();
+			FakeRaycastHit fakeHit = new FakeRaycastHit ();
 			
-			foo.collider = receiver;
+			fakeHit.collider = receiver;
 			
-			_conv.x = foo;
+			_conv.x = fakeHit;
 			hit.Hit3D = _conv.y;
 			return true;
 		}
