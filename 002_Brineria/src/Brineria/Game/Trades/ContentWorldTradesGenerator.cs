@@ -70,9 +70,9 @@ namespace Brineria.Game.Trades
             // maxSlots of 4 gives 1 to 4 slots.
             int slots = UnityEngine.Random.Range(1, tradeConfig.maxSlots + 1);
             // Offers already on the trader count against the rolled slot total.
-            int num = slots - trade.Trades.size;
+            int count = slots - trade.Trades.size;
 
-            FillWorldTrade(trade, num);
+            FillWorldTrade(trade, count);
             trade.SetPlayer(this.Player);
 
             bool hasAvailableTrade = trade.Trades.size > 0;
@@ -97,14 +97,14 @@ namespace Brineria.Game.Trades
             }
         }
 
-        protected void FillWorldTrade(WorldTrade trade, int num)
+        protected void FillWorldTrade(WorldTrade trade, int count)
         {
-            if (num <= 0)
+            if (count <= 0)
             {
                 return;
             }
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 var trd = this.CreateTrade(trade.playerInfo);
                 if (trd != null)
@@ -301,8 +301,8 @@ namespace Brineria.Game.Trades
             {
                 // Odd positions draw from the vowel set and even positions from the other set, so
                 // the two sets alternate.
-                string text = ((i & 1) == 1) ? "AEIOUY" : "BCDFGHIJKLMNPQRSTVWXZ";
-                letter = text.GetRandom();
+                string letters = ((i & 1) == 1) ? "AEIOUY" : "BCDFGHIJKLMNPQRSTVWXZ";
+                letter = letters.GetRandom();
 
                 if (!postfix)
                 {
