@@ -415,7 +415,7 @@ namespace Brineria.Game.BehaveAutomation
             e.prefix = string.Concat("quicksave_", "levelup_", level);
             e.fileType = ".xml";
             e.version = save.Version;
-            int num = GameSaveService.WriteSaveToFile(GameSaveService.DirectoryPath, e, bytes, false);
+            int status = GameSaveService.WriteSaveToFile(GameSaveService.DirectoryPath, e, bytes, false);
             GameSaveService.SaveFileInfo quickSaveInfoXml = GameSaveService.GetQuickSaveInfoXml(save.Version);
         }
         #endregion
