@@ -255,14 +255,14 @@ namespace Brineria.Game.ResourceSystem.Analysis
             DynamicArray<object> queries = this._quaries;
             for (int i = 0, imax = queries != null ? queries.size : 0; i < imax; i++)
             {
-                object temp = queries[i];
-                if (temp == null) continue;
+                object query = queries[i];
+                if (query == null) continue;
 
                 // Each entry is tried as a data query, then a string, then a delegate; any other
                 // type is dropped silently.
-                if (Attach(root, temp as GameDataQuery)) continue;
-                if (Attach(root, temp as string)) continue;
-                if (Attach(root, temp as Func<IEnumerable<string>>)) continue;
+                if (Attach(root, query as GameDataQuery)) continue;
+                if (Attach(root, query as string)) continue;
+                if (Attach(root, query as Func<IEnumerable<string>>)) continue;
             }
 
             return root;
