@@ -355,7 +355,7 @@ namespace Brineria.Game.Commands
                     return;
                 }
                 var entityCount = price.array[0];
-                if (entityCount.entity.type == 255 && entityCount.entity.ID == 1002)
+                if (entityCount.entity.type == GameEntity.GENERIC && entityCount.entity.ID == GameEntity.COINS_ID)
                 {
                     PlayerTrade.BUY_PRICE_ITEM.Emit(trade, entityCount);
                 }
