@@ -373,7 +373,7 @@ namespace Brineria.Game.Jobs {
                 if (mainProduction == null) return false;
 
                 GameEntity rewardEntity = mainProduction.Reward.entity;
-                if (rewardEntity.type != 5) return false;
+                if (rewardEntity.type != GameEntity.ITEM) return false;
 
                 ItemEntity itemEntity = rewardEntity.AsItem();
                 if (itemEntity == null) return false;
@@ -390,7 +390,7 @@ namespace Brineria.Game.Jobs {
                 if (mainProduction == null) return false;
 
                 GameEntity rewardEntity = mainProduction.Reward.entity;
-                if (rewardEntity.type != 5) return false;
+                if (rewardEntity.type != GameEntity.ITEM) return false;
 
                 ItemEntity itemEntity = rewardEntity.AsItem();
                 if (itemEntity == null) return false;
