@@ -112,7 +112,7 @@ namespace Brineria.Game.Routing
                         GameEntityTransfer transfer = outcome.array[i];
                         GameEntityCount item = transfer.item;
                         GameEntity entity = item.entity;
-                        if (entity.type != 5)
+                        if (entity.type != GameEntity.ITEM)
                         {
                             continue;
                         }
