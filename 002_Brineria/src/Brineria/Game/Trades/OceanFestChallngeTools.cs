@@ -115,7 +115,7 @@ namespace Brineria.Game.Trades
 			{
 				var reward = trade.reward[i];
 				// When several rewards qualify, the last one wins.
-				if(reward.delivery.IsPlayerActor && reward.delivery.item.entity.type != 255)
+				if(reward.delivery.IsPlayerActor && reward.delivery.item.entity.type != GameEntity.GENERIC)
 					ultimateReward = reward;
 			}
 
@@ -129,7 +129,7 @@ namespace Brineria.Game.Trades
 			for(int i=0; i<buffer.Count; i++)
 			{
 				var reward = buffer[i];
-				if(reward.delivery.IsPlayerActor && reward.delivery.item.entity.type != 255)
+				if(reward.delivery.IsPlayerActor && reward.delivery.item.entity.type != GameEntity.GENERIC)
 					ultimateReward = reward;
 			}
 
