@@ -401,7 +401,7 @@ namespace Brineria.Game.Trades
 				GameEntityCount priceItem = playerTrade.Price[i];
 				// Only price entries of entity type 5 are collected. AddUniqueObject keeps each
 				// item once.
-				if (priceItem.entity.type == 5)
+				if (priceItem.entity.type == GameEntity.ITEM)
 				{
 					buffer.AddUniqueObject(priceItem.entity.AsItem());
 				}
