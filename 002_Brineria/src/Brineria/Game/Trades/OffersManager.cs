@@ -253,7 +253,7 @@ namespace Brineria.Game.Trades
 					// level check as trigger
 					PlayerTriggerEntity levelTrigger = new PlayerTriggerEntity
 					{
-						entity = new GameEntity(7, 0),
+						entity = new GameEntity(GameEntity.PLAYER, 0),
 						type = PlayerTriggerEntity.PlayerTriggerType.LevelGreaterOrEqual,
 						value = offerEntity.level.min,
 						LookIntoThePast = true
