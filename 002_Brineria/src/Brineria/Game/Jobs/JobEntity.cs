@@ -261,9 +261,9 @@ namespace Brineria.Game.Jobs {
                     if (rewardItem.delivery.IsPlayerActor) {
                         switch (rewardItem.Reward.entity.type) {
                             // Type 255 entries are treated by ID: 1001 is money and 1003 is XP.
-                            case 255:
+                            case GameEntity.GENERIC:
                                 switch (rewardItem.Reward.entity.ID) {
-                                    case 1001:
+                                    case GameEntity.MONEY_ID:
                                         // Money drops when a 0–100 roll falls under
                                         // moneyRewardProbability. The coin amount is then
                                         // converted to money.
@@ -278,7 +278,7 @@ namespace Brineria.Game.Jobs {
                                         }
                                         break;
 
-                                    case 1003:
+                                    case GameEntity.XP_ID:
                                         // The XP amount lies between the reward count and
                                         // rewardExpMax, with the upper bound excluded.
                                         buffer.Add(GameEntityTransfer.Player(GameEntity.XP, UnityEngine.Random.Range(rewardItem.Reward.count, rewardExpMax)));
