@@ -170,13 +170,13 @@ namespace Brineria.Game.Routing
             // through to the entity's own name.
             switch (entity.type)
             {
-                case 255:
+                case GameEntity.GENERIC:
                     switch (entity.ID)
                     {
                         // Reuses the key text itself, so the name here always matches the SC token
                         // key.
-                        case 1001: return (string)SC;
-                        case 1002: return (string)HC;
+                        case GameEntity.MONEY_ID: return (string)SC;
+                        case GameEntity.COINS_ID: return (string)HC;
                     }
                     break;
             }
