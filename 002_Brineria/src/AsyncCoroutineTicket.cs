@@ -17,7 +17,7 @@ public class AsyncCoroutineTicket : AsyncTicket {
 	public AsyncCoroutineTicket(IEnumerator coroutine) {
 		routine = coroutine.AsProxy();
 		stateWatch = RoutineWatch.State(routine, OnStateChanged, false);
-		routine.Replay(true);
+		routine.Play(true);
 	}
 
 	/// <summary>

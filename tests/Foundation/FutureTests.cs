@@ -139,5 +139,18 @@ namespace Brineria.Tests.Foundation
 			Assert.True(promise.IsRejected());
 			Assert.Equal("STOP", reason);
 		}
+
+		[Fact]
+		public void CoroutineTicketStaysActiveUntilItsRoutineCompletes()
+		{
+			var log = new List<string>();
+			var ticket = new AsyncCoroutineTicket(Steps(log, false));
+
+			Assert.Equal(AsyncTicketStatus.Active, ticket.AsyncTicketStatus);
+			EngineLoop.RunFrames(3);
+
+			Assert.Equal(new[] { "first", "second" }, log);
+			Assert.Equal(AsyncTicketStatus.Finished, ticket.AsyncTicketStatus);
+		}
 	}
 }
