@@ -21,20 +21,20 @@ public class AsyncCoroutineTicket : AsyncTicket {
 	}
 
 	/// <summary>
-	/// The base dispose runs first and then the routine is stopped.
+	/// The base dispose runs first, then the state watch is released and the routine is stopped.
 	/// </summary>
 	protected override void						Dispose				(bool disposing) {
 		base.Dispose(disposing);
-		routine.Stop();
 		stateWatch.TryDispose();
 		stateWatch = null;
+		routine.Stop();
 	}
 
 	private void								OnStateChanged		(object source, PropertyChangedEventArgs e) {
 		switch (routine.State) {
 			case RoutineState.Play:
 				break;
-			// A routine stop, whether external or caused by disposal, is reported as an abort.
+			// An external routine stop is reported as an abort; disposal releases the watch first.
 			case RoutineState.Stop:
 				Abort();
 				break;

@@ -152,5 +152,18 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal(new[] { "first", "second" }, log);
 			Assert.Equal(AsyncTicketStatus.Finished, ticket.AsyncTicketStatus);
 		}
+
+		[Fact]
+		public void CoroutineTicketFinishedByHandStaysFinished()
+		{
+			var ticket = new AsyncCoroutineTicket(Steps(new List<string>(), false));
+			int aborting = 0;
+			ticket.Aborting += () => aborting++;
+
+			ticket.Finish();
+
+			Assert.Equal(AsyncTicketStatus.Finished, ticket.AsyncTicketStatus);
+			Assert.Equal(0, aborting);
+		}
 	}
 }
