@@ -165,5 +165,19 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal(AsyncTicketStatus.Finished, ticket.AsyncTicketStatus);
 			Assert.Equal(0, aborting);
 		}
+
+		[Fact]
+		public void CopiedFactReachesTheHandlerOfItsArchetype()
+		{
+			FactArchetype archetype;
+			FactScope.Require("save").Archetype(5, out archetype);
+			var map = new FactMap();
+			int calls = 0;
+			map.Map(archetype, () => calls++);
+
+			map.Dispatch(((Fact)archetype).Copy());
+
+			Assert.Equal(1, calls);
+		}
 	}
 }
