@@ -179,5 +179,12 @@ namespace Brineria.Tests.Foundation
 
 			Assert.Equal(1, calls);
 		}
+		[Fact]
+		public void CopiedFactKeepsItsInfo()
+		{
+			Fact fact = "not enough coins";
+
+			Assert.Equal("not enough coins", fact.Copy().Info);
+		}
 	}
 }

@@ -4,7 +4,7 @@ namespace BRARIMEX {
     /// Null arguments keep the original error or user data, so they cannot clear a field.
     /// </summary>
     public static Fact Copy(this Fact fact, object error = null, object userData = null) {
-      return new Fact(fact.scope, fact.errorCode, error ?? fact.error, userData ?? fact.userData);
+      return new Fact(fact.scope, fact.errorCode, error ?? fact.Info, userData ?? fact.userData);
     }
   }
 }
