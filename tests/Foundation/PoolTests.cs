@@ -52,5 +52,18 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal(1, second.destroyed);
 			Assert.Equal(1, pool.Count);
 		}
+
+		[Fact]
+		public void ObjectHeldWhileTheFreeOnesAreClearedIsTakenBack()
+		{
+			var pool = Pool.Create<Item>(new StackRepository<Item>(), p => new Item());
+			var held = pool.Get();
+			Assert.True(pool.Get().TryRelease());
+
+			Assert.Equal(1, pool.Clear());
+
+			Assert.True(pool.Return(held));
+			Assert.Equal(1, pool.FreeCount);
+		}
 	}
 }

@@ -327,9 +327,10 @@ namespace BRARIMEX.Collections
                 {
                     DoClearValue( pair.Value.Value);
                 }
+
+                objects.Clear();
             }
 
-            objects.Clear();
             return cleared;
         }
 
