@@ -149,6 +149,17 @@ namespace Brineria.Tests.Game
 			Assert.False(GameTickets.NotVisibleHUD.HasActive());
 		}
 
+		[Fact]
+		public void PointProjectedByACameraMatrixUnprojectsToItself()
+		{
+			var matrix = new BRARIMEX.CameraMatrix(Matrix4x4.Scale(new Vector3(1f, 1f, -1f)), Matrix4x4.Perspective(60f, 1f, 0.3f, 1000f));
+			var point = new Vector3(1f, 2f, 10f);
+
+			var back = matrix.Unproject(matrix.Project(point), BRARIMEX.CoordinateType.Relative);
+
+			Assert.True(Vector3.Distance(point, back) < 0.001f, back.ToString());
+		}
+
 		static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++) EngineLoop.RunFrame();

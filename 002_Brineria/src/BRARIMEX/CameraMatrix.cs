@@ -142,9 +142,9 @@ namespace BRARIMEX
 			// turns into a view-space ray.
 			var v = new Vector4(0, 0, 1, 1);
 			switch (coordinate) {
-				// Relative input is a [0, 1] ratio, with y flipped. For example, (0, 0) becomes
-				// (-1, 1) and (0.5, 0.5) becomes (0, 0).
-				case CoordinateType.Relative: v.x = (2 * x) - 1; v.y = (-2 * y) + 1; break;
+				// Relative input is a [0, 1] ratio, as Project gives it. For example, (0, 0) becomes
+				// (-1, -1) and (0.5, 0.5) becomes (0, 0).
+				case CoordinateType.Relative: v.x = (2 * x) - 1; v.y = (2 * y) - 1; break;
 				// Absolute input is in pixels. With a width of 800, x = 400 gives 0. Height is
 				// handled the same way, with y flipped.
 				case CoordinateType.Absolute: v.x = (2 * x / Screen.width) - 1; v.y = (-2 * y / Screen.height) + 1; break;
