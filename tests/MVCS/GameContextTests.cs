@@ -58,6 +58,24 @@ namespace Brineria.Tests.MVCS
 			Assert.Equal(0.25f, shown[1].progress);
 		}
 
+		private interface INamedService { }
+
+		private class NamedService : INamedService { }
+
+		[Fact]
+		public void UnbindingOneNamedBindingKeepsTheOtherOfItsType()
+		{
+			var kept = new NamedService();
+			Services.Bind<INamedService>().ToConstant(kept).WithName("kept");
+			var dropped = (IBinding)Services.Bind<INamedService>().ToConstant(new NamedService()).WithName("dropped");
+
+			Services.Unbind(dropped);
+
+			Assert.Same(kept, Services.Get<INamedService>("kept"));
+			Assert.Null(Services.Get<INamedService>("dropped"));
+			Services.Unbind<INamedService>();
+		}
+
 		[Fact]
 		public void EngineFramesTickTheServicesGameContextSubmits()
 		{

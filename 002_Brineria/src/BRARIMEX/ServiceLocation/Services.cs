@@ -96,8 +96,7 @@ namespace BRARIMEX.ServiceLocation {
 		/// <seealso cref="Locator"/>
 		/// <param name="binding">Binding.</param>
 		public static void Unbind(IBinding binding) {
-			// Removes every binding registered for binding.Type, not only this one.
-			Locator.Unbind(binding.Type);
+			Locator.RemoveBinding(binding);
 		}
 
 		/// <summary>
