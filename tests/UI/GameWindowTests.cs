@@ -165,5 +165,24 @@ namespace Brineria.Tests.UI
 
 			Assert.Equal(0, taps);
 		}
+
+		private sealed class ListLogic : Logic<List<string>>
+		{
+			protected override void Subscribe(List<string> obj) { obj.Add("on"); }
+			protected override void Unsubsctibe(List<string> obj) { obj.Add("off"); }
+		}
+
+		[Fact]
+		public void WindowLogicLeavesItsOldSubjectAndListensToTheNew()
+		{
+			var first = new List<string>();
+			var second = new List<string>();
+			var logic = new ListLogic { Subject = first };
+
+			logic.Subject = second;
+
+			Assert.Equal(new[] { "on", "off" }, first);
+			Assert.Equal(new[] { "on" }, second);
+		}
 	}
 }

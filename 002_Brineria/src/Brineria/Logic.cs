@@ -43,12 +43,12 @@ namespace Brineria
         
         protected virtual void OnValueChanged(object value)
         {
-            if (value != null) Unsubsctibe(value);
+            if (value != null) Subscribe(value);
         }
 
         protected virtual void OnValueChanging(object value)
         {
-            if (value != null) Subscribe(value);
+            if (_subject != null) Unsubsctibe(_subject);
         }
         
         
