@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text;
 using BRARIMEX.Serialization;
 using Brineria.Game;
 using Xunit;
@@ -24,6 +26,21 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal("USD", loaded.payments[1].currency);
 			Assert.Equal(9.99, loaded.payments[1].price);
 			Assert.Equal(1700000500L, loaded.payments[1].unixTime);
+		}
+
+		[Fact]
+		public void PaymentHistoryReadsBackFromXmlAsTheTypeAskedFor()
+		{
+			var history = new PlayerVaultHistory();
+			history.Add(new PlayerPaymentEntry { productID = "coins_small", currency = "EUR", price = 1.99, unixTime = 1700000000L });
+			var xml = history.ToXml();
+
+			object loaded;
+			using (var stream = new MemoryStream(Encoding.Unicode.GetBytes(xml)))
+				loaded = XmlUtils.FromXml(stream, typeof(PlayerVaultHistory));
+
+			var read = Assert.IsType<PlayerVaultHistory>(loaded);
+			Assert.Equal("coins_small", Assert.Single(read.payments).productID);
 		}
 
 		[Fact]

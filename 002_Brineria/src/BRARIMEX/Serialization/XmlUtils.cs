@@ -93,7 +93,8 @@ namespace BRARIMEX.Serialization
 					// element.
 					reader.MoveToContent();
 					
-					return PackConverter.ReadXml(reader, pack, XmlSerializer);
+					PackConverter.ReadXml(reader, pack, XmlSerializer);
+					return PackUtils.Unpack(pack, objectType);
 				}
 			}
 		}
