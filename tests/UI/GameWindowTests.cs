@@ -166,6 +166,24 @@ namespace Brineria.Tests.UI
 			Assert.Equal(0, taps);
 		}
 
+		/// <summary>
+		/// A button's command with its guard set after it was made, run as a click runs it.
+		/// </summary>
+		[Fact]
+		public void ButtonCommandRunsOnlyWhileItsGuardAllows()
+		{
+			var runs = 0;
+			var allowed = false;
+			var command = Command.Create(() => runs++);
+			command.SetCanExecute(() => allowed);
+
+			command.TryExecute();
+			allowed = true;
+			command.TryExecute();
+
+			Assert.Equal(1, runs);
+		}
+
 		private sealed class ListLogic : Logic<List<string>>
 		{
 			protected override void Subscribe(List<string> obj) { obj.Add("on"); }

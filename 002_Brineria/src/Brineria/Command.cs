@@ -82,11 +82,11 @@ namespace Brineria
             {
                 execute = action;
             }
-            public void SetCanExecute(Action action)
+            public void SetCanExecute(Func<bool> action)
             {
                 canExecute = action;
             }
-            public void SetCanExecute(Action<ICommand> action)
+            public void SetCanExecute(Func<ICommand, bool> action)
             {
                 canExecute = action;
             }
