@@ -53,6 +53,17 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void AccentedProfileNameIsLoadedBackUnchanged()
+		{
+			var player = TestGame.Load();
+			player.Profile.name = "Zoë Müller";
+
+			SaveNow();
+
+			Assert.Equal("Zoë Müller", GameService.Active.SaveService.GetRecentPlayerSave().profile.name);
+		}
+
+		[Fact]
 		public void BrokenSaveFileFallsBackToThePreviousSave()
 		{
 			TestGame.Load();

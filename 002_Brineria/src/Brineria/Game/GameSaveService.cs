@@ -586,9 +586,8 @@ namespace Brineria.Game
 		public static byte[] TextToBytes( string text )
 		{
 			if ( text == null ) return null;
-			// ASCII turns every non-ASCII character into '?', so text outside ASCII does not
-			// survive a save and load.
-			return Encoding.ASCII.GetBytes( text );
+			// UTF-8 keeps text outside ASCII, and reads files written as ASCII unchanged.
+			return Encoding.UTF8.GetBytes( text );
 		}
 
 		/// <summary> Converts the given byte data to string text </summary>
@@ -597,7 +596,7 @@ namespace Brineria.Game
 		public static string BytesToText( byte[] bytes )
 		{
 			if ( bytes == null ) return null;
-			return ASCIIEncoding.ASCII.GetString( bytes );
+			return Encoding.UTF8.GetString( bytes );
 		}
 		#endregion
 		#region Read
