@@ -13,10 +13,7 @@ namespace Brineria.Game
 
         protected static readonly Fact ERR_GUIDED_ACCESS    = new Fact(403, "ERR_NETWORK_GUIDED_ACCESS");
         protected static readonly Fact ERR_RESTRICTED_PROFILE    = new Fact(403, "ERR_NETWORK_RESTRICTED_PROFILE");
-        /// <summary>
-        /// Status 503, but it shares the restricted-profile message key.
-        /// </summary>
-        protected static readonly Fact ERR_NO_NETWORKACCESS    = new Fact(503, "ERR_NETWORK_RESTRICTED_PROFILE");
+        protected static readonly Fact ERR_NO_NETWORKACCESS    = new Fact(503, "ERR_NETWORK_NO_ACCESS");
 
         // Members ---------------------------------------------------------------------------------
 
