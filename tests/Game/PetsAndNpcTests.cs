@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Brineria.Game;
+using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.AI.Runtime;
 using Brineria.Game.Automation;
@@ -287,6 +288,22 @@ namespace Brineria.Tests.Game
 			Assert.True(completed);
 			var placed = Services.Get<IBuildingManager>().PlacedBuildings.Last(building => building.BuildingEntity == sawmill);
 			Assert.Equal(PlacableRotation.NorthWest, placed.PlacableRotation);
+		}
+
+		/// <summary>
+		/// One item worn on other bones by two characters' equipment: the first keeps its bone.
+		/// </summary>
+		[Fact]
+		public void AnItemEquippedOnAnotherBoneByALaterCharacterStaysOnTheFirstCharactersBone()
+		{
+			TestGame.Load((ContentConfigID.PeopleItems, "<PeopleItems><Item id=\"5\" name=\"spear\" prefabName=\"spear\" pose=\"0\" slot=\"R_Ladon\" tags=\"\" /></PeopleItems>"));
+			var outfits = OutfitParameterGenerator.Mono;
+			Func<string, CreatureEquipmentEntity> equipment = bone => new CreatureEquipmentEntity { items = { new CreatureEquipmentItemEntity { itemID = 5, attachName = bone } } };
+
+			var first = outfits.GetPeopleItemEntities(equipment(PeopleItemPosition.LeftHand));
+			outfits.GetPeopleItemEntities(equipment(PeopleItemPosition.Head));
+
+			Assert.Equal(PeopleItemPosition.LeftHand, first[0].slot);
 		}
 
 		[Fact]

@@ -37,6 +37,8 @@ namespace Brineria.Game.AI {
 
         NpcOutlookConfig OutlookCofig { get; set; }
 
+        static readonly Dictionary<(PeopleItemEntity, string), PeopleItemEntity> slottedItems = new Dictionary<(PeopleItemEntity, string), PeopleItemEntity>();
+
         #endregion
 
         public List<OutfitTextureType> HumanNeededTypes { get; set; }
@@ -151,10 +153,15 @@ namespace Brineria.Game.AI {
                     // can be shorter than the equipment list.
                     PeopleItemEntity peopleItem = GameData.PeopleItems.items.FirstOrDefault(x => x.id == itemEntity.itemID);
                     if (peopleItem != null) {
-                        // This writes the slot onto the shared entity from GameData.PeopleItems.
-                        // If two equipment lists use the same item ID, the last call wins for
-                        // every holder of that item.
-                        peopleItem.slot = itemEntity.attachName;
+                        // A bone other than the item's own slot goes on a copy, one per item and
+                        // bone, so the shared entity from GameData.PeopleItems and the characters
+                        // made before keep their slots, and holders of the same copy share its pool.
+                        if (peopleItem.slot != itemEntity.attachName) {
+                            var key = (peopleItem, itemEntity.attachName);
+                            if (!slottedItems.TryGetValue(key, out var slotted))
+                                slottedItems.Add(key, slotted = new PeopleItemEntity() { name = peopleItem.name, id = peopleItem.id, prefab = peopleItem.prefab, pose = peopleItem.pose, slot = itemEntity.attachName, tags = peopleItem.tags, EntityStatus = peopleItem.EntityStatus });
+                            peopleItem = slotted;
+                        }
                         items.Add(peopleItem);
                     }
                 }
