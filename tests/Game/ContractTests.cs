@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Brineria.Game;
+using Brineria.Game.AI;
 using Brineria.Game.AI.Managers;
 using Brineria.Game.Components;
 using Brineria.Game.Trades;
@@ -128,6 +129,28 @@ namespace Brineria.Tests.Game
 			Assert.Equal(money - 50, player.Money);
 			Assert.False(building.IsOpen);
 			Assert.InRange(building.Contract.TimeLeft, 59, 60);
+		}
+
+		/// <summary>
+		/// A dialog's speech that points at a building with its assist, in a scene without the tutorial finger.
+		/// </summary>
+		[Fact]
+		public void FocusWithTheAssistOnABuildingWithoutATutorialFingerRunsItsFlowUntilTheFocusEnds()
+		{
+			var player = LoadCityWithStore();
+			// The scene's contract window, which a building's focus closes.
+			new GameObject("contract-window").AddComponent<uGUIConstructionContextController>();
+			var sawmill = PlaceBuilding(player, Sawmill).GetPlacingBuilding();
+
+			var focus = TaskService.FocusOnEntity(GameEntity.Construction(Sawmill), true);
+			EngineLoop.RunFrames(5);
+			var flow = sawmill.FlowFocusObject.FlowProcess;
+			Assert.Equal(PromiseState.Pending, flow.State);
+
+			// The speech's end ends the focus, and with it the flow.
+			focus.Dispose();
+			EngineLoop.RunFrames(5);
+			Assert.Equal(PromiseState.Resolved, flow.State);
 		}
 
 		/// <summary>

@@ -85,10 +85,10 @@ namespace Brineria.Game.AI
                 placingWrapper.SetBlinking(true);
 
                 finger = uGUIRegistry.Get<uGUITutorialFinger>();
-                finger.owner = this;
-                finger.onClick = () => placingBuilding.BuildingIconManager.OnUIClick();
                 if (finger != null)
                 {
+                    finger.owner = this;
+                    finger.onClick = () => placingBuilding.BuildingIconManager.OnUIClick();
                     // The position is re-evaluated each time it is read, so the finger tracks the
                     // building; the -7 Y offset places it below the attach point.
                     var p = new FunctionValue<Vector2>(() => GetPositiongOnScreen(-new Vector3(0, 7f, 0)));
