@@ -85,6 +85,20 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, player.Inventory.Count(Tui));
 		}
 
+		/// <summary>
+		/// A hut's professional flies in to the city's helipad; the city has none yet.
+		/// </summary>
+		[Fact]
+		public void ProfessionalsArrivalInACityWithoutAHelipadFailsAndDoesNotStart()
+		{
+			ContractTests.LoadCity();
+			var arrival = new FlowProfessionalArrives(GameData.Buildings.GetByID(TuisHut));
+
+			Assert.Equal(BRARIMEX.PromiseState.Rejected, arrival.Initialize().State);
+			Assert.Equal(FlowProfessionalArrives.NO_HELIPAD_BUILDING, arrival.FailureReason);
+			Assert.False(arrival.CanStart());
+		}
+
 		[Fact]
 		public void ProfessionalsButtonListsTuiAndBuyingHerWoodWithTooFewCoinsIsRefused()
 		{

@@ -140,7 +140,7 @@ namespace Brineria.Game.AI
 
 		protected override IPromise DoInitialize()
 		{
-			return PromiseHelpers.StatementCheck(()=>!Failed, FailureReason);
+			return PromiseHelpers.StatementCheck(()=>CanInitialize() && !Failed, FailureReason);
 		}
         
 		protected override void DoStart ()
