@@ -190,9 +190,9 @@ namespace Brineria.Game.AI {
 						TaskData nextTask = questData.NextTask();
 						var npc = runtimeNpc as RuntimeProfessional;
 						var nextTaskManim = nextTask == null || nextTask.TaskEntity == null ? null : nextTask.TaskEntity.Objective as CreatureObjective;
-						// The trader speech is shown unless the next task is a retrieve action,
-						// and the method then returns false so no quest assist is added.
-						if (nextTaskManim == null || (nextTaskManim.Action != CreatureAction.Hunt && npc != null)) {
+						// A professional's trader speech is shown unless the next task is a retrieve
+						// action, and the method then returns false so no quest assist is added.
+						if ((nextTaskManim == null || nextTaskManim.Action != CreatureAction.Hunt) && npc != null) {
 							var window = WindowService.ProfBubble;
 							var speech = npc.model.Entity == null ? null : npc.model.Entity.GetVillageTraderSpeech();
 							window.SetData(new ProfBubbleData {
