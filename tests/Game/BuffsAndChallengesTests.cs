@@ -137,6 +137,21 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void ChallengesPetLeavesTheListWhenItIsDoneAndStaysWhenARepeatableOneExpires()
+		{
+			var player = StartChallenges();
+			var maui = player.Challenges.MauiChallenge;
+			var pets = PetsService.Mono.AvailablePets;
+			pets.Add(new AvailablePet { challange = maui, pet = GameData.Pets.Find(23000) });
+
+			maui.StopChallenge(true);
+			Assert.Equal(1, pets.size);
+
+			maui.Behaviour.OnAllQuestsComplete();
+			Assert.Equal(0, pets.size);
+		}
+
+		[Fact]
 		public void KakamoraChallengePaysItsTaskXpToThePlayerAndReputationToTheKakamoraOnce()
 		{
 			var player = StartChallenges();

@@ -55,8 +55,8 @@ namespace Brineria.Game
         {
             base.Extend(context);
             context.Tie<PlayerChallenge>(PlayerChallengeEvent.START, OnChallengeStart);
-            context.Tie<PlayerChallenge>(PlayerChallengeEvent.EXPIRE, OnChallengeComplete);
-            context.Tie<PlayerChallenge>(PlayerChallengeEvent.DONE, OnChallengeExpire);
+            context.Tie<PlayerChallenge>(PlayerChallengeEvent.EXPIRE, OnChallengeExpire);
+            context.Tie<PlayerChallenge>(PlayerChallengeEvent.DONE, OnChallengeComplete);
             context.Tie<PlayerOffer>(OfferEvent.ACTIVE, OnOfferActivate);
             context.Tie<PlayerOffer>(OfferEvent.EXPIRE, OnOfferInactivate);
             context.Tie<PlayerOffer>(OfferEvent.INACTIVE, OnOfferInactivate);
