@@ -78,6 +78,26 @@ namespace Brineria.Tests.Game
 			Assert.False(placed.NearRoad);
 		}
 
+		[Fact]
+		public void PartsBuildingAssembledWithTwoFloorsTakesOneGroundAndAModulePerFloor()
+		{
+			LoadCity();
+			var tool = BuildingPlacementTool.Mono;
+			var rock = GameData.Buildings.GetByID(1004);
+			Assert.Equal(ComplexConstructionType.Parts, rock.buildingConstructionType);
+			rock.buildingModules.Add(new BuildingModule { name = "Rock.Ground", type = BuildingModuleType.Ground });
+			rock.buildingModules.Add(new BuildingModule { name = "Rock.Module_1", type = BuildingModuleType.Module, index = 1 });
+			rock.buildingModules.Add(new BuildingModule { name = "Rock.Module_2", type = BuildingModuleType.Module, index = 2 });
+			var placed = tool.PlaceBuilding(rock.ID, tool.FindSpotForBuilding(rock, Vector3.zero).buildingSpot);
+
+			placed.PlacingWrapper.AssembleRandom(2);
+			for (int i = 0; i < 5; i++) EngineLoop.RunFrame();
+
+			var added = placed.PlacingWrapper.complexBuilding.lastRequest.addedModules;
+			Assert.Equal(3, added.Count);
+			Assert.Single(added, module => module.module.type == BuildingModuleType.Ground);
+		}
+
 		/// <summary>
 		/// A sawmill placed by the placement tool and committed to the city, as the build flow does.
 		/// </summary>

@@ -19,16 +19,16 @@ namespace Brineria.Game
         public override ComplexConstructionType ComplexType => ComplexConstructionType.Parts;
 
         /// <summary>
-        /// For each floor, this yields the Ground module (the same one every time, if present) and
-        /// then the Module whose index equals the floor number. For example, 2 floors give Ground,
-        /// Module 1, Ground, Module 2.
+        /// On the first floor this yields the Ground module (if present), and on each floor the
+        /// Module whose index equals the floor number. For example, 2 floors give Ground, Module 1,
+        /// Module 2.
         /// </summary>
         protected IEnumerable<BuildingModule> NeededModules(BuildingRequest request)
         {
             for (var i = 0; i < request.floors; i++)
             {
                 var needed = Wrapper.placingBuilding.BuildingEntity.buildingModules.FirstOrDefault(item => item.type == BuildingModuleType.Ground);
-                if (needed != null)
+                if (needed != null && i == 0)
                     yield return needed;
 
                 needed = Wrapper.placingBuilding.BuildingEntity.buildingModules.FirstOrDefault(item => item.type == BuildingModuleType.Module && item.index == i + 1);
