@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Brineria.Game;
 using Brineria.Game.AI;
@@ -7,6 +8,7 @@ using Brineria.Game.AI.Runtime;
 using Brineria.Game.Automation;
 using Brineria.Game.Components;
 using Brineria.Game.Jobs;
+using Brineria.Game.Pathfinding;
 using Brineria.Game.Trades;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Dialogs;
@@ -304,6 +306,53 @@ namespace Brineria.Tests.Game
 			outfits.GetPeopleItemEntities(equipment(PeopleItemPosition.Head));
 
 			Assert.Equal(PeopleItemPosition.LeftHand, first[0].slot);
+		}
+
+		/// <summary>
+		/// A walk into the next building goes out of the first, in at the second and on to the
+		/// second's waypoint nearest the goal.
+		/// </summary>
+		[Fact]
+		public void PathIntoTheNextBuildingEndsAtItsWaypointNearestTheGoal()
+		{
+			var player = EditCityTests.LoadCity();
+			Services.Unbind<WaypointManager>();
+			var manager = new GameObject("waypoints").AddComponent<WaypointManager>();
+			EngineLoop.RunFrame();
+			var from = EditCityTests.PlaceSawmill(player);
+			var tool = BuildingPlacementTool.Mono;
+			var fale = GameData.Buildings.GetByID(1010);
+			var to = tool.PlaceBuilding(fale.ID, tool.FindSpotForBuilding(fale, Vector3.zero).buildingSpot);
+			to.GetUnitOfWork().Dispose();
+			from.Adjancent.Add(to);
+			to.Adjancent.Add(from);
+			var step = GridManager.CellSize / 5f;
+			var exit = Point(manager, from, "exit", WaypointType.Exit, new Vector3(0.5f * step, 0, 0.5f * step));
+			var entrance = Point(manager, to, "entrance", WaypointType.Entrance, new Vector3(1.5f * step, 0, 0.5f * step));
+			var inside = Point(manager, to, "inside", WaypointType.Path, Centre(to));
+			entrance.adjancent.Add(inside);
+
+			var path = Pathfinder.Search(Centre(from), Centre(to), WaypointsLayerCode.Pedestrian, WaypointType.None, WaypointType.None);
+
+			Assert.Same(exit, path.First());
+			Assert.Same(inside, path.Last());
+		}
+
+		static Vector3 Centre(IPlacingBuilding building)
+		{
+			return building.BuildingMovementResult.OccupiedCells.First().Pivot + new Vector3(0.5f, 0, 0.5f) * GridManager.CellSize;
+		}
+
+		static Waypoint Point(WaypointManager manager, IPlacingBuilding building, string name, WaypointType type, Vector3 position)
+		{
+			manager.Add(building.PlacingWrapper);
+			var owner = manager.GetBuildingWaypoints(building);
+			owner.CanBeWandered = true;
+			if (owner.Waypoints == null)
+				owner.Waypoints = new Dictionary<int, List<Waypoint>> { { (int)WaypointsLayerCode.Pedestrian, new List<Waypoint>() } };
+			var point = new Waypoint(owner, new ModulePointEntity { name = name, position = position, type = ModulePointType.Waypoint, waypointType = type, layer = (int)WaypointsLayerCode.Pedestrian }, null);
+			owner.Waypoints[(int)WaypointsLayerCode.Pedestrian].Add(point);
+			return point;
 		}
 
 		[Fact]

@@ -97,10 +97,15 @@ namespace Brineria.Game.Pathfinding
                                 // its start.
                                 var inner = FindMicroPath(last, con_0, layerCode);
                                 result.AddRange(inner);
-                                // The last building adds only its entry waypoint, so the route
-                                // ends there rather than at pGoal.
                                 result.Add(con_1);
                             }
+                        }
+                        else
+                        {
+                            // The last building routes from its entry waypoint to the one nearest
+                            // pGoal, with no route when it was never entered.
+                            var wpb = wpman.FindNearestWaypoint(node_b, pGoal, layerCode, mask, prohibitedMask);
+                            result.AddRange(FindMicroPath(result.GetLastOrDefault(), wpb, layerCode));
                         }
                     }
                 }
