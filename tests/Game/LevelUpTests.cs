@@ -4,6 +4,7 @@ using Brineria.Game.UI.uGUI.Windows.Levelup;
 using Brineria.MVCS;
 using Brineria.UI;
 using Project.Game.Configuration;
+using UnityEngine;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -82,6 +83,20 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, levelUps);
 			Assert.Equal(1, player.Level);
 			Assert.Equal(0, player.XP);
+		}
+
+		[Fact]
+		public void LevelUpCornDropShowsTheCornIcon()
+		{
+			TestGame.Load();
+			var corn = new NameGameObject { name = "corn", gameObject = new GameObject("corn") };
+			ConfigService.UIConfig.prefabs.Add(corn);
+
+			var drop = new GameObject("level-up").AddComponent<LevelUpManager>()
+				.Drop(new DropContent { Type = DropType.Material, ItemID = GameEntity.CORN_ID, Count = 1 });
+			ConfigService.UIConfig.prefabs.Remove(corn);
+
+			Assert.Equal("[corn]", drop.valueIcon.name);
 		}
 
 		[Fact]

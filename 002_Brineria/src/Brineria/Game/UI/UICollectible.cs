@@ -83,7 +83,7 @@ namespace Brineria.Game.UI
           case DropType.XP:
           case DropType.Item:
           case DropType.Material:
-            var name = UIConfig.GetDropObjectName(DropType.Item, stringParam);
+            var name = UIConfig.GetDropObjectName(value.Type, stringParam);
             this.valueIcon = WorldIconPool.GetIcon(name);
             // With no pooled icon, the collectible keeps no icon and no listener, and no click
             // handler is attached below.
