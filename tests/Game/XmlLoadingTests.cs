@@ -1,7 +1,10 @@
 using System.IO;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
+using Brineria.Game;
 using Brineria.Game.Loading;
+using Brineria.Game.Xml;
 using Xunit;
 
 namespace Brineria.Tests.Game
@@ -35,6 +38,15 @@ namespace Brineria.Tests.Game
 				Assert.Throws<XmlException>(() => xml.LoadConstructions("<Buildings><Building id=\"1001\"></Buildings>"));
 				Assert.Null(xml.constructions);
 			}
+		}
+
+		[Fact]
+		public void NightJobTaskCountsNightJobsAndIsWrittenBackWithItsCode()
+		{
+			var objective = AdvanceableXml.Default.ToObject(XElement.Parse("<Task entity=\"53\" objectid=\"7\" />"));
+
+			Assert.Equal(1, objective.Advance(JobAdvanceData.CompleteNight(GameEntity.Job(7)), null));
+			Assert.Equal(53, (int)AdvanceableXml.Default.ToXml(objective).Attribute("entity"));
 		}
 	}
 }

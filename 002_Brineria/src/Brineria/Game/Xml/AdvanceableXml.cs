@@ -210,13 +210,13 @@ namespace Brineria.Game.Xml
 					return collectTalaChallengeReward;
 				}
 
-				// DoNightJob builds CompleteDay and DoDayJob builds CompleteNight.
-				// ResolveCMSTaskType maps them back crosswise, so each code round-trips to itself.
+				// DoNightJob builds CompleteNight and DoDayJob builds CompleteDay;
+				// ResolveCMSTaskType maps them back, so each code round-trips to itself.
 				case CMSTaskType.DoNightJob:
-					return JobObjective.CompleteDay(GameEntity.Job(id));
+					return JobObjective.CompleteNight(GameEntity.Job(id));
 
 				case CMSTaskType.DoDayJob:
-					return JobObjective.CompleteNight(GameEntity.Job(id));
+					return JobObjective.CompleteDay(GameEntity.Job(id));
 
 				case CMSTaskType.BuildFactory:
 					return ConstructionObjective.BuildFactory(id);
