@@ -48,5 +48,15 @@ namespace Brineria.Tests.Game
 			Assert.Equal(1, objective.Advance(JobAdvanceData.CompleteNight(GameEntity.Job(7)), null));
 			Assert.Equal(53, (int)AdvanceableXml.Default.ToXml(objective).Attribute("entity"));
 		}
+
+		[Fact]
+		public void CityConditionIsWrittenBackWithItsCodeAndCity()
+		{
+			var condition = GameConditionEntityXml.Default.ToObject(XElement.Parse("<Condition entity=\"13\" objectid=\"3\" />"));
+			var xml = GameConditionEntityXml.Default.ToXml(condition);
+
+			Assert.Equal(13, (int)xml.Attribute("entity"));
+			Assert.Equal(3, (int)xml.Attribute("objectid"));
+		}
 	}
 }

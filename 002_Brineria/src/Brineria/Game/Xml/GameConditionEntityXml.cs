@@ -195,6 +195,10 @@ namespace Brineria.Game.Xml
                         typeHack = CMSConditionType.PlayerLevel;
                         intVal = p.Value;
                         break;
+                    case PlayerConditionType.City:
+                        typeHack = CMSConditionType.PlayerHasCity;
+                        typeId = p.Value;
+                        break;
                     case PlayerConditionType.XP:
                         break;
                     case PlayerConditionType.Money:
