@@ -58,5 +58,16 @@ namespace Brineria.Tests.Game
 			Assert.Equal(13, (int)xml.Attribute("entity"));
 			Assert.Equal(3, (int)xml.Attribute("objectid"));
 		}
+
+		[Fact]
+		public void ProfLevelConditionIsWrittenBackWithItsProfAndLevel()
+		{
+			var condition = GameConditionEntityXml.Default.ToObject(XElement.Parse("<Condition entity=\"14\" objectid=\"5\" value=\"2\" />"));
+			var xml = GameConditionEntityXml.Default.ToXml(condition);
+
+			Assert.Equal(14, (int)xml.Attribute("entity"));
+			Assert.Equal(5, (int)xml.Attribute("objectid"));
+			Assert.Equal(2, (int)xml.Attribute("value"));
+		}
 	}
 }

@@ -218,6 +218,14 @@ namespace Brineria.Game.Xml
                 }
             }
 
+            StaffCondition sc = value as StaffCondition;
+            if (sc != null && sc.ConditionType == StaffConditionType.ProfLevel)
+            {
+                typeHack = CMSConditionType.ProfLevel;
+                typeId = sc.Id;
+                intVal = sc.Count;
+            }
+
             // Inventory conditions write the item id, the count and the matching code.
             InventoryCondition ic = value as InventoryCondition;
             if (ic != null)
