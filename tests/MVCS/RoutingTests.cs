@@ -28,5 +28,23 @@ namespace Brineria.Tests.MVCS
 			Assert.False(RoutePartKey.Equality.Sensitive.Equals(upper, lower));
 			Assert.False(RoutePartKey.Equality.Sensitive.Equals("City", "Cite"));
 		}
+
+		[Fact]
+		public void MixedSegmentKeepsItsLiteralAndEveryParameter()
+		{
+			var template = Brineria.MVCS.Routing.Template.TemplateParser.Parse("files/{name}.{ext?}");
+			var matcher = new Brineria.MVCS.Routing.Template.TemplateMatcher(template, null);
+
+			Assert.Equal(3, template.segments[1].size);
+			var values = new RouteValuesList();
+			Assert.True(matcher.TryMatch("/files/report.pdf", values));
+			Assert.Equal("report", values["name"].AsObject());
+			Assert.Equal("pdf", values["ext"].AsObject());
+
+			var bare = new RouteValuesList();
+			Assert.True(matcher.TryMatch("/files/report", bare));
+			Assert.Equal("report", bare["name"].AsObject());
+			Assert.False(bare.Has("ext"));
+		}
 	}
 }

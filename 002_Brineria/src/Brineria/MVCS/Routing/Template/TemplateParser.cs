@@ -215,6 +215,8 @@ namespace Brineria.MVCS.Routing.Template
 
         private static readonly BRARIMEX.Collections.DynamicArray<TemplateSegment>   segments = new BRARIMEX.Collections.DynamicArray<TemplateSegment>();
 
+        private static readonly BRARIMEX.Collections.DynamicArray<TemplatePart>   parts = new BRARIMEX.Collections.DynamicArray<TemplatePart>();
+
         /// <summary>
         /// Logs any failure and reports false instead of throwing.
         /// </summary>
@@ -361,12 +363,13 @@ namespace Brineria.MVCS.Routing.Template
 
         /// <summary>
         /// Consumes one segment, up to and including its separator. On '?' it steps back so the
-        /// main loop sees the query start. Only one part is stored per segment, so a later part
-        /// overwrites an earlier one.
+        /// main loop sees the query start. Each literal and parameter part is collected in order,
+        /// so "{name}.{ext?}" keeps all three parts.
         /// </summary>
         private static bool ParseSegment(ParseContext context, BRARIMEX.Collections.DynamicArray<TemplateSegment> buffer)
         {
             TemplateSegment segment = null;
+            parts.Clear();
 
             do
             {
@@ -380,7 +383,7 @@ namespace Brineria.MVCS.Routing.Template
                             context.error = CATCH_ALL_MUST_BE_LAST;
                             return false;
                         }
-                        segment = new TemplateSegment(TemplatePart.CATCH_ALL);
+                        parts.Add(TemplatePart.CATCH_ALL);
                         goto exit;
                     }
                     case '{':
@@ -407,10 +410,14 @@ namespace Brineria.MVCS.Routing.Template
                         break;
                     }
                 }
+
+                parts.Add(segment[0]);
             }
             while (context.Next());
 
         exit:
+
+            segment = (parts.size == 1) ? new TemplateSegment(parts[0]) : new TemplateSegment(parts.ToArray());
 
             if (!IsSegmentValid(context, segment)) { return false; }
 
