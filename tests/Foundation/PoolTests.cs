@@ -65,5 +65,22 @@ namespace Brineria.Tests.Foundation
 			Assert.True(pool.Return(held));
 			Assert.Equal(1, pool.FreeCount);
 		}
+
+		[Fact]
+		public void HandleSavedOverAnotherReplacesItUnderItsUri()
+		{
+			var cache = new Brineria.ResourceSystem.HandleCacheByUrl();
+			var url = new Brineria.ResourceSystem.AssetUrl("file", null, "textures", "roof", "png");
+			var uri = url.AsUri();
+			var first = Brineria.ResourceSystem.ResourceFactory.Constant(uri, url, "first");
+			var second = Brineria.ResourceSystem.ResourceFactory.Constant(uri, url, "second");
+
+			cache.Save(url, first);
+			cache.Save(url, second);
+			Assert.Same(second, cache.GetSuccessful<Brineria.ResourceSystem.IResourceHandle>(uri));
+
+			cache.Delete(url);
+			Assert.Null(cache.GetSuccessful<Brineria.ResourceSystem.IResourceHandle>(uri));
+		}
 	}
 }

@@ -519,8 +519,10 @@ namespace Brineria.ResourceSystem
 				if (!overwrite)
 					return ResourceError.ERR_FILE_ALREADY_EXISTS;
 
-				var entry = objects.array[index] = new Entry(key, value);
+				var entry = new Entry(key, value);
+				// The slot still holds the old entry while OnModifyEntry runs.
 				OnModifyEntry(entry, index);
+				objects.array[index] = entry;
 				return (Fact)true;
 			}
 			else

@@ -144,7 +144,7 @@ namespace Brineria.ResourceSystem
 			// The indexer throws if the uri was never added through OnNewEntry.
 			var list = byUri[uri];
 
-			if (!list.Remove(entry.value))
+			if (!list.Remove(objects.array[index].value))
 				ResourceLog.Assert(false, "Key not exist; never added. Data broken.");
 
 			if (list.SubmitUnique(entry.value))
