@@ -49,5 +49,22 @@ namespace Brineria.Tests.Foundation
 			var context = new SerializationContext();
 			Assert.Null(context.Pack(new PlayerVaultHistory()));
 		}
+
+		[Fact]
+		public void SavedRouterRestoresItsProfiles()
+		{
+			var router = new Brineria.ResourceSystem.ResourceProviderRouter();
+			router.resourceProfile = new Brineria.ResourceSystem.ResourceProviderProfile { name = "default" };
+			router.resourceProfile.queue.Add(Brineria.ResourceSystem.UnityResourceProvider.Default);
+			router.packsProfile = new Brineria.ResourceSystem.ResourceProviderProfile { name = "packs" };
+			router.packsProfile.queue.Add(new Brineria.ResourceSystem.ProxyProvider { name = "mirror" });
+
+			var restored = new Brineria.ResourceSystem.Serialization.ResourceProviderRouterContext(router).ToObject();
+
+			Assert.Equal("default", restored.resourceProfile.name);
+			Assert.Same(Brineria.ResourceSystem.UnityResourceProvider.Default, Assert.Single(restored.resourceProfile.queue));
+			Assert.Equal("packs", restored.packsProfile.name);
+			Assert.Equal("mirror", Assert.IsType<Brineria.ResourceSystem.ProxyProvider>(Assert.Single(restored.packsProfile.queue)).name);
+		}
 	}
 }

@@ -24,11 +24,13 @@ namespace Brineria.ResourceSystem.Serialization
         public void Serialize(ResourceProviderRouter instance)
         {
             if (instance == null) return;
-            // Only the profile names of the current preset are saved. The profiles array is not
-            // written here.
+            // The current preset is saved by its profile names, and each profile it names is saved
+            // in the profiles array, where Deserialize looks those names up again.
             if (preset == null) this.preset = new ResourceProviderPresetContext();
             preset.resourceProfileName = instance.resourceProfile != null ? instance.resourceProfile.name : null;
             preset.packsProfileName = instance.packsProfile != null ? instance.packsProfile.name : null;
+            SaveProfile(instance.resourceProfile);
+            SaveProfile(instance.packsProfile);
         }
 
         public void Deserialize(ResourceProviderRouter instance)
@@ -77,6 +79,17 @@ namespace Brineria.ResourceSystem.Serialization
                 resourceProfile = GetProfile(context.resourceProfileName),
                 packsProfile = GetProfile(context.packsProfileName)
             };
+        }
+
+        /// <summary>
+        /// Replaces the saved profile of the same name, or adds it; other saved profiles stay.
+        /// </summary>
+        protected void SaveProfile(ResourceProviderProfile profile)
+        {
+            if (profile == null) return;
+            int i = profiles == null ? -1 : Array.FindIndex(profiles, saved => saved.name == profile.name);
+            if (i < 0) { i = profiles == null ? 0 : profiles.Length; Array.Resize(ref profiles, i + 1); }
+            profiles[i] = new ResourceProviderProfileContext(profile);
         }
     }
 }
