@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
 using Brineria.Game;
 using Xunit;
@@ -65,6 +66,21 @@ namespace Brineria.Tests.Foundation
 			Assert.Same(Brineria.ResourceSystem.UnityResourceProvider.Default, Assert.Single(restored.resourceProfile.queue));
 			Assert.Equal("packs", restored.packsProfile.name);
 			Assert.Equal("mirror", Assert.IsType<Brineria.ResourceSystem.ProxyProvider>(Assert.Single(restored.packsProfile.queue)).name);
+		}
+
+		[Fact]
+		public void PackIsSerializedAsACopyOfItsValues()
+		{
+			var pack = PackFactory.Create();
+			pack["level"] = 7;
+			pack["name"] = "harbour";
+
+			var context = new SerializationContext();
+			var copy = context.Serialize(pack).AsPackObject();
+
+			Assert.NotSame(pack, copy);
+			Assert.Equal(7, copy["level"].AsInt32());
+			Assert.Equal("harbour", copy["name"].AsText());
 		}
 	}
 }

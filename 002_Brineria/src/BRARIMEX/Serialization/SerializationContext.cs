@@ -188,7 +188,7 @@ namespace BRARIMEX.Serialization
             // again.
             if (value == null) return default(PackValue);
             if (PackValue.IsNative(value)) return PackValue.Generic(value);
-            if (value is IPackObject) return Serialize(value as IPackObject);
+            if (value is IPackObject) return SerializePack(value as IPackObject);
             if (value is IDictionary) return SerilizeDictionary(value as IDictionary);
             if (value is IList<PackValue>) return SerializeList(value as IList<PackValue>);
             if (value is IList) return SerializeList(value as IList);
