@@ -3,6 +3,7 @@ using System.Text;
 using BRARIMEX.Runtime.Serialization;
 using BRARIMEX.Serialization;
 using Brineria.Game;
+using Brineria.Xml;
 using Xunit;
 
 namespace Brineria.Tests.Foundation
@@ -81,6 +82,22 @@ namespace Brineria.Tests.Foundation
 			Assert.NotSame(pack, copy);
 			Assert.Equal(7, copy["level"].AsInt32());
 			Assert.Equal("harbour", copy["name"].AsText());
+		}
+
+		[Fact]
+		public void PaymentWithSeveralFieldsIsWrittenToAnElementAndReadBack()
+		{
+			var converter = new XPackConverter<PlayerPaymentEntry>("Payment");
+			var entry = new PlayerPaymentEntry { productID = "coins_small", currency = "EUR", price = 1.99, unixTime = 1700000000L };
+
+			var xml = converter.ToXml(entry);
+
+			Assert.NotNull(xml);
+			Assert.Equal("coins_small", (string)xml.Attribute("product_id"));
+			var read = converter.ToObject(xml);
+			Assert.Equal("EUR", read.currency);
+			Assert.Equal(1.99, read.price);
+			Assert.Equal(1700000000L, read.unixTime);
 		}
 	}
 }

@@ -49,9 +49,9 @@ namespace Brineria.Xml
                 // size check below can reject it first.
                 value.Serialize(pack, PackUtils.Context);
                 
-                // A value that writes more than one entry yields no element at all; callers must
-                // handle a null result for non-null input.
-                if (pack.Count > 1)
+                // A value that writes no entry yields no element at all; callers must handle a null
+                // result for non-null input.
+                if (pack.Count < 1)
                     return null;
                 
                 var xml = new XElement(name);
