@@ -210,7 +210,7 @@ namespace Brineria
 			try
 			{
 				var prefVal = this.GetPrefsValue();
-				if (prefVal.IsEmpty) return;
+				if (!this.HasValue || prefVal.IsEmpty) return;
 				this._cacheValue = this.Deserialize(prefVal);
 				this._hasCacheValue = true;
 			}
