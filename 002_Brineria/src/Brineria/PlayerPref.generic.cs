@@ -51,6 +51,10 @@ namespace Brineria
 		/// </summary>
 		private bool _isDeferred;
 		/// <summary>
+		/// Guards <see cref="_deferValue"/> and <see cref="_isDeferred"/>, set together from any thread.
+		/// </summary>
+		private readonly object sync = new object();
+		/// <summary>
 		/// Provides access to the string configuration value in current platform API.
 		/// </summary>
 		/// <remarks>
@@ -134,7 +138,6 @@ namespace Brineria
 			// later in Defer on the main thread.
 			if (!Process.IsMain)
 			{
-				this._deferValue = value;
 				// This call dose not calling CancelDefer..
 				// In that case, we only update the _deferValue, that wait to commit..
 				// In order to reduce procedure waiting on MainThread, We must de anything but assigning a new value..
@@ -147,13 +150,17 @@ namespace Brineria
 				//     or lower volume before sound mixer effect, you may expect always get the
 				//     latest value before the new value commit to underline platform storage.
 				// --- Also the "back-effect" of cache is changed immediately and safely, in a "lazy-write" mode.
-				if (this._isDeferred)
+				lock (this.sync)
 				{
-					// A commit is already queued and will pick up the newest _deferValue, so
-					// repeated sets queue one commit, not one per call.
-					return;
+					this._deferValue = value;
+					if (this._isDeferred)
+					{
+						// A commit is already queued and will pick up the newest _deferValue, so
+						// repeated sets queue one commit, not one per call.
+						return;
+					}
+					this._isDeferred = true;
 				}
-				this._isDeferred = true;
 				Process.Main.NextTick(PlayerPref<T>.defer, this);
 				return;
 			}
@@ -292,8 +299,11 @@ namespace Brineria
 		private void CancelDefer()
 		{
 			// Actually, "defer" still call "SetValue" after wait.
-			_isDeferred = false;
-			_deferValue = default(T);
+			lock (this.sync)
+			{
+				_isDeferred = false;
+				_deferValue = default(T);
+			}
 		}
 		/// <summary>
 		/// Call by <see cref="SetValue"/> on back thread
@@ -303,16 +313,19 @@ namespace Brineria
 		{
 			// The flag is false when a main-thread SetValue or another Defer already committed or
 			// cancelled this value.
-			if (!v._isDeferred)
+			lock (v.sync)
 			{
-				// if value already commit on another MainThread call?
-				return;
+				if (!v._isDeferred)
+				{
+					// if value already commit on another MainThread call?
+					return;
+				}
+				var value = v._deferValue;
+				// The flag is cleared before SetValue so the main-thread path does not cancel again
+				// and the write happens once.
+				v.CancelDefer();
+				v.SetValue(value);
 			}
-			var value = v._deferValue;
-			// The flag is cleared before SetValue so the main-thread path does not cancel again
-			// and the write happens once.
-			v.CancelDefer();
-			v.SetValue(value);
 		}
 		/// <summary>
 		/// Call on main by <see cref="MainThreadProcess.NextTick(System.Action)"/>
