@@ -1,4 +1,5 @@
 using IPoolObject = BRARIMEX.IPoolObject;
+using BRARIMEX.Bits;
 using BRARIMEX.Collections;
 using Xunit;
 
@@ -15,6 +16,14 @@ namespace Brineria.Tests.Foundation
 			public void OnAcquire() { acquired++; }
 			public void OnReturn() { returned++; }
 			public void OnDestroy() { destroyed++; }
+		}
+
+		private sealed class NativeItem : INativePoolObject
+		{
+			public int acquired, returned;
+
+			public void OnAcquire() { acquired++; }
+			public void OnReturn() { returned++; }
 		}
 
 		[Fact]
@@ -81,6 +90,22 @@ namespace Brineria.Tests.Foundation
 
 			cache.Delete(url);
 			Assert.Null(cache.GetSuccessful<Brineria.ResourceSystem.IResourceHandle>(uri));
+		}
+
+		[Fact]
+		public void ContainerPreparesAnObjectOnGetWhileSomeoneListens()
+		{
+			var container = new ObjectPoolContainer(typeof(NativeItem));
+			container.Subscribe(ObjectPoolEvent.Acquire, o => { });
+
+			var item = (NativeItem)container.Get();
+			Assert.Equal(1, item.acquired);
+			Assert.Equal(0, item.returned);
+
+			Assert.True(container.Return(item));
+			Assert.Same(item, container.Get());
+			Assert.Equal(2, item.acquired);
+			Assert.Equal(1, item.returned);
 		}
 	}
 }

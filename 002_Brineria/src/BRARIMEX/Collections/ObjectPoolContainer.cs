@@ -60,7 +60,7 @@ namespace BRARIMEX.Collections
 
                 if (isPoolObjectType)
                 {
-                    (retVal as INativePoolObject).OnReturn();
+                    (retVal as INativePoolObject).OnAcquire();
                 }
 
                 Notify( (byte)ObjectPoolEvent.Acquire, retVal);
