@@ -104,6 +104,25 @@ namespace Brineria.Tests.Foundation
 			Assert.True(source.IsResolved());
 		}
 
+		[Fact]
+		public void ItemQueuedByADueCallbackIsResolvedOnTheNextTick()
+		{
+			var process = new PromiseProcess();
+			var first = new Future();
+			var second = new Future();
+			var queued = new Future();
+			first.Done(() => process.ResolveAt(0, queued));
+			process.ResolveAt(1, first);
+			process.ResolveAt(2, second);
+
+			process.Tick();
+			Assert.True(first.IsResolved());
+			Assert.True(second.IsResolved());
+
+			process.Tick();
+			Assert.True(queued.IsResolved());
+		}
+
 		static IEnumerator Steps(List<string> log, bool fail)
 		{
 			log.Add("first");

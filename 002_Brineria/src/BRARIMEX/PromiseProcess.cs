@@ -50,12 +50,12 @@ namespace BRARIMEX
 			{
 				var item = array[i];
 				if (item.ticks > ticks) break;
-				// Shrink and clear the slot before invoking, so an item a callback queues lands in
-				// the freed slot and is not overwritten. The new item is sorted in on the next
-				// Tick, since adding sets isDirtyByTime again.
-				queueByTime.size--;
+				// Move the last item into this slot and shrink before invoking, so an item a callback
+				// queued stays in range. A new item is sorted in on the next Tick, since adding sets
+				// isDirtyByTime again.
+				queueByTime.array[i] = queueByTime.array[--queueByTime.size];
 				// Clearing drops the references held by the finished entry.
-				queueByTime.array[i] = new ExecuteByTime();
+				queueByTime.array[queueByTime.size] = new ExecuteByTime();
 				item.invoker.Invoke(item.instance, item.param);
 			}
 		}
