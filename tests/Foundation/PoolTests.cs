@@ -75,6 +75,37 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal(1, pool.FreeCount);
 		}
 
+		private sealed class SameHashItem : IPoolObject
+		{
+			public int returned;
+
+			public void OnAcquire() { }
+			public void OnReturn() { returned++; }
+			public void OnDestroy() { }
+			public override int GetHashCode() { return 7; }
+		}
+
+		[Fact]
+		public void LiveObjectsWithEqualHashCodesAreTrackedApart()
+		{
+			var pool = Pool.Create<SameHashItem>(new StackRepository<SameHashItem>(), p => new SameHashItem());
+
+			var first = pool.Get();
+			var second = pool.Get();
+			Assert.Equal(2, pool.Count);
+
+			Assert.True(pool.Return(first));
+			Assert.True(pool.Return(second));
+			Assert.Equal(1, first.returned);
+			Assert.Equal(1, second.returned);
+			Assert.Equal(2, pool.FreeCount);
+
+			var again = pool.GetEntry();
+			Assert.Same(second, again.Value);
+			Assert.True(again.IsActive);
+			Assert.Equal(2, pool.Count);
+		}
+
 		[Fact]
 		public void HandleSavedOverAnotherReplacesItUnderItsUri()
 		{

@@ -129,7 +129,7 @@ namespace BRARIMEX.Collections
         }
     }
     /// <summary>
-    /// Tracks every object it created, keyed by hash code; free objects live in the repository.
+    /// Tracks every object it created, keyed by reference; free objects live in the repository.
     /// </summary>
     public abstract class Pool<T>
         : Pool
@@ -138,13 +138,14 @@ namespace BRARIMEX.Collections
         protected IEqualityComparer<T> equality;
 
         /// <summary>
-        /// Keys are hash codes, so two live objects with the same hash share one entry.
+        /// Keys are the objects themselves, compared by reference, so each live object has its own
+        /// entry.
         /// </summary>
-        protected Dictionary<int, PoolEntry<T>> objects;
+        protected Dictionary<T, PoolEntry<T>> objects;
 
         private Pool()
         {
-            this.objects = new Dictionary<int, PoolEntry<T>>(GenericEqualityComparer<int>.Default);
+            this.objects = new Dictionary<T, PoolEntry<T>>(ReferenceEquality<T>.Default);
         }
         protected Pool( IPoolRepository<T> repository)
             : this()
@@ -244,7 +245,7 @@ namespace BRARIMEX.Collections
 
         public virtual bool Return(T value)
         {
-            int key = GetObjectKey(value);
+            T key = GetObjectKey(value);
 
             PoolEntry<T> entry;
             // Objects this pool did not create are refused and get no callbacks.
@@ -280,7 +281,7 @@ namespace BRARIMEX.Collections
 
         public virtual bool Destroy(T value)
         {
-            int key = GetObjectKey(value);
+            T key = GetObjectKey(value);
 
             PoolEntry<T> entry;
             if (!objects.TryGetValue(key, out entry))
@@ -323,7 +324,7 @@ namespace BRARIMEX.Collections
             {
                 // Counts every tracked entry, including ones already counted from the free list.
                 cleared += objects.Count;
-                foreach( KeyValuePair< int, PoolEntry<T>> pair in objects)
+                foreach( KeyValuePair< T, PoolEntry<T>> pair in objects)
                 {
                     DoClearValue( pair.Value.Value);
                 }
@@ -385,7 +386,7 @@ namespace BRARIMEX.Collections
         protected bool ClearValue( T value)
         {
             PoolEntry<T> entry;
-            int key = GetObjectKey( value);
+            T key = GetObjectKey( value);
             if ( !objects.TryGetValue( key, out entry))
             {
                 return false;
@@ -418,11 +419,10 @@ namespace BRARIMEX.Collections
             }
         }
 
-        protected virtual int GetKey(T value)
+        protected virtual T GetKey(T value)
         {
-            // The key is the comparer's hash code; changing Equality while objects are tracked
-            // breaks later lookups.
-            return this.Equality.GetHashCode(value);
+            // The object itself is the key, compared by reference.
+            return value;
         }
         protected virtual void OnCreate(T value)
         {
@@ -460,7 +460,7 @@ namespace BRARIMEX.Collections
             }
         }
 
-        protected int GetObjectKey(T value)
+        protected T GetObjectKey(T value)
         {
             return GetKey( value);
         }

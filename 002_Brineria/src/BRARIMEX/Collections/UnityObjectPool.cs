@@ -108,10 +108,10 @@ namespace BRARIMEX.Collections {
 			UnityEngine.UnityExtensions.Destroy(unityObject, false);
 		}
 
-		protected override int GetKey(T value)
+		protected override T GetKey(T value)
 		{
-			// The instance ID is unique among live objects, so it serves as the pool key.
-			return value.GetInstanceID();
+			// The object itself is the key, as a live object's instance ID is unique to it.
+			return value;
 		}
 	}
 }
