@@ -44,9 +44,8 @@ public class MapEditor : MonoBehaviour
     {
         config = MapConfigStorage.Default();
 
-        string mLevelName = string.Empty;
-        // Reduces a path to its bare file name, so "Scenes/City.unity" gives "City". The input
-        // here is always empty, so the lookup below matches only a map whose name is empty.
+        string mLevelName = Application.loadedLevelName;
+        // Reduces a path to its bare file name, so "Scenes/City.unity" gives "City".
         mLevelName = mLevelName.Split('/').LastOrDefault().Split('.').FirstOrDefault();
         Debug.Log("Current level " + mLevelName);
         currentMapEntity = config.maps.FirstOrDefault(item => item.name == mLevelName);

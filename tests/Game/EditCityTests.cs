@@ -98,6 +98,17 @@ namespace Brineria.Tests.Game
 			Assert.Single(added, module => module.module.type == BuildingModuleType.Ground);
 		}
 
+		[Fact]
+		public void MapEditorEnabledInTheCitySceneEditsTheCitysMap()
+		{
+			LoadCity();
+
+			var editor = new GameObject("map editor").AddComponent<MapEditor>();
+
+			Assert.NotNull(editor.currentMapEntity);
+			Assert.Equal(SceneManager.GetActiveScene().name, editor.currentMapEntity.name);
+		}
+
 		/// <summary>
 		/// A sawmill placed by the placement tool and committed to the city, as the build flow does.
 		/// </summary>
