@@ -76,6 +76,8 @@ public class BuildingAnimationPlayer : MonoBehaviour
                 return PlayContractReadyAnimation();
             case BuildingAnimationState.Remove:
                 return PlayRemoveAnimation();
+            case BuildingAnimationState.StopRemove:
+                return StopRemoveAnimation();
             case BuildingAnimationState.StopContract:
                 return StopContractAnimation();
             default:
@@ -102,6 +104,24 @@ public class BuildingAnimationPlayer : MonoBehaviour
         };
         AnimationPlayer.TryPlay(p1);
 
+        return true;
+    }
+
+    protected bool StopRemoveAnimation()
+    {
+        if (animatorComponent != null)
+        {
+            SetLegacyPlaying(false);
+
+            if (AnimationPlayer != null)
+            {
+                var p1 = new MecanimPlaybackParams {
+                    actionType = "idle",
+                    fireAndForget = true
+                };
+                AnimationPlayer.TryQueue(p1);
+            }
+        }
         return true;
     }
 

@@ -99,6 +99,14 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void BuildingAnimationPlayerStopsTheRemoveAnimation()
+		{
+			var player = new GameObject("building", typeof(Animator)).AddComponent<BuildingAnimationPlayer>();
+
+			Assert.True(player.Play(BuildingAnimationState.StopRemove));
+		}
+
+		[Fact]
 		public void MapEditorEnabledInTheCitySceneEditsTheCitysMap()
 		{
 			LoadCity();
