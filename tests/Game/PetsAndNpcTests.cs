@@ -270,6 +270,30 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
+		/// A cut scene whose one step switches its actor's animator state, played and then replayed.
+		/// </summary>
+		[Fact]
+		public void ACutSceneReplaySwitchesItsActorsStateAgain()
+		{
+			var animator = new GameObject("actor").AddComponent<Animator>();
+			var scene = new GameObject("cut-scene");
+			scene.SetActive(false);
+			var script = scene.AddComponent<CutScenePlayer.CutSceneScript>();
+			script.actor = animator.transform;
+			script.startPlaying = true;
+			scene.AddComponent<CutScenePlayer.SwitchState>().stateName = "wave";
+			scene.SetActive(true);
+			EngineLoop.RunFrames(3);
+			Assert.Equal(Animator.StringToHash("wave"), animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+
+			animator.Play("idle");
+			script.Replay();
+			EngineLoop.RunFrames(3);
+
+			Assert.Equal(Animator.StringToHash("wave"), animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+		}
+
+		/// <summary>
 		/// A task building's flow places it at its scene marker, turned as the marker is.
 		/// </summary>
 		[Fact]

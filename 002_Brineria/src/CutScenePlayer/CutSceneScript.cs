@@ -63,8 +63,10 @@ namespace CutScenePlayer
 		public void Replay() 
 		{
 			// Actions are re-read on each replay, but each action keeps its own state from earlier
-			// runs.
+			// runs, save the switch a SwitchState has applied.
 			actions = this.GetComponentsInChildren<CutSceneAction>();
+			foreach(SwitchState switchState in this.GetComponentsInChildren<SwitchState>())
+				switchState.applied = false;
 			if(actions == null || actions.Length == 0)
 			{
 				Debug.LogWarning("CutSceneScript "+name+" does not have actions");

@@ -10,8 +10,8 @@ namespace CutScenePlayer
 		public bool applied = false;
 
 		/// <summary>
-		/// Cross-fades once only. applied is set before the animator check and never reset, so a
-		/// replay or a missing animator still consumes it.
+		/// Cross-fades once a run. applied is set before the animator check and reset only by
+		/// CutSceneScript.Replay, so a missing animator still consumes it.
 		/// </summary>
 		public override void Play(CutSceneScript script, float time)
 		{	
