@@ -316,7 +316,6 @@ public class GridOperations : MonoBehaviour
 
                     if(parameters.test(mBuildingMovementResult))
                     {
-                        mTestCount++;
                         // The pooled result goes back before the callback runs, on the success
                         // path and on the exhaustion path alike.
                         EntityMovementResult.ObjectPool.Return(mBuildingMovementResult);
@@ -331,13 +330,13 @@ public class GridOperations : MonoBehaviour
                         mBuildingMovementResult.Move(mCell.Pivot, (PlacableRotation) j);
                         if (parameters.test(mBuildingMovementResult))
                         {
-                            mTestCount++;
                             EntityMovementResult.ObjectPool.Return(mBuildingMovementResult);
                             callback(new BuildingSpot() {position = mCell.Pivot, rotation = (PlacableRotation) j});
                             yield break;
                         }
                     }
                 }
+                mTestCount++;
                 if (mTestCount >= CellTestsPerFrame)
                 {
                     mTestCount = 0;

@@ -120,6 +120,26 @@ namespace Brineria.Tests.Game
 		/// <summary>
 		/// A sawmill placed by the placement tool and committed to the city, as the build flow does.
 		/// </summary>
+		/// <summary>
+		/// A spot search in which no cell passes, as in a crowded area: it waits for the end of the
+		/// frame after each batch of cells rather than trying them all in one frame.
+		/// </summary>
+		[Fact]
+		public void SpotSearchWhoseCellsAllFailWaitsAFrameAfterEachBatchOfCells()
+		{
+			LoadCity();
+			var tests = 0;
+			var search = GridOperations.AsyncRadialSpotFinder(new BuildingPositionSearchParameters
+			{
+				buildingEntity = GameData.Buildings.GetByID(1002),
+				test = result => { tests++; return false; }
+			}, spot => { });
+
+			Assert.True(search.MoveNext());
+			Assert.IsType<WaitForEndOfFrame>(search.Current);
+			Assert.Equal(4 * GridOperations.CellTestsPerFrame, tests);
+		}
+
 		internal static IPlacingBuilding PlaceSawmill(Player player)
 		{
 			var tool = BuildingPlacementTool.Mono;
