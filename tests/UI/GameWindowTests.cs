@@ -4,6 +4,7 @@ using Brineria.Collections;
 using Brineria.Game;
 using Brineria.Game.Controllers;
 using Brineria.Game.UI.uGUI.Windows;
+using Brineria.Game.UI.uGUI.Windows.Trading.World.Elements;
 using Brineria.UI;
 using Brineria.UI.uGUI;
 using UnityEngine;
@@ -164,6 +165,26 @@ namespace Brineria.Tests.UI
 				ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
 
 			Assert.Equal(0, taps);
+		}
+
+		/// <summary>
+		/// A drag over a world market tile, as the event system hands it on, reaches the list that
+		/// holds the tile.
+		/// </summary>
+		[Fact]
+		public void DragOverAWorldMarketTileScrollsItsList()
+		{
+			var list = new GameObject("items-data-group", typeof(RectTransform));
+			var drags = 0;
+			uGUIEventListener.Get(list).AddEvent(EventTriggerType.Drag, x => drags++);
+			var tile = Child(list, "item");
+			tile.AddComponent<RectTransform>();
+			tile.AddComponent<WorldMarketItemView>().Initialize();
+			var pointer = new PointerEventData(EventSystem.current) { delta = new Vector2(0f, 5f) };
+
+			ExecuteEvents.Execute(tile, pointer, ExecuteEvents.dragHandler);
+
+			Assert.Equal(1, drags);
 		}
 
 		/// <summary>

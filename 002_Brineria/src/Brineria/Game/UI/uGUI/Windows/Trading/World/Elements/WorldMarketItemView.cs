@@ -69,6 +69,9 @@ namespace Brineria.Game.UI.uGUI.Windows.Trading.World.Elements
 
         protected override void TraceEventsHandler(Brineria.UI.uGUI.uGUIEventListener source)
         {
+            // Drags go on to the enclosing scroll rect over any offer, clickable or not.
+            Brineria.UI.uGUI.uGUIEventListener.RouteScrollRectEvent(source);
+
             // Clicks on void, sold-out or unavailable offers are dropped here before any selection
             // event is sent.
             if (IsInteractable == false)
