@@ -41,6 +41,20 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
+		public void BuildingWrittenBackWithoutItsDropsIsReadAgain()
+		{
+			var building = BuildingXml.Default.ToObject(XElement.Parse(
+				"<Building id=\"1002\" name=\"Sawmill\" buildZoneX=\"2\" buildZoneY=\"2\" tags=\"\" cidrop=\"0,10001,100\" spawn_cars=\"1\" />"));
+
+			var copy = BuildingXml.Default.ToObject(BuildingXml.Default.ToXml(building));
+
+			Assert.Equal(1002, copy.ID);
+			Assert.Equal("Sawmill", copy.Name);
+			Assert.Equal(2, copy.SizeX);
+			Assert.Empty(copy.Drop);
+		}
+
+		[Fact]
 		public void NightJobTaskCountsNightJobsAndIsWrittenBackWithItsCode()
 		{
 			var objective = AdvanceableXml.Default.ToObject(XElement.Parse("<Task entity=\"53\" objectid=\"7\" />"));

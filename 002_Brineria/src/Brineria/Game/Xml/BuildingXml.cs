@@ -218,10 +218,9 @@ namespace Brineria.Game.Xml
             building.tags += ((string) xml.Attribute(Tags)).Split(TagDelimiter);
             building.EntityStatus = XmlFormat.ToEntityStatus(xml, "s");
 
-            // Drops are ';'-separated entries "event,item,chance". The attribute and all three
-            // parts are required; with fewer parts the indexing throws, while non-numeric parts
-            // only leave the default.
-            var drops = ((string) xml.Attribute(Drop)).Split(new[] { DropDelimiter }, StringSplitOptions.RemoveEmptyEntries);
+            // Drops are ';'-separated entries "event,item,chance". All three parts are required;
+            // with fewer parts the indexing throws, while non-numeric parts only leave the default.
+            var drops = ((string) xml.Attribute(Drop) ?? string.Empty).Split(new[] { DropDelimiter }, StringSplitOptions.RemoveEmptyEntries);
             building.Drop.Capacity = drops.Length;
             foreach (var drop in drops)
             {
@@ -312,9 +311,8 @@ namespace Brineria.Game.Xml
                     building.buildingModules.AddRange(moduleOverrides.Current);
             }
             
-            // This explicit cast throws if spawn_cars is missing; it is required for every
-            // building.
-            building.SpawnCars = (int)(xml.Attribute(SpawnCars));
+            // A building without spawn_cars spawns none.
+            building.SpawnCars = (int?)(xml.Attribute(SpawnCars)) ?? 0;
 
             var jobStr = (TextPiece)(string)xml.Attribute(job_ids);
             jobStr.ParseCSV(",", TextPiece.TryInt32, building.jobs);
