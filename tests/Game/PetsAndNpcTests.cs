@@ -362,6 +362,36 @@ namespace Brineria.Tests.Game
 			Assert.Same(inside, path.Last());
 		}
 
+		/// <summary>
+		/// A walk out of one building starts at its waypoint nearest the start and goes on through
+		/// the building to its exit.
+		/// </summary>
+		[Fact]
+		public void PathOutOfTheFirstBuildingStartsAtItsWaypointNearestTheStart()
+		{
+			var player = EditCityTests.LoadCity();
+			Services.Unbind<WaypointManager>();
+			var manager = new GameObject("waypoints").AddComponent<WaypointManager>();
+			EngineLoop.RunFrame();
+			var from = EditCityTests.PlaceSawmill(player);
+			var tool = BuildingPlacementTool.Mono;
+			var fale = GameData.Buildings.GetByID(1010);
+			var to = tool.PlaceBuilding(fale.ID, tool.FindSpotForBuilding(fale, Vector3.zero).buildingSpot);
+			to.GetUnitOfWork().Dispose();
+			from.Adjancent.Add(to);
+			to.Adjancent.Add(from);
+			var step = GridManager.CellSize / 5f;
+			var inside = Point(manager, from, "inside", WaypointType.Path, Centre(from));
+			var exit = Point(manager, from, "exit", WaypointType.Exit, new Vector3(0.5f * step, 0, 0.5f * step));
+			var entrance = Point(manager, to, "entrance", WaypointType.Entrance, new Vector3(1.5f * step, 0, 0.5f * step));
+			inside.adjancent.Add(exit);
+
+			var path = Pathfinder.Search(Centre(from), Centre(to), WaypointsLayerCode.Pedestrian, WaypointType.None, WaypointType.None);
+
+			Assert.Equal(new[] { inside, exit }, path.Take(2));
+			Assert.Contains(entrance, path);
+		}
+
 		static Vector3 Centre(IPlacingBuilding building)
 		{
 			return building.BuildingMovementResult.OccupiedCells.First().Pivot + new Vector3(0.5f, 0, 0.5f) * GridManager.CellSize;

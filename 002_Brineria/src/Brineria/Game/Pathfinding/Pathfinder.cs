@@ -75,9 +75,13 @@ namespace Brineria.Game.Pathfinding
                     {
                         if (i == 0)
                         {
-                            // In the first building, both connection waypoints to the next
-                            // building are added, with no inner route to them.
-                            result.AddRange(wpman.FindConnectionWaypoints(path[i], path[i + 1], layerCode));
+                            // The first building routes from the waypoint nearest pStart to its
+                            // exit, which is added again with the next building's entrance.
+                            var con = wpman.FindConnectionWaypoints(path[i], path[i + 1], layerCode);
+                            var wpa = wpman.FindNearestWaypoint(node_a, pStart, layerCode, mask, prohibitedMask);
+                            if (con.Count == 2 && wpa != con[0])
+                                result.AddRange(FindMicroPath(wpa, con[0], layerCode));
+                            result.AddRange(con);
                         }
                         else if (i + 1 < path.Count)
                         {
