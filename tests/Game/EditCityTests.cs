@@ -118,9 +118,6 @@ namespace Brineria.Tests.Game
 		}
 
 		/// <summary>
-		/// A sawmill placed by the placement tool and committed to the city, as the build flow does.
-		/// </summary>
-		/// <summary>
 		/// A spot search in which no cell passes, as in a crowded area: it waits for the end of the
 		/// frame after each batch of cells rather than trying them all in one frame.
 		/// </summary>
@@ -140,6 +137,9 @@ namespace Brineria.Tests.Game
 			Assert.Equal(4 * GridOperations.CellTestsPerFrame, tests);
 		}
 
+		/// <summary>
+		/// A sawmill placed by the placement tool and committed to the city, as the build flow does.
+		/// </summary>
 		internal static IPlacingBuilding PlaceSawmill(Player player)
 		{
 			var tool = BuildingPlacementTool.Mono;
