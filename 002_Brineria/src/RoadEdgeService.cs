@@ -259,8 +259,8 @@ public class RoadEdgeService : MonoBehaviour
 
         for (int i = 0; i < result.Count; i++)
         {
-            // Each chosen setting is paired with cells[i] by its index in result, not by the sides
-            // it covers.
+            // Each chosen setting's pieces are watched under the cell of the first free side it
+            // covers.
             var cell = result[i];
             if (cell.prefabs.HasElements())
             {
@@ -275,7 +275,7 @@ public class RoadEdgeService : MonoBehaviour
                             roadEdgeEntity.edgeCells.Add(new EdgeCell()
                             {
                                 edge = go,
-                                occupiedCell = cells[i]
+                                occupiedCell = cells[freeOffsets.freeSides.IndexOf(cell.cellOffsetEntity.freeSides[0])]
                             });
                         }
                     }

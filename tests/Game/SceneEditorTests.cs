@@ -6,11 +6,13 @@ using Brineria.Game.AI;
 using Brineria.Game.UI;
 using Brineria.Game.UI.uGUI.Windows;
 using Brineria.Game.UI.uGUI.Windows.Store;
+using Brineria.IO;
 using Brineria.MVCS;
 using BRARIMEX.ServiceLocation;
 using CityBuilder.Building.Editing;
 using CityBuilder.Buildings;
 using CityBuilder.Buildings.Data;
+using CityBuilder.Grid;
 using CityBuilder.Managers;
 using CityBuilder.Roads;
 using Project.Game.Configuration;
@@ -350,6 +352,37 @@ namespace Brineria.Tests.Game
 				cacheHUDWindow = null;
 				cacheStoreUI = null;
 				moveContextWindow = null;
+			}
+		}
+
+		/// <summary>
+		/// A road edge setting covering only the last free side around a road has its piece
+		/// watched under that side's cell.
+		/// </summary>
+		[Fact]
+		public void RoadEdgePieceIsWatchedUnderTheCellOfTheSideItsSettingCovers()
+		{
+			var placed = EditCityTests.PlaceSawmill(EditCityTests.LoadCity());
+			var edges = new GameObject("edges").AddComponent<Edges>();
+			EngineLoop.RunFrame();
+			var road = (IPlacingRoad)Services.Get<SceneRoadBuilder>().PlaceRoads(placed.BuildingMovementResult.FrontCells, RoadMaterialType.Asphalt)[0];
+			var sides = edges.GetFreeOffsets(road, out var cells).freeSides;
+			var side = new SideSetting { cellOffsetEntity = new CellOffsetEntity { freeSides = new() { sides[^1] } }, prefabs = new() { new GameObject("edge") } };
+			ConfigFile<RoadEdgeConfig>.Lazy = ScriptableObject.CreateInstance<RoadEdgeConfig>();
+			ConfigFile<RoadEdgeConfig>.Lazy.roadEdgeSettings = new() { new() { materialType = RoadMaterialType.Asphalt, settings = new() {
+				new() { roadType = ConfigService.RoadsConfig.GetRoadTypeByIndex(road.RoadIndex), sideSettings = new() { side } } } } };
+
+			Assert.NotEqual(cells[0], cells[^1]);
+			Assert.Equal(cells[^1], edges.Redraw(road));
+			ConfigFile<RoadEdgeConfig>.Lazy = null;
+		}
+
+		private class Edges : RoadEdgeService
+		{
+			public GridCell Redraw(IPlacingRoad road)
+			{
+				RecalculateRoadEdges(edges[road]);
+				return edges[road].edgeCells[0].occupiedCell;
 			}
 		}
 	}
