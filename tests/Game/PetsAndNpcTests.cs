@@ -520,5 +520,26 @@ namespace Brineria.Tests.Game
 			Assert.Equal(0, GameService.ActivePlayer.City.Build(placed.PlayerBuildingEntity));
 			return placed.PlayerBuildingEntity;
 		}
+
+		/// <summary>
+		/// A building's waypoints dropped when it closes are not rebuilt by its later decor update.
+		/// </summary>
+		[Fact]
+		public void WaypointsDroppedOnClosingAreNotRebuiltByALaterDecorUpdate()
+		{
+			var player = EditCityTests.LoadCity();
+			Services.Unbind<WaypointManager>();
+			var manager = new GameObject("waypoints").AddComponent<WaypointManager>();
+			var placed = EditCityTests.PlaceSawmill(player);
+			manager.Add(placed.PlacingWrapper);
+			var dropped = manager.GetBuildingWaypoints(placed);
+			placed.PlacingWrapper.DispatchBuildingClosed();
+			dropped.CanBeWandered = true;
+
+			placed.PlacingWrapper.DispatchDecorUpdated();
+
+			Assert.Null(manager.GetBuildingWaypoints(placed));
+			Assert.True(dropped.CanBeWandered);
+		}
 	}
 }

@@ -28,22 +28,25 @@ namespace Brineria.Game.Waypoints {
         protected Dictionary<int, List<Waypoint>> waypoints;
         protected PlacingWrapper wrapper;
         protected IPlacingBuilding building;
+        private IDisposable editingWatch;
+        private Action<PlacingWrapper> decorUpdated;
         public BuildingWaypoints(IPlacingBuilding building, PlacingWrapper wrapper) {
             this.building = building;
             this.wrapper = wrapper;
             // Each event handler is hooked once here. The static wrapper events keep this instance
-            // reachable for as long as they stay subscribed.
-            building.Editing(EditModeChanged, true);
+            // reachable until Dispose unhooks them.
+            editingWatch = building.Editing(EditModeChanged, true);
             PlacingWrapper.BuildingConstructionFinished += OnBuildingConstructionChanged;
             PlacingWrapper.BuildingClosed += OnBuildingConstructionChanged;
             PlacingWrapper.BuildingOpened += OnBuildingConstructionChanged;
             // This lambda captures the constructor argument, so it matches on the building passed
             // in even if the field changes later.
-            PlacingWrapper.DecorUpdated += (a) => {
+            decorUpdated = (a) => {
                 if (a.placingBuilding == building) {
                     RecalculateWaypoints();
                 }
             };
+            PlacingWrapper.DecorUpdated += decorUpdated;
             // Build once at construction so the Waypoints property holds a graph before any event
             // has fired.
             RecalculateWaypoints();
@@ -719,6 +722,18 @@ namespace Brineria.Game.Waypoints {
                     wp.Dispose();
                 }
             }
+        }
+
+        /// <summary>
+        /// Unhooks the building and wrapper events, so a discarded instance is neither kept alive
+        /// nor rebuilt by them.
+        /// </summary>
+        public void Dispose() {
+            editingWatch.Dispose();
+            PlacingWrapper.BuildingConstructionFinished -= OnBuildingConstructionChanged;
+            PlacingWrapper.BuildingClosed -= OnBuildingConstructionChanged;
+            PlacingWrapper.BuildingOpened -= OnBuildingConstructionChanged;
+            PlacingWrapper.DecorUpdated -= decorUpdated;
         }
 
         /// <summary>

@@ -75,6 +75,10 @@ namespace Brineria.Game.Waypoints
             PlacingWrapper.BuildingLoaded -= OnLoaded;
             PlacingWrapper.BuildingOpened -= OnOpened;
             PlacingWrapper.BuildingClosed -= OnClosed;
+            foreach (var waypoints in buildingWaypoints.Values)
+            {
+                waypoints.Dispose();
+            }
         }
 
         private void Start()
@@ -218,6 +222,7 @@ namespace Brineria.Game.Waypoints
             _waypointsObservableCollection.Remove(waypoints);
 
             waypoints.DestroyWaypoints();
+            waypoints.Dispose();
         }
 
         /// <summary>
