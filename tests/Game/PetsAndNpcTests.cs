@@ -541,5 +541,30 @@ namespace Brineria.Tests.Game
 			Assert.Null(manager.GetBuildingWaypoints(placed));
 			Assert.True(dropped.CanBeWandered);
 		}
+
+		/// <summary>
+		/// A cut scene moving its actor, replayed partway: the actor moves on from where it stands.
+		/// </summary>
+		[Fact]
+		public void ACutSceneReplayMovesItsActorOnFromWhereItStands()
+		{
+			var actor = new GameObject("actor").transform;
+			actor.position = new Vector3(10, 0, 0);
+			var scene = new GameObject("cut-scene");
+			scene.SetActive(false);
+			var script = scene.AddComponent<CutScenePlayer.CutSceneScript>();
+			script.actor = actor;
+			script.startPlaying = true;
+			scene.AddComponent<CutScenePlayer.MoveHere>().duration = 1;
+			scene.SetActive(true);
+			EngineLoop.RunFrames(3);
+			var at = actor.position;
+
+			script.Replay();
+			EngineLoop.RunFrame();
+
+			Assert.NotEqual(new Vector3(10, 0, 0), at);
+			Assert.Equal(at, actor.position);
+		}
 	}
 }

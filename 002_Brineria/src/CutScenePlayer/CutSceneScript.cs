@@ -63,10 +63,12 @@ namespace CutScenePlayer
 		public void Replay() 
 		{
 			// Actions are re-read on each replay, but each action keeps its own state from earlier
-			// runs, save the switch a SwitchState has applied.
+			// runs, save the switch a SwitchState has applied and the points a MoveHere has taken.
 			actions = this.GetComponentsInChildren<CutSceneAction>();
 			foreach(SwitchState switchState in this.GetComponentsInChildren<SwitchState>())
 				switchState.applied = false;
+			foreach(MoveHere moveHere in this.GetComponentsInChildren<MoveHere>())
+				moveHere.firstTime = true;
 			if(actions == null || actions.Length == 0)
 			{
 				Debug.LogWarning("CutSceneScript "+name+" does not have actions");

@@ -14,7 +14,7 @@ namespace CutScenePlayer
 
 		public float lookTime = 0.2f;
 
-		private bool firstTime = true;
+		internal bool firstTime = true;
 
 		private Vector3 startPoint;
 		private Vector3 endPoint;
@@ -23,8 +23,8 @@ namespace CutScenePlayer
 		private Quaternion endRotation;
 
 		/// <summary>
-		/// Start and end points are captured on the first Play only, so a replay reuses the first
-		/// run's points.
+		/// Start and end points are captured on the first Play of each run, so a replay moves the
+		/// actor on from where it stands.
 		/// </summary>
 		public override void Play(CutSceneScript script, float time)
 		{
