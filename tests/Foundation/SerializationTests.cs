@@ -99,5 +99,13 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal(1.99, read.price);
 			Assert.Equal(1700000000L, read.unixTime);
 		}
+
+		[Fact]
+		public void WholeNumberAboveTheIntRangeIsReadAsAnUnsignedValue()
+		{
+			BRARIMEX.ValueUnion value;
+			Assert.True(BRARIMEX.ValueUnion.TryParse("3000000000", out value));
+			Assert.Equal(3000000000u, value.UInt32);
+		}
 	}
 }

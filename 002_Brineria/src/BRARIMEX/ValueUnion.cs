@@ -75,13 +75,13 @@ namespace BRARIMEX
         {
             result = default(ValueUnion);
 
-            // Tries int, then float, then uint, with the current culture, and records no tag of
-            // which one succeeded. "3000000000" overflows int but parses as a float, so it is
-            // stored as float bits. Each failed TryParse writes 0, so a failure leaves the union
-            // zero.
+            // Tries int, then uint, then float, with the current culture, and records no tag of
+            // which one succeeded. "3000000000" overflows int and is stored as a uint; only text
+            // that is no whole number is stored as float bits. Each failed TryParse writes 0, so a
+            // failure leaves the union zero.
             return (Int32.TryParse(text, out result.Int32)
-                || Single.TryParse(text, out result.Float)
-                || UInt32.TryParse(text, out result.UInt32));
+                || UInt32.TryParse(text, out result.UInt32)
+                || Single.TryParse(text, out result.Float));
         }
 
         public static ValueUnion? Parse(string text)
