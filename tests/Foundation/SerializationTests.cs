@@ -107,5 +107,11 @@ namespace Brineria.Tests.Foundation
 			Assert.True(BRARIMEX.ValueUnion.TryParse("3000000000", out value));
 			Assert.Equal(3000000000u, value.UInt32);
 		}
+
+		[Fact]
+		public void JsonArrayIsRefusedWhereAnObjectIsRead()
+		{
+			Assert.Throws<System.InvalidCastException>(() => PackJson.ToObject<PlayerVaultHistory>("[{\"payments\": []}]"));
+		}
 	}
 }

@@ -61,7 +61,7 @@ namespace Brineria
 
         /// <summary>
         /// The reader is advanced to the first token because ReadJson branches on the current
-        /// token. Only an object or array is accepted at the top level.
+        /// token. Only an object is accepted at the top level; an array or any other token throws.
         /// </summary>
         public static T ToObject<T>(string json, Func<IPackObject, T> transform)
         {
@@ -69,10 +69,9 @@ namespace Brineria
             using (var pack = PackFactory.Get())
             {
                 jsonReader.Read();
-                Transient.ReadJson(jsonReader, null, pack, null);
                 // The transform must not keep the pack, because the pack is disposed when this
                 // method returns.
-                return transform(pack);
+                return transform((IPackObject)Transient.ReadJson(jsonReader, null, pack, null));
             }
         }
 
@@ -83,8 +82,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(stringReader))
             {
                 jsonReader.Read();
-                Transient.ReadJson(jsonReader, null, pack, null);
-                return PackUtils.Unpack<T>(pack);
+                return PackUtils.Unpack<T>((IPackObject)Transient.ReadJson(jsonReader, null, pack, null));
             }
         }
 
@@ -95,8 +93,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(stringReader))
             {
                 jsonReader.Read();
-                Transient.ReadJson(jsonReader, null, pack, null);
-                return PackUtils.Unpack(pack, systemType);
+                return PackUtils.Unpack((IPackObject)Transient.ReadJson(jsonReader, null, pack, null), systemType);
             }
         }
 
@@ -108,8 +105,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(streamReader))
             {
                 jsonReader.Read();
-                Transient.ReadJson(jsonReader, null, pack, null);
-                return PackUtils.Unpack(pack, systemType);
+                return PackUtils.Unpack((IPackObject)Transient.ReadJson(jsonReader, null, pack, null), systemType);
             }
         }
 
@@ -120,8 +116,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(stringReader))
             {
                 jsonReader.Read();
-                Transient.ReadJson(jsonReader, null, pack, null);
-                PackUtils.Unpack(pack, instance);
+                PackUtils.Unpack((IPackObject)Transient.ReadJson(jsonReader, null, pack, null), instance);
             }
         }
 
@@ -132,8 +127,7 @@ namespace Brineria
             using (var jsonReader = new JsonTextReader(streamReader))
             {
                 jsonReader.Read();
-                Transient.ReadJson(jsonReader, null, pack, null);
-                PackUtils.Unpack(pack, instance);
+                PackUtils.Unpack((IPackObject)Transient.ReadJson(jsonReader, null, pack, null), instance);
             }
         }
 
