@@ -138,5 +138,15 @@ namespace Brineria.Tests.Foundation
 			Assert.Equal(2, item.acquired);
 			Assert.Equal(1, item.returned);
 		}
+
+		[Fact]
+		public void LayerPassedAsAMaskSelectsThatLayersBit()
+		{
+			UnityEngine.LayerMask mask = Layers.Water;
+			Assert.Equal(1 << 4, (int)mask);
+			var go = new UnityEngine.GameObject();
+			BRARIMEX.Utility.UnityTools.SetLayer(go, Layers.Water, false);
+			Assert.Equal(4, go.layer);
+		}
 	}
 }

@@ -89,9 +89,9 @@ namespace BRARIMEX
 		private static Transform _terrainPhysicsTransform;
 
 		/// <summary>
-		/// layer holds the layer number itself, as UnityLayer gives it.
+		/// layer holds the layer number itself, as UnityLayer's int conversion gives it.
 		/// </summary>
-		public static void SetLayer(this GameObject gameObject, LayerMask layer, bool recursive)
+		public static void SetLayer(this GameObject gameObject, int layer, bool recursive)
 		{
 			if (!gameObject)
 				return;
@@ -122,8 +122,8 @@ namespace BRARIMEX
 		private UnityLayer(string layerName)
 		{
 			this.name = layerName;
-			// NameToLayer returns -1 for an unknown name, and that -1 passes through both
-			// conversions below unchanged.
+			// NameToLayer returns -1 for an unknown name; the int conversion below passes that -1
+			// on unchanged, and the mask conversion shifts by it, which C# takes as 31.
 			this.ID = LayerMask.NameToLayer(layerName);
 		}
 		
@@ -134,9 +134,8 @@ namespace BRARIMEX
 		
 		public static implicit operator LayerMask(UnityLayer value)
 		{
-			// Converts the layer index itself, not a 1<<index bit mask, so the resulting mask
-			// holds the raw layer number.
-			return value.ID;
+			// A mask selects a layer by its bit, so the index becomes 1<<index.
+			return 1 << value.ID;
 		}
 		
 		public static implicit operator UnityLayer(string layerName)
