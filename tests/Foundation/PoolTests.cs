@@ -148,5 +148,15 @@ namespace Brineria.Tests.Foundation
 			BRARIMEX.Utility.UnityTools.SetLayer(go, Layers.Water, false);
 			Assert.Equal(4, go.layer);
 		}
+
+		[Fact]
+		public void PlainArraySortsInARangeAndWhole()
+		{
+			var numbers = new[] { 3, 1, 4, 2 };
+			BRARIMEX.Arrays.Sort(numbers, 0, 2);
+			Assert.Equal(new[] { 1, 3, 4, 2 }, numbers);
+			BRARIMEX.Arrays.Sort(numbers);
+			Assert.Equal(new[] { 1, 2, 3, 4 }, numbers);
+		}
 	}
 }

@@ -309,13 +309,13 @@ namespace BRARIMEX
             return true;
         }
         
-        public static void Sort(this Array[] array)
+        public static void Sort<T>(this T[] array)
         {
             if (array == null) return;
             Array.Sort(array, 0, array.Length);
         }
 
-        public static void Sort(this Array[] array, int index, int count)
+        public static void Sort<T>(this T[] array, int index, int count)
         {
             if (array == null || count < 2) return;
             Array.Sort(array, index, count);
