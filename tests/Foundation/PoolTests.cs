@@ -158,5 +158,17 @@ namespace Brineria.Tests.Foundation
 			BRARIMEX.Arrays.Sort(numbers);
 			Assert.Equal(new[] { 1, 2, 3, 4 }, numbers);
 		}
+
+		[Fact]
+		public void EntityReplacedUnderItsKeyIsNoLongerFoundByItsOldName()
+		{
+			var repository = new BRARIMEX.Data.Runtime.RuntimeKeyRepository<int, string, string[]>.Anonymous(x => int.Parse(x[0]), x => x[1]);
+			var renamed = new[] { "1", "mill" };
+			repository.Save(new[] { "1", "farm" });
+			repository.Save(renamed);
+
+			Assert.Null(repository.GetByKey2("farm"));
+			Assert.Same(renamed, repository.GetByKey2("mill"));
+		}
 	}
 }

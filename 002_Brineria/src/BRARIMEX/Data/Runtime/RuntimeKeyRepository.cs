@@ -141,8 +141,16 @@ namespace BRARIMEX.Data.Runtime
 
 		public override void Save(TEntity entity)
 		{
-			// The base call runs first, so a null entity returns before the secondary key is read,
-			// but GetSecondaryKey below still runs on it.
+			// An entity replaced under the same primary key gives up its secondary key, unless a
+			// later save has given that secondary key to another entity.
+			if(entity != null && keyedCollection.Contains(GetKey(entity)))
+			{
+				TKey mapped;
+				var oldKey = GetSecondaryKey(keyedCollection[GetKey(entity)]);
+				if(keyMap.TryGetValue(oldKey, out mapped) && keyedCollection.Comparer.Equals(mapped, GetKey(entity)))
+					keyMap.Remove(oldKey);
+			}
+			// The base call returns on a null entity, but GetSecondaryKey below still runs on it.
 			base.Save(entity);
 			var key = GetSecondaryKey(entity);
 			// The indexer overwrites, so two entities sharing a secondary key leave only the last
