@@ -170,5 +170,15 @@ namespace Brineria.Tests.Foundation
 			Assert.Null(repository.GetByKey2("farm"));
 			Assert.Same(renamed, repository.GetByKey2("mill"));
 		}
+
+		[Fact]
+		public void PathEndingInANameWithoutExtensionKeepsThatName()
+		{
+			var url = Brineria.ResourceSystem.AssetUrl.Parse("file://host/music/theme");
+
+			Assert.Equal("music", url.directory);
+			Assert.Equal("theme", url.filename);
+			Assert.Equal("file://host/music/theme", url.AsText());
+		}
 	}
 }

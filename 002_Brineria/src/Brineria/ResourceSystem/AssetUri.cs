@@ -1204,7 +1204,7 @@ namespace Brineria.ResourceSystem
             }
 
             // The first dot splits name from extension, so "c.tar.gz" gives filename "c" and
-            // extension "tar.gz". Text with no dot sets neither filename nor extension.
+            // extension "tar.gz". Text with no dot is all filename and sets no extension.
             index = value.IndexOf('.');
             if (index >= 0)
             {
@@ -1212,6 +1212,10 @@ namespace Brineria.ResourceSystem
                 TextPiece extensionText = value.Skip(index + 1);
                 url.filename = fileText.ToString();
                 url.extension = extensionText.ToString();
+            }
+            else
+            {
+                url.filename = value.ToString();
             }
 
             return url;
