@@ -83,5 +83,16 @@ namespace Brineria.Tests.Game
 			Assert.Equal(5, (int)xml.Attribute("objectid"));
 			Assert.Equal(2, (int)xml.Attribute("value"));
 		}
+
+		[Fact]
+		public void TaskExtraValueIsWrittenBack()
+		{
+			foreach (var code in new[] { 14, 31, 61 })
+			{
+				var objective = AdvanceableXml.Default.ToObject(XElement.Parse("<Task entity=\"" + code + "\" objectid=\"4\" value=\"3\" />"));
+
+				Assert.Equal(3, (int?)AdvanceableXml.Default.ToXml(objective).Attribute("value"));
+			}
+		}
 	}
 }

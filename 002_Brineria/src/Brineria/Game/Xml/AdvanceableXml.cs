@@ -70,8 +70,7 @@ namespace Brineria.Game.Xml
 				case CMSTaskType.LaunchContract:
 					return ConstructionObjective.LaunchContract(id);
 
-				// Talk keeps the "value" attribute in Extra; ToXml never writes it back, so it is
-				// lost on a round trip.
+				// Talk keeps the "value" attribute in Extra, and ToXml writes it back.
 				case CMSTaskType.SpeakChar: {
 					var talk = CreatureObjective.Talk(GameEntity.Item(id));
 					talk.Extra = value;
@@ -262,8 +261,8 @@ namespace Brineria.Game.Xml
 		}
 
 		/// <summary>
-		/// Returns null for objectives with no task code. The "value" attribute is never written,
-		/// so extra values read from XML do not survive.
+		/// Returns null for objectives with no task code. The "value" attribute is written only for
+		/// the task codes whose reading keeps it as the objective's extra value.
 		/// </summary>
 		public override XElement ToXml(AdvanceableBase value)
 		{
@@ -272,6 +271,26 @@ namespace Brineria.Game.Xml
 			var taskType = ResolveCMSTaskType(value, out targetId);
 			if (taskType == CMSTaskType.None) {
 				return null;
+			}
+			switch (taskType) {
+				case CMSTaskType.SpeakChar:
+					action = ((CreatureObjective) value).Extra;
+					break;
+				case CMSTaskType.CompleteMauiChallenge:
+				case CMSTaskType.CollectMauiChallengeReward:
+				case CMSTaskType.CompletTalaChallenge:
+				case CMSTaskType.CollectTalaChallengeReward:
+					action = ((ChallengeObjective) value).extra;
+					break;
+				case CMSTaskType.TradeAtHome:
+					action = ((JobObjective) value).extra;
+					break;
+				case CMSTaskType.OpenMauiChallenge:
+					action = ((UIObjective) value).extra;
+					break;
+				case CMSTaskType.UpgradeStorage:
+					action = ((InventoryObjective) value).extra;
+					break;
 			}
 			var xml = new XElement(XName,
 				new XAttribute(xEntityId, targetId),
