@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -92,6 +93,22 @@ namespace Brineria.Tests.Game
 				var objective = AdvanceableXml.Default.ToObject(XElement.Parse("<Task entity=\"" + code + "\" objectid=\"4\" value=\"3\" />"));
 
 				Assert.Equal(3, (int?)AdvanceableXml.Default.ToXml(objective).Attribute("value"));
+			}
+		}
+
+		[Fact]
+		public void VectorTextUsesADecimalPointUnderACommaCulture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal("1.5,2,-0.25", XmlFormat.ToString3(new UnityEngine.Vector3(1.5f, 2f, -0.25f)));
+				Assert.Equal(new UnityEngine.Vector3(1.5f, 2f, -0.25f), XmlFormat.ToVector3("1.5;2;-0.25", ";"));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml.Linq;
 using BRARIMEX.Collections;
@@ -76,13 +77,13 @@ namespace Brineria.Game.Xml
             if(parts.Length < 3)
                 return null;
             Vector3 result = new Vector3();
-            // float.TryParse uses the current culture, so a culture that writes the decimal
-            // separator as a comma can clash with the default "," separator.
-            if(!float.TryParse(parts[0], out result.x))
+            // Numbers are read with the invariant culture, so the decimal mark is always a point
+            // and cannot clash with the default "," separator.
+            if(!float.TryParse(parts[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.x))
                 return null;
-            if(!float.TryParse(parts[1], out result.y))
+            if(!float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.y))
                 return null;
-            if(!float.TryParse(parts[2], out result.z))
+            if(!float.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.z))
                 return null;
             return result;
         }
@@ -95,9 +96,9 @@ namespace Brineria.Game.Xml
             if(parts.Length < 2)
                 return null;
             Vector2 result = new Vector2();
-            if(!float.TryParse(parts[0], out result.x))
+            if(!float.TryParse(parts[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.x))
                 return null;
-            if(!float.TryParse(parts[1], out result.y))
+            if(!float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.y))
                 return null;
 
             return result;
@@ -105,50 +106,50 @@ namespace Brineria.Game.Xml
 
         
         /// <summary>
-        /// Appends floats with the current culture's formatting. With a comma decimal separator,
-        /// the output does not round-trip through ToVector3.
+        /// Appends floats with the invariant culture's formatting, so the output round-trips through
+        /// ToVector3 whatever the current culture.
         /// </summary>
         public static string ToString3(Vector3 value, string separator = ",")
         {
             StringBuilder builder = new StringBuilder(24);
-            builder.Append(value.x);
+            builder.Append(value.x.ToString(CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.y);
+            builder.Append(value.y.ToString(CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.z);
+            builder.Append(value.z.ToString(CultureInfo.InvariantCulture));
             return builder.ToString();
         }
 
         public static string QuaternionToString(Quaternion value, string separator = ",")
         {
             StringBuilder builder = new StringBuilder(24);
-            builder.Append(value.x);
+            builder.Append(value.x.ToString(CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.y);
+            builder.Append(value.y.ToString(CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.z);
+            builder.Append(value.z.ToString(CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.w);
+            builder.Append(value.w.ToString(CultureInfo.InvariantCulture));
             return builder.ToString();
         }
 
         public static string ToString3(Vector3 value, string separator, string format)
         {
             StringBuilder builder = new StringBuilder(24);
-            builder.Append(value.x.ToString(format));
+            builder.Append(value.x.ToString(format, CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.y.ToString(format));
+            builder.Append(value.y.ToString(format, CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.z.ToString(format));
+            builder.Append(value.z.ToString(format, CultureInfo.InvariantCulture));
             return builder.ToString();
         }
 
         public static string ToString2(Vector2 value, string separator = ",")
         {
             StringBuilder builder = new StringBuilder(16);
-            builder.Append(value.x);
+            builder.Append(value.x.ToString(CultureInfo.InvariantCulture));
             builder.Append(separator);
-            builder.Append(value.y);
+            builder.Append(value.y.ToString(CultureInfo.InvariantCulture));
             return builder.ToString();
         }
 
@@ -195,13 +196,13 @@ namespace Brineria.Game.Xml
             if(parts.Length < 4)
                 return null;
             Quaternion result = new Quaternion();
-            if(!float.TryParse(parts[0], out result.x))
+            if(!float.TryParse(parts[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.x))
                 return null;
-            if(!float.TryParse(parts[1], out result.y))
+            if(!float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.y))
                 return null;
-            if(!float.TryParse(parts[2], out result.z))
+            if(!float.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.z))
                 return null;
-            if(!float.TryParse(parts[3], out result.w))
+            if(!float.TryParse(parts[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result.w))
                 return null;
             return result;
         }
