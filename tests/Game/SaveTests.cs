@@ -134,5 +134,21 @@ namespace Brineria.Tests.Game
 			Assert.False(maui.Introduced);
 			Assert.True(maui.BlockSpawn);
 		}
+
+		[Fact]
+		public void VersionThreeSaveIntroducesTuiWhateverItsBuildingsAreNumbered()
+		{
+			TestGame.Load();
+			var save = GameSaveService.XmlToPlayerSave(
+				"<PlayerSave version=\"3\"><Player id=\"1\" level=\"5\" offlineID=\"local-player\" />" +
+				"<Staff><Prof id=\"1\" profId=\"422\" locked=\"false\" qualified=\"true\" is_introduced=\"false\" /></Staff>" +
+				"<Tutorial complete=\"1\" /><City active=\"1\"><Scene name=\"City-3\" />" +
+				"<Constructions><Construction UID=\"175\" ID=\"1004\" /></Constructions></City></PlayerSave>");
+
+			GameService.Active.LoadGame(save, true);
+
+			Assert.NotNull(GameService.ActivePlayer.City.Entity.GetBuilding(x => x.ID == 175));
+			Assert.True(GameService.ActivePlayer.Staff.GetProf(422).Introduced);
+		}
 	}
 }

@@ -78,11 +78,11 @@ namespace Brineria.Game
         {
             PlayerProf tuiProf = this.Player.Staff.GetProf(GameConstants.TUI_PROF_ID);
             PlayerCity playerCity = this.Player.country.GetDefaultCity();
-            // Matches on the building instance ID 175, not on the building type.
-            PlayerBuilding playerBuilding = playerCity.Entity.GetBuilding(x => x.ID == 175);
+            // Matches on the building type 175, not on a building instance ID.
+            PlayerBuilding playerBuilding = playerCity.Entity.GetBuilding(x => x.BuildingID == 175);
             if (tuiProf != null)
             {
-                // Marked introduced only when no building with that ID exists.
+                // Marked introduced only when no building of that type exists.
                 tuiProf.Introduced = playerBuilding == null;
             }
         }
