@@ -385,5 +385,23 @@ namespace Brineria.Tests.Game
 				return edges[road].edgeCells[0].occupiedCell;
 			}
 		}
+
+		class NewItemsStore : StoreUI { public override void Initialize() { model.Initialize(Data); } }
+
+		[Fact]
+		public void BuildButtonBadgeStaysWhileANewStoreItemRemains()
+		{
+			CachedWindows.Forget();
+			var buildings = File.ReadAllText(Path.Combine(SettingsTests.DataFolder(), "Resources", "Xml", "buildings.xml"));
+			Load((ContentConfigID.Buildings, buildings.Replace("</Buildings>",
+				"<Building id=\"21002\" name=\"Pier\" building_class=\"2\" buildZoneX=\"9\" buildZoneY=\"1\" tags=\"\" /></Buildings>")));
+			new GameObject("store").AddComponent<NewItemsStore>();
+			var hud = HUD();
+			// What each layout pass asks before it shows the badge.
+			var badge = typeof(uGUIHUDWindow).GetMethod("HasNewConstructions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+			Assert.True((bool)badge.Invoke(hud, null));
+			Assert.True((bool)badge.Invoke(hud, null));
+		}
 	}
 }

@@ -240,7 +240,8 @@ namespace Brineria.Game.UI.uGUI.Windows {
             #region Side Bar
 
             @_.Quests.Events.TrySubscribe(EventTriggerType.PointerClick, x => Tools.NextQuest());
-            @_.Constructions.Events.TrySubscribe(EventTriggerType.PointerClick, x => Tools.OpenConstructions());
+            // A tap marks the new store items seen: the next layout pass stores their count.
+            @_.Constructions.Events.TrySubscribe(EventTriggerType.PointerClick, x => { oldNewItemsCount = int.MaxValue; Tools.OpenConstructions(); });
             @_.Trade.Events.TrySubscribe(EventTriggerType.PointerClick, x => Tools.OpenTrade(this));
             @_.Travel.Events.TrySubscribe(EventTriggerType.PointerClick, x => Tools.OpenTravel(this));
             @_.MauiChallenge.Events.TrySubscribe(EventTriggerType.PointerClick, x => Tools.OpenAhievements(this));
@@ -634,12 +635,12 @@ namespace Brineria.Game.UI.uGUI.Windows {
             storeUI.Initialize();
 
             var newItemsCount = storeUI.model.NewItemsCount();
-            // This reports true only when the count of new store items has grown since the
-            // previous call, and it then stores the new count. Calling it twice in one layout pass
-            // would return false the second time. If the count drops from 5 to 3 and then rises to
-            // 4, the badge shows again because 4 > 3.
+            // This reports true while the count of new store items is above the stored count. A
+            // grown count is not stored until the build button is tapped, so the badge stays
+            // through later layout passes. If the count drops from 5 to 3 and then rises to 4, the
+            // badge shows again because 4 > 3.
             bool changed = newItemsCount > oldNewItemsCount;
-            oldNewItemsCount = newItemsCount;
+            if(!changed) oldNewItemsCount = newItemsCount;
             return changed;
         }
 
