@@ -75,14 +75,15 @@ namespace Brineria.Tests.Game
 		}
 
 		[Fact]
-		public void ProfLevelConditionIsWrittenBackWithItsProfAndLevel()
+		public void ProfLevelConditionIsWrittenBackWithItsProfLevelAndTags()
 		{
-			var condition = GameConditionEntityXml.Default.ToObject(XElement.Parse("<Condition entity=\"14\" objectid=\"5\" value=\"2\" />"));
+			var condition = GameConditionEntityXml.Default.ToObject(XElement.Parse("<Condition entity=\"14\" objectid=\"5\" value=\"2\" tags=\"gold river\" />"));
 			var xml = GameConditionEntityXml.Default.ToXml(condition);
 
 			Assert.Equal(14, (int)xml.Attribute("entity"));
 			Assert.Equal(5, (int)xml.Attribute("objectid"));
 			Assert.Equal(2, (int)xml.Attribute("value"));
+			Assert.Equal("gold river", (string)xml.Attribute("tags"));
 		}
 
 		[Fact]

@@ -252,7 +252,6 @@ namespace Brineria.Game.Xml
                 }
             }
 
-            // Tags are never written, so they are lost on a round trip.
             if (typeHack == null) return null;
             var xret = new XElement(XName,
                 new XAttribute(xEntityId, typeId),
@@ -261,6 +260,10 @@ namespace Brineria.Game.Xml
             // for example, writes only objectid and entity.
             if (intVal != null)
                 xret.Add(new XAttribute(xValue, intVal.Value));
+            // Tags are written space-separated, as they are read.
+            var tags = value.Tags as ObjectWithTags;
+            if (tags != null && tags.Count > 0)
+                xret.Add(new XAttribute("tags", tags.ToCSV(' ')));
             return xret;
 
         }
