@@ -339,17 +339,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void PathIntoTheNextBuildingEndsAtItsWaypointNearestTheGoal()
 		{
-			var player = EditCityTests.LoadCity();
-			Services.Unbind<WaypointManager>();
-			var manager = new GameObject("waypoints").AddComponent<WaypointManager>();
-			EngineLoop.RunFrame();
-			var from = EditCityTests.PlaceSawmill(player);
-			var tool = BuildingPlacementTool.Mono;
-			var fale = GameData.Buildings.GetByID(1010);
-			var to = tool.PlaceBuilding(fale.ID, tool.FindSpotForBuilding(fale, Vector3.zero).buildingSpot);
-			to.GetUnitOfWork().Dispose();
-			from.Adjancent.Add(to);
-			to.Adjancent.Add(from);
+			var manager = AdjacentSawmillAndFale(out var from, out var to);
 			var step = GridManager.CellSize / 5f;
 			var exit = Point(manager, from, "exit", WaypointType.Exit, new Vector3(0.5f * step, 0, 0.5f * step));
 			var entrance = Point(manager, to, "entrance", WaypointType.Entrance, new Vector3(1.5f * step, 0, 0.5f * step));
@@ -369,17 +359,7 @@ namespace Brineria.Tests.Game
 		[Fact]
 		public void PathOutOfTheFirstBuildingStartsAtItsWaypointNearestTheStart()
 		{
-			var player = EditCityTests.LoadCity();
-			Services.Unbind<WaypointManager>();
-			var manager = new GameObject("waypoints").AddComponent<WaypointManager>();
-			EngineLoop.RunFrame();
-			var from = EditCityTests.PlaceSawmill(player);
-			var tool = BuildingPlacementTool.Mono;
-			var fale = GameData.Buildings.GetByID(1010);
-			var to = tool.PlaceBuilding(fale.ID, tool.FindSpotForBuilding(fale, Vector3.zero).buildingSpot);
-			to.GetUnitOfWork().Dispose();
-			from.Adjancent.Add(to);
-			to.Adjancent.Add(from);
+			var manager = AdjacentSawmillAndFale(out var from, out var to);
 			var step = GridManager.CellSize / 5f;
 			var inside = Point(manager, from, "inside", WaypointType.Path, Centre(from));
 			var exit = Point(manager, from, "exit", WaypointType.Exit, new Vector3(0.5f * step, 0, 0.5f * step));
@@ -390,6 +370,26 @@ namespace Brineria.Tests.Game
 
 			Assert.Equal(new[] { inside, exit }, path.Take(2));
 			Assert.Contains(entrance, path);
+		}
+
+		/// <summary>
+		/// A sawmill and a fale placed side by side and joined as neighbours, with a fresh
+		/// waypoint manager.
+		/// </summary>
+		static WaypointManager AdjacentSawmillAndFale(out IPlacingBuilding from, out IPlacingBuilding to)
+		{
+			var player = EditCityTests.LoadCity();
+			Services.Unbind<WaypointManager>();
+			var manager = new GameObject("waypoints").AddComponent<WaypointManager>();
+			EngineLoop.RunFrame();
+			from = EditCityTests.PlaceSawmill(player);
+			var tool = BuildingPlacementTool.Mono;
+			var fale = GameData.Buildings.GetByID(1010);
+			to = tool.PlaceBuilding(fale.ID, tool.FindSpotForBuilding(fale, Vector3.zero).buildingSpot);
+			to.GetUnitOfWork().Dispose();
+			from.Adjancent.Add(to);
+			to.Adjancent.Add(from);
+			return manager;
 		}
 
 		static Vector3 Centre(IPlacingBuilding building)
